@@ -1,0 +1,175 @@
+using System;
+using System.Linq;
+using HarmonyLib;
+using Hazel;
+using TownOfImpostors;
+using TownOfImpostors.Wrappers;
+using UnityEngine;
+
+namespace TownOfImpostors.Common
+{
+    public static class Code
+    {
+        [HarmonyPatch(typeof(Vent), "AFIBGDGMNEA")]
+        public static class GetterTaskComp
+        {
+            /// <summary>
+            /// Runs when a player enters a vent. Depending on CanVentWithBody, a carried body is
+            /// either dropped or hidden for as long as the carrier is in the vent.
+            /// </summary>
+            public static void Prefix(Vent __instance, [HarmonyArgument(0)] PlayerControl pc)
+            {
+                Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage(pc.PlayerId + " entered vent");
+                if (TaskTask.IsLocalPlayer(pc))
+                {
+                    // Marks that the local player is inside a vent.
+                    Queues.ThreadPredicate.m_DescriptorPredicate = true;
+                }
+
+                if (!Workers.EventPredicateWorker.GetBoolFromReference(LcidList.CanVentWithBody))
+                {
+                    if (Queues.ThreadPredicate.systemPredicate.ContainsKey(pc.PlayerId))
+                    {
+                        if (Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer != null)
+                        {
+                            Composer.StructPredicate.DropBody(pc.PlayerId);
+                        }
+                    }
+                }
+                else
+                {
+                    if (Queues.ThreadPredicate.systemPredicate.ContainsKey(pc.PlayerId))
+                    {
+                        if (Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer != null)
+                        {
+                            // The animator and first child are turned off before the body object
+                            // itself, so nothing on the body keeps animating while it is hidden.
+                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.GetComponent<Animator>().enabled = false;
+                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.transform.GetChild(0).gameObject.SetActive(false);
+                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.gameObject.SetActive(false);
+                        }
+                    }
+                }
+            }
+        }
+
+        [HarmonyPatch(typeof(Vent), "NFFLCEOEGNF")]
+        public static class WatcherTask
+        {
+            /// <summary>
+            /// On vent exit, shows the pet again and moves any carried body out through the vent.
+            /// </summary>
+            public static void Postfix(Vent __instance, [HarmonyArgument(0)] PlayerControl pc)
+            {
+                // Holds the vent this exit came from, for matching vents by Id below.
+                VentIdMatcher _Queue = new VentIdMatcher();
+                _Queue._Vent = __instance;
+
+                Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage(pc.PlayerId + " exited vent");
+                if (TaskTask.IsLocalPlayer(pc))
+                {
+                    Queues.ThreadPredicate.m_DescriptorPredicate = false;
+                }
+
+                if (pc.CurrentPet != null)
+                {
+                    // With anonymous comms active, the pet stays fully transparent (alpha 0) so it
+                    // cannot identify the player.
+                    if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.CommsSabotageAnonymous) && Workers.Setter.val)
+                    {
+                        if (pc.CurrentPet.rend != null)
+                        {
+                            pc.CurrentPet.rend.color = new Color(1f, 1f, 1f, 0f);
+                        }
+
+                        if (pc.CurrentPet.shadowRend != null)
+                        {
+                            pc.CurrentPet.shadowRend.color = new Color(1f, 1f, 1f, 0f);
+                        }
+                    }
+                    else
+                    {
+                        if (pc.CurrentPet.rend != null)
+                        {
+                            pc.CurrentPet.rend.color = new Color(1f, 1f, 1f);
+                        }
+
+                        if (pc.CurrentPet.shadowRend != null)
+                        {
+                            pc.CurrentPet.shadowRend.color = new Color(1f, 1f, 1f);
+                        }
+                    }
+                }
+
+                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.CanVentWithBody))
+                {
+                    if (Queues.ThreadPredicate.systemPredicate.ContainsKey(pc.PlayerId))
+                    {
+                        if (Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer != null)
+                        {
+                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.gameObject.SetActive(true);
+                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.transform.position = TaskTask.GetPlayerRenderer(pc).gameObject.transform.position;
+                            // The body's player id is read before DropBody, which may clear the
+                            // carry entry the id comes from.
+                            byte number = Queues.ThreadPredicate.systemPredicate[pc.PlayerId].m_WriterIssuer.PlayerId;
+                            // First throws if no vent with a matching Id exists. The exiting vent
+                            // is found by its own Id, so at least one match is expected.
+                            Vent vent = Enumerable.First(Enumerable.Where(UnityEngine.Object.FindObjectsOfType<Vent>(), new Func<Vent, bool>(_Queue.IsSameVent)));
+                            var playerbody = Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer;
+                            Composer.StructPredicate.DropBody(pc.PlayerId);
+                            playerbody.transform.position = vent.transform.position;
+                            playerbody.gameObject.SetActive(true);
+                            // The body is placed at the exit vent first and then picked up again
+                            // by the same player, so it reappears with the carrier.
+                            Composer.StructPredicate.DragBody(pc.PlayerId, number);
+                        }
+                    }
+                }
+            }
+            private sealed class VentIdMatcher
+            {
+                public Vent _Vent;
+                internal bool IsSameVent(Vent x)
+                {
+                    return x.Id == _Vent.Id;
+                }
+            }
+        }
+
+        [HarmonyPatch(typeof(Vent), nameof(Vent.CanUse))]
+        public static class MapperTask
+        {
+            /// <summary>
+            /// Lets Plumbers, and Jesters when JesterCanUseVents is on, use vents when alive.
+            /// Anyone else falls through to the game's own check.
+            /// </summary>
+            public static bool Prefix(Vent __instance, ref float __result, [HarmonyArgument(0)] GameData.OFKOJOKOOAK playerInfo, [HarmonyArgument(1)] out bool canUse, [HarmonyArgument(2)] out bool couldUse)
+            {
+                canUse = false;
+                couldUse = false;
+                // If the original check is skipped, the result is the distance to the vent. It is
+                // measured only when use is allowed, so float.MaxValue is reported otherwise.
+                float num = float.MaxValue;
+                PlayerControl playerControl = TaskTask.GetPlayerControl(playerInfo);
+                // && binds tighter than ||, so JesterCanUseVents gates only the Jester. Every role
+                // must still be alive with player data.
+                if ((Composer.ValTaskComp.IsPlumber(playerControl.PlayerId) || Composer.ValTaskComp.IsJester(playerControl.PlayerId) && Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanUseVents)) && TaskTask.PlayerDataNotNull(playerControl) && !TaskTask.IsDead(playerControl))
+                {
+                    couldUse = true;
+                    canUse = couldUse;
+                    if (canUse)
+                    {
+                        num = Vector2.Distance(playerControl.GetTruePosition(), __instance.transform.position);
+                        // In range only when distance <= UsableDistance. couldUse stays true even
+                        // when the player is out of range.
+                        canUse &= (num <= __instance.UsableDistance);
+                    }
+                    __result = num;
+                    return false;
+                }
+
+                return true;
+            }
+        }
+    }
+}

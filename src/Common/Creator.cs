@@ -1,0 +1,37 @@
+using HarmonyLib;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Wrappers;
+using Object = UnityEngine.Object;
+namespace TownOfImpostors.Common
+{
+    [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.CmdReportDeadBody))]
+    public static class Creator
+    {
+        /// <summary>
+        /// This runs after every report call, but only a detective on the local client gets the
+        /// extra chat line.
+        /// </summary>
+        public static void Postfix(PlayerControl __instance, [HarmonyArgument(0)] GameData.OFKOJOKOOAK playerInfo)
+        {
+            if (__instance.PlayerId.IsDetective())
+            {
+                if (__instance.IsLocalPlayer())
+                {
+                    // Nothing is shown when the reported player has no stored record, and nothing
+                    // is shown when the chat object is absent.
+                    if (SingletonPredicateQueue._BasePredicate.ContainsKey(playerInfo.GetPlayerId()))
+                    {
+                        string message = SingletonPredicateQueue.GetReportMessage(SingletonPredicateQueue._BasePredicate[playerInfo.GetPlayerId()]);
+
+                        if (DatabasePredicate.m_SerializerPredicate != null)
+                        {
+                            DatabasePredicate.m_SerializerPredicate.Chat.AddChat(PlayerControl.LocalPlayer, message);
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using TMPro;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Workers;
+using UnityEngine;
+
+namespace TownOfImpostors.Common;
+
+/// <summary>
+/// Tracker button with a charge count that refills one charge per cooldown, up to
+/// OperativeTrackerCharges.
+/// </summary>
+public class Decorator : PrinterPredicate
+{
+    public TextRenderer _Page = null;
+    public int _List = 0;
+    public bool m_Base = false;
+
+    public Decorator(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void Setup()
+    {
+        base.Setup();
+        // Clones the timer text under the same parent to serve as the charge counter. It starts
+        // blank and is filled by ButtonEnabled.
+        _Page = UnityEngine.Object.Instantiate(m_TagPredicate.TimerText, this.m_TagPredicate.transform);
+        _Page.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+        _Page.transform.position += new Vector3(-0.4f, 0.15f, 0f);
+        _Page.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
+        _Page.Text = "";
+    }
+
+    /// <summary>
+    /// Called only below the maximum. Reaching the maximum sets m_Base instead of restarting the
+    /// cooldown. The next call after a charge is spent then restarts the cooldown without adding
+    /// one.
+    /// </summary>
+    private void GainCharge()
+    {
+        if (_List < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges))
+        {
+            if (m_Base == true)
+                {
+                    StartCooldown();
+                    m_Base = false;
+                }
+                else
+                {
+                // With a maximum of 2 from 0: each call adds 1 until 2 is reached. Using one drops
+                // to 1. The next call only restarts the cooldown, and a later call restores 2.
+                _List++;
+                if (_List == EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges))
+                {
+                    m_Base = true;
+                }
+                else
+                {
+                    StartCooldown();
+                }
+                }
+        }
+    }
+
+    public override void OnClickAction()
+    {
+        if (CanUse())
+        {
+            Queue.DropTracker();
+            // CanUse requires at least one charge, so this never goes below zero.
+            _List--;
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        // Besides deciding visibility, this refreshes the counter and may grant a charge. It must
+        // keep running even while the button cannot be used.
+        _Page.Text = _List.ToString();
+        if (_List < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges) && m_RolePredicate <= 0)
+        {
+            GainCharge();
+        }
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else return base.ButtonEnabled();
+    }
+
+    public override bool CanUse()
+    {
+        // No charges left means no use, whatever the base says.
+        if (PlayerControl.LocalPlayer == null || !(_List > 0))
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

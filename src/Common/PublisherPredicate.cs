@@ -1,0 +1,174 @@
+using HarmonyLib;
+using Hazel;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Wrappers;
+using GameOverReason = JBJHCLOILBF;
+
+namespace TownOfImpostors.Common
+{
+    [HarmonyPatch]
+    public static class PublisherPredicate
+    {
+        [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.Start))]
+        public static class ExpressionTaskComp
+        {
+            /// <summary>
+            /// Load registers the handlers before PatchAll, so m_Ref is never null when this
+            /// postfix runs.
+            /// </summary>
+            public static void Postfix()
+            {
+                // Game Start / Intro Start
+                BroadcasterPredicateWorker.m_Ref.Invoke();
+            }
+        }
+
+        [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.OnDestroy))]
+        public static class GetterIssuer
+        {
+            /// <summary>
+            /// This is a prefix, so round state is cleared before the original OnDestroy body runs.
+            /// </summary>
+            public static void Prefix()
+            {
+                // Game End
+                BroadcasterPredicateWorker._System.Invoke();
+            }
+        }
+
+        [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.NBEBPPBCGLJ))]
+        public static class IndexerIssuer
+        {
+            public static void Postfix()
+            {
+                // While the option is on and the Arsonist is alive and connected, the lovers check
+                // below is skipped entirely.
+                if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist))
+                {
+                    if (Field._Rule.PlayerDataNotNull())
+                    {
+                        if (!Field._Rule.IsDead() && !Field._Rule.IsDisconnected())
+                        {
+                            return;
+                        }
+                    }
+                }
+
+                // Counts players who have data, are connected and are alive. With five players and
+                // two dead the count is 3, which is low enough for the lovers win.
+                int num = 0;
+                for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
+                {
+                    if (
+                        PlayerControl.AllPlayerControls[i].PlayerDataNotNull() &&
+                        !PlayerControl.AllPlayerControls[i].IsDisconnected() &&
+                        !PlayerControl.AllPlayerControls[i].IsDead()
+                    )
+                    {
+                        num++;
+                    }
+                }
+
+                // Field.initializer is set once the Arsonist has been flagged as impostor to win,
+                // which blocks the lovers win from then on.
+                if (num <= 3 && !Field.initializer && Customer._Authentication)
+                {
+                    Customer.SetupLoverWin();
+                }
+            }
+        }
+
+        [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.PBKIGLMJEDH))]
+        public static class ComparatorTaskComp
+        {
+            public static bool Prefix([HarmonyArgument(0)] GameOverReason endReason)
+            {
+                // Win conditions are checked for every end reason, before the reason filter below.
+                IssuerTask.CheckWinConditions();
+
+                if (endReason == GameOverReason.ImpostorByVote || endReason == GameOverReason.HumansByVote || endReason == GameOverReason.HumansDisconnect || endReason == GameOverReason.ImpostorDisconnect || endReason == GameOverReason.ImpostorByKill)
+                {
+                    if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist))
+                    {
+                        if (Field._Rule.PlayerDataNotNull())
+                        {
+                            if (!Field._Rule.IsDead() && !Field._Rule.IsDisconnected())
+                            {
+                                // Any living, connected non-Arsonist cancels this ending by
+                                // returning false. Only when the Arsonist is the last one standing
+                                // is the Arsonist made impostor and the ending allowed.
+                                for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
+                                {
+                                    if (!ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId) && !PlayerControl.AllPlayerControls[i].IsDisconnected() && !PlayerControl.AllPlayerControls[i].IsDead())
+                                    {
+                                        return false;
+                                    }
+                                }
+
+                                Field._Rule.SetImpostor(true);
+                                Field.initializer = true;
+                            }
+                        }
+                    }
+                }
+
+                return true;
+            }
+        }
+
+        [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.IsGameOverDueToDeath))]
+        public static class WatcherIssuer
+        {
+            public static bool Prefix(ref bool __result)
+            {
+                IssuerTask.CheckWinConditions();
+                if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist))
+                {
+                    if (Field._Rule.PlayerDataNotNull())
+                    {
+                        if (!Field._Rule.IsDead() && !Field._Rule.IsDisconnected())
+                        {
+                            // Death never ends the game while the option is on and the Arsonist is
+                            // alive and connected.
+                            __result = false;
+                            return false;
+                        }
+                    }
+                }
+                
+                return true;
+            }
+        }
+
+        [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.CalculateLightRadius))]
+        public static class UtilsPredicateQueue
+        {
+            public static bool Prefix(ref float __result)
+            {
+                // Vision is zero while a meeting is open. Returning false skips the game's own
+                // calculation.
+                if (MeetingHud.Instance != null)
+                {
+                    __result = 0f;
+                    return false;
+                }
+
+                if (EventPredicateWorker.GetBoolFromReference(LcidList.GhostsUseCrewmateVision))
+                {
+                    // A dead, non-impostor local player with the option on gets 5 times
+                    // OJCJDCMDKKC, so a value of 0.5 gives 2.5. Everyone else keeps the game's own
+                    // radius.
+                    if (PlayerControl.LocalPlayer.PlayerDataNotNull() && PlayerControl.LocalPlayer.IsDead() && !PlayerControl.LocalPlayer.IsImpostor())
+                    {
+                        __result = 5f * PlayerControl.GameOptions.OJCJDCMDKKC;
+                        return false;
+                    }
+                }
+
+                return true;
+            }
+        }
+    }
+}

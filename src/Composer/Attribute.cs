@@ -1,0 +1,99 @@
+using TMPro;
+using TownOfImpostors.Common;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Workers;
+using UnityEngine;
+
+namespace TownOfImpostors.Composer;
+
+/// <summary>
+/// Scanner button using the same charge scheme as the tracker button, capped by
+/// OperativeScannerCharges.
+/// </summary>
+public class Attribute : PrinterPredicate
+{
+    public TextRenderer _Reg = null;
+    public int connection = 0;
+    public bool _Order = false;
+
+    public Attribute(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void Setup()
+    {
+        base.Setup();
+        // Clone of the timer text used as the charge counter. It is offset relative to its current
+        // position, so Setup must run only once.
+        _Reg = UnityEngine.Object.Instantiate(m_TagPredicate.TimerText, this.m_TagPredicate.transform);
+        _Reg.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+        _Reg.transform.position += new Vector3(-0.4f, 0.15f, 0f);
+        _Reg.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
+        _Reg.Text = "";
+    }
+
+    public override void OnClickAction()
+    {
+        if (CanUse())
+        {
+            Queue.DropScanner();
+            // Safe from going negative only because CanUse rejects zero charges.
+            connection--;
+        }
+    }
+
+    private void GainCharge()
+    {
+        int maxCharges = EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges);
+        // At or above the cap, nothing changes. This includes a cap lowered below the current
+        // count.
+        if (connection >= maxCharges)
+        {
+            return;
+        }
+
+        // Set when the cap was just reached. It restarts the cooldown once without adding a
+        // charge, so a spent charge waits a full cooldown.
+        if (_Order)
+        {
+            StartCooldown();
+            _Order = false;
+            return;
+        }
+
+        // With a cap of 3 at 2: this makes 3, sets _Order and leaves the cooldown stopped.
+        connection++;
+        if (connection == EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges))
+        {
+            _Order = true;
+        }
+        else
+        {
+            StartCooldown();
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        // Counter text refresh and charge gain ride on this visibility check.
+        _Reg.Text = connection.ToString();
+        if (connection < EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges) && m_RolePredicate <= 0)
+        {
+            GainCharge();
+        }
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else return base.ButtonEnabled();
+    }
+
+    public override bool CanUse()
+    {
+        if (PlayerControl.LocalPlayer == null || connection <= 0)
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using HarmonyLib;
+using TownOfImpostors.Common;
+using TownOfImpostors.Wrappers;
+using UnityEngine;
+
+namespace TownOfImpostors.Composer
+{
+    /// <summary>
+    /// Patches the end-game screen so that Jester, Arsonist and Lovers wins show the right winners
+    /// and banner.
+    /// </summary>
+    public static class BridgeTaskComp
+    {
+        [HarmonyPatch(typeof(EndGameManager), "BIGANIAENKO")]
+        public static class IndexerTask
+        {
+            public static void Prefix()
+            {
+                // Order matters: the first role whose win flag is set replaces the winner list and
+                // returns, so Jester wins over Arsonist and Arsonist wins over Lovers.
+                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterToggle) && Workers.ProcessPredicateWorker._Producer != null)
+                {
+                    if (Workers.ProcessPredicateWorker._Proc)
+                    {
+                        DIJKKMDMDCM.BDGOKPKHCNB = new Il2CppSystem.Collections.Generic.List<KBEBEPNGKOD>();
+                        DIJKKMDMDCM.NAGLJKKDGEM = JBJHCLOILBF.ImpostorByVote;
+                        DIJKKMDMDCM.EBGJMGKCIFN = KAPJFCMEBJE.None;
+                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Workers.ProcessPredicateWorker._Producer));
+                        return;
+                    }
+                    else
+                    {
+                        // If the Jester did not win, it is taken out of the winner list, which is
+                        // matched by player name. Only the first match is removed.
+                        for (int a = 0; a < DIJKKMDMDCM.BDGOKPKHCNB.Count; a++)
+                        {
+                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == TaskTask.GetPlayerName(Workers.ProcessPredicateWorker._Producer))
+                            {
+                                DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[a]);
+                                break;
+                            }
+                        }
+                    }
+                }
+                
+                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistToggle) && Field._Param != null)
+                {
+                    if (Field.initializer)
+                    {
+                        DIJKKMDMDCM.BDGOKPKHCNB = new Il2CppSystem.Collections.Generic.List<KBEBEPNGKOD>();
+                        DIJKKMDMDCM.NAGLJKKDGEM = JBJHCLOILBF.ImpostorByKill;
+                        DIJKKMDMDCM.EBGJMGKCIFN = KAPJFCMEBJE.Shown;
+                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Field._Param));
+                        return;
+                    }
+                    else
+                    {
+                        for (int a = 0; a < DIJKKMDMDCM.BDGOKPKHCNB.Count; a++)
+                        {
+                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == TaskTask.GetPlayerName(Field._Param))
+                            {
+                                DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[a]);
+                                break;
+                            }
+                        }
+                    }
+                }
+
+                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier))
+                {
+                    if (Customer._Authentication)
+                    {
+                        // Lovers replace the list with exactly the two lover players. This branch
+                        // has no return, but it is the last one.
+                        DIJKKMDMDCM.BDGOKPKHCNB = new Il2CppSystem.Collections.Generic.List<KBEBEPNGKOD>();
+                        DIJKKMDMDCM.NAGLJKKDGEM = JBJHCLOILBF.HumansByVote;
+                        DIJKKMDMDCM.EBGJMGKCIFN = KAPJFCMEBJE.None;
+                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Customer.reponse));
+                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Customer._Iterator));
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Follows the same priority order as Prefix, so the banner always agrees with the
+            /// winner list.
+            /// </summary>
+            public static void Postfix(EndGameManager __instance)
+            {
+                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterToggle))
+                {
+                    if (Workers.ProcessPredicateWorker._Proc)
+                    {
+                        __instance.WinText.Text = "Jester Wins";
+                        __instance.WinText.Color = ValTaskComp.m_Listener[Queues.TabAppearance.Jester].descriptorTask.m_FactoryTask;
+                        __instance.BackgroundBar.material.color = ValTaskComp.m_Listener[Queues.TabAppearance.Jester].descriptorTask.m_FactoryTask;
+                        return;
+                    }
+                }
+
+                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistToggle))
+                {
+                    if (Field.initializer)
+                    {
+                        __instance.WinText.Text = "Arsonist Wins";
+                        __instance.WinText.Color = ValTaskComp.m_Listener[Queues.TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
+                        __instance.BackgroundBar.material.color = ValTaskComp.m_Listener[Queues.TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
+                        return;
+                    }
+                }
+
+                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier))
+                {
+                    if (Customer._Authentication)
+                    {
+                        __instance.WinText.Text = "Lovers Win";
+                        // The Lovers colour comes from _Printer, the modifier table, not from the
+                        // role table m_Listener.
+                        __instance.WinText.Color = ValTaskComp._Printer[AdviseFlags.Lovers].templateTask;
+                        __instance.BackgroundBar.material.color = ValTaskComp._Printer[AdviseFlags.Lovers].templateTask;
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using HarmonyLib;
+using System;
+using TMPro;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Wrappers;
+using Random = System.Random;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Common;
+
+namespace TownOfImpostors.Composer;
+
+/// <summary>
+/// Button that places a decoy for the local player.
+/// </summary>
+public class Definition : PrinterPredicate
+{
+    public Definition(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void Setup()
+    {
+        base.Setup();
+
+        m_AuthenticationPredicate = Action;
+
+        // Runs when the base invokes m_AuthenticationPredicate. A set _SetterPredicate skips
+        // exactly one cooldown restart and is then cleared.
+        void Action()
+        {
+            if (_SetterPredicate)
+            {
+                _SetterPredicate = false;
+            }
+            else
+            {
+                StartCooldown();
+            }
+        }
+    }
+
+    public override void OnClickAction()
+    {
+        // A true result from RegisterTests() blocks the click even when CanUse() passes.
+        if (CanUse() && !RegisterTests())
+        {
+            StructPredicate.RpcCreateDecoy(PlayerControl.LocalPlayer);
+            StartCooldown();
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        // Non-impostors always qualify, impostors only with DecoyAbility on. Hidden once the
+        // player has a key in Wrapper.@class, which is when Schema shows instead.
+        if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.@class.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        {
+            return base.ButtonEnabled();
+        }
+        else return false;
+    }
+
+    public override bool CanUse()
+    {
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else if (PlayerControl.LocalPlayer.inVent || ThreadPredicate.m_DescriptorPredicate)
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

@@ -1,0 +1,61 @@
+using HarmonyLib;
+using System;
+using TMPro;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Wrappers;
+using Random = System.Random;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Common;
+
+namespace TownOfImpostors.Composer;
+
+/// <summary>
+/// Button that removes the local player's decoy, the counterpart to Definition.
+/// </summary>
+public class Schema : PrinterPredicate
+{
+    public Schema(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void Setup()
+    {
+        base.Setup();
+        m_AuthenticationPredicate = () => StartCooldown();
+        candidatePredicate = () => StructPredicate.RpcDestroyDecoy(PlayerControl.LocalPlayer.PlayerId);
+        // The position is shifted with +=, relative to where it already is, so a second Setup call
+        // would move the timer text again.
+        m_TagPredicate.TimerText.transform.localPosition += new UnityEngine.Vector3(-0.15f, 0.1f, 0f);
+        m_TagPredicate.TimerText.transform.localScale = new UnityEngine.Vector3(0.6f, 0.6f);
+
+        m_ReponsePredicate = true;
+    }
+
+    public override void OnClickAction()
+    {
+        if (CanUse())
+        {
+            StructPredicate.RpcDestroyDecoy(PlayerControl.LocalPlayer.PlayerId);
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        // Same role rule as Definition but inverted on Wrapper.@class. This one shows only while
+        // the player already has a key there.
+        if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.@class.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+        {
+            return base.ButtonEnabled();
+        }
+        else return false;
+    }
+
+    public override bool CanUse()
+    {
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

@@ -1,0 +1,591 @@
+using FormatState              = TownOfImpostors.Common.TaskTask;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Hazel;
+using UnityEngine;
+using HarmonyLib;
+using InnerNet;
+using TownOfImpostors.Common;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Wrappers;
+using TownOfImpostors.Workers;
+using Debug = UnityEngine.Debug;
+using Object = UnityEngine.Object;
+
+namespace TownOfImpostors.Composer
+{
+    public static class StructPredicate
+    {
+       
+        public static void RpcSetRoles()
+        {
+              ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Setting Roles");
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte) 143, SendOption.None, -1);
+            var rulesList = ValTaskComp.m_Listener.Keys.ToList();
+            for (var i = 0; i < rulesList.Count; i++)
+            {
+            
+                if (ValTaskComp.
+                        m_Listener.TryGetValue(rulesList[i], out _)) refCheck.WriteBytesAndSize(ValTaskComp.m_Listener[rulesList[i]].m_RefTask.ToArray());
+            }
+
+            var globalList = ValTaskComp._Printer.Keys.ToList();
+            for (var h = 0; h < globalList.Count; h++)
+            {
+              
+                if (ValTaskComp._Printer.TryGetValue(globalList[h],
+                        out _)) refCheck.WriteBytesAndSize(ValTaskComp._Printer[globalList[h]].m_StateTask.ToArray());
+            }
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+
+            Customer.SetLovers();
+            Field.Setup();
+            DefinitionPredicateQueue.Setup();
+            Wrapper.Setup();
+            SetRoleColors();
+        }
+        
+        public static void SetRoles(MessageReader message)
+        {
+             ProccesorPredicate.m_ListenerPredicate.LogMessage("Setting Roles");
+
+             var rulesList = ValTaskComp.m_Listener.Keys.ToList();
+             for (var i = 0; i < rulesList.Count; i++)
+             {
+                 if (ValTaskComp.
+                         m_Listener.TryGetValue(rulesList[i], out _)) ValTaskComp.m_Listener[rulesList[i]].m_RefTask = message.ReadBytesAndSize().ToList();
+             }
+             var globalList = ValTaskComp._Printer.Keys.ToList();
+             for (var h = 0; h < globalList.Count; h++)
+             {
+                 if (ValTaskComp._Printer.TryGetValue(globalList[h],
+                         out _)) ValTaskComp._Printer[globalList[h]].m_StateTask = message.ReadBytesAndSize().ToList();
+             }
+               
+             Customer.SetLovers();
+             Field.Setup();
+             DefinitionPredicateQueue.Setup();
+             Wrapper.Setup();
+             SetRoleColors();
+        }
+
+        public static void SetRoleColors()
+        {
+            if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowSheriff))
+            {
+                for (var i = 0; i < ValTaskComp.m_Listener[TabAppearance.Sheriff].m_RefTask.Count; i++)
+                    FormatState.SetupName(
+                        IssuerTask.GetPlayerById(ValTaskComp.m_Listener[TabAppearance.Sheriff].m_RefTask[i]),
+                        ValTaskComp.m_Listener[TabAppearance.Sheriff].descriptorTask);
+            }
+            
+
+            if (EventPredicateWorker.GetBoolFromReference(LcidList.SameRolesKnowEachOther))
+            {
+                var _rulesList = ValTaskComp.m_Listener.Keys.ToList();
+                for (var i = 0; i < _rulesList.Count; i++)
+                {
+                    if (ValTaskComp.
+                            m_Listener.TryGetValue(_rulesList[i], out _))
+                        if (ValTaskComp.m_Listener[_rulesList[i]].m_RefTask.Contains(
+                                PlayerControl.LocalPlayer.PlayerId))
+                            for (var j = 0; j < ValTaskComp.m_Listener[_rulesList[i]].m_RefTask.Count; j++)
+                                FormatState.SetupName(
+                                    IssuerTask.GetPlayerById(ValTaskComp.m_Listener[_rulesList[i]].m_RefTask[j]),
+                                    ValTaskComp.m_Listener[_rulesList[i]].descriptorTask);
+                }
+            }
+        }
+        
+        public static void RpcSyncSettings()
+        {
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)145, SendOption.None, -1);
+            
+            for (var i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+            {
+                refCheck.Write(EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer);
+            }
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+        }
+
+        public static void SyncSettings(MessageReader message)
+        {
+            for (var i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+            {
+                EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = message.ReadByte();
+            }
+        }
+
+        public static void RpcDragBody(byte draggingPlayerId, byte deadPlayerId)
+        {
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)140, SendOption.None, -1);
+            refCheck.Write(draggingPlayerId);
+            refCheck.Write(deadPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            DragBody(draggingPlayerId, deadPlayerId);
+        }
+        
+        public static void DragBody(byte draggingPlayerId, byte deadPlayerId)
+        {
+            var deadPlayerId2 = deadPlayerId;
+            var draggingPlayer = IssuerTask.GetPlayerById(draggingPlayerId);
+            var deadPlayer = IssuerTask.GetPlayerById(deadPlayerId2);
+            var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == deadPlayerId2);
+            if (body != null)
+            {
+                var bloodSplat = ThreadPredicate.systemPredicate.Values.ToList();
+                for (var i = 0; i < bloodSplat.Count; i++)
+                {
+                    if (bloodSplat[i]._HelperIssuer.ParentId == body.ParentId)
+                    {
+                        DropBody(bloodSplat[i].m_PoolIssuer.PlayerId);
+                        break;
+                    }
+                }
+                ThreadPredicate.AddDragBodyProperty(draggingPlayerId, draggingPlayer, deadPlayer, body, body.transform.localPosition);
+
+                if (SingletonPredicateQueue._BasePredicate.ContainsKey(deadPlayerId2))
+                {
+                    SingletonPredicateQueue._BasePredicate[deadPlayerId2]._CollectionIssuer = true;
+                }
+            }
+        }
+        
+        public static void RpcDropBody(byte draggingPlayerId)
+        {
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)141, SendOption.None, -1);
+            refCheck.Write(draggingPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            DropBody(draggingPlayerId);
+        }
+        
+        public static void DropBody(byte draggingPlayerId)
+        {
+            ThreadPredicate.RemoveDragBodyProperty(draggingPlayerId);
+        }
+        
+        public static void RpcDropAllBodies()
+        {
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Dropping all bodies");
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)151, SendOption.None, -1);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            ThreadPredicate.DropAllBodies();
+        }
+        
+      
+        public static void RpcRevivePlayer(byte targetRevivePlayerId, byte revivingPlayerId)
+        {
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC attempting to revive player -- Reviving Player: " + revivingPlayerId + "  | Target Player: " + targetRevivePlayerId.ToString());
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)142, SendOption.None, -1);
+            refCheck.Write(targetRevivePlayerId);
+            refCheck.Write(revivingPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            RevivePlayer(targetRevivePlayerId, revivingPlayerId);
+        }
+        
+        public static void RevivePlayer(byte targetRevivePlayerId, byte revivingPlayerId)
+        {
+            var refCheck = targetRevivePlayerId;
+            var targetPlayer = IssuerTask.GetPlayerById(refCheck);
+            var enemyPlayer = IssuerTask.GetPlayerById(revivingPlayerId);
+            var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == refCheck);
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("Revived Player: " + body.ParentId.ToString());
+            if (targetPlayer != null)
+            {
+                var bloodSplat = ThreadPredicate.systemPredicate.Keys.ToList();
+                for (var i = 0; i < bloodSplat.Count; i++)
+                {
+                    if (ThreadPredicate.systemPredicate[bloodSplat[i]].m_WriterIssuer.PlayerId == refCheck)
+                    {
+                        RpcDropBody(bloodSplat[i]);
+                        break;
+                    }
+                }
+                targetPlayer.Revive();
+                targetPlayer.transform.localPosition = enemyPlayer.transform.localPosition;
+                Object.Destroy(body.gameObject);
+
+                if (FormatState.IsLocalPlayer(refCheck))
+                {
+                    if (EventPredicateWorker.GetBoolFromReference(LcidList.LoseRoleOnRevive))
+                    {
+                        FormatState.ResetName(targetPlayer);
+                    }
+                    targetPlayer.myTasks.RemoveAt(0);
+                    WriterPredicate.m_AdapterPredicate = DateTime.UtcNow;
+                }
+                
+                if (EventPredicateWorker.GetBoolFromReference(LcidList.LoseRoleOnRevive))
+                {
+                    var restoreRole = ValTaskComp.GetRole(targetPlayer.PlayerId);
+                    if (ValTaskComp.
+                            m_Listener.ContainsKey(restoreRole))
+                        if (ValTaskComp.m_Listener[restoreRole].descriptorTask.threadTask)
+                        {
+                            ValTaskComp.m_Listener[restoreRole].m_RefTask.Remove(targetPlayer.PlayerId);
+                            
+                            for (var j = 0; j < targetPlayer.myTasks.Count; j++)
+                            {
+                                if (targetPlayer.myTasks[j].Id == 999u)
+                                {
+                                    targetPlayer.myTasks.RemoveAt(j);
+                                }
+                            }
+                            FormatState.ResetName(targetPlayer);
+                    
+                            if (Mapping.expression.ContainsKey(refCheck))
+                            {
+                                Mapping.expression[refCheck]._ComparatorTask = FormatState.GetPlayerName(targetPlayer);
+                                Mapping.expression[refCheck].m_AdvisorTask = new Color(1f, 1f, 1f, 1f);
+                            }
+                        }
+
+                    SingletonPredicateQueue.RemoveAllFootprints();
+                }
+            }
+        }
+
+        public static void RpcSheriffKill()
+        {
+            if (WriterPredicate._HelperPredicate != null)
+            {
+                ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Sheriff (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {WriterPredicate._HelperPredicate.PlayerId}");
+                if (FormatState.IsImpostor(WriterPredicate._HelperPredicate) || 
+                    (ValTaskComp.IsArsonist(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillArsonist)) || 
+                    (ValTaskComp.IsJester(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillJester)))
+                {
+                    // Kill the player also RPC: Sheriff kill
+                    var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                        (byte) 146, SendOption.None, -1);
+                    refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
+                    refCheck.Write(WriterPredicate._HelperPredicate.PlayerId);
+                    AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+                    RpcDeactivateDisguise(WriterPredicate._HelperPredicate.PlayerId);
+                    PlayerControl.LocalPlayer.MurderPlayer(WriterPredicate._HelperPredicate);
+                    SheriffKillCheckJesterWin(WriterPredicate._HelperPredicate);
+                }
+                else
+                {
+                    // call the sheriff kill if the config is allowed
+                    if (EventPredicateWorker.GetBoolFromReference(LcidList.SheriffCanKillNonImpostors))
+                    {
+                        var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                            (byte) 146, SendOption.None, -1);
+                        refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
+                        refCheck.Write(WriterPredicate._HelperPredicate.PlayerId);
+                        AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+                        PlayerControl.LocalPlayer.MurderPlayer(WriterPredicate._HelperPredicate);
+                        PlayerControl.LocalPlayer.SetKillTimer(0f);
+                        SheriffKillCheckJesterWin(WriterPredicate._HelperPredicate);
+                    }
+
+                    // Not an allowed kill so the sheriff kills himself to balance out the game/punish the sheriff.
+                    // RPC Sheriff kills Sheriff
+                    var refCheck2 = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                        (byte) 146, SendOption.None, -1);
+                    refCheck2.Write(PlayerControl.LocalPlayer.PlayerId);
+                    refCheck2.Write(PlayerControl.LocalPlayer.PlayerId);
+                    AmongUsClient.Instance.FinishRpcImmediately(refCheck2);
+                    PlayerControl.LocalPlayer.MurderPlayer(PlayerControl.LocalPlayer);
+                }
+            }
+        }
+        
+        public static void SheriffKill(MessageReader message)
+        {
+            var playerKilling = IssuerTask.GetPlayerById(message.ReadByte());
+            var playerTarget = IssuerTask.GetPlayerById(message.ReadByte());
+            playerKilling.SetKillTimer(0f);
+            playerKilling.MurderPlayer(playerTarget);
+            SheriffKillCheckJesterWin(playerTarget);
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("Sheriff kill: " + playerKilling.PlayerId.ToString() + " has killed " + playerTarget.PlayerId.ToString());
+        }
+        
+        public static void SheriffKillCheckJesterWin(PlayerControl targetPlayer)
+        {
+            if (targetPlayer != null)
+            {
+                if (ValTaskComp.IsJester(targetPlayer.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.JesterWinsFromSheriffKill))
+                {
+                    ProccesorPredicate.m_ListenerPredicate.LogMessage("Jester Victory Detected");
+                    ProcessPredicateWorker._Proc = true;
+                    for (var i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
+                    {
+                        if (PlayerControl.AllPlayerControls[i] != null)
+                        {
+                            if (ValTaskComp.IsJester(PlayerControl.AllPlayerControls[i].PlayerId))
+                            {
+                                PlayerControl.AllPlayerControls[i].Revive();
+                                FormatState.SetDead(PlayerControl.AllPlayerControls[i], false);
+                                FormatState.SetImpostor(PlayerControl.AllPlayerControls[i], true);
+                            }
+                            else
+                            {
+                                PlayerControl.AllPlayerControls[i].RemoveInfected();
+                                PlayerControl.AllPlayerControls[i].Die(DeathReason.Exile);
+                                FormatState.SetDead(PlayerControl.AllPlayerControls[i], true);
+                                FormatState.SetImpostor(PlayerControl.AllPlayerControls[i], false);
+                            }
+
+                        }
+                    }   
+                }
+            }
+        }
+        
+        public static void RpcActivateDisguise()
+        {
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Attempting to activate disguise");
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)147, SendOption.None, -1);
+            refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
+            refCheck.Write(Mapping._Advisor.PlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            Mapping._Exception = true;
+            ActivateDisguise(PlayerControl.LocalPlayer, Mapping._Advisor);
+        }
+
+        public static void RpcDeactivateDisguise(byte refPlayerId)
+        {
+            ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Player {refPlayerId} Attempting to de-activate disguise");
+            var refCheck = IssuerTask.GetPlayerById(refPlayerId);
+            var refCheck2 = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)148, SendOption.None, -1);
+            refCheck2.Write(refPlayerId);
+            refCheck2.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck2);
+            if (FormatState.IsLocalPlayer(refPlayerId)) Mapping._Exception = false;
+            ActivateDisguise(refCheck, refCheck);
+        }
+        
+        public static void ActivateDisguise(PlayerControl refPlayer, PlayerControl targetPlayer)
+        {
+            Mapping.StoreOriginalLooks();
+            if (Mapping.IsDisguised(refPlayer)) Mapping.m_Comparator.Remove(refPlayer.PlayerId);
+            if (refPlayer.PlayerId != targetPlayer.PlayerId) Mapping.m_Comparator.Add(refPlayer.PlayerId, targetPlayer.PlayerId);
+            ProccesorPredicate.m_ListenerPredicate.LogMessage($"Disguise: Reference Player {refPlayer.PlayerId} | Target Player {targetPlayer.PlayerId}");
+            var state = Mapping.expression[targetPlayer.PlayerId];      
+            if (refPlayer.MyPhysics != null) refPlayer.MyPhysics.SetSkin(state.rulesTask);
+            if (refPlayer.HatRenderer != null) refPlayer.HatRenderer.SetHat(state.m_MappingTask, state._CodeTask);
+            if (refPlayer.CurrentPet)
+            {
+                Object.Destroy(refPlayer.CurrentPet.gameObject);                
+            }
+            refPlayer.CurrentPet = Object.Instantiate(DestroyableSingleton<HatManager>.Instance.AllPets[(int)state.expressionTask]);
+            refPlayer.CurrentPet.transform.position = refPlayer.transform.position;
+            refPlayer.CurrentPet.Source = refPlayer;
+            refPlayer.nameText.Text = state._ComparatorTask;
+            refPlayer.nameText.Color = state.m_AdvisorTask;
+            if (refPlayer.CurrentPet != null && refPlayer.inVent)
+            {
+                if (refPlayer.CurrentPet.rend != null)
+                {
+                    refPlayer.CurrentPet.rend.color = new Color(1f, 1f, 1f, 0.0f);
+                }
+                if (refPlayer.CurrentPet.shadowRend != null)
+                {
+                    refPlayer.CurrentPet.shadowRend.color = new Color(1f, 1f, 1f, 0.0f);
+                }
+            }
+            if (Setter.val)
+            {
+                FormatState.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", Setter._Client);
+                FormatState.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", Setter._Client);
+            }
+            else
+            {
+                FormatState.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", GlobalPredicate.SearchTests()[(int)state._CodeTask]);
+                FormatState.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[(int)state._CodeTask]);
+            }
+            
+            if (refPlayer.CurrentPet != null)
+            {
+                refPlayer.CurrentPet.rend.material.SetColor("_BackColor", GlobalPredicate.SearchTests()[(int)state._CodeTask]);
+                refPlayer.CurrentPet.rend.material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[(int)state._CodeTask]);
+            }
+            refPlayer.NetTransform.Halt();
+        }
+
+        public static void RpcClearAllDisguises()
+        {
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Clearing All Disguises");
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)149, SendOption.None, -1);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            Mapping.ClearAllDisguises();
+        }
+        
+        public static void RpcDisposeBody(byte refPlayerId)
+        {
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Disposing body");
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)150, SendOption.None, -1);
+            refCheck.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            DisposeBody(refPlayerId);
+        }
+        
+        public static void DisposeBody(byte refPlayerId)
+        {
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("Body disposed by player: " + refPlayerId.ToString());
+            var refCheck = ThreadPredicate.systemPredicate.TryGetValue(refPlayerId,
+                out _);
+            if (refCheck)
+            {
+                if (ThreadPredicate.systemPredicate[refPlayerId].m_PoolIssuer != null)
+                {
+                    ThreadPredicate.CreateBloodSplat(IssuerTask.GetClosestVent(ThreadPredicate.systemPredicate[refPlayerId].m_PoolIssuer, false));
+                }
+                if (ThreadPredicate.systemPredicate[refPlayerId]._HelperIssuer != null)
+                {
+                    DropBody(refPlayerId);
+                    Object.Destroy(ThreadPredicate.systemPredicate[refPlayerId]._HelperIssuer.gameObject);
+
+                }
+            }
+        }
+        
+        public static void RpcIgnite()
+        {
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Arsonist Ignite Activate");
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)152, SendOption.None, -1);
+            refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            Ignite();
+        }
+        
+        public static void Ignite()
+        {
+            Field.initializer = true;
+            FormatState.SetDead(Field._Rule, false);
+            FormatState.SetImpostor(Field._Rule, true);
+            for (var i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
+            {
+                if (PlayerControl.AllPlayerControls[i] != null)
+                {
+                    if (ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
+                    {
+                        FormatState.SetDead(PlayerControl.AllPlayerControls[i], false);
+                        FormatState.SetImpostor(PlayerControl.AllPlayerControls[i], true);
+                    }
+                    else
+                    {
+                        PlayerControl.AllPlayerControls[i].RemoveInfected();
+                        FormatState.SetImpostor(PlayerControl.AllPlayerControls[i], false);
+                        Field._Rule.SetKillTimer(0f);
+                        Field._Rule.MurderPlayer(PlayerControl.AllPlayerControls[i]);
+                    }
+                }
+            }
+            var arsonistImageFlood = new GameObject("ArsonistWinOverlay");
+            arsonistImageFlood.transform.SetParent(DatabasePredicate.m_SerializerPredicate.transform, false);
+            var arsonistImageSR = arsonistImageFlood.AddComponent<SpriteRenderer>();
+            arsonistImageSR.sprite = Visitor.state[Thread.ArsonistWinOverlay];
+            arsonistImageFlood.layer = 5;
+            arsonistImageSR.sortingOrder = -5;
+            arsonistImageFlood.transform.position = new Vector3(0f, 0f, 0f);
+            arsonistImageFlood.transform.localPosition = new Vector3(0f, 0f, 0f);
+            arsonistImageFlood.transform.localScale = new Vector3(1f, 1f, 1f);
+            arsonistImageSR.color = new Color(1f, 1f, 1f, 0.35f);
+                
+            var arsonistImageFlood2 = new GameObject("ArsonistWinOverlay2");
+            arsonistImageFlood2.transform.SetParent(DatabasePredicate.m_SerializerPredicate.transform, false);
+            var arsonistImageSR2 = arsonistImageFlood2.AddComponent<SpriteRenderer>();
+            arsonistImageSR2.sprite = Visitor.state[Thread.ArsonistWinOverlay];
+            arsonistImageFlood2.layer = 5;
+            arsonistImageSR2.sortingOrder = 5;
+            arsonistImageFlood2.transform.position = new Vector3(0f, 0f, 0f);
+            arsonistImageFlood2.transform.localPosition = new Vector3(0f, 0f, 0f);
+            arsonistImageFlood2.transform.localScale = new Vector3(1f, 1f, 1f);
+            arsonistImageSR2.color = new Color(1f, 1f, 1f, 0.35f);
+        }
+        
+        public static void RpcImpostorFriendlyFire()
+        {
+            if (MockPredicateWorker._ContextPredicate != null)
+            {
+                ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Impostor (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {MockPredicateWorker._ContextPredicate.PlayerId}");
+                var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                    (byte) 153, SendOption.None, -1);
+                refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
+                refCheck.Write(MockPredicateWorker._ContextPredicate.PlayerId);
+                AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+                RpcDeactivateDisguise(MockPredicateWorker._ContextPredicate.PlayerId);
+                PlayerControl.LocalPlayer.MurderPlayer(MockPredicateWorker._ContextPredicate);
+            }
+        }
+        
+        public static void ImpostorFriendlyFireKill(MessageReader message)
+        {
+            var playerKilling = IssuerTask.GetPlayerById(message.ReadByte());
+            var playerTarget = IssuerTask.GetPlayerById(message.ReadByte());
+            playerKilling.SetKillTimer(0f);
+            playerKilling.MurderPlayer(playerTarget);
+            ProccesorPredicate.m_ListenerPredicate.LogMessage("Impostor Friendly Fire Kill: " + playerKilling.PlayerId.ToString() + " has killed " + playerTarget.PlayerId.ToString());
+        }
+
+        public static void RpcCreateDecoy(PlayerControl refPlayer)
+        {
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)154, SendOption.None, -1);
+            refCheck.Write(refPlayer.PlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            Wrapper.CreateDecoy(refPlayer);
+        }
+        
+        public static void RpcDestroyDecoy(byte refPlayerId)
+        {
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)155, SendOption.None, -1);
+            refCheck.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            Wrapper.DestroyDecoy(refPlayerId);
+        }
+        
+        public static void RpcMurderDecoy(byte killerId, byte refPlayerId)
+        {
+            var refPlayer = (byte) (refPlayerId - Wrapper.m_Context);
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)156, SendOption.None, -1);
+            refCheck.Write(killerId);
+            refCheck.Write(refPlayer);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            Wrapper.MurderDecoy(IssuerTask.GetPlayerById(killerId), refPlayer);
+        }
+        
+        public static void RpcSwapDecoy(byte refPlayerId)
+        {
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)157, SendOption.None, -1);
+            refCheck.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            Wrapper.SwapDecoy(refPlayerId);
+        }
+
+        public static void RpcJesterBloodyPrintsOn(byte refPlayerId)
+        {
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)158, SendOption.None, -1);
+            refCheck.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            ProcessPredicateWorker.SetJesterLeavingBloodyPrints(true);
+        }
+
+        public static void RpcJesterBloodyPrintsOff(byte refPlayerId)
+        {
+            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                (byte)159, SendOption.None, -1);
+            refCheck.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            ProcessPredicateWorker.SetJesterLeavingBloodyPrints(false);
+        }
+    }
+}

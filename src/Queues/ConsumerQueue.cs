@@ -1,0 +1,102 @@
+using HarmonyLib;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Common;
+using System;
+using Hazel;
+using UnhollowerBaseLib;
+using UnhollowerRuntimeLib;
+using TownOfImpostors.Wrappers;
+using UnityEngine;
+using TMPro;
+using System.Security.Cryptography;
+using Object = UnityEngine.Object;
+
+namespace TownOfImpostors.Queues;
+
+/// <summary>
+/// Douse button, with an optional fuel counter.
+/// </summary>
+public class ConsumerQueue : PrinterPredicate
+{
+    public TextRenderer m_Pool = null;
+
+    public ConsumerQueue(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void Setup()
+    {
+        base.Setup();
+        // A cloned timer text in orange-red shows the remaining fuel. It stays blank unless
+        // ArsonistMustRefuel is on.
+        m_Pool = Object.Instantiate(m_TagPredicate.TimerText, this.m_TagPredicate.transform);
+        m_Pool.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+        m_Pool.transform.position += new Vector3(-0.3f, 0.15f, 0f);
+        m_Pool.Color = new Color(1f, 0.2f, 0f, 1f);
+        m_Pool.Text = "";
+    }
+
+    public override void OnClickAction()
+    {
+        if (CanUse() && !RegisterTests())
+        {
+            // Checked again here although CanUse already required Field.m_Map.
+            if (Field.m_Map != null)
+            {
+                Field.StartDousing(Field.m_Map);
+            }
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else return base.ButtonEnabled();
+    }
+
+    public override bool CanUse()
+    {
+        // CanUse also refreshes the counter text. With refuelling required it shows Field.m_Event,
+        // otherwise it is cleared.
+        if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel) && m_Pool != null)
+        {
+            m_Pool.Text = Field.m_Event.ToString();
+        }
+        else
+        {
+            if (m_Pool != null)
+            {
+                m_Pool.Text = "";
+            }
+        }
+        // Blocked while Field.m_Request is set, or when refuelling is required and Field.m_Event
+        // is zero or less.
+        if (PlayerControl.LocalPlayer == null || Field.m_Request || (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel) && !(Field.m_Event > 0)))
+        {
+            return false;
+        }
+        else
+        {
+            if (Field.m_Map != null)
+            {
+                // Vector3 converts to Vector2 implicitly, so z is ignored. Offsets (0.6, 0.8) give
+                // exactly 1 and are allowed. Anything farther blocks.
+                float distance = Vector2.Distance(Field.m_Map.transform.localPosition, PlayerControl.LocalPlayer.transform.localPosition);
+                if (distance > 1f)
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                // No target means nothing to douse.
+                return false;
+            }
+            return base.CanUse();
+        }
+    }
+}

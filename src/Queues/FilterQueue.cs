@@ -1,0 +1,54 @@
+using HarmonyLib;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Common;
+using System;
+using Hazel;
+using UnhollowerBaseLib;
+using UnhollowerRuntimeLib;
+using TownOfImpostors.Wrappers;
+using UnityEngine;
+using TMPro;
+using System.Security.Cryptography;
+using Object = UnityEngine.Object;
+
+namespace TownOfImpostors.Queues;
+
+/// <summary>
+/// Ignite button.
+/// </summary>
+public class FilterQueue : PrinterPredicate
+{
+    public FilterQueue(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void OnClickAction()
+    {
+        // RegisterTests() returning true suppresses the ignite.
+        if (CanUse() && !RegisterTests())
+        {
+            StructPredicate.RpcIgnite();
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        // Visible whenever a local player exists. Whether it can fire depends on Field.m_Callback.
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else return base.ButtonEnabled();
+    }
+
+    public override bool CanUse()
+    {
+        // Unusable until Field.m_Callback is set.
+        if (PlayerControl.LocalPlayer == null || Field.m_Callback == false)
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

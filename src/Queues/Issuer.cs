@@ -1,0 +1,51 @@
+using HarmonyLib;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Common;
+using Hazel;
+using TownOfImpostors.Queues;
+
+namespace TownOfImpostors.Queues;
+
+/// <summary>
+/// Button that turns the local player's bloody footprints off.
+/// </summary>
+public class Issuer : PrinterPredicate
+{
+    public Issuer(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void Setup()
+    {
+        base.Setup();
+    }
+
+    public override void OnClickAction()
+    {
+        if (CanUse())
+        {
+            StructPredicate.RpcJesterBloodyPrintsOff(PlayerControl.LocalPlayer.PlayerId);
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        // Shown only while the footprint option is on and ProcessPredicateWorker.testsPredicate is
+        // set. The on-button needs that flag clear, so only one of the pair shows at a time.
+        if ((PlayerControl.LocalPlayer != null && EventPredicateWorker.GetBoolFromReference(LcidList.JesterBloodyFootprints)) && ProcessPredicateWorker.testsPredicate)
+        {
+            return base.ButtonEnabled();
+        }
+        else return false;
+    }
+
+    public override bool CanUse()
+    {
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

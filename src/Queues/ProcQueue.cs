@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using HarmonyLib;
+using UnityEngine;
+using TownOfImpostors.Common;
+
+namespace TownOfImpostors.Queues
+{
+    public static class ProcQueue
+    {
+        /// <summary>
+        /// Harmony prefix swaps each player's name for its role-free form before the security log
+        /// updates, and the postfix puts the saved names back afterwards.
+        /// </summary>
+        [HarmonyPatch(typeof(SecurityLogGame), nameof(SecurityLogGame.Update))]
+        public static class StatusTaskComp
+        {
+            public static Dictionary<byte, string> m_ImporterTask = new Dictionary<byte, string>();
+            public static void Prefix()
+            {
+                // Cleared on every update so that the postfix only restores names saved during
+                // this frame.
+                m_ImporterTask.Clear();
+                for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
+                {
+                    if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
+                    {
+                        // Add throws on a duplicate PlayerId, so each id must appear only once in
+                        // AllPlayerControls.
+                        m_ImporterTask.Add(PlayerControl.AllPlayerControls[i].PlayerId, TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[i]));
+                        TaskTask.SetPlayerName(PlayerControl.AllPlayerControls[i], TaskTask.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[i]));
+                    }
+                }
+            }
+            public static void Postfix()
+            {
+                for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
+                {
+                    // Indexes by every player's id. A player that the prefix skipped for null data
+                    // has no entry here, and the lookup then throws KeyNotFoundException.
+                    TaskTask.SetPlayerName(PlayerControl.AllPlayerControls[i], m_ImporterTask[PlayerControl.AllPlayerControls[i].PlayerId]);
+                }
+            }
+        }
+    }
+}

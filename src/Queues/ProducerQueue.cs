@@ -1,0 +1,63 @@
+using TownOfImpostors.Composer;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Common;
+using TownOfImpostors.Wrappers;
+using UnityEngine;
+
+namespace TownOfImpostors.Queues
+{
+    /// <summary>
+    /// Button that takes off the local player's disguise.
+    /// </summary>
+    public class ProducerQueue : PrinterPredicate
+    {
+        public ProducerQueue(
+            TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, 
+            Vector2 positionOffset
+        ) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
+
+        public override void Setup()
+        {
+            base.Setup();
+            // When the base invokes candidatePredicate, the disguise is removed exactly as on a
+            // click.
+            m_AuthenticationPredicate = () => StartCooldown();
+            candidatePredicate = () => StructPredicate.RpcDeactivateDisguise(PlayerControl.LocalPlayer.PlayerId);
+            m_TagPredicate.TimerText.transform.localPosition = m_TagPredicate.TimerText.transform.localPosition + new Vector3(-0.15f, 0.1f, 0f);
+            m_TagPredicate.TimerText.transform.localScale = new Vector3(0.6f, 0.6f);
+            m_ReponsePredicate = true;
+        }
+
+        public override void OnClickAction()
+        {
+            if (CanUse())
+            {
+                StructPredicate.RpcDeactivateDisguise(PlayerControl.LocalPlayer.PlayerId);
+            }
+        }
+
+        /// <summary>
+        /// Requires Mapping._Exception, the opposite of the put-on button's check. With
+        /// DisguiseAbility on, at most one of the two buttons is enabled.
+        /// </summary>
+        public override bool ButtonEnabled()
+        {
+            if (PlayerControl.LocalPlayer == null ||
+            !EventPredicateWorker.GetBoolFromReference(LcidList.DisguiseAbility) ||
+            !Mapping._Exception)
+            {
+                return false;
+            }
+            return base.ButtonEnabled();
+        }
+
+        public override bool CanUse()
+        {
+            if (PlayerControl.LocalPlayer == null)
+            {
+                return false;
+            }
+            return base.CanUse();
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using HarmonyLib;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Common;
+
+namespace TownOfImpostors.Queues
+{
+    [HarmonyPatch]
+    public static class PropertyPredicateQueue
+    {
+        /// <summary>
+        /// Harmony prefix on PerformKill: returning false skips the game's own kill, returning true
+        /// lets it run.
+        /// </summary>
+        [HarmonyPatch(typeof(KillButtonManager), nameof(KillButtonManager.PerformKill))]
+        public static class CandidateIssuer
+        {
+            // ReSharper disable once InconsistentNaming
+            public static bool Prefix(Il2CppSystem.Reflection.MethodBase __originalMethod, KillButtonManager __instance)
+            {
+                // Every custom path needs a local player with data and a kill button that is off
+                // cooldown; otherwise the normal kill goes ahead.
+                if (PlayerControl.LocalPlayer.PlayerDataNotNull() && (DatabasePredicate.m_SerializerPredicate?.KillButton != null && !DatabasePredicate.m_SerializerPredicate.KillButton.isCoolingDown))
+                {
+                    if (EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorsCanKillEachOther) && PlayerControl.LocalPlayer.IsImpostor())
+                    {
+                        if (MockPredicateWorker._ContextPredicate != null)
+                        {
+                            StructPredicate.RpcImpostorFriendlyFire();
+                            // Friendly fire replaces the normal kill only when a context target
+                            // exists.
+                            return false;
+                        }
+                    }
+
+                    // Player IDs of 200 or more count as decoys. A null target makes the lifted
+                    // comparison false. There is no return here, so the normal kill still runs
+                    // afterwards.
+                    if (PlayerControl.LocalPlayer.IsImpostor() && (DatabasePredicate.m_SerializerPredicate?.KillButton != null && !DatabasePredicate.m_SerializerPredicate.KillButton.isCoolingDown) && DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= 200)
+                    {
+                        StructPredicate.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
+                    }
+
+                    if (ValTaskComp.IsSheriff(PlayerControl.LocalPlayer.PlayerId) && WriterPredicate.SheriffKillTimer() <= 0f)
+                    {
+                        if (DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= 200)
+                        {
+                            StructPredicate.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
+                        }
+                        else if (WriterPredicate._HelperPredicate != null)
+                        {
+                            StructPredicate.RpcSheriffKill();
+                        }
+                        // Once the sheriff's timer has run out, the normal kill is always
+                        // suppressed, even when no target was hit.
+                        return false;
+                    }
+                }
+                return true;
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Hazel;
+using System;
+using UnityEngine;
+using TownOfImpostors.Common;
+using InnerNet;
+
+namespace TownOfImpostors.Queues
+{
+    public static class SchemaPredicateQueue
+    {
+        internal static SchemaPredicateQueue.StatusIssuer _ExporterPredicate;
+
+        public static bool LoadImage(UnityEngine.Texture2D tex, byte[] data, bool markNonReadable)
+        {
+            if ((object) _ExporterPredicate == null) _ExporterPredicate = UnhollowerBaseLib.IL2CPP.ResolveICall<SchemaPredicateQueue.StatusIssuer>("UnityEngine.ImageConversion::LoadImage");
+            UnhollowerBaseLib.Il2CppStructArray<byte> il2CppData = (UnhollowerBaseLib.Il2CppStructArray<byte>)data;
+            return _ExporterPredicate.Invoke(((UnhollowerBaseLib.Il2CppObjectBase)tex).Pointer, ((UnhollowerBaseLib.Il2CppObjectBase)il2CppData).Pointer, markNonReadable);
+        }
+
+        internal delegate bool StatusIssuer(nint tex, nint data, bool markNonReadable);
+    }
+}

@@ -1,0 +1,65 @@
+using HarmonyLib;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Common;
+using TownOfImpostors.Wrappers;
+using System;
+using Hazel;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace TownOfImpostors.Queues;
+
+/// <summary>
+/// Swaps the local player with their decoy.
+/// </summary>
+public class StructQueue : PrinterPredicate
+{
+    public StructQueue(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void OnClickAction()
+    {
+        if (CanUse() && !RegisterTests())
+        {
+            // A held body is dropped before the swap. Both checks guard the indexer against a
+            // missing entry.
+            if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+            {
+                if (ThreadPredicate.systemPredicate[PlayerControl.LocalPlayer.PlayerId]._HelperIssuer != null)
+                {
+                    StructPredicate.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
+                }
+            }
+            StructPredicate.RpcSwapDecoy(PlayerControl.LocalPlayer.PlayerId);
+            StartCooldown();
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        // Non-impostors always pass the impostor checks. Impostors need both DecoySwapAbility and
+        // DecoyAbility on. Tricksters, impostor or not, also need TricksterSwapAbility.
+        if (PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoySwapAbility)) && ((ValTaskComp.IsTrickster(PlayerControl.LocalPlayer.PlayerId) == false || EventPredicateWorker.GetBoolFromReference(LcidList.TricksterSwapAbility))) && !(TaskTask.IsImpostor(PlayerControl.LocalPlayer) == true && EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility) == false))
+        {
+            return base.ButtonEnabled();
+        }
+        else return false;
+    }
+
+    public override bool CanUse()
+    {
+        // The player needs a key in Wrapper.@class, the same key that switches Definition off and
+        // Schema on.
+        if (PlayerControl.LocalPlayer == null || Wrapper.@class.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        {
+            return false;
+        }
+        else if (PlayerControl.LocalPlayer.inVent || ThreadPredicate.m_DescriptorPredicate)
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

@@ -1,0 +1,506 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using TownOfImpostors.Common;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Wrappers;
+using TownOfImpostors.Composer;
+
+namespace TownOfImpostors.Queues
+{
+    /// <summary>
+    /// Per-round state for informant reveals. m_Manager holds the revealed players by PlayerId,
+    /// m_Serializer holds those among them seen dead, and m_Params holds one arrow per target.
+    /// Reset clears all three between rounds.
+    /// </summary>
+    public static class TaskPredicateQueue
+    {
+        public static List<RuleTask> m_Params                  = new List<RuleTask>();
+        public static Dictionary<byte, PlayerControl> m_Manager     = new Dictionary<byte, PlayerControl>();
+        public static HashSet<byte> m_Serializer            = new HashSet<byte>();
+
+        /// <summary>
+        /// Ties one arrow to the player it points at. m_ParamTask is the target and
+        /// m_InitializerTask is the arrow component.
+        /// </summary>
+        public class RuleTask
+        {
+            public PlayerControl  m_ParamTask;
+            public ArrowBehaviour m_InitializerTask;
+        }
+
+        public static void Update()
+        {
+            // The keys are copied first because RevealInformantProcess can call
+            // AddRevealedInformant, and changing m_Manager while enumerating its key view would
+            // throw.
+            List<byte> source = m_Manager.Keys.ToList();
+
+            for (int i = 0; i < source.Count; ++i)
+            {
+                PlayerControl target = null;
+
+                if (m_Manager.TryGetValue(source[i], out target))
+                {
+                    if (target != null && target.PlayerDataNotNull())
+                    {
+                        if (target.IsDead())
+                        {
+                            if (!m_Serializer.Contains(target.PlayerId))
+                            {
+                                m_Serializer.Add(target.PlayerId);
+                            }
+                            // This only holds once every tracked player in m_Manager is also in
+                            // m_Serializer, which means all of them are dead. The local impostor's
+                            // notice with Id 998 is then taken off the task list.
+                            if (m_Manager.Count == m_Serializer.Count)
+                            {
+                                if (PlayerControl.LocalPlayer.PlayerDataNotNull())
+                                {
+                                    if (PlayerControl.LocalPlayer.IsImpostor())
+                                    {
+                                        if (PlayerControl.LocalPlayer.myTasks != null)
+                                        {
+                                            // RemoveAt shifts the later items down and pg still
+                                            // advances, so the item right after a removed one is
+                                            // not checked in this pass. A second entry with Id 998
+                                            // sitting right behind the first would stay.
+                                            for (int pg = 0; pg < PlayerControl.LocalPlayer.myTasks.Count; ++pg)
+                                            {
+                                                if (PlayerControl.LocalPlayer.myTasks[pg].Id == 998)
+                                                {
+                                                    PlayerControl.LocalPlayer.myTasks.RemoveAt(pg);
+                                                }
+                                            }
+                                        }
+                                    }
+                                }  
+                            }                                                        
+                        }
+                        else
+                        {
+                            // A tracked player who was dead but is alive again runs the reveal
+                            // once more, and is then dropped from m_Serializer so it does not
+                            // repeat every frame.
+                            if (m_Serializer.Contains(target.PlayerId))
+                            {
+                                RevealInformantProcess(target);
+                                m_Serializer.Remove(target.PlayerId);
+                            }
+                        }
+                    }
+                }
+            }
+            
+            for(int i = 0; i < m_Params.Count; ++i)
+            {
+                if (m_Params[i].m_ParamTask != null)
+                {
+                    // The arrow is hidden while its target is dead or while a meeting or exile
+                    // screen is up. It is shown again as soon as none of these apply.
+                    if (m_Params[i].m_ParamTask.IsDead() || MeetingHud.Instance != null || ExileController.Instance != null)
+                    {
+                        m_Params[i].m_InitializerTask.gameObject.SetActive(false);
+                    }
+                    else
+                    {
+                        m_Params[i].m_InitializerTask.gameObject.SetActive(true);
+                    }
+                    // The target position is set every frame, even while the arrow is hidden, so
+                    // it is current the moment the arrow shows again.
+                    m_Params[i].m_InitializerTask.target = m_Params[i].m_ParamTask.transform.position;
+
+                    // Unity reports eulerAngles.z in the range 0 to 360. Angles above 90 and up to
+                    // 270 mean the arrow points left, so the sprite is flipped vertically to keep
+                    // it upright; 0 and the range above 270 keep it unflipped.
+                    if (m_Params[i].m_InitializerTask.transform.eulerAngles.z > 0         && m_Params[i].m_InitializerTask.transform.eulerAngles.z <= 90)
+                    {
+                        m_Params[i].m_InitializerTask.image.flipY = false;
+                    }
+                    else if (m_Params[i].m_InitializerTask.transform.eulerAngles.z > 90   && m_Params[i].m_InitializerTask.transform.eulerAngles.z <= 270)
+                    {
+                        m_Params[i].m_InitializerTask.image.flipY = true;
+                    }
+                    else
+                    {
+                        m_Params[i].m_InitializerTask.image.flipY = false;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Makes a pointer arrow for a player, at most one per PlayerId. A null player, or one that
+        /// already has an arrow, adds nothing.
+        /// </summary>
+        public static void AddArrow(PlayerControl targetPlayer)
+        {
+            if (targetPlayer != null)
+            {
+                for (int j = 0; j < m_Params.Count; ++j)
+                {
+                    if (m_Params[j].m_ParamTask != null)
+                    {
+                        if (m_Params[j].m_ParamTask.PlayerId == targetPlayer.PlayerId)
+                        {
+                            return;
+                        }
+                    }
+                }
+
+                // The arrow hangs under a parent object that is a child of the target, so it is
+                // cleaned up along with the target's object.
+                var arrowPrefab              = new GameObject("InformantArrowParent");
+                arrowPrefab.transform.SetParent(targetPlayer.transform, false);
+                
+                var informantArrowPrefab     = new GameObject("InformantArrow");
+                informantArrowPrefab.transform.SetParent(arrowPrefab.transform, false);
+                
+                var arrow                    = informantArrowPrefab.AddComponent<ArrowBehaviour>();
+                                
+                var arrowSpriteRenderer      = informantArrowPrefab.AddComponent<SpriteRenderer>();
+                
+                arrow.image                  = arrowSpriteRenderer;
+                
+                // Layer 5 is Unity's built-in UI layer.
+                informantArrowPrefab.layer   = 5;
+                
+                arrowSpriteRenderer.sprite   = Visitor.state[Thread.Arrow];
+                arrowSpriteRenderer.sortingOrder = -5;
+                // The arrow uses the target's player material, and both of its colour slots are
+                // set to one value so the arrow is drawn in a single colour.
+                arrowSpriteRenderer.material = targetPlayer.GetPlayerRenderer().material;
+
+                arrowSpriteRenderer.material.SetColor("_BackColor", Setter._Client);
+                arrowSpriteRenderer.material.SetColor("_BodyColor", Setter._Client);
+
+                arrowSpriteRenderer.flipX = true;
+                                
+                m_Params.Add(new RuleTask
+                {
+                    m_ParamTask        = targetPlayer,
+                    m_InitializerTask  = arrow
+                });
+            }
+        }
+
+        /// <summary>
+        /// Puts role names over crewmates with no special role, and over every role group whose
+        /// descriptor allows being seen. The option controlling this is read each time the method
+        /// is called.
+        /// </summary>
+        public static void RevealCrewmates()
+        {
+            if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeCrewmatesAfterTasks))
+            {
+                for (int j = 0; j < PlayerControl.AllPlayerControls.Count; ++j)
+                {
+                    if (PlayerControl.AllPlayerControls[j].PlayerDataNotNull() && ValTaskComp.HasNoSpecialRole(PlayerControl.AllPlayerControls[j].PlayerId) && !PlayerControl.AllPlayerControls[j].IsImpostor())
+                    {
+                        PlayerControl.AllPlayerControls[j].SetupName(ValTaskComp.tag);
+                        // AddOriginalLook runs before the first write so that the player's entry
+                        // in Mapping.expression exists. The stored name is taken after SetupName,
+                        // so it holds the updated name.
+                        if (Mapping.expression.ContainsKey(PlayerControl.AllPlayerControls[j].PlayerId))
+                        {
+                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask = PlayerControl.AllPlayerControls[j].GetPlayerName();
+                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask    = ValTaskComp.tag.m_FactoryTask;
+                        }
+                        else
+                        {
+                            Mapping.AddOriginalLook(PlayerControl.AllPlayerControls[j]);
+                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask = PlayerControl.AllPlayerControls[j].GetPlayerName();
+                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask = ValTaskComp.tag.m_FactoryTask;
+                        }
+                    }
+                }
+
+                List<TabAppearance> msgStrings = ValTaskComp.m_Listener.Keys.ToList();
+
+                for(int i = 0; i < msgStrings.Count; ++i)
+                {
+                    ValTaskComp.DatabasePredicateWorker predicate = ValTaskComp.m_Listener[msgStrings[i]];
+
+                    if (predicate.descriptorTask.threadTask)
+                    {
+                        for (int j = 0; j < predicate.m_RefTask.Count; ++j)
+                        {
+                            PlayerControl playerByRef = predicate.m_RefTask[j].GetPlayerById();
+
+                            if (playerByRef != null)
+                            {
+                                playerByRef.SetupName(predicate.descriptorTask);
+                                if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
+                                {
+                                    Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
+                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = predicate.descriptorTask.m_FactoryTask;
+                                }
+                                else
+                                {
+                                    Mapping.AddOriginalLook(playerByRef);
+                                    Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
+                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = predicate.descriptorTask.m_FactoryTask;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// This indexes m_Listener without first checking for the key, so the arsonist entry has to
+        /// be present. RevealJester works the same way for the jester entry.
+        /// </summary>
+        public static void RevealArsonist()
+        {
+            if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeArsonistAfterTasks))
+            {
+                for (int j = 0; j < ValTaskComp.m_Listener[TabAppearance.ArsonistTab].m_RefTask.Count; ++j)
+                {
+                    PlayerControl playerByRef = ValTaskComp.m_Listener[TabAppearance.ArsonistTab].m_RefTask[j].GetPlayerById();
+
+                    if (playerByRef != null)
+                    {
+                        playerByRef.SetupName(ValTaskComp.m_Listener[TabAppearance.ArsonistTab].descriptorTask);
+                        if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
+                        {
+                            Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.ArsonistTab].descriptorTask.m_FactoryTask;
+                        }
+                        else
+                        {
+                            Mapping.AddOriginalLook(playerByRef);
+                            Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.ArsonistTab].descriptorTask.m_FactoryTask;
+                        }
+                    }
+                }
+            }
+        }
+
+        public static void RevealJester()
+        {
+            if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeJesterAfterTasks))
+            {
+                for (int j = 0; j < ValTaskComp.m_Listener[TabAppearance.JesterTab].m_RefTask.Count; ++j)
+                {
+                    PlayerControl playerByRef = ValTaskComp.m_Listener[TabAppearance.JesterTab].m_RefTask[j].GetPlayerById();
+
+                    if (playerByRef != null)
+                    {
+                        playerByRef.SetupName(ValTaskComp.m_Listener[TabAppearance.JesterTab].descriptorTask);
+                        if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
+                        {
+                            Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.JesterTab].descriptorTask.m_FactoryTask;
+                        }
+                        else
+                        {
+                            Mapping.AddOriginalLook(playerByRef);
+                            Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.JesterTab].descriptorTask.m_FactoryTask;
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adding the same player twice is ignored, so a player is only counted once in m_Manager.
+        /// </summary>
+        public static void AddRevealedInformant(PlayerControl refPlayer)
+        {
+            if (!m_Manager.ContainsKey(refPlayer.PlayerId))
+            {
+                m_Manager.Add(refPlayer.PlayerId, refPlayer);
+            }
+        }
+
+        /// <summary>
+        /// The reveal only runs when the notify option is on, the player has not already been
+        /// revealed, and their remaining task count is at or under the set threshold. Zero
+        /// remaining tasks counts as under it.
+        /// </summary>
+        public static void RevealInformant(PlayerControl refPlayer, int remainingTasks)
+        {
+            if (EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorNotified))
+            {
+                if (!m_Manager.ContainsKey(refPlayer.PlayerId))
+                {
+                    if (remainingTasks <= EventPredicateWorker.GetValueFromReference(LcidList.TasksLeftWhenImpostorsNotified))
+                    {
+                        RevealInformantProcess(refPlayer);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Each client handles this on its own. The informant sees a "revealed" notice, and an
+        /// impostor sees the name change, a notice, tracking and perhaps an arrow. Any other player
+        /// gets nothing.
+        /// </summary>
+        private static void RevealInformantProcess(PlayerControl refPlayer)
+        {
+            if (refPlayer.IsLocalPlayer())
+            {
+                // The notice uses task Id 998. If one is already in the list, no second copy is
+                // added.
+                bool visible = true;
+
+                if (PlayerControl.LocalPlayer != null)
+                {
+                    if (PlayerControl.LocalPlayer.myTasks != null)
+                    {
+                        for (int i = 0; i < PlayerControl.LocalPlayer.myTasks.Count; ++i)
+                        {
+                            if (PlayerControl.LocalPlayer.myTasks[i].Id == 998)
+                            {
+                                visible = false;
+                            }
+                        }
+                    }
+                }
+                
+                if (visible)
+                {
+                    var text = new GameObject("RevealedText").AddComponent<ImportantTextTask>();
+                    text.GJAPPOMNAIO(998);
+                    text.transform.SetParent(refPlayer.transform, false);
+
+                    text.Text = "[FF0000FF]YOU ARE REVEALED!\n[FFFFFFFF]";
+
+                    // The notice is inserted at index 0 so it is listed above the real tasks.
+                    refPlayer.myTasks.Insert(0, text);
+                }
+            }
+            else if (PlayerControl.LocalPlayer.IsImpostor())
+            {
+                refPlayer.SetupName(ValTaskComp.m_Listener[TabAppearance.InformantTab].descriptorTask);
+                if (Mapping.expression.ContainsKey(refPlayer.PlayerId))
+                {
+                    Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
+                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.InformantTab].descriptorTask.m_FactoryTask;
+                }
+                else
+                {
+                    Mapping.AddOriginalLook(refPlayer);
+                    Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
+                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask = ValTaskComp.m_Listener[TabAppearance.InformantTab].descriptorTask.m_FactoryTask;
+                }
+
+                bool visible            = true;
+
+                if (PlayerControl.LocalPlayer.PlayerDataNotNull())
+                {
+                    if (PlayerControl.LocalPlayer.IsImpostor())
+                    {
+                        if (PlayerControl.LocalPlayer.myTasks != null)
+                        {
+                            for (int i = 0; i < PlayerControl.LocalPlayer.myTasks.Count; ++i)
+                            {
+                                if (PlayerControl.LocalPlayer.myTasks[i].Id == 998)
+                                {
+                                    visible = false;
+                                }
+                            }
+                        }
+                    }
+                }
+
+                if (visible)
+                {
+                    var informantRevealedText = new GameObject("InformantRevealedText").AddComponent<ImportantTextTask>();
+                    informantRevealedText.GJAPPOMNAIO(998);
+                    informantRevealedText.transform.SetParent(PlayerControl.LocalPlayer.transform, false);
+
+                    informantRevealedText.Text  = "[FF0000FF]AN INFORMANT HAS BEEN REVEALED!\n[FFFFFFFF]";
+
+                    PlayerControl.LocalPlayer.myTasks.Insert(0, informantRevealedText);
+                }
+                // The informant is tracked even when no notice was shown, so Update can follow
+                // their death and any later revival.
+                AddRevealedInformant(refPlayer);
+
+                if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowInformantArrows))
+                {
+                    TaskPredicateQueue.AddArrow(refPlayer);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Shows the impostors' names to the local player and posts a single "informed" notice with
+        /// Id 997. Because the notice check finds any existing 997, the loop adds it no more than
+        /// once.
+        /// </summary>
+        public static void RevealImpostors()
+        {
+            for (int j = 0; j < PlayerControl.AllPlayerControls.Count; ++j)
+            {
+                if (PlayerControl.AllPlayerControls[j].PlayerDataNotNull() && PlayerControl.AllPlayerControls[j].IsImpostor())
+                {
+                    PlayerControl.AllPlayerControls[j].SetupName(ValTaskComp.m_Template);
+                    if (Mapping.expression.ContainsKey(PlayerControl.AllPlayerControls[j].PlayerId))
+                    {
+                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask  = PlayerControl.AllPlayerControls[j].GetPlayerName();
+                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask     = ValTaskComp.m_Template.m_FactoryTask;
+                    }
+                    else
+                    {
+                        Mapping.AddOriginalLook(PlayerControl.AllPlayerControls[j]);
+                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask  = PlayerControl.AllPlayerControls[j].GetPlayerName();
+                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask     = ValTaskComp.m_Template.m_FactoryTask;
+                    }
+
+
+
+                    if (PlayerControl.LocalPlayer != null)
+                    {
+                        if (PlayerControl.LocalPlayer.myTasks != null)
+                        {
+                            bool visible = false;
+
+                            for (int i = 0; i < PlayerControl.LocalPlayer.myTasks.Count; ++i)
+                            {
+                                if (PlayerControl.LocalPlayer.myTasks[i].Id == 997)
+                                {
+                                    visible = true;
+                                    break;
+                                }
+                            }
+
+                            if (!visible)
+                            {
+                                var informantInformedText = new GameObject("InformantInformedText").AddComponent<ImportantTextTask>();
+                                informantInformedText.GJAPPOMNAIO(997);
+                                informantInformedText.transform.SetParent(PlayerControl.LocalPlayer.transform, false);
+
+                                informantInformedText.Text = "[FF0000FF]YOU ARE NOW INFORMED!\n[FFFFFFFF]";
+
+                                PlayerControl.LocalPlayer.myTasks.Insert(0, informantInformedText);
+                            }
+                        }
+                    }
+
+
+                    if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowInformantArrows))
+                    {
+                        TaskPredicateQueue.AddArrow(PlayerControl.AllPlayerControls[j]);
+                    }
+                }
+            }
+            // The local player is added to the tracked set, so Update treats them the same way as
+            // a revealed informant.
+            AddRevealedInformant(PlayerControl.LocalPlayer);
+        }
+
+        public static void Reset()
+        {
+            m_Manager.Clear();
+            m_Serializer.Clear();
+            m_Params.Clear();
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using HarmonyLib;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Common;
+using Hazel;
+using TownOfImpostors.Queues;
+
+namespace TownOfImpostors.Workers;
+
+/// <summary>
+/// Opens the admin map remotely.
+/// </summary>
+public class Collection : PrinterPredicate
+{
+    public Collection(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void OnClickAction()
+    {
+        if (CanUse() && !RegisterTests())
+        {
+            // The distance is widened only around the Invoke. Restoring it afterwards keeps the
+            // normal range for ordinary use of _DefinitionPredicate.
+            float _Bufferredistance = PredicatePredicate._DefinitionPredicate.usableDistance;
+            PredicatePredicate._DefinitionPredicate.usableDistance = 99999f;
+            PredicatePredicate._RegPredicate.OnClick.Invoke();
+            PredicatePredicate._DefinitionPredicate.usableDistance = _Bufferredistance;
+            StartCooldown();
+            // A shared cooldown makes every agent ability wait after any one of them is used.
+            if (EventPredicateWorker.GetBoolFromReference(LcidList.AgentShareCooldown))
+            {
+                ModelPredicateWorker.SetAllAgentAbilitiesOnCooldown();
+            }
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        // Requires _DefinitionPredicate on the current map and the admin map toggle on.
+        if (PlayerControl.LocalPlayer != null && PredicatePredicate._DefinitionPredicate != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentAdminMapUseToggle))
+        {
+            return base.ButtonEnabled();
+        }
+        else return false;
+    }
+
+    public override bool CanUse()
+    {
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+using Hazel;
+using TownOfImpostors.Common;
+using TownOfImpostors.Queues;
+
+namespace TownOfImpostors.Workers
+{
+    /// <summary>
+    /// Revive button for the body held in DefinitionPredicateQueue.utilsPredicate.
+    /// </summary>
+    public class MapPredicateWorker : PrinterPredicate
+    {
+        public MapPredicateWorker(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName,
+        Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
+        /// <summary>
+        /// Radius around the med scanner that counts as being in the Laboratory.
+        /// </summary>
+        private float medScannerRange = 3.5f;
+
+        public override void OnClickAction()
+        {
+            if (CanUse() && !RegisterTests())
+            {
+                DefinitionPredicateQueue.StartReviving(DefinitionPredicateQueue.productPredicate);
+            }
+        }
+
+        public override bool ButtonEnabled()
+        {
+            if (PlayerControl.LocalPlayer == null)
+            {
+                return false;
+            }
+            
+            return base.ButtonEnabled();
+        }
+
+        public override bool CanUse()
+        {
+            if (PlayerControl.LocalPlayer == null)
+            {
+                return false;
+            }
+            else if (!IsInMedbay() && EventPredicateWorker.GetBoolFromReference(LcidList.MedbayReviveOnly))
+            {
+                return false;
+            }
+            else
+            {
+                if (DefinitionPredicateQueue.utilsPredicate != null)
+                {
+                    // Uses transform positions here, not GetTruePosition, and requires the body
+                    // within 0.75 units.
+                    float distBody = Vector2.Distance(DefinitionPredicateQueue.utilsPredicate.transform.localPosition, 
+                    PlayerControl.LocalPlayer.transform.localPosition);
+                    if (distBody > 0.75f)
+                    {
+                        return false;
+                    }
+                }
+                else
+                {
+                    return false;
+                }
+
+                return base.CanUse();
+            }
+        }
+
+        public bool IsInMedbay()
+        {
+            // Searches the scene on every call. With no scanner present, the Laboratory never
+            // qualifies.
+            MedScannerBehaviour medbay = Object.FindObjectOfType<MedScannerBehaviour>();
+            bool result = false;
+            if (PlayerControl.LocalPlayer != null && medbay != null)
+            {
+                result = Vector3.Distance(PlayerControl.LocalPlayer.GetTruePosition(), medbay.transform.position) <= medScannerRange;
+            }
+            // && binds tighter than ||, so the scanner distance limits only Laboratory; anywhere
+            // in MedBay or Medical counts. A missing tracker or room gives null, which matches no
+            // room.
+            return (_TemplatePredicate?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.MedBay || _TemplatePredicate?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Laboratory && result || _TemplatePredicate?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Medical);
+        }
+    }
+}

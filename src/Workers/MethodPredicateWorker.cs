@@ -1,0 +1,339 @@
+using HarmonyLib;
+using TownOfImpostors;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace TownOfImpostors.Workers
+{
+    /// <summary>
+    /// Holds the Harmony patches that run around a meeting, and the per-frame list of vote areas
+    /// waiting to be recoloured.
+    /// </summary>
+    public static class MethodPredicateWorker
+    {
+        /// <summary>
+        /// Set when a meeting starts and cleared when it closes.
+        /// </summary>
+        public static bool attr = false;
+        /// <summary>
+        /// Set once lover hearts have been added so later frames do not add them again. It is reset
+        /// at meeting start and close, so each meeting gets one set of hearts.
+        /// </summary>
+        public static bool m_Watcher = false;
+
+        /// <summary>
+        /// Rebuilt on every meeting update frame: cleared, filled by the role passes, then applied
+        /// to the name texts.
+        /// </summary>
+        private static List<ParserTask> m_Invocation = new List<ParserTask>();
+
+        [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.CoIntro))]
+        public static class ResolverTaskComp
+        {
+            /// <summary>
+            /// Runs before the meeting intro so decoys, disguises and gadgets are gone and dead
+            /// players are shown while the vote screen is built.
+            /// </summary>
+            public static void Prefix()
+            {
+                Wrappers.Wrapper.DestroyAllDecoys();
+                Wrappers.Mapping.ClearAllDisguises();
+                Common.Queue.ClearAllGadgets();
+                Wrappers.Field.ShowDeadPlayers();
+            }
+        }
+
+        [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.Start))]
+        public static class ResolverTask
+        {
+            /// <summary>
+            /// Starts each meeting with no hearts drawn, so the lover pass runs again.
+            /// </summary>
+            public static void Prefix()
+            {
+                attr = true;
+                m_Watcher = false;
+            }
+        }
+
+        [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.Close))]
+        public static class GetterTask
+        {
+            /// <summary>
+            /// Clears the meeting state so nothing carries over into the next meeting.
+            /// </summary>
+            public static void Postfix()
+            {
+                attr = false;
+                m_Watcher = false;
+            }
+        }
+
+        [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.Update))]
+        public static class ListPredicateQueue
+        {
+            /// <summary>
+            /// Adds extra colour entries that depend on the Informant role. They only apply when
+            /// names are highlighted in meetings.
+            /// </summary>
+            private static void InformantUpdateMeetingHud(MeetingHud __instance)
+            {
+                if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.HighlightNamesInMeetings))
+                {
+                    // The local Informant only sees roles once it has an entry in m_Manager.
+                    if (PlayerControl.LocalPlayer != null && Composer.ValTaskComp.IsInformant(PlayerControl.LocalPlayer.PlayerId) && Queues.TaskPredicateQueue.m_Manager.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+                    {
+                        for (int x = 0; x < __instance.DHCOPOOJCLN.Count; x++)
+                        {
+                            for (int y = 0; y < PlayerControl.AllPlayerControls.Count; y++)
+                            {
+                                // Vote areas and players are matched by name text with line breaks
+                                // removed, because the vote area text can carry extra lines. The
+                                // double negative is plain equality.
+                                if (!(Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[x].NameText.Text) != Queues.IssuerTask.RemoveLineBreakFromName(PlayerControl.AllPlayerControls[y].nameText.Text)))
+                                {
+                                    if (PlayerControl.AllPlayerControls[y] != null)
+                                    {
+                                        // Impostors come first, so an impostor who also holds a
+                                        // special role shows in the impostor colour.
+                                        if (Common.TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[y]) && Common.TaskTask.IsImpostor(PlayerControl.AllPlayerControls[y]))
+                                        {
+                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Template });
+                                        }
+                                        else if (Composer.ValTaskComp.IsJester(PlayerControl.AllPlayerControls[y].PlayerId))
+                                        {
+                                            if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeJesterAfterTasks))
+                                            {
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Listener[Queues.TabAppearance.Jester].descriptorTask });
+                                            }
+                                        }
+                                        else if (Composer.ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[y].PlayerId))
+                                        {
+                                            if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeArsonistAfterTasks))
+                                            {
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Listener[Queues.TabAppearance.Arsonist].descriptorTask });
+                                            }
+                                        }
+                                        else if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeCrewmatesAfterTasks))
+                                        {
+                                            Queues.TabAppearance s = Composer.ValTaskComp.GetRole(PlayerControl.AllPlayerControls[y].PlayerId);
+                                            // LocalPlayer is skipped here. None falls back to the
+                                            // plain tag colour.
+                                            if (s != Queues.TabAppearance.None && s != Queues.TabAppearance.LocalPlayer)
+                                            {
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Listener[s].descriptorTask });
+                                            }
+                                            else if (s == Queues.TabAppearance.None)
+                                            {
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.tag });
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    // The other side of the Informant pass: impostors can be shown which player is
+                    // the Informant, once that Informant has an m_Manager entry.
+                    if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ImpostorNotified))
+                    {
+                        if (Common.TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) && Common.TaskTask.IsImpostor(PlayerControl.LocalPlayer))
+                        {
+                            for (int u = 0; u < __instance.DHCOPOOJCLN.Count; u++)
+                            {
+                                for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
+                                {
+                                    if (PlayerControl.AllPlayerControls[a] != null && Composer.ValTaskComp.IsInformant(PlayerControl.AllPlayerControls[a].PlayerId) && Queues.TaskPredicateQueue.m_Manager.ContainsKey(PlayerControl.AllPlayerControls[a].PlayerId))
+                                    {
+                                        if (Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[u].NameText.Text) == Queues.IssuerTask.RemoveLineBreakFromName(PlayerControl.AllPlayerControls[a].nameText.Text))
+                                        {
+                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[u], _WorkerTask = Composer.ValTaskComp.m_Listener[Queues.TabAppearance.Informant].descriptorTask });
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            /// <summary>
+            /// For each role the local player holds, or for Sheriff when ShowSheriff is on, queues
+            /// the colours of players in that role. Other players only get a colour when
+            /// SameRolesKnowEachOther is on, or when they are the shown Sheriff.
+            /// </summary>
+            public static void UpdateMeetingHud(MeetingHud __instance)
+            {
+                // Copies the keys to a list so the loop does not enumerate the dictionary
+                // directly.
+                List<Queues.TabAppearance> keys = Composer.ValTaskComp.m_Listener.Keys.ToList();
+                for (int v = 0; v < keys.Count; v++)
+                {
+                    Composer.ValTaskComp.DatabasePredicateWorker descriptor = null;
+                    if (Composer.ValTaskComp.m_Listener.TryGetValue(keys[v], out descriptor))
+                    {
+                        if (descriptor.m_RefTask.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && keys[v] == Queues.TabAppearance.Sheriff))
+                        {
+                            List<PlayerControl> pList = new List<PlayerControl>();
+                            for (int w = 0; w < descriptor.m_RefTask.Count; w++)
+                            {
+                                pList.Add(Queues.IssuerTask.GetPlayerById(descriptor.m_RefTask[w]));
+                            }
+
+                            for (int x = 0; x < pList.Count; x++)
+                            {
+                                for (int y = 0; y < __instance.DHCOPOOJCLN.Count; y++)
+                                {
+                                    if (pList[x] != null && Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[y].NameText.Text) == Queues.IssuerTask.RemoveLineBreakFromName(pList[x].nameText.Text))
+                                    {
+                                        // The local player is always coloured in their own role,
+                                        // even when same-role players stay hidden.
+                                        if ((Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SameRolesKnowEachOther) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && Composer.ValTaskComp.IsSheriff(pList[x].PlayerId))) || Common.TaskTask.IsLocalPlayer(pList[x]))
+                                        {
+                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[y], _WorkerTask = descriptor.descriptorTask });
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Wraps each queued name as [colour]name[FFFFFFFF] so the text after it returns to
+            /// white.
+            /// </summary>
+            private static void UpdatePlayerVoteAreas()
+            {
+                for (int m = 0; m < m_Invocation.Count; m++)
+                {
+                    m_Invocation[m].statusTask.NameText.Text = "[" + m_Invocation[m]._WorkerTask.m_TokenTask + "]" + m_Invocation[m].statusTask.NameText.Text + "[FFFFFFFF]";
+                }
+            }
+
+            /// <summary>
+            /// Name matching here uses the name without role, unlike the role passes, which use the
+            /// raw name text.
+            /// </summary>
+            private static void AddLoverHearts(MeetingHud __instance)
+            {
+                if (__instance.DHCOPOOJCLN.Count > 0)
+                {
+                    for (int z = 0; z < __instance.DHCOPOOJCLN.Count; z++)
+                    {
+                        for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
+                        {
+                            if ((Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[z].NameText.Text) == Common.TaskTask.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Composer.ValTaskComp.IsLover(PlayerControl.AllPlayerControls[a].PlayerId)))
+                            {
+                                ProccesorPredicate.m_ListenerPredicate.LogMessage("Added Lover Icon");
+                                Composer.Customer.CreateLoverIconInVoteArea(__instance.DHCOPOOJCLN[z]);
+                                // Once set, the heart pass is skipped until the next meeting start
+                                // or close.
+                                m_Watcher = true;
+                            }
+                        }
+                    }
+                }   
+            }
+
+            /// <summary>
+            /// The per-frame entry point. On the results screen it strips the tags; otherwise it
+            /// rebuilds and reapplies the colours.
+            /// </summary>
+            public static void Postfix(MeetingHud __instance)
+            {
+                if (MeetingHud.Instance != null)
+                {
+                    // At results, only the text before the first newline is kept. This drops the
+                    // extra lines appended to vote names.
+                    if (MeetingHud.Instance.MJMOOPLLNPO == MeetingHud.DDMMMDGMFIK.Results)
+                    {
+                        for (int r = 0; r < __instance.DHCOPOOJCLN.Count; r++)
+                        {
+                            __instance.DHCOPOOJCLN[r].NameText.Text = __instance.DHCOPOOJCLN[r].NameText.Text.Split(new char[] { '\n' })[0];
+                        }
+                    }
+                    else
+                    {
+                        // Puts the meeting object on layer 5, the layer Unity uses for UI by
+                        // default.
+                        __instance.gameObject.layer = 5;
+
+                        // Clearing first stops entries from earlier frames from being applied
+                        // twice.
+                        m_Invocation.Clear();
+
+                        UpdateMeetingHud(__instance);
+
+                        InformantUpdateMeetingHud(__instance);
+
+                        if (!m_Watcher)
+                        {
+                            // Hearts are only shown to a player who is a lover themselves.
+                            if (Composer.ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId) && Composer.ValTaskComp.LoversExist())
+                            {
+                                AddLoverHearts(__instance);
+                            }
+                        }
+
+                        // When Setter.val is set, the queued colours are not applied. Only the
+                        // local player's own name is coloured and every other name is reset to its
+                        // name without role.
+                        if (Workers.Setter.val)
+                        {
+                            if (__instance.DHCOPOOJCLN.Count > 0)
+                            {
+                                for (int s = 0; s < __instance.DHCOPOOJCLN.Count; s++)
+                                {
+                                    for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
+                                    {
+                                        if (Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[s].NameText.Text) == Common.TaskTask.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Common.TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[a]))
+                                        {
+                                            if (Common.TaskTask.IsLocalPlayer(PlayerControl.AllPlayerControls[a]))
+                                            {
+                                                if (Composer.ValTaskComp.HasNoSpecialRole(PlayerControl.AllPlayerControls[a].PlayerId))
+                                                {
+                                                    if (Common.TaskTask.IsImpostor(PlayerControl.AllPlayerControls[a]))
+                                                    {
+                                                        // A player with no special role gets the impostor or
+                                                        // plain colour, because m_Listener holds only
+                                                        // special roles.
+                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.m_Template.m_TokenTask + "]" + Common.TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
+                                                    }
+                                                    else
+                                                    {
+                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.tag.m_TokenTask + "]" + Common.TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
+                                                    }
+                                                }
+                                                else
+                                                {
+                                                    __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.m_Listener[Composer.ValTaskComp.GetRole(PlayerControl.AllPlayerControls[a].PlayerId)].descriptorTask.m_TokenTask + "]" + Common.TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
+                                                }
+                                            }
+                                            else
+                                            {
+                                                __instance.DHCOPOOJCLN[s].NameText.Text = Common.TaskTask.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]);
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        else
+                        {
+                            UpdatePlayerVoteAreas();
+                        }
+                    }
+                }
+            }
+        }
+
+        public class ParserTask
+        {
+            public PlayerVoteArea statusTask;
+            public Composer.ValTaskComp.MerchantTask _WorkerTask;
+        }
+    }
+}

@@ -1,0 +1,474 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using HarmonyLib;
+using Hazel;
+using InnerNet;
+using BepInEx;
+using BepInEx.Configuration;
+using TownOfImpostors.Common;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Wrappers;
+using BepInEx.Logging;
+
+namespace TownOfImpostors.Workers
+{
+    [HarmonyPatch]
+    public static class MockPredicateWorker
+    {
+        public static PlayerControl _ContextPredicate;
+
+        //This class checks for when each player loads in. Remote players are added
+        //to the version dictionary and the local player sends its version number
+        //to the others once.
+        public static bool classPredicate = false;
+        public static void VersionMismatchUpdate(PlayerControl __instance)
+        {
+            if(TaskTask.PlayerDataNotNull(__instance) && __instance.PlayerId < 200)
+            {
+                if(!TaskTask.IsLocalPlayer(__instance) && !SchemaTask.ExistsInDictionary(__instance.PlayerId)) 
+                {
+                    SchemaTask.AddPlayer(__instance.PlayerId);
+                }
+                else if(TaskTask.IsLocalPlayer(__instance) && !classPredicate) 
+                {
+                    MessageWriter writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId, (byte) SpaceController.VersionHandshake, Hazel.SendOption.None, -1);
+                    writer.Write(PlayerControl.LocalPlayer.PlayerId);
+                    writer.Write("1.8.1");
+                    AmongUsClient.Instance.FinishRpcImmediately(writer);
+                    classPredicate = true;
+                }
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.Start))]
+        public static class HelperPredicateQueue
+        {
+            public static void Postfix(PlayerControl __instance) 
+            {
+                classPredicate = false;
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.OnDestroy))]
+        public static class ContainerIssuer
+        {
+            public static void Postfix(PlayerControl __instance)
+            {
+                if(!TaskTask.IsLocalPlayer(__instance) && __instance.PlayerId < 200) 
+                {
+                    //If a player crashes, the version information for that player is removed
+                    //from the dictionary to prevent a memory leak.
+                    SchemaTask.RemovePlayer(__instance.PlayerId);
+                }
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.RpcSetInfected))]
+        public static class ValueIssuer
+        {
+            public static void Postfix()
+            {
+                //When the game starts for non host players it's possible for the game to assign
+                //their role before they receive the network updates from the host telling them
+                //their role. This makes sure the special roles are still set on the players.
+                ValTaskComp.SetSpecialCustomRoles();
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.HandleRpc))]
+        public static class ComposerIssuer
+        {
+            public static void Prefix([HarmonyArgument(1)] MessageReader message, [HarmonyArgument(0)] int callId)
+            {
+                try
+                {
+                    if(callId == (int)SpaceController.VersionHandshake)
+                    {
+                        byte _playerId = message.ReadByte();
+                        string _version = message.ReadString();
+                        SchemaTask.SetVersion(_playerId, _version);
+                    } 
+                    
+                    else if(callId == (int)SpaceController.DragNboy)
+                    {
+                        byte _playerId1 = message.ReadByte();
+                        byte _playerId2 = message.ReadByte();
+                        StructPredicate.DragBody(_playerId1, _playerId2);
+                    }
+
+                    else if(callId == (int)SpaceController.DropNboy)
+                    {
+                        byte _playerId = message.ReadByte(); 
+                        StructPredicate.DropBody(_playerId);
+                    }
+
+                    else if(callId == (int)SpaceController.ReviveObject)
+                    {
+                        byte _playerId = message.ReadByte(); 
+                        byte _searchPredicate = message.ReadByte();
+                        StructPredicate.RevivePlayer(_playerId, _searchPredicate);
+                    }
+
+                    else if(callId == (int)SpaceController.AsignComposer)
+                    {
+                        StructPredicate.SetRoles(message);
+                    }
+
+                    else if(callId == (int)SpaceController.SynOphenFlags)
+                    {
+                        StructPredicate.SyncSettings(message);
+                    }
+
+                    else if(callId == (int)SpaceController.NodeQuery)
+                    {
+                        StructPredicate.SheriffKill(message);
+                    }
+
+                    else if(callId == (int)SpaceController.DataPredicate)
+                    {
+                        PlayerControl _sourcePlayer = IssuerTask.GetPlayerById(message.ReadByte());
+                        PlayerControl _clientPlayer = IssuerTask.GetPlayerById(message.ReadByte());
+                        StructPredicate.ActivateDisguise(_sourcePlayer, _clientPlayer);
+                    }
+
+                    else if(callId == (int)SpaceController.SirverionCarrot)
+                    {
+                        PlayerControl _sourcePlayer = IssuerTask.GetPlayerById(message.ReadByte());
+                        PlayerControl _clientPlayer = IssuerTask.GetPlayerById(message.ReadByte());
+                        StructPredicate.ActivateDisguise(_sourcePlayer, _clientPlayer);
+                    }
+
+                    else if(callId == (int)SpaceController.RosePredicate) 
+                    {
+                        Mapping.ClearAllDisguises();
+                    }
+
+                    else if(callId == (int)SpaceController.TestPredicate) 
+                    {
+                        byte _context = message.ReadByte();
+                        StructPredicate.DisposeBody(_context);
+                    }
+
+                    else if(callId == (int)SpaceController.ControlPredicate) 
+                    {
+                        ThreadPredicate.DropAllBodies();
+                    }
+
+                    else if(callId == (int)SpaceController.SearchComposer)
+                    {
+                        StructPredicate.Ignite();
+                    }
+
+                    else if(callId == (int)SpaceController.ApplicationFlags) 
+                    {
+                        StructPredicate.ImpostorFriendlyFireKill(message);
+                    }
+
+                    else if(callId == (int)SpaceController.RepeatQueue)
+                    {
+                        /// Set CreateDecoy
+                        Wrapper.CreateDecoy(IssuerTask.GetPlayerById(message.ReadByte()));
+                    }
+
+                    else if(callId == (int)SpaceController.BadAttatchment)
+                    {
+                        /// Set DestroyDecoy
+                        Wrapper.DestroyDecoy(message.ReadByte());
+                    }
+
+                    else if(callId == (int)SpaceController.ForcedPredicate)
+                    {
+                        /// Set MurderDecoy
+                        PlayerControl _sourcePlayer = IssuerTask.GetPlayerById(message.ReadByte());
+                        byte _clientPlayer = message.ReadByte();
+                        Wrapper.MurderDecoy(_sourcePlayer, _clientPlayer);
+                    }
+
+                    else if(callId == (int)SpaceController.ScreenPredicate)
+                    {
+                        /// Set SwapDecoy
+                        byte _clientPlayer = message.ReadByte();
+                        Wrapper.SwapDecoy(_clientPlayer);
+                    }
+						
+					else if(callId == (int)SpaceController.AssignQueue)
+                    {
+                        /// Set Bloody Jester
+                        byte _clientPlayer = message.ReadByte();
+                        ProcessPredicateWorker.SetJesterLeavingBloodyPrints(true);
+                    }
+					
+					else if(callId == (int)SpaceController.ProcedureTask)
+                    {
+                        /// Set Non Bloody Jester
+                        byte _clientPlayer = message.ReadByte();
+                        ProcessPredicateWorker.SetJesterLeavingBloodyPrints(false);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ProccesorPredicate.m_ListenerPredicate.LogMessage(ex.Message);
+                    ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC Error: Check that all players in the lobby have installed TownOfImpostors and have the same versions.");
+                }
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.MurderPlayer))]
+        public static class AttrTaskComp
+        {  
+            public static bool Prefix(PlayerControl __instance, [HarmonyArgument(0)] PlayerControl victim) 
+            {
+                if(ValTaskComp.IsSheriff(__instance.PlayerId)) 
+                {
+                    TaskTask.SetImpostor(__instance, true);
+                    if(TaskTask.IsLocalPlayer(__instance))
+                    {
+                        //Record when we killed someone to prevent the
+                        //body from getting chucked into an ejection screen.
+                        WriterPredicate.m_AdapterPredicate = DateTime.UtcNow;
+                    }
+                }
+                return true;
+            }
+
+            public static void Postfix(PlayerControl __instance, [HarmonyArgument(0)] PlayerControl victim)
+            {
+                if(ValTaskComp.IsSheriff(__instance.PlayerId)) 
+                {
+                    TaskTask.SetImpostor(__instance, false);
+                }
+
+                if(EventPredicateWorker.GetBoolFromReference(LcidList.KillersLeaveBloodyPrints)) 
+                {
+                    SingletonPredicateQueue.AddKiller(__instance);
+                }
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.Die))]
+        public static class RecordIssuer
+        {
+            public static void Postfix(PlayerControl __instance)
+            {
+                SingletonPredicateQueue.AddDeadPlayer(__instance);
+
+                // Reset sprites to prevent another instance of dragging shenanigans
+                List<DeadBody> _attempts = UnityEngine.Object.FindObjectsOfType<DeadBody>().ToList();
+                for(int i = 0; i < _attempts.Count; i++) 
+                {
+                    if(!Setter.server.ContainsKey(_attempts[i].ParentId)) 
+                    {
+                        Setter.server.Add(_attempts[i].ParentId, _attempts[i].gameObject.GetComponent<SpriteRenderer>());
+                        if(Setter.val && Setter._Value <= 0f) 
+                        {
+                            _attempts[i].GetComponent<SpriteRenderer>().material.SetColor("_BackColor", Setter._Client);
+                            _attempts[i].GetComponent<SpriteRenderer>().material.SetColor("_BodyColor", Setter._Client);
+                        }
+                    }
+                }
+
+                if(ThreadPredicate.systemPredicate != null && ThreadPredicate.systemPredicate.ContainsKey(__instance.PlayerId)) 
+                {
+                    StructPredicate.DropBody(__instance.PlayerId);
+                }
+
+                if(Wrapper.@class.ContainsKey(__instance.PlayerId)) 
+                {
+                    Wrapper.DestroyDecoy(__instance.PlayerId);
+                }
+
+                if(EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && ValTaskComp.LoversExist() && EventPredicateWorker.GetBoolFromReference(LcidList.LoversDieTogether)) 
+                {
+                    if(ValTaskComp.IsLover(__instance.PlayerId))
+                    {
+                        PlayerControl _loveOne = ValTaskComp.GetLover(__instance.PlayerId);
+                        if(_loveOne != null)
+                        {
+                            if(TaskTask.IsImpostor(_loveOne)) {
+                                _loveOne.MurderPlayer(_loveOne);
+                            } 
+                            else 
+                            {
+                                TaskTask.SetImpostor(_loveOne, true);
+                                _loveOne.MurderPlayer(_loveOne);
+                                TaskTask.SetImpostor(_loveOne, false);
+                            }
+                        }
+                    }
+                }
+
+                IssuerTask.CheckWinConditions();
+
+                ShipStatus.Instance.BeginCalled = true;
+
+                IssuerTask.UpdateDeadBodies();
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.Revive))]
+        public static class ServerIssuer
+        {
+            public static void Postfix(PlayerControl __instance) 
+            {
+                IssuerTask.UpdateDeadBodies();
+            }
+        }
+
+        // Brings the host's game settings up to date for all clients.
+        // When a new client joins, the other clients will sync with the host
+        // Unfortunately the HudManager update cooldown loop overrides some of this though.
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.RpcSyncSettings))]
+        public static class AccountPredicateWorker
+        {
+            public static void Postfix([HarmonyArgument(0)] IGDMNKLDEPI gameOptionsData)
+            {
+                if(PlayerControl.AllPlayerControls.Count > 1) 
+                {
+                    StructPredicate.RpcSyncSettings();
+                }
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.CmdReportDeadBody))]
+        public static class AnnotationIssuerWrapper
+        {
+            //Prevents the body objects from being destroyed w/o calling OnDestroy() in the prefab
+            public static bool Prefix(GameData.OFKOJOKOOAK __instance, [HarmonyArgument(0)] GameData.OFKOJOKOOAK playerInfo)
+            {
+                if(playerInfo != null && EventPredicateWorker.GetBoolFromReference(LcidList.DisableBodyReporting)) {
+                    return false;
+                }
+
+                StructPredicate.RpcDropAllBodies();
+                ThreadPredicate.ClearBloodSplats();
+                return true;
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.CoStartMeeting))]
+        public static class AdapterPredicateQueue
+        {
+            public static void Prefix(GameData.OFKOJOKOOAK __instance)
+            {
+                StructPredicate.RpcDropAllBodies();
+                ThreadPredicate.ClearBloodSplats();
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.SetTasks))]
+        public static class TestPredicateQueue
+        {
+            public static void Postfix(PlayerControl __instance)
+            {
+                MockPredicateWorker.SetImportantTaskText(__instance);
+            }
+        }
+
+        public static bool tokenizerPredicate = false;
+        private static void SetImportantTaskText(PlayerControl __instance) 
+        {
+            // Gotta keep any custom important tasks going.
+            if(PlayerControl.LocalPlayer != null && TaskTask.IsLocalPlayer(__instance))
+            {
+                // Add fake tasks text
+                if(ValTaskComp.IsJester(PlayerControl.LocalPlayer.PlayerId) || ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
+                {
+                    GameObject _gameObject = new GameObject("FakeTasks");
+                    ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
+                    _queryProcco.GJAPPOMNAIO(999u);
+                    _queryProcco.transform.SetParent(__instance.transform, false);
+                    _queryProcco.Text = $"[FFFFFFFF]Fake Tasks:[FFFFFFFF]";
+                    __instance.myTasks.Insert(0, _queryProcco);
+                }
+
+                // Add Color/Role Description Text
+                List<TabAppearance> _entriesProcco = ValTaskComp.m_Listener.Keys.ToList();
+                for(int i = 0; i < _entriesProcco.Count; i++)
+                {
+                    ValTaskComp.DatabasePredicateWorker _databaseWorker = null;
+                    if(ValTaskComp.m_Listener.TryGetValue(_entriesProcco[i], out _databaseWorker)) {
+                        if(_databaseWorker.m_RefTask.Contains(PlayerControl.LocalPlayer.PlayerId))
+                        {
+                            GameObject _gameObject = new GameObject("RoleDescription");
+                            ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
+                            _queryProcco.GJAPPOMNAIO(999u);
+                            _queryProcco.transform.SetParent(__instance.transform, false);
+                            _queryProcco.Text = _databaseWorker.descriptorTask.m_StrategyTask + "\n";
+                            __instance.myTasks.Insert(0, _queryProcco);
+                            break;
+                        }
+                    }
+                }
+
+                // Add Lovers partner name
+                if(ValTaskComp._Printer[AdviseFlags.Crewmate].m_StateTask.Count == 2 && ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId))
+                {
+                    GameObject _gameObject = new GameObject("LoverDescription");
+                    ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
+                    _queryProcco.GJAPPOMNAIO(999u);
+                    _queryProcco.transform.SetParent(__instance.transform, false);
+                    string _loveText = "";
+                    if(TaskTask.IsLocalPlayer(Customer._Candidate)) 
+                    {
+                        _loveText = TaskTask.GetPlayerName(Customer.item);
+                    }
+                    else 
+                    {
+                        _loveText = TaskTask.GetPlayerName(Customer._Candidate);
+                    }
+                    _queryProcco.Text = $"[{ValTaskComp._Printer[AdviseFlags.Crewmate]._VisitorTask}]In Love with[FFFFFFFF] {_loveText}\n";
+                    __instance.myTasks.Insert(0, _queryProcco);
+                }
+            }
+            tokenizerPredicate = true;
+        }
+
+        [HarmonyPatch(typeof(PlayerControl.BMAHBGFMEGD), "MoveNext")]
+        public static class ParserIssuer
+        {
+            public static void Postfix(PlayerControl __instance)
+            {
+                tokenizerPredicate = false;
+            }
+        }
+
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.CompleteTask))]
+        public static class ServicePredicateWorker
+        {
+            public static void Postfix(PlayerControl __instance) 
+            {
+                if(__instance != null && __instance.myTasks != null && TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer))
+                {
+                    if(ValTaskComp.IsInformant(__instance.PlayerId)) 
+                    {
+                        int _counterProcco = 0;
+                        for(int i = 0; i < __instance.myTasks.Count; i++) 
+                        {
+                            if(TaskTask.PlayerDataNotNull(__instance) && TaskTask.IsDead(__instance) && (__instance.myTasks[i].TaskType == default(CBFIAGIGOFA) && __instance.myTasks[i].Id == 0))
+                            {
+                                continue;
+                            }
+                            
+                            if(!__instance.myTasks[i].IsComplete && __instance.myTasks[i].Id != 999 && __instance.myTasks[i].Id != 997 && __instance.myTasks[i].Id != 998 && __instance.myTasks[i].Id != (uint) byte.MaxValue)
+                            {
+                                _counterProcco++;
+                            }
+                        }
+                        TaskPredicateQueue.RevealInformant(__instance, _counterProcco);
+
+                        if(_counterProcco <= 0 &&  TaskTask.IsLocalPlayer(__instance))
+                        {
+                            TaskPredicateQueue.RevealImpostors();
+                            TaskPredicateQueue.RevealJester();
+                            TaskPredicateQueue.RevealArsonist();
+                            TaskPredicateQueue.RevealCrewmates();
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,451 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+using TownOfImpostors.Common;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Wrappers;
+
+namespace TownOfImpostors.Workers
+{
+    public static class ModelPredicateWorker
+    {
+        /// <summary>
+        /// Keys polled each frame, in the same order as the slots assigned in
+        /// SetButtonGroupPositions: the first four visible buttons of a group get 1 to 4, the fifth
+        /// Z and the sixth X.
+        /// </summary>
+        private static List<KeyCode> _DispatcherPredicate = new List<KeyCode> { KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3, KeyCode.Alpha4, 
+                                                                KeyCode.Z, KeyCode.X };
+
+        /// <summary>
+        /// Every created button, in creation order. Each group list in _InitializerPredicate holds
+        /// a subset of these same objects.
+        /// </summary>
+        public static List<PrinterPredicate> bridgePredicate = new List<PrinterPredicate>();
+        public static PrinterIssuerWrapper m_ContainerPredicate = null;
+        public static ListenerIssuerWrapper m_ValuePredicate = null;
+        public static MapPredicateWorker m_ComposerPredicate = null;
+        public static ObjectPredicateWorker readerPredicate = null;
+        public static ProducerQueue recordPredicate = null;
+        public static RefIssuerWrapper serverPredicate = null;
+        public static StrategyIssuerWrapper parserPredicate = null;
+
+        public static Collection m_StatusPredicate = null;
+        public static PublisherQueue _WorkerPredicate = null;
+        public static Factory resolverPredicate = null;
+        public static DescriptorIssuerWrapper getterPredicate = null;
+
+        public static PrinterIssuerWrapper _IndexerPredicate = null;
+        public static ListenerIssuerWrapper watcherPredicate = null;
+        public static ConsumerQueue mapperPredicate = null;
+        public static FilterQueue _InvocationPredicate = null;
+
+        public static Definition _AttrPredicate = null;
+        public static Schema codePredicate = null;
+        public static Definition rulesPredicate = null;
+        public static Schema mappingPredicate = null;
+        public static StructQueue expressionPredicate = null;
+        public static StructQueue _ComparatorPredicate = null;
+
+        public static Decorator m_AdvisorPredicate = null;
+        public static Attribute _ExceptionPredicate = null;
+        public static PrinterIssuerWrapper fieldPredicate = null;
+        public static ListenerIssuerWrapper m_IdentifierPredicate = null;
+        public static RequestPredicateWorker _RulePredicate = null;
+        public static Issuer m_ParamPredicate = null;
+
+        /// <summary>
+        /// Starts the cooldown of each agent tech button that exists; a field still null, before
+        /// buttons are created, is skipped.
+        /// </summary>
+        public static void SetAllAgentAbilitiesOnCooldown()
+        {
+            if (m_StatusPredicate != null)
+            {
+                m_StatusPredicate.StartCooldown();
+            }
+
+            if (_WorkerPredicate != null)
+            {
+                _WorkerPredicate.StartCooldown();
+            }
+
+            if (resolverPredicate != null)
+            {
+                resolverPredicate.StartCooldown();
+            }
+
+            if (getterPredicate != null)
+            {
+                getterPredicate.StartCooldown();
+            }
+        }
+
+        /// <summary>
+        /// One list per layout group. Groups are laid out and given keys independently, so two
+        /// groups can both hold a button bound to the same key. The keys are fixed, and
+        /// ClearButtons only empties the lists.
+        /// </summary>
+        public static Dictionary<ContainerTaskComp, List<PrinterPredicate>> _InitializerPredicate = new Dictionary<ContainerTaskComp, List<PrinterPredicate>>
+                                                                            {
+                                                                                [ContainerTaskComp.TASK_COMP_TYPE_TWO] = new List<PrinterPredicate>(),
+                                                                                [ContainerTaskComp.TASK_COMP_TYPE_THREE] = new List<PrinterPredicate>(),
+                                                                                [ContainerTaskComp.TASK_COMP_TYPE_FOUR] = new List<PrinterPredicate>(),
+                                                                                [ContainerTaskComp.TASK_COMP_TYPE_FIVE] = new List<PrinterPredicate>(),
+                                                                                [ContainerTaskComp.TASK_COMP_TYPE_SIX] = new List<PrinterPredicate>(),
+                                                                                [ContainerTaskComp.TASK_COMP_TYPE_SEVEN] = new List<PrinterPredicate>(),
+                                                                                [ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR] = new List<PrinterPredicate>()
+                                                                            };
+
+        /// <summary>
+        /// Builds one button of the concrete type picked by buttonType, records its group and order
+        /// within the group, and registers it both globally and in its group list. The caller casts
+        /// the result to the type it asked for.
+        /// </summary>
+        public static PrinterPredicate CreateCustomButton(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset, 
+                                                            CSharpSymbolType buttonType, ContainerTaskComp buttonGroup = ContainerTaskComp.TASK_COMP_TYPE_ONE, int groupOrder = 0)
+        {
+            PrinterPredicate _ButtonPredicate = null; 
+
+            switch (buttonType)
+            {
+                case CSharpSymbolType.BUTTON_TYPE_PRINTER:
+                    _ButtonPredicate = new PrinterIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_LISTENER:
+                    _ButtonPredicate = new ListenerIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_MAP:
+                    _ButtonPredicate = new MapPredicateWorker(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_OBJECT:
+                    _ButtonPredicate = new ObjectPredicateWorker(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_PRODUCER:
+                    _ButtonPredicate = new ProducerQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_REF:
+                    _ButtonPredicate = new RefIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_STRATEGY:
+                    _ButtonPredicate = new StrategyIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_COLLECTION:
+                    _ButtonPredicate = new Collection(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_PUBLISHER:
+                    _ButtonPredicate = new PublisherQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_FACTORY:
+                    _ButtonPredicate = new Factory(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_DESCRIPTOR:
+                    _ButtonPredicate = new DescriptorIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_CONSUMER:
+                    _ButtonPredicate = new ConsumerQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_FILTER:
+                    _ButtonPredicate = new FilterQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_DEFINITION:
+                    _ButtonPredicate = new Definition(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_SCHEMA:
+                    _ButtonPredicate = new Schema(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_STRUCT:
+                    _ButtonPredicate = new StructQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_DECORATOR:
+                    _ButtonPredicate = new Decorator(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_ATTRIBUTE:
+                    _ButtonPredicate = new Attribute(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_REQUEST:
+                    _ButtonPredicate = new RequestPredicateWorker(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+                case CSharpSymbolType.BUTTON_TYPE_ISSUER:
+                    _ButtonPredicate = new Issuer(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    break;
+            }
+
+            // When buttonType matches no case, _ButtonPredicate is still null here and this line
+            // throws.
+            _ButtonPredicate.infoPredicate = buttonGroup;
+            _ButtonPredicate.repositoryPredicate = groupOrder;
+
+            bridgePredicate.Add(_ButtonPredicate);
+
+            // Group TYPE_ONE, the default and the zero value here, is kept out of the group lists
+            // and so never gets a layout slot or a hotkey. Any other group must be a key of
+            // _InitializerPredicate, or the indexer throws.
+            if (_ButtonPredicate.infoPredicate != 0)
+            {
+                _InitializerPredicate[_ButtonPredicate.infoPredicate].Add(_ButtonPredicate);
+            }
+
+            return _ButtonPredicate;
+        }
+
+        /// <summary>
+        /// Destroys the Unity objects of all buttons and empties the global list and every group
+        /// list, keeping the group keys so later creation can still index them. The static fields
+        /// that name single buttons keep their old references.
+        /// </summary>
+        public static void ClearButtons()
+        {
+            if (bridgePredicate != null)
+            {
+                for (int i = 0; i < bridgePredicate.Count; i++)
+                {
+                    // The underlying object may already be gone, so both it and its game object
+                    // are checked before destroying.
+                    if (bridgePredicate[i].m_TagPredicate != null)
+                    {
+                        GameObject gameObject = bridgePredicate[i].m_TagPredicate.gameObject;
+
+                        if (gameObject != null)
+                        {
+                            UnityEngine.Object.Destroy(gameObject);
+                        }
+                    }
+                }
+
+                bridgePredicate.Clear();
+
+                List<ContainerTaskComp> containerTaskCompList = _InitializerPredicate.Keys.ToList();
+
+                for (int i = 0; i < containerTaskCompList.Count; i++)
+                {
+                    // This list is replaced by TryGetValue; only the list stored in the dictionary
+                    // is cleared, so the group keeps the same list instance.
+                    var buttonList = new List<PrinterPredicate>();
+                    if (_InitializerPredicate.TryGetValue(containerTaskCompList[i], out buttonList))
+                    {
+                        buttonList.Clear();
+                    }
+                }
+            }
+        }
+
+        public static void HudUpdate()
+        {
+            // Buttons whose Unity object has been destroyed compare equal to null and are dropped
+            // here before any update touches them. Group lists are not pruned here, so layout
+            // still sees such buttons.
+            bridgePredicate.RemoveAll(item => item.m_TagPredicate == null);
+            UpdateButtons();
+        }
+
+        /// <summary>
+        /// Recomputes, for each group, each button's grid slot, hotkey and key label from the
+        /// current enabled state. Order within a group follows creation order, not groupOrder.
+        /// </summary>
+        public static void SetButtonGroupPositions()
+        {
+            List<ContainerTaskComp> containerTaskCompList = _InitializerPredicate.Keys.ToList();
+
+            for (int i = 0; i < containerTaskCompList.Count; i++)
+            {
+                if (_InitializerPredicate.TryGetValue(containerTaskCompList[i], out var containerTaskCompByKey))
+                {
+                    // Tracks group orders already counted, so a shared order takes one slot.
+                    HashSet<int> checkList = new HashSet<int>();
+                    int visCount = 0;
+
+                    for (int j = 0; j < containerTaskCompByKey.Count; j++)
+                    {
+                        // Grid slot is column visCount % 4, row visCount / 4, e.g. visCount 5
+                        // gives (1, 1). It is set before visCount is advanced, so a button takes
+                        // the slot of the count of distinct enabled orders already seen, and
+                        // buttons sharing a group order land on the same slot.
+                        containerTaskCompByKey[j].m_PolicyPredicate = new Vector2(1f * (visCount % 4), visCount / 4 * 1f);
+                        
+                        // Only the first enabled button with a given group order advances the
+                        // count, so buttons sharing an order (such as a pair that swap in and out)
+                        // share one slot and one key. Disabled buttons never advance it, which
+                        // keeps the visible buttons packed without gaps.
+                        if (!checkList.Contains(containerTaskCompByKey[j].repositoryPredicate) && containerTaskCompByKey[j].ButtonEnabled())
+                        {
+                            visCount++;
+                            checkList.Add(containerTaskCompByKey[j].repositoryPredicate);
+                        }
+
+                        // The key follows the count after this button was considered, so a
+                        // disabled button placed after an enabled one inherits that button's key
+                        // and label. A count of zero or above six leaves the key and label from
+                        // the previous pass unchanged.
+                        switch (visCount)
+                        {
+                            case 1:
+                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Alpha1;
+                                containerTaskCompByKey[j].importerPredicate.Text = "1";
+                                break;
+                            case 2:
+                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Alpha2;
+                                containerTaskCompByKey[j].importerPredicate.Text = "2";
+                                break;
+                            case 3:
+                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Alpha3;
+                                containerTaskCompByKey[j].importerPredicate.Text = "3";
+                                break;
+                            case 4:
+                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Alpha4;
+                                containerTaskCompByKey[j].importerPredicate.Text = "4";
+                                break;
+                            case 5:
+                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Z;
+                                containerTaskCompByKey[j].importerPredicate.Text = "Z";
+                                break;
+                            case 6:
+                                containerTaskCompByKey[j]._ValPredicate = KeyCode.X;
+                                containerTaskCompByKey[j].importerPredicate.Text = "X";
+                                break;
+                        }
+                    }
+                }
+            }
+        }
+
+        private static void UpdateButtons()
+        {
+            // The player sprite and material are fetched lazily once the button exists and test is
+            // still null, and retried every frame until they are set.
+            if (serverPredicate != null) 
+            {
+                if (serverPredicate.test == null)
+                {
+                    serverPredicate.GetPlayerSpriteAndMaterial();
+                }
+            }
+
+            // Layout and key binding run every frame before the buttons update, so the keys always
+            // reflect which buttons are enabled in this frame.
+            SetButtonGroupPositions();
+
+            for (int i = 0; i < bridgePredicate.Count; i++)
+            {
+                bridgePredicate[i].Update();
+            }
+
+            // Matches are gathered first and clicked afterwards, because a click handler may
+            // change which buttons are enabled or bound; clicking inside the scan could let one
+            // key press reach a button that only became enabled by an earlier click.
+            List<PrinterPredicate> _ButtonPredicate = new List<PrinterPredicate>();
+
+            for (int i = 0; i < _DispatcherPredicate.Count; i++)
+            {
+                if (Input.GetKeyDown(_DispatcherPredicate[i]))
+                {
+                    for (int j = 0; j < bridgePredicate.Count; j++)
+                    {
+                        // Only enabled buttons answer a key, since buttons sharing a group order
+                        // also share the key; this keeps a press from firing both sides of a pair.
+                        if (bridgePredicate[j].ButtonEnabled() && bridgePredicate[j]._ValPredicate == _DispatcherPredicate[i])
+                        {
+                            _ButtonPredicate.Add(bridgePredicate[j]);
+                        }
+                    }
+                }
+            }
+
+            for (int i = 0; i < _ButtonPredicate.Count; i++)
+            {
+                _ButtonPredicate[i].OnClickAction();
+            }
+        }
+
+        public static void CreateCustomButtons(HudManager __instance)
+        {
+            // Old buttons are removed first, so repeated calls never leave duplicates in the
+            // global or group lists.
+            ClearButtons();
+            // The kill button sprite is prepared before any button is built.
+            WriterPredicate.CreateKillButtonSprite();
+
+            // For Impostors //
+
+            m_ContainerPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.ZeroCooldown, Thread.IS_INVISTION_SPRITE, 
+                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 0);
+            // Shares group order 0 with the button above, so the two share one slot and one key,
+            // and only the enabled one answers that key.
+            m_ValuePredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.ZeroCooldown, Thread.XRAY_SPRITE, 
+                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 0);
+
+            _IndexerPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_VAMPIRE, __instance, LcidList.ZeroCooldown, Thread.IS_VAMPIRING_SPRITE, 
+                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ContainerTaskComp.TASK_COMP_TYPE_FOUR, groupOrder: 1);
+            watcherPredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_VAMPIRE, __instance, LcidList.ZeroCooldown, Thread.BITE_SPRITE, 
+                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ContainerTaskComp.TASK_COMP_TYPE_FOUR, groupOrder: 1);
+
+            parserPredicate = (StrategyIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DisposeBodyCooldown, Thread.DISPOSE_BODY_SPRITE, 
+                                                new Vector2(1f, 0f), CSharpSymbolType.BUTTON_TYPE_STRATEGY, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 1);
+            // Group order 0 in TYPE_FOUR, ahead of the two order-1 buttons created above; slot
+            // order still follows creation order within the group.
+            m_ComposerPredicate = (MapPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_VAMPIRE, __instance, LcidList.DoctorReviveCooldown, Thread.REANIMATE_SPRITE, 
+                                                Vector2.zero, CSharpSymbolType.BUTTON_TYPE_MAP, ContainerTaskComp.TASK_COMP_TYPE_FOUR, groupOrder: 0);
+
+            readerPredicate = (ObjectPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DisguiseCooldown, Thread.DISGUISE_SPRITE, 
+                                                new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_OBJECT, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 2);
+            recordPredicate = (ProducerQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DisguiseDuration, Thread.UNDISGUISE_SPRITE, 
+                                                new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_PRODUCER, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 2);
+            
+            serverPredicate = (RefIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.ZeroCooldown, Thread.SWITCH_SPRITE, 
+                                                new Vector2(3f, 0f), CSharpSymbolType.BUTTON_TYPE_REF, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 3);
+
+            m_StatusPredicate = (Collection)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_AGENT, __instance, LcidList.AgentTechCooldown, Thread.TECH_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_COLLECTION, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 0);
+
+            _WorkerPredicate = (PublisherQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_AGENT, __instance, LcidList.AgentTechCooldown, Thread.TECHSET_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PUBLISHER, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 1);
+            
+            resolverPredicate = (Factory)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_AGENT, __instance, LcidList.AgentTechCooldown, Thread.TECH_DEACTIVATING_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FACTORY, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 2);
+            
+            getterPredicate = (DescriptorIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_AGENT, __instance, LcidList.AgentTechCooldown, Thread.TECH_ACTIVE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DESCRIPTOR, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 3);
+
+            // No groupOrder is given, so this takes the default 0.
+            mapperPredicate = (ConsumerQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_OPERATIVE, __instance, LcidList.ZeroCooldown, Thread.TELEPORT_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_CONSUMER, ContainerTaskComp.TASK_COMP_TYPE_FIVE);
+            _InvocationPredicate = (FilterQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_OPERATIVE, __instance, LcidList.ZeroCooldown, Thread.SMUGGLE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FILTER, ContainerTaskComp.TASK_COMP_TYPE_FIVE, groupOrder: 1);
+
+            _AttrPredicate = (Definition)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DecoyCooldown, Thread.DECOY_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 4);
+            codePredicate = (Schema)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DecoyDuration, Thread.HIDE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 4);
+            
+            rulesPredicate = (Definition)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_INFORMANT, __instance, LcidList.TricksterDecoyCooldown, Thread.KIDNAP_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ContainerTaskComp.TASK_COMP_TYPE_SIX);
+            mappingPredicate = (Schema)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_INFORMANT, __instance, LcidList.TricksterDecoyDuration, Thread.SAVE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ContainerTaskComp.TASK_COMP_TYPE_SIX);
+            
+            expressionPredicate = (StructQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DecoySwapCooldown, Thread.JAILOR_JAIL_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 5);
+            _ComparatorPredicate = (StructQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_INFORMANT, __instance, LcidList.TricksterSwapCooldown, Thread.EXECUTE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ContainerTaskComp.TASK_COMP_TYPE_SIX, groupOrder: 1);
+
+            // Default group order 0; the next button uses 1 and so gets its own slot.
+            m_AdvisorPredicate = (Decorator)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_TRACKER, __instance, LcidList.OperativeTrackerCooldown, Thread.ATA_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DECORATOR, ContainerTaskComp.TASK_COMP_TYPE_SEVEN);
+            _ExceptionPredicate = (Attribute)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_TRACKER, __instance, LcidList.OperativeScannerCooldown, Thread.MONIT_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ATTRIBUTE, ContainerTaskComp.TASK_COMP_TYPE_SEVEN, groupOrder: 1);
+
+            // The group TYPE_IMPOSTOR is a key of _InitializerPredicate, so these buttons are laid
+            // out like any other group.
+            fieldPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_RATCHET, __instance, LcidList.ZeroCooldown, Thread.MARK_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR);
+            m_IdentifierPredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_RATCHET, __instance, LcidList.ZeroCooldown, Thread.MARK_ACTIVE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR);
+
+            _RulePredicate = (RequestPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_RATCHET, __instance, LcidList.ZeroCooldown, Thread.RATCHET_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_REQUEST, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR, groupOrder: 1);
+            m_ParamPredicate = (Issuer)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_RATCHET, __instance, LcidList.ZeroCooldown, Thread.GOON_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ISSUER, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR, groupOrder: 1);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using TownOfImpostors.Wrappers;
+using TownOfImpostors.Composer;
+using UnityEngine;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Common;
+
+namespace TownOfImpostors.Workers
+{
+    /// <summary>
+    /// Button that puts on a disguise from the DNA sample stored in Mapping._Advisor.
+    /// </summary>
+    public class ObjectPredicateWorker : PrinterPredicate
+    {
+        public ObjectPredicateWorker(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName,
+            Vector2 positionOffset
+        ) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
+
+        public override void Setup()
+        {
+            base.Setup();
+            // While _SetterPredicate is set, one callback is consumed and the flag is cleared
+            // instead of starting the cooldown.
+            m_AuthenticationPredicate = () => 
+            {
+                if (_SetterPredicate)
+                {
+                    _SetterPredicate = false;
+                }
+                else
+                {
+                    StartCooldown();
+                }
+            };
+        }
+
+        public override void OnClickAction()
+        {
+            if (CanUse() && !RegisterTests())
+            {
+                StructPredicate.RpcActivateDisguise();
+                StartCooldown();
+            }
+        }
+
+        public override bool ButtonEnabled()
+        {
+            if (PlayerControl.LocalPlayer == null ||
+            !EventPredicateWorker.GetBoolFromReference(LcidList.DisguiseAbility) ||
+            Mapping._Exception)
+            {
+                return false;
+            }
+            return base.ButtonEnabled();
+        }
+
+        public override bool CanUse()
+        {
+            // Unusable until a DNA sample has been taken, and also while Setter.val is true.
+            if (PlayerControl.LocalPlayer == null || Setter.val || Mapping._Advisor == null)
+            {
+                return false;
+            }
+            return base.CanUse();
+        }
+    }
+}

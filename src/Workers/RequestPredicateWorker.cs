@@ -1,0 +1,51 @@
+using HarmonyLib;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Common;
+using Hazel;
+using TownOfImpostors.Queues;
+
+namespace TownOfImpostors.Workers;
+
+/// <summary>
+/// Button that turns the local player's bloody footprints on.
+/// </summary>
+public class RequestPredicateWorker : PrinterPredicate
+{
+    public RequestPredicateWorker(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void Setup()
+    {
+        base.Setup();
+    }
+
+    public override void OnClickAction()
+    {
+        if (CanUse())
+        {
+            StructPredicate.RpcJesterBloodyPrintsOn(PlayerControl.LocalPlayer.PlayerId);
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        // Needs ProcessPredicateWorker.testsPredicate clear. Issuer needs it set, so the on and
+        // off buttons never show together.
+        if (PlayerControl.LocalPlayer != null && EventPredicateWorker.GetBoolFromReference(LcidList.JesterBloodyFootprints) && ProcessPredicateWorker.testsPredicate == false)
+        {
+            return base.ButtonEnabled();
+        }
+        else return false;
+    }
+
+    public override bool CanUse()
+    {
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

@@ -1,0 +1,161 @@
+using BepInEx;
+using BepInEx.Configuration;
+using BepInEx.IL2CPP;
+using HarmonyLib;
+using TownOfImpostors.Common;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Queues;
+using System.Collections.Generic;
+
+namespace TownOfImpostors.Wrappers
+{
+    /// <summary>
+    /// The plugin GUID is the same string used as the Harmony instance id below.
+    /// </summary>
+    [BepInPlugin("com.galvotix.townofimpostors", "Town Of Impostors Mod", "1.8.1")]
+    public class ConsumerPredicate : BasePlugin
+    {
+        public ConsumerPredicate()
+        {
+        }
+
+        private readonly Harmony m_PredicateTask = new Harmony("com.galvotix.townofimpostors");
+
+        private static ConfigEntry<string>? _ProducerPredicate;
+
+        private static ConfigEntry<string>? _ProcPredicate;
+
+        private static ConfigEntry<ushort>? _TestsTask;
+
+        public Harmony PostTests() => m_PredicateTask;
+
+        public static ConfigEntry<string> DefineTests() => _ProducerPredicate;
+
+        public static void WriteTests(ConfigEntry<string> value) => _ProducerPredicate = value;
+
+        public static ConfigEntry<string> OrderTests() => _ProcPredicate;
+
+        public static void EnableTests(ConfigEntry<string> value) => _ProcPredicate = value;
+
+        public static ConfigEntry<ushort> DisableTests() => _TestsTask;
+
+        public static void ConcatTests(ConfigEntry<ushort> value) => _TestsTask = value;
+
+        [HarmonyPatch(typeof(TranslationController), nameof(TranslationController.GetStringWithDefault))]
+        private static class MapperIssuer
+        {
+            public static bool Prefix([HarmonyArgument(0)] StringNames stringNames, ref string __result)
+            {
+                // Only string id 6000 is intercepted. It is cast to LcidList and the enum member
+                // name comes back in place of a translation. Returning false skips the original
+                // lookup, and every other id falls through to it.
+                if ((int)stringNames == 6000)
+                {
+                    __result = ((LcidList)stringNames).ToString();
+                    return false;
+                }
+                return true;
+            }
+        }
+
+        public override void Load()
+        {
+            // Assigned before any setup call, so it is already set when those calls run.
+            ProccesorPredicate.m_ListenerPredicate = Log;
+            SetupGameActions();
+            Observer.SetTextureInformation();
+            Merchant.SetTextureInformation();
+            ValTaskComp.LoadCustomRoles();
+            ValTaskComp.LoadModifiers();
+            Repository.Setup();
+            // Patches go live only after every step above, SetupGameActions included. The round
+            // hooks therefore always find both handlers registered.
+            PostTests().PatchAll();
+            Log.LogMessage("Town Of Impostors has successfully loaded.");
+        }
+
+        /// <summary>
+        /// Handlers are attached with +=, so each extra call would run every start and end step one
+        /// more time per round.
+        /// </summary>
+        public static void SetupGameActions()
+        {
+            BroadcasterPredicateWorker.m_Ref += delegate ()
+            {
+                for (int i = 0; i < ModelPredicateWorker.bridgePredicate.Count; i++)
+                {
+                    ModelPredicateWorker.bridgePredicate[i].StartCooldown();
+                }
+                ProcessPredicateWorker.Reset();
+
+                Customer.GameStartReset();
+                Field.GameStartReset();
+                // Runs after Customer.GameStartReset, so the reset comes before the lovers are
+                // chosen.
+                Customer.SetLovers();
+
+                // Cleared first, so a round without a Jester leaves both null. The loop keeps only
+                // the first Jester found.
+                ProcessPredicateWorker.consumer = null;
+                ProcessPredicateWorker._Producer = null;
+                for (int j = 0; j < PlayerControl.AllPlayerControls.Count; j++)
+                {
+                    if (ValTaskComp.IsJester(PlayerControl.AllPlayerControls[j].PlayerId))
+                    {
+                        ProcessPredicateWorker.consumer = PlayerControl.AllPlayerControls[j];
+                        ProcessPredicateWorker._Producer = ProcessPredicateWorker.consumer.JCLEEAHKPKG;
+                        break;
+                    }
+                }
+
+                // Same rule for the Arsonist: both stay null when none is found. The win patches
+                // rely on this through PlayerDataNotNull.
+                Field._Rule = null;
+                Field._Param = null;
+                for (int k = 0; k < PlayerControl.AllPlayerControls.Count; k++)
+                {
+                    if (ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[k].PlayerId))
+                    {
+                        Field._Rule = PlayerControl.AllPlayerControls[k];
+                        Field._Param = Field._Rule.JCLEEAHKPKG;
+                        break;
+                    }
+                }
+
+                Status.DestroyLobbyButtons();
+
+                PredicatePredicate.TryGetConsolesAndButtons();
+
+                // Round start time plus six seconds, in UTC.
+                WriterPredicate.m_AdapterPredicate = System.DateTime.UtcNow;
+                WriterPredicate.m_AdapterPredicate = WriterPredicate.m_AdapterPredicate.AddSeconds(6.0);
+            };
+
+            // Round end clears all per-round state, so nothing carries over into the next round.
+            BroadcasterPredicateWorker._System += delegate ()
+            {
+                WriterPredicate.Reset();
+                DefinitionPredicateQueue.Reset();
+                ThreadPredicate.Reset();
+                Mapping.Reset();
+                PredicatePredicate.Reset();
+                SingletonPredicateQueue.Reset();
+                Field.GameEndReset();
+                Setter.Reset();
+                TaskPredicateQueue.Reset();
+                Wrapper.Reset();
+                Queue.Reset();
+                Customer.GameEndReset();
+                ModelPredicateWorker.ClearButtons();
+                ValTaskComp.ClearAllRoles();
+                IssuerTask.Reset();
+                DatabasePredicate.paramsPredicate.Clear();
+            };
+        }
+
+        private static void SetupCustomServer()
+        {
+        }
+    }
+}

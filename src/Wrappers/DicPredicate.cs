@@ -1,0 +1,705 @@
+using HarmonyLib;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using TownOfImpostors.Common;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Workers;
+using UnhollowerBaseLib;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TownOfImpostors.Wrappers
+{
+	static class DicPredicate
+	{
+		private static int _optionIndex = 0;
+		public static TextRenderer accountPredicate = null;
+		public static Scroller m_ServicePredicate = null;
+		public static Sprite m_InterceptorPredicate = null;
+		private static List<InvocationTaskComp> customOptions = new List<InvocationTaskComp>();
+		private static List<OptionBehaviour> addedOptions = new List<OptionBehaviour>();
+
+		public class InvocationTaskComp
+		{
+			public OptionBehaviour _ItemIssuer;
+			public LcidList _ReponseIssuer;
+		}
+
+
+		[HarmonyPatch(typeof(TranslationController), "GetString", new Type[] { typeof(StringNames), typeof(Il2CppReferenceArray<Il2CppSystem.Object>) })]
+		private static class TranslationPatch
+		{
+			// Returns false to skip the game's lookup when the id belongs to an option or a
+			// section, so the game never resolves these ids itself. Option ids map to
+			// observerIssuer. Section ids map to the enum name of m_PrinterIssuer. Any other id
+			// falls through to the game.
+			public static bool Prefix([HarmonyArgument(0)] StringNames stringName, ref string __result)
+			{
+				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				{
+					if (stringName == (StringNames)EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer)
+					{
+						__result = EventPredicateWorker.m_MessagePredicate[i].observerIssuer;
+						return false;
+					}
+				}
+				for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+				{
+					if (stringName == (StringNames)EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+					{
+						__result = EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString();
+						return false;
+					}
+				}
+				return true;
+			}
+		}
+
+
+		[HarmonyPatch(typeof(CustomPlayerMenu), nameof(CustomPlayerMenu.Start))]
+		private class CustomPlayerMenuStartPatch
+		{
+			public static void Postfix(CustomPlayerMenu __instance)
+			{
+				// Disables the background button so clicks there are not handled.
+				var transform = __instance.transform.FindChild("Background");
+				if (transform != null)
+				{
+					transform.GetComponent<PassiveButton>().enabled = false;
+				}
+			}
+		}
+
+
+		[HarmonyPatch(typeof(GameOptionsMenu), nameof(GameOptionsMenu.Update))]
+		private class GameOptionsMenuUpdatePatch
+		{
+			public static void Postfix(GameOptionsMenu __instance)
+			{
+				if (!InstancePredicate.m_MethodPredicate)
+				{
+					// Sets the scroll limit to half a unit per row. With 40 rows, for example, the
+					// limit is 20.
+					if (m_ServicePredicate) m_ServicePredicate.YBounds.max = __instance.IGFJIPMAJHF.Count * 0.5f;
+				}
+			}
+		}
+
+
+		[HarmonyPatch(typeof(GameOptionsMenu), nameof(GameOptionsMenu.Start))]
+		public static class SetterIssuer
+		{
+			/// <summary>
+			/// Only the host writes values back and syncs. On every other client a change in the
+			/// menu is ignored here. The option is matched to its entry by Title. Toggles store 0/1
+			/// and number options store GetInt(), truncated to a byte by Convert.ToByte, which
+			/// fails for values outside 0..255.
+			/// </summary>
+			public static void OnValueChanged(OptionBehaviour option)
+			{
+				if (!AmongUsClient.Instance || AmongUsClient.Instance.HostId != AmongUsClient.Instance.ClientId) return;
+
+				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				{
+					if (option.Title == (StringNames)EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer)
+					{
+						if (EventPredicateWorker.m_MessagePredicate[i]._StrategyIssuer == Composer.InheritAttributes.Toggle)
+							EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = Convert.ToByte(option.GetBool());
+						else
+							EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = Convert.ToByte(option.GetInt());
+						break;
+					}
+				}
+				var player = PlayerControl.LocalPlayer;
+				if (player != null)
+				{
+					// Sends the full settings to everyone. SerializePatch appends the custom
+					// bytes, so they travel along with the game's own settings.
+					player.RpcSyncSettings(PlayerControl.GameOptions);
+				}
+			}
+
+
+			/// <summary>
+			/// Builds the custom rows below the game's own rows. Each section not flagged
+			/// _StateIssuer gets a header, then one row per option whose _DescriptorIssuer equals
+			/// that section. _optionIndex and the lists are reset first because Start runs again
+			/// each time the menu is created.
+			/// </summary>
+			public static void Postfix(ref GameOptionsMenu __instance)
+			{
+				var gameObject = GameObject.Find("GameTab-Background");
+				if (gameObject != null)
+				{
+					m_InterceptorPredicate = gameObject.GetComponent<SpriteRenderer>()?.sprite;
+				}
+
+				m_ServicePredicate = __instance.GetComponentInParent<Scroller>();
+				_optionIndex = 0;
+				customOptions.Clear();
+				addedOptions.Clear();
+				for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; ++i)
+				{
+					if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer) continue;
+
+
+					AddHeader(ref __instance, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString(), EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, (StringNames)EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer);
+
+					for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; ++j)
+					{
+						if (EventPredicateWorker.m_MessagePredicate[j]._DescriptorIssuer == EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+						{
+							switch (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer)
+							{
+								case Composer.InheritAttributes.QuestionMark:
+									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddNumberOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j].m_RefIssuer, EventPredicateWorker.m_MessagePredicate[j].systemIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
+									break;
+								case Composer.InheritAttributes.Percent:
+									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddPercentageOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
+									break;
+								case Composer.InheritAttributes.Seconds:
+									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddTimerNumberOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j].m_RefIssuer, EventPredicateWorker.m_MessagePredicate[j].systemIssuer, EventPredicateWorker.m_MessagePredicate[j]._ProccesorIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
+									break;
+								case Composer.InheritAttributes.Toggle:
+									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddToggleOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
+									break;
+							}
+						}
+					}
+				}
+
+				// Activates hidden toggles with their button disabled. Each collider is narrowed
+				// to 0.5 wide and shifted right by 1.6.
+				var checkboxes = __instance.GetComponentsInChildren<ToggleOption>(true);
+				for (int i = 0; i < checkboxes.Length; ++i)
+				{
+					if (!checkboxes[i].gameObject.activeSelf)
+					{
+						checkboxes[i].gameObject.SetActive(true);
+						checkboxes[i].GetComponentInChildren<PassiveButton>().enabled = false;
+					}
+					var box = checkboxes[i].gameObject.GetComponent<BoxCollider2D>();
+					if (box != null)
+					{
+						box.size = new Vector2(0.5f, box.size.y);
+						box.offset = new Vector2(1.6f, 0);
+					}
+				}
+
+				var options = __instance.IGFJIPMAJHF;
+				// Appends the new rows to the menu's option array. The bookmark offsets, and the
+				// scroller bound in GameOptionsMenuUpdatePatch, are both computed from this
+				// combined array, so this must run before CreateBookmarks.
+				var finals = options.ToArray().Concat(addedOptions).ToArray();
+				__instance.IGFJIPMAJHF = finals;
+				CreateBookmarks(__instance);
+			}
+
+			public static void CreateBookmarks(GameOptionsMenu __instance)
+			{
+				var bookmarkBackground = new GameObject("GameOptionsBookmarkBackground");
+				bookmarkBackground.transform.SetParent(__instance.transform, false);
+				var background = bookmarkBackground.AddComponent<SpriteRenderer>();
+				// Parented to the menu first, then moved to the menu's parent so it stays in place
+				// while the options scroll. The same is done for each bookmark.
+				bookmarkBackground.transform.SetParent(bookmarkBackground.transform.parent.parent, false);
+				bookmarkBackground.layer = 5;
+				bookmarkBackground.transform.localPosition = new Vector3(3.15f, 0f, 0f);
+				bookmarkBackground.transform.localScale = new Vector3(2.2f, 9f, 0f);
+				background.sprite = DicPredicate.m_InterceptorPredicate;
+				bookmarkBackground.gameObject.SetActive(true);
+
+				var pingTracker = UnityEngine.Object.FindObjectOfType<PingTracker>();
+				var text = pingTracker.GetComponent<TextRenderer>();
+				var textMeshPro = pingTracker.GetComponent<MeshRenderer>();
+				int activeBookmarks = 0;
+				for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; ++i)
+				{
+					// Sections flagged _StateIssuer get no bookmark, except Settings. Settings
+					// always scrolls to the top, at position 0.
+					if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer && EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer != CallbackPredicateWorker.Settings) continue;
+
+					var bookmark = new GameObject(EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString() + "_bookmark");
+					bookmark.transform.SetParent(__instance.transform, false);
+					var button = bookmark.AddComponent<ButtonBehavior>();
+					var collider = bookmark.AddComponent<BoxCollider2D>();
+					var bookmarkText = new GameObject(EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString() + "_bookmark_text");
+					bookmarkText.transform.SetParent(bookmark.transform, false);
+					bookmarkText.layer = 5;
+					bookmarkText.transform.position += new Vector3(0f, 0.1f, 0f);
+					var textDisplay = bookmarkText.AddComponent<TextRenderer>();
+					var mesh = bookmarkText.GetComponent<MeshRenderer>();
+					mesh.material = textMeshPro.material;
+					textDisplay.FontData = text.FontData;
+					textDisplay.Text = EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString();
+					textDisplay.Color = EventPredicateWorker.m_MapPredicate[i].m_TemplateIssuer;
+					textDisplay.scale = 0.5f;
+					textDisplay.scaleToFit = true;
+					textDisplay.maxWidth = 0.6f;
+					bookmark.transform.SetParent(bookmark.transform.parent.parent, false);
+					// Bookmarks stack downward 0.2 units apart, starting at y = 1.3. For example,
+					// the fourth bookmark sits at 1.3 - 0.6 = 0.7.
+					bookmark.transform.localPosition = new Vector3(2.8f, 1.3f - 0.2f * activeBookmarks, 0f);
+					activeBookmarks += 1;
+					collider.isTrigger = true;
+					collider.size = new Vector2(0.7f, 0.25f);
+					collider.offset = new Vector2(0.2f, 0f);
+					bookmark.layer = 5;
+					button.OnClick = new Button.ButtonClickedEvent();
+
+					float scrollPosition = 0f;
+					if (EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer == CallbackPredicateWorker.Settings)
+					{
+						scrollPosition = 0f;
+					}
+					else
+					{
+						for (int j = 0; j < __instance.IGFJIPMAJHF.Count; j++)
+						{
+							if ((__instance.IGFJIPMAJHF)[j].Title == (StringNames)EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+							{
+								// Each row is 0.5 units tall. A header at index 20 gives a scroll
+								// position of 10. Without a break, the last matching row wins.
+								scrollPosition = j * 0.5f;
+							}
+						}
+					}
+
+					button.OnClick.AddListener((Action)(() => ScrollerSnapTo(scrollPosition)));
+					button.OnEnable();
+					bookmark.gameObject.SetActive(true);
+				}
+			}
+
+			public static void ScrollerSnapTo(float position)
+			{
+				if (m_ServicePredicate != null)
+				{
+					m_ServicePredicate.Inner.localPosition = new Vector3(
+						m_ServicePredicate.Inner.localPosition.x,
+						position,
+						m_ServicePredicate.Inner.localPosition.z
+					);
+				}
+			}
+
+			public static void AddEmpty(ref GameOptionsMenu __instance)
+			{
+				_optionIndex++;
+				// Clones the kill-cooldown row and blanks it, to serve as a spacer. First() throws
+				// if no such row exists.
+				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillCooldown).ToList().First(), __instance.transform);
+				// Rows sit 0.5 units apart below -7.85. The third added row, with _optionIndex =
+				// 3, lands at -9.35. The index is shared by every Add* method, so call order
+				// decides position.
+				option.transform.localPosition = new Vector3(option.transform.localPosition.x, -7.85f - 0.5f * _optionIndex, option.transform.localPosition.z);
+				option.transform.GetChild(1).gameObject.SetActive(false);
+				option.transform.GetChild(2).gameObject.SetActive(false);
+				option.TitleText.Text = "";
+				addedOptions.Add(option);
+			}
+
+			public static void AddHeader(ref GameOptionsMenu __instance, string headerTitle, string hexColor, StringNames title)
+			{
+				_optionIndex++;
+				// Uses an existing ToggleOption as a template and hides its value parts, leaving
+				// only the title text. The no-op OnValueChanged keeps clicks on a header from
+				// reaching the sync path.
+				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<ToggleOption>(true).Where((ToggleOption x) => x.Title == (StringNames)275).ToList().First(), __instance.transform);
+				var obj = option.gameObject.activeSelf;
+
+				if (option != null)
+				{
+					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>((response) => { });
+					option.transform.localPosition = new Vector3(option.transform.localPosition.x, -7.85f - 0.5f * _optionIndex, option.transform.localPosition.z);
+					option.transform.GetChild(1).gameObject.SetActive(false);
+					option.transform.GetChild(2).gameObject.SetActive(false);
+					// Clones of inactive templates are shown but their button is disabled, so the
+					// row cannot be toggled.
+					if (!obj)
+					{
+						option.GetComponentInChildren<PassiveButton>().enabled = false;
+						option.gameObject.SetActive(true);
+					}
+					option.Title = title;
+					option.TitleText.Text = string.Format("[{0}]{1}[FFFFFFFF]", hexColor, headerTitle);
+				}
+				addedOptions.Add(option);
+			}
+
+			public static OptionBehaviour AddPercentageOption(ref GameOptionsMenu __instance, StringNames title, int value)
+			{
+				_optionIndex++;
+				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillCooldown).ToList().First(), __instance.transform);
+				if (option != null)
+				{
+					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(OnValueChanged);
+					option.transform.localPosition = new Vector3(option.transform.localPosition.x, -7.85f - 0.5f * _optionIndex, option.transform.localPosition.z);
+					option.Title = title;
+					option.Value = value;
+					// Percentages step by 5 within 0..100. The stored value is still a single
+					// byte.
+					option.ValidRange.min = 0f;
+					option.ValidRange.max = 100f;
+					option.Increment = 5f;
+					string text = "";
+					TranslationPatch.Prefix(option.Title, ref text);
+					option.TitleText.Text = text;
+					option.gameObject.AddComponent<OptionBehaviour>();
+				}
+				addedOptions.Add(option);
+				return option;
+			}
+
+			public static OptionBehaviour AddNumberOption(ref GameOptionsMenu __instance, StringNames title, int value, float minValue, float maxValue)
+			{
+				_optionIndex++;
+				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillCooldown).ToList().First(), __instance.transform);
+				if (option != null)
+				{
+					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(OnValueChanged);
+					option.transform.localPosition = new Vector3(option.transform.localPosition.x, -7.85f - 0.5f * _optionIndex, option.transform.localPosition.z);
+					option.Title = title;
+					option.Value = value;
+					option.ValidRange.min = minValue;
+					option.ValidRange.max = maxValue;
+					string text = "";
+					TranslationPatch.Prefix(option.Title, ref text);
+					option.TitleText.Text = text;
+					option.gameObject.AddComponent<OptionBehaviour>();
+				}
+				addedOptions.Add(option);
+				return option;
+			}
+
+			public static OptionBehaviour AddTimerNumberOption(ref GameOptionsMenu __instance, StringNames title, int value, float minValue, float maxValue, float increments)
+			{
+				_optionIndex++;
+				// Cloned from the kill-distance row rather than kill-cooldown, with range and step
+				// taken from the option entry.
+				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillDistance).ToList().First(), __instance.transform);
+				if (option)
+				{
+					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(OnValueChanged);
+					option.transform.localPosition = new Vector3(option.transform.localPosition.x, -7.85f - 0.5f * _optionIndex, option.transform.localPosition.z);
+					option.Title = title;
+					option.Value = value;
+					option.ValidRange.min = minValue;
+					option.ValidRange.max = maxValue;
+					option.Increment = increments;
+					string text = "";
+					TranslationPatch.Prefix(option.Title, ref text);
+					option.TitleText.Text = text;
+					option.gameObject.AddComponent<OptionBehaviour>();
+				}
+				addedOptions.Add(option);
+				return option;
+			}
+
+			public static OptionBehaviour AddToggleOption(ref GameOptionsMenu __instance, StringNames title, int value)
+			{
+				_optionIndex++;
+				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<ToggleOption>(true).Where((ToggleOption x) => x.Title == (StringNames)275).ToList().First(), __instance.transform);
+				var obj = option.gameObject.activeSelf;
+				if (option != null)
+				{
+					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(OnValueChanged);
+					option.transform.localPosition = new Vector3(option.transform.localPosition.x, -7.85f - 0.5f * _optionIndex, option.transform.localPosition.z);
+					option.Title = title;
+					// Only a stored 1 counts as checked.
+					option.CheckMark.enabled = (value == 1 ? true : false);
+					string text = "";
+					TranslationPatch.Prefix(option.Title, ref text);
+					option.TitleText.Text = text;
+					option.gameObject.AddComponent<OptionBehaviour>();
+					if (!obj)
+					{
+						option.GetComponentInChildren<PassiveButton>().enabled = false;
+						option.gameObject.SetActive(true);
+					}
+				}
+				addedOptions.Add(option);
+				return option;
+			}
+		}
+
+		[HarmonyPatch(typeof(GameSettingMenu), nameof(GameSettingMenu.OnEnable))]
+		static class GameSettingMenuOnEnablePatch
+		{
+			static void Prefix(ref GameSettingMenu __instance)
+			{
+				var onlineRoll = __instance;
+				// An empty HideForOnline leaves every settings row visible in online lobbies.
+				onlineRoll.HideForOnline = new Il2CppReferenceArray<Transform>(0);
+			}
+		}
+
+		[HarmonyPatch(typeof(NumberOption), nameof(NumberOption.OnEnable))]
+		static class NumberOptionOnEnablePatch
+		{
+			/// <summary>
+			/// For options owned by this add-on, this replaces the game's OnEnable. It restores the
+			/// title, the stored value and the sync callback. Other options run normally.
+			/// </summary>
+			static bool Prefix(ref NumberOption __instance)
+			{
+				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				{
+					if (__instance.Title.ToString() == EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer.ToString())
+					{
+						string text = "";
+						TranslationPatch.Prefix(__instance.Title, ref text);
+						__instance.TitleText.Text = text;
+						__instance.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(SetterIssuer.OnValueChanged);
+						__instance.Value = EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer;
+						__instance.enabled = true;
+						return false;
+					}
+				}
+				return true;
+			}
+		}
+
+		[HarmonyPatch(typeof(ToggleOption), nameof(ToggleOption.OnEnable))]
+		static class ToggleOptionOnEnablePatch
+		{
+			static bool Prefix(ref ToggleOption __instance)
+			{
+				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				{
+					if (__instance.Title.ToString() == EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer.ToString())
+					{
+						string text = "";
+						TranslationPatch.Prefix(__instance.Title, ref text);
+						__instance.TitleText.Text = text;
+						__instance.CheckMark.enabled = (EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer == 1 ? true : false);
+						__instance.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(SetterIssuer.OnValueChanged);
+						__instance.enabled = true;
+						return false;
+					}
+				}
+
+				// Section headers only get their colored title. Returning false keeps the game
+				// from resetting them.
+				for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+				{
+					if (__instance.Title == (StringNames)EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+					{
+						__instance.TitleText.Text = string.Format("[{0}]{1}[FFFFFFFF]", EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString());
+						return false;
+					}
+				}
+				return true;
+			}
+		}
+
+		[HarmonyPatch(typeof(IGDMNKLDEPI), nameof(IGDMNKLDEPI.PGDIEOCAHEK))]
+		static class GameOptionsToHudStringPatch
+		{
+			static void Prefix()
+			{
+				// Shrinks the settings text once, on first use, to 0.6 scale.
+				if (!InstancePredicate.m_MethodPredicate)
+				{
+					if (accountPredicate == null)
+					{
+						var gameObject = GameObject.Find("GameSettings");
+						if (gameObject != null)
+						{
+							accountPredicate = gameObject.GetComponent<TextRenderer>();
+							accountPredicate.scale = 0.6f;
+							accountPredicate.RefreshMesh();
+						}
+					}
+				}
+			}
+
+			/// <summary>
+			/// m_RequestPredicate selects the page. Page 0 shows the game's text under a title.
+			/// Page 1 lists spawn chances. Any other page lists each section whose _VisitorIssuer
+			/// equals that page number.
+			/// </summary>
+			static void Postfix(ref string __result)
+			{
+				StringBuilder builder;
+				if (EventPredicateWorker.m_RequestPredicate == 0)
+				{
+					builder = new StringBuilder();
+					builder.AppendLine(string.Format("[FFA500FF]{0} ({1}/{2})[FFFFFFFF]", "Town Of Impostors", EventPredicateWorker.m_RequestPredicate, EventPredicateWorker._ObjectPredicate));
+					builder.AppendLine(__result);
+				}
+				else if (EventPredicateWorker.m_RequestPredicate == 1)
+				{
+					builder = new StringBuilder();
+					builder.AppendLine(string.Format("[FFA500FF]{0} ({1}/{2})[FFFFFFFF]", "Town Of Impostors", EventPredicateWorker.m_RequestPredicate, EventPredicateWorker._ObjectPredicate));
+					builder.AppendLine();
+					builder.AppendLine(string.Format("Crewmates:"));
+					for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+					{
+						// Crewmates are sections whose m_AlgoIssuer.threadTask is true, and
+						// Neutral are those where it is false. Sections with a null m_AlgoIssuer,
+						// or flagged _StateIssuer or creatorIssuer, are left out of both lists.
+						if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer || EventPredicateWorker.m_MapPredicate[i].creatorIssuer || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer == null || !EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer.threadTask) continue;
+
+						for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
+						{
+							if (EventPredicateWorker.m_MessagePredicate[j]._DescriptorIssuer == EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+							{
+								if (EventPredicateWorker.m_MessagePredicate[j].observerIssuer.StartsWith("%"))
+								{
+									// Assumes the entry right after each "%" option holds the
+									// maximum count. Reordering the option array breaks this
+									// pairing.
+									builder.AppendLine(string.Format("[{0}]{1}[FFFFFFFF]: ", EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer) + string.Format("{0}% (Max: {1})", EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j + 1].m_SpecificationIssuer));
+								}
+							}
+						}
+					}
+					builder.AppendLine();
+					builder.AppendLine(string.Format("Neutral:"));
+					for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+					{
+						if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer || EventPredicateWorker.m_MapPredicate[i].creatorIssuer || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer == null || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer.threadTask) continue;
+
+						for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
+						{
+							if (EventPredicateWorker.m_MessagePredicate[j]._DescriptorIssuer == EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+							{
+								if (EventPredicateWorker.m_MessagePredicate[j].observerIssuer.StartsWith("%"))
+								{
+									builder.AppendLine(string.Format("[{0}]{1}[FFFFFFFF]: ", EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer) + string.Format("{0}% (Max: {1})", EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j + 1].m_SpecificationIssuer));
+								}
+							}
+						}
+					}
+					builder.AppendLine();
+					builder.AppendLine(string.Format("Modifiers:"));
+					for (int i = 0; i < EventPredicateWorker.m_BroadcasterPredicate.Length; i++)
+					{
+						for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
+						{
+							if (EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer == EventPredicateWorker.m_BroadcasterPredicate[i].m_StubIssuer)
+							{
+								// Modifier pairs work the same way: entry j holds the chance, and
+								// entry j + 1 holds an on/off flag.
+								string val = EventPredicateWorker.m_MessagePredicate[j + 1].m_SpecificationIssuer == 1 ? "On" : "Off";
+								builder.AppendLine("[" + EventPredicateWorker.m_BroadcasterPredicate[i].m_ProxyIssuer + "]" + EventPredicateWorker.m_BroadcasterPredicate[i].policyIssuer + "[FFFFFFFF]: " + string.Format("{0} ({1}%)", val, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
+							}
+						}
+					}
+				}
+				else
+				{
+					builder = new StringBuilder();
+					builder.AppendLine(string.Format("[FFA500FF]{0} ({1}/{2})[FFFFFFFF]", "Town Of Impostors", EventPredicateWorker.m_RequestPredicate, EventPredicateWorker._ObjectPredicate));
+					for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+					{
+						if (EventPredicateWorker.m_MapPredicate[i]._VisitorIssuer == EventPredicateWorker.m_RequestPredicate)
+						{
+							builder.AppendLine();
+							builder.AppendLine(string.Format("[{0}]{1}[FFFFFFFF]", EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString()));
+							for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
+							{
+								if (EventPredicateWorker.m_MessagePredicate[j]._DescriptorIssuer == EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+								{
+									if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.Toggle)
+									{
+										string val = EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer == 1 ? "On" : "Off";
+										builder.AppendLine(EventPredicateWorker.m_MessagePredicate[j].observerIssuer + ": " + val);
+									}
+									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.Seconds)
+									{
+										builder.AppendLine(string.Format("{0}: {1}s", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
+									}
+									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.Percent)
+									{
+										builder.AppendLine(string.Format("{0}: {1}%", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
+									}
+									else
+									{
+										builder.AppendLine(string.Format("{0}: {1}", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
+									}
+								}
+							}
+						}
+					}
+				}
+				__result = builder.ToString();
+			}
+		}
+
+
+		[HarmonyPatch(typeof(IGDMNKLDEPI), nameof(IGDMNKLDEPI.BBEAAOOCKOP), new Type[] { typeof(Il2CppSystem.IO.BinaryReader) })]
+		private static class DeserializeBinaryPatch
+		{
+			static void Postfix([HarmonyArgument(0)] Il2CppSystem.IO.BinaryReader reader)
+			{
+				// Reads one byte per m_MessagePredicate entry, in array order, as SerializePatch
+				// writes them. A failed read is swallowed and leaves that entry's value as it was,
+				// so short data keeps the current values for the tail.
+				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				{
+					try
+					{
+						EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = reader.ReadByte();
+					}
+					catch { }
+				}
+				// Pushes the freshly read values into the widgets built in SetterIssuer.Postfix so
+				// the open menu shows them. The GetType() checks compare exact types, so a
+				// subclass of NumberOption or ToggleOption matches neither branch and is left
+				// unchanged.
+				for (int i = 0; i < customOptions.Count; ++i)
+				{
+					if (customOptions[i]._ItemIssuer != null)
+					{
+						if (((object)customOptions[i]._ItemIssuer).GetType() == typeof(NumberOption))
+						{
+							((NumberOption)customOptions[i]._ItemIssuer).Value = EventPredicateWorker.GetValueFromReference(customOptions[i]._ReponseIssuer);
+						}
+						else if (((object)customOptions[i]._ItemIssuer).GetType() == typeof(ToggleOption))
+						{
+							((ToggleOption)customOptions[i]._ItemIssuer).CheckMark.enabled = (EventPredicateWorker.GetValueFromReference(customOptions[i]._ReponseIssuer) == 1 ? true : false);
+						}
+					}
+				}
+			}
+		}
+
+		[HarmonyPatch(typeof(IGDMNKLDEPI), nameof(IGDMNKLDEPI.BBEAAOOCKOP), new Type[] { typeof(Hazel.MessageReader) })]
+		private static class DeserializeMessagePatch
+		{
+			static void Postfix([HarmonyArgument(0)] Hazel.MessageReader reader)
+			{
+				// Same byte-per-entry layout as the BinaryReader overload. This path does not
+				// refresh the visible menu widgets; only the BinaryReader path updates
+				// customOptions.
+				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				{
+					try
+					{
+						EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = reader.ReadByte();
+					}
+					catch { }
+				}
+			}
+		}
+
+		[HarmonyPatch(typeof(IGDMNKLDEPI), nameof(IGDMNKLDEPI.BKHEOGPCJNC), new Type[] { typeof(Il2CppSystem.IO.BinaryWriter), typeof(byte) })]
+		private static class SerializePatch
+		{
+			// Appends one byte per entry of m_MessagePredicate after the game's own settings, in
+			// array order. Both deserialize postfixes read the bytes back in the same order. So
+			// adding, removing or reordering entries changes the layout that is read back.
+			static void Postfix([HarmonyArgument(0)] Il2CppSystem.IO.BinaryWriter writer)
+			{
+				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				{
+					writer.Write(EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,74 @@
+using TownOfImpostors.Common;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Workers;
+using UnityEngine;
+
+namespace TownOfImpostors.Wrappers
+{
+    /// <summary>
+    /// Button that drops the body the local player is carrying. It only shows while the local
+    /// player has an entry whose _HelperIssuer is non-null.
+    /// </summary>
+    public class ListenerIssuerWrapper : PrinterPredicate
+    {
+        public ListenerIssuerWrapper(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+        {
+        }
+
+        public override void OnClickAction()
+        {
+            // The drop RPC is sent only when CanUse holds and RegisterTests is false. Both are
+            // checked again at click time.
+            if (CanUse() && !RegisterTests())
+            {
+                StructPredicate.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
+            }
+        }
+
+        public override bool ButtonEnabled()
+        {
+            // Each category is gated by its own option. A category not listed here passes this
+            // check.
+            if (PlayerControl.LocalPlayer == null || _ProxyPredicate == TextViewInitFlagsPrivate.Street && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
+                || _ProxyPredicate == TextViewInitFlagsPrivate.School && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
+                || _ProxyPredicate == TextViewInitFlagsPrivate.Rhyme && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
+            if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
+            {
+                if (ThreadPredicate.systemPredicate.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out ThreadPredicate.MapperTaskComp playerTasks))
+                {
+                    if (playerTasks._HelperIssuer == null)
+                    {
+                        return false;
+                    }
+                }
+            }
+            else
+            {
+                // With no entry for the local player, the button stays hidden.
+                return false;
+            }
+            return base.ButtonEnabled();
+        }
+
+        public override bool CanUse()
+        {
+            if (PlayerControl.LocalPlayer == null) return false;
+            if (!ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
+            {
+                return false;
+            }
+            // Dropping is blocked while the local player is in a vent or while
+            // ThreadPredicate.m_DescriptorPredicate is set.
+            if (PlayerControl.LocalPlayer.inVent || ThreadPredicate.m_DescriptorPredicate)
+            {
+                return false;
+            }
+            if (ThreadPredicate.systemPredicate[PlayerControl.LocalPlayer.PlayerId]?._HelperIssuer == null)
+            {
+                return false;
+            }
+            return base.CanUse();
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using TownOfImpostors.Workers;
+
+using TownOfImpostors.Composer;
+using TownOfImpostors.Common;
+using TownOfImpostors.Queues;
+
+namespace TownOfImpostors.Wrappers;
+
+/// <summary>
+/// Disposes of the body the local player holds.
+/// </summary>
+public class StrategyIssuerWrapper : PrinterPredicate
+{
+    public StrategyIssuerWrapper(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    {
+    }
+
+    public override void OnClickAction()
+    {
+        if (CanUse() && !RegisterTests())
+        {
+            // CanUse has already confirmed a held body and a nearby vent before this RPC is sent.
+            StructPredicate.RpcDisposeBody(PlayerControl.LocalPlayer.PlayerId);
+            StartCooldown();
+        }
+    }
+
+    public override bool ButtonEnabled()
+    {
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else if (EventPredicateWorker.GetBoolFromReference(LcidList.DisposeBodyAbility) == false)
+        {
+            return false;
+        }
+        else return base.ButtonEnabled();
+    }
+
+    public override bool CanUse()
+    {
+        if (PlayerControl.LocalPlayer == null)
+        {
+            return false;
+        }
+        else if (ThreadPredicate.IsNearVent(PlayerControl.LocalPlayer) == false)
+        {
+            return false;
+        }
+        else if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        {
+            return false;
+        }
+        else if (ThreadPredicate.systemPredicate[PlayerControl.LocalPlayer.PlayerId]?._HelperIssuer == null)
+        {
+            return false;
+        }
+        else return base.CanUse();
+    }
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using HarmonyLib;
+using Hazel;
+using UnityEngine;
+using TownOfImpostors.Common;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Queues;
+using InnerNet;
+
+namespace TownOfImpostors.Wrappers
+{
+    public static class TemplateIssuerWrapper
+    {
+        public static List<byte> _FilterPredicate = new List<byte>();
+        [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.AFELMHCCKCO))]
+        public static class CodeTaskComp
+        {
+            public static void Postfix() {
+            }
+        }
+    }
+}
