@@ -1,5 +1,4 @@
 using System;
-using TMPro;
 using TownOfImpostors.Queues;
 using TownOfImpostors.Workers;
 using UnityEngine;
@@ -25,7 +24,7 @@ public class Decorator : PrinterPredicate
         base.Setup();
         // Clones the timer text under the same parent to serve as the charge counter. It starts
         // blank and is filled by ButtonEnabled.
-        _Page = UnityEngine.Object.Instantiate(m_TagPredicate.TimerText, this.m_TagPredicate.transform);
+        _Page = UnityEngine.Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
         _Page.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
         _Page.transform.position += new Vector3(-0.4f, 0.15f, 0f);
         _Page.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
@@ -78,7 +77,7 @@ public class Decorator : PrinterPredicate
         // Besides deciding visibility, this refreshes the counter and may grant a charge. It must
         // keep running even while the button cannot be used.
         _Page.Text = _List.ToString();
-        if (_List < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges) && m_RolePredicate <= 0)
+        if (_List < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges) && timer <= 0)
         {
             GainCharge();
         }

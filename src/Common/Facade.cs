@@ -91,13 +91,13 @@ namespace TownOfImpostors.Common {
 						Visitor.state[Thread.LoverToggleButtonSprite];
 				}
 
-				if (PlayerDataNotNull(PlayerControl.LocalPlayer)) {
+				if (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer)) {
 					// Only an impostor lover with impostor comms enabled gets the button and can
 					// switch between the two channels.
-					if (IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
+					if (TaskTask.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
 						loverChatToggleText.enabled = true;
 						LoverToggleButtonObject.SetActive(true);
-					} else if (IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
+					} else if (TaskTask.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
 						loverChatToggleText.enabled = true;
 						LoverToggleButtonObject.SetActive(false);
 						// Impostor comms is the only channel here, so the mode is forced on and
@@ -116,13 +116,13 @@ namespace TownOfImpostors.Common {
 
 				// This runs after the role branches, so meetings, the exile screen and death
 				// always hide the controls, whatever the branches above set.
-				if (MeetingHud.Instance != null || ExileController.Instance != null || (PlayerDataNotNull(PlayerControl.LocalPlayer) && IsDead(PlayerControl.LocalPlayer))) {
+				if (MeetingHud.Instance != null || ExileController.Instance != null || (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) && TaskTask.IsDead(PlayerControl.LocalPlayer))) {
 					loverChatToggleText.enabled = false;
 					LoverToggleButtonObject.SetActive(false);
 				}
 
 				if (loverChatToggleText != null) {
-					if (MeetingHud.Instance != null || ExileController.Instance != null || (PlayerDataNotNull(PlayerControl.LocalPlayer) && IsDead(PlayerControl.LocalPlayer))) {
+					if (MeetingHud.Instance != null || ExileController.Instance != null || (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) && TaskTask.IsDead(PlayerControl.LocalPlayer))) {
 						loverChatToggleText.gameObject.SetActive(false);
 						return;
 					} else {
@@ -133,7 +133,7 @@ namespace TownOfImpostors.Common {
 						loverChatToggleText.Color = new Color(1, 0, 0, 1);
 						loverChatToggleText.Text = "Impostor Comms";
 					} else{
-						loverChatToggleText.Color = ValTaskComp._Printer[AdviseFlags.eItem].templateTask;
+						loverChatToggleText.Color = ValTaskComp._Printer[AdviseFlags.Lovers].templateTask;
 						loverChatToggleText.Text = "Lovers Chat";
 					}
 				}
@@ -150,17 +150,17 @@ namespace TownOfImpostors.Common {
 			public static bool Prefix(
 				[HarmonyArgument(0)] PlayerControl pc,
 				[HarmonyArgument(1)] ref string resultsString) {
-				tempPlayerName = GetPlayerName(pc);
-				SetPlayerName(pc, GetPlayerNameWithoutRole(pc));
+				tempPlayerName = TaskTask.GetPlayerName(pc);
+				TaskTask.SetPlayerName(pc, TaskTask.GetPlayerNameWithoutRole(pc));
 
 				// Skip if the local player data does not exist or if it's a dead player
-				if (!PlayerDataNotNull(PlayerControl.LocalPlayer) ||
+				if (!TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
 				    MethodPredicateWorker.attr ||
-				    IsDead(pc) ||
-				    !(IsImpostor(pc) || ValTaskComp.IsLover(pc.PlayerId))) return true;
+				    TaskTask.IsDead(pc) ||
+				    !(TaskTask.IsImpostor(pc) || ValTaskComp.IsLover(pc.PlayerId))) return true;
 
 				// Impostor chat and message with prefix
-				if (IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && resultsString.StartsWith("!IMP")) {
+				if (TaskTask.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && resultsString.StartsWith("!IMP")) {
 					// This strips the four-character tag that SendChatHackPatch added, before the
 					// channel label is put in front.
 					resultsString = resultsString.Remove(0, 4);
@@ -183,7 +183,7 @@ namespace TownOfImpostors.Common {
 
 			public static void Postfix(
 				[HarmonyArgument(0)] PlayerControl pc) {
-				SetPlayerName(pc, tempPlayerName);
+				TaskTask.SetPlayerName(pc, tempPlayerName);
 			}
 		}
 
@@ -191,11 +191,11 @@ namespace TownOfImpostors.Common {
 		public static class SendChatHackPatch {
 			public static void Prefix(ChatController __instance) {
 				// Skip if the local player data does not exist or if it's a dead player
-				if (!PlayerDataNotNull(PlayerControl.LocalPlayer) ||
+				if (!TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
 				    MethodPredicateWorker.attr ||
 				    __instance.NBMAKCGBKEH < 3 ||
-				    (!IsImpostor(PlayerControl.LocalPlayer) && !ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) ||
-				    IsDead(PlayerControl.LocalPlayer)) return;
+				    (!TaskTask.IsImpostor(PlayerControl.LocalPlayer) && !ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) ||
+				    TaskTask.IsDead(PlayerControl.LocalPlayer)) return;
 
 				// Send regular or impostor chat
 				if (loverChat && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
@@ -515,7 +515,7 @@ namespace TownOfImpostors.Common {
 				if (ExileController.Instance?.KLHCDCKJHKC != null &&
 				    ValTaskComp.IsJester(
 					    ExileController.Instance.KLHCDCKJHKC.GetPlayerId()))
-					ProcessPredicateWorker._Proc = true;
+					ProcessPredicateWorker.JesterFlag = true;
 			}
 		}
 
@@ -529,7 +529,7 @@ namespace TownOfImpostors.Common {
 				if (ExileController.Instance == null ||
 					obj != ExileController.Instance.gameObject) return;
 
-				if (!ProcessPredicateWorker._Proc) return;
+				if (!ProcessPredicateWorker.JesterFlag) return;
 
 				// Once a Jester has been ejected, every Jester is revived as an impostor and every
 				// other player is killed by exile and cleared of impostor status, so only Jesters
@@ -586,9 +586,9 @@ namespace TownOfImpostors.Common {
 
 					TabAppearance exiledRole = ValTaskComp.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId());
 					string roleDescSuffix = "";
-					if (exiledRole == TabAppearance.TaskMaster) {
+					if (exiledRole == TabAppearance.Crewmate) {
 						roleDescSuffix = ValTaskComp.tag.m_ConfigurationTask;
-					} else if (exiledRole == TabAppearance.SoulCollector) {
+					} else if (exiledRole == TabAppearance.Impostor) {
 						roleDescSuffix = ValTaskComp.m_Template.m_ConfigurationTask;
 					} else {
 						roleDescSuffix = ValTaskComp.m_Listener[ValTaskComp.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())].descriptorTask.m_ConfigurationTask;

@@ -18,7 +18,7 @@ public class Factory : PrinterPredicate
 
     public override void OnClickAction()
     {
-        if (CanUse() && !RegisterTests())
+        if (CanUse() && !IsCoolingDown())
         {
             // m_IssuerPredicate's usable distance is raised to 99999 so the click works from
             // anywhere. It is restored straight after. The saved value must be read before the

@@ -109,6 +109,11 @@ namespace TownOfImpostors.Common
 
         }
 
+        public virtual bool CanUse()
+        {
+            return true;
+        }
+
         public void StartCooldown()
         {
             // The cooldown comes from the stored setting each time it starts, so a changed setting

@@ -145,7 +145,7 @@ namespace TownOfImpostors.Common
             // Falls back to ValTaskComp.tag when the title is neither Template nor a key of
             // m_Listener.
             ValTaskComp.MerchantTask roleInfo = ValTaskComp.tag;
-            if (roleTitle == TabAppearance.Template)
+            if (roleTitle == TabAppearance.Impostor)
             {
                 roleInfo = ValTaskComp.m_Template;
             }

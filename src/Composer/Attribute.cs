@@ -1,4 +1,3 @@
-using TMPro;
 using TownOfImpostors.Common;
 using TownOfImpostors.Queues;
 using TownOfImpostors.Workers;
@@ -25,7 +24,7 @@ public class Attribute : PrinterPredicate
         base.Setup();
         // Clone of the timer text used as the charge counter. It is offset relative to its current
         // position, so Setup must run only once.
-        _Reg = UnityEngine.Object.Instantiate(m_TagPredicate.TimerText, this.m_TagPredicate.transform);
+        _Reg = UnityEngine.Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
         _Reg.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
         _Reg.transform.position += new Vector3(-0.4f, 0.15f, 0f);
         _Reg.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
@@ -77,7 +76,7 @@ public class Attribute : PrinterPredicate
     {
         // Counter text refresh and charge gain ride on this visibility check.
         _Reg.Text = connection.ToString();
-        if (connection < EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges) && m_RolePredicate <= 0)
+        if (connection < EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges) && timer <= 0)
         {
             GainCharge();
         }

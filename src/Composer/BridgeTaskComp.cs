@@ -19,14 +19,14 @@ namespace TownOfImpostors.Composer
             {
                 // Order matters: the first role whose win flag is set replaces the winner list and
                 // returns, so Jester wins over Arsonist and Arsonist wins over Lovers.
-                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterToggle) && Workers.ProcessPredicateWorker._Producer != null)
+                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterToggle) && Workers.ProcessPredicateWorker.JesterInfo != null)
                 {
-                    if (Workers.ProcessPredicateWorker._Proc)
+                    if (Workers.ProcessPredicateWorker.JesterFlag)
                     {
                         DIJKKMDMDCM.BDGOKPKHCNB = new Il2CppSystem.Collections.Generic.List<KBEBEPNGKOD>();
                         DIJKKMDMDCM.NAGLJKKDGEM = JBJHCLOILBF.ImpostorByVote;
                         DIJKKMDMDCM.EBGJMGKCIFN = KAPJFCMEBJE.None;
-                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Workers.ProcessPredicateWorker._Producer));
+                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Workers.ProcessPredicateWorker.JesterInfo));
                         return;
                     }
                     else
@@ -35,7 +35,7 @@ namespace TownOfImpostors.Composer
                         // matched by player name. Only the first match is removed.
                         for (int a = 0; a < DIJKKMDMDCM.BDGOKPKHCNB.Count; a++)
                         {
-                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == TaskTask.GetPlayerName(Workers.ProcessPredicateWorker._Producer))
+                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == TaskTask.GetPlayerName(Workers.ProcessPredicateWorker.JesterInfo))
                             {
                                 DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[a]);
                                 break;
@@ -90,7 +90,7 @@ namespace TownOfImpostors.Composer
             {
                 if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterToggle))
                 {
-                    if (Workers.ProcessPredicateWorker._Proc)
+                    if (Workers.ProcessPredicateWorker.JesterFlag)
                     {
                         __instance.WinText.Text = "Jester Wins";
                         __instance.WinText.Color = ValTaskComp.m_Listener[Queues.TabAppearance.Jester].descriptorTask.m_FactoryTask;

@@ -98,8 +98,8 @@ namespace TownOfImpostors.Composer
             {
                 // Assumes the lovers entry holds at least two player ids. Either lookup may return
                 // null, and the info fields below allow for that.
-                _Candidate = IssuerTask.GetPlayerById(ValTaskComp._Printer[AdviseFlags.LoversType].m_StateTask[0]);
-                item = IssuerTask.GetPlayerById(ValTaskComp._Printer[AdviseFlags.LoversType].m_StateTask[1]);
+                _Candidate = IssuerTask.GetPlayerById(ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask[0]);
+                item = IssuerTask.GetPlayerById(ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask[1]);
                 reponse = _Candidate is null ? null : TaskTask.GetPlayerInfo(_Candidate);
                 _Iterator = item is null ? null : TaskTask.GetPlayerInfo(item);
             }

@@ -1,6 +1,5 @@
 using HarmonyLib;
 using System;
-using TMPro;
 using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
 using Random = System.Random;
@@ -22,15 +21,15 @@ public class Definition : PrinterPredicate
     {
         base.Setup();
 
-        m_AuthenticationPredicate = Action;
+        onShow = Action;
 
-        // Runs when the base invokes m_AuthenticationPredicate. A set _SetterPredicate skips
+        // Runs when the base invokes onShow. A set meetingActive skips
         // exactly one cooldown restart and is then cleared.
         void Action()
         {
-            if (_SetterPredicate)
+            if (meetingActive)
             {
-                _SetterPredicate = false;
+                meetingActive = false;
             }
             else
             {
@@ -41,8 +40,8 @@ public class Definition : PrinterPredicate
 
     public override void OnClickAction()
     {
-        // A true result from RegisterTests() blocks the click even when CanUse() passes.
-        if (CanUse() && !RegisterTests())
+        // A true result from IsCoolingDown() blocks the click even when CanUse() passes.
+        if (CanUse() && !IsCoolingDown())
         {
             StructPredicate.RpcCreateDecoy(PlayerControl.LocalPlayer);
             StartCooldown();
@@ -52,8 +51,8 @@ public class Definition : PrinterPredicate
     public override bool ButtonEnabled()
     {
         // Non-impostors always qualify, impostors only with DecoyAbility on. Hidden once the
-        // player has a key in Wrapper.@class, which is when Schema shows instead.
-        if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.@class.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        // player has a key in Wrapper.Decoys, which is when Schema shows instead.
+        if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
         {
             return base.ButtonEnabled();
         }

@@ -1,6 +1,5 @@
 using HarmonyLib;
 using System;
-using TMPro;
 using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
 using Random = System.Random;
@@ -21,14 +20,14 @@ public class Schema : PrinterPredicate
     public override void Setup()
     {
         base.Setup();
-        m_AuthenticationPredicate = () => StartCooldown();
-        candidatePredicate = () => StructPredicate.RpcDestroyDecoy(PlayerControl.LocalPlayer.PlayerId);
+        onShow = () => StartCooldown();
+        onCooldownEnd = () => StructPredicate.RpcDestroyDecoy(PlayerControl.LocalPlayer.PlayerId);
         // The position is shifted with +=, relative to where it already is, so a second Setup call
         // would move the timer text again.
-        m_TagPredicate.TimerText.transform.localPosition += new UnityEngine.Vector3(-0.15f, 0.1f, 0f);
-        m_TagPredicate.TimerText.transform.localScale = new UnityEngine.Vector3(0.6f, 0.6f);
+        killButtonManager.TimerText.transform.localPosition += new UnityEngine.Vector3(-0.15f, 0.1f, 0f);
+        killButtonManager.TimerText.transform.localScale = new UnityEngine.Vector3(0.6f, 0.6f);
 
-        m_ReponsePredicate = true;
+        showTimerText = true;
     }
 
     public override void OnClickAction()
@@ -41,9 +40,9 @@ public class Schema : PrinterPredicate
 
     public override bool ButtonEnabled()
     {
-        // Same role rule as Definition but inverted on Wrapper.@class. This one shows only while
+        // Same role rule as Definition but inverted on Wrapper.Decoys. This one shows only while
         // the player already has a key there.
-        if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.@class.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+        if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
         {
             return base.ButtonEnabled();
         }

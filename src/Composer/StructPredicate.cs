@@ -1,11 +1,11 @@
 using FormatState              = TownOfImpostors.Common.TaskTask;
+using DeathReason              = KAPJFCMEBJE;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hazel;
 using UnityEngine;
 using HarmonyLib;
-using InnerNet;
 using TownOfImpostors.Common;
 using TownOfImpostors.Queues;
 using TownOfImpostors.Wrappers;
@@ -315,7 +315,7 @@ namespace TownOfImpostors.Composer
                 if (ValTaskComp.IsJester(targetPlayer.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.JesterWinsFromSheriffKill))
                 {
                     ProccesorPredicate.m_ListenerPredicate.LogMessage("Jester Victory Detected");
-                    ProcessPredicateWorker._Proc = true;
+                    ProcessPredicateWorker.JesterFlag = true;
                     for (var i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                     {
                         if (PlayerControl.AllPlayerControls[i] != null)
@@ -552,7 +552,7 @@ namespace TownOfImpostors.Composer
         
         public static void RpcMurderDecoy(byte killerId, byte refPlayerId)
         {
-            var refPlayer = (byte) (refPlayerId - Wrapper.m_Context);
+            var refPlayer = (byte) (refPlayerId - Wrapper.DecoyIdOffset);
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)156, SendOption.None, -1);
             refCheck.Write(killerId);

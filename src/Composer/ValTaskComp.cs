@@ -427,7 +427,7 @@ namespace TownOfImpostors.Composer
 
             // The players are sorted by a random integer key, which shuffles them. Assignment
             // order then follows the shuffle instead of the game's player order.
-            allPlayers = allPlayers.Select(x => new Tests<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.PatchTests()).Select(pair => pair.AssetTests()).ToList();
+            allPlayers = allPlayers.Select(x => new Tests<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.PatchTests).Select(pair => pair.AssetTests).ToList();
 
             var roles = new List<TabAppearance>();
 
@@ -485,7 +485,7 @@ namespace TownOfImpostors.Composer
 
                     // The lovers draw reshuffles the players so that a pair is not biased toward
                     // those who drew roles earlier in the first pass.
-                    allPlayers = allPlayers.Select(x => new Tests<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.PatchTests()).Select(pair => pair.AssetTests()).ToList();
+                    allPlayers = allPlayers.Select(x => new Tests<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.PatchTests).Select(pair => pair.AssetTests).ToList();
 
                     var impCount = 0;
                     for (int i = 0; i < allPlayers.Count; i++)
@@ -523,14 +523,14 @@ namespace TownOfImpostors.Composer
             // The holders are reset before searching, so a game with no jester leaves them null
             // rather than pointing at the last game's player. Only the first jester found is
             // stored.
-            ProcessPredicateWorker.consumer = null;
-            ProcessPredicateWorker._Producer = null;
+            ProcessPredicateWorker.Jester = null;
+            ProcessPredicateWorker.JesterInfo = null;
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
                 if (PlayerControl.AllPlayerControls[i].PlayerId.IsJester())
                 {
-                    ProcessPredicateWorker.consumer = PlayerControl.AllPlayerControls[i];
-                    ProcessPredicateWorker._Producer = ProcessPredicateWorker.consumer.JCLEEAHKPKG;
+                    ProcessPredicateWorker.Jester = PlayerControl.AllPlayerControls[i];
+                    ProcessPredicateWorker.JesterInfo = ProcessPredicateWorker.Jester.JCLEEAHKPKG;
                     break;
                 }
             }
@@ -549,10 +549,10 @@ namespace TownOfImpostors.Composer
                 }
             }
 
-            if (Facade._Policy != null)
+            if (Facade.LoverToggleButtonObject != null)
             {
-                UnityEngine.Object.Destroy(Facade._Policy);
-                Facade._Policy = null;
+                UnityEngine.Object.Destroy(Facade.LoverToggleButtonObject);
+                Facade.LoverToggleButtonObject = null;
             }
 
             // Roles are sent only after every local list and holder is final, so the broadcast

@@ -5,10 +5,8 @@ using TownOfImpostors.Common;
 using System;
 using Hazel;
 using UnhollowerBaseLib;
-using UnhollowerRuntimeLib;
 using TownOfImpostors.Wrappers;
 using UnityEngine;
-using TMPro;
 using System.Security.Cryptography;
 using Object = UnityEngine.Object;
 
@@ -30,7 +28,7 @@ public class ConsumerQueue : PrinterPredicate
         base.Setup();
         // A cloned timer text in orange-red shows the remaining fuel. It stays blank unless
         // ArsonistMustRefuel is on.
-        m_Pool = Object.Instantiate(m_TagPredicate.TimerText, this.m_TagPredicate.transform);
+        m_Pool = Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
         m_Pool.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
         m_Pool.transform.position += new Vector3(-0.3f, 0.15f, 0f);
         m_Pool.Color = new Color(1f, 0.2f, 0f, 1f);
@@ -39,7 +37,7 @@ public class ConsumerQueue : PrinterPredicate
 
     public override void OnClickAction()
     {
-        if (CanUse() && !RegisterTests())
+        if (CanUse() && !IsCoolingDown())
         {
             // Checked again here although CanUse already required Field.m_Map.
             if (Field.m_Map != null)

@@ -50,7 +50,7 @@ namespace TownOfImpostors.Queues
 
             _SpecificationPredicate.transform.position += new Vector3(-0.297f, 0.8f, 0f);
 
-            _SpecificationPredicate.color = ValTaskComp.m_Listener[TabAppearance.m_IdentifierAppearance].descriptorTask.m_FactoryTask;
+            _SpecificationPredicate.color = ValTaskComp.m_Listener[TabAppearance.Doctor].descriptorTask.m_FactoryTask;
 
             _SpecificationPredicate.gameObject.layer = 5;
 

@@ -5,10 +5,8 @@ using TownOfImpostors.Common;
 using System;
 using Hazel;
 using UnhollowerBaseLib;
-using UnhollowerRuntimeLib;
 using TownOfImpostors.Wrappers;
 using UnityEngine;
-using TMPro;
 using System.Security.Cryptography;
 using Object = UnityEngine.Object;
 
@@ -25,8 +23,8 @@ public class FilterQueue : PrinterPredicate
 
     public override void OnClickAction()
     {
-        // RegisterTests() returning true suppresses the ignite.
-        if (CanUse() && !RegisterTests())
+        // IsCoolingDown() returning true suppresses the ignite.
+        if (CanUse() && !IsCoolingDown())
         {
             StructPredicate.RpcIgnite();
         }

@@ -31,9 +31,9 @@ public class Issuer : PrinterPredicate
 
     public override bool ButtonEnabled()
     {
-        // Shown only while the footprint option is on and ProcessPredicateWorker.testsPredicate is
+        // Shown only while the footprint option is on and ProcessPredicateWorker.LeavingBloodyPrints is
         // set. The on-button needs that flag clear, so only one of the pair shows at a time.
-        if ((PlayerControl.LocalPlayer != null && EventPredicateWorker.GetBoolFromReference(LcidList.JesterBloodyFootprints)) && ProcessPredicateWorker.testsPredicate)
+        if ((PlayerControl.LocalPlayer != null && EventPredicateWorker.GetBoolFromReference(LcidList.JesterBloodyFootprints)) && ProcessPredicateWorker.LeavingBloodyPrints)
         {
             return base.ButtonEnabled();
         }

@@ -218,7 +218,7 @@ namespace TownOfImpostors.Queues {
         /// <summary>
         /// Returns the first match, or null when no player has this ID.
         /// </summary>
-        public static PlayerControl GetPlayerById(byte id) {
+        public static PlayerControl GetPlayerById(this byte id) {
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
                 if (PlayerControl.AllPlayerControls[i].PlayerId == id) {
                     return PlayerControl.AllPlayerControls[i];

@@ -19,13 +19,13 @@ namespace TownOfImpostors.Queues
         public override void Setup()
         {
             base.Setup();
-            // When the base invokes candidatePredicate, the disguise is removed exactly as on a
+            // When the base invokes onCooldownEnd, the disguise is removed exactly as on a
             // click.
-            m_AuthenticationPredicate = () => StartCooldown();
-            candidatePredicate = () => StructPredicate.RpcDeactivateDisguise(PlayerControl.LocalPlayer.PlayerId);
-            m_TagPredicate.TimerText.transform.localPosition = m_TagPredicate.TimerText.transform.localPosition + new Vector3(-0.15f, 0.1f, 0f);
-            m_TagPredicate.TimerText.transform.localScale = new Vector3(0.6f, 0.6f);
-            m_ReponsePredicate = true;
+            onShow = () => StartCooldown();
+            onCooldownEnd = () => StructPredicate.RpcDeactivateDisguise(PlayerControl.LocalPlayer.PlayerId);
+            killButtonManager.TimerText.transform.localPosition = killButtonManager.TimerText.transform.localPosition + new Vector3(-0.15f, 0.1f, 0f);
+            killButtonManager.TimerText.transform.localScale = new Vector3(0.6f, 0.6f);
+            showTimerText = true;
         }
 
         public override void OnClickAction()

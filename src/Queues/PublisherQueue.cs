@@ -18,7 +18,7 @@ public class PublisherQueue : PrinterPredicate
 
     public override void OnClickAction()
     {
-        if (CanUse() && !RegisterTests())
+        if (CanUse() && !IsCoolingDown())
         {
             // taskPredicate's range is stretched to 99999 just for this click, then put back to
             // the saved value. The save must come before the override.

@@ -2,7 +2,6 @@ using Hazel;
 using System;
 using UnityEngine;
 using TownOfImpostors.Common;
-using InnerNet;
 
 namespace TownOfImpostors.Queues
 {

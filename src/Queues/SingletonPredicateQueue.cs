@@ -132,7 +132,7 @@ namespace TownOfImpostors.Queues
                     AddPrint(refPlayer, false);
                     // A blood print is stacked on the plain one for a recent killer, or for a
                     // jester when testsPredicate is set.
-                    if (_ListPredicate.ContainsKey(refPlayer.PlayerId) || (ValTaskComp.IsJester(refPlayer.PlayerId) && ProcessPredicateWorker.testsPredicate))
+                    if (_ListPredicate.ContainsKey(refPlayer.PlayerId) || (ValTaskComp.IsJester(refPlayer.PlayerId) && ProcessPredicateWorker.LeavingBloodyPrints))
                     {
                         AddPrint(refPlayer, true);
                     }

@@ -21,7 +21,7 @@ public class StructQueue : PrinterPredicate
 
     public override void OnClickAction()
     {
-        if (CanUse() && !RegisterTests())
+        if (CanUse() && !IsCoolingDown())
         {
             // A held body is dropped before the swap. Both checks guard the indexer against a
             // missing entry.
@@ -50,9 +50,9 @@ public class StructQueue : PrinterPredicate
 
     public override bool CanUse()
     {
-        // The player needs a key in Wrapper.@class, the same key that switches Definition off and
+        // The player needs a key in Wrapper.Decoys, the same key that switches Definition off and
         // Schema on.
-        if (PlayerControl.LocalPlayer == null || Wrapper.@class.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        if (PlayerControl.LocalPlayer == null || Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
         {
             return false;
         }

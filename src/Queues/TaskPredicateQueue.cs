@@ -256,23 +256,23 @@ namespace TownOfImpostors.Queues
         {
             if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeArsonistAfterTasks))
             {
-                for (int j = 0; j < ValTaskComp.m_Listener[TabAppearance.ArsonistTab].m_RefTask.Count; ++j)
+                for (int j = 0; j < ValTaskComp.m_Listener[TabAppearance.Arsonist].m_RefTask.Count; ++j)
                 {
-                    PlayerControl playerByRef = ValTaskComp.m_Listener[TabAppearance.ArsonistTab].m_RefTask[j].GetPlayerById();
+                    PlayerControl playerByRef = ValTaskComp.m_Listener[TabAppearance.Arsonist].m_RefTask[j].GetPlayerById();
 
                     if (playerByRef != null)
                     {
-                        playerByRef.SetupName(ValTaskComp.m_Listener[TabAppearance.ArsonistTab].descriptorTask);
+                        playerByRef.SetupName(ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask);
                         if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
                         {
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.ArsonistTab].descriptorTask.m_FactoryTask;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
                         }
                         else
                         {
                             Mapping.AddOriginalLook(playerByRef);
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.ArsonistTab].descriptorTask.m_FactoryTask;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
                         }
                     }
                 }
@@ -283,23 +283,23 @@ namespace TownOfImpostors.Queues
         {
             if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeJesterAfterTasks))
             {
-                for (int j = 0; j < ValTaskComp.m_Listener[TabAppearance.JesterTab].m_RefTask.Count; ++j)
+                for (int j = 0; j < ValTaskComp.m_Listener[TabAppearance.Jester].m_RefTask.Count; ++j)
                 {
-                    PlayerControl playerByRef = ValTaskComp.m_Listener[TabAppearance.JesterTab].m_RefTask[j].GetPlayerById();
+                    PlayerControl playerByRef = ValTaskComp.m_Listener[TabAppearance.Jester].m_RefTask[j].GetPlayerById();
 
                     if (playerByRef != null)
                     {
-                        playerByRef.SetupName(ValTaskComp.m_Listener[TabAppearance.JesterTab].descriptorTask);
+                        playerByRef.SetupName(ValTaskComp.m_Listener[TabAppearance.Jester].descriptorTask);
                         if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
                         {
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.JesterTab].descriptorTask.m_FactoryTask;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Jester].descriptorTask.m_FactoryTask;
                         }
                         else
                         {
                             Mapping.AddOriginalLook(playerByRef);
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.JesterTab].descriptorTask.m_FactoryTask;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Jester].descriptorTask.m_FactoryTask;
                         }
                     }
                 }
@@ -377,17 +377,17 @@ namespace TownOfImpostors.Queues
             }
             else if (PlayerControl.LocalPlayer.IsImpostor())
             {
-                refPlayer.SetupName(ValTaskComp.m_Listener[TabAppearance.InformantTab].descriptorTask);
+                refPlayer.SetupName(ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask);
                 if (Mapping.expression.ContainsKey(refPlayer.PlayerId))
                 {
                     Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
-                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.InformantTab].descriptorTask.m_FactoryTask;
+                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask.m_FactoryTask;
                 }
                 else
                 {
                     Mapping.AddOriginalLook(refPlayer);
                     Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
-                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask = ValTaskComp.m_Listener[TabAppearance.InformantTab].descriptorTask.m_FactoryTask;
+                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask = ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask.m_FactoryTask;
                 }
 
                 bool visible            = true;

@@ -49,8 +49,8 @@ namespace TownOfImpostors.Queues
         {
             if (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer))
             {
-                observerPredicate = IssuerTask.GetClosestDeadPlayer(PlayerControl.LocalPlayer, onlyBuried: true);
-                _StrategyPredicate = IssuerTask.GetClosestDeadBody(PlayerControl.LocalPlayer, onlyBuried: true);
+                observerPredicate = IssuerTask.GetClosestDeadPlayer(PlayerControl.LocalPlayer, raycastObjects: true);
+                _StrategyPredicate = IssuerTask.GetClosestDeadBody(PlayerControl.LocalPlayer, raycastObjects: true);
             }
         }
 

@@ -18,7 +18,7 @@ public class Collection : PrinterPredicate
 
     public override void OnClickAction()
     {
-        if (CanUse() && !RegisterTests())
+        if (CanUse() && !IsCoolingDown())
         {
             // The distance is widened only around the Invoke. Restoring it afterwards keeps the
             // normal range for ordinary use of _DefinitionPredicate.

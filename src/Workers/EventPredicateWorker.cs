@@ -123,11 +123,11 @@ public static class EventPredicateWorker
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Agent,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Reporter].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Reporter].descriptorTask.m_FactoryTask,
+                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Agent].descriptorTask.m_TokenTask,
+                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Agent].descriptorTask.m_FactoryTask,
                 _VisitorIssuer = 8,
                 _FacadeIssuer = "AGT",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Reporter].descriptorTask
+                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Agent].descriptorTask
             },
             new ListenerIssuer
             {
@@ -195,8 +195,8 @@ public static class EventPredicateWorker
                 policyIssuer = "Lovers",
                 registryIssuer = LcidList.LoversModifier,
                 m_StubIssuer = LcidList.LoversModifierChance,
-                roleIssuer = ValTaskComp._Printer[AdviseFlags.Modifier].templateTask,
-                m_ProxyIssuer = ValTaskComp._Printer[AdviseFlags.Modifier]._VisitorTask
+                roleIssuer = ValTaskComp._Printer[AdviseFlags.Lovers].templateTask,
+                m_ProxyIssuer = ValTaskComp._Printer[AdviseFlags.Lovers]._VisitorTask
             }
         };
 
@@ -1197,7 +1197,7 @@ public static class EventPredicateWorker
     /// Returns the current byte of the first option whose key matches. A missing key also gives 0,
     /// so "not found" cannot be told apart from a stored 0.
     /// </summary>
-    public static byte GetValueFromReference(LcidList reference)
+    public static byte GetValueFromReference(this LcidList reference)
     {
         // Linear scan over the 95 options on every call.
         for (var i = 0; i < m_MessagePredicate.Length; i++)
@@ -1213,7 +1213,7 @@ public static class EventPredicateWorker
     /// True only when the stored value is exactly 1. Any other value, and a missing key, give
     /// false.
     /// </summary>
-    public static bool GetBoolFromReference(LcidList reference)
+    public static bool GetBoolFromReference(this LcidList reference)
     {
         for (var i = 0; i < m_MessagePredicate.Length; i++)
         {

@@ -19,7 +19,7 @@ namespace TownOfImpostors.Workers
 
         public override void OnClickAction()
         {
-            if (CanUse() && !RegisterTests())
+            if (CanUse() && !IsCoolingDown())
             {
                 DefinitionPredicateQueue.StartReviving(DefinitionPredicateQueue.productPredicate);
             }
@@ -80,7 +80,7 @@ namespace TownOfImpostors.Workers
             // && binds tighter than ||, so the scanner distance limits only Laboratory; anywhere
             // in MedBay or Medical counts. A missing tracker or room gives null, which matches no
             // room.
-            return (_TemplatePredicate?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.MedBay || _TemplatePredicate?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Laboratory && result || _TemplatePredicate?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Medical);
+            return (hudManager?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.MedBay || hudManager?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Laboratory && result || hudManager?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Medical);
         }
     }
 }

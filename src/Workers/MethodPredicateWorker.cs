@@ -120,11 +120,11 @@ namespace TownOfImpostors.Workers
                                             Queues.TabAppearance s = Composer.ValTaskComp.GetRole(PlayerControl.AllPlayerControls[y].PlayerId);
                                             // LocalPlayer is skipped here. None falls back to the
                                             // plain tag colour.
-                                            if (s != Queues.TabAppearance.None && s != Queues.TabAppearance.LocalPlayer)
+                                            if (s != Queues.TabAppearance.Crewmate && s != Queues.TabAppearance.Impostor)
                                             {
                                                 m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Listener[s].descriptorTask });
                                             }
-                                            else if (s == Queues.TabAppearance.None)
+                                            else if (s == Queues.TabAppearance.Crewmate)
                                             {
                                                 m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.tag });
                                             }

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using HarmonyLib;
 using Hazel;
-using InnerNet;
 using BepInEx;
 using BepInEx.Configuration;
 using TownOfImpostors.Common;
@@ -275,7 +274,7 @@ namespace TownOfImpostors.Workers
                     StructPredicate.DropBody(__instance.PlayerId);
                 }
 
-                if(Wrapper.@class.ContainsKey(__instance.PlayerId)) 
+                if(Wrapper.Decoys.ContainsKey(__instance.PlayerId)) 
                 {
                     Wrapper.DestroyDecoy(__instance.PlayerId);
                 }
@@ -404,7 +403,7 @@ namespace TownOfImpostors.Workers
                 }
 
                 // Add Lovers partner name
-                if(ValTaskComp._Printer[AdviseFlags.Crewmate].m_StateTask.Count == 2 && ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId))
+                if(ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask.Count == 2 && ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId))
                 {
                     GameObject _gameObject = new GameObject("LoverDescription");
                     ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
@@ -419,7 +418,7 @@ namespace TownOfImpostors.Workers
                     {
                         _loveText = TaskTask.GetPlayerName(Customer._Candidate);
                     }
-                    _queryProcco.Text = $"[{ValTaskComp._Printer[AdviseFlags.Crewmate]._VisitorTask}]In Love with[FFFFFFFF] {_loveText}\n";
+                    _queryProcco.Text = $"[{ValTaskComp._Printer[AdviseFlags.Lovers]._VisitorTask}]In Love with[FFFFFFFF] {_loveText}\n";
                     __instance.myTasks.Insert(0, _queryProcco);
                 }
             }

@@ -175,17 +175,17 @@ namespace TownOfImpostors.Workers
 
             // When buttonType matches no case, _ButtonPredicate is still null here and this line
             // throws.
-            _ButtonPredicate.infoPredicate = buttonGroup;
-            _ButtonPredicate.repositoryPredicate = groupOrder;
+            _ButtonPredicate.container = buttonGroup;
+            _ButtonPredicate.index = groupOrder;
 
             bridgePredicate.Add(_ButtonPredicate);
 
             // Group TYPE_ONE, the default and the zero value here, is kept out of the group lists
             // and so never gets a layout slot or a hotkey. Any other group must be a key of
             // _InitializerPredicate, or the indexer throws.
-            if (_ButtonPredicate.infoPredicate != 0)
+            if (_ButtonPredicate.container != 0)
             {
-                _InitializerPredicate[_ButtonPredicate.infoPredicate].Add(_ButtonPredicate);
+                _InitializerPredicate[_ButtonPredicate.container].Add(_ButtonPredicate);
             }
 
             return _ButtonPredicate;
@@ -204,9 +204,9 @@ namespace TownOfImpostors.Workers
                 {
                     // The underlying object may already be gone, so both it and its game object
                     // are checked before destroying.
-                    if (bridgePredicate[i].m_TagPredicate != null)
+                    if (bridgePredicate[i].killButtonManager != null)
                     {
-                        GameObject gameObject = bridgePredicate[i].m_TagPredicate.gameObject;
+                        GameObject gameObject = bridgePredicate[i].killButtonManager.gameObject;
 
                         if (gameObject != null)
                         {
@@ -237,7 +237,7 @@ namespace TownOfImpostors.Workers
             // Buttons whose Unity object has been destroyed compare equal to null and are dropped
             // here before any update touches them. Group lists are not pruned here, so layout
             // still sees such buttons.
-            bridgePredicate.RemoveAll(item => item.m_TagPredicate == null);
+            bridgePredicate.RemoveAll(item => item.killButtonManager == null);
             UpdateButtons();
         }
 
@@ -263,16 +263,16 @@ namespace TownOfImpostors.Workers
                         // gives (1, 1). It is set before visCount is advanced, so a button takes
                         // the slot of the count of distinct enabled orders already seen, and
                         // buttons sharing a group order land on the same slot.
-                        containerTaskCompByKey[j].m_PolicyPredicate = new Vector2(1f * (visCount % 4), visCount / 4 * 1f);
+                        containerTaskCompByKey[j].positionOffset = new Vector2(1f * (visCount % 4), visCount / 4 * 1f);
                         
                         // Only the first enabled button with a given group order advances the
                         // count, so buttons sharing an order (such as a pair that swap in and out)
                         // share one slot and one key. Disabled buttons never advance it, which
                         // keeps the visible buttons packed without gaps.
-                        if (!checkList.Contains(containerTaskCompByKey[j].repositoryPredicate) && containerTaskCompByKey[j].ButtonEnabled())
+                        if (!checkList.Contains(containerTaskCompByKey[j].index) && containerTaskCompByKey[j].ButtonEnabled())
                         {
                             visCount++;
-                            checkList.Add(containerTaskCompByKey[j].repositoryPredicate);
+                            checkList.Add(containerTaskCompByKey[j].index);
                         }
 
                         // The key follows the count after this button was considered, so a
@@ -282,28 +282,28 @@ namespace TownOfImpostors.Workers
                         switch (visCount)
                         {
                             case 1:
-                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Alpha1;
-                                containerTaskCompByKey[j].importerPredicate.Text = "1";
+                                containerTaskCompByKey[j].hotkey = KeyCode.Alpha1;
+                                containerTaskCompByKey[j].infoText.Text = "1";
                                 break;
                             case 2:
-                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Alpha2;
-                                containerTaskCompByKey[j].importerPredicate.Text = "2";
+                                containerTaskCompByKey[j].hotkey = KeyCode.Alpha2;
+                                containerTaskCompByKey[j].infoText.Text = "2";
                                 break;
                             case 3:
-                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Alpha3;
-                                containerTaskCompByKey[j].importerPredicate.Text = "3";
+                                containerTaskCompByKey[j].hotkey = KeyCode.Alpha3;
+                                containerTaskCompByKey[j].infoText.Text = "3";
                                 break;
                             case 4:
-                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Alpha4;
-                                containerTaskCompByKey[j].importerPredicate.Text = "4";
+                                containerTaskCompByKey[j].hotkey = KeyCode.Alpha4;
+                                containerTaskCompByKey[j].infoText.Text = "4";
                                 break;
                             case 5:
-                                containerTaskCompByKey[j]._ValPredicate = KeyCode.Z;
-                                containerTaskCompByKey[j].importerPredicate.Text = "Z";
+                                containerTaskCompByKey[j].hotkey = KeyCode.Z;
+                                containerTaskCompByKey[j].infoText.Text = "Z";
                                 break;
                             case 6:
-                                containerTaskCompByKey[j]._ValPredicate = KeyCode.X;
-                                containerTaskCompByKey[j].importerPredicate.Text = "X";
+                                containerTaskCompByKey[j].hotkey = KeyCode.X;
+                                containerTaskCompByKey[j].infoText.Text = "X";
                                 break;
                         }
                     }
@@ -345,7 +345,7 @@ namespace TownOfImpostors.Workers
                     {
                         // Only enabled buttons answer a key, since buttons sharing a group order
                         // also share the key; this keeps a press from firing both sides of a pair.
-                        if (bridgePredicate[j].ButtonEnabled() && bridgePredicate[j]._ValPredicate == _DispatcherPredicate[i])
+                        if (bridgePredicate[j].ButtonEnabled() && bridgePredicate[j].hotkey == _DispatcherPredicate[i])
                         {
                             _ButtonPredicate.Add(bridgePredicate[j]);
                         }
@@ -369,82 +369,82 @@ namespace TownOfImpostors.Workers
 
             // For Impostors //
 
-            m_ContainerPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.ZeroCooldown, Thread.IS_INVISTION_SPRITE, 
+            m_ContainerPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.ZeroCooldown, Thread.IS_INVISTION_SPRITE, 
                                                     new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 0);
             // Shares group order 0 with the button above, so the two share one slot and one key,
             // and only the enabled one answers that key.
-            m_ValuePredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.ZeroCooldown, Thread.XRAY_SPRITE, 
+            m_ValuePredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.ZeroCooldown, Thread.XRAY_SPRITE, 
                                                     new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 0);
 
-            _IndexerPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_VAMPIRE, __instance, LcidList.ZeroCooldown, Thread.IS_VAMPIRING_SPRITE, 
+            _IndexerPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Doctor, __instance, LcidList.ZeroCooldown, Thread.IS_VAMPIRING_SPRITE, 
                                                     new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ContainerTaskComp.TASK_COMP_TYPE_FOUR, groupOrder: 1);
-            watcherPredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_VAMPIRE, __instance, LcidList.ZeroCooldown, Thread.BITE_SPRITE, 
+            watcherPredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Doctor, __instance, LcidList.ZeroCooldown, Thread.BITE_SPRITE, 
                                                     new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ContainerTaskComp.TASK_COMP_TYPE_FOUR, groupOrder: 1);
 
-            parserPredicate = (StrategyIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DisposeBodyCooldown, Thread.DISPOSE_BODY_SPRITE, 
+            parserPredicate = (StrategyIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DisposeBodyCooldown, Thread.DISPOSE_BODY_SPRITE, 
                                                 new Vector2(1f, 0f), CSharpSymbolType.BUTTON_TYPE_STRATEGY, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 1);
             // Group order 0 in TYPE_FOUR, ahead of the two order-1 buttons created above; slot
             // order still follows creation order within the group.
-            m_ComposerPredicate = (MapPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_VAMPIRE, __instance, LcidList.DoctorReviveCooldown, Thread.REANIMATE_SPRITE, 
+            m_ComposerPredicate = (MapPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.Doctor, __instance, LcidList.DoctorReviveCooldown, Thread.REANIMATE_SPRITE, 
                                                 Vector2.zero, CSharpSymbolType.BUTTON_TYPE_MAP, ContainerTaskComp.TASK_COMP_TYPE_FOUR, groupOrder: 0);
 
-            readerPredicate = (ObjectPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DisguiseCooldown, Thread.DISGUISE_SPRITE, 
+            readerPredicate = (ObjectPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DisguiseCooldown, Thread.DISGUISE_SPRITE, 
                                                 new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_OBJECT, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 2);
-            recordPredicate = (ProducerQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DisguiseDuration, Thread.UNDISGUISE_SPRITE, 
+            recordPredicate = (ProducerQueue)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DisguiseDuration, Thread.UNDISGUISE_SPRITE, 
                                                 new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_PRODUCER, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 2);
             
-            serverPredicate = (RefIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.ZeroCooldown, Thread.SWITCH_SPRITE, 
+            serverPredicate = (RefIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.ZeroCooldown, Thread.SWITCH_SPRITE, 
                                                 new Vector2(3f, 0f), CSharpSymbolType.BUTTON_TYPE_REF, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 3);
 
-            m_StatusPredicate = (Collection)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_AGENT, __instance, LcidList.AgentTechCooldown, Thread.TECH_SPRITE, 
+            m_StatusPredicate = (Collection)CreateCustomButton(TextViewInitFlagsPrivate.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_COLLECTION, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 0);
 
-            _WorkerPredicate = (PublisherQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_AGENT, __instance, LcidList.AgentTechCooldown, Thread.TECHSET_SPRITE, 
+            _WorkerPredicate = (PublisherQueue)CreateCustomButton(TextViewInitFlagsPrivate.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECHSET_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PUBLISHER, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 1);
             
-            resolverPredicate = (Factory)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_AGENT, __instance, LcidList.AgentTechCooldown, Thread.TECH_DEACTIVATING_SPRITE, 
+            resolverPredicate = (Factory)CreateCustomButton(TextViewInitFlagsPrivate.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_DEACTIVATING_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FACTORY, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 2);
             
-            getterPredicate = (DescriptorIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_AGENT, __instance, LcidList.AgentTechCooldown, Thread.TECH_ACTIVE_SPRITE, 
+            getterPredicate = (DescriptorIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_ACTIVE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DESCRIPTOR, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 3);
 
             // No groupOrder is given, so this takes the default 0.
-            mapperPredicate = (ConsumerQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_OPERATIVE, __instance, LcidList.ZeroCooldown, Thread.TELEPORT_SPRITE, 
+            mapperPredicate = (ConsumerQueue)CreateCustomButton(TextViewInitFlagsPrivate.Arsonist, __instance, LcidList.ZeroCooldown, Thread.TELEPORT_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_CONSUMER, ContainerTaskComp.TASK_COMP_TYPE_FIVE);
-            _InvocationPredicate = (FilterQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_OPERATIVE, __instance, LcidList.ZeroCooldown, Thread.SMUGGLE_SPRITE, 
+            _InvocationPredicate = (FilterQueue)CreateCustomButton(TextViewInitFlagsPrivate.Arsonist, __instance, LcidList.ZeroCooldown, Thread.SMUGGLE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FILTER, ContainerTaskComp.TASK_COMP_TYPE_FIVE, groupOrder: 1);
 
-            _AttrPredicate = (Definition)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DecoyCooldown, Thread.DECOY_SPRITE, 
+            _AttrPredicate = (Definition)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DecoyCooldown, Thread.DECOY_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 4);
-            codePredicate = (Schema)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DecoyDuration, Thread.HIDE_SPRITE, 
+            codePredicate = (Schema)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DecoyDuration, Thread.HIDE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 4);
             
-            rulesPredicate = (Definition)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_INFORMANT, __instance, LcidList.TricksterDecoyCooldown, Thread.KIDNAP_SPRITE, 
+            rulesPredicate = (Definition)CreateCustomButton(TextViewInitFlagsPrivate.Trickster, __instance, LcidList.TricksterDecoyCooldown, Thread.KIDNAP_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ContainerTaskComp.TASK_COMP_TYPE_SIX);
-            mappingPredicate = (Schema)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_INFORMANT, __instance, LcidList.TricksterDecoyDuration, Thread.SAVE_SPRITE, 
+            mappingPredicate = (Schema)CreateCustomButton(TextViewInitFlagsPrivate.Trickster, __instance, LcidList.TricksterDecoyDuration, Thread.SAVE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ContainerTaskComp.TASK_COMP_TYPE_SIX);
             
-            expressionPredicate = (StructQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_IMPOSTOR, __instance, LcidList.DecoySwapCooldown, Thread.JAILOR_JAIL_SPRITE, 
+            expressionPredicate = (StructQueue)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DecoySwapCooldown, Thread.JAILOR_JAIL_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 5);
-            _ComparatorPredicate = (StructQueue)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_INFORMANT, __instance, LcidList.TricksterSwapCooldown, Thread.EXECUTE_SPRITE, 
+            _ComparatorPredicate = (StructQueue)CreateCustomButton(TextViewInitFlagsPrivate.Trickster, __instance, LcidList.TricksterSwapCooldown, Thread.EXECUTE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ContainerTaskComp.TASK_COMP_TYPE_SIX, groupOrder: 1);
 
             // Default group order 0; the next button uses 1 and so gets its own slot.
-            m_AdvisorPredicate = (Decorator)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_TRACKER, __instance, LcidList.OperativeTrackerCooldown, Thread.ATA_SPRITE, 
+            m_AdvisorPredicate = (Decorator)CreateCustomButton(TextViewInitFlagsPrivate.Operative, __instance, LcidList.OperativeTrackerCooldown, Thread.ATA_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DECORATOR, ContainerTaskComp.TASK_COMP_TYPE_SEVEN);
-            _ExceptionPredicate = (Attribute)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_TRACKER, __instance, LcidList.OperativeScannerCooldown, Thread.MONIT_SPRITE, 
+            _ExceptionPredicate = (Attribute)CreateCustomButton(TextViewInitFlagsPrivate.Operative, __instance, LcidList.OperativeScannerCooldown, Thread.MONIT_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ATTRIBUTE, ContainerTaskComp.TASK_COMP_TYPE_SEVEN, groupOrder: 1);
 
             // The group TYPE_IMPOSTOR is a key of _InitializerPredicate, so these buttons are laid
             // out like any other group.
-            fieldPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_RATCHET, __instance, LcidList.ZeroCooldown, Thread.MARK_SPRITE, 
+            fieldPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Jester, __instance, LcidList.ZeroCooldown, Thread.MARK_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR);
-            m_IdentifierPredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_RATCHET, __instance, LcidList.ZeroCooldown, Thread.MARK_ACTIVE_SPRITE, 
+            m_IdentifierPredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Jester, __instance, LcidList.ZeroCooldown, Thread.MARK_ACTIVE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR);
 
-            _RulePredicate = (RequestPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_RATCHET, __instance, LcidList.ZeroCooldown, Thread.RATCHET_SPRITE, 
+            _RulePredicate = (RequestPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.Jester, __instance, LcidList.ZeroCooldown, Thread.RATCHET_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_REQUEST, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR, groupOrder: 1);
-            m_ParamPredicate = (Issuer)CreateCustomButton(TextViewInitFlagsPrivate.INS_TYPE_RATCHET, __instance, LcidList.ZeroCooldown, Thread.GOON_SPRITE, 
+            m_ParamPredicate = (Issuer)CreateCustomButton(TextViewInitFlagsPrivate.Jester, __instance, LcidList.ZeroCooldown, Thread.GOON_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ISSUER, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR, groupOrder: 1);
         }
     }

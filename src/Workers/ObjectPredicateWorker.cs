@@ -18,13 +18,13 @@ namespace TownOfImpostors.Workers
         public override void Setup()
         {
             base.Setup();
-            // While _SetterPredicate is set, one callback is consumed and the flag is cleared
+            // While meetingActive is set, one callback is consumed and the flag is cleared
             // instead of starting the cooldown.
-            m_AuthenticationPredicate = () => 
+            onShow = () => 
             {
-                if (_SetterPredicate)
+                if (meetingActive)
                 {
-                    _SetterPredicate = false;
+                    meetingActive = false;
                 }
                 else
                 {
@@ -35,7 +35,7 @@ namespace TownOfImpostors.Workers
 
         public override void OnClickAction()
         {
-            if (CanUse() && !RegisterTests())
+            if (CanUse() && !IsCoolingDown())
             {
                 StructPredicate.RpcActivateDisguise();
                 StartCooldown();

@@ -31,9 +31,9 @@ public class RequestPredicateWorker : PrinterPredicate
 
     public override bool ButtonEnabled()
     {
-        // Needs ProcessPredicateWorker.testsPredicate clear. Issuer needs it set, so the on and
+        // Needs ProcessPredicateWorker.LeavingBloodyPrints clear. Issuer needs it set, so the on and
         // off buttons never show together.
-        if (PlayerControl.LocalPlayer != null && EventPredicateWorker.GetBoolFromReference(LcidList.JesterBloodyFootprints) && ProcessPredicateWorker.testsPredicate == false)
+        if (PlayerControl.LocalPlayer != null && EventPredicateWorker.GetBoolFromReference(LcidList.JesterBloodyFootprints) && ProcessPredicateWorker.LeavingBloodyPrints == false)
         {
             return base.ButtonEnabled();
         }

@@ -70,7 +70,7 @@ namespace TownOfImpostors.Workers
                     SetAnonymous(PlayerControl.AllPlayerControls[i]);
                 }
             }
-            var list = Wrapper.@class.Values.ToList();
+            var list = Wrapper.Decoys.Values.ToList();
             for (int i = 0; i < list.Count; i++)
             {
                 SetDecoyAnonymous(list[i]);
@@ -121,19 +121,19 @@ namespace TownOfImpostors.Workers
                         reader[i].color = new Color(1f, 1f, 1f, _Value / 1f);
                     }
                 }
-                var list = Wrapper.@class.Values.ToList();
+                var list = Wrapper.Decoys.Values.ToList();
                 for (int i = 0; i < list.Count; i++)
                 {
                     if (list[i] != null)
                     {
-                        if (list[i]._TokenizerTask != null && list[i]._TokenizerTask.material != null)
+                        if (list[i].BodyRenderer != null && list[i].BodyRenderer.material != null)
                         {
                             // A lerp weight of 1 - _Value moves decoy colours from the colour for
                             // their id to grey. At _Value 0.5 the colour is halfway between.
-                            list[i]._TokenizerTask.material.SetColor("_BackColor", Color.Lerp(GlobalPredicate.SearchTests()[TaskTask.GetColorId(list[i].classTask)], _Client, 1 - _Value));
-                            list[i]._TokenizerTask.material.SetColor("_BodyColor", Color.Lerp(GlobalPredicate.CloneTests()[TaskTask.GetColorId(list[i].classTask)], _Client, 1 - _Value));
+                            list[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(GlobalPredicate.SearchTests()[TaskTask.GetColorId(list[i].SourcePlayer)], _Client, 1 - _Value));
+                            list[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(GlobalPredicate.CloneTests()[TaskTask.GetColorId(list[i].SourcePlayer)], _Client, 1 - _Value));
                         }
-                        if (list[i].consumerTask != null)
+                        if (list[i].NameText != null)
                         {
                             // The scrambled name shrinks with the fade. At _Value 1 it has 7
                             // random characters, at 0.5 it has 3 (truncated), and at 0 it is
@@ -144,7 +144,7 @@ namespace TownOfImpostors.Workers
                             {
                                 stringBuilder.Append("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789,./;'#[]<>?:@~{}!-=_+`¬"[Random.Range(0, "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789,./;'#[]<>?:@~{}!-=_+`¬".Length)]);
                             }
-                            list[i].consumerTask.Text = stringBuilder.ToString();
+                            list[i].NameText.Text = stringBuilder.ToString();
                         }
                     }
                 }
@@ -238,13 +238,13 @@ namespace TownOfImpostors.Workers
                         reader[i].color = new Color(1f, 1f, 1f, (1 - _Value) / 1f);
                     }
                 }
-                var list = Wrapper.@class.Values.ToList();
+                var list = Wrapper.Decoys.Values.ToList();
                 for (int i = 0; i < list.Count; i++)
                 {
-                    if (list[i] != null && list[i]._TokenizerTask != null && list[i]._TokenizerTask.material != null)
+                    if (list[i] != null && list[i].BodyRenderer != null && list[i].BodyRenderer.material != null)
                     {
-                        list[i]._TokenizerTask.material.SetColor("_BackColor", Color.Lerp(_Client, GlobalPredicate.SearchTests()[TaskTask.GetColorId(list[i].classTask)], 1 - _Value));
-                        list[i]._TokenizerTask.material.SetColor("_BodyColor", Color.Lerp(_Client, GlobalPredicate.CloneTests()[TaskTask.GetColorId(list[i].classTask)], 1 - _Value));
+                        list[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(_Client, GlobalPredicate.SearchTests()[TaskTask.GetColorId(list[i].SourcePlayer)], 1 - _Value));
+                        list[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(_Client, GlobalPredicate.CloneTests()[TaskTask.GetColorId(list[i].SourcePlayer)], 1 - _Value));
                     }
                 }
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
@@ -298,14 +298,14 @@ namespace TownOfImpostors.Workers
                             }
                         }
                     }
-                    var list = Wrapper.@class.Values.ToList();
+                    var list = Wrapper.Decoys.Values.ToList();
                     for (int i = 0; i < list.Count; i++)
                     {
                         if (list[i] != null)
                         {
-                            if (list[i].consumerTask != null && list[i].m_ContextTask != null)
+                            if (list[i].NameText != null && list[i].SourcePlayer != null)
                             {
-                                list[i].consumerTask.Text = TaskTask.GetPlayerName(list[i].m_ContextTask);
+                                list[i].NameText.Text = TaskTask.GetPlayerName(list[i].SourcePlayer);
                             }
                         }
                     }
@@ -323,24 +323,24 @@ namespace TownOfImpostors.Workers
         /// Only tracks the decoy's renderers. The colour and name changes happen each frame in the
         /// routines.
         /// </summary>
-        public static void SetDecoyAnonymous(Wrapper.WrapperTask decoyData)
+        public static void SetDecoyAnonymous(Wrapper.DecoyInfo decoyData)
         {
-            if (decoyData.m_FilterTask != null)
+            if (decoyData.SkinRenderer != null)
             {
-                _Composer.Add(decoyData.m_FilterTask);
+                _Composer.Add(decoyData.SkinRenderer);
             }
-            if (decoyData.m_GlobalTask != null)
+            if (decoyData.HatFrontRenderer != null)
             {
-                reader.Add(decoyData.m_GlobalTask);
+                reader.Add(decoyData.HatFrontRenderer);
             }
-            if (decoyData.exporterTask != null)
+            if (decoyData.HatBackRenderer != null)
             {
-                reader.Add(decoyData.exporterTask);
+                reader.Add(decoyData.HatBackRenderer);
             }
-            if (decoyData._StructTask != null)
+            if (decoyData.Pet != null)
             {
-                _Composer.Add(decoyData._StructTask.rend);
-                _Composer.Add(decoyData._StructTask.shadowRend);
+                _Composer.Add(decoyData.Pet.rend);
+                _Composer.Add(decoyData.Pet.shadowRend);
             }
         }
         public static void SetAnonymous(PlayerControl refPlayer)

@@ -4,6 +4,7 @@ using HarmonyLib;
 using Hazel;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace TownOfImpostors.Workers
 {

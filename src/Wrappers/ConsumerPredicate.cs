@@ -97,14 +97,14 @@ namespace TownOfImpostors.Wrappers
 
                 // Cleared first, so a round without a Jester leaves both null. The loop keeps only
                 // the first Jester found.
-                ProcessPredicateWorker.consumer = null;
-                ProcessPredicateWorker._Producer = null;
+                ProcessPredicateWorker.Jester = null;
+                ProcessPredicateWorker.JesterInfo = null;
                 for (int j = 0; j < PlayerControl.AllPlayerControls.Count; j++)
                 {
                     if (ValTaskComp.IsJester(PlayerControl.AllPlayerControls[j].PlayerId))
                     {
-                        ProcessPredicateWorker.consumer = PlayerControl.AllPlayerControls[j];
-                        ProcessPredicateWorker._Producer = ProcessPredicateWorker.consumer.JCLEEAHKPKG;
+                        ProcessPredicateWorker.Jester = PlayerControl.AllPlayerControls[j];
+                        ProcessPredicateWorker.JesterInfo = ProcessPredicateWorker.Jester.JCLEEAHKPKG;
                         break;
                     }
                 }

@@ -16,7 +16,7 @@ public class DescriptorIssuerWrapper : PrinterPredicate
 
     public override void OnClickAction()
     {
-        if (CanUse() && !RegisterTests())
+        if (CanUse() && !IsCoolingDown())
         {
             // Both the usable distance and the player position are saved before either is changed.
             // The player is moved onto singletonPredicate for the Invoke, then both are restored

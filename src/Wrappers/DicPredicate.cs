@@ -153,13 +153,13 @@ namespace TownOfImpostors.Wrappers
 						{
 							switch (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer)
 							{
-								case Composer.InheritAttributes.QuestionMark:
+								case Composer.InheritAttributes.Number:
 									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddNumberOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j].m_RefIssuer, EventPredicateWorker.m_MessagePredicate[j].systemIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
 									break;
-								case Composer.InheritAttributes.Percent:
+								case Composer.InheritAttributes.Percentage:
 									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddPercentageOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
 									break;
-								case Composer.InheritAttributes.Seconds:
+								case Composer.InheritAttributes.NumberCD:
 									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddTimerNumberOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j].m_RefIssuer, EventPredicateWorker.m_MessagePredicate[j].systemIssuer, EventPredicateWorker.m_MessagePredicate[j]._ProccesorIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
 									break;
 								case Composer.InheritAttributes.Toggle:
@@ -609,11 +609,11 @@ namespace TownOfImpostors.Wrappers
 										string val = EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer == 1 ? "On" : "Off";
 										builder.AppendLine(EventPredicateWorker.m_MessagePredicate[j].observerIssuer + ": " + val);
 									}
-									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.Seconds)
+									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.NumberCD)
 									{
 										builder.AppendLine(string.Format("{0}: {1}s", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
 									}
-									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.Percent)
+									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.Percentage)
 									{
 										builder.AppendLine(string.Format("{0}: {1}%", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
 									}

@@ -20,7 +20,7 @@ namespace TownOfImpostors.Wrappers
         {
             // The drop RPC is sent only when CanUse holds and RegisterTests is false. Both are
             // checked again at click time.
-            if (CanUse() && !RegisterTests())
+            if (CanUse() && !IsCoolingDown())
             {
                 StructPredicate.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
             }
@@ -30,9 +30,9 @@ namespace TownOfImpostors.Wrappers
         {
             // Each category is gated by its own option. A category not listed here passes this
             // check.
-            if (PlayerControl.LocalPlayer == null || _ProxyPredicate == TextViewInitFlagsPrivate.Street && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
-                || _ProxyPredicate == TextViewInitFlagsPrivate.School && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
-                || _ProxyPredicate == TextViewInitFlagsPrivate.Rhyme && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
+            if (PlayerControl.LocalPlayer == null || category == TextViewInitFlagsPrivate.Impostor && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
+                || category == TextViewInitFlagsPrivate.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
+                || category == TextViewInitFlagsPrivate.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
             if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
             {
                 if (ThreadPredicate.systemPredicate.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out ThreadPredicate.MapperTaskComp playerTasks))

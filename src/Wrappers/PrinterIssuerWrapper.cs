@@ -18,7 +18,7 @@ namespace TownOfImpostors.Wrappers
 
         public override void OnClickAction()
         {
-            if (CanUse() && !RegisterTests())
+            if (CanUse() && !IsCoolingDown())
             {
                 // The RPC carries both the dragger's id and the target's ParentId.
                 StructPredicate.RpcDragBody(PlayerControl.LocalPlayer.PlayerId, ThreadPredicate._StrategyPredicate.ParentId);
@@ -27,9 +27,9 @@ namespace TownOfImpostors.Wrappers
 
         public override bool ButtonEnabled()
         {
-            if (PlayerControl.LocalPlayer == null || _ProxyPredicate == TextViewInitFlagsPrivate.Street && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
-                || _ProxyPredicate == TextViewInitFlagsPrivate.School && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
-                || _ProxyPredicate == TextViewInitFlagsPrivate.Rhyme && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
+            if (PlayerControl.LocalPlayer == null || category == TextViewInitFlagsPrivate.Impostor && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
+                || category == TextViewInitFlagsPrivate.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
+                || category == TextViewInitFlagsPrivate.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
             // Unlike the drop button, a missing entry does not hide this button. Only a non-null
             // _HelperIssuer does.
             if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
@@ -54,7 +54,7 @@ namespace TownOfImpostors.Wrappers
             }
             // For the School category, DefinitionPredicateQueue._MerchantPredicate blocks
             // dragging.
-            if (_ProxyPredicate == TextViewInitFlagsPrivate.School && DefinitionPredicateQueue._MerchantPredicate)
+            if (category == TextViewInitFlagsPrivate.Doctor && DefinitionPredicateQueue._MerchantPredicate)
             {
                 return false;
             }

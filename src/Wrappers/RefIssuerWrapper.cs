@@ -48,7 +48,7 @@ namespace TownOfImpostors.Wrappers
         private void CreatePlayerSprite()
         {
             GameObject SilencerOutlineSpaceObject = new GameObject("DNAPlayerSprite");
-            SilencerOutlineSpaceObject.transform.SetParent(m_TagPredicate.transform, false);
+            SilencerOutlineSpaceObject.transform.SetParent(killButtonManager.transform, false);
             writer = SilencerOutlineSpaceObject.AddComponent<SpriteRenderer>();
             // Layer 5 is Unity's built-in UI layer, so these render with the HUD.
             SilencerOutlineSpaceObject.layer = 5;
@@ -58,7 +58,7 @@ namespace TownOfImpostors.Wrappers
             writer.color = new Color(0, 0, 0, 0);
 
             GameObject SilencerOutlineSpaceObject2 = new GameObject("DNABiggerPlayerSprite");
-            SilencerOutlineSpaceObject2.transform.SetParent(m_TagPredicate.transform, false);
+            SilencerOutlineSpaceObject2.transform.SetParent(killButtonManager.transform, false);
             m_Helper = SilencerOutlineSpaceObject2.AddComponent<SpriteRenderer>();
             SilencerOutlineSpaceObject2.layer = 5;
             SilencerOutlineSpaceObject2.transform.localPosition = new Vector3(-0.27f, 0.25f, -1f);
@@ -74,11 +74,11 @@ namespace TownOfImpostors.Wrappers
         public override void Setup()
         {
             base.Setup();
-            m_TagPredicate.TimerText.transform.localPosition = m_TagPredicate.TimerText.transform.localPosition + new Vector3(-0.15f, 0.1f, 0f);
-            m_TagPredicate.TimerText.transform.localScale = new Vector3(0.6f, 0.6f);
+            killButtonManager.TimerText.transform.localPosition = killButtonManager.TimerText.transform.localPosition + new Vector3(-0.15f, 0.1f, 0f);
+            killButtonManager.TimerText.transform.localScale = new Vector3(0.6f, 0.6f);
 
             GameObject SilencerOutlineSpaceObject = new GameObject("DNAFlashOutlineSprite");
-            SilencerOutlineSpaceObject.transform.SetParent(m_TagPredicate.transform, false);
+            SilencerOutlineSpaceObject.transform.SetParent(killButtonManager.transform, false);
             SpriteRenderer DNAFlashOutlineSprite = SilencerOutlineSpaceObject.AddComponent<SpriteRenderer>();
             DNAFlashOutlineSprite.sprite = Visitor.state[Thread.DNAFlashOutlineSprite];
             SilencerOutlineSpaceObject.layer = 5;
@@ -86,7 +86,7 @@ namespace TownOfImpostors.Wrappers
             SilencerOutlineSpaceObject.transform.localPosition = new Vector3(0f, 0f, -4f);
 
             GameObject SilencerOutlineSpaceObject2 = new GameObject("DNAFlashLayerSprite");
-            SilencerOutlineSpaceObject2.transform.SetParent(m_TagPredicate.transform, false);
+            SilencerOutlineSpaceObject2.transform.SetParent(killButtonManager.transform, false);
             SpriteRenderer DNAFlashLayerSprite = SilencerOutlineSpaceObject2.AddComponent<SpriteRenderer>();
             DNAFlashLayerSprite.sprite = Visitor.state[Thread.DNAFlashLayerSprite];
             SilencerOutlineSpaceObject2.layer = 5;
@@ -94,7 +94,7 @@ namespace TownOfImpostors.Wrappers
             SilencerOutlineSpaceObject2.transform.localPosition = new Vector3(0f, 0f, -3f);
 
             GameObject SilencerOutlineSpaceObject3 = new GameObject("DNASampleTextSprite");
-            SilencerOutlineSpaceObject3.transform.SetParent(m_TagPredicate.transform, false);
+            SilencerOutlineSpaceObject3.transform.SetParent(killButtonManager.transform, false);
             SpriteRenderer DNASampleTextSprite = SilencerOutlineSpaceObject3.AddComponent<SpriteRenderer>();
             DNASampleTextSprite.sprite = Visitor.state[Thread.DNASampleTextSprite];
             SilencerOutlineSpaceObject3.layer = 5;
@@ -102,26 +102,26 @@ namespace TownOfImpostors.Wrappers
             SilencerOutlineSpaceObject3.transform.localPosition = new Vector3(0f, 0f, -5f);
 
             GameObject SilencerOutlineSpaceObject4 = new GameObject("DNAFlashLiquidSprite");
-            SilencerOutlineSpaceObject4.transform.SetParent(m_TagPredicate.transform, false);
+            SilencerOutlineSpaceObject4.transform.SetParent(killButtonManager.transform, false);
             adapter = SilencerOutlineSpaceObject4.AddComponent<SpriteRenderer>();
             adapter.sprite = Visitor.state[Thread.DNAFlashLiquidSprite];
             SilencerOutlineSpaceObject4.layer = 5;
             SilencerOutlineSpaceObject4.transform.position = new Vector3(0f, 0f, 0f);
             SilencerOutlineSpaceObject4.transform.localPosition = new Vector3(0f, 0f, -2f);
-            // Must come after base.Setup, since the sprites are parented to m_TagPredicate.
+            // Must come after base.Setup, since the sprites are parented to killButtonManager.
             CreatePlayerSprite();
         }
 
         public override void OnClickAction()
         {
-            if (CanUse() && !RegisterTests())
+            if (CanUse() && !IsCoolingDown())
             {
                 // MaxValue means no candidate yet, so any decoy beats it when no player or body
                 // was found.
                 float DistanceFromBodyDNA = float.MaxValue;
-                PlayerControl onlyLivingPlayer = IssuerTask.GetClosestPlayer(PlayerControl.LocalPlayer);
-                DeadBody deadBody = IssuerTask.GetClosestDeadBody(PlayerControl.LocalPlayer);
-                PlayerControl decoy = Wrapper.GetClosestDecoy(PlayerControl.LocalPlayer);
+                PlayerControl onlyLivingPlayer = IssuerTask.GetClosestPlayer(PlayerControl.LocalPlayer, true);
+                DeadBody deadBody = IssuerTask.GetClosestDeadBody(PlayerControl.LocalPlayer, true);
+                PlayerControl decoy = Wrapper.GetClosestDecoy(PlayerControl.LocalPlayer, true);
                 PlayerControl targetDNA = null;
                 if (onlyLivingPlayer == null && deadBody != null)
                 {
@@ -163,9 +163,9 @@ namespace TownOfImpostors.Wrappers
                     if (DistanceDecoy < DistanceFromBodyDNA)
                     {
                         DistanceFromBodyDNA = DistanceDecoy;
-                        // The decoy's PlayerId is offset by Wrapper.m_Context, and subtracting it
+                        // The decoy's PlayerId is offset by Wrapper.DecoyIdOffset, and subtracting it
                         // gives the id that is looked up.
-                        targetDNA = IssuerTask.GetPlayerById((byte)(decoy.PlayerId - Wrapper.m_Context));
+                        targetDNA = IssuerTask.GetPlayerById((byte)(decoy.PlayerId - Wrapper.DecoyIdOffset));
                     }
                 }
                 // This checks the local player's renderer, not the target's, because the preview

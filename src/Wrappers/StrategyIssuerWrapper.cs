@@ -17,7 +17,7 @@ public class StrategyIssuerWrapper : PrinterPredicate
 
     public override void OnClickAction()
     {
-        if (CanUse() && !RegisterTests())
+        if (CanUse() && !IsCoolingDown())
         {
             // CanUse has already confirmed a held body and a nearby vent before this RPC is sent.
             StructPredicate.RpcDisposeBody(PlayerControl.LocalPlayer.PlayerId);

@@ -87,11 +87,11 @@ namespace TownOfImpostors.Wrappers
                         // appended under the role description.
                         if (ValTaskComp.HasNoSpecialRole(PlayerControl.LocalPlayer.PlayerId))
                         {
-                            __instance.__4__this.ImpostorText.Text = "\n[" + ValTaskComp._Printer[AdviseFlags.DimensionFlags]._VisitorTask + "]You are in love with[FFFFFFFF] " + lover.name;
+                            __instance.__4__this.ImpostorText.Text = "\n[" + ValTaskComp._Printer[AdviseFlags.Lovers]._VisitorTask + "]You are in love with[FFFFFFFF] " + lover.name;
                         }
                         else
                         {
-                            __instance.__4__this.ImpostorText.Text += "\n[" + ValTaskComp._Printer[AdviseFlags.DimensionFlags]._VisitorTask + "]You are in love with[FFFFFFFF] " + lover.name;
+                            __instance.__4__this.ImpostorText.Text += "\n[" + ValTaskComp._Printer[AdviseFlags.Lovers]._VisitorTask + "]You are in love with[FFFFFFFF] " + lover.name;
                         }
                     }
                 }

@@ -5,7 +5,6 @@ using UnityEngine;
 using TownOfImpostors.Common;
 using TownOfImpostors.Composer;
 using TownOfImpostors.Queues;
-using InnerNet;
 
 namespace TownOfImpostors.Wrappers
 {

@@ -1,0 +1,9 @@
+namespace TownOfImpostors.Queues
+{
+    public static class Repository
+    {
+        public static void Setup()
+        {
+        }
+    }
+}

@@ -1,0 +1,187 @@
+// Stand-in for the game's own types: PlayerControl, the player object with its data, looks, tasks, kills and RPCs.
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Hazel;
+using UnhollowerBaseLib;
+using UnityEngine;
+
+public class PlayerControl : MonoBehaviour
+{
+    /// <summary>The coroutine object of the task set-up.</summary>
+    public class BMAHBGFMEGD
+    {
+        public PlayerControl __4__this;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool MoveNext()
+        {
+            return false;
+        }
+    }
+
+    public static Il2CppSystem.Collections.Generic.List<PlayerControl> AllPlayerControls = new Il2CppSystem.Collections.Generic.List<PlayerControl>();
+    public static PlayerControl LocalPlayer;
+    public static IGDMNKLDEPI GameOptions = new IGDMNKLDEPI();
+
+    public byte PlayerId;
+    public uint NetId;
+    public GameData.OFKOJOKOOAK JCLEEAHKPKG;
+    public SpriteRenderer LNMJKMLHMIM;
+    public TextRenderer nameText;
+    public PetBehaviour CurrentPet;
+    public HatParent HatRenderer;
+    public PlayerPhysics MyPhysics;
+    public CustomNetworkTransform NetTransform;
+    public bool inVent;
+    public Il2CppSystem.Collections.Generic.List<PlayerTask> myTasks = new Il2CppSystem.Collections.Generic.List<PlayerTask>();
+    public KillAnimation[] KillAnimations = new KillAnimation[0];
+    public AudioClip KillSfx;
+    public float killTimer;
+
+    internal override void OnAdded() => AllPlayerControls.Add(this);
+
+    public Vector2 GetTruePosition() => transform.position;
+
+    public void SetKillTimer(float time) => killTimer = time;
+
+    public void RemoveTask(PlayerTask task)
+    {
+        myTasks.Remove(task);
+        if (task != null) Destroy(task.gameObject);
+    }
+
+    public void SetColor(int colorId)
+    {
+        JCLEEAHKPKG.JFHFMIKFHGG = colorId;
+        if (LNMJKMLHMIM != null)
+        {
+            LNMJKMLHMIM.material.SetColor("_BackColor", GLNPIJPGGNJ.CALCLMEEPGL[colorId]);
+            LNMJKMLHMIM.material.SetColor("_BodyColor", GLNPIJPGGNJ.CHIIBPFJACF[colorId]);
+        }
+    }
+
+    public void SetHat(uint hatId, int colorId)
+    {
+        JCLEEAHKPKG.MFIOGLKPMGD = hatId;
+        HatRenderer?.SetHat(hatId, colorId);
+    }
+
+    public void SetSkin(uint skinId)
+    {
+        JCLEEAHKPKG.LFDAHOFPIAM = skinId;
+        MyPhysics?.SetSkin(skinId);
+    }
+
+    public void SetPet(uint petId)
+    {
+        JCLEEAHKPKG.GKFOHNJHFOE = petId;
+        if (CurrentPet != null) Destroy(CurrentPet.gameObject);
+        CurrentPet = Instantiate(DestroyableSingleton<HatManager>.Instance.AllPets[(int)petId]);
+    }
+
+    public void SetName(string name, bool dontCensor)
+    {
+        JCLEEAHKPKG.JCLLONBMJCP = name;
+        nameText.Text = name;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Start()
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void OnDestroy()
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void FixedUpdate()
+    {
+    }
+
+    /// <summary>The host marks the chosen players as impostors.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void RpcSetInfected(Il2CppReferenceArray<GameData.OFKOJOKOOAK> infected)
+    {
+        foreach (var info in infected) info.CIDDOFDJHJH = true;
+    }
+
+    /// <summary>Game RPCs of another client arrive here; the custom ones are the mod's.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void HandleRpc(byte callId, MessageReader reader)
+    {
+    }
+
+    /// <summary>Refuses a killer who is not an impostor and a target already dead; otherwise the target dies and leaves a body.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void MurderPlayer(PlayerControl target)
+    {
+        if (JCLEEAHKPKG == null || !JCLEEAHKPKG.CIDDOFDJHJH || target == null || target.JCLEEAHKPKG == null || target.JCLEEAHKPKG.FGNJJFABIHJ) return;
+        target.Die(KAPJFCMEBJE.Kill);
+        var body = new GameObject("DeadBody").AddComponent<DeadBody>();
+        body.ParentId = target.PlayerId;
+        body.gameObject.AddComponent<Rigidbody2D>();
+        body.gameObject.AddComponent<Animator>();
+        new GameObject("Sprite").transform.SetParent(body.transform, false);
+        body.transform.position = target.transform.position;
+        if (target.IsLocal) target.transform.position = transform.position;
+        SetKillTimer(GameOptions.ELBDIKIOHHH);
+    }
+
+    private bool IsLocal => LocalPlayer == this;
+
+    /// <summary>Marks the player dead; a ghost's text task goes to the top of the task list.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Die(KAPJFCMEBJE reason)
+    {
+        JCLEEAHKPKG.FGNJJFABIHJ = true;
+        var ghostTask = new GameObject("GhostTask").AddComponent<ImportantTextTask>();
+        ghostTask.Text = "You're dead, finish your tasks to win.";
+        myTasks.Insert(0, ghostTask);
+    }
+
+    public void RemoveInfected()
+    {
+        JCLEEAHKPKG.CIDDOFDJHJH = false;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Revive()
+    {
+        JCLEEAHKPKG.FGNJJFABIHJ = false;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void RpcSyncSettings(IGDMNKLDEPI gameOptions)
+    {
+        GameOptions = gameOptions;
+    }
+
+    /// <summary>Reports a body (or calls the emergency meeting when target is null) and starts the meeting.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void CmdReportDeadBody(GameData.OFKOJOKOOAK target)
+    {
+        CoStartMeeting(target);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void CoStartMeeting(GameData.OFKOJOKOOAK target)
+    {
+        Game.StartMeeting(this, target);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetTasks(List<PlayerTask> tasks)
+    {
+        myTasks.Clear();
+        foreach (var task in tasks) myTasks.Add(task);
+        new BMAHBGFMEGD { __4__this = this }.MoveNext();
+    }
+
+    /// <summary>Runs after the task at that index has been marked complete.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void CompleteTask(uint idx)
+    {
+    }
+}

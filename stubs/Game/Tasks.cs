@@ -1,0 +1,90 @@
+// Stand-in for the game's own types: player tasks and their minigames.
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+/// <summary>Task types.</summary>
+public enum CBFIAGIGOFA
+{
+    SubmitScan,
+    FixComms,
+    FuelEngines
+}
+
+public class PlayerTask : MonoBehaviour
+{
+    public uint Id;
+    public PlayerControl Owner;
+    public CBFIAGIGOFA TaskType;
+    public bool IsComplete;
+
+    /// <summary>Sets the task's id.</summary>
+    public void GJAPPOMNAIO(uint id) => Id = id;
+}
+
+public class ImportantTextTask : PlayerTask
+{
+    public string Text;
+}
+
+public class NormalPlayerTask : PlayerTask
+{
+    public Minigame MinigamePrefab;
+
+    /// <summary>Sets the task's owner.</summary>
+    public void IAIHFLJJGNN(PlayerControl owner) => Owner = owner;
+
+    public void Initialize()
+    {
+    }
+
+    public Minigame GetMinigamePrefab() => MinigamePrefab;
+}
+
+public class Minigame : MonoBehaviour
+{
+    public static Minigame Instance;
+    public Console Console;
+    public PlayerTask MyTask;
+
+    public virtual void Begin(PlayerTask task)
+    {
+        Instance = this;
+        MyTask = task;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void Close()
+    {
+        if (Instance == this) Instance = null;
+        Destroy(gameObject);
+    }
+}
+
+public class VitalsMinigame : Minigame
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override void Begin(PlayerTask task)
+    {
+        base.Begin(task);
+    }
+}
+
+public class SecurityLogGame : Minigame
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Update()
+    {
+    }
+}
+
+/// <summary>The refuelling minigame; KNAMGBIICAG is set once the tank is full.</summary>
+public class RefuelStage : Minigame
+{
+    public bool KNAMGBIICAG;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public override void Close()
+    {
+        base.Close();
+    }
+}
