@@ -255,7 +255,7 @@ namespace TownOfImpostors.Wrappers {
 					hat.Order = 98;
 					hat.ProductId = "+" + name;
 					hat.InFront = hatInfo._BaseTask;
-					hat.NoBounce = hatInfo._BaseTask;
+					hat.NoBounce = hatInfo._CollectionTask;
 					hat.ChipOffset = new Vector2(0f, 0.35f);
 					return hat;
 				}

@@ -445,8 +445,9 @@ namespace TownOfImpostors.Composer
                 }
                 if (ThreadPredicate.systemPredicate[refPlayerId]._HelperIssuer != null)
                 {
+                    var body = ThreadPredicate.systemPredicate[refPlayerId]._HelperIssuer;
                     DropBody(refPlayerId);
-                    Object.Destroy(ThreadPredicate.systemPredicate[refPlayerId]._HelperIssuer.gameObject);
+                    Object.Destroy(body.gameObject);
 
                 }
             }

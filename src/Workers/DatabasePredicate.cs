@@ -129,6 +129,7 @@ namespace TownOfImpostors.Workers
                 }
                 ModelPredicateWorker.HudUpdate();
                 ThreadPredicate.DragBodySearchUpdate();
+                ThreadPredicate.DragBodyMoveUpdate();
                 DefinitionPredicateQueue.RevivePluginUpdate();
                 SingletonPredicateQueue.DetectiveUpdate();
 
@@ -138,8 +139,21 @@ namespace TownOfImpostors.Workers
                     _ManagerPredicate = __instance.KillButton;
                     if (_ManagerPredicate != null)
                     {
+                        // The closest living player, the target of the sheriff and of friendly
+                        // fire when it stands within kill distance.
+                        var closest = IssuerTask.GetClosestPlayer(PlayerControl.LocalPlayer, true);
+                        if (closest != null && IssuerTask.GetTrueDistBetweenPlayers(closest, PlayerControl.LocalPlayer) > GlobalPredicate.GetKillDistanceSetting())
+                        {
+                            closest = null;
+                        }
+                        bool alive = !PlayerControl.LocalPlayer.IsDead();
+                        MockPredicateWorker._ContextPredicate = alive && PlayerControl.LocalPlayer.IsImpostor() && LcidList.ImpostorsCanKillEachOther.GetBoolFromReference() && closest != null && closest.IsImpostor() ? closest : null;
                         if (ValTaskComp.IsSheriff(PlayerControl.LocalPlayer.PlayerId))
                         {
+                            _ManagerPredicate.gameObject.SetActive(alive);
+                            _ManagerPredicate.renderer.sprite = WriterPredicate.testPredicate;
+                            WriterPredicate._HelperPredicate = closest;
+                            _ManagerPredicate.SetTarget(closest);
                             // For the sheriff, the current timer comes from WriterPredicate and
                             // the maximum from the SheriffKillCooldown option. Q triggers the
                             // kill.
@@ -148,6 +162,10 @@ namespace TownOfImpostors.Workers
                             {
                                 _ManagerPredicate.PerformKill();
                             }
+                        }
+                        if (alive && (PlayerControl.LocalPlayer.IsImpostor() || ValTaskComp.IsSheriff(PlayerControl.LocalPlayer.PlayerId)))
+                        {
+                            Wrapper.CheckDecoyTargets();
                         }
                     }
                 }

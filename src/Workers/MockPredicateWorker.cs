@@ -23,6 +23,8 @@ namespace TownOfImpostors.Workers
         //to the version dictionary and the local player sends its version number
         //to the others once.
         public static bool classPredicate = false;
+        [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.FixedUpdate))]
+        [HarmonyPostfix]
         public static void VersionMismatchUpdate(PlayerControl __instance)
         {
             if(TaskTask.PlayerDataNotNull(__instance) && __instance.PlayerId < 200)

@@ -447,7 +447,7 @@ namespace TownOfImpostors.Wrappers
 			{
 				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
 				{
-					if (__instance.Title.ToString() == EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer.ToString())
+					if (__instance.Title == (StringNames)EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer)
 					{
 						string text = "";
 						TranslationPatch.Prefix(__instance.Title, ref text);
@@ -469,7 +469,7 @@ namespace TownOfImpostors.Wrappers
 			{
 				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
 				{
-					if (__instance.Title.ToString() == EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer.ToString())
+					if (__instance.Title == (StringNames)EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer)
 					{
 						string text = "";
 						TranslationPatch.Prefix(__instance.Title, ref text);

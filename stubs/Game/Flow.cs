@@ -194,17 +194,17 @@ public static class Game
         console.gameObject.AddComponent<PassiveButton>().OnClick.AddListener(console.Use);
     }
 
-    /// <summary>One frame: the keys pressed, the HUD, the players, the bodies moved by their velocity, the host's end check.</summary>
+    /// <summary>One frame: the keys pressed, the players, the bodies moved by their velocity, the HUD, the host's end check.</summary>
     public static void Frame(float deltaTime = 0.02f, params KeyCode[] keys)
     {
         Time.deltaTime = deltaTime;
         Input.keysDown.Clear();
         foreach (var key in keys) Input.keysDown.Add(key);
-        DestroyableSingleton<HudManager>.Instance?.Update();
-        DestroyableSingleton<HudManager>.Instance?.Chat?.Update();
         foreach (var player in PlayerControl.AllPlayerControls.ToList()) player.FixedUpdate();
         foreach (var body in Object.FindObjectsOfType<Rigidbody2D>())
             body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
+        DestroyableSingleton<HudManager>.Instance?.Update();
+        DestroyableSingleton<HudManager>.Instance?.Chat?.Update();
         MeetingHud.Instance?.Update();
         LobbyBehaviour.Instance?.FixedUpdate();
         if (ShipStatus.Instance != null && AmongUsClient.Instance.AmHost) ShipStatus.Instance.NBEBPPBCGLJ();

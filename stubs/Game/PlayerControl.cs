@@ -95,9 +95,25 @@ public class PlayerControl : MonoBehaviour
     {
     }
 
+    /// <summary>For the local living impostor: the kill timer runs down and the kill button aims at the closest crewmate in range.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void FixedUpdate()
     {
+        var kill = DestroyableSingleton<HudManager>.Instance?.KillButton;
+        if (!IsLocal || kill == null || JCLEEAHKPKG == null || !JCLEEAHKPKG.CIDDOFDJHJH) return;
+        kill.gameObject.SetActive(!JCLEEAHKPKG.FGNJJFABIHJ);
+        if (JCLEEAHKPKG.FGNJJFABIHJ) return;
+        killTimer = Mathf.Max(0f, killTimer - Time.fixedDeltaTime);
+        kill.SetCoolDown(killTimer, GameOptions.ELBDIKIOHHH);
+        PlayerControl closest = null;
+        float best = IGDMNKLDEPI.FECFGOOCIJL[GameOptions.MLLMFMOMIAC];
+        foreach (var other in AllPlayerControls)
+        {
+            if (other == this || other.JCLEEAHKPKG == null || other.JCLEEAHKPKG.FGNJJFABIHJ || other.JCLEEAHKPKG.CIDDOFDJHJH || other.inVent) continue;
+            float distance = Vector2.Distance(GetTruePosition(), other.GetTruePosition());
+            if (distance <= best) { best = distance; closest = other; }
+        }
+        kill.SetTarget(closest);
     }
 
     /// <summary>The host marks the chosen players as impostors.</summary>

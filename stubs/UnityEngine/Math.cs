@@ -102,6 +102,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
+        public static float Max(float a, float b) => a > b ? a : b;
         public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
         public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
     }
