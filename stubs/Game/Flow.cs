@@ -130,6 +130,7 @@ public static class Game
         hud.Chat.Awake();
         hud.Chat.SetVisible(false);
         hud.ShadowQuad = Child(hud.transform, "ShadowQuad").AddComponent<MeshRenderer>();
+        Child(hud.transform, "GameSettings").AddComponent<TextRenderer>();
         hud.roomTracker = Child(hud.transform, "RoomTracker").AddComponent<RoomTracker>();
         hud.MapPrefab = new GameObject("ShipMap").AddComponent<MapBehaviour>();
         hud.MapPrefab.HerePoint = Child(hud.MapPrefab.transform, "HerePoint").AddComponent<SpriteRenderer>();
@@ -138,6 +139,56 @@ public static class Game
         roomName.AddComponent<TextRenderer>().Text = "Cafeteria";
         roomName.AddComponent<TextTranslator>();
         hud.MapPrefab.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// The game settings open: the first time the menu is built with the game's rows (kill cooldown and kill distance
+    /// number rows, a toggle) in a scroller, each row is enabled, then the menu starts; later it is shown again and
+    /// each row is enabled again.
+    /// </summary>
+    public static GameOptionsMenu OpenOptionsMenu()
+    {
+        bool build = OptionsMenu == null;
+        if (build)
+        {
+            var settings = new GameObject("Game Settings").AddComponent<GameSettingMenu>();
+            Child(settings.transform, "GameTab-Background").AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(2, 2, TextureFormat.ARGB32, false), new Rect(0, 0, 2, 2), Vector2.zero, 100f);
+            var scroller = Child(settings.transform, "GameGroup").AddComponent<Scroller>();
+            OptionsMenu = Child(scroller.transform, "SliderInner").AddComponent<GameOptionsMenu>();
+            scroller.Inner = OptionsMenu.transform;
+            AddNumberRow(StringNames.GameKillCooldown, PlayerControl.GameOptions.ELBDIKIOHHH, 10f, 60f, 2.5f, -0.5f);
+            AddNumberRow(StringNames.GameKillDistance, PlayerControl.GameOptions.MLLMFMOMIAC, 0f, 2f, 1f, -1f);
+            var toggle = Child(OptionsMenu.transform, "Toggle").AddComponent<ToggleOption>();
+            toggle.Title = (StringNames)275;
+            toggle.transform.localPosition = new Vector3(0f, -1.5f, 0f);
+            toggle.TitleText = Child(toggle.transform, "Title_TMP").AddComponent<TextRenderer>();
+            toggle.CheckMark = Child(Child(toggle.transform, "CheckBox").transform, "CheckMark").AddComponent<SpriteRenderer>();
+            Child(toggle.transform, "Button").AddComponent<PassiveButton>();
+        }
+        var menu = OptionsMenu.GetComponentInParent<GameSettingMenu>();
+        menu.gameObject.SetActive(true);
+        menu.OnEnable();
+        foreach (var row in OptionsMenu.GetComponentsInChildren<NumberOption>()) row.OnEnable();
+        foreach (var row in OptionsMenu.GetComponentsInChildren<ToggleOption>()) row.OnEnable();
+        if (build) OptionsMenu.Start();
+        return OptionsMenu;
+    }
+
+    public static void CloseOptionsMenu() => OptionsMenu.GetComponentInParent<GameSettingMenu>().gameObject.SetActive(false);
+
+    /// <summary>A number row: its title, its value, and its buttons.</summary>
+    private static void AddNumberRow(StringNames title, float value, float min, float max, float step, float y)
+    {
+        var row = Child(OptionsMenu.transform, title.ToString()).AddComponent<NumberOption>();
+        row.Title = title;
+        row.transform.localPosition = new Vector3(0f, y, 0f);
+        row.TitleText = Child(row.transform, "Title_TMP").AddComponent<TextRenderer>();
+        row.ValueText = Child(row.transform, "Value_TMP").AddComponent<TextRenderer>();
+        Child(row.transform, "Buttons");
+        row.Value = value;
+        row.ValidRange.min = min;
+        row.ValidRange.max = max;
+        row.Increment = step;
     }
 
     /// <summary>The host starts the round: it picks the impostors, then the ship starts and the tasks are handed out.</summary>
@@ -194,7 +245,7 @@ public static class Game
         console.gameObject.AddComponent<PassiveButton>().OnClick.AddListener(console.Use);
     }
 
-    /// <summary>One frame: the keys pressed, the players, the bodies moved by their velocity, the HUD, the host's end check.</summary>
+    /// <summary>One frame: the keys pressed, the players, the bodies moved by their velocity, the HUD, the lobby and its settings text, the host's end check.</summary>
     public static void Frame(float deltaTime = 0.02f, params KeyCode[] keys)
     {
         Time.deltaTime = deltaTime;
@@ -207,6 +258,8 @@ public static class Game
         DestroyableSingleton<HudManager>.Instance?.Chat?.Update();
         MeetingHud.Instance?.Update();
         LobbyBehaviour.Instance?.FixedUpdate();
+        if (OptionsMenu != null && OptionsMenu.gameObject.activeInHierarchy) OptionsMenu.Update();
+        if (LobbyBehaviour.Instance != null) GameObject.Find("GameSettings").GetComponent<TextRenderer>().Text = PlayerControl.GameOptions.PGDIEOCAHEK(PlayerControl.AllPlayerControls.Count);
         if (ShipStatus.Instance != null && AmongUsClient.Instance.AmHost) ShipStatus.Instance.NBEBPPBCGLJ();
         Input.keysDown.Clear();
     }

@@ -78,6 +78,9 @@ namespace UnityEngine
                     if (f.FieldType.IsValueType) continue;
                     object value = f.GetValue(target);
                     if (value != null && map.TryGetValue(value, out var mapped)) f.SetValue(target, mapped);
+                    // Serializable data (such as a range) is copied with the object, as the engine does.
+                    else if (value != null && !(value is Object) && value.GetType().Assembly == typeof(Object).Assembly && value.GetType().Attributes.HasFlag(TypeAttributes.Serializable))
+                        f.SetValue(target, typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null));
                 }
             }
         }

@@ -1,0 +1,249 @@
+using System.IO;
+using System.Linq;
+using Hazel;
+using TownOfImpostors.Common;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Wrappers;
+using UnityEngine;
+using Xunit;
+
+namespace TownOfImpostors.Tests
+{
+    public class OptionsTests
+    {
+        private static readonly string SettingsFile = Path.Combine(Directory.GetCurrentDirectory(), "TownOfImpostorsSettings.txt");
+
+        private static EventPredicateWorker.CollectionPredicateQueue[] Options => EventPredicateWorker.m_MessagePredicate;
+
+        private static byte Stored(LcidList id) => EventPredicateWorker.GetCustomGameOption(id).m_SpecificationIssuer;
+
+        private static byte[] Snapshot() => Options.Select(o => o.m_SpecificationIssuer).ToArray();
+
+        private static NumberOption Number(LcidList id) => Game.OptionsMenu.GetComponentsInChildren<NumberOption>().Single(r => r.Title == (StringNames)id);
+
+        private static ToggleOption Toggle(LcidList id) => Game.OptionsMenu.GetComponentsInChildren<ToggleOption>().Single(r => r.Title == (StringNames)id);
+
+        private static ToggleOption Header(CallbackPredicateWorker section) => Game.OptionsMenu.GetComponentsInChildren<ToggleOption>().Single(r => r.Title == (StringNames)section);
+
+        /// <summary>The lobby button showing this icon, or null.</summary>
+        private static ButtonBehavior LobbyButton(Thread icon) =>
+            Object.FindObjectsOfType<ButtonBehavior>().SingleOrDefault(b => b.GetComponent<SpriteRenderer>()?.sprite == Visitor.state[icon]);
+
+        private static ButtonBehavior Shortcut(CallbackPredicateWorker section) =>
+            Object.FindObjectsOfType<ButtonBehavior>().Single(b => b.name == section.ToString());
+
+        private static string SettingsText()
+        {
+            Game.Frame();
+            return GameObject.Find("GameSettings").GetComponent<TextRenderer>().Text;
+        }
+
+        private static byte CallId(byte[] message)
+        {
+            var reader = MessageReader.Get(message).ReadMessage();
+            reader.ReadPackedUInt32();
+            return reader.ReadByte();
+        }
+
+        private static byte[] LastSync() => AmongUsClient.Instance.Outbox.Last(m => CallId(m) == 145);
+
+        [Fact]
+        public void OpeningTheSettingsAddsAHeaderPerSectionAndARowPerOptionBelowTheGameRows()
+        {
+            Host.Lobby();
+            var menu = Game.OpenOptionsMenu();
+            Game.Frame();
+
+            var rows = menu.IGFJIPMAJHF.ToArray();
+            Assert.Equal(3 + 13 + Options.Length, rows.Length);
+            Assert.Equal(StringNames.GameKillCooldown, rows[0].Title);
+            Assert.Equal((StringNames)CallbackPredicateWorker.General, rows[3].Title);
+            Assert.Equal(rows.Length * 0.5f, menu.GetComponentInParent<Scroller>().YBounds.max);
+
+            Assert.EndsWith("Sheriff[FFFFFFFF]", Header(CallbackPredicateWorker.Sheriff).TitleText.Text);
+            var percent = Number(LcidList.SheriffChance);
+            Assert.Equal(("% Sheriff Chance", 100f, 0f, 100f, 5f), (percent.TitleText.Text, percent.Value, percent.ValidRange.min, percent.ValidRange.max, percent.Increment));
+            var seconds = Number(LcidList.SheriffKillCooldown);
+            Assert.Equal(("Sheriff Kill Cooldown", 25f, 5f, 120f, 2.5f), (seconds.TitleText.Text, seconds.Value, seconds.ValidRange.min, seconds.ValidRange.max, seconds.Increment));
+            var number = Number(LcidList.SheriffCount);
+            Assert.Equal(("# Max Sheriff Count", 1f, 0f, 10f), (number.TitleText.Text, number.Value, number.ValidRange.min, number.ValidRange.max));
+            Assert.Equal("Custom Role Eject Confirmation", Toggle(LcidList.CustomRoleOnEject).TitleText.Text);
+            Assert.True(Toggle(LcidList.CustomRoleOnEject).CheckMark.enabled);
+            Assert.False(Toggle(LcidList.ShowSheriff).CheckMark.enabled);
+            Assert.Equal("Sheriff", DestroyableSingleton<TranslationController>.Instance.GetString((StringNames)CallbackPredicateWorker.Sheriff, null));
+        }
+
+        [Fact]
+        public void ChangingARowStoresItAndAClientReceivingTheSyncEndsWithTheSameValues()
+        {
+            Host.Lobby();
+            Game.OpenOptionsMenu();
+            Number(LcidList.SheriffChance).Decrease();
+            Toggle(LcidList.ShowSheriff).Toggle();
+
+            Assert.Equal(95, Stored(LcidList.SheriffChance));
+            Assert.Equal(1, Stored(LcidList.ShowSheriff));
+            var sync = LastSync();
+            var reader = MessageReader.Get(sync).ReadMessage();
+            reader.ReadPackedUInt32();
+            reader.ReadByte();
+            var host = Snapshot();
+            Assert.Equal(host, Enumerable.Range(0, reader.BytesRemaining).Select(_ => reader.ReadByte()).ToArray());
+
+            Host.Lobby(5, local: 1);
+            Game.Deliver(sync);
+            Assert.Equal(host, Snapshot());
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheGameOptionsBytesCarryEveryOptionToAFreshClient(bool messageReader)
+        {
+            Host.Lobby();
+            Game.OpenOptionsMenu();
+            Number(LcidList.SheriffKillCooldown).Increase();
+            Toggle(LcidList.ShowSheriff).Toggle();
+            var host = Snapshot();
+            var bytes = PlayerControl.GameOptions.ToBytes();
+
+            Host.Lobby(5, local: 1);
+            if (messageReader) IGDMNKLDEPI.BBEAAOOCKOP(MessageReader.Get(bytes));
+            else IGDMNKLDEPI.BBEAAOOCKOP(new Il2CppSystem.IO.BinaryReader(new MemoryStream(bytes)));
+            Assert.Equal(host, Snapshot());
+        }
+
+        [Fact]
+        public void ReopenedRowsKeepTheirTitleStoredValueAndHandler()
+        {
+            Host.Lobby();
+            Game.OpenOptionsMenu();
+            Game.CloseOptionsMenu();
+            EventPredicateWorker.GetCustomGameOption(LcidList.SheriffKillCooldown).m_SpecificationIssuer = 30;
+            EventPredicateWorker.GetCustomGameOption(LcidList.ShowSheriff).m_SpecificationIssuer = 1;
+
+            Game.OpenOptionsMenu();
+            var seconds = Number(LcidList.SheriffKillCooldown);
+            var toggle = Toggle(LcidList.ShowSheriff);
+            Assert.Equal(("Sheriff Kill Cooldown", 30f), (seconds.TitleText.Text, seconds.Value));
+            Assert.Equal(("Show Sheriff", true), (toggle.TitleText.Text, toggle.CheckMark.enabled));
+            Assert.EndsWith("Sheriff[FFFFFFFF]", Header(CallbackPredicateWorker.Sheriff).TitleText.Text);
+            seconds.Increase();
+            toggle.Toggle();
+            Assert.Equal(32, Stored(LcidList.SheriffKillCooldown));
+            Assert.Equal(0, Stored(LcidList.ShowSheriff));
+        }
+
+        [Theory]
+        [InlineData(0, new[] { "[FFA500FF]Town Of Impostors (0/14)[FFFFFFFF]", "Kill Cooldown: 25s" })]
+        [InlineData(1, new[] { "Crewmates:", "Sheriff[FFFFFFFF]: 100% (Max: 1)", "Neutral:", "Jester[FFFFFFFF]: 100% (Max: 1)", "Modifiers:", "Lovers[FFFFFFFF]: Off (100%)" })]
+        [InlineData(4, new[] { "Sheriff[FFFFFFFF]", "% Sheriff Chance: 100%", "# Max Sheriff Count: 1", "Sheriff Kill Cooldown: 25s", "Show Sheriff: Off", "Jester Is Enemy: On" })]
+        public void TheLobbyTextShowsTheChosenPage(int page, string[] lines)
+        {
+            Host.Lobby();
+            EventPredicateWorker.m_RequestPredicate = page;
+
+            string text = SettingsText();
+            int at = -1;
+            foreach (var line in lines)
+            {
+                int next = text.IndexOf(line, at + 1);
+                Assert.True(next > at, "missing or out of order: " + line + "\n" + text);
+                at = next;
+            }
+        }
+
+        [Fact]
+        public void PagingAndShortcutsAreForEveryoneResetSaveLoadForTheHostOnlyAndAllGoAtRoundStart()
+        {
+            Host.Lobby(5, local: 1);
+            EventPredicateWorker.m_RequestPredicate = 0;
+            Assert.Null(LobbyButton(Thread.YellowIcon));
+            Assert.Null(LobbyButton(Thread.RedIcon));
+            Assert.Null(LobbyButton(Thread.GreenIcon));
+
+            LobbyButton(Thread.Backward).OnClick.Invoke();
+            Assert.Contains("(14/14)", SettingsText());
+            LobbyButton(Thread.Forward).OnClick.Invoke();
+            LobbyButton(Thread.Forward).OnClick.Invoke();
+            Assert.Contains("(1/14)", SettingsText());
+            Shortcut(CallbackPredicateWorker.Doctor).OnClick.Invoke();
+            Assert.Contains("(5/14)", SettingsText());
+
+            Host.Lobby();
+            var buttons = new[] { Thread.Forward, Thread.Backward, Thread.YellowIcon, Thread.RedIcon, Thread.GreenIcon }.Select(LobbyButton).Append(Shortcut(CallbackPredicateWorker.Doctor)).ToList();
+            Assert.All(buttons, b => Assert.True(b != null));
+            Game.StartRound(4);
+            Assert.All(buttons, b => Assert.True(b == null));
+        }
+
+        [Fact]
+        public void ResetReturnsEveryOptionToItsDefaultAndSyncsAndIsDimmedWhileNothingDiffers()
+        {
+            Host.Lobby();
+            Game.Frame();
+            var reset = LobbyButton(Thread.YellowIcon);
+            Assert.Equal(0.5f, reset.GetComponent<SpriteRenderer>().color.a);
+            foreach (var option in Options) option.m_SpecificationIssuer = (byte)(option.tokenIssuer + 1);
+            Game.Frame();
+            Assert.Equal(1f, reset.GetComponent<SpriteRenderer>().color.a);
+
+            AmongUsClient.Instance.Outbox.Clear();
+            reset.OnClick.Invoke();
+            Assert.All(Options, o => Assert.Equal(o.tokenIssuer, o.m_SpecificationIssuer));
+            Assert.Single(AmongUsClient.Instance.Outbox, m => CallId(m) == 145);
+            Game.Frame();
+            Assert.Equal(0.5f, reset.GetComponent<SpriteRenderer>().color.a);
+        }
+
+        [Fact]
+        public void SaveThenLoadRestoresChangedValues()
+        {
+            File.Delete(SettingsFile);
+            try
+            {
+                Host.Lobby();
+                Game.OpenOptionsMenu();
+                Number(LcidList.SheriffKillCooldown).Increase();
+                Toggle(LcidList.ShowSheriff).Toggle();
+                var saved = Snapshot();
+                LobbyButton(Thread.RedIcon).OnClick.Invoke();
+                var lines = File.ReadAllLines(SettingsFile);
+                Assert.Equal(Options.Length, lines.Length);
+                Assert.Contains("SheriffKillCooldown 27", lines);
+
+                foreach (var option in Options) option.m_SpecificationIssuer = option.tokenIssuer;
+                LobbyButton(Thread.GreenIcon).OnClick.Invoke();
+                Assert.Equal(saved, Snapshot());
+            }
+            finally
+            {
+                File.Delete(SettingsFile);
+            }
+        }
+
+        [Fact]
+        public void LoadWithoutAFileChangesNothingAndSkipsUnknownNames()
+        {
+            File.Delete(SettingsFile);
+            try
+            {
+                Host.Lobby();
+                EventPredicateWorker.GetCustomGameOption(LcidList.SheriffCount).m_SpecificationIssuer = 3;
+                var before = Snapshot();
+                LobbyButton(Thread.GreenIcon).OnClick.Invoke();
+                Assert.Equal(before, Snapshot());
+
+                File.WriteAllLines(SettingsFile, new[] { "NoSuchOption 7", "DoctorCount 4" });
+                LobbyButton(Thread.GreenIcon).OnClick.Invoke();
+                Assert.Equal(4, Stored(LcidList.DoctorCount));
+                Assert.Equal(3, Stored(LcidList.SheriffCount));
+            }
+            finally
+            {
+                File.Delete(SettingsFile);
+            }
+        }
+    }
+}
