@@ -10,6 +10,7 @@ public static class Game
 {
     public static GameOptionsMenu OptionsMenu;
     public static EndGameManager EndScreen;
+    public static ExileController ExileScreen;
 
     /// <summary>
     /// A lobby of <paramref name="count"/> players, the first the host and <paramref name="localIndex"/> the local
@@ -173,6 +174,9 @@ public static class Game
         var gasCan = Child(ship.transform, "gasCanConsole").AddComponent<Console>();
         gasCan.TaskPrefab = fuel;
         gasCan.transform.position = new Vector3(-10f, -5f, 0f);
+        var commsConsole = Child(ship.transform, "CommsConsole").AddComponent<Console>();
+        commsConsole.AllowImpostor = true;
+        commsConsole.transform.position = new Vector3(8f, -5f, 0f);
         foreach (var minigame in ship.GetComponentsInChildren<Minigame>()) minigame.gameObject.SetActive(false);
 
         ship.Start();
@@ -248,7 +252,7 @@ public static class Game
         MeetingHud.Instance.MJMOOPLLNPO = MeetingHud.DDMMMDGMFIK.Results;
         MeetingHud.Instance.Update();
         MeetingHud.Instance.Close();
-        var exile = new GameObject("ExileCutscene").AddComponent<ExileController>();
+        var exile = ExileScreen = new GameObject("ExileCutscene").AddComponent<ExileController>();
         exile.Begin(exiled?.JCLEEAHKPKG, false);
         Object.Destroy(exile.gameObject);
         ExileController.Instance = null;

@@ -112,6 +112,16 @@ public class Vent : MonoBehaviour
         pc.transform.position = transform.position;
     }
 
+    /// <summary>The local player uses the vent: when it may, it goes in, or comes out when already inside.</summary>
+    public void Use()
+    {
+        var pc = PlayerControl.LocalPlayer;
+        CanUse(pc.JCLEEAHKPKG, out bool canUse, out _);
+        if (!canUse) return;
+        if (pc.inVent) NFFLCEOEGNF(pc);
+        else AFIBGDGMNEA(pc);
+    }
+
     /// <summary>Only impostors may vent, within reach.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public float CanUse(GameData.OFKOJOKOOAK pc, out bool canUse, out bool couldUse)
