@@ -185,5 +185,188 @@ namespace TownOfImpostors.Tests
 
             Assert.False(CanUse(comms, 1));
         }
+        /// <summary>The local Arsonist (player 2) douses the player, who stands beside it, for the whole douse time.</summary>
+        private static void Douse(int id)
+        {
+            MoveTo(id, Player(2).transform.position + new Vector3(0.5f, 0f, 0f));
+            Game.Frame();
+            Click(ModelPredicateWorker.mapperPredicate);
+            for (int i = 0; i < 6; i++) Game.Frame(1f);
+        }
+
+        // Job 3: douse with a bar that a walk-away cancels, mark and icon, refuel at the gas can, ignite (RPC 152), Arsonist's win.
+        [Fact]
+        public void ArsonistDousesRefuelsIgnitesAndWins()
+        {
+            Host.Lobby(3, local: 2);
+            OnlyRoles(TabAppearance.Arsonist);
+            Set(LcidList.ArsonistMustRefuel, 1);
+            Set(LcidList.ArsonistDouseCount, 1);
+            Game.StartRound(0, 1);
+            Assert.True(ValTaskComp.IsArsonist(2));
+            GameData.Instance.RecomputeTaskCounts();
+            Assert.Equal(0, GameData.Instance.TotalTasks);
+
+            MoveTo(0, new Vector3(4.5f, 0f, 0f));
+            Game.Frame();
+            Click(ModelPredicateWorker.mapperPredicate);
+            Game.Frame(1f);
+            Assert.True(Field.m_Config.gameObject.activeSelf);
+            Assert.Equal(0.2f, Field.m_Config.transform.localScale.x, 3);
+            MoveTo(0, new Vector3(8f, 0f, 0f));
+            for (int i = 0; i < 6; i++) Game.Frame(1f);
+            Assert.False(Field._Broadcaster.ContainsKey(0));
+            Assert.False(Field.m_Config.gameObject.activeSelf);
+
+            Douse(0);
+            Assert.True(Field._Broadcaster.ContainsKey(0));
+            Assert.NotNull(Player(0).nameText.transform.Find("DousedIndicator"));
+            Assert.NotNull(DatabasePredicate.m_SerializerPredicate.transform.Find("DousedPlayerIcon"));
+            var gasCan = ShipConsole("gasCanConsole");
+            Assert.True(Field.m_Mock.gameObject.activeSelf);
+            Assert.Equal(gasCan.transform.position, Field.m_Mock.target);
+            MoveTo(1, Player(2).transform.position + new Vector3(0.5f, 0f, 0f));
+            Game.Frame();
+            Assert.False(ModelPredicateWorker.mapperPredicate.CanUse());
+
+            MoveTo(2, gasCan.transform.position);
+            gasCan.Use();
+            var refuel = Assert.IsType<RefuelStage>(Minigame.Instance);
+            refuel.KNAMGBIICAG = true;
+            refuel.Close();
+            Assert.Equal(1, Field.m_Event);
+            Game.Frame();
+            Assert.False(Field.m_Mock.gameObject.activeSelf);
+
+            Douse(1);
+            Click(ModelPredicateWorker._InvocationPredicate);
+            Assert.Equal(new byte[] { 152, 2 }, LastSent());
+            Assert.True(Info(0).FGNJJFABIHJ && Info(1).FGNJJFABIHJ);
+            Assert.True(Info(2).CIDDOFDJHJH);
+
+            ShipStatus.Instance.NBEBPPBCGLJ();
+            Assert.Equal(new[] { "Player2" }, Winners());
+            Assert.Equal("Arsonist Wins", Game.EndScreen.WinText.Text);
+        }
+
+        [Fact]
+        public void IgniteIsRefusedWhileSomeoneIsUndoused()
+        {
+            Host.Lobby(3, local: 2);
+            OnlyRoles(TabAppearance.Arsonist);
+            Game.StartRound(0, 1);
+            Douse(0);
+            int sent = AmongUsClient.Instance.Outbox.Count;
+
+            Click(ModelPredicateWorker._InvocationPredicate);
+
+            Assert.Equal(sent, AmongUsClient.Instance.Outbox.Count);
+            Assert.False(Info(0).FGNJJFABIHJ || Info(1).FGNJJFABIHJ);
+        }
+
+        [Fact]
+        public void RoundGoesOnWhileTheArsonistAndOthersLive()
+        {
+            Host.Lobby(3);
+            OnlyRoles(TabAppearance.Arsonist);
+            Set(LcidList.GameContinuesWithArsonist, 1);
+            Game.StartRound(1, 2);
+            Assert.True(ValTaskComp.IsArsonist(0));
+
+            Game.Frame();
+            ShipStatus.Instance.PBKIGLMJEDH(JBJHCLOILBF.ImpostorByKill);
+
+            Assert.NotNull(ShipStatus.Instance);
+        }
+        // Job 4 and its rule: a living Plumber goes into a vent; a dead one cannot.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void LivingPlumberVentsDeadPlumberCannot(bool dead)
+        {
+            Host.Lobby(2, local: 1);
+            OnlyRoles(TabAppearance.Plumber);
+            Game.StartRound(0);
+            Assert.True(ValTaskComp.IsPlumber(1));
+            if (dead) Game.RpcMurderPlayer(Player(0), Player(1));
+
+            MoveTo(1, Vent0.transform.position);
+            Vent0.Use();
+
+            Assert.Equal(!dead, Player(1).inVent);
+        }
+
+        /// <summary>The prints laid when the player steps one unit right, as (colour, blood print).</summary>
+        private static List<(Color color, bool blood)> PrintsOfStep(int id)
+        {
+            int before = SingletonPredicateQueue._PoolPredicate.Count;
+            MoveTo(id, Player(id).transform.position + new Vector3(1f, 0f, 0f));
+            Game.Frame(0.3f);
+            return SingletonPredicateQueue._PoolPredicate.Skip(before).Select(p =>
+                (p.m_OrderIssuer.color, p.m_OrderIssuer.sprite == Visitor.state[Thread.m_PredicateThread])).ToList();
+        }
+
+        private static Color Grey => SingletonPredicateQueue._ErrorPredicate;
+
+        private static Color ColourOf(int id) => (Color)GlobalPredicate.CloneTests()[Info(id).JFHFMIKFHGG];
+
+        /// <summary>Players 0 and 1 impostors, 3 the Jester and 4 the local Detective (the roles as the host sends them).</summary>
+        private static void DetectiveRound()
+        {
+            Host.Lobby(5, local: 4);
+            OnlyRoles();
+            Game.StartRound(0, 1);
+            DeliverRoles((TabAppearance.Detective, 4), (TabAppearance.Jester, 3));
+            Game.Frame(0.3f);
+        }
+
+        // Job 5: the local Detective sees others' prints: own colour, grey when anonymous, the disguise's colour, blood behind killers and the Jester.
+        [Fact]
+        public void DetectiveSeesColouredGreyDisguisedAndBloodyFootprints()
+        {
+            DetectiveRound();
+            Set(LcidList.AnonymousFootprints, 0);
+
+            Assert.Equal(new[] { (ColourOf(1), false) }, PrintsOfStep(1));
+            Set(LcidList.AnonymousFootprints, 1);
+            Assert.Equal(new[] { (Grey, false) }, PrintsOfStep(1));
+            Set(LcidList.AnonymousFootprints, 0);
+            Game.SabotageComms();
+            Game.Frame();
+            Assert.Equal(new[] { (Grey, false) }, PrintsOfStep(1));
+            Game.FixComms();
+            Game.Frame();
+            Deliver(0, 147, 0, 1);
+            Assert.Equal(new[] { (ColourOf(1), false) }, PrintsOfStep(0));
+            Deliver(0, 148, 0, 0);
+
+            Game.RpcMurderPlayer(Player(0), Player(2));
+            Assert.Equal(new[] { false, true }, PrintsOfStep(0).Select(p => p.blood));
+            SingletonPredicateQueue._ListPredicate[0] = DateTime.UtcNow.AddSeconds(-6);
+            Game.Frame(0.3f);
+            Assert.Equal(new[] { false }, PrintsOfStep(0).Select(p => p.blood));
+
+            Deliver(3, 158, 3);
+            Assert.Equal(new[] { false, true }, PrintsOfStep(3).Select(p => p.blood));
+            Deliver(3, 159, 3);
+            Assert.Equal(new[] { false }, PrintsOfStep(3).Select(p => p.blood));
+        }
+
+        // Job 5's report line, and its rule: it tells a body that was dragged from one that was not.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DetectiveReportLineTellsAMovedBody(bool moved)
+        {
+            DetectiveRound();
+            Game.RpcMurderPlayer(Player(0), Player(2));
+            if (moved) Deliver(0, 140, 0, 2);
+
+            Player(4).CmdReportDeadBody(Info(2));
+
+            string movedText = moved ? "was" : "was not";
+            Assert.Equal("Player4: <color=#a52a2aff>Body Report:</color> This individual was killed <color=red>0</color>s ago. The body <color=red>" + movedText + "</color> moved.",
+                DestroyableSingleton<HudManager>.Instance.Chat.Lines.Last());
+        }
     }
 }
