@@ -309,6 +309,8 @@ public static class Game
         exile.Begin(exiled?.JCLEEAHKPKG, false);
         Object.Destroy(exile.gameObject);
         ExileController.Instance = null;
+        // The exile wraps up: when deaths ended the round, the host's end check runs at once.
+        if (ShipStatus.Instance != null && ShipStatus.Instance.IsGameOverDueToDeath()) ShipStatus.Instance.NBEBPPBCGLJ();
     }
 
     /// <summary>A comms sabotage: the local player gets the comms-fix task.</summary>

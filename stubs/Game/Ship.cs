@@ -57,11 +57,10 @@ public class ShipStatus : MonoBehaviour
     {
     }
 
-    /// <summary>The host's end check: the round ends when no impostor or no crewmate is left alive.</summary>
+    /// <summary>The host's end check: the round ends when no impostor is left alive, or no more crewmates than impostors.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void NBEBPPBCGLJ()
     {
-        if (!IsGameOverDueToDeath()) return;
         int impostors = 0, crew = 0;
         foreach (var info in GameData.Instance.AllPlayers)
         {
