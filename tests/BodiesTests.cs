@@ -17,14 +17,17 @@ namespace TownOfImpostors.Tests
         private static void Set(LcidList key, byte value) =>
             EventPredicateWorker.m_MessagePredicate.First(o => o._ThreadIssuer == key).m_SpecificationIssuer = value;
 
-        /// <summary>A round where <paramref name="impostor"/> is the impostor and every crewmate draws <paramref name="role"/> (or none).</summary>
-        private static void Round(int players, byte impostor, TabAppearance? role = null)
+        /// <summary>
+        /// A round where <paramref name="impostor"/> is the impostor and every crewmate draws <paramref name="role"/>
+        /// (or none); one long first frame runs out the cooldowns that the round start sets.
+        /// </summary>
+        private static void Round(int players, byte impostor, TabAppearance? role = null, int local = 0)
         {
-            Host.Lobby(players);
+            Host.Lobby(players, local);
             foreach (var entry in ValTaskComp.m_Listener.Values) Set(entry._SystemTask, 0);
             if (role != null) Set(ValTaskComp.m_Listener[role.Value]._SystemTask, (byte)(players - 1));
             Game.StartRound(impostor);
-            Game.Frame();
+            Game.Frame(30f);
         }
 
         private static DeadBody Kill(int killer, int victim)
@@ -98,6 +101,193 @@ namespace TownOfImpostors.Tests
             float dropped = body.transform.position.x;
             Walk(new Vector2(2.5f, 0f), 30);
             Assert.Equal(dropped, body.transform.position.x, 2);
+        }
+            [Fact]
+        public void ReportDropsEveryBodyAndClientsFollowDragRpcs()
+        {
+            Round(5, 0, local: 2);
+            var body = Kill(0, 1);
+            var dragger = Player(0);
+
+            Receive(0, 140, 0, 1);
+            dragger.GetComponent<Rigidbody2D>().velocity = new Vector2(-2.5f, 0f);
+            for (int i = 0; i < 60; i++) Game.Frame();
+            Assert.True(body.transform.position.x < 0f && Gap(body, dragger) < 1f);
+
+            Receive(0, 141, 0);
+            float dropped = body.transform.position.x;
+            for (int i = 0; i < 30; i++) Game.Frame();
+            dragger.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            Assert.Equal(dropped, body.transform.position.x, 2);
+
+            Receive(0, 140, 0, 1);
+            Assert.True(ThreadPredicate.systemPredicate.ContainsKey(0));
+            AmongUsClient.Instance.Outbox.Clear();
+            PlayerControl.LocalPlayer.CmdReportDeadBody(Player(1).JCLEEAHKPKG);
+            Assert.Contains(Sent(), m => m.call == 151);
+            Assert.Empty(ThreadPredicate.systemPredicate);
+        }
+
+        [Fact]
+        public void DisposeInAVentSplatsBloodAndDestroysTheBody()
+        {
+            Round(5, 0);
+            var body = Kill(0, 1);
+            Place(PlayerControl.LocalPlayer, 1.5f);
+            Game.Frame();
+            Click(ModelPredicateWorker.m_ContainerPredicate);
+            var vent = Object.FindObjectsOfType<Vent>().First(v => v.Id == 0);
+            Place(PlayerControl.LocalPlayer, vent.transform.position.x + 0.3f, vent.transform.position.y);
+            Game.Frame();
+            AmongUsClient.Instance.Outbox.Clear();
+
+            Click(ModelPredicateWorker.parserPredicate);
+            Assert.Contains(Sent(), m => m.call == 150 && m.payload.SequenceEqual(new byte[] { 0 }));
+            Assert.Contains(ThreadPredicate.m_RefPredicate, splat => splat.transform.parent == vent.transform);
+            Assert.False(ThreadPredicate.systemPredicate.ContainsKey(0));
+            Assert.True(body == null);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void VentingWithABodyHidesItOrDropsIt(bool canVentWithBody)
+        {
+            Round(5, 0);
+            Set(LcidList.CanVentWithBody, (byte)(canVentWithBody ? 1 : 0));
+            var body = Kill(0, 1);
+            Place(PlayerControl.LocalPlayer, 1.5f);
+            Game.Frame();
+            Click(ModelPredicateWorker.m_ContainerPredicate);
+            var vents = Object.FindObjectsOfType<Vent>().OrderBy(v => v.Id).ToArray();
+            Place(PlayerControl.LocalPlayer, vents[0].transform.position.x, vents[0].transform.position.y);
+
+            vents[0].AFIBGDGMNEA(PlayerControl.LocalPlayer);
+            Game.Frame();
+            Assert.Equal(canVentWithBody, ThreadPredicate.systemPredicate.ContainsKey(0));
+            Assert.Equal(!canVentWithBody, body.gameObject.activeSelf);
+            if (!canVentWithBody) return;
+
+            vents[1].NFFLCEOEGNF(PlayerControl.LocalPlayer);
+            Assert.True(body.gameObject.activeSelf);
+            Assert.Equal((Vector2)vents[1].transform.position, (Vector2)body.transform.position);
+            Assert.Same(body, ThreadPredicate.systemPredicate[0]._HelperIssuer);
+        }
+
+        [Fact]
+        public void DoctorRevivesAfterTheBarFillsAndTheRevivedLoseTheirRole()
+        {
+            Round(5, 4, TabAppearance.Doctor);
+            Set(LcidList.DoctorReviveTime, 2);
+            Set(LcidList.LoseRoleOnRevive, 1);
+            Place(Player(1), 20f);
+            var body = Kill(4, 1);
+            Place(PlayerControl.LocalPlayer, 20.5f);
+            Game.Frame();
+            AmongUsClient.Instance.Outbox.Clear();
+
+            Click(ModelPredicateWorker.m_ComposerPredicate);
+            for (int i = 0; i < 2; i++) Game.Frame(0.5f);
+            Assert.True(DefinitionPredicateQueue.tokenPredicate.gameObject.activeSelf);
+            Assert.Equal(0.5f, DefinitionPredicateQueue._SpecificationPredicate.transform.localScale.x, 2);
+            Assert.DoesNotContain(Sent(), m => m.call == 142);
+
+            for (int i = 0; i < 2; i++) Game.Frame(0.5f);
+            Assert.Contains(Sent(), m => m.call == 142 && m.payload.SequenceEqual(new byte[] { 1, 0 }));
+            Assert.False(Player(1).JCLEEAHKPKG.FGNJJFABIHJ);
+            Assert.Equal(20.5f, Player(1).transform.position.x, 2);
+            Assert.True(body == null);
+            Assert.False(ValTaskComp.IsDoctor(1));
+            Assert.False(DefinitionPredicateQueue.tokenPredicate.gameObject.activeSelf);
+
+            var second = Kill(4, 3);
+            Receive(2, 142, 3, 2);
+            Assert.False(Player(3).JCLEEAHKPKG.FGNJJFABIHJ);
+            Assert.Equal(Player(2).transform.position.x, Player(3).transform.position.x, 2);
+            Assert.True(second == null);
+        }
+
+        [Theory]
+        [InlineData("too far")]
+        [InlineData("in a vent")]
+        public void DragIsRefusedBeyondReachAndInAVent(string why)
+        {
+            Round(5, 0);
+            Kill(0, 1);
+            Place(PlayerControl.LocalPlayer, why == "too far" ? 1.2f : 1.5f);
+            if (why == "in a vent") Object.FindObjectsOfType<Vent>().First().AFIBGDGMNEA(PlayerControl.LocalPlayer);
+            Game.Frame();
+            AmongUsClient.Instance.Outbox.Clear();
+
+            Click(ModelPredicateWorker.m_ContainerPredicate);
+            Assert.DoesNotContain(Sent(), m => m.call == 140);
+            Assert.Empty(ThreadPredicate.systemPredicate);
+        }
+
+        [Theory]
+        [InlineData(LcidList.DragAndDropAbility, null)]
+        [InlineData(LcidList.DoctorDragAndDrop, TabAppearance.Doctor)]
+        [InlineData(LcidList.JesterBodyDrag, TabAppearance.Jester)]
+        public void WithItsOptionOffARoleGetsNoDragButton(LcidList option, TabAppearance? role)
+        {
+            Round(3, (byte)(role == null ? 0 : 2), role);
+            var button = role == TabAppearance.Doctor ? ModelPredicateWorker._IndexerPredicate
+                : role == TabAppearance.Jester ? ModelPredicateWorker.fieldPredicate : ModelPredicateWorker.m_ContainerPredicate;
+            Set(option, 1);
+            Game.Frame();
+            Assert.True(button.killButtonManager.gameObject.activeSelf);
+
+            Set(option, 0);
+            Game.Frame();
+            Assert.False(button.killButtonManager.gameObject.activeSelf);
+        }
+
+        [Theory]
+        [InlineData("walks away")]
+        [InlineData("body goes")]
+        [InlineData("doctor dies")]
+        public void ACancelledReviveRevivesNobodyAndStartsTheCooldown(string why)
+        {
+            Round(5, 4, TabAppearance.Doctor);
+            Set(LcidList.DoctorReviveTime, 2);
+            Set(LcidList.CooldownOnFailedRevive, 1);
+            Place(Player(1), 20f);
+            var body = Kill(4, 1);
+            Place(PlayerControl.LocalPlayer, 20.5f);
+            Game.Frame();
+            Click(ModelPredicateWorker.m_ComposerPredicate);
+            Game.Frame(0.5f);
+
+            if (why == "walks away") Place(PlayerControl.LocalPlayer, 22f);
+            if (why == "body goes") { Receive(4, 140, 4, 1); Receive(4, 150, 4); }
+            if (why == "doctor dies") { Place(Player(4), 20.5f); Kill(4, 0); }
+            AmongUsClient.Instance.Outbox.Clear();
+            for (int i = 0; i < 6; i++) Game.Frame(0.5f);
+
+            Assert.DoesNotContain(Sent(), m => m.call == 142);
+            Assert.True(Player(1).JCLEEAHKPKG.FGNJJFABIHJ);
+            Assert.False(DefinitionPredicateQueue._MerchantPredicate);
+            Assert.True(ModelPredicateWorker.m_ComposerPredicate.IsCoolingDown());
+        }
+
+        [Fact]
+        public void MedbayReviveOnlyRefusesAReviveOutsideThoseRooms()
+        {
+            Round(5, 4, TabAppearance.Doctor);
+            Set(LcidList.DoctorReviveTime, 2);
+            Kill(4, 1);
+            Place(PlayerControl.LocalPlayer, 2.5f);
+            Game.Frame();
+
+            Click(ModelPredicateWorker.m_ComposerPredicate);
+            Game.Frame();
+            Assert.False(DefinitionPredicateQueue._MerchantPredicate);
+
+            Set(LcidList.MedbayReviveOnly, 0);
+            Game.Frame();
+            Click(ModelPredicateWorker.m_ComposerPredicate);
+            Game.Frame();
+            Assert.True(DefinitionPredicateQueue._MerchantPredicate);
         }
     }
 }

@@ -163,6 +163,9 @@ public static class Game
             vent.Id = i;
             vent.transform.position = new Vector3(-5f - i * 5f, 3f, 0f);
         }
+        var medBay = Child(ship.transform, "MedBay").AddComponent<PlainShipRoom>();
+        medBay.RoomId = LGBKLKNAINN.MedBay;
+        medBay.transform.position = new Vector3(20f, 0f, 0f);
         AddSystemConsole(ship, "SurvConsole", ImageNames.SecurityCameraIcon, new Vector3(10f, 5f, 0f), Child(ship.transform, "SurveillanceMinigame").AddComponent<Minigame>());
         AddSystemConsole(ship, "DoorLogConsole", ImageNames.DoorLogsIcon, new Vector3(12f, 5f, 0f), Child(ship.transform, "SecurityLogGame").AddComponent<SecurityLogGame>());
         AddSystemConsole(ship, "VitalsConsole", ImageNames.VitalsIcon, new Vector3(14f, 5f, 0f), Child(ship.transform, "VitalsMinigame").AddComponent<VitalsMinigame>());
@@ -194,7 +197,7 @@ public static class Game
         console.gameObject.AddComponent<PassiveButton>().OnClick.AddListener(console.Use);
     }
 
-    /// <summary>One frame: the keys pressed, the players, the bodies moved by their velocity, the HUD, the host's end check.</summary>
+    /// <summary>One frame: the keys pressed, the players, the bodies moved by their velocity, the room tracker, the HUD, the host's end check.</summary>
     public static void Frame(float deltaTime = 0.02f, params KeyCode[] keys)
     {
         Time.deltaTime = deltaTime;
@@ -203,12 +206,21 @@ public static class Game
         foreach (var player in PlayerControl.AllPlayerControls.ToList()) player.FixedUpdate();
         foreach (var body in Object.FindObjectsOfType<Rigidbody2D>())
             body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
+        TrackRoom();
         DestroyableSingleton<HudManager>.Instance?.Update();
         DestroyableSingleton<HudManager>.Instance?.Chat?.Update();
         MeetingHud.Instance?.Update();
         LobbyBehaviour.Instance?.FixedUpdate();
         if (ShipStatus.Instance != null && AmongUsClient.Instance.AmHost) ShipStatus.Instance.NBEBPPBCGLJ();
         Input.keysDown.Clear();
+    }
+
+    /// <summary>The room tracker notes the room the local player stands in: a room reaches 3 units from its centre.</summary>
+    private static void TrackRoom()
+    {
+        var tracker = DestroyableSingleton<HudManager>.Instance?.roomTracker;
+        if (tracker == null || PlayerControl.LocalPlayer == null) return;
+        tracker.LastRoom = Object.FindObjectsOfType<PlainShipRoom>().FirstOrDefault(room => Vector2.Distance(room.transform.position, PlayerControl.LocalPlayer.GetTruePosition()) <= 3f);
     }
 
     /// <summary>Kills through the game's own path: the kill is performed locally and the RPC goes out.</summary>
