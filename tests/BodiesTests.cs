@@ -41,10 +41,10 @@ namespace TownOfImpostors.Tests
         private static void Click(PrinterPredicate button) =>
             button.killButtonManager.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
 
-        /// <summary>Walks the local player at the given velocity for some frames.</summary>
-        private static void Walk(Vector2 velocity, int frames)
+        /// <summary>Walks a player at the given velocity for some frames.</summary>
+        private static void Walk(PlayerControl player, Vector2 velocity, int frames)
         {
-            var body = PlayerControl.LocalPlayer.GetComponent<Rigidbody2D>();
+            var body = player.GetComponent<Rigidbody2D>();
             body.velocity = velocity;
             for (int i = 0; i < frames; i++) Game.Frame();
             body.velocity = Vector2.zero;
@@ -90,7 +90,7 @@ namespace TownOfImpostors.Tests
             Click(ModelPredicateWorker.m_ContainerPredicate);
             Assert.Contains(Sent(), m => m.call == 140 && m.payload.SequenceEqual(new byte[] { 0, 1 }));
 
-            Walk(new Vector2(-2.5f, 0f), 60);
+            Walk(PlayerControl.LocalPlayer, new Vector2(-2.5f, 0f), 60);
             Assert.True(body.transform.position.x < 0f, "the body stayed at " + body.transform.position.x);
             Assert.True(Gap(body, PlayerControl.LocalPlayer) < 1f);
 
@@ -99,10 +99,11 @@ namespace TownOfImpostors.Tests
             Click(ModelPredicateWorker.m_ValuePredicate);
             Assert.Contains(Sent(), m => m.call == 141 && m.payload.SequenceEqual(new byte[] { 0 }));
             float dropped = body.transform.position.x;
-            Walk(new Vector2(2.5f, 0f), 30);
+            Walk(PlayerControl.LocalPlayer, new Vector2(2.5f, 0f), 30);
             Assert.Equal(dropped, body.transform.position.x, 2);
         }
-            [Fact]
+
+        [Fact]
         public void ReportDropsEveryBodyAndClientsFollowDragRpcs()
         {
             Round(5, 0, local: 2);
@@ -110,14 +111,12 @@ namespace TownOfImpostors.Tests
             var dragger = Player(0);
 
             Receive(0, 140, 0, 1);
-            dragger.GetComponent<Rigidbody2D>().velocity = new Vector2(-2.5f, 0f);
-            for (int i = 0; i < 60; i++) Game.Frame();
+            Walk(dragger, new Vector2(-2.5f, 0f), 60);
             Assert.True(body.transform.position.x < 0f && Gap(body, dragger) < 1f);
 
             Receive(0, 141, 0);
             float dropped = body.transform.position.x;
-            for (int i = 0; i < 30; i++) Game.Frame();
-            dragger.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            Walk(dragger, new Vector2(2.5f, 0f), 30);
             Assert.Equal(dropped, body.transform.position.x, 2);
 
             Receive(0, 140, 0, 1);
