@@ -55,8 +55,8 @@ public class PlayerControl : MonoBehaviour
         JCLEEAHKPKG.JFHFMIKFHGG = colorId;
         if (LNMJKMLHMIM != null)
         {
-            LNMJKMLHMIM.material.SetColor("_BackColor", GLNPIJPGGNJ.CALCLMEEPGL[colorId]);
-            LNMJKMLHMIM.material.SetColor("_BodyColor", GLNPIJPGGNJ.CHIIBPFJACF[colorId]);
+            LNMJKMLHMIM.material.SetColor("_BackColor", GLNPIJPGGNJ.CHIIBPFJACF[colorId]);
+            LNMJKMLHMIM.material.SetColor("_BodyColor", GLNPIJPGGNJ.CALCLMEEPGL[colorId]);
         }
     }
 

@@ -41,6 +41,8 @@ namespace UnityEngine
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Material() { }
+        public Material(Material source) { colors = new Dictionary<string, Color>(source.colors); floats = new Dictionary<string, float>(source.floats); }
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
         public void SetFloat(string name, float value) => floats[name] = value;
@@ -50,11 +52,17 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private Material ownMaterial;
+        private bool instanced;
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public Material material { get => ownMaterial ??= new Material(); set => ownMaterial = value; }
+        /// <summary>As in the engine, reading it gives this renderer its own copy of an assigned material.</summary>
+        public Material material
+        {
+            get { if (!instanced) { ownMaterial = ownMaterial == null ? new Material() : new Material(ownMaterial); instanced = true; } return ownMaterial; }
+            set { ownMaterial = value; instanced = false; }
+        }
 
-        public Material sharedMaterial { get => material; set => material = value; }
+        public Material sharedMaterial { get => ownMaterial ??= new Material(); set => material = value; }
     }
 
     public class SpriteRenderer : Renderer
