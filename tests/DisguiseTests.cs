@@ -5,6 +5,7 @@ using System.Linq;
 using Hazel;
 using TownOfImpostors.Common;
 using TownOfImpostors.Composer;
+using TownOfImpostors.Queues;
 using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
 using UnityEngine;
@@ -21,8 +22,7 @@ namespace TownOfImpostors.Tests
         private static PlayerControl Round(int players, byte[] impostors, params (LcidList, byte)[] options)
         {
             Host.Lobby(players);
-            foreach (var option in EventPredicateWorker.m_MessagePredicate)
-                if (option._ThreadIssuer.ToString().EndsWith("Count")) option.m_SpecificationIssuer = 0;
+            foreach (var role in ValTaskComp.m_Listener.Values) Set(role._SystemTask, 0);
             Set(LcidList.LoversModifier, 0);
             foreach (var (option, value) in options) Set(option, value);
             Game.StartRound(impostors);
@@ -102,6 +102,85 @@ namespace TownOfImpostors.Tests
             Game.Frame();
             Assert.Contains(Sent(), m => m.id == 148 && m.payload.SequenceEqual(new byte[] { 0, 0 }));
             AssertLooks(me, 0, 0, 0, "Pet0", "Player0");
+        }
+
+        [Fact]
+        public void TricksterPlacesADecoyWithAnArrowAndHidesIt()
+        {
+            var me = Round(3, new byte[] { 2 }, (LcidList.TricksterCount, 2));
+            DressUp(me);
+            Game.Frame(11f);
+            Game.Frame();
+            Click(ModelPredicateWorker.rulesPredicate);
+            Assert.Contains(Sent(), m => m.id == 154 && m.payload.SequenceEqual(new byte[] { 0 }));
+            var decoy = Wrapper.Decoys[0].Decoy;
+            Assert.Equal(200, decoy.PlayerId);
+            Assert.DoesNotContain(decoy, PlayerControl.AllPlayerControls);
+            Assert.DoesNotContain(decoy.JCLEEAHKPKG, GameData.Instance.AllPlayers);
+            Assert.Equal(1u, decoy.JCLEEAHKPKG.MFIOGLKPMGD);
+            Assert.Equal(5u, decoy.JCLEEAHKPKG.LFDAHOFPIAM);
+            Assert.Equal("Player0", decoy.JCLEEAHKPKG.JCLLONBMJCP);
+
+            me.transform.position = new Vector3(3f, 1f, 0f);
+            Game.Frame();
+            Assert.True(Wrapper.DecoyArrow.gameObject.activeSelf);
+            Assert.Equal(new Vector3(0f, 0f, 0f), Wrapper.DecoyArrow.target);
+
+            Click(ModelPredicateWorker.mappingPredicate);
+            Assert.Contains(Sent(), m => m.id == 155 && m.payload.SequenceEqual(new byte[] { 0 }));
+            Assert.True(decoy == null);
+            Assert.Empty(Wrapper.Decoys);
+            Assert.NotEmpty(Wrapper.SmokeParticles);
+        }
+
+        /// <summary>A message from another client's player, handed in as the receiving client does.</summary>
+        private static void Receive(int sender, byte callId, params byte[] payload)
+        {
+            var writer = MessageWriter.Get(SendOption.None);
+            writer.StartMessage(2);
+            writer.WritePacked(Player(sender).NetId);
+            writer.Write(callId);
+            foreach (var b in payload) writer.Write(b);
+            writer.EndMessage();
+            Game.Deliver(writer.ToByteArray());
+        }
+
+        [Fact]
+        public void SwapTradesPlacesWithTheDecoy()
+        {
+            var me = Round(3, new byte[] { 2 }, (LcidList.TricksterCount, 2));
+            Game.Frame(11f);
+            Game.Frame();
+            Click(ModelPredicateWorker.rulesPredicate);
+            me.transform.position = new Vector3(3f, 1f, 0f);
+            Game.Frame();
+            Click(ModelPredicateWorker._ComparatorPredicate);
+            Assert.Contains(Sent(), m => m.id == 157 && m.payload.SequenceEqual(new byte[] { 0 }));
+            Assert.Equal(new Vector3(0f, 0f, 0f), me.transform.position);
+            Assert.Equal(new Vector3(3f, 1f, 0f), Wrapper.Decoys[0].Decoy.transform.position);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void KillButtonTakesADecoyAndEndsInItsPlace(bool sheriff)
+        {
+            var me = sheriff ? Round(3, new byte[] { 2 }, (LcidList.SheriffCount, 2)) : Round(3, new byte[] { 0 });
+            WriterPredicate.m_AdapterPredicate = DateTime.MinValue;
+            Player(1).transform.position = new Vector3(1.5f, 0f, 0f);
+            Receive(1, 154, 1);
+            Player(1).transform.position = new Vector3(6f, 0f, 0f);
+            Game.Frame(40f);
+            Game.Frame();
+            var kill = DestroyableSingleton<HudManager>.Instance.KillButton;
+            Assert.Equal(201, kill.CurrentTarget.PlayerId);
+            kill.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
+            Assert.Contains(Sent(), m => m.id == 156 && m.payload.SequenceEqual(new byte[] { 0, 1 }));
+            Game.Frame(0.6f);
+            Assert.Equal(new Vector3(1.5f, 0f, 0f), me.transform.position);
+            Assert.Empty(Wrapper.Decoys);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<DeadBody>());
+            Assert.All(PlayerControl.AllPlayerControls, p => Assert.False(p.JCLEEAHKPKG.FGNJJFABIHJ));
         }
     }
 }

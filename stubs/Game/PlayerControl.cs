@@ -42,7 +42,12 @@ public class PlayerControl : MonoBehaviour
 
     public Vector2 GetTruePosition() => transform.position;
 
-    public void SetKillTimer(float time) => killTimer = time;
+    /// <summary>The local player's kill button shows the new cooldown at once.</summary>
+    public void SetKillTimer(float time)
+    {
+        killTimer = time;
+        if (IsLocal) DestroyableSingleton<HudManager>.Instance?.KillButton?.SetCoolDown(time, GameOptions.ELBDIKIOHHH);
+    }
 
     public void RemoveTask(PlayerTask task)
     {
