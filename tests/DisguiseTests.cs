@@ -13,15 +13,16 @@ using Xunit;
 
 namespace TownOfImpostors.Tests
 {
+    /// <summary>The impostors' DNA sample and disguise, and the decoys of impostors and Tricksters.</summary>
     public class DisguiseTests
     {
         private static void Set(LcidList option, byte value) =>
             EventPredicateWorker.m_MessagePredicate.First(o => o._ThreadIssuer == option).m_SpecificationIssuer = value;
 
-        /// <summary>A lobby where no special role is drawn except those given, then the round with player 0 as impostor.</summary>
-        private static PlayerControl Round(int players, byte[] impostors, params (LcidList, byte)[] options)
+        /// <summary>A round with the given impostors, where no special role is drawn but the options given.</summary>
+        private static PlayerControl Round(int players, int local, byte[] impostors, params (LcidList, byte)[] options)
         {
-            Host.Lobby(players);
+            Host.Lobby(players, local);
             foreach (var role in ValTaskComp.m_Listener.Values) Set(role._SystemTask, 0);
             Set(LcidList.LoversModifier, 0);
             foreach (var (option, value) in options) Set(option, value);
@@ -30,27 +31,16 @@ namespace TownOfImpostors.Tests
             return PlayerControl.LocalPlayer;
         }
 
-        private static void Click(PrinterPredicate button) =>
-            button.killButtonManager.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
+        /// <summary>A click on a button the player sees (a hidden button has no live click target).</summary>
+        private static void Click(PrinterPredicate button) => Click(button.killButtonManager);
+
+        private static void Click(KillButtonManager button) => button.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
 
         private static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
 
-        [Fact]
-        public void SampleTakesTheClosestPlayerWithinReach()
-        {
-            var me = Round(3, new byte[] { 0 });
-            Player(1).transform.position = new Vector3(0.5f, 0f, 0f);
-            var log = new StringWriter();
-            var console = System.Console.Out;
-            System.Console.SetOut(log);
-            try { Click(ModelPredicateWorker.serverPredicate); } finally { System.Console.SetOut(console); }
-            Assert.Same(Player(1), Mapping._Advisor);
-            Assert.Contains("Taken DNA from player 1", log.ToString());
-            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[1], ModelPredicateWorker.serverPredicate.writer.material.GetColor("_BodyColor"));
-            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[0], me.LNMJKMLHMIM.material.GetColor("_BodyColor"));
-        }
+        private static void Place(int id, float x) => Player(id).transform.position = new Vector3(x, 0f, 0f);
 
-        /// <summary>The RPCs sent so far: call id and payload bytes.</summary>
+        /// <summary>The RPCs sent so far: call id and payload.</summary>
         private static List<(byte id, byte[] payload)> Sent()
         {
             var list = new List<(byte, byte[])>();
@@ -66,72 +56,7 @@ namespace TownOfImpostors.Tests
             return list;
         }
 
-        /// <summary>Player 1 dresses up in the lobby, so its looks differ from everyone's.</summary>
-        private static void DressUp(PlayerControl player)
-        {
-            player.SetHat(1, player.JCLEEAHKPKG.JFHFMIKFHGG);
-            player.SetSkin(5);
-            player.SetPet(1);
-        }
-
-        private static void AssertLooks(PlayerControl player, int color, uint hat, uint skin, string pet, string name)
-        {
-            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[color], player.LNMJKMLHMIM.material.GetColor("_BodyColor"));
-            Assert.Same(DestroyableSingleton<HatManager>.Instance.AllHats[(int)hat], player.HatRenderer.Hat);
-            Assert.Equal(skin, player.MyPhysics.Skin.SkinId);
-            Assert.Equal(pet, player.CurrentPet.name);
-            Assert.Equal(name, player.nameText.Text);
-        }
-
-        [Fact]
-        public void DisguiseWearsTheSampleUntilItsDurationRunsOut()
-        {
-            var me = Round(3, new byte[] { 0 });
-            DressUp(Player(1));
-            Player(1).transform.position = new Vector3(0.5f, 0f, 0f);
-            Click(ModelPredicateWorker.serverPredicate);
-            Game.Frame(16f);
-            Game.Frame();
-            Click(ModelPredicateWorker.readerPredicate);
-            Assert.Contains(Sent(), m => m.id == 147 && m.payload.SequenceEqual(new byte[] { 0, 1 }));
-            AssertLooks(me, 1, 1, 5, "Pet1", "Player1");
-
-            Game.Frame();
-            Assert.True(ModelPredicateWorker.recordPredicate.killButtonManager.gameObject.activeSelf);
-            Game.Frame(11f);
-            Game.Frame();
-            Assert.Contains(Sent(), m => m.id == 148 && m.payload.SequenceEqual(new byte[] { 0, 0 }));
-            AssertLooks(me, 0, 0, 0, "Pet0", "Player0");
-        }
-
-        [Fact]
-        public void TricksterPlacesADecoyWithAnArrowAndHidesIt()
-        {
-            var me = Round(3, new byte[] { 2 }, (LcidList.TricksterCount, 2));
-            DressUp(me);
-            Game.Frame(11f);
-            Game.Frame();
-            Click(ModelPredicateWorker.rulesPredicate);
-            Assert.Contains(Sent(), m => m.id == 154 && m.payload.SequenceEqual(new byte[] { 0 }));
-            var decoy = Wrapper.Decoys[0].Decoy;
-            Assert.Equal(200, decoy.PlayerId);
-            Assert.DoesNotContain(decoy, PlayerControl.AllPlayerControls);
-            Assert.DoesNotContain(decoy.JCLEEAHKPKG, GameData.Instance.AllPlayers);
-            Assert.Equal(1u, decoy.JCLEEAHKPKG.MFIOGLKPMGD);
-            Assert.Equal(5u, decoy.JCLEEAHKPKG.LFDAHOFPIAM);
-            Assert.Equal("Player0", decoy.JCLEEAHKPKG.JCLLONBMJCP);
-
-            me.transform.position = new Vector3(3f, 1f, 0f);
-            Game.Frame();
-            Assert.True(Wrapper.DecoyArrow.gameObject.activeSelf);
-            Assert.Equal(new Vector3(0f, 0f, 0f), Wrapper.DecoyArrow.target);
-
-            Click(ModelPredicateWorker.mappingPredicate);
-            Assert.Contains(Sent(), m => m.id == 155 && m.payload.SequenceEqual(new byte[] { 0 }));
-            Assert.True(decoy == null);
-            Assert.Empty(Wrapper.Decoys);
-            Assert.NotEmpty(Wrapper.SmokeParticles);
-        }
+        private static bool WasSent(byte id, params byte[] payload) => Sent().Any(m => m.id == id && m.payload.SequenceEqual(payload));
 
         /// <summary>A message from another client's player, handed in as the receiving client does.</summary>
         private static void Receive(int sender, byte callId, params byte[] payload)
@@ -145,18 +70,170 @@ namespace TownOfImpostors.Tests
             Game.Deliver(writer.ToByteArray());
         }
 
+        /// <summary>The player puts on a hat, a skin and a pet that nobody else wears.</summary>
+        private static void DressUp(PlayerControl player)
+        {
+            player.SetHat(1, player.JCLEEAHKPKG.JFHFMIKFHGG);
+            player.SetSkin(5);
+            player.SetPet(1);
+        }
+
+        private static void AssertLooks(PlayerControl player, int color, uint hat, uint skin, string pet, string name)
+        {
+            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[color], player.LNMJKMLHMIM.material.GetColor("_BodyColor"));
+            Assert.Equal((Color)GLNPIJPGGNJ.CHIIBPFJACF[color], player.LNMJKMLHMIM.material.GetColor("_BackColor"));
+            Assert.Same(DestroyableSingleton<HatManager>.Instance.AllHats[(int)hat], player.HatRenderer.Hat);
+            Assert.Equal(skin, player.MyPhysics.Skin.SkinId);
+            Assert.Equal(pet, player.CurrentPet.name);
+            Assert.Equal(name, player.nameText.Text);
+        }
+
+        /// <summary>Player 0, an impostor, takes player 1's sample and lets the disguise button's first cooldown pass.</summary>
+        private static PlayerControl SampleOfPlayer1()
+        {
+            var me = Round(4, 0, new byte[] { 0 });
+            DressUp(Player(1));
+            Place(1, 0.5f);
+            Click(ModelPredicateWorker.serverPredicate);
+            Game.Frame(16f);
+            Game.Frame();
+            return me;
+        }
+
+        [Theory]
+        [InlineData("player")]
+        [InlineData("body")]
+        [InlineData("decoy")]
+        public void SampleIsTakenFromAPlayerABodyOrADecoyInReach(string source)
+        {
+            var me = Round(4, 0, new byte[] { 0 });
+            Place(1, 0.5f);
+            if (source == "body")
+            {
+                Game.Frame(30f);
+                Game.Frame();
+                Click(DestroyableSingleton<HudManager>.Instance.KillButton);
+                Assert.True(Player(1).JCLEEAHKPKG.FGNJJFABIHJ);
+            }
+            if (source == "decoy")
+            {
+                Receive(1, 154, 1);
+                Place(1, 6f);
+            }
+            var log = new StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(log);
+            try { Click(ModelPredicateWorker.serverPredicate); }
+            finally { System.Console.SetOut(console); }
+
+            Assert.Same(Player(1), Mapping._Advisor);
+            Assert.Contains("Taken DNA from player 1", log.ToString());
+            var preview = ModelPredicateWorker.serverPredicate.writer;
+            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[1], preview.material.GetColor("_BodyColor"));
+            Assert.Equal((Color)GLNPIJPGGNJ.CHIIBPFJACF[1], preview.material.GetColor("_BackColor"));
+            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[1], ModelPredicateWorker.serverPredicate.adapter.color);
+            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[0], me.LNMJKMLHMIM.material.GetColor("_BodyColor"));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void DisguiseWearsTheSampleUntilUndisguisedOrTimedOut(bool click)
+        {
+            var me = SampleOfPlayer1();
+            Click(ModelPredicateWorker.readerPredicate);
+            Assert.True(WasSent(147, 0, 1));
+            AssertLooks(me, 1, 1, 5, "Pet1", "Player1");
+
+            Game.Frame();
+            Game.Frame();
+            var undisguise = ModelPredicateWorker.recordPredicate;
+            Assert.Equal("10", undisguise.killButtonManager.TimerText.Text);
+            if (click) Click(undisguise);
+            else
+            {
+                Game.Frame(10.5f);
+                Game.Frame();
+            }
+            Assert.True(WasSent(148, 0, 0));
+            AssertLooks(me, 0, 0, 0, "Pet0", "Player0");
+        }
+
+        [Fact]
+        public void ClientShowsReceivedDisguiseAndUndisguise()
+        {
+            Round(4, 3, new byte[] { 0 });
+            DressUp(Player(1));
+            Receive(0, 147, 0, 1);
+            AssertLooks(Player(0), 1, 1, 5, "Pet1", "Player1");
+            Receive(0, 148, 0, 0);
+            AssertLooks(Player(0), 0, 0, 0, "Pet0", "Player0");
+        }
+
+        [Fact]
+        public void KillOverlayShowsTheKillerDisguised()
+        {
+            var me = Round(4, 3, new byte[] { 0 });
+            DressUp(Player(1));
+            Receive(0, 147, 0, 1);
+            Player(0).MurderPlayer(me);
+            var overlay = DestroyableSingleton<HudManager>.Instance.KillOverlay.GetComponentInChildren<OverlayKillAnimation>();
+            Assert.Equal((1, 1u, 5u, 1u), (overlay.KillerColorId, overlay.KillerHatId, overlay.KillerSkinId, overlay.KillerPetId));
+            var killer = Player(0).JCLEEAHKPKG;
+            Assert.Equal((0, 0u, 0u, 0u), (killer.JFHFMIKFHGG, killer.MFIOGLKPMGD, killer.LFDAHOFPIAM, killer.GKFOHNJHFOE));
+        }
+
+        [Fact]
+        public void MeetingClearsDisguisesAndDecoys()
+        {
+            var me = SampleOfPlayer1();
+            Click(ModelPredicateWorker.readerPredicate);
+            Receive(2, 154, 2);
+            me.CmdReportDeadBody(null);
+            AssertLooks(me, 0, 0, 0, "Pet0", "Player0");
+            Assert.Empty(Wrapper.Decoys);
+        }
+
+        [Fact]
+        public void TricksterPlacesADecoyWithAnArrowAndHidesIt()
+        {
+            var me = Round(3, 0, new byte[] { 2 }, (LcidList.TricksterCount, 2));
+            DressUp(me);
+            Game.Frame(11f);
+            Game.Frame();
+            Click(ModelPredicateWorker.rulesPredicate);
+            Assert.True(WasSent(154, 0));
+            var decoy = Wrapper.Decoys[0].Decoy;
+            Assert.Equal(200, decoy.PlayerId);
+            Assert.DoesNotContain(decoy, PlayerControl.AllPlayerControls);
+            Assert.DoesNotContain(decoy.JCLEEAHKPKG, GameData.Instance.AllPlayers);
+            var looks = decoy.JCLEEAHKPKG;
+            Assert.Equal((0, 1u, 5u, 1u, "Player0"), (looks.JFHFMIKFHGG, looks.MFIOGLKPMGD, looks.LFDAHOFPIAM, looks.GKFOHNJHFOE, looks.JCLLONBMJCP));
+
+            me.transform.position = new Vector3(3f, 1f, 0f);
+            Game.Frame();
+            Assert.True(Wrapper.DecoyArrow.gameObject.activeSelf);
+            Assert.Equal(Vector3.zero, Wrapper.DecoyArrow.target);
+
+            Click(ModelPredicateWorker.mappingPredicate);
+            Assert.True(WasSent(155, 0));
+            Assert.True(decoy == null);
+            Assert.Empty(Wrapper.Decoys);
+            Assert.NotEmpty(Wrapper.SmokeParticles);
+        }
+
         [Fact]
         public void SwapTradesPlacesWithTheDecoy()
         {
-            var me = Round(3, new byte[] { 2 }, (LcidList.TricksterCount, 2));
+            var me = Round(3, 0, new byte[] { 2 }, (LcidList.TricksterCount, 2));
             Game.Frame(11f);
             Game.Frame();
             Click(ModelPredicateWorker.rulesPredicate);
             me.transform.position = new Vector3(3f, 1f, 0f);
             Game.Frame();
             Click(ModelPredicateWorker._ComparatorPredicate);
-            Assert.Contains(Sent(), m => m.id == 157 && m.payload.SequenceEqual(new byte[] { 0 }));
-            Assert.Equal(new Vector3(0f, 0f, 0f), me.transform.position);
+            Assert.True(WasSent(157, 0));
+            Assert.Equal(Vector3.zero, me.transform.position);
             Assert.Equal(new Vector3(3f, 1f, 0f), Wrapper.Decoys[0].Decoy.transform.position);
         }
 
@@ -165,22 +242,75 @@ namespace TownOfImpostors.Tests
         [InlineData(true)]
         public void KillButtonTakesADecoyAndEndsInItsPlace(bool sheriff)
         {
-            var me = sheriff ? Round(3, new byte[] { 2 }, (LcidList.SheriffCount, 2)) : Round(3, new byte[] { 0 });
+            var me = sheriff ? Round(3, 0, new byte[] { 2 }, (LcidList.SheriffCount, 2)) : Round(3, 0, new byte[] { 0 });
             WriterPredicate.m_AdapterPredicate = DateTime.MinValue;
-            Player(1).transform.position = new Vector3(1.5f, 0f, 0f);
+            Place(1, 1.5f);
             Receive(1, 154, 1);
-            Player(1).transform.position = new Vector3(6f, 0f, 0f);
+            Place(1, 6f);
             Game.Frame(40f);
             Game.Frame();
             var kill = DestroyableSingleton<HudManager>.Instance.KillButton;
             Assert.Equal(201, kill.CurrentTarget.PlayerId);
-            kill.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
-            Assert.Contains(Sent(), m => m.id == 156 && m.payload.SequenceEqual(new byte[] { 0, 1 }));
+            Click(kill);
+            Assert.True(WasSent(156, 0, 1));
+            Assert.Same(me.KillAnimations[0].BlurAnim, me.MyPhysics.NDIJGONKPMC.Clip);
             Game.Frame(0.6f);
             Assert.Equal(new Vector3(1.5f, 0f, 0f), me.transform.position);
             Assert.Empty(Wrapper.Decoys);
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<DeadBody>());
             Assert.All(PlayerControl.AllPlayerControls, p => Assert.False(p.JCLEEAHKPKG.FGNJJFABIHJ));
+        }
+
+        [Fact]
+        public void OwnersDeathDestroysTheDecoy()
+        {
+            Round(4, 3, new byte[] { 0 });
+            Receive(1, 154, 1);
+            Player(0).MurderPlayer(Player(1));
+            Assert.Empty(Wrapper.Decoys);
+        }
+
+        [Fact]
+        public void NoSampleBeyondReachAndNoDisguiseWithoutASample()
+        {
+            var me = Round(4, 0, new byte[] { 0 });
+            Place(1, 0.8f);
+            Click(ModelPredicateWorker.serverPredicate);
+            Assert.Null(Mapping._Advisor);
+            Game.Frame(16f);
+            Game.Frame();
+            Click(ModelPredicateWorker.readerPredicate);
+            Assert.DoesNotContain(Sent(), m => m.id == 147);
+            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[0], me.LNMJKMLHMIM.material.GetColor("_BodyColor"));
+            Assert.Equal("Player0", me.nameText.Text);
+        }
+
+        [Fact]
+        public void DecoyEndsWhenItsDurationRunsOut()
+        {
+            Round(4, 0, new byte[] { 0 });
+            Game.Frame(11f);
+            Game.Frame();
+            Click(ModelPredicateWorker._AttrPredicate);
+            Assert.True(WasSent(154, 0));
+            Game.Frame();
+            Game.Frame(30.5f);
+            Game.Frame();
+            Assert.True(WasSent(155, 0));
+            Assert.Empty(Wrapper.Decoys);
+        }
+
+        [Fact]
+        public void NoSecondDecoyWhileOneStands()
+        {
+            Round(4, 0, new byte[] { 0 });
+            Game.Frame(11f);
+            Game.Frame();
+            Click(ModelPredicateWorker._AttrPredicate);
+            Game.Frame();
+            ModelPredicateWorker._AttrPredicate.killButtonManager.GetComponentInChildren<PassiveButton>()?.OnClick.Invoke();
+            Assert.Single(Sent(), m => m.id == 154);
+            Assert.Single(Wrapper.Decoys);
         }
     }
 }

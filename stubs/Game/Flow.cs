@@ -131,6 +131,7 @@ public static class Game
         hud.Chat.SetVisible(false);
         hud.ShadowQuad = Child(hud.transform, "ShadowQuad").AddComponent<MeshRenderer>();
         hud.roomTracker = Child(hud.transform, "RoomTracker").AddComponent<RoomTracker>();
+        hud.KillOverlay = Child(hud.transform, "KillOverlay").AddComponent<KillOverlay>();
         hud.MapPrefab = new GameObject("ShipMap").AddComponent<MapBehaviour>();
         hud.MapPrefab.HerePoint = Child(hud.MapPrefab.transform, "HerePoint").AddComponent<SpriteRenderer>();
         var roomNames = Child(hud.MapPrefab.transform, "RoomNames");

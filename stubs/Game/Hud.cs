@@ -18,6 +18,7 @@ public class HudManager : DestroyableSingleton<HudManager>
     public MeshRenderer ShadowQuad;
     public RoomTracker roomTracker;
     public MapBehaviour MapPrefab;
+    public KillOverlay KillOverlay;
 
     /// <summary>Opens the map, building it from the prefab the first time.</summary>
     public void OpenMap()

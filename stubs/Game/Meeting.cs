@@ -106,11 +106,33 @@ public class KillAnimation : MonoBehaviour
     }
 }
 
+/// <summary>The HUD's kill overlay: it plays one kill animation over the screen of the player killed.</summary>
+public class KillOverlay : MonoBehaviour
+{
+    public void ShowOne(GameData.OFKOJOKOOAK killer, GameData.OFKOJOKOOAK victim)
+    {
+        var animation = new GameObject("KillAnimation").AddComponent<OverlayKillAnimation>();
+        animation.transform.SetParent(transform, false);
+        animation.Begin(killer, victim);
+    }
+}
+
 public class OverlayKillAnimation : MonoBehaviour
 {
+    /// <summary>The killer as drawn: colour, hat, skin and pet.</summary>
+    public int KillerColorId;
+    public uint KillerHatId;
+    public uint KillerSkinId;
+    public uint KillerPetId;
+
+    /// <summary>Draws the killer from the killer's data.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Begin(GameData.OFKOJOKOOAK kInfo, GameData.OFKOJOKOOAK vInfo)
     {
+        KillerColorId = kInfo.JFHFMIKFHGG;
+        KillerHatId = kInfo.MFIOGLKPMGD;
+        KillerSkinId = kInfo.LFDAHOFPIAM;
+        KillerPetId = kInfo.GKFOHNJHFOE;
     }
 }
 

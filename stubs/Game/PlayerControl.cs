@@ -134,19 +134,20 @@ public class PlayerControl : MonoBehaviour
     {
     }
 
-    /// <summary>Refuses a killer who is not an impostor and a target already dead; otherwise the target dies and leaves a body.</summary>
+    /// <summary>Refuses a killer who is not an impostor and a target already dead; otherwise the body is laid where the target stands, then the target dies.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void MurderPlayer(PlayerControl target)
     {
         if (JCLEEAHKPKG == null || !JCLEEAHKPKG.CIDDOFDJHJH || target == null || target.JCLEEAHKPKG == null || target.JCLEEAHKPKG.FGNJJFABIHJ) return;
-        target.Die(KAPJFCMEBJE.Kill);
         var body = new GameObject("DeadBody").AddComponent<DeadBody>();
         body.ParentId = target.PlayerId;
         body.gameObject.AddComponent<Rigidbody2D>();
         body.gameObject.AddComponent<Animator>();
         new GameObject("Sprite").transform.SetParent(body.transform, false);
         body.transform.position = target.transform.position;
+        target.Die(KAPJFCMEBJE.Kill);
         if (target.IsLocal) target.transform.position = transform.position;
+        if (target.IsLocal) DestroyableSingleton<HudManager>.Instance?.KillOverlay?.ShowOne(JCLEEAHKPKG, target.JCLEEAHKPKG);
         SetKillTimer(GameOptions.ELBDIKIOHHH);
     }
 
