@@ -42,7 +42,12 @@ public class PlayerControl : MonoBehaviour
 
     public Vector2 GetTruePosition() => transform.position;
 
-    public void SetKillTimer(float time) => killTimer = time;
+    /// <summary>The local player's kill button shows the new cooldown at once.</summary>
+    public void SetKillTimer(float time)
+    {
+        killTimer = time;
+        if (IsLocal) DestroyableSingleton<HudManager>.Instance?.KillButton?.SetCoolDown(time, GameOptions.ELBDIKIOHHH);
+    }
 
     public void RemoveTask(PlayerTask task)
     {
@@ -55,8 +60,8 @@ public class PlayerControl : MonoBehaviour
         JCLEEAHKPKG.JFHFMIKFHGG = colorId;
         if (LNMJKMLHMIM != null)
         {
-            LNMJKMLHMIM.material.SetColor("_BackColor", GLNPIJPGGNJ.CALCLMEEPGL[colorId]);
-            LNMJKMLHMIM.material.SetColor("_BodyColor", GLNPIJPGGNJ.CHIIBPFJACF[colorId]);
+            LNMJKMLHMIM.material.SetColor("_BackColor", GLNPIJPGGNJ.CHIIBPFJACF[colorId]);
+            LNMJKMLHMIM.material.SetColor("_BodyColor", GLNPIJPGGNJ.CALCLMEEPGL[colorId]);
         }
     }
 
@@ -129,7 +134,7 @@ public class PlayerControl : MonoBehaviour
     {
     }
 
-    /// <summary>Refuses a killer who is not an impostor and a target already dead; otherwise the body is laid, then the target dies.</summary>
+    /// <summary>Refuses a killer who is not an impostor and a target already dead; otherwise the body is laid where the target stands, the target dies and a local killer moves onto it.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void MurderPlayer(PlayerControl target)
     {
@@ -141,7 +146,8 @@ public class PlayerControl : MonoBehaviour
         new GameObject("Sprite").transform.SetParent(body.transform, false);
         body.transform.position = target.transform.position;
         target.Die(KAPJFCMEBJE.Kill);
-        if (target.IsLocal) target.transform.position = transform.position;
+        if (IsLocal) transform.position = target.transform.position;
+        if (target.IsLocal) DestroyableSingleton<HudManager>.Instance?.KillOverlay?.ShowOne(JCLEEAHKPKG, target.JCLEEAHKPKG);
         SetKillTimer(GameOptions.ELBDIKIOHHH);
     }
 
