@@ -194,7 +194,7 @@ public static class Game
         console.gameObject.AddComponent<PassiveButton>().OnClick.AddListener(console.Use);
     }
 
-    /// <summary>One frame: the keys pressed, the players, the bodies moved by their velocity, the HUD, the host's end check.</summary>
+    /// <summary>One frame: the keys pressed, the players, the bodies moved by their velocity, the HUD, an open door log, the host's end check.</summary>
     public static void Frame(float deltaTime = 0.02f, params KeyCode[] keys)
     {
         Time.deltaTime = deltaTime;
@@ -205,6 +205,7 @@ public static class Game
             body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
         DestroyableSingleton<HudManager>.Instance?.Update();
         DestroyableSingleton<HudManager>.Instance?.Chat?.Update();
+        (Minigame.Instance as SecurityLogGame)?.Update();
         MeetingHud.Instance?.Update();
         LobbyBehaviour.Instance?.FixedUpdate();
         if (ShipStatus.Instance != null && AmongUsClient.Instance.AmHost) ShipStatus.Instance.NBEBPPBCGLJ();
@@ -266,6 +267,13 @@ public static class Game
     {
         foreach (var task in PlayerControl.LocalPlayer.myTasks.Where(t => t.TaskType == CBFIAGIGOFA.FixComms).ToList())
             PlayerControl.LocalPlayer.RemoveTask(task);
+    }
+
+    /// <summary>A player finishes a task: the task is marked complete, then the player's CompleteTask runs.</summary>
+    public static void CompleteTask(PlayerControl player, PlayerTask task)
+    {
+        task.IsComplete = true;
+        player.CompleteTask(task.Id);
     }
 
     /// <summary>The round ends: the winners are set, the ship goes away and the end screen is set up.</summary>

@@ -1,4 +1,5 @@
 // Stand-in for the game's own types: player tasks and their minigames.
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -69,11 +70,17 @@ public class VitalsMinigame : Minigame
     }
 }
 
+/// <summary>The door log; the stand-in has no door sensors, so every player stands in its log.</summary>
 public class SecurityLogGame : Minigame
 {
+    public List<string> Lines = new List<string>();
+
+    /// <summary>Writes one line for each logged player, with the name the player's data holds.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Update()
     {
+        Lines.Clear();
+        foreach (var info in GameData.Instance.AllPlayers) Lines.Add(info.JCLLONBMJCP);
     }
 }
 
