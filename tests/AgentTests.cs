@@ -17,10 +17,14 @@ namespace TownOfImpostors.Tests
             foreach (var option in EventPredicateWorker.m_MessagePredicate.Where(o => o._ThreadIssuer == key)) option.m_SpecificationIssuer = value;
         }
 
-        /// <summary>A lobby in which every crewmate draws <paramref name="role"/> and the last player is the impostor.</summary>
-        private static void Round(TabAppearance role, int players, int local)
+        /// <summary>
+        /// A round in which every crewmate draws <paramref name="role"/> and the last player is the impostor,
+        /// with the toggles <paramref name="on"/> switched on before it starts.
+        /// </summary>
+        private static void Round(TabAppearance role, int players, int local, params LcidList[] on)
         {
             Host.Lobby(players, local);
+            foreach (var key in on) Set(key, 1);
             foreach (var pair in ValTaskComp.m_Listener) Set(pair.Value._SystemTask, (byte)(pair.Key == role ? 10 : 0));
             Game.StartRound((byte)(players - 1));
         }
@@ -29,9 +33,6 @@ namespace TownOfImpostors.Tests
 
         private static PrinterPredicate[] AgentButtons => new PrinterPredicate[]
             { ModelPredicateWorker.m_StatusPredicate, ModelPredicateWorker._WorkerPredicate, ModelPredicateWorker.resolverPredicate, ModelPredicateWorker.getterPredicate };
-
-        private static T Console<T>(ImageNames icon) where T : Component =>
-            Object.FindObjectsOfType<T>().First(c => (c is SystemConsole s ? s.useIcon : ((MapConsole)(object)c).useIcon) == icon);
 
         [Fact]
         public void AgentOpensEachConsoleFromAfarAndStartsItsCooldown()
@@ -58,10 +59,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void DoorLogShowsNamesWithoutTheirRoleLine()
         {
-            Host.Lobby(3);
-            Set(LcidList.SameRolesKnowEachOther, 1);
-            foreach (var pair in ValTaskComp.m_Listener) Set(pair.Value._SystemTask, (byte)(pair.Key == TabAppearance.Agent ? 1 : 0));
-            Game.StartRound(2);
+            Round(TabAppearance.Agent, 3, 0, LcidList.SameRolesKnowEachOther);
             Game.Frame(6f);
             Assert.Equal("Player0\nAgent", PlayerControl.LocalPlayer.JCLEEAHKPKG.JCLLONBMJCP);
 
@@ -89,7 +87,7 @@ namespace TownOfImpostors.Tests
             Assert.True(AgentButtons[index].killButtonManager.gameObject.activeSelf);
 
             var icon = new[] { ImageNames.AdminMapIcon, ImageNames.SecurityCameraIcon, ImageNames.DoorLogsIcon, ImageNames.VitalsIcon }[index];
-            Object.Destroy(index == 0 ? Console<MapConsole>(icon).gameObject : Console<SystemConsole>(icon).gameObject);
+            Object.Destroy(index == 0 ? Object.FindObjectOfType<MapConsole>().gameObject : Object.FindObjectsOfType<SystemConsole>().First(c => c.useIcon == icon).gameObject);
             Game.Frame();
             Assert.False(AgentButtons[index].killButtonManager.gameObject.activeSelf);
         }
@@ -107,6 +105,140 @@ namespace TownOfImpostors.Tests
 
             Assert.True(ModelPredicateWorker._WorkerPredicate.IsCoolingDown());
             Assert.All(AgentButtons.Where(b => b != ModelPredicateWorker._WorkerPredicate), b => Assert.Equal(shared == 1, b.IsCoolingDown()));
+        }
+        /// <summary>The Operative's map point of each other player, in player order.</summary>
+        private static SpriteRenderer[] MapPoints()
+        {
+            var root = MapBehaviour.Instance.HerePoint.transform.parent;
+            return Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).GetComponent<SpriteRenderer>())
+                .Where(point => point != null && point.GetComponentInChildren<TextRenderer>() != null).ToArray();
+        }
+
+        [Fact]
+        public void TrackerSticksToTheFirstPlayerWhoComesCloseAndShowsThemUntilItRunsOut()
+        {
+            Round(TabAppearance.Operative, 3, 0, LcidList.OperativeShowTrackingArrows);
+            Game.Frame(11f);
+            var crewmate = PlayerControl.AllPlayerControls[1];
+
+            Click(ModelPredicateWorker.m_AdvisorPredicate);
+            crewmate.transform.position = new Vector3(0.5f, 0f, 0f);
+            Game.Frame();
+
+            var point = MapPoints()[0];
+            Assert.True(point.enabled);
+            Assert.Equal("Player1", point.GetComponentInChildren<TextRenderer>().Text);
+            Assert.False(MapPoints()[1].enabled);
+            crewmate.transform.position = new Vector3(8f, 0f, 0f);
+            Game.Frame();
+            Assert.Equal(crewmate.transform.position, crewmate.GetComponentInChildren<ArrowBehaviour>().target);
+            Assert.Equal(new Vector3(8f / ShipStatus.Instance.MapScale, 0f, -1f), point.transform.localPosition);
+
+            Game.Frame(15f);
+            Assert.False(point.enabled);
+            Assert.Null(crewmate.GetComponentInChildren<ArrowBehaviour>());
+        }
+
+        [Fact]
+        public void TrackerWithoutChargeDropsNothing()
+        {
+            Round(TabAppearance.Operative, 3, 0);
+            Game.Frame();
+
+            Click(ModelPredicateWorker.m_AdvisorPredicate);
+
+            Assert.Null(GameObject.Find("TrackerObject"));
+        }
+
+        [Fact]
+        public void ScannerShowsPlayersInItsRadiusGreyAndUnnamedForItsDuration()
+        {
+            Round(TabAppearance.Operative, 3, 0);
+            Game.Frame(16f);
+
+            Click(ModelPredicateWorker._ExceptionPredicate);
+            Game.Frame();
+
+            var point = MapPoints()[0];
+            Assert.True(point.enabled);
+            Assert.Equal("", point.GetComponentInChildren<TextRenderer>().Text);
+            Assert.Equal(Setter._Client, point.material.GetColor("_BodyColor"));
+            Game.Frame(20f);
+            Assert.False(point.enabled);
+        }
+
+        [Fact]
+        public void ScannerDoesNotShowAPlayerOutsideItsRadius()
+        {
+            Round(TabAppearance.Operative, 3, 0);
+            Game.Frame(16f);
+
+            Click(ModelPredicateWorker._ExceptionPredicate);
+            PlayerControl.AllPlayerControls[1].transform.position = new Vector3(3.1f, 0f, 0f);
+            Game.Frame();
+
+            Assert.All(MapPoints(), point => Assert.False(point.enabled));
+        }
+        private static string[] Notices(PlayerControl player) => player.myTasks.ToArray().OfType<ImportantTextTask>().Select(t => t.Text).ToArray();
+
+        [Fact]
+        public void ImpostorsSeeTheInformantOnceFewEnoughTasksAreLeft()
+        {
+            Round(TabAppearance.Informant, 3, 2, LcidList.ShowInformantArrows);
+            var informant = PlayerControl.AllPlayerControls[0];
+
+            Game.CompleteTask(informant, informant.myTasks[0]);
+            Game.Frame();
+
+            var colour = ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask.m_FactoryTask;
+            Assert.Equal("Player0\nInformant", informant.nameText.Text);
+            Assert.Equal(colour, informant.nameText.Color);
+            Assert.Contains("[FF0000FF]AN INFORMANT HAS BEEN REVEALED!\n[FFFFFFFF]", Notices(PlayerControl.LocalPlayer));
+            Assert.Equal(informant.transform.position, informant.GetComponentInChildren<ArrowBehaviour>().target);
+            Assert.Equal("Player1", PlayerControl.AllPlayerControls[1].nameText.Text);
+        }
+
+        [Fact]
+        public void InformantWithNoTaskLeftIsRevealedAndSeesTheImpostorsInMeetingsToo()
+        {
+            Round(TabAppearance.Informant, 3, 0, LcidList.ShowInformantArrows, LcidList.SeeCrewmatesAfterTasks);
+            var informant = PlayerControl.LocalPlayer;
+            var impostor = PlayerControl.AllPlayerControls[2];
+
+            Game.CompleteTask(informant, informant.myTasks.ToArray().OfType<NormalPlayerTask>().First());
+            Game.Frame();
+
+            Assert.Contains("[FF0000FF]YOU ARE REVEALED!\n[FFFFFFFF]", Notices(informant));
+            Assert.Contains("[FF0000FF]YOU ARE NOW INFORMED!\n[FFFFFFFF]", Notices(informant));
+            Assert.Equal("Player2\nImpostor", impostor.nameText.Text);
+            Assert.Equal(Color.red, impostor.nameText.Color);
+            Assert.Equal(impostor.transform.position, impostor.GetComponentInChildren<ArrowBehaviour>().target);
+            Assert.Equal("Player1\nInformant", PlayerControl.AllPlayerControls[1].nameText.Text);
+
+            Game.StartMeeting(informant, null);
+            Game.Frame();
+            Assert.Equal("[FF0000FF]Player2\nImpostor[FFFFFFFF]", MeetingHud.Instance.DHCOPOOJCLN[2].NameText.Text);
+        }
+
+        [Fact]
+        public void ImpostorsAreNotToldWhileTheInformantHasMoreTasksLeft()
+        {
+            Round(TabAppearance.Informant, 3, 2);
+            Set(LcidList.TasksLeftWhenImpostorsNotified, 0);
+            var informant = PlayerControl.AllPlayerControls[0];
+            var tasks = Enumerable.Range(0, 2).Select(id =>
+            {
+                var task = new GameObject("Task").AddComponent<NormalPlayerTask>();
+                task.Id = (uint)id;
+                return (PlayerTask)task;
+            }).ToList();
+            informant.SetTasks(tasks);
+
+            Game.CompleteTask(informant, tasks[0]);
+            Game.Frame();
+
+            Assert.Equal("Player0", informant.nameText.Text);
+            Assert.Empty(Notices(PlayerControl.LocalPlayer));
         }
     }
 }
