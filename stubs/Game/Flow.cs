@@ -10,6 +10,7 @@ public static class Game
 {
     public static GameOptionsMenu OptionsMenu;
     public static EndGameManager EndScreen;
+    public static IntroCutscene.MDIMNFHLFBN Intro;
 
     /// <summary>
     /// A lobby of <paramref name="count"/> players, the first the host and <paramref name="localIndex"/> the local
@@ -17,6 +18,7 @@ public static class Game
     /// </summary>
     public static void Lobby(int count, int localIndex = 0)
     {
+        foreach (var player in PlayerControl.AllPlayerControls.ToList()) player.OnDestroy();
         foreach (var go in GameObject.live.ToList()) Object.Destroy(go);
         PlayerControl.AllPlayerControls.Clear();
         PlayerControl.LocalPlayer = null;
@@ -56,6 +58,7 @@ public static class Game
         ping.transform.SetParent(Camera.main.transform, false);
         ping.AddComponent<PingTracker>().text = ping.GetComponent<TextRenderer>();
         ping.AddComponent<AspectPosition>();
+        new GameObject("BottomButtons");
         var version = new GameObject("VersionShower");
         version.AddComponent<VersionShower>().text = version.AddComponent<TextRenderer>();
         version.GetComponent<VersionShower>().Start();
@@ -140,7 +143,7 @@ public static class Game
         hud.MapPrefab.gameObject.SetActive(false);
     }
 
-    /// <summary>The host starts the round: it picks the impostors, then the ship starts and the tasks are handed out.</summary>
+    /// <summary>The host starts the round: it picks the impostors, the ship starts, the tasks are handed out, the intro shows the team.</summary>
     public static void StartRound(params byte[] impostorIds)
     {
         if (impostorIds.Length == 0) impostorIds = new[] { (byte)(PlayerControl.AllPlayerControls.Count - 1) };
@@ -183,6 +186,17 @@ public static class Game
             task.Owner = player;
             player.SetTasks(new List<PlayerTask> { task });
         }
+
+        var intro = new GameObject("IntroCutscene").AddComponent<IntroCutscene>();
+        intro.Title = Child(intro.transform, "Title").AddComponent<TextRenderer>();
+        intro.ImpostorText = Child(intro.transform, "ImpostorText").AddComponent<TextRenderer>();
+        intro.BackgroundBar = Child(intro.transform, "BackgroundBar").AddComponent<SpriteRenderer>();
+        bool localImpostor = PlayerControl.LocalPlayer.JCLEEAHKPKG.CIDDOFDJHJH;
+        var team = new Il2CppSystem.Collections.Generic.List<PlayerControl>();
+        foreach (var player in PlayerControl.AllPlayerControls)
+            if (!localImpostor || player.JCLEEAHKPKG.CIDDOFDJHJH) team.Add(player);
+        Intro = new IntroCutscene.MDIMNFHLFBN { __4__this = intro, yourTeam = team };
+        Intro.MoveNext();
     }
 
     private static void AddSystemConsole(ShipStatus ship, string name, ImageNames icon, Vector3 position, Minigame minigame)

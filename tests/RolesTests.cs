@@ -1,0 +1,306 @@
+using System.Collections.Generic;
+using System.Linq;
+using Hazel;
+using TownOfImpostors.Common;
+using TownOfImpostors.Composer;
+using TownOfImpostors.Queues;
+using TownOfImpostors.Workers;
+using TownOfImpostors.Wrappers;
+using UnityEngine;
+using Xunit;
+
+namespace TownOfImpostors.Tests
+{
+    public class RolesTests
+    {
+        private const string LoveColour = "FF5EDCFF";
+
+        private static void Set(LcidList key, int value)
+        {
+            foreach (var option in EventPredicateWorker.m_MessagePredicate)
+                if (option._ThreadIssuer == key) option.m_SpecificationIssuer = (byte)value;
+        }
+
+        /// <summary>Each role's Count option becomes the number of times it is named here; every other role's becomes 0.</summary>
+        private static void Roles(params TabAppearance[] roles)
+        {
+            foreach (var pair in ValTaskComp.m_Listener) Set(pair.Value._SystemTask, roles.Count(r => r == pair.Key));
+        }
+
+        private static List<byte> Holders(TabAppearance role) => ValTaskComp.m_Listener[role].m_RefTask;
+
+        private static List<byte> Lovers => ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask;
+
+        private static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
+
+        /// <summary>The payloads of the messages with this call id in the outbox, after the net id and the call id.</summary>
+        private static IEnumerable<(byte[] Bytes, MessageReader Payload)> Sent(SpaceController call)
+        {
+            foreach (var bytes in AmongUsClient.Instance.Outbox)
+            {
+                var rpc = MessageReader.Get(bytes).ReadMessage();
+                rpc.ReadPackedUInt32();
+                if (rpc.ReadByte() == (byte)call) yield return (bytes, rpc);
+            }
+        }
+
+        /// <summary>Two players: the local player 0 holds <paramref name="role"/>, player 1 is the impostor.</summary>
+        private static void StartAs(TabAppearance role, bool lovers)
+        {
+            Host.Lobby(2);
+            Roles(role);
+            Set(LcidList.LoversModifier, lovers ? 1 : 0);
+            Game.StartRound(1);
+        }
+
+        [Fact]
+        public void HostDrawsRolesSendsThemAndShowsTheSheriff()
+        {
+            Host.Lobby(5);
+            Roles(TabAppearance.Sheriff, TabAppearance.Jester, TabAppearance.Arsonist);
+            Set(LcidList.LoversModifier, 1);
+            Set(LcidList.ShowSheriff, 1);
+
+            Game.StartRound(0);
+
+            byte sheriff = Holders(TabAppearance.Sheriff).Single(), jester = Holders(TabAppearance.Jester).Single(), arsonist = Holders(TabAppearance.Arsonist).Single();
+            Assert.Equal(3, new[] { sheriff, jester, arsonist }.Distinct().Count(id => id != 0));
+            Assert.Equal(jester, ProcessPredicateWorker.Jester.PlayerId);
+            Assert.Equal(arsonist, Field._Rule.PlayerId);
+            Assert.Equal(2, Lovers.Count);
+
+            var rpc = Sent(SpaceController.AsignComposer).Single().Payload;
+            foreach (var worker in ValTaskComp.m_Listener.Values) Assert.Equal(worker.m_RefTask, rpc.ReadBytesAndSize());
+            Assert.Equal(Lovers, rpc.ReadBytesAndSize());
+
+            var sheriffInfo = ValTaskComp.m_Listener[TabAppearance.Sheriff].descriptorTask;
+            Assert.Equal("Player" + sheriff + "\nSheriff", Player(sheriff).nameText.Text);
+            Assert.Equal(sheriffInfo.m_FactoryTask, Player(sheriff).nameText.Color);
+            Assert.Equal("Player" + jester, Player(jester).nameText.Text);
+        }
+
+        [Theory]
+        [InlineData(0, 100)]
+        [InlineData(1, 0)]
+        public void RoleWithCountOrChanceZeroGoesToNobody(int count, int chance)
+        {
+            Host.Lobby(5);
+            Roles();
+            Set(LcidList.SheriffCount, count);
+            Set(LcidList.SheriffChance, chance);
+
+            Game.StartRound();
+
+            Assert.Empty(Holders(TabAppearance.Sheriff));
+        }
+
+        [Fact]
+        public void ImpostorsGetNoCrewRole()
+        {
+            Host.Lobby(5);
+            Roles(Enumerable.Repeat(TabAppearance.Sheriff, 5).ToArray());
+
+            Game.StartRound(3, 4);
+
+            Assert.Equal(new byte[] { 0, 1, 2 }, Holders(TabAppearance.Sheriff).OrderBy(id => id));
+        }
+
+        [Fact]
+        public void LoversAreNeitherJesterNorArsonistNorTwoImpostors()
+        {
+            Host.Lobby(5);
+            Roles(TabAppearance.Jester, TabAppearance.Arsonist);
+            Set(LcidList.LoversModifier, 1);
+
+            Game.StartRound(3, 4);
+
+            byte plain = new byte[] { 0, 1, 2 }.Single(id => ((byte)id).HasNoSpecialRole());
+            Assert.Contains(plain, Lovers);
+            Assert.Single(Lovers, id => id == 3 || id == 4);
+            Assert.Equal(2, Lovers.Count);
+        }
+
+        [Fact]
+        public void ClientTakesTheHostsRolesAndLovers()
+        {
+            Host.Lobby(5);
+            Roles(TabAppearance.Sheriff, TabAppearance.Doctor);
+            Set(LcidList.LoversModifier, 1);
+            Game.StartRound(4);
+            var message = Sent(SpaceController.AsignComposer).Single().Bytes;
+            var roles = ValTaskComp.m_Listener.ToDictionary(pair => pair.Key, pair => pair.Value.m_RefTask.ToList());
+            var lovers = Lovers.ToList();
+            byte sheriff = roles[TabAppearance.Sheriff].Single();
+
+            Host.Lobby(5, sheriff);
+            Set(LcidList.SameRolesKnowEachOther, 1);
+            Assert.Empty(Lovers);
+            Game.Deliver(message);
+
+            foreach (var pair in roles) Assert.Equal(pair.Value, Holders(pair.Key));
+            Assert.Equal(lovers, Lovers);
+            Assert.Equal(new[] { lovers[0], lovers[1] }, new[] { Customer._Candidate.PlayerId, Customer.item.PlayerId });
+            Assert.Equal("Player" + sheriff + "\nSheriff", PlayerControl.LocalPlayer.nameText.Text);
+        }
+
+        [Theory]
+        [InlineData(TabAppearance.Sheriff, 2, "\n[" + LoveColour + "]You are in love with[FFFFFFFF] Player1")]
+        [InlineData(TabAppearance.Jester, 1, "")]
+        [InlineData(TabAppearance.Arsonist, 1, "")]
+        public void IntroShowsTheRoleTheTeamAndThePartner(TabAppearance role, int teamSize, string loveLine)
+        {
+            StartAs(role, lovers: true);
+
+            var info = ValTaskComp.m_Listener[role].descriptorTask;
+            var intro = Game.Intro.__4__this;
+            Assert.Equal(info.m_ConfigurationTask, intro.Title.Text);
+            Assert.Equal(info.m_FactoryTask, intro.Title.Color);
+            Assert.Equal(info.m_FactoryTask, intro.BackgroundBar.material.GetColor("_Color"));
+            Assert.Equal(info.specificationTask + loveLine, intro.ImpostorText.Text);
+            Assert.Equal(teamSize, Game.Intro.yourTeam.Count);
+            Assert.Contains(PlayerControl.LocalPlayer, Game.Intro.yourTeam);
+        }
+
+        [Theory]
+        [InlineData(TabAppearance.Sheriff, true)]
+        [InlineData(TabAppearance.Jester, false)]
+        [InlineData(TabAppearance.Arsonist, false)]
+        public void TaskListStartsWithTheRoleAndThePartner(TabAppearance role, bool lover)
+        {
+            StartAs(role, lovers: true);
+
+            var top = new List<string>();
+            if (lover) top.Add("[" + LoveColour + "]In Love with[FFFFFFFF] Player1\n");
+            top.Add(ValTaskComp.m_Listener[role].descriptorTask.m_StrategyTask + "\n");
+            if (!lover) top.Add("[FFFFFFFF]Fake Tasks:[FFFFFFFF]");
+            var tasks = PlayerControl.LocalPlayer.myTasks;
+            Assert.Equal(top, tasks.Take(top.Count).Select(task => (task as ImportantTextTask)?.Text));
+            Assert.Equal(top.Count + 1, tasks.Count);
+        }
+
+        [Theory]
+        [InlineData(2, null, new byte[] { 0 })]
+        [InlineData(2, LcidList.SameRolesKnowEachOther, new byte[] { 0, 1 })]
+        [InlineData(0, LcidList.ShowSheriff, new byte[] { 1, 2 })]
+        public void MeetingColoursNamesByRoleAndResultsCutThem(byte impostor, LcidList? option, byte[] coloured)
+        {
+            Host.Lobby(3);
+            Roles(TabAppearance.Sheriff, TabAppearance.Sheriff);
+            if (option != null) Set(option.Value, 1);
+            Game.StartRound(impostor);
+
+            PlayerControl.LocalPlayer.CmdReportDeadBody(null);
+            Game.Frame();
+            var areas = MeetingHud.Instance.DHCOPOOJCLN.ToArray();
+            foreach (var area in areas)
+                Assert.Equal(coloured.Contains(area.TargetPlayerId), area.NameText.Text.StartsWith("[FFA100FF]Player" + area.TargetPlayerId + "\nSheriff"));
+
+            Game.CloseMeeting(null);
+            foreach (var area in areas)
+                Assert.Equal(coloured.Contains(area.TargetPlayerId) ? "[FFA100FF]Player" + area.TargetPlayerId : "Player" + area.TargetPlayerId, area.NameText.Text);
+        }
+
+        [Theory]
+        [InlineData("Jester", "Jester Wins")]
+        [InlineData("Arsonist", "Arsonist Wins")]
+        [InlineData("Lovers", "Lovers Win")]
+        [InlineData("none", null)]
+        public void EndScreenNamesTheSpecialWinners(string win, string text)
+        {
+            Host.Lobby(3);
+            Roles(win == "Arsonist" ? TabAppearance.Arsonist : TabAppearance.Jester);
+            Set(LcidList.LoversModifier, win == "Lovers" ? 1 : 0);
+            Game.StartRound(2);
+            var holder = ValTaskComp.m_Listener.Values.SelectMany(worker => worker.m_RefTask).Single();
+            var winners = win == "Lovers" ? Lovers.ToList() : win == "none" ? new List<byte> { (byte)(1 - holder) } : new List<byte> { holder };
+            if (win == "Jester") ProcessPredicateWorker.JesterFlag = true;
+            if (win == "Arsonist") Field.initializer = true;
+            if (win == "Lovers") Customer._Authentication = true;
+            text ??= holder == 0 ? "Defeat" : "Victory";
+
+            Game.EndRound(JBJHCLOILBF.HumansByVote);
+
+            Assert.Equal(winners.Select(id => Player(id).JCLEEAHKPKG.JCLLONBMJCP).OrderBy(n => n), DIJKKMDMDCM.BDGOKPKHCNB.Select(w => w.GEDNCGBDPKC).OrderBy(n => n));
+            Assert.Equal(text, Game.EndScreen.WinText.Text);
+            if (win == "none") return;
+            var colour = win == "Lovers" ? ValTaskComp._Printer[AdviseFlags.Lovers].templateTask : ValTaskComp.m_Listener[win == "Jester" ? TabAppearance.Jester : TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
+            Assert.Equal(colour, Game.EndScreen.WinText.Color);
+            Assert.Equal(colour, Game.EndScreen.BackgroundBar.material.color);
+        }
+
+        private static void SendVersion(byte playerId, string version)
+        {
+            var writer = MessageWriter.Get(SendOption.None);
+            writer.StartMessage(2);
+            writer.WritePacked(Player(playerId).NetId);
+            writer.Write((byte)SpaceController.VersionHandshake);
+            writer.Write(playerId);
+            writer.Write(version);
+            writer.EndMessage();
+            Game.Deliver(writer.ToByteArray());
+        }
+
+        private static string PingLine()
+        {
+            var ping = Object.FindObjectOfType<PingTracker>();
+            ping.Update();
+            return ping.text.Text;
+        }
+
+        [Fact]
+        public void VersionIsSentOnceAndRecordedFromOthers()
+        {
+            Host.Lobby(3);
+            Game.Frame();
+            Game.Frame();
+
+            var sent = Sent(SpaceController.VersionHandshake).Single().Payload;
+            Assert.Equal(0, sent.ReadByte());
+            Assert.Equal("1.8.1", sent.ReadString());
+            SendVersion(1, "1.8.1");
+            SendVersion(2, "1.8.1");
+            Assert.Equal("1.8.1", SchemaTask.m_AttributeTask[2]);
+            Assert.Contains("Town Of Impostors\nv1.8.1", PingLine());
+        }
+
+        [Theory]
+        [InlineData("1.8.1", false)]
+        [InlineData("1.7.0", true)]
+        public void PingWarnsOfAMismatchedVersion(string version, bool warned)
+        {
+            Host.Lobby(3);
+            Game.Frame();
+            SendVersion(1, "1.8.1");
+            SendVersion(2, version);
+
+            Assert.Equal(warned, PingLine().Contains("Warning: Player Version Mismatch"));
+        }
+
+        [Fact]
+        public void VersionLineTogglesStreamerModeWhichHidesTheLobbyCode()
+        {
+            Host.Lobby(2);
+            var version = Object.FindObjectOfType<VersionShower>();
+            Assert.Contains("Town Of Impostors v1.8.1", version.text.Text);
+            Assert.EndsWith("Streamer Mode: Off[FFFFFFFF]", version.text.Text);
+            var toggle = GameObject.Find("StreamerModeButton").GetComponent<PassiveButton>();
+            try
+            {
+                toggle.OnClick.Invoke();
+                Assert.EndsWith("Streamer Mode: On[FFFFFFFF]", version.text.Text);
+
+                Host.Lobby(2);
+                Assert.Equal("", Object.FindObjectOfType<GameStartManager>().GameRoomName.Text);
+                var code = new GameObject("GameIdText").AddComponent<TextBox>();
+                code.outputText = code.gameObject.AddComponent<TextRenderer>();
+                code.SetText("ABCDEF");
+                Assert.Equal("******", code.outputText.Text);
+            }
+            finally
+            {
+                if (Object.FindObjectOfType<VersionShower>().text.Text.EndsWith("On[FFFFFFFF]")) GameObject.Find("StreamerModeButton").GetComponent<PassiveButton>().OnClick.Invoke();
+            }
+            Assert.EndsWith("Streamer Mode: Off[FFFFFFFF]", Object.FindObjectOfType<VersionShower>().text.Text);
+        }
+    }
+}
