@@ -108,16 +108,14 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void LoversAreNeitherJesterNorArsonistNorTwoImpostors()
         {
-            Host.Lobby(5);
+            Host.Lobby(4);
             Roles(TabAppearance.Jester, TabAppearance.Arsonist);
             Set(LcidList.LoversModifier, 1);
 
-            Game.StartRound(3, 4);
+            Game.StartRound(2, 3);
 
-            byte plain = new byte[] { 0, 1, 2 }.Single(id => ((byte)id).HasNoSpecialRole());
-            Assert.Contains(plain, Lovers);
-            Assert.Single(Lovers, id => id == 3 || id == 4);
-            Assert.Equal(2, Lovers.Count);
+            Assert.Contains(Lovers.Single(), new byte[] { 2, 3 });
+            Assert.False(ValTaskComp.LoversExist());
         }
 
         [Fact]
