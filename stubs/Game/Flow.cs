@@ -14,7 +14,7 @@ public static class Game
 
     /// <summary>
     /// A lobby of <paramref name="count"/> players, the first the host and <paramref name="localIndex"/> the local
-    /// one; the HUD starts, then the lobby.
+    /// one; the HUD starts, then the lobby. The players of the lobby before leave first (their OnDestroy runs).
     /// </summary>
     public static void Lobby(int count, int localIndex = 0)
     {
