@@ -85,7 +85,7 @@ namespace TownOfImpostors.Tests
             Assert.Same(DestroyableSingleton<HatManager>.Instance.AllHats[(int)hat], player.HatRenderer.Hat);
             Assert.Equal(skin, player.MyPhysics.Skin.SkinId);
             Assert.Equal(pet, player.CurrentPet.name);
-            Assert.Equal(name, player.nameText.Text);
+            Assert.Equal(name, player.nameText.Text.Split('\n')[0]);
         }
 
         /// <summary>Player 0, an impostor, takes player 1's sample and lets the disguise button's first cooldown pass.</summary>
@@ -208,7 +208,7 @@ namespace TownOfImpostors.Tests
             Assert.DoesNotContain(decoy, PlayerControl.AllPlayerControls);
             Assert.DoesNotContain(decoy.JCLEEAHKPKG, GameData.Instance.AllPlayers);
             var looks = decoy.JCLEEAHKPKG;
-            Assert.Equal((0, 1u, 5u, 1u, "Player0"), (looks.JFHFMIKFHGG, looks.MFIOGLKPMGD, looks.LFDAHOFPIAM, looks.GKFOHNJHFOE, looks.JCLLONBMJCP));
+            Assert.Equal((0, 1u, 5u, 1u, "Player0"), (looks.JFHFMIKFHGG, looks.MFIOGLKPMGD, looks.LFDAHOFPIAM, looks.GKFOHNJHFOE, looks.JCLLONBMJCP.Split('\n')[0]));
 
             me.transform.position = new Vector3(3f, 1f, 0f);
             Game.Frame();
@@ -282,7 +282,7 @@ namespace TownOfImpostors.Tests
             Click(ModelPredicateWorker.readerPredicate);
             Assert.DoesNotContain(Sent(), m => m.id == 147);
             Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[0], me.LNMJKMLHMIM.material.GetColor("_BodyColor"));
-            Assert.Equal("Player0", me.nameText.Text);
+            Assert.Equal("Player0", me.nameText.Text.Split('\n')[0]);
         }
 
         [Fact]

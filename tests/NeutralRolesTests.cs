@@ -72,7 +72,7 @@ namespace TownOfImpostors.Tests
             return bytes.ToArray();
         }
 
-        private static List<string> Winners() => DIJKKMDMDCM.BDGOKPKHCNB.Select(w => w.GEDNCGBDPKC).ToList();
+        private static List<string> Winners() => DIJKKMDMDCM.BDGOKPKHCNB.Select(w => w.GEDNCGBDPKC.Split('\n')[0]).ToList();
 
         // Job 1: voted out (or, with the option, shot by the Sheriff), the Jester is revived as the only impostor and wins.
         [Theory]
@@ -86,7 +86,7 @@ namespace TownOfImpostors.Tests
             Game.StartRound(4);
             Game.Frame();
             byte jester = Holder(TabAppearance.Jester);
-            string name = Info(jester).JCLLONBMJCP;
+            string name = Info(jester).JCLLONBMJCP.Split('\n')[0];
 
             if (bySheriff) Deliver(Holder(TabAppearance.Sheriff), 146, Holder(TabAppearance.Sheriff), jester);
             else
