@@ -11,12 +11,13 @@ namespace TownOfImpostors.Tests
     public static class Host
     {
         /// <summary>
-        /// Ends a round left open by an earlier test (the mod's round-end reset runs), puts every
+        /// Closes a meeting and ends a round left open by an earlier test (the mod's round-end reset runs), puts every
         /// option back to its default, then opens a lobby of <paramref name="players"/> with the HUD started.
         /// </summary>
         public static void Lobby(int players = 5, int local = 0)
         {
             PluginLoader.Load<ConsumerPredicate>();
+            MeetingHud.Instance?.Close();
             ShipStatus.Instance?.OnDestroy();
             foreach (var option in EventPredicateWorker.m_MessagePredicate) option.m_SpecificationIssuer = option.tokenIssuer;
             Game.Lobby(players, local);

@@ -9,19 +9,19 @@ public static class GLNPIJPGGNJ
     public static UnhollowerBaseLib.Il2CppStructArray<StringNames> OCCIKHJPJPK = new StringNames[12];
     /// <summary>Short colour names.</summary>
     public static UnhollowerBaseLib.Il2CppStructArray<StringNames> BHKNAPNFGEB = new StringNames[12];
-    /// <summary>Body colours.</summary>
-    public static UnhollowerBaseLib.Il2CppStructArray<Color32> CHIIBPFJACF = new Color32[]
-    {
-        new Color32(198, 17, 17, 255), new Color32(19, 46, 210, 255), new Color32(17, 128, 45, 255), new Color32(238, 84, 187, 255),
-        new Color32(240, 125, 13, 255), new Color32(246, 246, 87, 255), new Color32(63, 71, 78, 255), new Color32(215, 225, 241, 255),
-        new Color32(107, 47, 188, 255), new Color32(113, 73, 30, 255), new Color32(56, 255, 221, 255), new Color32(80, 240, 57, 255)
-    };
     /// <summary>Shadow colours.</summary>
-    public static UnhollowerBaseLib.Il2CppStructArray<Color32> CALCLMEEPGL = new Color32[]
+    public static UnhollowerBaseLib.Il2CppStructArray<Color32> CHIIBPFJACF = new Color32[]
     {
         new Color32(122, 8, 56, 255), new Color32(9, 21, 142, 255), new Color32(10, 77, 46, 255), new Color32(172, 43, 174, 255),
         new Color32(180, 62, 21, 255), new Color32(195, 136, 34, 255), new Color32(30, 31, 38, 255), new Color32(132, 149, 192, 255),
         new Color32(59, 23, 124, 255), new Color32(94, 38, 21, 255), new Color32(36, 168, 190, 255), new Color32(21, 168, 66, 255)
+    };
+    /// <summary>Body colours.</summary>
+    public static UnhollowerBaseLib.Il2CppStructArray<Color32> CALCLMEEPGL = new Color32[]
+    {
+        new Color32(198, 17, 17, 255), new Color32(19, 46, 210, 255), new Color32(17, 128, 45, 255), new Color32(238, 84, 187, 255),
+        new Color32(240, 125, 13, 255), new Color32(246, 246, 87, 255), new Color32(63, 71, 78, 255), new Color32(215, 225, 241, 255),
+        new Color32(107, 47, 188, 255), new Color32(113, 73, 30, 255), new Color32(56, 255, 221, 255), new Color32(80, 240, 57, 255)
     };
 }
 

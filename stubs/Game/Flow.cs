@@ -10,6 +10,8 @@ public static class Game
 {
     public static GameOptionsMenu OptionsMenu;
     public static EndGameManager EndScreen;
+    /// <summary>The reason of a round end the host has sent, handled at the end of the frame.</summary>
+    public static JBJHCLOILBF? EndingReason;
 
     /// <summary>
     /// A lobby of <paramref name="count"/> players, the first the host and <paramref name="localIndex"/> the local
@@ -27,6 +29,7 @@ public static class Game
         MapBehaviour.Instance = null;
         Minigame.Instance = null;
         Input.keysDown.Clear();
+        EndingReason = null;
 
         Camera.main = new GameObject("Main Camera").AddComponent<Camera>();
         Camera.main.gameObject.AddComponent<FollowerCamera>();
@@ -208,6 +211,7 @@ public static class Game
         MeetingHud.Instance?.Update();
         LobbyBehaviour.Instance?.FixedUpdate();
         if (ShipStatus.Instance != null && AmongUsClient.Instance.AmHost) ShipStatus.Instance.NBEBPPBCGLJ();
+        if (EndingReason is JBJHCLOILBF reason) EndRound(reason);
         Input.keysDown.Clear();
     }
 
@@ -271,6 +275,7 @@ public static class Game
     /// <summary>The round ends: the winners are set, the ship goes away and the end screen is set up.</summary>
     public static void EndRound(JBJHCLOILBF reason)
     {
+        EndingReason = null;
         if (ShipStatus.Instance == null) return;
         bool impostorsWin = reason == JBJHCLOILBF.ImpostorByKill || reason == JBJHCLOILBF.ImpostorByVote || reason == JBJHCLOILBF.HumansDisconnect;
         DIJKKMDMDCM.NAGLJKKDGEM = reason;

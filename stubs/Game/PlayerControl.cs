@@ -55,8 +55,8 @@ public class PlayerControl : MonoBehaviour
         JCLEEAHKPKG.JFHFMIKFHGG = colorId;
         if (LNMJKMLHMIM != null)
         {
-            LNMJKMLHMIM.material.SetColor("_BackColor", GLNPIJPGGNJ.CALCLMEEPGL[colorId]);
-            LNMJKMLHMIM.material.SetColor("_BodyColor", GLNPIJPGGNJ.CHIIBPFJACF[colorId]);
+            LNMJKMLHMIM.material.SetColor("_BackColor", GLNPIJPGGNJ.CHIIBPFJACF[colorId]);
+            LNMJKMLHMIM.material.SetColor("_BodyColor", GLNPIJPGGNJ.CALCLMEEPGL[colorId]);
         }
     }
 
@@ -137,6 +137,9 @@ public class PlayerControl : MonoBehaviour
         target.Die(KAPJFCMEBJE.Kill);
         var body = new GameObject("DeadBody").AddComponent<DeadBody>();
         body.ParentId = target.PlayerId;
+        var bodyRenderer = body.gameObject.AddComponent<SpriteRenderer>();
+        bodyRenderer.material.SetColor("_BackColor", GLNPIJPGGNJ.CHIIBPFJACF[target.JCLEEAHKPKG.JFHFMIKFHGG]);
+        bodyRenderer.material.SetColor("_BodyColor", GLNPIJPGGNJ.CALCLMEEPGL[target.JCLEEAHKPKG.JFHFMIKFHGG]);
         body.gameObject.AddComponent<Rigidbody2D>();
         body.gameObject.AddComponent<Animator>();
         new GameObject("Sprite").transform.SetParent(body.transform, false);
@@ -147,11 +150,12 @@ public class PlayerControl : MonoBehaviour
 
     private bool IsLocal => LocalPlayer == this;
 
-    /// <summary>Marks the player dead; a ghost's text task goes to the top of the task list.</summary>
+    /// <summary>Marks the player dead (the local player's shadow goes off); a ghost's text task goes to the top of the task list.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Die(KAPJFCMEBJE reason)
     {
         JCLEEAHKPKG.FGNJJFABIHJ = true;
+        if (IsLocal) DestroyableSingleton<HudManager>.Instance?.ShadowQuad?.gameObject.SetActive(false);
         var ghostTask = new GameObject("GhostTask").AddComponent<ImportantTextTask>();
         ghostTask.Text = "You're dead, finish your tasks to win.";
         myTasks.Insert(0, ghostTask);

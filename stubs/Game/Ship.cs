@@ -72,10 +72,11 @@ public class ShipStatus : MonoBehaviour
         else if (impostors >= crew) PBKIGLMJEDH(JBJHCLOILBF.ImpostorByKill);
     }
 
+    /// <summary>The host ends the round: the end message is handled once the frame is over.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void PBKIGLMJEDH(JBJHCLOILBF endReason)
     {
-        Game.EndRound(endReason);
+        Game.EndingReason = endReason;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
