@@ -13,4 +13,5 @@ foreach (var player in PlayerControl.AllPlayerControls)
     System.Console.WriteLine($"{player.nameText.Text.Replace('\n', ' ')}: impostor {player.JCLEEAHKPKG.CIDDOFDJHJH}, first task \"{(player.myTasks[0] as ImportantTextTask)?.Text}\"");
 
 ShipStatus.Instance.PBKIGLMJEDH(JBJHCLOILBF.HumansByVote);
+Game.Frame();
 System.Console.WriteLine("Round over: " + Game.EndScreen.WinText.Text);

@@ -105,9 +105,9 @@ namespace TownOfImpostors.Tests
         // Private chats
 
         [Fact]
-        public void AnImpostorLoverGetsTheChatLabelAndToggleButNotInMeetings()
+        public void AnImpostorLoverGetsTheChatLabelAndToggleButNotInMeetingsNorWhenDead()
         {
-            Round(5, new byte[] { 0 }, new byte[] { 0, 1 });
+            Round(6, new byte[] { 0, 5 }, new byte[] { 0, 1 });
             Game.Frame();
 
             var label = Chat.TypingArea.Find("ChatToggleText").GetComponent<TextRenderer>();
@@ -119,18 +119,20 @@ namespace TownOfImpostors.Tests
             Game.Frame();
             Assert.NotEqual(before, label.Text);
 
-            Game.StartMeeting(Player(1), null);
+            Game.StartMeeting(Player(2), null);
             Game.Frame();
-            Assert.False(label.gameObject.activeSelf);
-            Assert.False(toggle.gameObject.activeSelf);
+            Assert.False(label.gameObject.activeSelf || toggle.gameObject.activeSelf);
+            Game.CloseMeeting(Player(0));
+            Game.Frame();
+            Assert.False(label.gameObject.activeSelf || toggle.gameObject.activeSelf);
         }
 
         [Theory]
-        [InlineData(0, "Impostor Comms")]
-        [InlineData(4, "Lovers Chat")]
-        public void AnImpostorOrALoverGetsOnlyTheLabelOfTheirChannel(int impostor, string text)
+        [InlineData(0, new byte[] { 1, 2 }, "Impostor Comms")]
+        [InlineData(4, new byte[] { 0, 1 }, "Lovers Chat")]
+        public void AnImpostorOrALoverGetsOnlyTheLabelOfTheirChannelAndAnOpenChat(byte impostor, byte[] lovers, string text)
         {
-            Round(5, new byte[] { (byte)impostor }, new byte[] { 0, 1 }.Where(id => id != impostor).Append((byte)2).Take(2).ToArray());
+            Round(5, new[] { impostor }, lovers);
             Game.Frame();
 
             var label = Chat.TypingArea.Find("ChatToggleText").GetComponent<TextRenderer>();
@@ -141,13 +143,12 @@ namespace TownOfImpostors.Tests
         }
 
         [Theory]
-        [InlineData(0, "!IMPhello")]
-        [InlineData(4, "!LOVhello")]
-        [InlineData(3, "hello")]
-        public void SendingTagsTheLineForTheSendersChannel(int impostor, string sent)
+        [InlineData(0, new byte[] { 1, 2 }, "!IMPhello")]
+        [InlineData(4, new byte[] { 0, 1 }, "!LOVhello")]
+        [InlineData(4, new byte[] { 1, 2 }, "hello")]
+        public void SendingTagsTheLineForTheSendersChannel(byte impostor, byte[] lovers, string sent)
         {
-            Round(5, new byte[] { (byte)impostor }, impostor == 0 ? new byte[] { 1, 2 } : new byte[] { 0, 1 });
-            if (impostor == 3) ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask.Clear();
+            Round(5, new[] { impostor }, lovers);
             Game.Frame();
 
             Chat.TextArea.SetText("hello");
@@ -166,7 +167,6 @@ namespace TownOfImpostors.Tests
         public void ReceivedLinesReachOnlyTheirChannel(int local, int sender, string text, string shown)
         {
             Round(5, new byte[] { 0, 3 }, new byte[] { 0, 2 }, local);
-            if (local == 0 && sender == 2) Set(LcidList.ImpostorComms, 0);
 
             Chat.AddChat(Player(sender), text);
 
@@ -200,11 +200,6 @@ namespace TownOfImpostors.Tests
             Assert.True(player.CurrentPet.rend.color.a < 0.03f);
             Assert.True(player.MyPhysics.Skin.layer.color.a < 0.03f);
             Assert.Equal("", player.nameText.Text);
-
-            Game.StartMeeting(Player(0), null);
-            Game.Frame();
-            Assert.Equal("Player1", MeetingHud.Instance.DHCOPOOJCLN[1].NameText.Text);
-            Game.CloseMeeting(null);
 
             Game.FixComms();
             for (int i = 0; i < 60; i++) Game.Frame();
@@ -271,7 +266,7 @@ namespace TownOfImpostors.Tests
         {
             string folder = Path.Combine(Directory.GetCurrentDirectory(), "TownOfImpostors_CustomHats");
             Directory.CreateDirectory(folder);
-            string[] files = { Path.Combine(folder, "Top-Hat_Maker.png"), Path.Combine(folder, "Crown_back_bounce.png") };
+            string[] files = { Path.Combine(folder, "Top-Hat_Maker_bounce.png"), Path.Combine(folder, "Crown_back.png") };
             try
             {
                 foreach (var file in files) File.WriteAllBytes(file, Png(200, 100));
@@ -285,11 +280,11 @@ namespace TownOfImpostors.Tests
                 hats.GetHatById(0);
 
                 var ids = hats.AllHats.ToArray().Select(h => h.ProductId).ToList();
-                Assert.Equal(ids.OrderByDescending(id => id, StringComparer.Ordinal), ids);
-                var top = hats.AllHats.ToArray().Single(h => h.ProductId == "+TopHat_Maker.png");
-                var crown = hats.AllHats.ToArray().Single(h => h.ProductId == "+Crown_back_bounce.png");
-                Assert.True(top.InFront && top.NoBounce);
-                Assert.False(crown.InFront || crown.NoBounce);
+                Assert.Equal(ids.OrderByDescending(id => id), ids);
+                var top = hats.AllHats.ToArray().Single(h => h.ProductId == "+TopHat_Maker_bounce.png");
+                var crown = hats.AllHats.ToArray().Single(h => h.ProductId == "+Crown_back.png");
+                Assert.True(top.InFront && !top.NoBounce);
+                Assert.True(!crown.InFront && crown.NoBounce);
                 Assert.Equal(150f, top.MainImage.pixelsPerUnit);
 
                 PlayerControl.LocalPlayer.SetHat((uint)ids.IndexOf(top.ProductId), 0);

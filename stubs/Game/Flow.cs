@@ -197,7 +197,7 @@ public static class Game
         console.gameObject.AddComponent<PassiveButton>().OnClick.AddListener(console.Use);
     }
 
-    /// <summary>One frame: the keys pressed, the players, the bodies moved by their velocity, the HUD, the host's end check.</summary>
+    /// <summary>One frame: the keys pressed, the players, the bodies moved by their velocity, the HUD, the host's end check, then a round end the host has sent.</summary>
     public static void Frame(float deltaTime = 0.02f, params KeyCode[] keys)
     {
         Time.deltaTime = deltaTime;

@@ -76,7 +76,7 @@ public class ShipStatus : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void PBKIGLMJEDH(JBJHCLOILBF endReason)
     {
-        Game.EndingReason = endReason;
+        Game.EndingReason ??= endReason;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
