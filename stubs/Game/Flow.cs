@@ -12,6 +12,8 @@ public static class Game
     public static EndGameManager EndScreen;
     public static ExileController ExileScreen;
     public static IntroCutscene.MDIMNFHLFBN Intro;
+    /// <summary>The reason of a round end the host has sent, handled at the end of the frame.</summary>
+    public static JBJHCLOILBF? EndingReason;
 
     /// <summary>
     /// A lobby of <paramref name="count"/> players, the first the host and <paramref name="localIndex"/> the local
@@ -30,6 +32,7 @@ public static class Game
         MapBehaviour.Instance = null;
         Minigame.Instance = null;
         Input.keysDown.Clear();
+        EndingReason = null;
 
         Camera.main = new GameObject("Main Camera").AddComponent<Camera>();
         Camera.main.gameObject.AddComponent<FollowerCamera>();
@@ -269,7 +272,7 @@ public static class Game
 
     /// <summary>
     /// One frame: the keys pressed, the players, the bodies moved by their velocity, the room tracker, the HUD, an open
-    /// door log, the lobby and its settings text, the host's end check.
+    /// door log, the lobby and its settings text, the host's end check, then a round end the host has sent.
     /// </summary>
     public static void Frame(float deltaTime = 0.02f, params KeyCode[] keys)
     {
@@ -288,6 +291,7 @@ public static class Game
         if (OptionsMenu != null && OptionsMenu.gameObject.activeInHierarchy) OptionsMenu.Update();
         if (LobbyBehaviour.Instance != null) GameObject.Find("GameSettings").GetComponent<TextRenderer>().Text = PlayerControl.GameOptions.PGDIEOCAHEK(PlayerControl.AllPlayerControls.Count);
         if (ShipStatus.Instance != null && AmongUsClient.Instance.AmHost) ShipStatus.Instance.NBEBPPBCGLJ();
+        if (EndingReason is JBJHCLOILBF reason) EndRound(reason);
         Input.keysDown.Clear();
     }
 
@@ -368,6 +372,7 @@ public static class Game
     /// <summary>The round ends: the winners are set, the ship goes away and the end screen is set up.</summary>
     public static void EndRound(JBJHCLOILBF reason)
     {
+        EndingReason = null;
         if (ShipStatus.Instance == null) return;
         bool impostorsWin = reason == JBJHCLOILBF.ImpostorByKill || reason == JBJHCLOILBF.ImpostorByVote || reason == JBJHCLOILBF.HumansDisconnect;
         DIJKKMDMDCM.NAGLJKKDGEM = reason;
