@@ -245,6 +245,7 @@ namespace TownOfImpostors.Tests
             Assert.True(Info(2).CIDDOFDJHJH);
 
             ShipStatus.Instance.NBEBPPBCGLJ();
+            Game.Frame();
             Assert.Equal(new[] { "Player2" }, Winners());
             Assert.Equal("Arsonist Wins", Game.EndScreen.WinText.Text);
         }
@@ -275,6 +276,7 @@ namespace TownOfImpostors.Tests
 
             Game.Frame();
             ShipStatus.Instance.PBKIGLMJEDH(JBJHCLOILBF.ImpostorByKill);
+            Game.Frame();
 
             Assert.NotNull(ShipStatus.Instance);
         }
