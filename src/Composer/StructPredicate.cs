@@ -10,7 +10,6 @@ using TownOfImpostors.Common;
 using TownOfImpostors.Queues;
 using TownOfImpostors.Wrappers;
 using TownOfImpostors.Workers;
-using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
 namespace TownOfImpostors.Composer

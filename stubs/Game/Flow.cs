@@ -191,7 +191,7 @@ public static class Game
         row.Title = title;
         row.transform.localPosition = new Vector3(0f, y, 0f);
         row.TitleText = Child(row.transform, "Title_TMP").AddComponent<TextRenderer>();
-        row.ValueText = Child(row.transform, "Value_TMP").AddComponent<TextRenderer>();
+        Child(row.transform, "Value_TMP").AddComponent<TextRenderer>();
         Child(row.transform, "Buttons");
         row.Value = value;
         row.ValidRange.min = min;

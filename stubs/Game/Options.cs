@@ -74,7 +74,6 @@ public class OptionBehaviour : MonoBehaviour
 public class NumberOption : OptionBehaviour
 {
     public TextRenderer TitleText;
-    public TextRenderer ValueText;
     public float Value;
     public float Increment = 1f;
     public FloatRange ValidRange = new FloatRange();

@@ -45,12 +45,10 @@ public class Minigame : MonoBehaviour
 {
     public static Minigame Instance;
     public Console Console;
-    public PlayerTask MyTask;
 
     public virtual void Begin(PlayerTask task)
     {
         Instance = this;
-        MyTask = task;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

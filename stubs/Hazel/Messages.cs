@@ -77,8 +77,6 @@ namespace Hazel
         private int position;
         private int end;
 
-        public byte Tag { get; private set; }
-
         public int BytesRemaining => end - position;
 
         public static MessageReader Get(byte[] buffer) => new MessageReader { data = buffer, end = buffer.Length };
@@ -87,7 +85,8 @@ namespace Hazel
         public MessageReader ReadMessage()
         {
             int length = ReadByte() | (ReadByte() << 8);
-            var sub = new MessageReader { data = data, Tag = ReadByte(), position = position, end = position + length };
+            ReadByte(); // the tag
+            var sub = new MessageReader { data = data, position = position, end = position + length };
             position += length;
             return sub;
         }

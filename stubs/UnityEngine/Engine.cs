@@ -46,7 +46,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
     }
 
     public class Renderer : Component
@@ -61,8 +60,6 @@ namespace UnityEngine
             get { if (!instanced) { ownMaterial = ownMaterial == null ? new Material() : new Material(ownMaterial); instanced = true; } return ownMaterial; }
             set { ownMaterial = value; instanced = false; }
         }
-
-        public Material sharedMaterial { get => ownMaterial ??= new Material(); set => material = value; }
     }
 
     public class SpriteRenderer : Renderer
@@ -136,11 +133,6 @@ namespace UnityEngine
         /// <summary>The keys pressed this frame; the host's frame sets them.</summary>
         public static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-    }
-
-    public static class Debug
-    {
-        public static void Log(object message) => System.Console.WriteLine(message);
     }
 }
 

@@ -98,8 +98,6 @@ namespace UnityEngine
             }
             return found.ToArray();
         }
-
-        public static void DontDestroyOnLoad(Object target) { }
     }
 
     public class GameObject : Object
@@ -216,14 +214,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
-        {
-            while (routine.MoveNext()) { }
-            return null;
-        }
     }
-
-    public class Coroutine { }
 
     public class Transform : Component
     {
