@@ -5,16 +5,13 @@ using TownOfImpostors.Queues;
 using TownOfImpostors.Workers;
 using UnityEngine;
 using Xunit;
+using static TownOfImpostors.Tests.Host;
 
 namespace TownOfImpostors.Tests
 {
     /// <summary>The Agent's remote consoles, the Operative's tracker and scanner, and the Informant's reveal.</summary>
     public class AgentTests
     {
-        private static void Set(LcidList key, byte value)
-        {
-            foreach (var option in EventPredicateWorker.m_MessagePredicate.Where(o => o._ThreadIssuer == key)) option.m_SpecificationIssuer = value;
-        }
 
         /// <summary>
         /// A round in which every crewmate draws <paramref name="role"/> and the last player is the impostor,
@@ -27,8 +24,6 @@ namespace TownOfImpostors.Tests
             foreach (var pair in ValTaskComp.m_Listener) Set(pair.Value._SystemTask, (byte)(pair.Key == role ? 10 : 0));
             Game.StartRound((byte)(players - 1));
         }
-
-        private static void Click(PrinterPredicate button) => button.killButtonManager.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
 
         private static PrinterPredicate[] AgentButtons => new PrinterPredicate[]
             { ModelPredicateWorker.m_StatusPredicate, ModelPredicateWorker._WorkerPredicate, ModelPredicateWorker.resolverPredicate, ModelPredicateWorker.getterPredicate };

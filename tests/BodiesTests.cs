@@ -7,15 +7,12 @@ using TownOfImpostors.Queues;
 using TownOfImpostors.Workers;
 using UnityEngine;
 using Xunit;
+using static TownOfImpostors.Tests.Host;
 
 namespace TownOfImpostors.Tests
 {
     public class BodiesTests
     {
-        private static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
-
-        private static void Set(LcidList key, byte value) =>
-            EventPredicateWorker.m_MessagePredicate.First(o => o._ThreadIssuer == key).m_SpecificationIssuer = value;
 
         /// <summary>
         /// A round where <paramref name="impostor"/> is the impostor and every crewmate draws <paramref name="role"/>
@@ -38,9 +35,6 @@ namespace TownOfImpostors.Tests
 
         private static void Place(PlayerControl player, float x, float y = 0f) => player.transform.position = new Vector3(x, y, 0f);
 
-        private static void Click(PrinterPredicate button) =>
-            button.killButtonManager.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
-
         /// <summary>Walks a player at the given velocity for some frames.</summary>
         private static void Walk(PlayerControl player, Vector2 velocity, int frames)
         {
@@ -62,18 +56,6 @@ namespace TownOfImpostors.Tests
                 while (message.BytesRemaining > 0) payload.Add(message.ReadByte());
                 return (call, payload.ToArray());
             }).ToList();
-        }
-
-        /// <summary>What another client's RPC looks like when it arrives.</summary>
-        private static void Receive(int sender, byte call, params byte[] payload)
-        {
-            var writer = MessageWriter.Get(SendOption.None);
-            writer.StartMessage(2);
-            writer.WritePacked(Player(sender).NetId);
-            writer.Write(call);
-            foreach (var b in payload) writer.Write(b);
-            writer.EndMessage();
-            Game.Deliver(writer.ToByteArray());
         }
 
         private static float Gap(DeadBody body, PlayerControl player) => Vector2.Distance(body.transform.position, player.transform.position);

@@ -8,13 +8,12 @@ using TownOfImpostors.Queues;
 using TownOfImpostors.Workers;
 using UnityEngine;
 using Xunit;
+using static TownOfImpostors.Tests.Host;
 
 namespace TownOfImpostors.Tests
 {
     public class ButtonsTests
     {
-        private static void Set(LcidList key, byte value) =>
-            EventPredicateWorker.m_MessagePredicate.First(o => o._ThreadIssuer == key).m_SpecificationIssuer = value;
 
         /// <summary>Every custom role is drawn for no one, except those given, drawn for up to <paramref name="count"/> players.</summary>
         private static void OnlyRoles(byte count, params TabAppearance[] roles)
@@ -25,8 +24,6 @@ namespace TownOfImpostors.Tests
                 Set(role.Value._ProccesorTask, 100);
             }
         }
-
-        private static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
 
         private static void MoveTo(int id, float x) => Player(id).transform.position = new Vector3(x, 0f, 0f);
 

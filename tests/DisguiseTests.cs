@@ -10,14 +10,13 @@ using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
 using UnityEngine;
 using Xunit;
+using static TownOfImpostors.Tests.Host;
 
 namespace TownOfImpostors.Tests
 {
     /// <summary>The impostors' DNA sample and disguise, and the decoys of impostors and Tricksters.</summary>
     public class DisguiseTests
     {
-        private static void Set(LcidList option, byte value) =>
-            EventPredicateWorker.m_MessagePredicate.First(o => o._ThreadIssuer == option).m_SpecificationIssuer = value;
 
         /// <summary>A round with the given impostors, where no special role is drawn but the options given.</summary>
         private static PlayerControl Round(int players, int local, byte[] impostors, params (LcidList, byte)[] options)
@@ -35,8 +34,6 @@ namespace TownOfImpostors.Tests
         private static void Click(PrinterPredicate button) => Click(button.killButtonManager);
 
         private static void Click(KillButtonManager button) => button.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
-
-        private static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
 
         private static void Place(int id, float x) => Player(id).transform.position = new Vector3(x, 0f, 0f);
 
@@ -57,18 +54,6 @@ namespace TownOfImpostors.Tests
         }
 
         private static bool WasSent(byte id, params byte[] payload) => Sent().Any(m => m.id == id && m.payload.SequenceEqual(payload));
-
-        /// <summary>A message from another client's player, handed in as the receiving client does.</summary>
-        private static void Receive(int sender, byte callId, params byte[] payload)
-        {
-            var writer = MessageWriter.Get(SendOption.None);
-            writer.StartMessage(2);
-            writer.WritePacked(Player(sender).NetId);
-            writer.Write(callId);
-            foreach (var b in payload) writer.Write(b);
-            writer.EndMessage();
-            Game.Deliver(writer.ToByteArray());
-        }
 
         /// <summary>The player puts on a hat, a skin and a pet that nobody else wears.</summary>
         private static void DressUp(PlayerControl player)

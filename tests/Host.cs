@@ -1,4 +1,7 @@
+using System.Linq;
 using BepInEx.IL2CPP;
+using Hazel;
+using TownOfImpostors.Common;
 using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
 using Xunit;
@@ -22,5 +25,25 @@ namespace TownOfImpostors.Tests
             foreach (var option in EventPredicateWorker.m_MessagePredicate) option.m_SpecificationIssuer = option.tokenIssuer;
             Game.Lobby(players, local);
         }
+
+        public static void Set(LcidList key, byte value) =>
+            EventPredicateWorker.m_MessagePredicate.First(o => o._ThreadIssuer == key).m_SpecificationIssuer = value;
+
+        public static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
+
+        /// <summary>A custom RPC from <paramref name="sender"/>, handed in as a receiving client gets it.</summary>
+        public static void Receive(int sender, byte call, params byte[] payload)
+        {
+            var writer = MessageWriter.Get(SendOption.None);
+            writer.StartMessage(2);
+            writer.WritePacked(Player(sender).NetId);
+            writer.Write(call);
+            foreach (var b in payload) writer.Write(b);
+            writer.EndMessage();
+            Game.Deliver(writer.ToByteArray());
+        }
+
+        /// <summary>A click on a custom ability button.</summary>
+        public static void Click(PrinterPredicate button) => button.killButtonManager.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
     }
 }

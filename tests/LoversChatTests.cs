@@ -9,13 +9,12 @@ using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
 using UnityEngine;
 using Xunit;
+using static TownOfImpostors.Tests.Host;
 
 namespace TownOfImpostors.Tests
 {
     public class LoversChatTests
     {
-        private static void Set(LcidList key, byte value) =>
-            EventPredicateWorker.m_MessagePredicate.First(o => o._ThreadIssuer == key).m_SpecificationIssuer = value;
 
         /// <summary>
         /// A round with no role drawn and the given impostors. The lovers draw is random, so the pair
@@ -33,7 +32,6 @@ namespace TownOfImpostors.Tests
             Customer.SetLovers();
         }
 
-        private static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
         private static bool Dead(int id) => Player(id).JCLEEAHKPKG.FGNJJFABIHJ;
         private static ChatController Chat => DestroyableSingleton<HudManager>.Instance.Chat;
 
@@ -182,7 +180,7 @@ namespace TownOfImpostors.Tests
             Round(4, new byte[] { 3 });
             Player(3).MurderPlayer(Player(2));
             var body = UnityEngine.Object.FindObjectOfType<DeadBody>().GetComponent<SpriteRenderer>();
-            Receive(Player(3), 154, 3);
+            Receive(3, 154, 3);
             var decoy = Wrapper.Decoys[3];
             var player = Player(1);
             Color own = player.LNMJKMLHMIM.material.GetColor("_BodyColor");
@@ -207,18 +205,6 @@ namespace TownOfImpostors.Tests
             Near(own, player.LNMJKMLHMIM.material.GetColor("_BodyColor"));
             Assert.True(player.HatRenderer.FrontLayer.color.a > 0.97f);
             Assert.Equal("Player1", player.nameText.Text);
-        }
-
-        /// <summary>A custom message with a one-byte payload from another client, handed in as the client does.</summary>
-        private static void Receive(PlayerControl from, byte callId, byte payload)
-        {
-            var writer = MessageWriter.Get(SendOption.None);
-            writer.StartMessage(2);
-            writer.WritePacked(from.NetId);
-            writer.Write(callId);
-            writer.Write(payload);
-            writer.EndMessage();
-            Game.Deliver(writer.ToByteArray());
         }
 
         /// <summary>The fades move in steps of the frame time, so they end within a step of their goal.</summary>

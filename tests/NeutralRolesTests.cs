@@ -9,13 +9,12 @@ using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
 using UnityEngine;
 using Xunit;
+using static TownOfImpostors.Tests.Host;
 
 namespace TownOfImpostors.Tests
 {
     public class NeutralRolesTests
     {
-        private static void Set(LcidList key, byte value) =>
-            EventPredicateWorker.m_MessagePredicate.First(o => o._ThreadIssuer == key).m_SpecificationIssuer = value;
 
         /// <summary>Every custom role is drawn for no one, except those given, each for one player.</summary>
         private static void OnlyRoles(params TabAppearance[] roles)
@@ -27,27 +26,11 @@ namespace TownOfImpostors.Tests
             }
         }
 
-        private static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
-
         private static GameData.OFKOJOKOOAK Info(int id) => Player(id).JCLEEAHKPKG;
 
         private static byte Holder(TabAppearance role) => ValTaskComp.m_Listener[role].m_RefTask.Single();
 
         private static void MoveTo(int id, Vector3 position) => Player(id).transform.position = position;
-
-        private static void Click(PrinterPredicate button) => button.killButtonManager.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
-
-        /// <summary>A custom RPC from <paramref name="from"/>, handed in as a receiving client gets it.</summary>
-        private static void Deliver(int from, byte call, params byte[] payload)
-        {
-            var writer = MessageWriter.Get(SendOption.None);
-            writer.StartMessage(2);
-            writer.WritePacked(Player(from).NetId);
-            writer.Write(call);
-            foreach (var b in payload) writer.Write(b);
-            writer.EndMessage();
-            Game.Deliver(writer.ToByteArray());
-        }
 
         /// <summary>The host's role message (RPC 143) as received: the players of each role given, no lovers.</summary>
         private static void DeliverRoles(params (TabAppearance role, byte id)[] roles)
@@ -88,7 +71,7 @@ namespace TownOfImpostors.Tests
             byte jester = Holder(TabAppearance.Jester);
             string name = Info(jester).JCLLONBMJCP.Split('\n')[0];
 
-            if (bySheriff) Deliver(Holder(TabAppearance.Sheriff), 146, Holder(TabAppearance.Sheriff), jester);
+            if (bySheriff) Receive(Holder(TabAppearance.Sheriff), 146, Holder(TabAppearance.Sheriff), jester);
             else
             {
                 Game.StartMeeting(Player(0), null);
@@ -338,9 +321,9 @@ namespace TownOfImpostors.Tests
             Assert.Equal(new[] { (Grey, false) }, PrintsOfStep(1));
             Game.FixComms();
             Game.Frame();
-            Deliver(0, 147, 0, 1);
+            Receive(0, 147, 0, 1);
             Assert.Equal(new[] { (ColourOf(1), false) }, PrintsOfStep(0));
-            Deliver(0, 148, 0, 0);
+            Receive(0, 148, 0, 0);
 
             Game.RpcMurderPlayer(Player(0), Player(2));
             Assert.Equal(new[] { false, true }, PrintsOfStep(0).Select(p => p.blood));
@@ -348,9 +331,9 @@ namespace TownOfImpostors.Tests
             Game.Frame(0.3f);
             Assert.Equal(new[] { false }, PrintsOfStep(0).Select(p => p.blood));
 
-            Deliver(3, 158, 3);
+            Receive(3, 158, 3);
             Assert.Equal(new[] { false, true }, PrintsOfStep(3).Select(p => p.blood));
-            Deliver(3, 159, 3);
+            Receive(3, 159, 3);
             Assert.Equal(new[] { false }, PrintsOfStep(3).Select(p => p.blood));
         }
 
@@ -362,7 +345,7 @@ namespace TownOfImpostors.Tests
         {
             DetectiveRound();
             Game.RpcMurderPlayer(Player(0), Player(2));
-            if (moved) Deliver(0, 140, 0, 2);
+            if (moved) Receive(0, 140, 0, 2);
 
             Player(4).CmdReportDeadBody(Info(2));
 

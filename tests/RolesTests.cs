@@ -8,6 +8,7 @@ using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
 using UnityEngine;
 using Xunit;
+using static TownOfImpostors.Tests.Host;
 
 namespace TownOfImpostors.Tests
 {
@@ -30,8 +31,6 @@ namespace TownOfImpostors.Tests
         private static List<byte> Holders(TabAppearance role) => ValTaskComp.m_Listener[role].m_RefTask;
 
         private static List<byte> Lovers => ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask;
-
-        private static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
 
         /// <summary>The payloads of the messages with this call id in the outbox, after the net id and the call id.</summary>
         private static IEnumerable<(byte[] Bytes, MessageReader Payload)> Sent(SpaceController call)
