@@ -188,6 +188,25 @@ namespace TownOfImpostors.Tests
             Assert.True(second == null);
         }
 
+        [Fact]
+        public void ARevivedCrewmateKilledAgainLeavesOneBodyAndIsRevivedAgain()
+        {
+            Round(5, 4, TabAppearance.Doctor);
+            Set(LcidList.DoctorReviveTime, 2);
+            Place(PlayerControl.LocalPlayer, 20.5f);
+            for (int revive = 0; revive < 2; revive++)
+            {
+                Place(Player(1), 20f);
+                var body = Kill(4, 1);
+                Assert.Single(Object.FindObjectsOfType<DeadBody>());
+                Game.Frame(30f);
+                Click(ModelPredicateWorker.m_ComposerPredicate);
+                for (int i = 0; i < 4; i++) Game.Frame(0.5f);
+                Assert.False(Player(1).JCLEEAHKPKG.FGNJJFABIHJ);
+                Assert.True(body == null);
+            }
+        }
+
         [Theory]
         [InlineData("too far")]
         [InlineData("in a vent")]

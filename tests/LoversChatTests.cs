@@ -283,6 +283,19 @@ namespace TownOfImpostors.Tests
             }
         }
 
+        [Fact]
+        public void ThePingLineCreditsNobodyForOneOfTheGamesOwnHats()
+        {
+            Host.Lobby(3);
+            var hats = DestroyableSingleton<HatManager>.Instance;
+            hats.GetHatById(0);
+            PlayerControl.LocalPlayer.SetHat((uint)hats.AllHats.ToArray().ToList().FindIndex(h => h.ProductId == "hat_Cap"), 0);
+            var ping = UnityEngine.Object.FindObjectOfType<PingTracker>();
+            ping.Update();
+            Assert.Contains("Town Of Impostors", ping.text.Text);
+            Assert.DoesNotContain("[1FB8FFFF]", ping.text.Text);
+        }
+
         /// <summary>The start of a PNG file: signature and header with the image's size.</summary>
         private static byte[] Png(int width, int height)
         {

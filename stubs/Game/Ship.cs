@@ -61,14 +61,21 @@ public class ShipStatus : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void NBEBPPBCGLJ()
     {
+        var (impostors, crew) = CountAlive();
+        if (impostors == 0) PBKIGLMJEDH(JBJHCLOILBF.HumansByVote);
+        else if (impostors >= crew) PBKIGLMJEDH(JBJHCLOILBF.ImpostorByKill);
+    }
+
+    /// <summary>The impostors and crewmates still alive and connected.</summary>
+    private static (int impostors, int crew) CountAlive()
+    {
         int impostors = 0, crew = 0;
         foreach (var info in GameData.Instance.AllPlayers)
         {
             if (info.GBPMEHJFECK || info.FGNJJFABIHJ) continue;
             if (info.CIDDOFDJHJH) impostors++; else crew++;
         }
-        if (impostors == 0) PBKIGLMJEDH(JBJHCLOILBF.HumansByVote);
-        else if (impostors >= crew) PBKIGLMJEDH(JBJHCLOILBF.ImpostorByKill);
+        return (impostors, crew);
     }
 
     /// <summary>The host ends the round: the end message is handled once the frame is over.</summary>
@@ -81,7 +88,8 @@ public class ShipStatus : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsGameOverDueToDeath()
     {
-        return true;
+        var (impostors, crew) = CountAlive();
+        return impostors == 0 || impostors >= crew;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -13,7 +13,7 @@ namespace UnityEngine
 
         internal object CloneRaw() => MemberwiseClone();
 
-        public virtual string name { get; set; }
+        public virtual string name { get; set; } = "";
 
         public static bool operator ==(Object a, Object b)
         {
@@ -37,9 +37,13 @@ namespace UnityEngine
             if (obj is null) return;
             if (obj is GameObject go)
             {
-                foreach (var o in go.AllInHierarchy()) { o.destroyed = true; foreach (var c in o.components) c.destroyed = true; }
+                foreach (var o in go.AllInHierarchy())
+                {
+                    o.destroyed = true;
+                    foreach (var c in o.components) c.destroyed = true;
+                    GameObject.live.RemoveAll(g => ReferenceEquals(g, o));
+                }
                 go.transform.SetParent(null, false);
-                GameObject.live.Remove(go);
             }
             else if (obj is Component c)
             {
