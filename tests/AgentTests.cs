@@ -62,6 +62,13 @@ namespace TownOfImpostors.Tests
 
             Assert.Equal(new[] { "Player0", "Player1", "Player2" }, ((SecurityLogGame)Minigame.Instance).Lines);
             Assert.Equal("Player0\nAgent", PlayerControl.LocalPlayer.JCLEEAHKPKG.JCLLONBMJCP);
+
+            var crewmate = PlayerControl.AllPlayerControls[1];
+            var data = crewmate.JCLEEAHKPKG;
+            crewmate.JCLEEAHKPKG = null;
+            ((SecurityLogGame)Minigame.Instance).Update();
+            crewmate.JCLEEAHKPKG = data;
+            Assert.Equal("Player0\nAgent", PlayerControl.LocalPlayer.JCLEEAHKPKG.JCLLONBMJCP);
         }
 
         [Theory]
@@ -172,6 +179,20 @@ namespace TownOfImpostors.Tests
             Game.Frame();
 
             Assert.All(MapPoints(), point => Assert.False(point.enabled));
+        }
+
+        [Fact]
+        public void WithDeadBodyTrackingTheScannerShowsABodyInItsRadiusWhereverTheGhostGoes()
+        {
+            Round(TabAppearance.Operative, 4, 0, LcidList.OperativeTrackDeadBodies);
+            Game.Frame(16f);
+
+            Click(ModelPredicateWorker._ExceptionPredicate);
+            Game.RpcMurderPlayer(PlayerControl.AllPlayerControls[3], PlayerControl.AllPlayerControls[1]);
+            PlayerControl.AllPlayerControls[1].transform.position = new Vector3(10f, 0f, 0f);
+            Game.Frame();
+
+            Assert.True(MapPoints()[0].enabled);
         }
         private static string[] Notices(PlayerControl player) => player.myTasks.ToArray().OfType<ImportantTextTask>().Select(t => t.Text).ToArray();
 

@@ -207,6 +207,27 @@ namespace TownOfImpostors.Tests
             }
         }
 
+        [Fact]
+        public void TheReviveGoesToTheChosenBodyWhenAnotherComesCloser()
+        {
+            Round(5, 4, TabAppearance.Doctor);
+            Set(LcidList.DoctorReviveTime, 2);
+            Place(Player(1), 20f);
+            Place(Player(3), 21.2f);
+            Kill(4, 1);
+            Kill(4, 3);
+            Place(PlayerControl.LocalPlayer, 20.5f);
+            Game.Frame();
+            Click(ModelPredicateWorker.m_ComposerPredicate);
+            Place(PlayerControl.LocalPlayer, 20.9f);
+            AmongUsClient.Instance.Outbox.Clear();
+            for (int i = 0; i < 4; i++) Game.Frame(0.5f);
+
+            Assert.Contains(Sent(), m => m.call == 142 && m.payload.SequenceEqual(new byte[] { 1, 0 }));
+            Assert.False(Player(1).JCLEEAHKPKG.FGNJJFABIHJ);
+            Assert.True(Player(3).JCLEEAHKPKG.FGNJJFABIHJ);
+        }
+
         [Theory]
         [InlineData("too far")]
         [InlineData("in a vent")]

@@ -353,5 +353,17 @@ namespace TownOfImpostors.Tests
             Assert.Equal("Player4: <color=#a52a2aff>Body Report:</color> This individual was killed <color=red>0</color>s ago. The body <color=red>" + movedText + "</color> moved.",
                 DestroyableSingleton<HudManager>.Instance.Chat.Lines.Last());
         }
+
+        [Fact]
+        public void DetectiveCallingAnEmergencyMeetingGetsNoReportLine()
+        {
+            DetectiveRound();
+            int lines = DestroyableSingleton<HudManager>.Instance.Chat.Lines.Count;
+
+            Player(4).CmdReportDeadBody(null);
+
+            Assert.NotNull(MeetingHud.Instance);
+            Assert.Equal(lines, DestroyableSingleton<HudManager>.Instance.Chat.Lines.Count);
+        }
     }
 }

@@ -214,8 +214,13 @@ namespace TownOfImpostors.Tests
                 Assert.Contains("SheriffKillCooldown 27", lines);
 
                 foreach (var option in Options) option.m_SpecificationIssuer = option.tokenIssuer;
+                AmongUsClient.Instance.Outbox.Clear();
                 LobbyButton(Thread.GreenIcon).OnClick.Invoke();
                 Assert.Equal(saved, Snapshot());
+                var reader = MessageReader.Get(LastSync()).ReadMessage();
+                reader.ReadPackedUInt32();
+                reader.ReadByte();
+                Assert.Equal(saved, Enumerable.Range(0, reader.BytesRemaining).Select(_ => reader.ReadByte()).ToArray());
             }
             finally
             {

@@ -19,9 +19,9 @@ namespace TownOfImpostors.Common
             {
                 if (__instance.IsLocalPlayer())
                 {
-                    // Nothing is shown when the reported player has no stored record, and nothing
-                    // is shown when the chat object is absent.
-                    if (SingletonPredicateQueue._BasePredicate.ContainsKey(playerInfo.GetPlayerId()))
+                    // Nothing is shown for an emergency meeting (no reported player), when the
+                    // reported player has no stored record, or when the chat object is absent.
+                    if (playerInfo != null && SingletonPredicateQueue._BasePredicate.ContainsKey(playerInfo.GetPlayerId()))
                     {
                         string message = SingletonPredicateQueue.GetReportMessage(SingletonPredicateQueue._BasePredicate[playerInfo.GetPlayerId()]);
 

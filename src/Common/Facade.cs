@@ -272,7 +272,7 @@ namespace TownOfImpostors.Wrappers {
 
 				var tex = new Texture2D(2, 2, TextureFormat.ARGB32, false);
 				var assembly = Assembly.GetExecutingAssembly();
-				var stream = assembly.GetManifestResourceStream(hatInfo.m_ListTask);
+				using var stream = assembly.GetManifestResourceStream(hatInfo.m_ListTask);
 				var data = IssuerTask.ReadFully(stream);
 				LoadImage(tex, data, false);
 

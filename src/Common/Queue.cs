@@ -308,6 +308,7 @@ namespace TownOfImpostors.Common
                                 if (trackers[i].m_CallbackTask?.m_AccountTask != null) Object.Destroy(trackers[i].m_CallbackTask.m_AccountTask);
                                 dic.Remove(trackers[i].m_CallbackTask);
                                 trackers.RemoveAt(i);
+                                i--;
                             }
                         }
                     }
@@ -355,6 +356,7 @@ namespace TownOfImpostors.Common
                     if (scanners[i]._ManagerTask?.gameObject != null) Object.Destroy(scanners[i]._ManagerTask.gameObject);
                     if (scanners[i].m_SerializerTask?.gameObject != null) Object.Destroy(scanners[i].m_SerializerTask.gameObject);
                     scanners.RemoveAt(i);
+                    i--;
                 }
             }
             for (int i = 0; i < trackers.Count; i++)
@@ -367,6 +369,7 @@ namespace TownOfImpostors.Common
                     if (trackers[i].m_CallbackTask?.m_AccountTask != null) Object.Destroy(trackers[i].m_CallbackTask.m_AccountTask);
                     dic.Remove(trackers[i].m_CallbackTask);
                     trackers.RemoveAt(i);
+                    i--;
                 }
             }
         }
@@ -522,7 +525,7 @@ namespace TownOfImpostors.Common
                     var transform = refPlayer.transform;
                     if (TaskTask.IsDead(refPlayer))
                     {
-                        transform = IssuerTask.GetPlayerById(refPlayer.PlayerId).transform;
+                        transform = IssuerTask.GetDeadBodyById(refPlayer.PlayerId)?.transform;
                     }
 
                     if (transform != null)

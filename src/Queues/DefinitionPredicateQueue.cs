@@ -96,12 +96,11 @@ namespace TownOfImpostors.Queues
                     {
                         StopReviving();
                     }
-
-                    if (DefinitionPredicateQueue._FactoryPredicate <= 0)
+                    else if (DefinitionPredicateQueue._FactoryPredicate <= 0)
                     {
-                        // The RPC is sent with productPredicate, the owner of the closest body
-                        // found this frame.
-                        TownOfImpostors.Composer.StructPredicate.RpcRevivePlayer(productPredicate.PlayerId, PlayerControl.LocalPlayer.PlayerId);
+                        // The RPC is sent for configurationPredicate, the player chosen when the
+                        // revive started.
+                        TownOfImpostors.Composer.StructPredicate.RpcRevivePlayer(configurationPredicate.PlayerId, PlayerControl.LocalPlayer.PlayerId);
                         ModelPredicateWorker.m_ComposerPredicate?.StartCooldown();
                         StopReviving();
                     }

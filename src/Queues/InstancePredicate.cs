@@ -84,7 +84,7 @@ namespace TownOfImpostors.Queues
                     // covers the loaded image rather than the initial 2x2 size.
                     Texture2D texture = new Texture2D(2, 2, TextureFormat.ARGB32, false);
                     var assembly = Assembly.GetExecutingAssembly();
-                    var stream = assembly.GetManifestResourceStream(path);
+                    using var stream = assembly.GetManifestResourceStream(path);
                     var bytesArray = IssuerTask.ReadFully(stream);
                     SchemaPredicateQueue.LoadImage(texture, bytesArray, false);
                     // Pivot at the center, 175 pixels per unit.
@@ -126,9 +126,11 @@ namespace TownOfImpostors.Queues
             var path = m_CallbackPredicate ? "TownOfImpostors.Resources.UI.stream_mode_on.png" : "TownOfImpostors.Resources.UI.stream_mode.png";
             Texture2D texture = new Texture2D(2, 2, TextureFormat.ARGB32, false);
             var assembly = Assembly.GetExecutingAssembly();
-            var stream = assembly.GetManifestResourceStream(path);
+            using var stream = assembly.GetManifestResourceStream(path);
             var bytesArray = IssuerTask.ReadFully(stream);
             SchemaPredicateQueue.LoadImage(texture, bytesArray, false);
+            Object.Destroy(_MockPredicate.texture);
+            Object.Destroy(_MockPredicate);
             _MockPredicate = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 175f);
             _EventPredicate.sprite = _MockPredicate;
             if (m_ConfigPredicate)

@@ -35,9 +35,12 @@ namespace TownOfImpostors.Queues
             {
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
-                    // Indexes by every player's id. A player that the prefix skipped for null data
-                    // has no entry here, and the lookup then throws KeyNotFoundException.
-                    TaskTask.SetPlayerName(PlayerControl.AllPlayerControls[i], m_ImporterTask[PlayerControl.AllPlayerControls[i].PlayerId]);
+                    // A player that the prefix skipped for null data has no entry here, and is
+                    // skipped again.
+                    if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
+                    {
+                        TaskTask.SetPlayerName(PlayerControl.AllPlayerControls[i], m_ImporterTask[PlayerControl.AllPlayerControls[i].PlayerId]);
+                    }
                 }
             }
         }

@@ -224,6 +224,7 @@ namespace TownOfImpostors.Queues
                 {
                     UnityEngine.Object.Destroy(_PoolPredicate[i].attributeIssuer);
                     _PoolPredicate.RemoveAt(i);
+                    i--;
                 }
             }
         }

@@ -388,6 +388,9 @@ namespace TownOfImpostors.Workers
                     }
                 }
             }
+            // Sends the loaded settings to the other players, as the reset does.
+            var localPlayer = PlayerControl.LocalPlayer;
+            if(localPlayer != null) localPlayer.RpcSyncSettings(PlayerControl.GameOptions);
         }
     }
 }

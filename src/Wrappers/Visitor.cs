@@ -31,7 +31,7 @@ namespace TownOfImpostors.Wrappers
                     // The 2x2 size is only a placeholder. Loading the image data resizes the
                     // texture to the embedded image's real size.
                     var texture = new UnityEngine.Texture2D(2, 2, UnityEngine.TextureFormat.ARGB32, false);
-                    Stream stream = assembly.GetManifestResourceStream(info.utilsTask);
+                    using Stream stream = assembly.GetManifestResourceStream(info.utilsTask);
                     // A missing embedded resource is logged and skipped, so that image has no
                     // sprite. Lookups into state for it must handle the absent key.
                     if (stream == null)
