@@ -48,6 +48,15 @@ namespace TownOfImpostors.Tests
 
         private static byte[] LastSync() => AmongUsClient.Instance.Outbox.Last(m => CallId(m) == 145);
 
+        /// <summary>The option values that the last settings sync carries.</summary>
+        private static byte[] LastSyncValues()
+        {
+            var reader = MessageReader.Get(LastSync()).ReadMessage();
+            reader.ReadPackedUInt32();
+            reader.ReadByte();
+            return Enumerable.Range(0, reader.BytesRemaining).Select(_ => reader.ReadByte()).ToArray();
+        }
+
         [Fact]
         public void OpeningTheSettingsAddsAHeaderPerSectionAndARowPerOptionBelowTheGameRows()
         {
@@ -85,11 +94,8 @@ namespace TownOfImpostors.Tests
             Assert.Equal(95, Stored(LcidList.SheriffChance));
             Assert.Equal(1, Stored(LcidList.ShowSheriff));
             var sync = LastSync();
-            var reader = MessageReader.Get(sync).ReadMessage();
-            reader.ReadPackedUInt32();
-            reader.ReadByte();
             var host = Snapshot();
-            Assert.Equal(host, Enumerable.Range(0, reader.BytesRemaining).Select(_ => reader.ReadByte()).ToArray());
+            Assert.Equal(host, LastSyncValues());
 
             Host.Lobby(5, local: 1);
             Game.Deliver(sync);
@@ -217,10 +223,7 @@ namespace TownOfImpostors.Tests
                 AmongUsClient.Instance.Outbox.Clear();
                 LobbyButton(Thread.GreenIcon).OnClick.Invoke();
                 Assert.Equal(saved, Snapshot());
-                var reader = MessageReader.Get(LastSync()).ReadMessage();
-                reader.ReadPackedUInt32();
-                reader.ReadByte();
-                Assert.Equal(saved, Enumerable.Range(0, reader.BytesRemaining).Select(_ => reader.ReadByte()).ToArray());
+                Assert.Equal(saved, LastSyncValues());
             }
             finally
             {
