@@ -304,7 +304,7 @@ namespace TownOfImpostors.Wrappers {
 						for (int i = 0; i < Type.Count; i++) {
 							__instance.AllHats.Add(
 								CreateMainHat(
-									Type[i].ToString(),
+									Type[i],
 									_Token[Type[i]]));
 						}
 
@@ -312,7 +312,7 @@ namespace TownOfImpostors.Wrappers {
 						for (int i = 0; i < loaded.Count; i++) {
 							__instance.AllHats.Add(
 								CreateOtherHat(
-									loaded[i].ToString(),
+									loaded[i],
 									m_Specification[loaded[i]]));
 						}
 
@@ -416,8 +416,7 @@ namespace TownOfImpostors.Workers {
 							// false skips the normal console use.
 							var task = UnityEngine.Object.Instantiate(taskPrefab, PlayerControl.LocalPlayer.transform);
 
-							PlayerTask playerTask = task;
-							playerTask.GJAPPOMNAIO(555u);
+							task.GJAPPOMNAIO(555u);
 
 							task.IAIHFLJJGNN(PlayerControl.LocalPlayer);
 

@@ -169,7 +169,7 @@ namespace TownOfImpostors.Common
                 var render = gameObject.AddComponent<SpriteRenderer>();
                 arBehaviour.image = render;
                 gameObject.layer = 5; //UI layer
-                render.sprite = Visitor.state[(global::TownOfImpostors.Queues.Thread)32];
+                render.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread.SAVE_SPRITE];
                 render.sortingOrder = -5;
                 // The material is taken from the player's renderer so the arrow accepts the
                 // _BackColor and _BodyColor properties.
@@ -205,13 +205,13 @@ namespace TownOfImpostors.Common
             gameObject.name = "TrackerObject";
             gameObject.transform.localPosition = PlayerControl.LocalPlayer.transform.localPosition + markerOffset;
             var render = gameObject.AddComponent<SpriteRenderer>();
-            render.sprite = Visitor.state[(global::TownOfImpostors.Queues.Thread)47];
+            render.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread.bitIssuer];
             render.color = new Color(1f, 1f, 1f, 0.7f);
 
             // Needs Setup to have found herePointTemplate and mapRoot first.
             SpriteRenderer gameObject2 = Object.Instantiate(herePointTemplate, mapRoot);
             gameObject2.gameObject.name = "TrackerObject_Map";
-            gameObject2.sprite = Visitor.state[(global::TownOfImpostors.Queues.Thread)47];
+            gameObject2.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread.bitIssuer];
             gameObject2.color = new Color(1f, 1f, 1f, 0.7f);
             gameObject2.transform.localScale *= 0.7f;
 
@@ -228,18 +228,18 @@ namespace TownOfImpostors.Common
             gameObject.name = "ScannerObject";
             gameObject.transform.localPosition = PlayerControl.LocalPlayer.transform.localPosition + markerOffset;
             var render = gameObject.AddComponent<SpriteRenderer>();
-            render.sprite = Visitor.state[(global::TownOfImpostors.Queues.Thread)46];
+            render.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread._WriterThread];
             render.color = new Color(1f, 1f, 1f, 0.7f);
 
             SpriteRenderer gameObject2 = Object.Instantiate(herePointTemplate, mapRoot);
             gameObject2.gameObject.name = "ScannerObject_Map";
-            gameObject2.sprite = Visitor.state[(global::TownOfImpostors.Queues.Thread)46];
+            gameObject2.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread._WriterThread];
             gameObject2.color = new Color(1f, 1f, 1f, 0.7f);
             gameObject2.transform.localScale *= 0.7f;
 
             SpriteRenderer gameObject3 = Object.Instantiate(herePointTemplate, mapRoot);
             gameObject3.gameObject.name = "ScannerObject_Map_Radius";
-            gameObject3.sprite = Visitor.state[(global::TownOfImpostors.Queues.Thread)48];
+            gameObject3.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread.light_brown];
             gameObject3.color = new Color(1f, 1f, 1f, 0.7f);
             // The radius sprite is scaled from world units into map units. With a radius of 2.5
             // and a MapScale of 5, the factor is 2.5 / (5 / 2.5) = 1.25 times the template's

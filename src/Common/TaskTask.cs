@@ -47,14 +47,12 @@ namespace TownOfImpostors.Common
         /// </summary>
         public static string GetPlayerNameWithoutRole(this PlayerControl playerControl) 
         {
-            string name = playerControl.JCLEEAHKPKG.JCLLONBMJCP.Split('\n')[0];
-            return name;
+            return playerControl.JCLEEAHKPKG.JCLLONBMJCP.Split('\n')[0];
         }
         
         public static string GetPlayerNameWithoutRole(this PlayerInfo playerInfo) 
         {
-            string name = playerInfo.JCLLONBMJCP.Split('\n')[0];
-            return name;
+            return playerInfo.JCLLONBMJCP.Split('\n')[0];
         }
 
         public static void SetPlayerName(this PlayerControl playerControl, string value) => playerControl.JCLEEAHKPKG.JCLLONBMJCP = value;
