@@ -51,7 +51,7 @@ public class Definition : PrinterPredicate
     public override bool ButtonEnabled()
     {
         // Non-impostors always qualify, impostors only with DecoyAbility on. Hidden once the
-        // player has a key in Wrapper.Decoys, which is when Schema shows instead.
+        // player has a key in Wrapper.Decoys, which is when DestroyDecoyButton shows instead.
         if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
         {
             return base.ButtonEnabled();

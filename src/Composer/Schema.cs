@@ -40,7 +40,7 @@ public class Schema : PrinterPredicate
 
     public override bool ButtonEnabled()
     {
-        // Same role rule as Definition but inverted on Wrapper.Decoys. This one shows only while
+        // Same role rule as DecoyButton but inverted on Wrapper.Decoys. This one shows only while
         // the player already has a key there.
         if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
         {

@@ -1,4 +1,3 @@
-using FormatState              = TownOfImpostors.Common.TaskTask;
 using DeathReason              = KAPJFCMEBJE;
 using System;
 using System.Collections.Generic;
@@ -21,7 +20,7 @@ namespace TownOfImpostors.Composer
         {
               ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Setting Roles");
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte) 143, SendOption.None, -1);
+                (byte) SpaceController.AsignComposer, SendOption.None, -1);
             var rulesList = ValTaskComp.m_Listener.Keys.ToList();
             for (var i = 0; i < rulesList.Count; i++)
             {
@@ -75,7 +74,7 @@ namespace TownOfImpostors.Composer
             if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowSheriff))
             {
                 for (var i = 0; i < ValTaskComp.m_Listener[TabAppearance.Sheriff].m_RefTask.Count; i++)
-                    FormatState.SetupName(
+                    TaskTask.SetupName(
                         IssuerTask.GetPlayerById(ValTaskComp.m_Listener[TabAppearance.Sheriff].m_RefTask[i]),
                         ValTaskComp.m_Listener[TabAppearance.Sheriff].descriptorTask);
             }
@@ -91,7 +90,7 @@ namespace TownOfImpostors.Composer
                         if (ValTaskComp.m_Listener[_rulesList[i]].m_RefTask.Contains(
                                 PlayerControl.LocalPlayer.PlayerId))
                             for (var j = 0; j < ValTaskComp.m_Listener[_rulesList[i]].m_RefTask.Count; j++)
-                                FormatState.SetupName(
+                                TaskTask.SetupName(
                                     IssuerTask.GetPlayerById(ValTaskComp.m_Listener[_rulesList[i]].m_RefTask[j]),
                                     ValTaskComp.m_Listener[_rulesList[i]].descriptorTask);
                 }
@@ -101,7 +100,7 @@ namespace TownOfImpostors.Composer
         public static void RpcSyncSettings()
         {
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)145, SendOption.None, -1);
+                (byte)SpaceController.SynOphenFlags, SendOption.None, -1);
             
             for (var i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
             {
@@ -121,7 +120,7 @@ namespace TownOfImpostors.Composer
         public static void RpcDragBody(byte draggingPlayerId, byte deadPlayerId)
         {
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)140, SendOption.None, -1);
+                (byte)SpaceController.DragNboy, SendOption.None, -1);
             refCheck.Write(draggingPlayerId);
             refCheck.Write(deadPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
@@ -130,10 +129,9 @@ namespace TownOfImpostors.Composer
         
         public static void DragBody(byte draggingPlayerId, byte deadPlayerId)
         {
-            var deadPlayerId2 = deadPlayerId;
             var draggingPlayer = IssuerTask.GetPlayerById(draggingPlayerId);
-            var deadPlayer = IssuerTask.GetPlayerById(deadPlayerId2);
-            var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == deadPlayerId2);
+            var deadPlayer = IssuerTask.GetPlayerById(deadPlayerId);
+            var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == deadPlayerId);
             if (body != null)
             {
                 var bloodSplat = ThreadPredicate.systemPredicate.Values.ToList();
@@ -147,9 +145,9 @@ namespace TownOfImpostors.Composer
                 }
                 ThreadPredicate.AddDragBodyProperty(draggingPlayerId, draggingPlayer, deadPlayer, body, body.transform.localPosition);
 
-                if (SingletonPredicateQueue._BasePredicate.ContainsKey(deadPlayerId2))
+                if (SingletonPredicateQueue._BasePredicate.ContainsKey(deadPlayerId))
                 {
-                    SingletonPredicateQueue._BasePredicate[deadPlayerId2]._CollectionIssuer = true;
+                    SingletonPredicateQueue._BasePredicate[deadPlayerId]._CollectionIssuer = true;
                 }
             }
         }
@@ -157,7 +155,7 @@ namespace TownOfImpostors.Composer
         public static void RpcDropBody(byte draggingPlayerId)
         {
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)141, SendOption.None, -1);
+                (byte)SpaceController.DropNboy, SendOption.None, -1);
             refCheck.Write(draggingPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             DropBody(draggingPlayerId);
@@ -172,7 +170,7 @@ namespace TownOfImpostors.Composer
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Dropping all bodies");
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)151, SendOption.None, -1);
+                (byte)SpaceController.ControlPredicate, SendOption.None, -1);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             ThreadPredicate.DropAllBodies();
         }
@@ -182,7 +180,7 @@ namespace TownOfImpostors.Composer
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC attempting to revive player -- Reviving Player: " + revivingPlayerId + "  | Target Player: " + targetRevivePlayerId.ToString());
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)142, SendOption.None, -1);
+                (byte)SpaceController.ReviveObject, SendOption.None, -1);
             refCheck.Write(targetRevivePlayerId);
             refCheck.Write(revivingPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
@@ -191,17 +189,16 @@ namespace TownOfImpostors.Composer
         
         public static void RevivePlayer(byte targetRevivePlayerId, byte revivingPlayerId)
         {
-            var refCheck = targetRevivePlayerId;
-            var targetPlayer = IssuerTask.GetPlayerById(refCheck);
+            var targetPlayer = IssuerTask.GetPlayerById(targetRevivePlayerId);
             var enemyPlayer = IssuerTask.GetPlayerById(revivingPlayerId);
-            var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == refCheck);
+            var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == targetRevivePlayerId);
             ProccesorPredicate.m_ListenerPredicate.LogMessage("Revived Player: " + body.ParentId.ToString());
             if (targetPlayer != null)
             {
                 var bloodSplat = ThreadPredicate.systemPredicate.Keys.ToList();
                 for (var i = 0; i < bloodSplat.Count; i++)
                 {
-                    if (ThreadPredicate.systemPredicate[bloodSplat[i]].m_WriterIssuer.PlayerId == refCheck)
+                    if (ThreadPredicate.systemPredicate[bloodSplat[i]].m_WriterIssuer.PlayerId == targetRevivePlayerId)
                     {
                         RpcDropBody(bloodSplat[i]);
                         break;
@@ -211,11 +208,11 @@ namespace TownOfImpostors.Composer
                 targetPlayer.transform.localPosition = enemyPlayer.transform.localPosition;
                 Object.Destroy(body.gameObject);
 
-                if (FormatState.IsLocalPlayer(refCheck))
+                if (TaskTask.IsLocalPlayer(targetRevivePlayerId))
                 {
                     if (EventPredicateWorker.GetBoolFromReference(LcidList.LoseRoleOnRevive))
                     {
-                        FormatState.ResetName(targetPlayer);
+                        TaskTask.ResetName(targetPlayer);
                     }
                     targetPlayer.myTasks.RemoveAt(0);
                     WriterPredicate.m_AdapterPredicate = DateTime.UtcNow;
@@ -237,12 +234,12 @@ namespace TownOfImpostors.Composer
                                     targetPlayer.myTasks.RemoveAt(j);
                                 }
                             }
-                            FormatState.ResetName(targetPlayer);
+                            TaskTask.ResetName(targetPlayer);
                     
-                            if (Mapping.expression.ContainsKey(refCheck))
+                            if (Mapping.expression.ContainsKey(targetRevivePlayerId))
                             {
-                                Mapping.expression[refCheck]._ComparatorTask = FormatState.GetPlayerName(targetPlayer);
-                                Mapping.expression[refCheck].m_AdvisorTask = new Color(1f, 1f, 1f, 1f);
+                                Mapping.expression[targetRevivePlayerId]._ComparatorTask = TaskTask.GetPlayerName(targetPlayer);
+                                Mapping.expression[targetRevivePlayerId].m_AdvisorTask = new Color(1f, 1f, 1f, 1f);
                             }
                         }
 
@@ -256,13 +253,13 @@ namespace TownOfImpostors.Composer
             if (WriterPredicate._HelperPredicate != null)
             {
                 ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Sheriff (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {WriterPredicate._HelperPredicate.PlayerId}");
-                if (FormatState.IsImpostor(WriterPredicate._HelperPredicate) || 
+                if (TaskTask.IsImpostor(WriterPredicate._HelperPredicate) || 
                     (ValTaskComp.IsArsonist(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillArsonist)) || 
                     (ValTaskComp.IsJester(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillJester)))
                 {
                     // Kill the player also RPC: Sheriff kill
                     var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                        (byte) 146, SendOption.None, -1);
+                        (byte) SpaceController.NodeQuery, SendOption.None, -1);
                     refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
                     refCheck.Write(WriterPredicate._HelperPredicate.PlayerId);
                     AmongUsClient.Instance.FinishRpcImmediately(refCheck);
@@ -276,7 +273,7 @@ namespace TownOfImpostors.Composer
                     if (EventPredicateWorker.GetBoolFromReference(LcidList.SheriffCanKillNonImpostors))
                     {
                         var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                            (byte) 146, SendOption.None, -1);
+                            (byte) SpaceController.NodeQuery, SendOption.None, -1);
                         refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
                         refCheck.Write(WriterPredicate._HelperPredicate.PlayerId);
                         AmongUsClient.Instance.FinishRpcImmediately(refCheck);
@@ -288,7 +285,7 @@ namespace TownOfImpostors.Composer
                     // Not an allowed kill so the sheriff kills himself to balance out the game/punish the sheriff.
                     // RPC Sheriff kills Sheriff
                     var refCheck2 = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                        (byte) 146, SendOption.None, -1);
+                        (byte) SpaceController.NodeQuery, SendOption.None, -1);
                     refCheck2.Write(PlayerControl.LocalPlayer.PlayerId);
                     refCheck2.Write(PlayerControl.LocalPlayer.PlayerId);
                     AmongUsClient.Instance.FinishRpcImmediately(refCheck2);
@@ -322,15 +319,15 @@ namespace TownOfImpostors.Composer
                             if (ValTaskComp.IsJester(PlayerControl.AllPlayerControls[i].PlayerId))
                             {
                                 PlayerControl.AllPlayerControls[i].Revive();
-                                FormatState.SetDead(PlayerControl.AllPlayerControls[i], false);
-                                FormatState.SetImpostor(PlayerControl.AllPlayerControls[i], true);
+                                TaskTask.SetDead(PlayerControl.AllPlayerControls[i], false);
+                                TaskTask.SetImpostor(PlayerControl.AllPlayerControls[i], true);
                             }
                             else
                             {
                                 PlayerControl.AllPlayerControls[i].RemoveInfected();
                                 PlayerControl.AllPlayerControls[i].Die(DeathReason.Exile);
-                                FormatState.SetDead(PlayerControl.AllPlayerControls[i], true);
-                                FormatState.SetImpostor(PlayerControl.AllPlayerControls[i], false);
+                                TaskTask.SetDead(PlayerControl.AllPlayerControls[i], true);
+                                TaskTask.SetImpostor(PlayerControl.AllPlayerControls[i], false);
                             }
 
                         }
@@ -343,7 +340,7 @@ namespace TownOfImpostors.Composer
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Attempting to activate disguise");
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)147, SendOption.None, -1);
+                (byte)SpaceController.DataPredicate, SendOption.None, -1);
             refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
             refCheck.Write(Mapping._Advisor.PlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
@@ -356,11 +353,11 @@ namespace TownOfImpostors.Composer
             ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Player {refPlayerId} Attempting to de-activate disguise");
             var refCheck = IssuerTask.GetPlayerById(refPlayerId);
             var refCheck2 = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)148, SendOption.None, -1);
+                (byte)SpaceController.SirverionCarrot, SendOption.None, -1);
             refCheck2.Write(refPlayerId);
             refCheck2.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck2);
-            if (FormatState.IsLocalPlayer(refPlayerId)) Mapping._Exception = false;
+            if (TaskTask.IsLocalPlayer(refPlayerId)) Mapping._Exception = false;
             ActivateDisguise(refCheck, refCheck);
         }
         
@@ -395,19 +392,19 @@ namespace TownOfImpostors.Composer
             }
             if (Setter.val)
             {
-                FormatState.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", Setter._Client);
-                FormatState.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", Setter._Client);
+                TaskTask.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", Setter._Client);
+                TaskTask.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", Setter._Client);
             }
             else
             {
-                FormatState.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", GlobalPredicate.SearchTests()[(int)state._CodeTask]);
-                FormatState.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[(int)state._CodeTask]);
+                TaskTask.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", GlobalPredicate.SearchTests()[state._CodeTask]);
+                TaskTask.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[state._CodeTask]);
             }
             
             if (refPlayer.CurrentPet != null)
             {
-                refPlayer.CurrentPet.rend.material.SetColor("_BackColor", GlobalPredicate.SearchTests()[(int)state._CodeTask]);
-                refPlayer.CurrentPet.rend.material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[(int)state._CodeTask]);
+                refPlayer.CurrentPet.rend.material.SetColor("_BackColor", GlobalPredicate.SearchTests()[state._CodeTask]);
+                refPlayer.CurrentPet.rend.material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[state._CodeTask]);
             }
             refPlayer.NetTransform.Halt();
         }
@@ -416,7 +413,7 @@ namespace TownOfImpostors.Composer
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Clearing All Disguises");
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)149, SendOption.None, -1);
+                (byte)SpaceController.RosePredicate, SendOption.None, -1);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             Mapping.ClearAllDisguises();
         }
@@ -425,7 +422,7 @@ namespace TownOfImpostors.Composer
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Disposing body");
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)150, SendOption.None, -1);
+                (byte)SpaceController.TestPredicate, SendOption.None, -1);
             refCheck.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             DisposeBody(refPlayerId);
@@ -434,9 +431,8 @@ namespace TownOfImpostors.Composer
         public static void DisposeBody(byte refPlayerId)
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("Body disposed by player: " + refPlayerId.ToString());
-            var refCheck = ThreadPredicate.systemPredicate.TryGetValue(refPlayerId,
-                out _);
-            if (refCheck)
+            if (ThreadPredicate.systemPredicate.TryGetValue(refPlayerId,
+                out _))
             {
                 if (ThreadPredicate.systemPredicate[refPlayerId].m_PoolIssuer != null)
                 {
@@ -456,7 +452,7 @@ namespace TownOfImpostors.Composer
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Arsonist Ignite Activate");
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)152, SendOption.None, -1);
+                (byte)SpaceController.SearchComposer, SendOption.None, -1);
             refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             Ignite();
@@ -465,21 +461,21 @@ namespace TownOfImpostors.Composer
         public static void Ignite()
         {
             Field.initializer = true;
-            FormatState.SetDead(Field._Rule, false);
-            FormatState.SetImpostor(Field._Rule, true);
+            TaskTask.SetDead(Field._Rule, false);
+            TaskTask.SetImpostor(Field._Rule, true);
             for (var i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
                 if (PlayerControl.AllPlayerControls[i] != null)
                 {
                     if (ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
                     {
-                        FormatState.SetDead(PlayerControl.AllPlayerControls[i], false);
-                        FormatState.SetImpostor(PlayerControl.AllPlayerControls[i], true);
+                        TaskTask.SetDead(PlayerControl.AllPlayerControls[i], false);
+                        TaskTask.SetImpostor(PlayerControl.AllPlayerControls[i], true);
                     }
                     else
                     {
                         PlayerControl.AllPlayerControls[i].RemoveInfected();
-                        FormatState.SetImpostor(PlayerControl.AllPlayerControls[i], false);
+                        TaskTask.SetImpostor(PlayerControl.AllPlayerControls[i], false);
                         Field._Rule.SetKillTimer(0f);
                         Field._Rule.MurderPlayer(PlayerControl.AllPlayerControls[i]);
                     }
@@ -514,7 +510,7 @@ namespace TownOfImpostors.Composer
             {
                 ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Impostor (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {MockPredicateWorker._ContextPredicate.PlayerId}");
                 var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                    (byte) 153, SendOption.None, -1);
+                    (byte) SpaceController.ApplicationFlags, SendOption.None, -1);
                 refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
                 refCheck.Write(MockPredicateWorker._ContextPredicate.PlayerId);
                 AmongUsClient.Instance.FinishRpcImmediately(refCheck);
@@ -535,7 +531,7 @@ namespace TownOfImpostors.Composer
         public static void RpcCreateDecoy(PlayerControl refPlayer)
         {
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)154, SendOption.None, -1);
+                (byte)SpaceController.RepeatQueue, SendOption.None, -1);
             refCheck.Write(refPlayer.PlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             Wrapper.CreateDecoy(refPlayer);
@@ -544,7 +540,7 @@ namespace TownOfImpostors.Composer
         public static void RpcDestroyDecoy(byte refPlayerId)
         {
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)155, SendOption.None, -1);
+                (byte)SpaceController.BadAttatchment, SendOption.None, -1);
             refCheck.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             Wrapper.DestroyDecoy(refPlayerId);
@@ -554,7 +550,7 @@ namespace TownOfImpostors.Composer
         {
             var refPlayer = (byte) (refPlayerId - Wrapper.DecoyIdOffset);
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)156, SendOption.None, -1);
+                (byte)SpaceController.ForcedPredicate, SendOption.None, -1);
             refCheck.Write(killerId);
             refCheck.Write(refPlayer);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
@@ -564,7 +560,7 @@ namespace TownOfImpostors.Composer
         public static void RpcSwapDecoy(byte refPlayerId)
         {
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)157, SendOption.None, -1);
+                (byte)SpaceController.ScreenPredicate, SendOption.None, -1);
             refCheck.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             Wrapper.SwapDecoy(refPlayerId);
@@ -573,7 +569,7 @@ namespace TownOfImpostors.Composer
         public static void RpcJesterBloodyPrintsOn(byte refPlayerId)
         {
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)158, SendOption.None, -1);
+                (byte)SpaceController.AssignQueue, SendOption.None, -1);
             refCheck.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             ProcessPredicateWorker.SetJesterLeavingBloodyPrints(true);
@@ -582,7 +578,7 @@ namespace TownOfImpostors.Composer
         public static void RpcJesterBloodyPrintsOff(byte refPlayerId)
         {
             var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)159, SendOption.None, -1);
+                (byte)SpaceController.ProcedureTask, SendOption.None, -1);
             refCheck.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck);
             ProcessPredicateWorker.SetJesterLeavingBloodyPrints(false);

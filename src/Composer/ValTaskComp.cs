@@ -265,7 +265,7 @@ namespace TownOfImpostors.Composer
 
         /// <summary>
         /// The lists are cleared in place rather than replaced, so the dictionary entries and their
-        /// worker objects remain the same instances.
+        /// entry objects remain the same instances.
         /// </summary>
         public static void ClearAllRoles()
         {
@@ -392,7 +392,7 @@ namespace TownOfImpostors.Composer
             _Printer[AdviseFlags.Lovers].m_StateTask.Add(playerId);
         }
         /// <summary>
-        /// This returns null unless a full pair exists and both partner slots on Customer are set.
+        /// This returns null unless a full pair exists and both partner slots on LoversManager are set.
         /// It also returns null when playerId matches neither partner.
         /// </summary>
         public static PlayerControl GetLover(this byte playerId)
