@@ -29,9 +29,7 @@ namespace TownOfImpostors.Queues
                 {
                     // Only the GameIdText box is masked. Its display shows one asterisk per
                     // character typed.
-                    var flag = __instance.name != "GameIdText";
-
-                    if (!flag)
+                    if (__instance.name == "GameIdText")
                     {
                         __instance.outputText.Text = new string('*', __instance.text.Length);
                     }

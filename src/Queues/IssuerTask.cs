@@ -172,10 +172,10 @@ namespace TownOfImpostors.Queues {
                     DeadBody body = bodies[i];
                     // Entries can be destroyed after UpdateDeadBodies; Unity's overloaded null
                     // check catches them.
-                    if (body == null || ((Component)body).transform == null) {
+                    if (body == null || body.transform == null) {
                         continue;
                     }
-                    Vector2 bodyPosition = ((Component)body).transform.localPosition;
+                    Vector2 bodyPosition = body.transform.localPosition;
                     if (raycastObjects && AnyObjectsBetween(refPlayer, bodyPosition)) {
                         continue;
                     }
@@ -243,7 +243,7 @@ namespace TownOfImpostors.Queues {
             if (vents != null && vents.Count > 0) {
                 for (int i = 0; i < vents.Count; i++) {
                     // Vents are measured by world position and bodies by localPosition.
-                    Vector2 ventPosition = ((Component)vents[i]).transform.position;
+                    Vector2 ventPosition = vents[i].transform.position;
                     if (raycastObjects && AnyObjectsBetween(refPlayer, ventPosition)) {
                         continue;
                     }
@@ -260,11 +260,11 @@ namespace TownOfImpostors.Queues {
         public static double GetDistBetweenBodyAndPlayer(DeadBody body, PlayerControl refPlayer) {
             if (body != null && refPlayer != null) {
                 Vector2 playerPosition = refPlayer.GetTruePosition();
-                Vector3 bodyPosition = ((Component)body).transform.localPosition;
+                Vector3 bodyPosition = body.transform.localPosition;
                 float dx = playerPosition.x - bodyPosition.x;
                 float dy = playerPosition.y - bodyPosition.y;
                 // Plain Euclidean distance: dx = 3 and dy = 4 give 5.
-                return System.Math.Sqrt((double)(dx * dx + dy * dy));
+                return System.Math.Sqrt(dx * dx + dy * dy);
             }
             // A null argument yields 0, which beats every real distance in a closest-search.
             return 0d;
@@ -276,7 +276,7 @@ namespace TownOfImpostors.Queues {
                 Vector2 playerPosition = player.GetTruePosition();
                 float dx = refPosition.x - playerPosition.x;
                 float dy = refPosition.y - playerPosition.y;
-                return System.Math.Sqrt((double)(dx * dx + dy * dy));
+                return System.Math.Sqrt(dx * dx + dy * dy);
             }
             return 0d;
         }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace TownOfImpostors.Queues
 {
     /// <summary>
-    /// Indexes the embedded sprite of each Thread member under "<root>.Resources.<member>.png".
+    /// Indexes the embedded sprite of each sprite key under "<root>.Resources.<member>.png".
     /// </summary>
     public static class Observer
     {

@@ -36,14 +36,14 @@ namespace TownOfImpostors.Queues
                     // Player IDs of 200 or more count as decoys. A null target makes the lifted
                     // comparison false. There is no return here, so the normal kill still runs
                     // afterwards.
-                    if (PlayerControl.LocalPlayer.IsImpostor() && (DatabasePredicate.m_SerializerPredicate?.KillButton != null && !DatabasePredicate.m_SerializerPredicate.KillButton.isCoolingDown) && DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= 200)
+                    if (PlayerControl.LocalPlayer.IsImpostor() && (DatabasePredicate.m_SerializerPredicate?.KillButton != null && !DatabasePredicate.m_SerializerPredicate.KillButton.isCoolingDown) && DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
                     {
                         StructPredicate.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
                     }
 
                     if (ValTaskComp.IsSheriff(PlayerControl.LocalPlayer.PlayerId) && WriterPredicate.SheriffKillTimer() <= 0f)
                     {
-                        if (DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= 200)
+                        if (DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
                         {
                             StructPredicate.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
                         }

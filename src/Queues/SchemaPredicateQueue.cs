@@ -11,9 +11,9 @@ namespace TownOfImpostors.Queues
 
         public static bool LoadImage(UnityEngine.Texture2D tex, byte[] data, bool markNonReadable)
         {
-            if ((object) _ExporterPredicate == null) _ExporterPredicate = UnhollowerBaseLib.IL2CPP.ResolveICall<SchemaPredicateQueue.StatusIssuer>("UnityEngine.ImageConversion::LoadImage");
-            UnhollowerBaseLib.Il2CppStructArray<byte> il2CppData = (UnhollowerBaseLib.Il2CppStructArray<byte>)data;
-            return _ExporterPredicate.Invoke(((UnhollowerBaseLib.Il2CppObjectBase)tex).Pointer, ((UnhollowerBaseLib.Il2CppObjectBase)il2CppData).Pointer, markNonReadable);
+            if (_ExporterPredicate == null) _ExporterPredicate = UnhollowerBaseLib.IL2CPP.ResolveICall<SchemaPredicateQueue.StatusIssuer>("UnityEngine.ImageConversion::LoadImage");
+            UnhollowerBaseLib.Il2CppStructArray<byte> il2CppData = data;
+            return _ExporterPredicate.Invoke(tex.Pointer, il2CppData.Pointer, markNonReadable);
         }
 
         internal delegate bool StatusIssuer(nint tex, nint data, bool markNonReadable);

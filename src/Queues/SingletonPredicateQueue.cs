@@ -131,7 +131,7 @@ namespace TownOfImpostors.Queues
                 {
                     AddPrint(refPlayer, false);
                     // A blood print is stacked on the plain one for a recent killer, or for a
-                    // jester when testsPredicate is set.
+                    // jester when LeavingBloodyPrints is set.
                     if (_ListPredicate.ContainsKey(refPlayer.PlayerId) || (ValTaskComp.IsJester(refPlayer.PlayerId) && ProcessPredicateWorker.LeavingBloodyPrints))
                     {
                         AddPrint(refPlayer, true);
@@ -154,7 +154,7 @@ namespace TownOfImpostors.Queues
             gameObject.transform.eulerAngles = rotation + new Vector3(0, 0, -90);
 
             // Placed 0.2 units below the player's position.
-            gameObject.transform.localPosition = refPlayer.transform.position + new Vector3(0f, -0.2f, 0f); ;
+            gameObject.transform.localPosition = refPlayer.transform.position + new Vector3(0f, -0.2f, 0f);
 
             // z is raised by 0.5 so the print draws behind the player.
             gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, gameObject.transform.localPosition.y, gameObject.transform.localPosition.z + 0.5f);
@@ -175,11 +175,11 @@ namespace TownOfImpostors.Queues
                         // A disguised player's print takes the colour of the player whose id
                         // Mapping.m_Comparator holds for them.
                         var pl = IssuerTask.GetPlayerById(Mapping.m_Comparator[refPlayer.PlayerId]);
-                        spriteRenderer.color = (Color)GlobalPredicate.CloneTests()[TaskTask.GetColorId(pl)];
+                        spriteRenderer.color = GlobalPredicate.CloneTests()[TaskTask.GetColorId(pl)];
                     }
                     else
                     {
-                        spriteRenderer.color = (Color)GlobalPredicate.CloneTests()[TaskTask.GetColorId(refPlayer)];
+                        spriteRenderer.color = GlobalPredicate.CloneTests()[TaskTask.GetColorId(refPlayer)];
                     }
                 }
 

@@ -50,8 +50,8 @@ public class StructQueue : PrinterPredicate
 
     public override bool CanUse()
     {
-        // The player needs a key in Wrapper.Decoys, the same key that switches Definition off and
-        // Schema on.
+        // The player needs a key in Wrapper.Decoys, the same key that hides the decoy button and
+        // shows the destroy-decoy button.
         if (PlayerControl.LocalPlayer == null || Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
         {
             return false;

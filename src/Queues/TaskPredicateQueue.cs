@@ -61,7 +61,7 @@ namespace TownOfImpostors.Queues
                                     {
                                         if (PlayerControl.LocalPlayer.myTasks != null)
                                         {
-                                            // RemoveAt shifts the later items down and pg still
+                                            // RemoveAt shifts the later items down and the index still
                                             // advances, so the item right after a removed one is
                                             // not checked in this pass. A second entry with Id 998
                                             // sitting right behind the first would stay.

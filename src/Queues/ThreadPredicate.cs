@@ -148,7 +148,7 @@ namespace TownOfImpostors.Queues
 
         public static void Reset()
         {
-            ThreadPredicate.ClearBloodSplats(); ;
+            ThreadPredicate.ClearBloodSplats();
             ThreadPredicate.m_RefPredicate.Clear();
             // A new dictionary replaces the old one, so snapshots taken earlier are not touched.
             ThreadPredicate.systemPredicate = new Dictionary<byte, MapperTaskComp>();

@@ -26,8 +26,7 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static float SheriffKillTimer()
         {
-            DateTime utcNow = DateTime.UtcNow;
-            TimeSpan timeSpan = utcNow - WriterPredicate.m_AdapterPredicate;
+            TimeSpan timeSpan = DateTime.UtcNow - WriterPredicate.m_AdapterPredicate;
 
             float num = TownOfImpostors.Workers.EventPredicateWorker.GetValueFromReference(LcidList.SheriffKillCooldown) * 1000;
 
