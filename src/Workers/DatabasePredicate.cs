@@ -157,7 +157,7 @@ namespace TownOfImpostors.Workers
                             // For the sheriff, the current timer comes from WriterPredicate and
                             // the maximum from the SheriffKillCooldown option. Q triggers the
                             // kill.
-                            _ManagerPredicate.SetCoolDown(WriterPredicate.SheriffKillTimer(), (float)EventPredicateWorker.GetValueFromReference(LcidList.SheriffKillCooldown));
+                            _ManagerPredicate.SetCoolDown(WriterPredicate.SheriffKillTimer(), EventPredicateWorker.GetValueFromReference(LcidList.SheriffKillCooldown));
                             if (Input.GetKeyDown(KeyCode.Q))
                             {
                                 _ManagerPredicate.PerformKill();

@@ -118,8 +118,8 @@ namespace TownOfImpostors.Workers
                                         else if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeCrewmatesAfterTasks))
                                         {
                                             Queues.TabAppearance s = Composer.ValTaskComp.GetRole(PlayerControl.AllPlayerControls[y].PlayerId);
-                                            // LocalPlayer is skipped here. None falls back to the
-                                            // plain tag colour.
+                                            // An Impostor result is skipped. Crewmate falls back to
+                                            // the plain tag colour.
                                             if (s != Queues.TabAppearance.Crewmate && s != Queues.TabAppearance.Impostor)
                                             {
                                                 m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Listener[s].descriptorTask });

@@ -27,7 +27,7 @@ namespace TownOfImpostors.Workers
         [HarmonyPostfix]
         public static void VersionMismatchUpdate(PlayerControl __instance)
         {
-            if(TaskTask.PlayerDataNotNull(__instance) && __instance.PlayerId < 200)
+            if(TaskTask.PlayerDataNotNull(__instance) && __instance.PlayerId < Wrapper.DecoyIdOffset)
             {
                 if(!TaskTask.IsLocalPlayer(__instance) && !SchemaTask.ExistsInDictionary(__instance.PlayerId)) 
                 {
@@ -58,7 +58,7 @@ namespace TownOfImpostors.Workers
         {
             public static void Postfix(PlayerControl __instance)
             {
-                if(!TaskTask.IsLocalPlayer(__instance) && __instance.PlayerId < 200) 
+                if(!TaskTask.IsLocalPlayer(__instance) && __instance.PlayerId < Wrapper.DecoyIdOffset) 
                 {
                     //If a player crashes, the version information for that player is removed
                     //from the dictionary to prevent a memory leak.
@@ -453,7 +453,7 @@ namespace TownOfImpostors.Workers
                                 continue;
                             }
                             
-                            if(!__instance.myTasks[i].IsComplete && __instance.myTasks[i].Id != 999 && __instance.myTasks[i].Id != 997 && __instance.myTasks[i].Id != 998 && __instance.myTasks[i].Id != (uint) byte.MaxValue)
+                            if(!__instance.myTasks[i].IsComplete && __instance.myTasks[i].Id != 999 && __instance.myTasks[i].Id != 997 && __instance.myTasks[i].Id != 998 && __instance.myTasks[i].Id != byte.MaxValue)
                             {
                                 _counterProcco++;
                             }

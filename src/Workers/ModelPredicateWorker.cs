@@ -173,7 +173,7 @@ namespace TownOfImpostors.Workers
                     break;
             }
 
-            // When buttonType matches no case, _ButtonPredicate is still null here and this line
+            // When buttonType matches no case, button is still null here and this line
             // throws.
             _ButtonPredicate.container = buttonGroup;
             _ButtonPredicate.index = groupOrder;

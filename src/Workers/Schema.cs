@@ -50,8 +50,7 @@ namespace TownOfImpostors.Workers {
             List<byte> objects = m_AttributeTask.Keys.ToList();
             for (int i = 0; i < objects.Count; i++) {
                 string result = "";
-                bool exists = m_AttributeTask.TryGetValue(objects[i], out result);
-                if (exists) {
+                if (m_AttributeTask.TryGetValue(objects[i], out result)) {
                     if (result != "1.8.1") {
                         return true;
                     }

@@ -138,7 +138,7 @@ namespace TownOfImpostors.Workers
                             // The scrambled name shrinks with the fade. At _Value 1 it has 7
                             // random characters, at 0.5 it has 3 (truncated), and at 0 it is
                             // empty.
-                            int num = (int)(_Value * (float)7);
+                            int num = (int)(_Value * 7);
                             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("", num);
                             for (int j = 0; j < num; j++)
                             {
@@ -166,7 +166,7 @@ namespace TownOfImpostors.Workers
                             TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", Color.Lerp(GlobalPredicate.CloneTests()[TaskTask.GetColorId(refPlayer)], _Client, 1 - _Value));
                         }
                     }
-                    int num = (int)(_Value * (float)7);
+                    int num = (int)(_Value * 7);
                     System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("", num);
                     for (int j = 0; j < num; j++)
                     {
