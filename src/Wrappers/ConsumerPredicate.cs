@@ -50,7 +50,7 @@ namespace TownOfImpostors.Wrappers
                 // Only string id 6000 is intercepted. It is cast to LcidList and the enum member
                 // name comes back in place of a translation. Returning false skips the original
                 // lookup, and every other id falls through to it.
-                if ((int)stringNames == 6000)
+                if ((int)stringNames == (int)LcidList.CUSTOM)
                 {
                     __result = ((LcidList)stringNames).ToString();
                     return false;

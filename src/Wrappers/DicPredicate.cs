@@ -430,9 +430,8 @@ namespace TownOfImpostors.Wrappers
 		{
 			static void Prefix(ref GameSettingMenu __instance)
 			{
-				var onlineRoll = __instance;
 				// An empty HideForOnline leaves every settings row visible in online lobbies.
-				onlineRoll.HideForOnline = new Il2CppReferenceArray<Transform>(0);
+				__instance.HideForOnline = new Il2CppReferenceArray<Transform>(0);
 			}
 		}
 

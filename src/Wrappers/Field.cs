@@ -321,7 +321,7 @@ namespace TownOfImpostors.Wrappers
         }
 
         /// <summary>
-        /// Returns the nearest living, non-venting, not-yet-doused player other than refplayer, or
+        /// Returns the nearest living, non-venting, not-yet-doused player other than refPlayer, or
         /// null. With raycastObjects, players with anything in between are skipped.
         /// </summary>
         public static PlayerControl GetClosestPlayer(PlayerControl refplayer, bool raycastObjects)

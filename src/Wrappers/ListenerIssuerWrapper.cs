@@ -18,7 +18,7 @@ namespace TownOfImpostors.Wrappers
 
         public override void OnClickAction()
         {
-            // The drop RPC is sent only when CanUse holds and RegisterTests is false. Both are
+            // The drop RPC is sent only when CanUse holds and IsCoolingDown is false. Both are
             // checked again at click time.
             if (CanUse() && !IsCoolingDown())
             {

@@ -52,7 +52,7 @@ namespace TownOfImpostors.Wrappers
             {
                 return false;
             }
-            // For the School category, DefinitionPredicateQueue._MerchantPredicate blocks
+            // For the Doctor category, DefinitionPredicateQueue._MerchantPredicate blocks
             // dragging.
             if (category == TextViewInitFlagsPrivate.Doctor && DefinitionPredicateQueue._MerchantPredicate)
             {

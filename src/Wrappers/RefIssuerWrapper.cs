@@ -25,7 +25,7 @@ namespace TownOfImpostors.Wrappers
         /// <summary>
         /// Copies the local player's sprite and material into both preview renderers, so it must
         /// run after CreatePlayerSprite has made them. If the local player has no data or renderer,
-        /// test stays null and OnClickAction calls this again on the next sample.
+        /// playerSprite stays null and OnClickAction calls this again on the next sample.
         /// </summary>
         public void GetPlayerSpriteAndMaterial()
         {

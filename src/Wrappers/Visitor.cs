@@ -33,7 +33,7 @@ namespace TownOfImpostors.Wrappers
                     var texture = new UnityEngine.Texture2D(2, 2, UnityEngine.TextureFormat.ARGB32, false);
                     using Stream stream = assembly.GetManifestResourceStream(info.utilsTask);
                     // A missing embedded resource is logged and skipped, so that image has no
-                    // sprite. Lookups into state for it must handle the absent key.
+                    // sprite. Lookups into Sprites for it must handle the absent key.
                     if (stream == null)
                     {
                         ProccesorPredicate.m_ListenerPredicate.LogMessage("Failed to find texture at path: " + info.utilsTask);

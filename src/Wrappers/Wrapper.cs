@@ -12,8 +12,7 @@ public static class Wrapper
 {
     /// <summary>
     /// A decoy's PlayerId is its owner's id plus this offset, cast to byte. Owner 3 gives decoy
-    /// 203. CheckDecoyTargets tests for ids of 200 and above with a literal, so the two must change
-    /// together.
+    /// 203. CheckDecoyTargets treats ids of this offset and above as decoys.
     /// </summary>
     public static int DecoyIdOffset = 200;
 
@@ -161,7 +160,7 @@ public static class Wrapper
                 TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.SetTarget(null);
             }
         }
-        else if (TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget != null && TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId >= 200)
+        else if (TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget != null && TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId >= Wrapper.DecoyIdOffset)
         {
             TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.SetTarget(null);
         }
@@ -292,7 +291,6 @@ public static class Wrapper
             petBehaviour2.transform.localScale = new Vector3(1f, 1f, 1f);
             petBehaviour2.gameObject.layer = 8;
             SpriteRenderer component = petBehaviour2.GetComponent<SpriteRenderer>();
-            SpriteRenderer spriteRenderer5 = component;
             int flipX2;
             if (Random.Range(0, 2) != 0)
             {
@@ -302,7 +300,7 @@ public static class Wrapper
             {
                 flipX2 = 1;
             }
-            spriteRenderer5.flipX = flipX2 != 0;
+            component.flipX = flipX2 != 0;
             if (playerControl.CurrentPet?.rend?.material != null)
             {
                 component.material = playerControl.CurrentPet.rend.material;
@@ -366,7 +364,7 @@ public static class Wrapper
     }
 
     /// <summary>
-    /// Returns the nearest decoy other than refplayer's own, or null if there is none.
+    /// Returns the nearest decoy other than refPlayer's own, or null if there is none.
     /// </summary>
     public static PlayerControl GetClosestDecoy(PlayerControl refplayer, bool raycastObjects)
     {
