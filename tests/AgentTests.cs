@@ -25,7 +25,7 @@ namespace TownOfImpostors.Tests
             Game.StartRound((byte)(players - 1));
         }
 
-        private static PrinterPredicate[] AgentButtons => new PrinterPredicate[]
+        private static CustomButton[] AgentButtons => new CustomButton[]
             { ModelPredicateWorker.m_StatusPredicate, ModelPredicateWorker._WorkerPredicate, ModelPredicateWorker.resolverPredicate, ModelPredicateWorker.getterPredicate };
 
         [Fact]

@@ -31,7 +31,7 @@ namespace TownOfImpostors.Tests
         }
 
         /// <summary>A click on a button the player sees (a hidden button has no live click target).</summary>
-        private static void Click(PrinterPredicate button) => Click(button.killButtonManager);
+        private static void Click(CustomButton button) => Click(button.killButtonManager);
 
         private static void Click(KillButtonManager button) => button.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
 

@@ -44,6 +44,6 @@ namespace TownOfImpostors.Tests
         }
 
         /// <summary>A click on a custom ability button.</summary>
-        public static void Click(PrinterPredicate button) => button.killButtonManager.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
+        public static void Click(CustomButton button) => button.killButtonManager.GetComponentInChildren<PassiveButton>().OnClick.Invoke();
     }
 }

@@ -260,7 +260,7 @@ namespace TownOfImpostors.Tests
                 // The plug-in indexes the folder when it loads and adds the hats on the first lookup:
                 // both are done again here, since an earlier test may already have loaded it.
                 Merchant.SetTextureInformation();
-                SystemIssuerWrapper.GetHatByIdPatch.hatsLoaded = false;
+                HatManagerPatches.GetHatByIdPatch.hatsLoaded = false;
                 var hats = DestroyableSingleton<HatManager>.Instance;
 
                 hats.GetHatById(0);

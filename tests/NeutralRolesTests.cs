@@ -293,7 +293,7 @@ namespace TownOfImpostors.Tests
 
         private static Color Grey => SingletonPredicateQueue._ErrorPredicate;
 
-        private static Color ColourOf(int id) => (Color)GlobalPredicate.CloneTests()[Info(id).JFHFMIKFHGG];
+        private static Color ColourOf(int id) => (Color)PaletteAndSettings.GetBodyColors()[Info(id).JFHFMIKFHGG];
 
         /// <summary>Players 0 and 1 impostors, 3 the Jester and 4 the local Detective (the roles as the host sends them).</summary>
         private static void DetectiveRound()

@@ -9,13 +9,13 @@ namespace TownOfImpostors.Composer;
 /// Scanner button using the same charge scheme as the tracker button, capped by
 /// OperativeScannerCharges.
 /// </summary>
-public class Attribute : PrinterPredicate
+public class Attribute : CustomButton
 {
     public TextRenderer _Reg = null;
     public int connection = 0;
     public bool _Order = false;
 
-    public Attribute(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public Attribute(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -35,7 +35,7 @@ public class Attribute : PrinterPredicate
     {
         if (CanUse())
         {
-            Queue.DropScanner();
+            OperativeGadgets.DropScanner();
             // Safe from going negative only because CanUse rejects zero charges.
             connection--;
         }

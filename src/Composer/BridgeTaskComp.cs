@@ -35,7 +35,7 @@ namespace TownOfImpostors.Composer
                         // matched by player name. Only the first match is removed.
                         for (int a = 0; a < DIJKKMDMDCM.BDGOKPKHCNB.Count; a++)
                         {
-                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == TaskTask.GetPlayerName(Workers.ProcessPredicateWorker.JesterInfo))
+                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(Workers.ProcessPredicateWorker.JesterInfo))
                             {
                                 DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[a]);
                                 break;
@@ -58,7 +58,7 @@ namespace TownOfImpostors.Composer
                     {
                         for (int a = 0; a < DIJKKMDMDCM.BDGOKPKHCNB.Count; a++)
                         {
-                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == TaskTask.GetPlayerName(Field._Param))
+                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(Field._Param))
                             {
                                 DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[a]);
                                 break;

@@ -23,12 +23,12 @@ namespace TownOfImpostors.Composer
         /// </summary>
         public static void CheckLoverWin()
         {
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && _Candidate != null && !TaskTask.IsDead(_Candidate) && item != null && !TaskTask.IsDead(item))
+            if (EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && _Candidate != null && !PlayerExtensions.IsDead(_Candidate) && item != null && !PlayerExtensions.IsDead(item))
             {
                 int count = 0;
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
-                    if (!TaskTask.IsDead(PlayerControl.AllPlayerControls[i]))
+                    if (!PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[i]))
                     {
                         count++;
                         if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist) && ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
@@ -60,13 +60,13 @@ namespace TownOfImpostors.Composer
         {
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
-                if (!TaskTask.IsDead(PlayerControl.AllPlayerControls[i]))
+                if (!PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[i]))
                 {
-                    TaskTask.SetImpostor(PlayerControl.AllPlayerControls[i], false);
+                    PlayerExtensions.SetImpostor(PlayerControl.AllPlayerControls[i], false);
                 }
             }
-            TaskTask.SetImpostor(_Candidate, false);
-            TaskTask.SetImpostor(item, false);
+            PlayerExtensions.SetImpostor(_Candidate, false);
+            PlayerExtensions.SetImpostor(item, false);
         }
         public static void CreateLoverIcon(PlayerControl refPlayer)
         {
@@ -100,8 +100,8 @@ namespace TownOfImpostors.Composer
                 // null, and the info fields below allow for that.
                 _Candidate = IssuerTask.GetPlayerById(ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask[0]);
                 item = IssuerTask.GetPlayerById(ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask[1]);
-                reponse = _Candidate is null ? null : TaskTask.GetPlayerInfo(_Candidate);
-                _Iterator = item is null ? null : TaskTask.GetPlayerInfo(item);
+                reponse = _Candidate is null ? null : PlayerExtensions.GetPlayerInfo(_Candidate);
+                _Iterator = item is null ? null : PlayerExtensions.GetPlayerInfo(item);
             }
         }
         public static void GameStartReset()

@@ -11,9 +11,9 @@ namespace TownOfImpostors.Composer;
 /// <summary>
 /// Button that places a decoy for the local player.
 /// </summary>
-public class Definition : PrinterPredicate
+public class Definition : CustomButton
 {
-    public Definition(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public Definition(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -52,7 +52,7 @@ public class Definition : PrinterPredicate
     {
         // Non-impostors always qualify, impostors only with DecoyAbility on. Hidden once the
         // player has a key in Wrapper.Decoys, which is when DestroyDecoyButton shows instead.
-        if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
         {
             return base.ButtonEnabled();
         }

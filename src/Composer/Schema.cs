@@ -11,9 +11,9 @@ namespace TownOfImpostors.Composer;
 /// <summary>
 /// Button that removes the local player's decoy, the counterpart to Definition.
 /// </summary>
-public class Schema : PrinterPredicate
+public class Schema : CustomButton
 {
-    public Schema(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public Schema(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -42,7 +42,7 @@ public class Schema : PrinterPredicate
     {
         // Same role rule as DecoyButton but inverted on Wrapper.Decoys. This one shows only while
         // the player already has a key there.
-        if ((PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
         {
             return base.ButtonEnabled();
         }

@@ -74,7 +74,7 @@ namespace TownOfImpostors.Composer
             if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowSheriff))
             {
                 for (var i = 0; i < ValTaskComp.m_Listener[TabAppearance.Sheriff].m_RefTask.Count; i++)
-                    TaskTask.SetupName(
+                    PlayerExtensions.SetupName(
                         IssuerTask.GetPlayerById(ValTaskComp.m_Listener[TabAppearance.Sheriff].m_RefTask[i]),
                         ValTaskComp.m_Listener[TabAppearance.Sheriff].descriptorTask);
             }
@@ -90,7 +90,7 @@ namespace TownOfImpostors.Composer
                         if (ValTaskComp.m_Listener[_rulesList[i]].m_RefTask.Contains(
                                 PlayerControl.LocalPlayer.PlayerId))
                             for (var j = 0; j < ValTaskComp.m_Listener[_rulesList[i]].m_RefTask.Count; j++)
-                                TaskTask.SetupName(
+                                PlayerExtensions.SetupName(
                                     IssuerTask.GetPlayerById(ValTaskComp.m_Listener[_rulesList[i]].m_RefTask[j]),
                                     ValTaskComp.m_Listener[_rulesList[i]].descriptorTask);
                 }
@@ -208,11 +208,11 @@ namespace TownOfImpostors.Composer
                 targetPlayer.transform.localPosition = enemyPlayer.transform.localPosition;
                 Object.Destroy(body.gameObject);
 
-                if (TaskTask.IsLocalPlayer(targetRevivePlayerId))
+                if (PlayerExtensions.IsLocalPlayer(targetRevivePlayerId))
                 {
                     if (EventPredicateWorker.GetBoolFromReference(LcidList.LoseRoleOnRevive))
                     {
-                        TaskTask.ResetName(targetPlayer);
+                        PlayerExtensions.ResetName(targetPlayer);
                     }
                     targetPlayer.myTasks.RemoveAt(0);
                     WriterPredicate.m_AdapterPredicate = DateTime.UtcNow;
@@ -234,11 +234,11 @@ namespace TownOfImpostors.Composer
                                     targetPlayer.myTasks.RemoveAt(j);
                                 }
                             }
-                            TaskTask.ResetName(targetPlayer);
+                            PlayerExtensions.ResetName(targetPlayer);
                     
                             if (Mapping.expression.ContainsKey(targetRevivePlayerId))
                             {
-                                Mapping.expression[targetRevivePlayerId]._ComparatorTask = TaskTask.GetPlayerName(targetPlayer);
+                                Mapping.expression[targetRevivePlayerId]._ComparatorTask = PlayerExtensions.GetPlayerName(targetPlayer);
                                 Mapping.expression[targetRevivePlayerId].m_AdvisorTask = new Color(1f, 1f, 1f, 1f);
                             }
                         }
@@ -253,7 +253,7 @@ namespace TownOfImpostors.Composer
             if (WriterPredicate._HelperPredicate != null)
             {
                 ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Sheriff (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {WriterPredicate._HelperPredicate.PlayerId}");
-                if (TaskTask.IsImpostor(WriterPredicate._HelperPredicate) || 
+                if (PlayerExtensions.IsImpostor(WriterPredicate._HelperPredicate) || 
                     (ValTaskComp.IsArsonist(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillArsonist)) || 
                     (ValTaskComp.IsJester(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillJester)))
                 {
@@ -319,15 +319,15 @@ namespace TownOfImpostors.Composer
                             if (ValTaskComp.IsJester(PlayerControl.AllPlayerControls[i].PlayerId))
                             {
                                 PlayerControl.AllPlayerControls[i].Revive();
-                                TaskTask.SetDead(PlayerControl.AllPlayerControls[i], false);
-                                TaskTask.SetImpostor(PlayerControl.AllPlayerControls[i], true);
+                                PlayerExtensions.SetDead(PlayerControl.AllPlayerControls[i], false);
+                                PlayerExtensions.SetImpostor(PlayerControl.AllPlayerControls[i], true);
                             }
                             else
                             {
                                 PlayerControl.AllPlayerControls[i].RemoveInfected();
                                 PlayerControl.AllPlayerControls[i].Die(DeathReason.Exile);
-                                TaskTask.SetDead(PlayerControl.AllPlayerControls[i], true);
-                                TaskTask.SetImpostor(PlayerControl.AllPlayerControls[i], false);
+                                PlayerExtensions.SetDead(PlayerControl.AllPlayerControls[i], true);
+                                PlayerExtensions.SetImpostor(PlayerControl.AllPlayerControls[i], false);
                             }
 
                         }
@@ -357,7 +357,7 @@ namespace TownOfImpostors.Composer
             refCheck2.Write(refPlayerId);
             refCheck2.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(refCheck2);
-            if (TaskTask.IsLocalPlayer(refPlayerId)) Mapping._Exception = false;
+            if (PlayerExtensions.IsLocalPlayer(refPlayerId)) Mapping._Exception = false;
             ActivateDisguise(refCheck, refCheck);
         }
         
@@ -392,19 +392,19 @@ namespace TownOfImpostors.Composer
             }
             if (Setter.val)
             {
-                TaskTask.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", Setter._Client);
-                TaskTask.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", Setter._Client);
+                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", Setter._Client);
+                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", Setter._Client);
             }
             else
             {
-                TaskTask.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", GlobalPredicate.SearchTests()[state._CodeTask]);
-                TaskTask.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[state._CodeTask]);
+                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[state._CodeTask]);
+                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[state._CodeTask]);
             }
             
             if (refPlayer.CurrentPet != null)
             {
-                refPlayer.CurrentPet.rend.material.SetColor("_BackColor", GlobalPredicate.SearchTests()[state._CodeTask]);
-                refPlayer.CurrentPet.rend.material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[state._CodeTask]);
+                refPlayer.CurrentPet.rend.material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[state._CodeTask]);
+                refPlayer.CurrentPet.rend.material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[state._CodeTask]);
             }
             refPlayer.NetTransform.Halt();
         }
@@ -461,21 +461,21 @@ namespace TownOfImpostors.Composer
         public static void Ignite()
         {
             Field.initializer = true;
-            TaskTask.SetDead(Field._Rule, false);
-            TaskTask.SetImpostor(Field._Rule, true);
+            PlayerExtensions.SetDead(Field._Rule, false);
+            PlayerExtensions.SetImpostor(Field._Rule, true);
             for (var i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
                 if (PlayerControl.AllPlayerControls[i] != null)
                 {
                     if (ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
                     {
-                        TaskTask.SetDead(PlayerControl.AllPlayerControls[i], false);
-                        TaskTask.SetImpostor(PlayerControl.AllPlayerControls[i], true);
+                        PlayerExtensions.SetDead(PlayerControl.AllPlayerControls[i], false);
+                        PlayerExtensions.SetImpostor(PlayerControl.AllPlayerControls[i], true);
                     }
                     else
                     {
                         PlayerControl.AllPlayerControls[i].RemoveInfected();
-                        TaskTask.SetImpostor(PlayerControl.AllPlayerControls[i], false);
+                        PlayerExtensions.SetImpostor(PlayerControl.AllPlayerControls[i], false);
                         Field._Rule.SetKillTimer(0f);
                         Field._Rule.MurderPlayer(PlayerControl.AllPlayerControls[i]);
                     }

@@ -549,10 +549,10 @@ namespace TownOfImpostors.Composer
                 }
             }
 
-            if (Facade.LoverToggleButtonObject != null)
+            if (ChatPatches.LoverToggleButtonObject != null)
             {
-                UnityEngine.Object.Destroy(Facade.LoverToggleButtonObject);
-                Facade.LoverToggleButtonObject = null;
+                UnityEngine.Object.Destroy(ChatPatches.LoverToggleButtonObject);
+                ChatPatches.LoverToggleButtonObject = null;
             }
 
             // Roles are sent only after every local list and holder is final, so the broadcast

@@ -15,11 +15,11 @@ namespace TownOfImpostors.Queues;
 /// <summary>
 /// Douse button, with an optional fuel counter.
 /// </summary>
-public class ConsumerQueue : PrinterPredicate
+public class ConsumerQueue : CustomButton
 {
     public TextRenderer m_Pool = null;
 
-    public ConsumerQueue(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public ConsumerQueue(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 

@@ -64,7 +64,7 @@ namespace TownOfImpostors.Queues
 
         public static void RevivePluginUpdate()
         {
-            if (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer))
+            if (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer))
             {
                 if (ValTaskComp.IsDoctor(PlayerControl.LocalPlayer.PlayerId))
                 {
@@ -82,7 +82,7 @@ namespace TownOfImpostors.Queues
                 // The revive goes on only while the body still exists and is active, and the local
                 // player is alive. Otherwise StopReviving runs every frame; with no revive active,
                 // that only hides the bars.
-                if (_MerchantPredicate && configurationPredicate != null && m_DecoratorPredicate != null && m_DecoratorPredicate.gameObject != null && m_DecoratorPredicate.gameObject.activeSelf && !TaskTask.IsDead(PlayerControl.LocalPlayer))
+                if (_MerchantPredicate && configurationPredicate != null && m_DecoratorPredicate != null && m_DecoratorPredicate.gameObject != null && m_DecoratorPredicate.gameObject.activeSelf && !PlayerExtensions.IsDead(PlayerControl.LocalPlayer))
                 {
                     _FactoryPredicate -= Time.deltaTime;
 
@@ -92,7 +92,7 @@ namespace TownOfImpostors.Queues
 
                     // Cancels if the target is alive again or the doctor is more than 1 unit from
                     // the body.
-                    if (!TaskTask.IsDead(configurationPredicate) || IssuerTask.GetDistBetweenBodyAndPlayer(m_DecoratorPredicate, PlayerControl.LocalPlayer) > 1)
+                    if (!PlayerExtensions.IsDead(configurationPredicate) || IssuerTask.GetDistBetweenBodyAndPlayer(m_DecoratorPredicate, PlayerControl.LocalPlayer) > 1)
                     {
                         StopReviving();
                     }

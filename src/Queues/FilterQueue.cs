@@ -15,9 +15,9 @@ namespace TownOfImpostors.Queues;
 /// <summary>
 /// Ignite button.
 /// </summary>
-public class FilterQueue : PrinterPredicate
+public class FilterQueue : CustomButton
 {
-    public FilterQueue(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public FilterQueue(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 

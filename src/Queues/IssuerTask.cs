@@ -23,19 +23,19 @@ namespace TownOfImpostors.Queues {
         /// </summary>
         public static void CheckWinConditions() {
             Customer.CheckLoverWin();
-            if (TaskTask.PlayerDataNotNull(Field._Rule) && !TaskTask.IsDead(Field._Rule) && !TaskTask.IsDisconnected(Field._Rule)) {
+            if (PlayerExtensions.PlayerDataNotNull(Field._Rule) && !PlayerExtensions.IsDead(Field._Rule) && !PlayerExtensions.IsDisconnected(Field._Rule)) {
                 bool onlyArsonistLeft = true;
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
                     PlayerControl player = PlayerControl.AllPlayerControls[i];
                     // Dead or disconnected players never block the win. Any one living, connected
                     // non-arsonist stops the scan.
-                    if (!ValTaskComp.IsArsonist(player.PlayerId) && !TaskTask.IsDisconnected(player) && !TaskTask.IsDead(player)) {
+                    if (!ValTaskComp.IsArsonist(player.PlayerId) && !PlayerExtensions.IsDisconnected(player) && !PlayerExtensions.IsDead(player)) {
                         onlyArsonistLeft = false;
                         break;
                     }
                 }
                 if (onlyArsonistLeft) {
-                    TaskTask.SetImpostor(Field._Rule, true);
+                    PlayerExtensions.SetImpostor(Field._Rule, true);
                     Field.initializer = true;
                 }
             }
@@ -98,7 +98,7 @@ namespace TownOfImpostors.Queues {
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
                 bool infected = false;
                 for (int j = 0; j < infection.Count; j++) {
-                    if (PlayerControl.AllPlayerControls[i].PlayerId == TaskTask.GetPlayerId(infection[j])) {
+                    if (PlayerControl.AllPlayerControls[i].PlayerId == PlayerExtensions.GetPlayerId(infection[j])) {
                         infected = true;
                         break;
                     }
@@ -119,7 +119,7 @@ namespace TownOfImpostors.Queues {
             PlayerControl closest = null;
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
                 PlayerControl player = PlayerControl.AllPlayerControls[i];
-                if (!TaskTask.PlayerDataNotNull(player) || TaskTask.IsDead(player) || player.inVent) {
+                if (!PlayerExtensions.PlayerDataNotNull(player) || PlayerExtensions.IsDead(player) || player.inVent) {
                     continue;
                 }
                 if (raycastObjects && AnyObjectsBetween(refplayer, player)) {
@@ -143,7 +143,7 @@ namespace TownOfImpostors.Queues {
             PlayerControl closest = null;
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
                 PlayerControl player = PlayerControl.AllPlayerControls[i];
-                if (!TaskTask.PlayerDataNotNull(player) || !TaskTask.IsDead(player)) {
+                if (!PlayerExtensions.PlayerDataNotNull(player) || !PlayerExtensions.IsDead(player)) {
                     continue;
                 }
                 if (raycastObjects && AnyObjectsBetween(refplayer, player)) {
@@ -182,7 +182,7 @@ namespace TownOfImpostors.Queues {
                     PlayerControl owner = GetPlayerById(body.ParentId);
                     // Bodies whose owner cannot be found, or whose owner is refPlayer, are
                     // ignored.
-                    if (TaskTask.PlayerDataNotNull(owner) && owner.PlayerId != refPlayer.PlayerId) {
+                    if (PlayerExtensions.PlayerDataNotNull(owner) && owner.PlayerId != refPlayer.PlayerId) {
                         double distance = Vector2.Distance(bodyPosition, refPlayer.GetTruePosition());
                         if (distance < closestDistance) {
                             closestDistance = distance;
@@ -229,7 +229,7 @@ namespace TownOfImpostors.Queues {
 
         public static GameData.OFKOJOKOOAK GetPlayerInfoById(byte id) {
             for (int i = 0; i < GameData.Instance.AllPlayers.Count; i++) {
-                if (TaskTask.GetPlayerId(GameData.Instance.AllPlayers[i]) == id) {
+                if (PlayerExtensions.GetPlayerId(GameData.Instance.AllPlayers[i]) == id) {
                     return GameData.Instance.AllPlayers[i];
                 }
             }

@@ -22,12 +22,12 @@ namespace TownOfImpostors.Queues
                 m_ImporterTask.Clear();
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
-                    if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
+                    if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
                     {
                         // Add throws on a duplicate PlayerId, so each id must appear only once in
                         // AllPlayerControls.
-                        m_ImporterTask.Add(PlayerControl.AllPlayerControls[i].PlayerId, TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[i]));
-                        TaskTask.SetPlayerName(PlayerControl.AllPlayerControls[i], TaskTask.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[i]));
+                        m_ImporterTask.Add(PlayerControl.AllPlayerControls[i].PlayerId, PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[i]));
+                        PlayerExtensions.SetPlayerName(PlayerControl.AllPlayerControls[i], PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[i]));
                     }
                 }
             }
@@ -37,9 +37,9 @@ namespace TownOfImpostors.Queues
                 {
                     // A player that the prefix skipped for null data has no entry here, and is
                     // skipped again.
-                    if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
+                    if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
                     {
-                        TaskTask.SetPlayerName(PlayerControl.AllPlayerControls[i], m_ImporterTask[PlayerControl.AllPlayerControls[i].PlayerId]);
+                        PlayerExtensions.SetPlayerName(PlayerControl.AllPlayerControls[i], m_ImporterTask[PlayerControl.AllPlayerControls[i].PlayerId]);
                     }
                 }
             }

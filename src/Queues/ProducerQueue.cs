@@ -9,10 +9,10 @@ namespace TownOfImpostors.Queues
     /// <summary>
     /// Button that takes off the local player's disguise.
     /// </summary>
-    public class ProducerQueue : PrinterPredicate
+    public class ProducerQueue : CustomButton
     {
         public ProducerQueue(
-            TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, 
+            ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, 
             Vector2 positionOffset
         ) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
 

@@ -10,9 +10,9 @@ namespace TownOfImpostors.Queues;
 /// <summary>
 /// Opens the cameras remotely.
 /// </summary>
-public class PublisherQueue : PrinterPredicate
+public class PublisherQueue : CustomButton
 {
-    public PublisherQueue(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public PublisherQueue(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -20,12 +20,12 @@ public class PublisherQueue : PrinterPredicate
     {
         if (CanUse() && !IsCoolingDown())
         {
-            // taskPredicate's range is stretched to 99999 just for this click, then put back to
+            // CameraConsole's range is stretched to 99999 just for this click, then put back to
             // the saved value. The save must come before the override.
-            float _Bufferredistance = PredicatePredicate.taskPredicate.usableDistance;
-            PredicatePredicate.taskPredicate.usableDistance = 99999f;
-            PredicatePredicate._PropertyPredicate.OnClick.Invoke();
-            PredicatePredicate.taskPredicate.usableDistance = _Bufferredistance;
+            float _Bufferredistance = ConsoleCache.CameraConsole.usableDistance;
+            ConsoleCache.CameraConsole.usableDistance = 99999f;
+            ConsoleCache.CameraPassiveButton.OnClick.Invoke();
+            ConsoleCache.CameraConsole.usableDistance = _Bufferredistance;
             StartCooldown();
             // With AgentShareCooldown set, all agent abilities start their cooldowns together.
             if (EventPredicateWorker.GetBoolFromReference(LcidList.AgentShareCooldown))
@@ -37,8 +37,8 @@ public class PublisherQueue : PrinterPredicate
 
     public override bool ButtonEnabled()
     {
-        // Hidden when the map has no taskPredicate or the camera toggle is off.
-        if (PlayerControl.LocalPlayer != null && PredicatePredicate.taskPredicate != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentCameraUseToggle))
+        // Hidden when the map has no CameraConsole or the camera toggle is off.
+        if (PlayerControl.LocalPlayer != null && ConsoleCache.CameraConsole != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentCameraUseToggle))
         {
             return base.ButtonEnabled();
         }

@@ -91,7 +91,7 @@ namespace TownOfImpostors.Queues
                 {
                     for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                     {
-                        if (PlayerControl.AllPlayerControls[i] != null && !TaskTask.IsLocalPlayer(PlayerControl.AllPlayerControls[i]) && !TaskTask.IsDead(PlayerControl.AllPlayerControls[i]))
+                        if (PlayerControl.AllPlayerControls[i] != null && !PlayerExtensions.IsLocalPlayer(PlayerControl.AllPlayerControls[i]) && !PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[i]))
                         {
                             CreateFootprint(PlayerControl.AllPlayerControls[i]);
                         }
@@ -175,11 +175,11 @@ namespace TownOfImpostors.Queues
                         // A disguised player's print takes the colour of the player whose id
                         // Mapping.m_Comparator holds for them.
                         var pl = IssuerTask.GetPlayerById(Mapping.m_Comparator[refPlayer.PlayerId]);
-                        spriteRenderer.color = GlobalPredicate.CloneTests()[TaskTask.GetColorId(pl)];
+                        spriteRenderer.color = PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(pl)];
                     }
                     else
                     {
-                        spriteRenderer.color = GlobalPredicate.CloneTests()[TaskTask.GetColorId(refPlayer)];
+                        spriteRenderer.color = PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(refPlayer)];
                     }
                 }
 

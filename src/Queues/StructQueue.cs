@@ -13,9 +13,9 @@ namespace TownOfImpostors.Queues;
 /// <summary>
 /// Swaps the local player with their decoy.
 /// </summary>
-public class StructQueue : PrinterPredicate
+public class StructQueue : CustomButton
 {
-    public StructQueue(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public StructQueue(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -41,7 +41,7 @@ public class StructQueue : PrinterPredicate
     {
         // Non-impostors always pass the impostor checks. Impostors need both DecoySwapAbility and
         // DecoyAbility on. Tricksters, impostor or not, also need TricksterSwapAbility.
-        if (PlayerControl.LocalPlayer != null && (TaskTask.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoySwapAbility)) && ((ValTaskComp.IsTrickster(PlayerControl.LocalPlayer.PlayerId) == false || EventPredicateWorker.GetBoolFromReference(LcidList.TricksterSwapAbility))) && !(TaskTask.IsImpostor(PlayerControl.LocalPlayer) == true && EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility) == false))
+        if (PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoySwapAbility)) && ((ValTaskComp.IsTrickster(PlayerControl.LocalPlayer.PlayerId) == false || EventPredicateWorker.GetBoolFromReference(LcidList.TricksterSwapAbility))) && !(PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == true && EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility) == false))
         {
             return base.ButtonEnabled();
         }

@@ -1,7 +1,7 @@
 namespace TownOfImpostors.Queues
 {
     /// <summary>
-    /// Key of each embedded sprite. Common/Queue.cs reads the map markers by number (32, 46, 47
+    /// Key of each embedded sprite. Common/OperativeGadgets.cs reads the map markers by number (32, 46, 47
     /// and 48), so the members keep their declared order.
     /// </summary>
     public enum Thread

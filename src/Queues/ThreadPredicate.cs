@@ -47,7 +47,7 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static void DragBodySearchUpdate()
         {
-            if (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer))
+            if (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer))
             {
                 observerPredicate = IssuerTask.GetClosestDeadPlayer(PlayerControl.LocalPlayer, raycastObjects: true);
                 _StrategyPredicate = IssuerTask.GetClosestDeadBody(PlayerControl.LocalPlayer, raycastObjects: true);

@@ -10,9 +10,9 @@ namespace TownOfImpostors.Workers;
 /// <summary>
 /// Opens the admin map remotely.
 /// </summary>
-public class Collection : PrinterPredicate
+public class Collection : CustomButton
 {
-    public Collection(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public Collection(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -21,11 +21,11 @@ public class Collection : PrinterPredicate
         if (CanUse() && !IsCoolingDown())
         {
             // The distance is widened only around the Invoke. Restoring it afterwards keeps the
-            // normal range for ordinary use of _DefinitionPredicate.
-            float _Bufferredistance = PredicatePredicate._DefinitionPredicate.usableDistance;
-            PredicatePredicate._DefinitionPredicate.usableDistance = 99999f;
-            PredicatePredicate._RegPredicate.OnClick.Invoke();
-            PredicatePredicate._DefinitionPredicate.usableDistance = _Bufferredistance;
+            // normal range for ordinary use of AdminMapConsole.
+            float _Bufferredistance = ConsoleCache.AdminMapConsole.usableDistance;
+            ConsoleCache.AdminMapConsole.usableDistance = 99999f;
+            ConsoleCache.AdminMapPassiveButton.OnClick.Invoke();
+            ConsoleCache.AdminMapConsole.usableDistance = _Bufferredistance;
             StartCooldown();
             // A shared cooldown makes every agent ability wait after any one of them is used.
             if (EventPredicateWorker.GetBoolFromReference(LcidList.AgentShareCooldown))
@@ -37,8 +37,8 @@ public class Collection : PrinterPredicate
 
     public override bool ButtonEnabled()
     {
-        // Requires _DefinitionPredicate on the current map and the admin map toggle on.
-        if (PlayerControl.LocalPlayer != null && PredicatePredicate._DefinitionPredicate != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentAdminMapUseToggle))
+        // Requires AdminMapConsole on the current map and the admin map toggle on.
+        if (PlayerControl.LocalPlayer != null && ConsoleCache.AdminMapConsole != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentAdminMapUseToggle))
         {
             return base.ButtonEnabled();
         }

@@ -81,8 +81,8 @@ namespace TownOfImpostors.Workers
                 Wrapper.Update();
                 if (ValTaskComp.IsOperative(PlayerControl.LocalPlayer.PlayerId))
                 {
-                    // Common.Queue updates only while IsOperative holds for the local player.
-                    Common.Queue.Update();
+                    // Common.OperativeGadgets updates only while IsOperative holds for the local player.
+                    Common.OperativeGadgets.Update();
                 }
 
                 if (EventPredicateWorker.GetBoolFromReference(LcidList.DisableBodyReporting))
@@ -142,7 +142,7 @@ namespace TownOfImpostors.Workers
                         // The closest living player, the target of the sheriff and of friendly
                         // fire when it stands within kill distance.
                         var closest = IssuerTask.GetClosestPlayer(PlayerControl.LocalPlayer, true);
-                        if (closest != null && IssuerTask.GetTrueDistBetweenPlayers(closest, PlayerControl.LocalPlayer) > GlobalPredicate.GetKillDistanceSetting())
+                        if (closest != null && IssuerTask.GetTrueDistBetweenPlayers(closest, PlayerControl.LocalPlayer) > PaletteAndSettings.GetKillDistanceSetting())
                         {
                             closest = null;
                         }

@@ -8,9 +8,9 @@ namespace TownOfImpostors.Workers
     /// <summary>
     /// Revive button for the body held in DefinitionPredicateQueue.utilsPredicate.
     /// </summary>
-    public class MapPredicateWorker : PrinterPredicate
+    public class MapPredicateWorker : CustomButton
     {
-        public MapPredicateWorker(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName,
+        public MapPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName,
         Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
         /// <summary>
         /// Radius around the med scanner that counts as being in the Laboratory.

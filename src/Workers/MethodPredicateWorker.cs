@@ -39,7 +39,7 @@ namespace TownOfImpostors.Workers
             {
                 Wrappers.Wrapper.DestroyAllDecoys();
                 Wrappers.Mapping.ClearAllDisguises();
-                Common.Queue.ClearAllGadgets();
+                Common.OperativeGadgets.ClearAllGadgets();
                 Wrappers.Field.ShowDeadPlayers();
             }
         }
@@ -97,7 +97,7 @@ namespace TownOfImpostors.Workers
                                     {
                                         // Impostors come first, so an impostor who also holds a
                                         // special role shows in the impostor colour.
-                                        if (Common.TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[y]) && Common.TaskTask.IsImpostor(PlayerControl.AllPlayerControls[y]))
+                                        if (Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[y]) && Common.PlayerExtensions.IsImpostor(PlayerControl.AllPlayerControls[y]))
                                         {
                                             m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Template });
                                         }
@@ -138,7 +138,7 @@ namespace TownOfImpostors.Workers
                     // the Informant, once that Informant has an m_Manager entry.
                     if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ImpostorNotified))
                     {
-                        if (Common.TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) && Common.TaskTask.IsImpostor(PlayerControl.LocalPlayer))
+                        if (Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) && Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer))
                         {
                             for (int u = 0; u < __instance.DHCOPOOJCLN.Count; u++)
                             {
@@ -189,7 +189,7 @@ namespace TownOfImpostors.Workers
                                     {
                                         // The local player is always coloured in their own role,
                                         // even when same-role players stay hidden.
-                                        if ((Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SameRolesKnowEachOther) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && Composer.ValTaskComp.IsSheriff(pList[x].PlayerId))) || Common.TaskTask.IsLocalPlayer(pList[x]))
+                                        if ((Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SameRolesKnowEachOther) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && Composer.ValTaskComp.IsSheriff(pList[x].PlayerId))) || Common.PlayerExtensions.IsLocalPlayer(pList[x]))
                                         {
                                             m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[y], _WorkerTask = descriptor.descriptorTask });
                                         }
@@ -225,7 +225,7 @@ namespace TownOfImpostors.Workers
                     {
                         for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
                         {
-                            if ((Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[z].NameText.Text) == Common.TaskTask.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Composer.ValTaskComp.IsLover(PlayerControl.AllPlayerControls[a].PlayerId)))
+                            if ((Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[z].NameText.Text) == Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Composer.ValTaskComp.IsLover(PlayerControl.AllPlayerControls[a].PlayerId)))
                             {
                                 ProccesorPredicate.m_ListenerPredicate.LogMessage("Added Lover Icon");
                                 Composer.Customer.CreateLoverIconInVoteArea(__instance.DHCOPOOJCLN[z]);
@@ -289,32 +289,32 @@ namespace TownOfImpostors.Workers
                                 {
                                     for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
                                     {
-                                        if (Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[s].NameText.Text) == Common.TaskTask.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Common.TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[a]))
+                                        if (Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[s].NameText.Text) == Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[a]))
                                         {
-                                            if (Common.TaskTask.IsLocalPlayer(PlayerControl.AllPlayerControls[a]))
+                                            if (Common.PlayerExtensions.IsLocalPlayer(PlayerControl.AllPlayerControls[a]))
                                             {
                                                 if (Composer.ValTaskComp.HasNoSpecialRole(PlayerControl.AllPlayerControls[a].PlayerId))
                                                 {
-                                                    if (Common.TaskTask.IsImpostor(PlayerControl.AllPlayerControls[a]))
+                                                    if (Common.PlayerExtensions.IsImpostor(PlayerControl.AllPlayerControls[a]))
                                                     {
                                                         // A player with no special role gets the impostor or
                                                         // plain colour, because m_Listener holds only
                                                         // special roles.
-                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.m_Template.m_TokenTask + "]" + Common.TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
+                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.m_Template.m_TokenTask + "]" + Common.PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
                                                     }
                                                     else
                                                     {
-                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.tag.m_TokenTask + "]" + Common.TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
+                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.tag.m_TokenTask + "]" + Common.PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.m_Listener[Composer.ValTaskComp.GetRole(PlayerControl.AllPlayerControls[a].PlayerId)].descriptorTask.m_TokenTask + "]" + Common.TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
+                                                    __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.m_Listener[Composer.ValTaskComp.GetRole(PlayerControl.AllPlayerControls[a].PlayerId)].descriptorTask.m_TokenTask + "]" + Common.PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
                                                 }
                                             }
                                             else
                                             {
-                                                __instance.DHCOPOOJCLN[s].NameText.Text = Common.TaskTask.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]);
+                                                __instance.DHCOPOOJCLN[s].NameText.Text = Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]);
                                             }
                                         }
                                     }

@@ -27,13 +27,13 @@ namespace TownOfImpostors.Workers
         [HarmonyPostfix]
         public static void VersionMismatchUpdate(PlayerControl __instance)
         {
-            if(TaskTask.PlayerDataNotNull(__instance) && __instance.PlayerId < Wrapper.DecoyIdOffset)
+            if(PlayerExtensions.PlayerDataNotNull(__instance) && __instance.PlayerId < Wrapper.DecoyIdOffset)
             {
-                if(!TaskTask.IsLocalPlayer(__instance) && !SchemaTask.ExistsInDictionary(__instance.PlayerId)) 
+                if(!PlayerExtensions.IsLocalPlayer(__instance) && !SchemaTask.ExistsInDictionary(__instance.PlayerId)) 
                 {
                     SchemaTask.AddPlayer(__instance.PlayerId);
                 }
-                else if(TaskTask.IsLocalPlayer(__instance) && !classPredicate) 
+                else if(PlayerExtensions.IsLocalPlayer(__instance) && !classPredicate) 
                 {
                     MessageWriter writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId, (byte) SpaceController.VersionHandshake, Hazel.SendOption.None, -1);
                     writer.Write(PlayerControl.LocalPlayer.PlayerId);
@@ -58,7 +58,7 @@ namespace TownOfImpostors.Workers
         {
             public static void Postfix(PlayerControl __instance)
             {
-                if(!TaskTask.IsLocalPlayer(__instance) && __instance.PlayerId < Wrapper.DecoyIdOffset) 
+                if(!PlayerExtensions.IsLocalPlayer(__instance) && __instance.PlayerId < Wrapper.DecoyIdOffset) 
                 {
                     //If a player crashes, the version information for that player is removed
                     //from the dictionary to prevent a memory leak.
@@ -224,8 +224,8 @@ namespace TownOfImpostors.Workers
             {
                 if(ValTaskComp.IsSheriff(__instance.PlayerId)) 
                 {
-                    TaskTask.SetImpostor(__instance, true);
-                    if(TaskTask.IsLocalPlayer(__instance))
+                    PlayerExtensions.SetImpostor(__instance, true);
+                    if(PlayerExtensions.IsLocalPlayer(__instance))
                     {
                         //Record when we killed someone to prevent the
                         //body from getting chucked into an ejection screen.
@@ -239,7 +239,7 @@ namespace TownOfImpostors.Workers
             {
                 if(ValTaskComp.IsSheriff(__instance.PlayerId)) 
                 {
-                    TaskTask.SetImpostor(__instance, false);
+                    PlayerExtensions.SetImpostor(__instance, false);
                 }
 
                 if(EventPredicateWorker.GetBoolFromReference(LcidList.KillersLeaveBloodyPrints)) 
@@ -288,14 +288,14 @@ namespace TownOfImpostors.Workers
                         PlayerControl _loveOne = ValTaskComp.GetLover(__instance.PlayerId);
                         if(_loveOne != null)
                         {
-                            if(TaskTask.IsImpostor(_loveOne)) {
+                            if(PlayerExtensions.IsImpostor(_loveOne)) {
                                 _loveOne.MurderPlayer(_loveOne);
                             } 
                             else 
                             {
-                                TaskTask.SetImpostor(_loveOne, true);
+                                PlayerExtensions.SetImpostor(_loveOne, true);
                                 _loveOne.MurderPlayer(_loveOne);
-                                TaskTask.SetImpostor(_loveOne, false);
+                                PlayerExtensions.SetImpostor(_loveOne, false);
                             }
                         }
                     }
@@ -372,7 +372,7 @@ namespace TownOfImpostors.Workers
         private static void SetImportantTaskText(PlayerControl __instance) 
         {
             // Gotta keep any custom important tasks going.
-            if(PlayerControl.LocalPlayer != null && TaskTask.IsLocalPlayer(__instance))
+            if(PlayerControl.LocalPlayer != null && PlayerExtensions.IsLocalPlayer(__instance))
             {
                 // Add fake tasks text
                 if(ValTaskComp.IsJester(PlayerControl.LocalPlayer.PlayerId) || ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
@@ -412,13 +412,13 @@ namespace TownOfImpostors.Workers
                     _queryProcco.GJAPPOMNAIO(999u);
                     _queryProcco.transform.SetParent(__instance.transform, false);
                     string _loveText = "";
-                    if(TaskTask.IsLocalPlayer(Customer._Candidate)) 
+                    if(PlayerExtensions.IsLocalPlayer(Customer._Candidate)) 
                     {
-                        _loveText = TaskTask.GetPlayerName(Customer.item);
+                        _loveText = PlayerExtensions.GetPlayerName(Customer.item);
                     }
                     else 
                     {
-                        _loveText = TaskTask.GetPlayerName(Customer._Candidate);
+                        _loveText = PlayerExtensions.GetPlayerName(Customer._Candidate);
                     }
                     _queryProcco.Text = $"[{ValTaskComp._Printer[AdviseFlags.Lovers]._VisitorTask}]In Love with[FFFFFFFF] {_loveText}\n";
                     __instance.myTasks.Insert(0, _queryProcco);
@@ -441,14 +441,14 @@ namespace TownOfImpostors.Workers
         {
             public static void Postfix(PlayerControl __instance) 
             {
-                if(__instance != null && __instance.myTasks != null && TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer))
+                if(__instance != null && __instance.myTasks != null && PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer))
                 {
                     if(ValTaskComp.IsInformant(__instance.PlayerId)) 
                     {
                         int _counterProcco = 0;
                         for(int i = 0; i < __instance.myTasks.Count; i++) 
                         {
-                            if(TaskTask.PlayerDataNotNull(__instance) && TaskTask.IsDead(__instance) && (__instance.myTasks[i].TaskType == default(CBFIAGIGOFA) && __instance.myTasks[i].Id == 0))
+                            if(PlayerExtensions.PlayerDataNotNull(__instance) && PlayerExtensions.IsDead(__instance) && (__instance.myTasks[i].TaskType == default(CBFIAGIGOFA) && __instance.myTasks[i].Id == 0))
                             {
                                 continue;
                             }
@@ -460,7 +460,7 @@ namespace TownOfImpostors.Workers
                         }
                         TaskPredicateQueue.RevealInformant(__instance, _counterProcco);
 
-                        if(_counterProcco <= 0 &&  TaskTask.IsLocalPlayer(__instance))
+                        if(_counterProcco <= 0 &&  PlayerExtensions.IsLocalPlayer(__instance))
                         {
                             TaskPredicateQueue.RevealImpostors();
                             TaskPredicateQueue.RevealJester();

@@ -23,7 +23,7 @@ namespace TownOfImpostors.Workers
         /// Every created button, in creation order. Each group list in _InitializerPredicate holds
         /// a subset of these same objects.
         /// </summary>
-        public static List<PrinterPredicate> bridgePredicate = new List<PrinterPredicate>();
+        public static List<CustomButton> bridgePredicate = new List<CustomButton>();
         public static PrinterIssuerWrapper m_ContainerPredicate = null;
         public static ListenerIssuerWrapper m_ValuePredicate = null;
         public static MapPredicateWorker m_ComposerPredicate = null;
@@ -34,7 +34,7 @@ namespace TownOfImpostors.Workers
 
         public static Collection m_StatusPredicate = null;
         public static PublisherQueue _WorkerPredicate = null;
-        public static Factory resolverPredicate = null;
+        public static DoorLogsButton resolverPredicate = null;
         public static DescriptorIssuerWrapper getterPredicate = null;
 
         public static PrinterIssuerWrapper _IndexerPredicate = null;
@@ -49,7 +49,7 @@ namespace TownOfImpostors.Workers
         public static StructQueue expressionPredicate = null;
         public static StructQueue _ComparatorPredicate = null;
 
-        public static Decorator m_AdvisorPredicate = null;
+        public static TrackerButton m_AdvisorPredicate = null;
         public static Attribute _ExceptionPredicate = null;
         public static PrinterIssuerWrapper fieldPredicate = null;
         public static ListenerIssuerWrapper m_IdentifierPredicate = null;
@@ -88,15 +88,15 @@ namespace TownOfImpostors.Workers
         /// groups can both hold a button bound to the same key. The keys are fixed, and
         /// ClearButtons only empties the lists.
         /// </summary>
-        public static Dictionary<ContainerTaskComp, List<PrinterPredicate>> _InitializerPredicate = new Dictionary<ContainerTaskComp, List<PrinterPredicate>>
+        public static Dictionary<ButtonGroup, List<CustomButton>> _InitializerPredicate = new Dictionary<ButtonGroup, List<CustomButton>>
                                                                             {
-                                                                                [ContainerTaskComp.TASK_COMP_TYPE_TWO] = new List<PrinterPredicate>(),
-                                                                                [ContainerTaskComp.TASK_COMP_TYPE_THREE] = new List<PrinterPredicate>(),
-                                                                                [ContainerTaskComp.TASK_COMP_TYPE_FOUR] = new List<PrinterPredicate>(),
-                                                                                [ContainerTaskComp.TASK_COMP_TYPE_FIVE] = new List<PrinterPredicate>(),
-                                                                                [ContainerTaskComp.TASK_COMP_TYPE_SIX] = new List<PrinterPredicate>(),
-                                                                                [ContainerTaskComp.TASK_COMP_TYPE_SEVEN] = new List<PrinterPredicate>(),
-                                                                                [ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR] = new List<PrinterPredicate>()
+                                                                                [ButtonGroup.Two] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Three] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Four] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Five] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Six] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Seven] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Impostor] = new List<CustomButton>()
                                                                             };
 
         /// <summary>
@@ -104,10 +104,10 @@ namespace TownOfImpostors.Workers
         /// within the group, and registers it both globally and in its group list. The caller casts
         /// the result to the type it asked for.
         /// </summary>
-        public static PrinterPredicate CreateCustomButton(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset, 
-                                                            CSharpSymbolType buttonType, ContainerTaskComp buttonGroup = ContainerTaskComp.TASK_COMP_TYPE_ONE, int groupOrder = 0)
+        public static CustomButton CreateCustomButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset, 
+                                                            CSharpSymbolType buttonType, ButtonGroup buttonGroup = ButtonGroup.None, int groupOrder = 0)
         {
-            PrinterPredicate _ButtonPredicate = null; 
+            CustomButton _ButtonPredicate = null; 
 
             switch (buttonType)
             {
@@ -139,7 +139,7 @@ namespace TownOfImpostors.Workers
                     _ButtonPredicate = new PublisherQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_FACTORY:
-                    _ButtonPredicate = new Factory(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new DoorLogsButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_DESCRIPTOR:
                     _ButtonPredicate = new DescriptorIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -160,7 +160,7 @@ namespace TownOfImpostors.Workers
                     _ButtonPredicate = new StructQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_DECORATOR:
-                    _ButtonPredicate = new Decorator(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new TrackerButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_ATTRIBUTE:
                     _ButtonPredicate = new Attribute(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -217,13 +217,13 @@ namespace TownOfImpostors.Workers
 
                 bridgePredicate.Clear();
 
-                List<ContainerTaskComp> containerTaskCompList = _InitializerPredicate.Keys.ToList();
+                List<ButtonGroup> containerTaskCompList = _InitializerPredicate.Keys.ToList();
 
                 for (int i = 0; i < containerTaskCompList.Count; i++)
                 {
                     // This list is replaced by TryGetValue; only the list stored in the dictionary
                     // is cleared, so the group keeps the same list instance.
-                    var buttonList = new List<PrinterPredicate>();
+                    var buttonList = new List<CustomButton>();
                     if (_InitializerPredicate.TryGetValue(containerTaskCompList[i], out buttonList))
                     {
                         buttonList.Clear();
@@ -247,7 +247,7 @@ namespace TownOfImpostors.Workers
         /// </summary>
         public static void SetButtonGroupPositions()
         {
-            List<ContainerTaskComp> containerTaskCompList = _InitializerPredicate.Keys.ToList();
+            List<ButtonGroup> containerTaskCompList = _InitializerPredicate.Keys.ToList();
 
             for (int i = 0; i < containerTaskCompList.Count; i++)
             {
@@ -335,7 +335,7 @@ namespace TownOfImpostors.Workers
             // Matches are gathered first and clicked afterwards, because a click handler may
             // change which buttons are enabled or bound; clicking inside the scan could let one
             // key press reach a button that only became enabled by an earlier click.
-            List<PrinterPredicate> _ButtonPredicate = new List<PrinterPredicate>();
+            List<CustomButton> _ButtonPredicate = new List<CustomButton>();
 
             for (int i = 0; i < _DispatcherPredicate.Count; i++)
             {
@@ -369,83 +369,83 @@ namespace TownOfImpostors.Workers
 
             // For Impostors //
 
-            m_ContainerPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.ZeroCooldown, Thread.IS_INVISTION_SPRITE, 
-                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 0);
+            m_ContainerPredicate = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.ZeroCooldown, Thread.IS_INVISTION_SPRITE, 
+                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ButtonGroup.Two, groupOrder: 0);
             // Shares group order 0 with the button above, so the two share one slot and one key,
             // and only the enabled one answers that key.
-            m_ValuePredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.ZeroCooldown, Thread.XRAY_SPRITE, 
-                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 0);
+            m_ValuePredicate = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.ZeroCooldown, Thread.XRAY_SPRITE, 
+                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ButtonGroup.Two, groupOrder: 0);
 
-            _IndexerPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Doctor, __instance, LcidList.ZeroCooldown, Thread.IS_VAMPIRING_SPRITE, 
-                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ContainerTaskComp.TASK_COMP_TYPE_FOUR, groupOrder: 1);
-            watcherPredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Doctor, __instance, LcidList.ZeroCooldown, Thread.BITE_SPRITE, 
-                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ContainerTaskComp.TASK_COMP_TYPE_FOUR, groupOrder: 1);
+            _IndexerPredicate = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Doctor, __instance, LcidList.ZeroCooldown, Thread.IS_VAMPIRING_SPRITE, 
+                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ButtonGroup.Four, groupOrder: 1);
+            watcherPredicate = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Doctor, __instance, LcidList.ZeroCooldown, Thread.BITE_SPRITE, 
+                                                    new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ButtonGroup.Four, groupOrder: 1);
 
-            parserPredicate = (StrategyIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DisposeBodyCooldown, Thread.DISPOSE_BODY_SPRITE, 
-                                                new Vector2(1f, 0f), CSharpSymbolType.BUTTON_TYPE_STRATEGY, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 1);
+            parserPredicate = (StrategyIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DisposeBodyCooldown, Thread.DISPOSE_BODY_SPRITE, 
+                                                new Vector2(1f, 0f), CSharpSymbolType.BUTTON_TYPE_STRATEGY, ButtonGroup.Two, groupOrder: 1);
             // Group order 0 in TYPE_FOUR, ahead of the two order-1 buttons created above; slot
             // order still follows creation order within the group.
-            m_ComposerPredicate = (MapPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.Doctor, __instance, LcidList.DoctorReviveCooldown, Thread.REANIMATE_SPRITE, 
-                                                Vector2.zero, CSharpSymbolType.BUTTON_TYPE_MAP, ContainerTaskComp.TASK_COMP_TYPE_FOUR, groupOrder: 0);
+            m_ComposerPredicate = (MapPredicateWorker)CreateCustomButton(ButtonCategory.Doctor, __instance, LcidList.DoctorReviveCooldown, Thread.REANIMATE_SPRITE, 
+                                                Vector2.zero, CSharpSymbolType.BUTTON_TYPE_MAP, ButtonGroup.Four, groupOrder: 0);
 
-            readerPredicate = (ObjectPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DisguiseCooldown, Thread.DISGUISE_SPRITE, 
-                                                new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_OBJECT, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 2);
-            recordPredicate = (ProducerQueue)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DisguiseDuration, Thread.UNDISGUISE_SPRITE, 
-                                                new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_PRODUCER, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 2);
+            readerPredicate = (ObjectPredicateWorker)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DisguiseCooldown, Thread.DISGUISE_SPRITE, 
+                                                new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_OBJECT, ButtonGroup.Two, groupOrder: 2);
+            recordPredicate = (ProducerQueue)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DisguiseDuration, Thread.UNDISGUISE_SPRITE, 
+                                                new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_PRODUCER, ButtonGroup.Two, groupOrder: 2);
             
-            serverPredicate = (RefIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.ZeroCooldown, Thread.SWITCH_SPRITE, 
-                                                new Vector2(3f, 0f), CSharpSymbolType.BUTTON_TYPE_REF, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 3);
+            serverPredicate = (RefIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.ZeroCooldown, Thread.SWITCH_SPRITE, 
+                                                new Vector2(3f, 0f), CSharpSymbolType.BUTTON_TYPE_REF, ButtonGroup.Two, groupOrder: 3);
 
-            m_StatusPredicate = (Collection)CreateCustomButton(TextViewInitFlagsPrivate.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_COLLECTION, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 0);
+            m_StatusPredicate = (Collection)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_COLLECTION, ButtonGroup.Three, groupOrder: 0);
 
-            _WorkerPredicate = (PublisherQueue)CreateCustomButton(TextViewInitFlagsPrivate.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECHSET_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PUBLISHER, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 1);
+            _WorkerPredicate = (PublisherQueue)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECHSET_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PUBLISHER, ButtonGroup.Three, groupOrder: 1);
             
-            resolverPredicate = (Factory)CreateCustomButton(TextViewInitFlagsPrivate.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_DEACTIVATING_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FACTORY, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 2);
+            resolverPredicate = (DoorLogsButton)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_DEACTIVATING_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FACTORY, ButtonGroup.Three, groupOrder: 2);
             
-            getterPredicate = (DescriptorIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_ACTIVE_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DESCRIPTOR, ContainerTaskComp.TASK_COMP_TYPE_THREE, groupOrder: 3);
+            getterPredicate = (DescriptorIssuerWrapper)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_ACTIVE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DESCRIPTOR, ButtonGroup.Three, groupOrder: 3);
 
             // No groupOrder is given, so this takes the default 0.
-            mapperPredicate = (ConsumerQueue)CreateCustomButton(TextViewInitFlagsPrivate.Arsonist, __instance, LcidList.ZeroCooldown, Thread.TELEPORT_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_CONSUMER, ContainerTaskComp.TASK_COMP_TYPE_FIVE);
-            _InvocationPredicate = (FilterQueue)CreateCustomButton(TextViewInitFlagsPrivate.Arsonist, __instance, LcidList.ZeroCooldown, Thread.SMUGGLE_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FILTER, ContainerTaskComp.TASK_COMP_TYPE_FIVE, groupOrder: 1);
+            mapperPredicate = (ConsumerQueue)CreateCustomButton(ButtonCategory.Arsonist, __instance, LcidList.ZeroCooldown, Thread.TELEPORT_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_CONSUMER, ButtonGroup.Five);
+            _InvocationPredicate = (FilterQueue)CreateCustomButton(ButtonCategory.Arsonist, __instance, LcidList.ZeroCooldown, Thread.SMUGGLE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FILTER, ButtonGroup.Five, groupOrder: 1);
 
-            _AttrPredicate = (Definition)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DecoyCooldown, Thread.DECOY_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 4);
-            codePredicate = (Schema)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DecoyDuration, Thread.HIDE_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 4);
+            _AttrPredicate = (Definition)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyCooldown, Thread.DECOY_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ButtonGroup.Two, groupOrder: 4);
+            codePredicate = (Schema)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyDuration, Thread.HIDE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ButtonGroup.Two, groupOrder: 4);
             
-            rulesPredicate = (Definition)CreateCustomButton(TextViewInitFlagsPrivate.Trickster, __instance, LcidList.TricksterDecoyCooldown, Thread.KIDNAP_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ContainerTaskComp.TASK_COMP_TYPE_SIX);
-            mappingPredicate = (Schema)CreateCustomButton(TextViewInitFlagsPrivate.Trickster, __instance, LcidList.TricksterDecoyDuration, Thread.SAVE_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ContainerTaskComp.TASK_COMP_TYPE_SIX);
+            rulesPredicate = (Definition)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyCooldown, Thread.KIDNAP_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ButtonGroup.Six);
+            mappingPredicate = (Schema)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyDuration, Thread.SAVE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ButtonGroup.Six);
             
-            expressionPredicate = (StructQueue)CreateCustomButton(TextViewInitFlagsPrivate.Impostor, __instance, LcidList.DecoySwapCooldown, Thread.JAILOR_JAIL_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ContainerTaskComp.TASK_COMP_TYPE_TWO, groupOrder: 5);
-            _ComparatorPredicate = (StructQueue)CreateCustomButton(TextViewInitFlagsPrivate.Trickster, __instance, LcidList.TricksterSwapCooldown, Thread.EXECUTE_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ContainerTaskComp.TASK_COMP_TYPE_SIX, groupOrder: 1);
+            expressionPredicate = (StructQueue)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoySwapCooldown, Thread.JAILOR_JAIL_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ButtonGroup.Two, groupOrder: 5);
+            _ComparatorPredicate = (StructQueue)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterSwapCooldown, Thread.EXECUTE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ButtonGroup.Six, groupOrder: 1);
 
             // Default group order 0; the next button uses 1 and so gets its own slot.
-            m_AdvisorPredicate = (Decorator)CreateCustomButton(TextViewInitFlagsPrivate.Operative, __instance, LcidList.OperativeTrackerCooldown, Thread.ATA_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DECORATOR, ContainerTaskComp.TASK_COMP_TYPE_SEVEN);
-            _ExceptionPredicate = (Attribute)CreateCustomButton(TextViewInitFlagsPrivate.Operative, __instance, LcidList.OperativeScannerCooldown, Thread.MONIT_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ATTRIBUTE, ContainerTaskComp.TASK_COMP_TYPE_SEVEN, groupOrder: 1);
+            m_AdvisorPredicate = (TrackerButton)CreateCustomButton(ButtonCategory.Operative, __instance, LcidList.OperativeTrackerCooldown, Thread.ATA_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DECORATOR, ButtonGroup.Seven);
+            _ExceptionPredicate = (Attribute)CreateCustomButton(ButtonCategory.Operative, __instance, LcidList.OperativeScannerCooldown, Thread.MONIT_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ATTRIBUTE, ButtonGroup.Seven, groupOrder: 1);
 
             // The group TYPE_IMPOSTOR is a key of _InitializerPredicate, so these buttons are laid
             // out like any other group.
-            fieldPredicate = (PrinterIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Jester, __instance, LcidList.ZeroCooldown, Thread.MARK_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR);
-            m_IdentifierPredicate = (ListenerIssuerWrapper)CreateCustomButton(TextViewInitFlagsPrivate.Jester, __instance, LcidList.ZeroCooldown, Thread.MARK_ACTIVE_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR);
+            fieldPredicate = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, Thread.MARK_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ButtonGroup.Impostor);
+            m_IdentifierPredicate = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, Thread.MARK_ACTIVE_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ButtonGroup.Impostor);
 
-            _RulePredicate = (RequestPredicateWorker)CreateCustomButton(TextViewInitFlagsPrivate.Jester, __instance, LcidList.ZeroCooldown, Thread.RATCHET_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_REQUEST, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR, groupOrder: 1);
-            m_ParamPredicate = (Issuer)CreateCustomButton(TextViewInitFlagsPrivate.Jester, __instance, LcidList.ZeroCooldown, Thread.GOON_SPRITE, 
-                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ISSUER, ContainerTaskComp.TASK_COMP_TYPE_IMPOSTOR, groupOrder: 1);
+            _RulePredicate = (RequestPredicateWorker)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, Thread.RATCHET_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_REQUEST, ButtonGroup.Impostor, groupOrder: 1);
+            m_ParamPredicate = (Issuer)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, Thread.GOON_SPRITE, 
+                                                new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ISSUER, ButtonGroup.Impostor, groupOrder: 1);
         }
     }
 }

@@ -9,9 +9,9 @@ namespace TownOfImpostors.Workers
     /// <summary>
     /// Button that puts on a disguise from the DNA sample stored in Mapping._Advisor.
     /// </summary>
-    public class ObjectPredicateWorker : PrinterPredicate
+    public class ObjectPredicateWorker : CustomButton
     {
-        public ObjectPredicateWorker(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName,
+        public ObjectPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName,
             Vector2 positionOffset
         ) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
 

@@ -10,9 +10,9 @@ namespace TownOfImpostors.Workers;
 /// <summary>
 /// Button that turns the local player's bloody footprints on.
 /// </summary>
-public class RequestPredicateWorker : PrinterPredicate
+public class RequestPredicateWorker : CustomButton
 {
-    public RequestPredicateWorker(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public RequestPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 

@@ -130,8 +130,8 @@ namespace TownOfImpostors.Workers
                         {
                             // A lerp weight of 1 - _Value moves decoy colours from the colour for
                             // their id to grey. At _Value 0.5 the colour is halfway between.
-                            list[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(GlobalPredicate.SearchTests()[TaskTask.GetColorId(list[i].SourcePlayer)], _Client, 1 - _Value));
-                            list[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(GlobalPredicate.CloneTests()[TaskTask.GetColorId(list[i].SourcePlayer)], _Client, 1 - _Value));
+                            list[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(list[i].SourcePlayer)], _Client, 1 - _Value));
+                            list[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(list[i].SourcePlayer)], _Client, 1 - _Value));
                         }
                         if (list[i].NameText != null)
                         {
@@ -150,7 +150,7 @@ namespace TownOfImpostors.Workers
                 }
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
-                    if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]) && TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]) != null && TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material != null)
+                    if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]) && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]) != null && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material != null)
                     {
                         PlayerControl refPlayer = PlayerControl.AllPlayerControls[i];
                         // A disguised player fades from the disguise's colours, so the fade starts
@@ -160,10 +160,10 @@ namespace TownOfImpostors.Workers
                             refPlayer = Mapping.GetDisguise(PlayerControl.AllPlayerControls[i]);
 
                         }
-                        if (refPlayer != null && TaskTask.PlayerDataNotNull(refPlayer))
+                        if (refPlayer != null && PlayerExtensions.PlayerDataNotNull(refPlayer))
                         {
-                            TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", Color.Lerp(GlobalPredicate.SearchTests()[TaskTask.GetColorId(refPlayer)], _Client, 1 - _Value));
-                            TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", Color.Lerp(GlobalPredicate.CloneTests()[TaskTask.GetColorId(refPlayer)], _Client, 1 - _Value));
+                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(refPlayer)], _Client, 1 - _Value));
+                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(refPlayer)], _Client, 1 - _Value));
                         }
                     }
                     int num = (int)(_Value * 7);
@@ -186,8 +186,8 @@ namespace TownOfImpostors.Workers
                         {
                             // Body colours are looked up through the dead player's id, which is
                             // the key stored when the body was registered.
-                            sr.material.SetColor("_BackColor", Color.Lerp(GlobalPredicate.SearchTests()[TaskTask.GetColorId(IssuerTask.GetPlayerById(list2[i]))], _Client, 1 - _Value));
-                            sr.material.SetColor("_BodyColor", Color.Lerp(GlobalPredicate.CloneTests()[TaskTask.GetColorId(IssuerTask.GetPlayerById(list2[i]))], _Client, 1 - _Value));
+                            sr.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(IssuerTask.GetPlayerById(list2[i]))], _Client, 1 - _Value));
+                            sr.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(IssuerTask.GetPlayerById(list2[i]))], _Client, 1 - _Value));
                         }
                     }
                 }
@@ -206,10 +206,10 @@ namespace TownOfImpostors.Workers
                 }
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
-                    if (PlayerControl.AllPlayerControls[i] != null && TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]) != null && TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material != null)
+                    if (PlayerControl.AllPlayerControls[i] != null && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]) != null && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material != null)
                     {
-                        TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", _Client);
-                        TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", _Client);
+                        PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", _Client);
+                        PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", _Client);
                     }
                     if (PlayerControl.AllPlayerControls[i] != null)
                     {
@@ -243,13 +243,13 @@ namespace TownOfImpostors.Workers
                 {
                     if (list[i] != null && list[i].BodyRenderer != null && list[i].BodyRenderer.material != null)
                     {
-                        list[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(_Client, GlobalPredicate.SearchTests()[TaskTask.GetColorId(list[i].SourcePlayer)], 1 - _Value));
-                        list[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(_Client, GlobalPredicate.CloneTests()[TaskTask.GetColorId(list[i].SourcePlayer)], 1 - _Value));
+                        list[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(_Client, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(list[i].SourcePlayer)], 1 - _Value));
+                        list[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(_Client, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(list[i].SourcePlayer)], 1 - _Value));
                     }
                 }
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
-                    if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]) && TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]) != null && TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material != null)
+                    if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]) && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]) != null && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material != null)
                     {
                         PlayerControl refPlayer = PlayerControl.AllPlayerControls[i];
                         if (Mapping.IsDisguised(PlayerControl.AllPlayerControls[i]))
@@ -257,10 +257,10 @@ namespace TownOfImpostors.Workers
                             refPlayer = Mapping.GetDisguise(PlayerControl.AllPlayerControls[i]);
 
                         }
-                        if (refPlayer != null && TaskTask.PlayerDataNotNull(refPlayer))
+                        if (refPlayer != null && PlayerExtensions.PlayerDataNotNull(refPlayer))
                         {
-                            TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", Color.Lerp(_Client, GlobalPredicate.SearchTests()[TaskTask.GetColorId(refPlayer)], 1 - _Value));
-                            TaskTask.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", Color.Lerp(_Client, GlobalPredicate.CloneTests()[TaskTask.GetColorId(refPlayer)], 1 - _Value));
+                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", Color.Lerp(_Client, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(refPlayer)], 1 - _Value));
+                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", Color.Lerp(_Client, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(refPlayer)], 1 - _Value));
                         }
                     }
                 }
@@ -272,8 +272,8 @@ namespace TownOfImpostors.Workers
                     {
                         if (sr.material != null)
                         {
-                            sr.material.SetColor("_BackColor", Color.Lerp(_Client, GlobalPredicate.SearchTests()[TaskTask.GetColorId(IssuerTask.GetPlayerById(list2[i]))], 1 - _Value));
-                            sr.material.SetColor("_BodyColor", Color.Lerp(_Client, GlobalPredicate.CloneTests()[TaskTask.GetColorId(IssuerTask.GetPlayerById(list2[i]))], 1 - _Value));
+                            sr.material.SetColor("_BackColor", Color.Lerp(_Client, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(IssuerTask.GetPlayerById(list2[i]))], 1 - _Value));
+                            sr.material.SetColor("_BodyColor", Color.Lerp(_Client, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(IssuerTask.GetPlayerById(list2[i]))], 1 - _Value));
                         }
                     }
                 }
@@ -288,13 +288,13 @@ namespace TownOfImpostors.Workers
                 {
                     for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                     {
-                        if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
+                        if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
                         {
                             // Only blank names are refilled, so a name that something else has set
                             // in the meantime is kept.
                             if (PlayerControl.AllPlayerControls[i].nameText.Text == "")
                             {
-                                PlayerControl.AllPlayerControls[i].nameText.Text = TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[i]);
+                                PlayerControl.AllPlayerControls[i].nameText.Text = PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[i]);
                             }
                         }
                     }
@@ -305,7 +305,7 @@ namespace TownOfImpostors.Workers
                         {
                             if (list[i].NameText != null && list[i].SourcePlayer != null)
                             {
-                                list[i].NameText.Text = TaskTask.GetPlayerName(list[i].SourcePlayer);
+                                list[i].NameText.Text = PlayerExtensions.GetPlayerName(list[i].SourcePlayer);
                             }
                         }
                     }

@@ -125,7 +125,7 @@ namespace TownOfImpostors.Wrappers
 
                 Status.DestroyLobbyButtons();
 
-                PredicatePredicate.TryGetConsolesAndButtons();
+                ConsoleCache.TryGetConsolesAndButtons();
 
                 // Round start time plus six seconds, in UTC.
                 WriterPredicate.m_AdapterPredicate = System.DateTime.UtcNow;
@@ -139,13 +139,13 @@ namespace TownOfImpostors.Wrappers
                 DefinitionPredicateQueue.Reset();
                 ThreadPredicate.Reset();
                 Mapping.Reset();
-                PredicatePredicate.Reset();
+                ConsoleCache.Reset();
                 SingletonPredicateQueue.Reset();
                 Field.GameEndReset();
                 Setter.Reset();
                 TaskPredicateQueue.Reset();
                 Wrapper.Reset();
-                Queue.Reset();
+                OperativeGadgets.Reset();
                 Customer.GameEndReset();
                 ModelPredicateWorker.ClearButtons();
                 ValTaskComp.ClearAllRoles();

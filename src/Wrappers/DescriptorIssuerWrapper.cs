@@ -8,9 +8,9 @@ namespace TownOfImpostors.Wrappers;
 /// <summary>
 /// Opens vitals remotely.
 /// </summary>
-public class DescriptorIssuerWrapper : PrinterPredicate
+public class DescriptorIssuerWrapper : CustomButton
 {
-    public DescriptorIssuerWrapper(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DescriptorIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -19,14 +19,14 @@ public class DescriptorIssuerWrapper : PrinterPredicate
         if (CanUse() && !IsCoolingDown())
         {
             // Both the usable distance and the player position are saved before either is changed.
-            // The player is moved onto singletonPredicate for the Invoke, then both are restored
+            // The player is moved onto VitalsConsole for the Invoke, then both are restored
             // in reverse.
-            float _Bufferredistance = PredicatePredicate.singletonPredicate.usableDistance;
+            float _Bufferredistance = ConsoleCache.VitalsConsole.usableDistance;
             UnityEngine.Vector3 playerPosition = PlayerControl.LocalPlayer.transform.position;
-                PredicatePredicate.singletonPredicate.usableDistance = 99999f;
-                PlayerControl.LocalPlayer.transform.position = PredicatePredicate.singletonPredicate.transform.position;
-                PredicatePredicate.m_AttributePredicate.OnClick.Invoke();
-                PredicatePredicate.singletonPredicate.usableDistance = _Bufferredistance;
+                ConsoleCache.VitalsConsole.usableDistance = 99999f;
+                PlayerControl.LocalPlayer.transform.position = ConsoleCache.VitalsConsole.transform.position;
+                ConsoleCache.VitalsPassiveButton.OnClick.Invoke();
+                ConsoleCache.VitalsConsole.usableDistance = _Bufferredistance;
             PlayerControl.LocalPlayer.transform.position = playerPosition;
             StartCooldown();
             // With AgentShareCooldown on, all agent abilities go on cooldown together.
@@ -39,8 +39,8 @@ public class DescriptorIssuerWrapper : PrinterPredicate
 
     public override bool ButtonEnabled()
     {
-        // Requires singletonPredicate on the current map and the vitals toggle on.
-        if (PlayerControl.LocalPlayer != null && PredicatePredicate.singletonPredicate != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentVitalsUseToggle))
+        // Requires VitalsConsole on the current map and the vitals toggle on.
+        if (PlayerControl.LocalPlayer != null && ConsoleCache.VitalsConsole != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentVitalsUseToggle))
         {
             return base.ButtonEnabled();
         }

@@ -52,8 +52,8 @@ namespace TownOfImpostors.Wrappers
         /// </summary>
         public static void Setup()
         {
-            _Method = TaskTask.GetPlayerRenderer(PlayerControl.LocalPlayer).sprite;
-            m_Process = TaskTask.GetPlayerRenderer(PlayerControl.LocalPlayer).material;
+            _Method = PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer).sprite;
+            m_Process = PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer).material;
 
             if (ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel))
             {
@@ -199,13 +199,13 @@ namespace TownOfImpostors.Wrappers
 
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
-                if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
+                if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
                 {
-                    if (TaskTask.IsLocalPlayer(PlayerControl.AllPlayerControls[i]))
+                    if (PlayerExtensions.IsLocalPlayer(PlayerControl.AllPlayerControls[i]))
                     {
                         continue;
                     }
-                    else if (TaskTask.IsDead(PlayerControl.AllPlayerControls[i]))
+                    else if (PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[i]))
                     {
                         if (_Broadcaster.ContainsKey(PlayerControl.AllPlayerControls[i].PlayerId))
                         {
@@ -239,9 +239,9 @@ namespace TownOfImpostors.Wrappers
         {
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
-                if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
+                if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
                 {
-                    if (TaskTask.IsDead(PlayerControl.AllPlayerControls[i]))
+                    if (PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[i]))
                     {
                         if (_Broadcaster.ContainsKey(PlayerControl.AllPlayerControls[i].PlayerId))
                         {
@@ -264,7 +264,7 @@ namespace TownOfImpostors.Wrappers
 
                 // Dousing stops if the target vents or dies, the local player dies, or the gap
                 // goes past 1.0.
-                if (_Object.inVent || TaskTask.IsDead(_Object) || TaskTask.IsDead(PlayerControl.LocalPlayer) || IssuerTask.GetTrueDistBetweenPlayers(PlayerControl.LocalPlayer, _Object) > 1.0)
+                if (_Object.inVent || PlayerExtensions.IsDead(_Object) || PlayerExtensions.IsDead(PlayerControl.LocalPlayer) || IssuerTask.GetTrueDistBetweenPlayers(PlayerControl.LocalPlayer, _Object) > 1.0)
                 {
                     StopDousing();
                 }
@@ -293,8 +293,8 @@ namespace TownOfImpostors.Wrappers
                         sprit.material = m_Process;
                         // Icons share one material instance, so these colour sets may tint every
                         // icon made from it.
-                        sprit.material.SetColor("_BackColor", GlobalPredicate.SearchTests()[TaskTask.GetColorId(_Object)]);
-                        sprit.material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[TaskTask.GetColorId(_Object)]);
+                        sprit.material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(_Object)]);
+                        sprit.material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(_Object)]);
                         aspectPosition.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
                         // Uses the count before the Add below as this icon's index, matching the
                         // layout in CheckDousedPlayers.
@@ -331,7 +331,7 @@ namespace TownOfImpostors.Wrappers
 
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
-                if (!TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]) || TaskTask.IsDead(PlayerControl.AllPlayerControls[i]) || PlayerControl.AllPlayerControls[i].inVent || _Broadcaster.ContainsKey(PlayerControl.AllPlayerControls[i].PlayerId))
+                if (!PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]) || PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[i]) || PlayerControl.AllPlayerControls[i].inVent || _Broadcaster.ContainsKey(PlayerControl.AllPlayerControls[i].PlayerId))
                 {
                     continue;
                 }

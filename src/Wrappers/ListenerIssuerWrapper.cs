@@ -10,9 +10,9 @@ namespace TownOfImpostors.Wrappers
     /// Button that drops the body the local player is carrying. It only shows while the local
     /// player has an entry whose _HelperIssuer is non-null.
     /// </summary>
-    public class ListenerIssuerWrapper : PrinterPredicate
+    public class ListenerIssuerWrapper : CustomButton
     {
-        public ListenerIssuerWrapper(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+        public ListenerIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
         {
         }
 
@@ -30,9 +30,9 @@ namespace TownOfImpostors.Wrappers
         {
             // Each category is gated by its own option. A category not listed here passes this
             // check.
-            if (PlayerControl.LocalPlayer == null || category == TextViewInitFlagsPrivate.Impostor && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
-                || category == TextViewInitFlagsPrivate.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
-                || category == TextViewInitFlagsPrivate.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
+            if (PlayerControl.LocalPlayer == null || category == ButtonCategory.Impostor && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
+                || category == ButtonCategory.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
+                || category == ButtonCategory.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
             if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
             {
                 if (ThreadPredicate.systemPredicate.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out ThreadPredicate.MapperTaskComp playerTasks))

@@ -33,11 +33,11 @@ namespace TownOfImpostors.Wrappers
             {
                 expression.Add(refPlayer.PlayerId, new AttrTask()
                 {
-                    _CodeTask = TaskTask.GetColorId(refPlayer),
-                    rulesTask = TaskTask.GetSkinId(refPlayer),
-                    m_MappingTask = TaskTask.GetHatId(refPlayer),
-                    expressionTask = TaskTask.GetPetId(refPlayer),
-                    _ComparatorTask = TaskTask.GetPlayerName(refPlayer),
+                    _CodeTask = PlayerExtensions.GetColorId(refPlayer),
+                    rulesTask = PlayerExtensions.GetSkinId(refPlayer),
+                    m_MappingTask = PlayerExtensions.GetHatId(refPlayer),
+                    expressionTask = PlayerExtensions.GetPetId(refPlayer),
+                    _ComparatorTask = PlayerExtensions.GetPlayerName(refPlayer),
                     m_AdvisorTask = refPlayer.nameText.Color
                 });
             }
@@ -50,7 +50,7 @@ namespace TownOfImpostors.Wrappers
         }
         public static bool IsDisguised(this GameData.OFKOJOKOOAK playerInfo)
         {
-            return m_Comparator.ContainsKey(TaskTask.GetPlayerId(playerInfo));
+            return m_Comparator.ContainsKey(PlayerExtensions.GetPlayerId(playerInfo));
         }
         public static PlayerControl GetDisguise(this PlayerControl playerControl)
         {
@@ -59,7 +59,7 @@ namespace TownOfImpostors.Wrappers
         }
         public static PlayerControl GetDisguise(this GameData.OFKOJOKOOAK playerInfo)
         {
-            return IssuerTask.GetPlayerById(m_Comparator[TaskTask.GetPlayerId(playerInfo)]);
+            return IssuerTask.GetPlayerById(m_Comparator[PlayerExtensions.GetPlayerId(playerInfo)]);
         }
         /// <summary>
         /// Keyed by player id; holds each player's original look.
@@ -84,11 +84,11 @@ namespace TownOfImpostors.Wrappers
                     {
                         expression.Add(PlayerControl.AllPlayerControls[i].PlayerId, new AttrTask()
                         {
-                            _CodeTask = TaskTask.GetColorId(PlayerControl.AllPlayerControls[i]),
-                            rulesTask = TaskTask.GetSkinId(PlayerControl.AllPlayerControls[i]),
-                            m_MappingTask = TaskTask.GetHatId(PlayerControl.AllPlayerControls[i]),
-                            expressionTask = TaskTask.GetPetId(PlayerControl.AllPlayerControls[i]),
-                            _ComparatorTask = TaskTask.GetPlayerName(PlayerControl.AllPlayerControls[i]),
+                            _CodeTask = PlayerExtensions.GetColorId(PlayerControl.AllPlayerControls[i]),
+                            rulesTask = PlayerExtensions.GetSkinId(PlayerControl.AllPlayerControls[i]),
+                            m_MappingTask = PlayerExtensions.GetHatId(PlayerControl.AllPlayerControls[i]),
+                            expressionTask = PlayerExtensions.GetPetId(PlayerControl.AllPlayerControls[i]),
+                            _ComparatorTask = PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[i]),
                             m_AdvisorTask = PlayerControl.AllPlayerControls[i].nameText.Color
                         });
                     }
@@ -114,7 +114,7 @@ namespace TownOfImpostors.Wrappers
                 {
                     for (int j = 0; j < PlayerControl.AllPlayerControls.Count; j++)
                     {
-                        if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[j]))
+                        if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[j]))
                         {
                             // Only players with a disguise entry are restored; recorded players
                             // without one keep their current look.

@@ -10,9 +10,9 @@ namespace TownOfImpostors.Wrappers
     /// Button that starts dragging the body in ThreadPredicate._StrategyPredicate. It hides while
     /// the local player already holds one.
     /// </summary>
-    public class PrinterIssuerWrapper : PrinterPredicate
+    public class PrinterIssuerWrapper : CustomButton
     {
-        public PrinterIssuerWrapper(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+        public PrinterIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
         {
         }
 
@@ -27,9 +27,9 @@ namespace TownOfImpostors.Wrappers
 
         public override bool ButtonEnabled()
         {
-            if (PlayerControl.LocalPlayer == null || category == TextViewInitFlagsPrivate.Impostor && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
-                || category == TextViewInitFlagsPrivate.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
-                || category == TextViewInitFlagsPrivate.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
+            if (PlayerControl.LocalPlayer == null || category == ButtonCategory.Impostor && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
+                || category == ButtonCategory.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
+                || category == ButtonCategory.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
             // Unlike the drop button, a missing entry does not hide this button. Only a non-null
             // _HelperIssuer does.
             if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
@@ -54,7 +54,7 @@ namespace TownOfImpostors.Wrappers
             }
             // For the Doctor category, DefinitionPredicateQueue._MerchantPredicate blocks
             // dragging.
-            if (category == TextViewInitFlagsPrivate.Doctor && DefinitionPredicateQueue._MerchantPredicate)
+            if (category == ButtonCategory.Doctor && DefinitionPredicateQueue._MerchantPredicate)
             {
                 return false;
             }

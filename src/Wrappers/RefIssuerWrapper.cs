@@ -11,9 +11,9 @@ namespace TownOfImpostors.Wrappers
     /// Ability button that samples DNA from the nearest living player, body or decoy and tints its
     /// preview sprites with that target's colours.
     /// </summary>
-    public class RefIssuerWrapper : PrinterPredicate
+    public class RefIssuerWrapper : CustomButton
     {
-        public RefIssuerWrapper(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, 
+        public RefIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, 
             Thread spriteName, Vector2 positionOffset) 
             : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
 
@@ -29,11 +29,11 @@ namespace TownOfImpostors.Wrappers
         /// </summary>
         public void GetPlayerSpriteAndMaterial()
         {
-            if (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) && 
-            TaskTask.GetPlayerRenderer(PlayerControl.LocalPlayer) != null)
+            if (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) && 
+            PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer) != null)
             {
-                test = TaskTask.GetPlayerRenderer(PlayerControl.LocalPlayer).sprite;
-                _Utils = TaskTask.GetPlayerRenderer(PlayerControl.LocalPlayer).material;
+                test = PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer).sprite;
+                _Utils = PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer).material;
                 writer.sprite = test;
                 writer.material = _Utils;
                 m_Helper.sprite = test;
@@ -170,8 +170,8 @@ namespace TownOfImpostors.Wrappers
                 }
                 // This checks the local player's renderer, not the target's, because the preview
                 // reuses the local player's sprite.
-                if (targetDNA != null && TaskTask.PlayerDataNotNull(targetDNA) && 
-                TaskTask.GetPlayerRenderer(PlayerControl.LocalPlayer) != null)
+                if (targetDNA != null && PlayerExtensions.PlayerDataNotNull(targetDNA) && 
+                PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer) != null)
                 {
                     // A target is sampled only when it is closer than 0.75 units. Otherwise the
                     // click does nothing and the previous sample is kept.
@@ -186,22 +186,22 @@ namespace TownOfImpostors.Wrappers
                         }
                         if (adapter != null)
                         {
-                            // The colour id indexes two palettes: CloneTests supplies the body
-                            // colour and SearchTests the back colour.
-                            adapter.color = GlobalPredicate.CloneTests()[TaskTask.GetColorId(targetDNA)];
+                            // The colour id indexes two palettes: GetBodyColors supplies the body
+                            // colour and GetShadowColors the back colour.
+                            adapter.color = PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(targetDNA)];
                         }
                         if (writer.material != null)
                         {
                             // Full alpha reveals the preview that was created transparent.
                             writer.color = new Color(1f, 1f, 1f, 1f);
-                            writer.material.SetColor("_BackColor", GlobalPredicate.SearchTests()[TaskTask.GetColorId(targetDNA)]);
-                            writer.material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[TaskTask.GetColorId(targetDNA)]);
+                            writer.material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(targetDNA)]);
+                            writer.material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(targetDNA)]);
                         }
                         if (m_Helper.material != null)
                         {
                             m_Helper.color = new Color(1f, 1f, 1f, 1f);
-                            m_Helper.material.SetColor("_BackColor", GlobalPredicate.SearchTests()[TaskTask.GetColorId(targetDNA)]);
-                            m_Helper.material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[TaskTask.GetColorId(targetDNA)]);
+                            m_Helper.material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(targetDNA)]);
+                            m_Helper.material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(targetDNA)]);
                         }
                     }
                 }

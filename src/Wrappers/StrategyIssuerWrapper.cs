@@ -9,9 +9,9 @@ namespace TownOfImpostors.Wrappers;
 /// <summary>
 /// Disposes of the body the local player holds.
 /// </summary>
-public class StrategyIssuerWrapper : PrinterPredicate
+public class StrategyIssuerWrapper : CustomButton
 {
-    public StrategyIssuerWrapper(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public StrategyIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 

@@ -49,7 +49,7 @@ public static class Wrapper
             // Players without a skin layer are skipped, and CreateDecoy cannot look them up later.
             if (PlayerControl.AllPlayerControls[i].MyPhysics?.Skin?.layer != null)
             {
-                Wrapper.SkinIds.Add(PlayerControl.AllPlayerControls[i].PlayerId, TownOfImpostors.Common.TaskTask.GetSkinId(PlayerControl.AllPlayerControls[i]));
+                Wrapper.SkinIds.Add(PlayerControl.AllPlayerControls[i].PlayerId, TownOfImpostors.Common.PlayerExtensions.GetSkinId(PlayerControl.AllPlayerControls[i]));
             }
         }
         Wrapper.SetupDecoyArrow();
@@ -65,7 +65,7 @@ public static class Wrapper
         if (Wrapper.IsSetup)
         {
             // && binds tighter than ||, so this reads as (impostor and swap ability) or trickster.
-            if (TownOfImpostors.Common.TaskTask.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.EventPredicateWorker.GetBoolFromReference(TownOfImpostors.Common.LcidList.DecoySwapAbility) || TownOfImpostors.Composer.ValTaskComp.IsTrickster(PlayerControl.LocalPlayer.PlayerId))
+            if (TownOfImpostors.Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.EventPredicateWorker.GetBoolFromReference(TownOfImpostors.Common.LcidList.DecoySwapAbility) || TownOfImpostors.Composer.ValTaskComp.IsTrickster(PlayerControl.LocalPlayer.PlayerId))
             {
                 if (Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
                 {
@@ -93,7 +93,7 @@ public static class Wrapper
                 }
             }
         }
-        else if (TownOfImpostors.Common.TaskTask.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.EventPredicateWorker.GetBoolFromReference(TownOfImpostors.Common.LcidList.DecoySwapAbility))
+        else if (TownOfImpostors.Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.EventPredicateWorker.GetBoolFromReference(TownOfImpostors.Common.LcidList.DecoySwapAbility))
         {
             Wrapper.Setup();
         }
@@ -175,7 +175,7 @@ public static class Wrapper
     {
         // Read before the idle animation is forced, so the decoy keeps the facing the player had
         // at that moment.
-        bool flipX = TownOfImpostors.Common.TaskTask.GetPlayerRenderer(refPlayer).flipX;
+        bool flipX = TownOfImpostors.Common.PlayerExtensions.GetPlayerRenderer(refPlayer).flipX;
         PlayerControl playerControl = refPlayer;
         if (Mapping.IsDisguised(refPlayer))
         {
@@ -187,8 +187,8 @@ public static class Wrapper
         // Forces the player into idle so the copied sprite is a standing frame rather than a
         // walking one.
         refPlayer.MyPhysics.NDIJGONKPMC.Play(refPlayer.MyPhysics.IdleAnim, 1f);
-        spriteRenderer.sprite = TownOfImpostors.Common.TaskTask.GetPlayerRenderer(refPlayer).sprite;
-        spriteRenderer.material = TownOfImpostors.Common.TaskTask.GetPlayerRenderer(playerControl).material;
+        spriteRenderer.sprite = TownOfImpostors.Common.PlayerExtensions.GetPlayerRenderer(refPlayer).sprite;
+        spriteRenderer.material = TownOfImpostors.Common.PlayerExtensions.GetPlayerRenderer(playerControl).material;
         // Clears any highlight outline that was copied with the material.
         spriteRenderer.material.SetFloat("_Outline", 0f);
         spriteRenderer.flipX = flipX;
@@ -201,16 +201,16 @@ public static class Wrapper
         playerControl2.transform.position = refPlayer.transform.position;
         playerControl2.name = "Decoy";
         playerControl2.JCLEEAHKPKG = new GameData.OFKOJOKOOAK(playerControl2);
-        TownOfImpostors.Common.TaskTask.SetColorId(playerControl2, TownOfImpostors.Common.TaskTask.GetColorId(playerControl));
-        TownOfImpostors.Common.TaskTask.SetHatId(playerControl2, TownOfImpostors.Common.TaskTask.GetHatId(playerControl));
-        TownOfImpostors.Common.TaskTask.SetPetId(playerControl2, TownOfImpostors.Common.TaskTask.GetPetId(playerControl));
-        TownOfImpostors.Common.TaskTask.SetSkinId(playerControl2, TownOfImpostors.Common.TaskTask.GetSkinId(playerControl));
-        TownOfImpostors.Common.TaskTask.SetPlayerName(playerControl2, TownOfImpostors.Common.TaskTask.GetPlayerName(playerControl));
-        TownOfImpostors.Common.TaskTask.SetPlayerId(playerControl2, (byte)(refPlayer.PlayerId + Wrapper.DecoyIdOffset));
+        TownOfImpostors.Common.PlayerExtensions.SetColorId(playerControl2, TownOfImpostors.Common.PlayerExtensions.GetColorId(playerControl));
+        TownOfImpostors.Common.PlayerExtensions.SetHatId(playerControl2, TownOfImpostors.Common.PlayerExtensions.GetHatId(playerControl));
+        TownOfImpostors.Common.PlayerExtensions.SetPetId(playerControl2, TownOfImpostors.Common.PlayerExtensions.GetPetId(playerControl));
+        TownOfImpostors.Common.PlayerExtensions.SetSkinId(playerControl2, TownOfImpostors.Common.PlayerExtensions.GetSkinId(playerControl));
+        TownOfImpostors.Common.PlayerExtensions.SetPlayerName(playerControl2, TownOfImpostors.Common.PlayerExtensions.GetPlayerName(playerControl));
+        TownOfImpostors.Common.PlayerExtensions.SetPlayerId(playerControl2, (byte)(refPlayer.PlayerId + Wrapper.DecoyIdOffset));
         // Taken out of both global player lists so game-wide iterations do not see the decoy as a
         // real player.
         PlayerControl.AllPlayerControls.Remove(playerControl2);
-        GameData.Instance.AllPlayers.Remove(TownOfImpostors.Common.TaskTask.GetPlayerInfo(playerControl2));
+        GameData.Instance.AllPlayers.Remove(TownOfImpostors.Common.PlayerExtensions.GetPlayerInfo(playerControl2));
         GameObject gameObject4 = new GameObject("HatParent");
         gameObject4.transform.SetParent(playerControl2.transform, worldPositionStays: false);
         // The hat offset mirrors with facing: x is +0.05 when flipped and -0.05 otherwise.
@@ -271,7 +271,7 @@ public static class Wrapper
             skinLayer.transform.position = playerControl2.transform.position + new Vector3(0f, 0f, -1E-06f);
             // Skin id 18 keeps the orientation that MPEPCGDPFOD gave it. Every other skin is
             // flipped directly.
-            if (playerControl?.MyPhysics?.Skin?.layer?.sprite != null && TownOfImpostors.Common.TaskTask.GetSkinId(playerControl) == 18)
+            if (playerControl?.MyPhysics?.Skin?.layer?.sprite != null && TownOfImpostors.Common.PlayerExtensions.GetSkinId(playerControl) == 18)
             {
             }
             else
@@ -281,7 +281,7 @@ public static class Wrapper
         }
         // The pet id is read back from the decoy after SetPetId, so it is the disguise's pet when
         // one is active.
-        PetBehaviour petBehaviour = DestroyableSingleton<HatManager>.PNHJJOPNHNC.BIEOOOMIPCN(TownOfImpostors.Common.TaskTask.GetPetId(playerControl2));
+        PetBehaviour petBehaviour = DestroyableSingleton<HatManager>.PNHJJOPNHNC.BIEOOOMIPCN(TownOfImpostors.Common.PlayerExtensions.GetPetId(playerControl2));
         PetBehaviour petBehaviour2 = null;
         if (petBehaviour != null)
         {
@@ -400,21 +400,21 @@ public static class Wrapper
         // The position is captured now, because the decoy is gone by the time the deferred step
         // runs.
         Vector3 position = decoy.transform.position;
-        if (TownOfImpostors.Common.TaskTask.IsLocalPlayer(killer) && NFONDPLFBCP.IMDPNBBIMCH())
+        if (TownOfImpostors.Common.PlayerExtensions.IsLocalPlayer(killer) && NFONDPLFBCP.IMDPNBBIMCH())
         {
             SoundManager.FODPBCKIIOM.PlaySound(PlayerControl.LocalPlayer.KillSfx, false, 0.8f);
         }
-        if (TownOfImpostors.Common.TaskTask.IsImpostor(killer))
+        if (TownOfImpostors.Common.PlayerExtensions.IsImpostor(killer))
         {
-            killer.SetKillTimer(TownOfImpostors.Common.GlobalPredicate.GetImpostorKillCooldownSetting());
+            killer.SetKillTimer(TownOfImpostors.Common.PaletteAndSettings.GetImpostorKillCooldownSetting());
         }
-        else if (TownOfImpostors.Composer.ValTaskComp.IsSheriff(killer.PlayerId) && TownOfImpostors.Common.TaskTask.IsLocalPlayer(killer))
+        else if (TownOfImpostors.Composer.ValTaskComp.IsSheriff(killer.PlayerId) && TownOfImpostors.Common.PlayerExtensions.IsLocalPlayer(killer))
         {
             TownOfImpostors.Queues.WriterPredicate.m_AdapterPredicate = System.DateTime.UtcNow;
         }
         PlayerPhysics myPhysics = killer.MyPhysics;
         KillAnimation.SetMovement(killer, false);
-        if (TownOfImpostors.Common.TaskTask.IsLocalPlayer(killer))
+        if (TownOfImpostors.Common.PlayerExtensions.IsLocalPlayer(killer))
         {
             Camera.main.GetComponent<FollowerCamera>().Locked = true;
         }
@@ -431,7 +431,7 @@ public static class Wrapper
                 killer.NetTransform.SnapTo(position);
                 component.Play(myPhysics.IdleAnim, 1f);
                 KillAnimation.SetMovement(killer, true);
-                if (TownOfImpostors.Common.TaskTask.IsLocalPlayer(killer))
+                if (TownOfImpostors.Common.PlayerExtensions.IsLocalPlayer(killer))
                 {
                     Camera.main.GetComponent<FollowerCamera>().Locked = false;
                 }
@@ -486,10 +486,10 @@ public static class Wrapper
     public static void SwapDecoy(byte refPlayerId)
     {
         PlayerControl playerById = TownOfImpostors.Queues.IssuerTask.GetPlayerById(refPlayerId);
-        uint petId = TownOfImpostors.Common.TaskTask.GetPetId(playerById);
+        uint petId = TownOfImpostors.Common.PlayerExtensions.GetPetId(playerById);
         if (Mapping.IsDisguised(playerById))
         {
-            petId = TownOfImpostors.Common.TaskTask.GetPetId(Mapping.GetDisguise(playerById));
+            petId = TownOfImpostors.Common.PlayerExtensions.GetPetId(Mapping.GetDisguise(playerById));
         }
         PlayerControl decoy = Wrapper.Decoys[refPlayerId].Decoy;
         Vector3 val = playerById.transform.position;
@@ -545,7 +545,7 @@ public static class Wrapper
     public static void SetDecoyFlip(byte refPlayerId)
     {
         PlayerControl playerById = TownOfImpostors.Queues.IssuerTask.GetPlayerById(refPlayerId);
-        bool flipX = TownOfImpostors.Common.TaskTask.GetPlayerRenderer(playerById).flipX;
+        bool flipX = TownOfImpostors.Common.PlayerExtensions.GetPlayerRenderer(playerById).flipX;
         bool flipX2 = Wrapper.Decoys[refPlayerId].BodyRenderer.flipX;
         Wrapper.Decoys[refPlayerId].BodyRenderer.flipX = flipX;
         Wrapper.Decoys[refPlayerId].HatFrontRenderer.transform.parent.localPosition = new Vector3(flipX ? 0.05f : (-0.05f), 0.65f, 0f);
@@ -553,9 +553,9 @@ public static class Wrapper
         Wrapper.Decoys[refPlayerId].HatBackRenderer.flipX = flipX;
         if (Wrapper.Decoys[refPlayerId].SkinRenderer != null)
         {
-            if (Wrapper.Decoys[refPlayerId].Skin != null && TownOfImpostors.Common.TaskTask.GetSkinId(Wrapper.Decoys[refPlayerId].SourcePlayer) == 18)
+            if (Wrapper.Decoys[refPlayerId].Skin != null && TownOfImpostors.Common.PlayerExtensions.GetSkinId(Wrapper.Decoys[refPlayerId].SourcePlayer) == 18)
             {
-                Wrapper.Decoys[refPlayerId].Skin.MPEPCGDPFOD(TownOfImpostors.Common.TaskTask.GetSkinId(Wrapper.Decoys[refPlayerId].SourcePlayer), flipX);
+                Wrapper.Decoys[refPlayerId].Skin.MPEPCGDPFOD(TownOfImpostors.Common.PlayerExtensions.GetSkinId(Wrapper.Decoys[refPlayerId].SourcePlayer), flipX);
             }
             else
             {
@@ -563,7 +563,7 @@ public static class Wrapper
             }
         }
 
-        TownOfImpostors.Common.TaskTask.GetPlayerRenderer(playerById).flipX = flipX2;
+        TownOfImpostors.Common.PlayerExtensions.GetPlayerRenderer(playerById).flipX = flipX2;
         playerById.MyPhysics.ResetMoveState(true);
     }
 

@@ -8,7 +8,7 @@ using TownOfImpostors.Workers;
 
 namespace TownOfImpostors.Common
 {
-    public partial class PrinterPredicate
+    public partial class CustomButton
     {
         public KillButtonManager killButtonManager;
         public HudManager hudManager;
@@ -23,7 +23,7 @@ namespace TownOfImpostors.Common
         public float timer = 0f;
         public bool cooldownEndHandled = false;
         public bool showTimerText = false;
-        public TextViewInitFlagsPrivate category;
+        public ButtonCategory category;
         public LcidList cooldownReference = LcidList.ZeroCooldown;
         public bool IsCoolingDown()
         {
@@ -31,7 +31,7 @@ namespace TownOfImpostors.Common
         }
         public bool hideTimer = false;
         public bool meetingActive = false;
-        public ContainerTaskComp container;
+        public ButtonGroup container;
         public Sprite sprite = null;
         public int index;
         public TextRenderer infoText = null;
@@ -39,7 +39,7 @@ namespace TownOfImpostors.Common
         public System.Action onShow;
         public System.Action onCooldownEnd;
         public KeyCode hotkey = KeyCode.Keypad0;
-        public PrinterPredicate(TextViewInitFlagsPrivate category,
+        public CustomButton(ButtonCategory category,
             HudManager hudManager,
             LcidList cooldownReference,
             global::TownOfImpostors.Queues.Thread spriteName,
@@ -69,14 +69,14 @@ namespace TownOfImpostors.Common
         public virtual bool ButtonEnabled()
         {
             // Dead players or those without player data never see the button.
-            if (!TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) || TaskTask.IsDead(PlayerControl.LocalPlayer)) return false;
+            if (!PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) || PlayerExtensions.IsDead(PlayerControl.LocalPlayer)) return false;
             else if (MeetingHud.Instance != null || ExileController.Instance != null)
             {
                 meetingActive = true;
                 return false;
             }
 
-            var impostor = TaskTask.IsImpostor(PlayerControl.LocalPlayer);
+            var impostor = PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer);
 
             var doctor = ValTaskComp.IsDoctor(PlayerControl.LocalPlayer.PlayerId);
 
@@ -95,15 +95,15 @@ namespace TownOfImpostors.Common
             // roles also count.
             switch (category)
             {
-                case TextViewInitFlagsPrivate.None: return true;
-                case TextViewInitFlagsPrivate.Crew: return !impostor;
-                case TextViewInitFlagsPrivate.Impostor: return impostor;
-                case TextViewInitFlagsPrivate.Doctor: return doctor;
-                case TextViewInitFlagsPrivate.Agent: return agent;
-                case TextViewInitFlagsPrivate.Arsonist: return arsonist;
-                case TextViewInitFlagsPrivate.Trickster: return trickster;
-                case TextViewInitFlagsPrivate.Operative: return operative;
-                case TextViewInitFlagsPrivate.Jester: return jester;
+                case ButtonCategory.None: return true;
+                case ButtonCategory.Crew: return !impostor;
+                case ButtonCategory.Impostor: return impostor;
+                case ButtonCategory.Doctor: return doctor;
+                case ButtonCategory.Agent: return agent;
+                case ButtonCategory.Arsonist: return arsonist;
+                case ButtonCategory.Trickster: return trickster;
+                case ButtonCategory.Operative: return operative;
+                case ButtonCategory.Jester: return jester;
                 default: return false;
             }
 

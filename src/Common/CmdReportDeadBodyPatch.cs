@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 namespace TownOfImpostors.Common
 {
     [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.CmdReportDeadBody))]
-    public static class Creator
+    public static class CmdReportDeadBodyPatch
     {
         /// <summary>
         /// This runs after every report call, but only a detective on the local client gets the

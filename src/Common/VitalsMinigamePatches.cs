@@ -4,10 +4,10 @@ using UnityEngine;
 
 namespace TownOfImpostors.Common
 {
-    internal class Rules
+    internal class VitalsMinigamePatches
     {
         [HarmonyPatch(typeof(VitalsMinigame), nameof(VitalsMinigame.Begin))]
-        public static class InvocationTask
+        public static class VitalsMinigameBeginPatch
         {
             /// <summary>
             /// Empty postfix: the vitals screen runs with no extra behaviour.

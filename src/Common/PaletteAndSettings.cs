@@ -4,37 +4,37 @@ using TownOfImpostors.Queues;
 
 namespace TownOfImpostors.Common
 {
-    public static class GlobalPredicate
+    public static class PaletteAndSettings
     {
-        public static UnhollowerBaseLib.Il2CppStructArray<StringNames> MoveTests() {
+        public static UnhollowerBaseLib.Il2CppStructArray<StringNames> GetColorNames() {
             return GLNPIJPGGNJ.OCCIKHJPJPK;
         }
 
-        public static void PopTests(UnhollowerBaseLib.Il2CppStructArray<StringNames> value) {
+        public static void SetColorNames(UnhollowerBaseLib.Il2CppStructArray<StringNames> value) {
             GLNPIJPGGNJ.OCCIKHJPJPK = value;
         }
 
-        public static UnhollowerBaseLib.Il2CppStructArray<StringNames> LoginTests() {
+        public static UnhollowerBaseLib.Il2CppStructArray<StringNames> GetShortColorNames() {
             return GLNPIJPGGNJ.BHKNAPNFGEB;
         }
 
-        public static void ManageTests(UnhollowerBaseLib.Il2CppStructArray<StringNames> value) {
+        public static void SetShortColorNames(UnhollowerBaseLib.Il2CppStructArray<StringNames> value) {
             GLNPIJPGGNJ.BHKNAPNFGEB = value;
         }
 
-        public static UnhollowerBaseLib.Il2CppStructArray<Color32> SearchTests() {
+        public static UnhollowerBaseLib.Il2CppStructArray<Color32> GetShadowColors() {
             return GLNPIJPGGNJ.CHIIBPFJACF;
         }
 
-        public static void ValidateTests(UnhollowerBaseLib.Il2CppStructArray<Color32> value) {
+        public static void SetShadowColors(UnhollowerBaseLib.Il2CppStructArray<Color32> value) {
             GLNPIJPGGNJ.CHIIBPFJACF = value;
         }
 
-        public static UnhollowerBaseLib.Il2CppStructArray<Color32> CloneTests() {
+        public static UnhollowerBaseLib.Il2CppStructArray<Color32> GetBodyColors() {
             return GLNPIJPGGNJ.CALCLMEEPGL;
         }
 
-        public static void ConnectTests(UnhollowerBaseLib.Il2CppStructArray<Color32> value) {
+        public static void SetBodyColors(UnhollowerBaseLib.Il2CppStructArray<Color32> value) {
             GLNPIJPGGNJ.CALCLMEEPGL = value;
         }
 

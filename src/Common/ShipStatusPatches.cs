@@ -9,10 +9,10 @@ using GameOverReason = JBJHCLOILBF;
 namespace TownOfImpostors.Common
 {
     [HarmonyPatch]
-    public static class PublisherPredicate
+    public static class ShipStatusPatches
     {
         [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.Start))]
-        public static class ExpressionTaskComp
+        public static class ShipStatusStartPatch
         {
             /// <summary>
             /// Load registers the handlers before PatchAll, so m_Ref is never null when this
@@ -26,7 +26,7 @@ namespace TownOfImpostors.Common
         }
 
         [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.OnDestroy))]
-        public static class GetterIssuer
+        public static class ShipStatusOnDestroyPatch
         {
             /// <summary>
             /// This is a prefix, so round state is cleared before the original OnDestroy body runs.
@@ -39,7 +39,7 @@ namespace TownOfImpostors.Common
         }
 
         [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.NBEBPPBCGLJ))]
-        public static class IndexerIssuer
+        public static class ShipStatusEndCheckPatch
         {
             public static void Postfix()
             {
@@ -58,7 +58,7 @@ namespace TownOfImpostors.Common
 
                 // Counts players who have data, are connected and are alive. With five players and
                 // two dead the count is 3, which is low enough for the lovers win.
-                int num = 0;
+                int aliveCount = 0;
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
                     if (
@@ -67,13 +67,13 @@ namespace TownOfImpostors.Common
                         !PlayerControl.AllPlayerControls[i].IsDead()
                     )
                     {
-                        num++;
+                        aliveCount++;
                     }
                 }
 
                 // Field.initializer is set once the Arsonist has been flagged as impostor to win,
                 // which blocks the lovers win from then on.
-                if (num <= 3 && !Field.initializer && Customer._Authentication)
+                if (aliveCount <= 3 && !Field.initializer && Customer._Authentication)
                 {
                     Customer.SetupLoverWin();
                 }
@@ -81,7 +81,7 @@ namespace TownOfImpostors.Common
         }
 
         [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.PBKIGLMJEDH))]
-        public static class ComparatorTaskComp
+        public static class ShipStatusEndGamePatch
         {
             public static bool Prefix([HarmonyArgument(0)] GameOverReason endReason)
             {
@@ -119,7 +119,7 @@ namespace TownOfImpostors.Common
         }
 
         [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.IsGameOverDueToDeath))]
-        public static class WatcherIssuer
+        public static class IsGameOverDueToDeathPatch
         {
             public static bool Prefix(ref bool __result)
             {
@@ -143,7 +143,7 @@ namespace TownOfImpostors.Common
         }
 
         [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.CalculateLightRadius))]
-        public static class UtilsPredicateQueue
+        public static class CalculateLightRadiusPatch
         {
             public static bool Prefix(ref float __result)
             {

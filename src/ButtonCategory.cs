@@ -1,9 +1,9 @@
 namespace TownOfImpostors
 {
     /// <summary>
-    /// The role whose players see a custom button; PrinterPredicate.ButtonEnabled switches on it.
+    /// The role whose players see a custom button; CustomButton.ButtonEnabled switches on it.
     /// </summary>
-    public enum TextViewInitFlagsPrivate
+    public enum ButtonCategory
     {
         None,
         Crew,

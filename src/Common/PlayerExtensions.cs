@@ -11,7 +11,7 @@ namespace TownOfImpostors.Common
     /// JCLEEAHKPKG without a null check, so test PlayerDataNotNull first when a player may have no
     /// data.
     /// </summary>
-    public static class TaskTask
+    public static class PlayerExtensions
     {
         /// <summary>
         /// Null-safe: false when either the control or its JCLEEAHKPKG is null.
@@ -126,10 +126,10 @@ namespace TownOfImpostors.Common
         {
             // Any earlier role line is dropped before appending, so repeated calls keep exactly
             // one role line.
-            string okayName = playerControl.GetPlayerName().Split('\n')[0];
+            string nameWithoutRole = playerControl.GetPlayerName().Split('\n')[0];
             // The stored name and the visible label are both written so they stay identical.
-            playerControl.SetPlayerName(okayName + "\n" + roleInfo.m_ConfigurationTask);
-            playerControl.nameText.Text = okayName + "\n" + roleInfo.m_ConfigurationTask;
+            playerControl.SetPlayerName(nameWithoutRole + "\n" + roleInfo.m_ConfigurationTask);
+            playerControl.nameText.Text = nameWithoutRole + "\n" + roleInfo.m_ConfigurationTask;
         }
 
         public static void SetupName(this PlayerControl playerControl, ValTaskComp.MerchantTask roleInfo) 
@@ -161,9 +161,9 @@ namespace TownOfImpostors.Common
             // Opaque white. The role line is then stripped from both the stored name and the
             // label, the reverse of SetRoleName.
             playerControl.nameText.Color = new Color(1f, 1f, 1f, 1f);
-            string okayName = playerControl.GetPlayerName().Split('\n')[0];
-            playerControl.SetPlayerName(okayName);
-            playerControl.nameText.Text = okayName;
+            string nameWithoutRole = playerControl.GetPlayerName().Split('\n')[0];
+            playerControl.SetPlayerName(nameWithoutRole);
+            playerControl.nameText.Text = nameWithoutRole;
         }
     }
 }

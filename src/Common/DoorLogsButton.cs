@@ -10,9 +10,9 @@ namespace TownOfImpostors.Common;
 /// <summary>
 /// Opens the door log remotely.
 /// </summary>
-public class Factory : PrinterPredicate
+public class DoorLogsButton : CustomButton
 {
-    public Factory(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DoorLogsButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -20,13 +20,13 @@ public class Factory : PrinterPredicate
     {
         if (CanUse() && !IsCoolingDown())
         {
-            // m_IssuerPredicate's usable distance is raised to 99999 so the click works from
+            // DoorLogsConsole's usable distance is raised to 99999 so the click works from
             // anywhere. It is restored straight after. The saved value must be read before the
             // override.
-            float _Bufferredistance = PredicatePredicate.m_IssuerPredicate.usableDistance;
-            PredicatePredicate.m_IssuerPredicate.usableDistance = 99999f;
-            PredicatePredicate.m_SchemaPredicate.OnClick.Invoke();
-            PredicatePredicate.m_IssuerPredicate.usableDistance = _Bufferredistance;
+            float savedDistance = ConsoleCache.DoorLogsConsole.usableDistance;
+            ConsoleCache.DoorLogsConsole.usableDistance = 99999f;
+            ConsoleCache.DoorLogsPassiveButton.OnClick.Invoke();
+            ConsoleCache.DoorLogsConsole.usableDistance = savedDistance;
             StartCooldown();
             // With AgentShareCooldown on, using one agent ability puts all of them on cooldown.
             if (EventPredicateWorker.GetBoolFromReference(LcidList.AgentShareCooldown))
@@ -38,8 +38,8 @@ public class Factory : PrinterPredicate
 
     public override bool ButtonEnabled()
     {
-        // Hidden on maps where m_IssuerPredicate is null, or when the door log toggle is off.
-        if (PlayerControl.LocalPlayer != null && PredicatePredicate.m_IssuerPredicate != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentDoorLogsUseToggle))
+        // Hidden on maps where DoorLogsConsole is null, or when the door log toggle is off.
+        if (PlayerControl.LocalPlayer != null && ConsoleCache.DoorLogsConsole != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentDoorLogsUseToggle))
         {
             return base.ButtonEnabled();
         }

@@ -9,13 +9,13 @@ namespace TownOfImpostors.Common;
 /// Tracker button with a charge count that refills one charge per cooldown, up to
 /// OperativeTrackerCharges.
 /// </summary>
-public class Decorator : PrinterPredicate
+public class TrackerButton : CustomButton
 {
-    public TextRenderer _Page = null;
-    public int _List = 0;
-    public bool m_Base = false;
+    public TextRenderer chargeText = null;
+    public int charges = 0;
+    public bool maxChargesReached = false;
 
-    public Decorator(TextViewInitFlagsPrivate category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public TrackerButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -24,35 +24,35 @@ public class Decorator : PrinterPredicate
         base.Setup();
         // Clones the timer text under the same parent to serve as the charge counter. It starts
         // blank and is filled by ButtonEnabled.
-        _Page = UnityEngine.Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
-        _Page.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
-        _Page.transform.position += new Vector3(-0.4f, 0.15f, 0f);
-        _Page.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
-        _Page.Text = "";
+        chargeText = UnityEngine.Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
+        chargeText.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+        chargeText.transform.position += new Vector3(-0.4f, 0.15f, 0f);
+        chargeText.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
+        chargeText.Text = "";
     }
 
     /// <summary>
-    /// Called only below the maximum. Reaching the maximum sets m_Base instead of restarting the
+    /// Called only below the maximum. Reaching the maximum sets maxChargesReached instead of restarting the
     /// cooldown. The next call after a charge is spent then restarts the cooldown without adding
     /// one.
     /// </summary>
     private void GainCharge()
     {
-        if (_List < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges))
+        if (charges < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges))
         {
-            if (m_Base == true)
+            if (maxChargesReached == true)
                 {
                     StartCooldown();
-                    m_Base = false;
+                    maxChargesReached = false;
                 }
                 else
                 {
                 // With a maximum of 2 from 0: each call adds 1 until 2 is reached. Using one drops
                 // to 1. The next call only restarts the cooldown, and a later call restores 2.
-                _List++;
-                if (_List == EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges))
+                charges++;
+                if (charges == EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges))
                 {
-                    m_Base = true;
+                    maxChargesReached = true;
                 }
                 else
                 {
@@ -66,9 +66,9 @@ public class Decorator : PrinterPredicate
     {
         if (CanUse())
         {
-            Queue.DropTracker();
+            OperativeGadgets.DropTracker();
             // CanUse requires at least one charge, so this never goes below zero.
-            _List--;
+            charges--;
         }
     }
 
@@ -76,8 +76,8 @@ public class Decorator : PrinterPredicate
     {
         // Besides deciding visibility, this refreshes the counter and may grant a charge. It must
         // keep running even while the button cannot be used.
-        _Page.Text = _List.ToString();
-        if (_List < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges) && timer <= 0)
+        chargeText.Text = charges.ToString();
+        if (charges < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges) && timer <= 0)
         {
             GainCharge();
         }
@@ -91,7 +91,7 @@ public class Decorator : PrinterPredicate
     public override bool CanUse()
     {
         // No charges left means no use, whatever the base says.
-        if (PlayerControl.LocalPlayer == null || !(_List > 0))
+        if (PlayerControl.LocalPlayer == null || !(charges > 0))
         {
             return false;
         }

@@ -12,24 +12,24 @@ using TownOfImpostors.Composer;
 using TownOfImpostors.Queues;
 using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
-using static TownOfImpostors.Common.TaskTask;
+using static TownOfImpostors.Common.PlayerExtensions;
 using static TownOfImpostors.Queues.Merchant;
 using static TownOfImpostors.Queues.SchemaPredicateQueue;
 
 namespace TownOfImpostors.Common {
 	/// <summary>
-	/// Chat toggle state is shared by all the patches here. loverChat true sends to impostor comms
+	/// Chat toggle state is shared by all the patches here. impostorChat true sends to impostor comms
 	/// and false to lovers chat.
 	/// </summary>
-	public static class Facade {
-		public static bool loverChat = false;
+	public static class ChatPatches {
+		public static bool impostorChat = false;
 		public static TextRenderer loverChatToggleText;
 		public static GameObject LoverToggleButtonObject;
 		public static SpriteRenderer loverToggleButtonSprite;
 
-		public static void SetupLoverToggleButton(ChatController __instance) {
+		public static void SetupLoverToggleButton(ChatController chatController) {
 			LoverToggleButtonObject = new GameObject("LoverToggleButton");
-			LoverToggleButtonObject.transform.SetParent(__instance.TypingArea, false);
+			LoverToggleButtonObject.transform.SetParent(chatController.TypingArea, false);
 			// Layer 5 is Unity's built-in UI layer.
 			LoverToggleButtonObject.layer = 5;
 			LoverToggleButtonObject.transform.position = new Vector3(0, 0, 0);
@@ -47,19 +47,19 @@ namespace TownOfImpostors.Common {
 		}
 
 		public static void ToggleLoverChat() {
-			loverChat = !loverChat;
+			impostorChat = !impostorChat;
 		}
 
 		// Create the text object for the lover / impostor chat toggle
 		[HarmonyPatch(typeof(ChatController), nameof(ChatController.Awake))]
 		public static class SetupLoverToggleButtonPatch {
 			public static void Postfix(ChatController __instance) {
-				TextRenderer PingText =
+				TextRenderer pingText =
 					GameObject.Find("PingTracker").GetComponent<TextRenderer>();
 				// Cloning the ping text reuses its font and renderer. Its PingTracker and
 				// AspectPosition are removed so that only the text and position set below apply.
 				loverChatToggleText = UnityEngine.Object.Instantiate(
-					PingText,
+					pingText,
 					__instance.TypingArea);
 				loverChatToggleText.gameObject.name = "ChatToggleText";
 				UnityEngine.Object.Destroy(
@@ -91,23 +91,23 @@ namespace TownOfImpostors.Common {
 						Visitor.state[Thread.LoverToggleButtonSprite];
 				}
 
-				if (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer)) {
+				if (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer)) {
 					// Only an impostor lover with impostor comms enabled gets the button and can
 					// switch between the two channels.
-					if (TaskTask.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
+					if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
 						loverChatToggleText.enabled = true;
 						LoverToggleButtonObject.SetActive(true);
-					} else if (TaskTask.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
+					} else if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
 						loverChatToggleText.enabled = true;
 						LoverToggleButtonObject.SetActive(false);
 						// Impostor comms is the only channel here, so the mode is forced on and
 						// the toggle stays hidden.
-						loverChat = true;
+						impostorChat = true;
 					} else if (ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
 						loverChatToggleText.enabled = true;
 						LoverToggleButtonObject.SetActive(false);
 						// Lovers chat is the only channel here, so the mode is forced off.
-						loverChat = false;
+						impostorChat = false;
 					} else {
 						loverChatToggleText.enabled = false;
 						LoverToggleButtonObject.SetActive(false);
@@ -116,20 +116,20 @@ namespace TownOfImpostors.Common {
 
 				// This runs after the role branches, so meetings, the exile screen and death
 				// always hide the controls, whatever the branches above set.
-				if (MeetingHud.Instance != null || ExileController.Instance != null || (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) && TaskTask.IsDead(PlayerControl.LocalPlayer))) {
+				if (MeetingHud.Instance != null || ExileController.Instance != null || (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) && PlayerExtensions.IsDead(PlayerControl.LocalPlayer))) {
 					loverChatToggleText.enabled = false;
 					LoverToggleButtonObject.SetActive(false);
 				}
 
 				if (loverChatToggleText != null) {
-					if (MeetingHud.Instance != null || ExileController.Instance != null || (TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) && TaskTask.IsDead(PlayerControl.LocalPlayer))) {
+					if (MeetingHud.Instance != null || ExileController.Instance != null || (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) && PlayerExtensions.IsDead(PlayerControl.LocalPlayer))) {
 						loverChatToggleText.gameObject.SetActive(false);
 						return;
 					} else {
 						loverChatToggleText.gameObject.SetActive(true);
 					}
 
-					if (loverChat) {
+					if (impostorChat) {
 						loverChatToggleText.Color = new Color(1, 0, 0, 1);
 						loverChatToggleText.Text = "Impostor Comms";
 					} else{
@@ -150,17 +150,17 @@ namespace TownOfImpostors.Common {
 			public static bool Prefix(
 				[HarmonyArgument(0)] PlayerControl pc,
 				[HarmonyArgument(1)] ref string resultsString) {
-				tempPlayerName = TaskTask.GetPlayerName(pc);
-				TaskTask.SetPlayerName(pc, TaskTask.GetPlayerNameWithoutRole(pc));
+				tempPlayerName = PlayerExtensions.GetPlayerName(pc);
+				PlayerExtensions.SetPlayerName(pc, PlayerExtensions.GetPlayerNameWithoutRole(pc));
 
 				// Skip if the local player data does not exist or if it's a dead player
-				if (!TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
+				if (!PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
 				    MethodPredicateWorker.attr ||
-				    TaskTask.IsDead(pc) ||
-				    !(TaskTask.IsImpostor(pc) || ValTaskComp.IsLover(pc.PlayerId))) return true;
+				    PlayerExtensions.IsDead(pc) ||
+				    !(PlayerExtensions.IsImpostor(pc) || ValTaskComp.IsLover(pc.PlayerId))) return true;
 
 				// Impostor chat and message with prefix
-				if (TaskTask.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && resultsString.StartsWith("!IMP")) {
+				if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && resultsString.StartsWith("!IMP")) {
 					// This strips the four-character tag that SendChatHackPatch added, before the
 					// channel label is put in front.
 					resultsString = resultsString.Remove(0, 4);
@@ -183,7 +183,7 @@ namespace TownOfImpostors.Common {
 
 			public static void Postfix(
 				[HarmonyArgument(0)] PlayerControl pc) {
-				TaskTask.SetPlayerName(pc, tempPlayerName);
+				PlayerExtensions.SetPlayerName(pc, tempPlayerName);
 			}
 		}
 
@@ -191,14 +191,14 @@ namespace TownOfImpostors.Common {
 		public static class SendChatHackPatch {
 			public static void Prefix(ChatController __instance) {
 				// Skip if the local player data does not exist or if it's a dead player
-				if (!TaskTask.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
+				if (!PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
 				    MethodPredicateWorker.attr ||
 				    __instance.NBMAKCGBKEH < 3 ||
-				    (!TaskTask.IsImpostor(PlayerControl.LocalPlayer) && !ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) ||
-				    TaskTask.IsDead(PlayerControl.LocalPlayer)) return;
+				    (!PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && !ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) ||
+				    PlayerExtensions.IsDead(PlayerControl.LocalPlayer)) return;
 
 				// Send regular or impostor chat
-				if (loverChat && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
+				if (impostorChat && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
 					// The tag goes into the text box before the original SendChat reads it, and
 					// receivers strip it in AddChatHackPatch. The impostor check comes first, so
 					// an impostor who is also a lover sends to impostors whenever the toggle is
@@ -217,7 +217,7 @@ namespace TownOfImpostors.Common {
 }
 
 namespace TownOfImpostors.Wrappers {
-	public static class SystemIssuerWrapper {
+	public static class HatManagerPatches {
 
 		[HarmonyPatch(typeof(HatManager), nameof(HatManager.GetHatById))]
 		public static class GetHatByIdPatch {
@@ -238,7 +238,7 @@ namespace TownOfImpostors.Wrappers {
 
 					// Pixels per unit scale with the texture width, so every hat is about 1.33
 					// units wide. For example, a 200 px wide texture gives 150 px per unit.
-					var halfTexture = tex.width * 0.75f;
+					var pixelsPerUnit = tex.width * 0.75f;
 					hat.MainImage = Sprite.Create(
 						tex,
 						new Rect(
@@ -247,7 +247,7 @@ namespace TownOfImpostors.Wrappers {
 							tex.width,
 							tex.height),
 						new Vector2(0.5f, 0.8f),
-						pixelsPerUnit: halfTexture);
+						pixelsPerUnit: pixelsPerUnit);
 
 					hat.name = name;
 					// Both kinds of hat get a "+" prefixed ProductId. Only Order tells external
@@ -276,11 +276,11 @@ namespace TownOfImpostors.Wrappers {
 				var data = IssuerTask.ReadFully(stream);
 				LoadImage(tex, data, false);
 
-				float halfTexture = tex.width * .75f;
+				float pixelsPerUnit = tex.width * .75f;
 				hat.MainImage = Sprite.Create(tex,
 					new Rect(0, 0, tex.width, tex.height),
 					new Vector2(.5f, .8f),
-					pixelsPerUnit: halfTexture);
+					pixelsPerUnit: pixelsPerUnit);
 
 				hat.name = name;
 				hat.Order = 99;
@@ -297,23 +297,23 @@ namespace TownOfImpostors.Wrappers {
 					// GetHatById call, and a load that fails part way is never retried.
 					if (!hatsLoaded) {
 						hatsLoaded = true;
-						List<string> Type = _Token.Keys.ToList();
-						List<string> loaded = m_Specification.Keys.ToList();
+						List<string> mainHatNames = _Token.Keys.ToList();
+						List<string> otherHatNames = m_Specification.Keys.ToList();
 
 						// Create main hats
-						for (int i = 0; i < Type.Count; i++) {
+						for (int i = 0; i < mainHatNames.Count; i++) {
 							__instance.AllHats.Add(
 								CreateMainHat(
-									Type[i],
-									_Token[Type[i]]));
+									mainHatNames[i],
+									_Token[mainHatNames[i]]));
 						}
 
 						// Create other hats
-						for (int i = 0; i < loaded.Count; i++) {
+						for (int i = 0; i < otherHatNames.Count; i++) {
 							__instance.AllHats.Add(
 								CreateOtherHat(
-									loaded[i],
-									m_Specification[loaded[i]]));
+									otherHatNames[i],
+									m_Specification[otherHatNames[i]]));
 						}
 
 						// h2 is compared with h1, so hats end up sorted by ProductId in descending
@@ -337,7 +337,7 @@ namespace TownOfImpostors.Wrappers {
 }
 
 namespace TownOfImpostors.Workers {
-	public static class MessagePredicateWorker {
+	public static class GameDataPatches {
 		// Treat Jester and Arsonist as impostors while the task counts are recomputed
 		[HarmonyPatch(typeof(GameData), nameof(GameData.RecomputeTaskCounts))]
 		public static class RecomputeTaskCountsPatch {
@@ -368,7 +368,7 @@ namespace TownOfImpostors.Workers {
 		}
 	}
 
-	public static class InstancePredicateWorker {
+	public static class ConsolePatches {
 
 		// Set the arsonist's douse count once the refuel stage is closed after refueling
 		[HarmonyPatch(typeof(RefuelStage), nameof(RefuelStage.Close))]
@@ -450,9 +450,9 @@ namespace TownOfImpostors.Workers {
 				// Out parameters must be assigned on every path. Starting them at false means any
 				// early return denies use.
 				canUse = couldUse = false;
-				var truePlayerData = playerInfo.GetPlayerControl();
+				var playerControl = playerInfo.GetPlayerControl();
 
-				if (ValTaskComp.IsJester(truePlayerData.PlayerId)) {
+				if (ValTaskComp.IsJester(playerControl.PlayerId)) {
 					if (!__instance.AllowImpostor && EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanFixSabotages)) {
 						couldUse = canUse = false;
 						return false;
@@ -463,7 +463,7 @@ namespace TownOfImpostors.Workers {
 					}
 				}
 
-				if (ValTaskComp.IsArsonist(truePlayerData.PlayerId)) {
+				if (ValTaskComp.IsArsonist(playerControl.PlayerId)) {
 					if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel)) {
 						if (__instance.gameObject.name == "gasCanConsole"
 							|| __instance.gameObject.name == "panel_gascan" || __instance.gameObject.name == "task_gas") {
@@ -501,7 +501,7 @@ namespace TownOfImpostors.Workers {
 }
 
 namespace TownOfImpostors.Common {
-	public static class Stub {
+	public static class ExilePatches {
 		// Patch to fix jester's victory softlock
 		[HarmonyPatch(typeof(ExileController), nameof(ExileController.Begin))]
 		public static class ExileBeginPatch {
@@ -563,10 +563,10 @@ namespace TownOfImpostors.Common {
 					{
 						case StringNames.ExileTextPN:
 						case StringNames.ExileTextSN:
-							var Values = ValTaskComp.m_Listener.Keys.ToList();
-							for (int i = 0; i < Values.Count; i++) {
+							var roleKeys = ValTaskComp.m_Listener.Keys.ToList();
+							for (int i = 0; i < roleKeys.Count; i++) {
 								ValTaskComp.DatabasePredicateWorker conf = null;
-								if (ValTaskComp.m_Listener.TryGetValue(Values[i], out conf)) {
+								if (ValTaskComp.m_Listener.TryGetValue(roleKeys[i], out conf)) {
 									if (conf.m_RefTask.Contains(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())) {
 										// Each role that holds the exiled player overwrites the
 										// text, so the last match in the key list wins.
@@ -601,7 +601,7 @@ namespace TownOfImpostors.Common {
 		}
 	}
 
-	public static class Proxy {
+	public static class NoShadowPatches {
 		public static Transform m_Info;
 
 		[HarmonyPatch(typeof(NoShadowBehaviour), nameof(NoShadowBehaviour.LateUpdate))]
@@ -613,7 +613,7 @@ namespace TownOfImpostors.Common {
 }
 
 namespace TownOfImpostors.Workers {
-	public static class ConfigPredicateWorker {
+	public static class PlayerTabPatches {
 		// Shrink the color chips in the player tab
 		[HarmonyPatch(typeof(PlayerTab), nameof(PlayerTab.OnEnable))]
 		public static class PlayerTabEnablePatch {

@@ -7,17 +7,17 @@ namespace TownOfImpostors.Common
     /// Holds the consoles found in the scene and their buttons. Each field stays null until
     /// TryGetConsolesAndButtons finds a match, and Reset sets it back to null.
     /// </summary>
-    public static class PredicatePredicate
+    public static class ConsoleCache
     {
-        public static SystemConsole taskPredicate;
-        public static SystemConsole m_IssuerPredicate;
-        public static SystemConsole singletonPredicate;
-        public static MapConsole _DefinitionPredicate;
+        public static SystemConsole CameraConsole;
+        public static SystemConsole DoorLogsConsole;
+        public static SystemConsole VitalsConsole;
+        public static MapConsole AdminMapConsole;
 
-        public static PassiveButton _PropertyPredicate;
-        public static PassiveButton m_SchemaPredicate;
-        public static PassiveButton m_AttributePredicate;
-        public static PassiveButton _RegPredicate;
+        public static PassiveButton CameraPassiveButton;
+        public static PassiveButton DoorLogsPassiveButton;
+        public static PassiveButton VitalsPassiveButton;
+        public static PassiveButton AdminMapPassiveButton;
 
         /// <summary>
         /// A later matching SystemConsole overwrites an earlier one, so the last match of each kind
@@ -32,21 +32,21 @@ namespace TownOfImpostors.Common
                 //getting cameras
                 if (allConsoles[i].useIcon == ImageNames.SecurityCameraIcon || (i == 2 && allConsoles[i].useIcon == ImageNames.UseButton && PlayerControl.GameOptions.MapId == 4))
                 {
-                    taskPredicate = allConsoles[i];
+                    CameraConsole = allConsoles[i];
                     // GetComponent returns null if there is no PassiveButton, and the console is
                     // stored either way.
-                    _PropertyPredicate = allConsoles[i].gameObject.GetComponent<PassiveButton>();
+                    CameraPassiveButton = allConsoles[i].gameObject.GetComponent<PassiveButton>();
 
                 }//get door logs
                 else if (allConsoles[i].useIcon == ImageNames.DoorLogsIcon)
                 {
-                    m_IssuerPredicate = allConsoles[i];
-                    m_SchemaPredicate = allConsoles[i].gameObject.GetComponent<PassiveButton>();
+                    DoorLogsConsole = allConsoles[i];
+                    DoorLogsPassiveButton = allConsoles[i].gameObject.GetComponent<PassiveButton>();
                 }
                 else if (allConsoles[i].useIcon == ImageNames.VitalsIcon  || (i == 1 && allConsoles[i].useIcon == ImageNames.UseButton && PlayerControl.GameOptions.MapId == 4))
                 {
-                    singletonPredicate = allConsoles[i];
-                    m_AttributePredicate = allConsoles[i].gameObject.GetComponent<PassiveButton>();
+                    VitalsConsole = allConsoles[i];
+                    VitalsPassiveButton = allConsoles[i].gameObject.GetComponent<PassiveButton>();
                 }
             }
 
@@ -58,30 +58,30 @@ namespace TownOfImpostors.Common
             {
                 if (adminMapConsoles[i].useIcon == ImageNames.AllMapIcon || adminMapConsoles[i].useIcon == ImageNames.AdminMapIcon || adminMapConsoles[i].useIcon == ImageNames.SabotageMapIcon || adminMapConsoles[i].useIcon == ImageNames.TasksIcon)
                 {
-                    _DefinitionPredicate = adminMapConsoles[i];
-                    _RegPredicate = adminMapConsoles[i].gameObject.GetComponent<PassiveButton>();
+                    AdminMapConsole = adminMapConsoles[i];
+                    AdminMapPassiveButton = adminMapConsoles[i].gameObject.GetComponent<PassiveButton>();
                     // Stops at the first map console with any of the four icons.
                     break;
                 }
             }
 
             // A missing console is only logged. Its fields stay null, so callers must check them.
-            if (taskPredicate == null)
+            if (CameraConsole == null)
             {
                 TownOfImpostors.Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage("Could not find a CameraConsole");
             }
 
-            if (m_IssuerPredicate == null)
+            if (DoorLogsConsole == null)
             {
                 TownOfImpostors.Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage("Could not find a DoorLogsConsole");
             }
 
-            if (singletonPredicate == null)
+            if (VitalsConsole == null)
             {
                 TownOfImpostors.Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage("Could not find a VitalsConsole");
             }
 
-            if (_DefinitionPredicate == null)
+            if (AdminMapConsole == null)
             {
                 TownOfImpostors.Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage("Could not find a AdminMapConsole");
             }
@@ -92,15 +92,15 @@ namespace TownOfImpostors.Common
         /// </summary>
         public static void Reset()
         {
-            taskPredicate = null;
-            m_IssuerPredicate = null;
-            singletonPredicate = null;
-            _DefinitionPredicate = null;
+            CameraConsole = null;
+            DoorLogsConsole = null;
+            VitalsConsole = null;
+            AdminMapConsole = null;
 
-            _PropertyPredicate = null;
-            m_SchemaPredicate = null;
-            m_AttributePredicate = null;
-            _RegPredicate = null;
+            CameraPassiveButton = null;
+            DoorLogsPassiveButton = null;
+            VitalsPassiveButton = null;
+            AdminMapPassiveButton = null;
         }
     }
 }

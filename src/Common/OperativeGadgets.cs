@@ -7,7 +7,7 @@ using TownOfImpostors.Queues;
 
 namespace TownOfImpostors.Common
 {
-    public static class Queue
+    public static class OperativeGadgets
     {
         private static SpriteRenderer herePointTemplate;
         private static Transform mapRoot;
@@ -39,18 +39,18 @@ namespace TownOfImpostors.Common
                     var count = PlayerControl.AllPlayerControls.Count;
                     for (int i = 0; i < count; i++)
                     {
-                        if (TaskTask.IsLocalPlayer(PlayerControl.AllPlayerControls[i]))
+                        if (PlayerExtensions.IsLocalPlayer(PlayerControl.AllPlayerControls[i]))
                         {
                             continue;
                         }
 
-                        var player = Object.Instantiate(herePointTemplate, mapRoot);
+                        var point = Object.Instantiate(herePointTemplate, mapRoot);
                         // Raising the sorting order draws the copy above the template HerePoint.
-                        player.sortingOrder++;
+                        point.sortingOrder++;
                         TextRenderer playerNameMask = null;
                         if (roomNameTextMask != null)
                         {
-                            playerNameMask = Object.Instantiate(roomNameTextMask, player.transform);
+                            playerNameMask = Object.Instantiate(roomNameTextMask, point.transform);
                             playerNameMask.GetComponent<TextTranslator>().enabled = false;
                             // The translator is removed so the copied room label keeps the player
                             // name instead of being re-localised.
@@ -58,16 +58,16 @@ namespace TownOfImpostors.Common
                             playerNameMask.Text = PlayerControl.AllPlayerControls[i].nameText.Text;
                             playerNameMask.Color = roomNameTextMask.Color;
                             playerNameMask.gameObject.layer = 5; //UI layer
-                            playerNameMask.transform.position = player.transform.position + new Vector3(0, 0.3f, 0);
+                            playerNameMask.transform.position = point.transform.position + new Vector3(0, 0.3f, 0);
                             playerNameMask.transform.localScale *= 0.5f;
                             playerNameMask.enabled = true;
                         }
 
-                        playerPoints.Add(PlayerControl.AllPlayerControls[i].PlayerId, new BasePredicateQueue
+                        playerPoints.Add(PlayerControl.AllPlayerControls[i].PlayerId, new PlayerPoint
                         {
-                            m_RequestTask = PlayerControl.AllPlayerControls[i],
-                            objectTask = player,
-                            mapTask = playerNameMask
+                            Player = PlayerControl.AllPlayerControls[i],
+                            Point = point,
+                            NameLabel = playerNameMask
                         });
                     }
                 }
@@ -76,93 +76,93 @@ namespace TownOfImpostors.Common
 
         public static void UpdateArrows()
         {
-            for (int i = 0; i < dic.Count; i++)
+            for (int i = 0; i < Arrows.Count; i++)
             {
-                if (dic[i] != null && dic[i]._ParameterTask != null)
+                if (Arrows[i] != null && Arrows[i].TargetPlayer != null)
                 {
                     // Arrows are hidden during meetings and exile screens, and for dead targets
                     // unless dead-body tracking is on.
-                    if ((TaskTask.IsDead(dic[i]._ParameterTask) && !EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)) || (MeetingHud.Instance != null || ExileController.Instance != null))
+                    if ((PlayerExtensions.IsDead(Arrows[i].TargetPlayer) && !EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)) || (MeetingHud.Instance != null || ExileController.Instance != null))
                     {
-                        dic[i]._ServiceTask.gameObject.SetActive(false);
+                        Arrows[i].Arrow.gameObject.SetActive(false);
                     }
                     else
                     {
-                        dic[i]._ServiceTask.gameObject.SetActive(true);
+                        Arrows[i].Arrow.gameObject.SetActive(true);
                     }
 
                     // While the target is alive the cached body is cleared, so a later death looks
                     // the body up again. After death the arrow keeps its last target until a body
                     // is found.
-                    if (!TaskTask.IsDead(dic[i]._ParameterTask))
+                    if (!PlayerExtensions.IsDead(Arrows[i].TargetPlayer))
                     {
-                        dic[i]._InterceptorTask = null;
-                        dic[i]._ServiceTask.target = dic[i]._ParameterTask.transform.position;
+                        Arrows[i].DeadBody = null;
+                        Arrows[i].Arrow.target = Arrows[i].TargetPlayer.transform.position;
                     }
                     else
                     {
-                        if (dic[i]._InterceptorTask == null)
+                        if (Arrows[i].DeadBody == null)
                         {
-                            var deadBody = IssuerTask.GetDeadBodyById(dic[i]._ParameterTask.PlayerId);
+                            var deadBody = IssuerTask.GetDeadBodyById(Arrows[i].TargetPlayer.PlayerId);
                             if (deadBody != null)
                             {
-                                dic[i]._InterceptorTask = deadBody.transform;
+                                Arrows[i].DeadBody = deadBody.transform;
                             }
                         }
                         else
                         {
-                            dic[i]._ServiceTask.target = dic[i]._InterceptorTask.position;
+                            Arrows[i].Arrow.target = Arrows[i].DeadBody.position;
                         }
                     }
 
-                    if (dic[i]._ServiceTask?.image != null && dic[i]._ServiceTask?.image?.material != null)
+                    if (Arrows[i].Arrow?.image != null && Arrows[i].Arrow?.image?.material != null)
                     {
                         if (Setter.val)
                         {
-                            dic[i]._ServiceTask.image.material.SetColor("_BackColor", Setter._Client);
-                            dic[i]._ServiceTask.image.material.SetColor("_BodyColor", Setter._Client);
+                            Arrows[i].Arrow.image.material.SetColor("_BackColor", Setter._Client);
+                            Arrows[i].Arrow.image.material.SetColor("_BodyColor", Setter._Client);
                         }
                         else
                         {
                             // The colour tables are indexed by the target's colour id, giving the
                             // back and body shades of the arrow's material.
-                            dic[i]._ServiceTask.image.material.SetColor("_BackColor", GlobalPredicate.SearchTests()[TaskTask.GetColorId(dic[i]._ParameterTask)]);
-                            dic[i]._ServiceTask.image.material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[TaskTask.GetColorId(dic[i]._ParameterTask)]);
+                            Arrows[i].Arrow.image.material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Arrows[i].TargetPlayer)]);
+                            Arrows[i].Arrow.image.material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Arrows[i].TargetPlayer)]);
                         }
                     }
 
                     // The sprite is flipped vertically when the arrow points between 90 and 270
                     // degrees, so it is never drawn upside down.
-                    if (dic[i]._ServiceTask.transform.eulerAngles.z > 0 && dic[i]._ServiceTask.transform.eulerAngles.z <= 90)
+                    if (Arrows[i].Arrow.transform.eulerAngles.z > 0 && Arrows[i].Arrow.transform.eulerAngles.z <= 90)
                     {
-                        dic[i]._ServiceTask.image.flipY = false;
+                        Arrows[i].Arrow.image.flipY = false;
                     }
-                    else if (dic[i]._ServiceTask.transform.eulerAngles.z > 90 && dic[i]._ServiceTask.transform.eulerAngles.z <= 270)
+                    else if (Arrows[i].Arrow.transform.eulerAngles.z > 90 && Arrows[i].Arrow.transform.eulerAngles.z <= 270)
                     {
-                        dic[i]._ServiceTask.image.flipY = true;
+                        Arrows[i].Arrow.image.flipY = true;
                     }
                     else
                     {
-                        dic[i]._ServiceTask.image.flipY = false;
+                        Arrows[i].Arrow.image.flipY = false;
                     }
                 }
             }
         }
 
-        public static List<PrototypeTask> dic = new List<PrototypeTask>();
+        public static List<TrackingArrow> Arrows = new List<TrackingArrow>();
         /// <summary>
-        /// Creates an arrow under a new parent object on the target player and registers it in dic.
-        /// Returns null for a null player. Destroying m_AccountTask removes the arrow as well.
+        /// Creates an arrow under a new parent object on the target player and registers it in Arrows.
+        /// Returns null for a null player. Destroying ParentObject removes the arrow as well.
         /// </summary>
-        public static PrototypeTask AddArrow(PlayerControl targetPlayer)
+        public static TrackingArrow AddArrow(PlayerControl targetPlayer)
         {
             if (targetPlayer != null)
             {
-                GameObject ArrowParent = new GameObject("OperativeArrowParent");
-                ArrowParent.transform.SetParent(targetPlayer.transform, false);
+                GameObject arrowParent = new GameObject("OperativeArrowParent");
+                arrowParent.transform.SetParent(targetPlayer.transform, false);
 
                 GameObject gameObject = new GameObject("OperativeTrackingArrow");
-                gameObject.transform.SetParent(ArrowParent.transform, false);
+                gameObject.transform.SetParent(arrowParent.transform, false);
 
                 var arBehaviour = gameObject.AddComponent<ArrowBehaviour>();
 
@@ -173,20 +173,20 @@ namespace TownOfImpostors.Common
                 render.sortingOrder = -5;
                 // The material is taken from the player's renderer so the arrow accepts the
                 // _BackColor and _BodyColor properties.
-                render.material = TaskTask.GetPlayerRenderer(targetPlayer).material;
+                render.material = PlayerExtensions.GetPlayerRenderer(targetPlayer).material;
                 render.material.SetColor("_BackColor", Setter._Client);
                 render.material.SetColor("_BodyColor", Setter._Client);
                 render.flipX = true;
 
-                var _processTask = new PrototypeTask
+                var trackingArrow = new TrackingArrow
                 {
-                    _ParameterTask = targetPlayer,
-                    m_AccountTask = ArrowParent,
-                    _ServiceTask = arBehaviour
+                    TargetPlayer = targetPlayer,
+                    ParentObject = arrowParent,
+                    Arrow = arBehaviour
                 };
-                dic.Add(_processTask);
+                Arrows.Add(trackingArrow);
 
-                return _processTask;
+                return trackingArrow;
             }
             else
                 return null;
@@ -209,13 +209,13 @@ namespace TownOfImpostors.Common
             render.color = new Color(1f, 1f, 1f, 0.7f);
 
             // Needs Setup to have found herePointTemplate and mapRoot first.
-            SpriteRenderer gameObject2 = Object.Instantiate(herePointTemplate, mapRoot);
-            gameObject2.gameObject.name = "TrackerObject_Map";
-            gameObject2.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread.bitIssuer];
-            gameObject2.color = new Color(1f, 1f, 1f, 0.7f);
-            gameObject2.transform.localScale *= 0.7f;
+            SpriteRenderer mapIcon = Object.Instantiate(herePointTemplate, mapRoot);
+            mapIcon.gameObject.name = "TrackerObject_Map";
+            mapIcon.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread.bitIssuer];
+            mapIcon.color = new Color(1f, 1f, 1f, 0.7f);
+            mapIcon.transform.localScale *= 0.7f;
 
-            trackers.Add(new MessageTask { _InstanceTask = gameObject, _ConfigTask = render, methodTask = gameObject2, processTask = EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerDuration), m_ModelTask = null });
+            trackers.Add(new Tracker { WorldObject = gameObject, WorldRenderer = render, MapIcon = mapIcon, TimeLeft = EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerDuration), TrackedPlayer = null });
         }
 
         /// <summary>
@@ -231,22 +231,22 @@ namespace TownOfImpostors.Common
             render.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread._WriterThread];
             render.color = new Color(1f, 1f, 1f, 0.7f);
 
-            SpriteRenderer gameObject2 = Object.Instantiate(herePointTemplate, mapRoot);
-            gameObject2.gameObject.name = "ScannerObject_Map";
-            gameObject2.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread._WriterThread];
-            gameObject2.color = new Color(1f, 1f, 1f, 0.7f);
-            gameObject2.transform.localScale *= 0.7f;
+            SpriteRenderer mapIcon = Object.Instantiate(herePointTemplate, mapRoot);
+            mapIcon.gameObject.name = "ScannerObject_Map";
+            mapIcon.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread._WriterThread];
+            mapIcon.color = new Color(1f, 1f, 1f, 0.7f);
+            mapIcon.transform.localScale *= 0.7f;
 
-            SpriteRenderer gameObject3 = Object.Instantiate(herePointTemplate, mapRoot);
-            gameObject3.gameObject.name = "ScannerObject_Map_Radius";
-            gameObject3.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread.light_brown];
-            gameObject3.color = new Color(1f, 1f, 1f, 0.7f);
+            SpriteRenderer mapRadius = Object.Instantiate(herePointTemplate, mapRoot);
+            mapRadius.gameObject.name = "ScannerObject_Map_Radius";
+            mapRadius.sprite = Visitor.state[global::TownOfImpostors.Queues.Thread.light_brown];
+            mapRadius.color = new Color(1f, 1f, 1f, 0.7f);
             // The radius sprite is scaled from world units into map units. With a radius of 2.5
             // and a MapScale of 5, the factor is 2.5 / (5 / 2.5) = 1.25 times the template's
             // scale.
-            gameObject3.transform.localScale *= EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerRadius) / (ShipStatus.Instance.MapScale / 2.5f);
+            mapRadius.transform.localScale *= EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerRadius) / (ShipStatus.Instance.MapScale / 2.5f);
 
-            scanners.Add(new MockTask { _DatabaseTask = gameObject, m_ParamsTask = render, _ManagerTask = gameObject2, m_SerializerTask = gameObject3, _QueueTask = EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerDuration), _DicTask = new List<byte>() });
+            scanners.Add(new Scanner { WorldObject = gameObject, WorldRenderer = render, MapIcon = mapIcon, MapRadius = mapRadius, TimeLeft = EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerDuration), _DicTask = new List<byte>() });
         }
 
         /// <summary>
@@ -271,42 +271,42 @@ namespace TownOfImpostors.Common
         {
             for (int i = 0; i < trackers.Count; i++)
             {
-                if (trackers[i]._InstanceTask != null)
+                if (trackers[i].WorldObject != null)
                 {
                     // Once attached, the tracker stops waiting for contact. Its world and map
                     // sprites are made fully transparent, and from then on it follows its player
                     // or that player's body.
-                    if (trackers[i].m_ModelTask != null)
+                    if (trackers[i].TrackedPlayer != null)
                     {
-                        if (trackers[i]._ConfigTask != null)
+                        if (trackers[i].WorldRenderer != null)
                         {
-                            trackers[i]._ConfigTask.color = new Color(1f, 1f, 1f, 0f);
+                            trackers[i].WorldRenderer.color = new Color(1f, 1f, 1f, 0f);
                         }
-                        if (trackers[i].methodTask != null)
+                        if (trackers[i].MapIcon != null)
                         {
-                            trackers[i].methodTask.color = new Color(1f, 1f, 1f, 0f);
+                            trackers[i].MapIcon.color = new Color(1f, 1f, 1f, 0f);
                         }
                         // A tracked player who dies either hands the tracker over to their body,
                         // when dead-body tracking is on, or the tracker is torn down together with
                         // its arrow.
-                        if (TaskTask.IsDead(trackers[i].m_ModelTask))
+                        if (PlayerExtensions.IsDead(trackers[i].TrackedPlayer))
                         {
                             if (EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies))
                             {
-                                var deadBody = IssuerTask.GetDeadBodyById(trackers[i].m_ModelTask.PlayerId);
+                                var deadBody = IssuerTask.GetDeadBodyById(trackers[i].TrackedPlayer.PlayerId);
                                 if (deadBody != null)
                                 {
-                                    // If no body is found yet, eventTask keeps its old transform,
+                                    // If no body is found yet, Target keeps its old transform,
                                     // and the check runs again on the next frame.
-                                    trackers[i].eventTask = deadBody.transform;
+                                    trackers[i].Target = deadBody.transform;
                                 }
                             }
                             else
                             {
-                                if (trackers[i]._InstanceTask != null) Object.Destroy(trackers[i]._InstanceTask);
-                                if (trackers[i].methodTask?.gameObject != null) Object.Destroy(trackers[i].methodTask.gameObject);
-                                if (trackers[i].m_CallbackTask?.m_AccountTask != null) Object.Destroy(trackers[i].m_CallbackTask.m_AccountTask);
-                                dic.Remove(trackers[i].m_CallbackTask);
+                                if (trackers[i].WorldObject != null) Object.Destroy(trackers[i].WorldObject);
+                                if (trackers[i].MapIcon?.gameObject != null) Object.Destroy(trackers[i].MapIcon.gameObject);
+                                if (trackers[i].Arrow?.ParentObject != null) Object.Destroy(trackers[i].Arrow.ParentObject);
+                                Arrows.Remove(trackers[i].Arrow);
                                 trackers.RemoveAt(i);
                                 i--;
                             }
@@ -316,21 +316,21 @@ namespace TownOfImpostors.Common
                     {
                         for (int j = 0; j < PlayerControl.AllPlayerControls.Count; j++)
                         {
-                            // The final m_ModelTask == null test stops the loop once one player
+                            // The final TrackedPlayer == null test stops the loop once one player
                             // has been attached. When several players stand in range on the same
                             // frame, the tracker takes the lowest index among them.
-                            if (TaskTask.PlayerDataNotNull(PlayerControl.AllPlayerControls[j]) && !TaskTask.IsDead(PlayerControl.AllPlayerControls[j]) && !TaskTask.IsDisconnected(PlayerControl.AllPlayerControls[j]) && !TaskTask.IsLocalPlayer(PlayerControl.AllPlayerControls[j]) && !PlayerControl.AllPlayerControls[j].inVent && trackers[i].m_ModelTask == null)
+                            if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[j]) && !PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[j]) && !PlayerExtensions.IsDisconnected(PlayerControl.AllPlayerControls[j]) && !PlayerExtensions.IsLocalPlayer(PlayerControl.AllPlayerControls[j]) && !PlayerControl.AllPlayerControls[j].inVent && trackers[i].TrackedPlayer == null)
                             {
                                 // A tracker attaches to a player who comes within 0.75 world units
                                 // of it. Players in vents, dead, disconnected or local are
                                 // skipped.
-                                if (Vector2.Distance(PlayerControl.AllPlayerControls[j].transform.position, trackers[i]._InstanceTask.transform.position) <= 0.75f)
+                                if (Vector2.Distance(PlayerControl.AllPlayerControls[j].transform.position, trackers[i].WorldObject.transform.position) <= 0.75f)
                                 {
-                                    trackers[i].m_ModelTask = PlayerControl.AllPlayerControls[j];
-                                    trackers[i].eventTask = PlayerControl.AllPlayerControls[j].transform;
+                                    trackers[i].TrackedPlayer = PlayerControl.AllPlayerControls[j];
+                                    trackers[i].Target = PlayerControl.AllPlayerControls[j].transform;
                                     if (EventPredicateWorker.GetBoolFromReference(LcidList.OperativeShowTrackingArrows))
                                     {
-                                        trackers[i].m_CallbackTask = AddArrow(PlayerControl.AllPlayerControls[j]);
+                                        trackers[i].Arrow = AddArrow(PlayerControl.AllPlayerControls[j]);
                                     }
                                 }
                             }
@@ -349,25 +349,25 @@ namespace TownOfImpostors.Common
         {
             for (int i = 0; i < scanners.Count; i++)
             {
-                scanners[i]._QueueTask -= Time.deltaTime;
-                if (scanners[i]._QueueTask <= 0f)
+                scanners[i].TimeLeft -= Time.deltaTime;
+                if (scanners[i].TimeLeft <= 0f)
                 {
-                    if (scanners[i]._DatabaseTask != null) Object.Destroy(scanners[i]._DatabaseTask);
-                    if (scanners[i]._ManagerTask?.gameObject != null) Object.Destroy(scanners[i]._ManagerTask.gameObject);
-                    if (scanners[i].m_SerializerTask?.gameObject != null) Object.Destroy(scanners[i].m_SerializerTask.gameObject);
+                    if (scanners[i].WorldObject != null) Object.Destroy(scanners[i].WorldObject);
+                    if (scanners[i].MapIcon?.gameObject != null) Object.Destroy(scanners[i].MapIcon.gameObject);
+                    if (scanners[i].MapRadius?.gameObject != null) Object.Destroy(scanners[i].MapRadius.gameObject);
                     scanners.RemoveAt(i);
                     i--;
                 }
             }
             for (int i = 0; i < trackers.Count; i++)
             {
-                trackers[i].processTask -= Time.deltaTime;
-                if (trackers[i].processTask <= 0f)
+                trackers[i].TimeLeft -= Time.deltaTime;
+                if (trackers[i].TimeLeft <= 0f)
                 {
-                    if (trackers[i]._InstanceTask != null) Object.Destroy(trackers[i]._InstanceTask);
-                    if (trackers[i].methodTask?.gameObject != null) Object.Destroy(trackers[i].methodTask.gameObject);
-                    if (trackers[i].m_CallbackTask?.m_AccountTask != null) Object.Destroy(trackers[i].m_CallbackTask.m_AccountTask);
-                    dic.Remove(trackers[i].m_CallbackTask);
+                    if (trackers[i].WorldObject != null) Object.Destroy(trackers[i].WorldObject);
+                    if (trackers[i].MapIcon?.gameObject != null) Object.Destroy(trackers[i].MapIcon.gameObject);
+                    if (trackers[i].Arrow?.ParentObject != null) Object.Destroy(trackers[i].Arrow.ParentObject);
+                    Arrows.Remove(trackers[i].Arrow);
                     trackers.RemoveAt(i);
                     i--;
                 }
@@ -383,40 +383,40 @@ namespace TownOfImpostors.Common
             {
                 // A dead player's name label is blanked first. Their point may still be shown
                 // below, as a body, when dead-body tracking is on.
-                if (TaskTask.PlayerDataNotNull(playerPoints[keys[k]].m_RequestTask) && TaskTask.IsDead(playerPoints[keys[k]].m_RequestTask))
+                if (PlayerExtensions.PlayerDataNotNull(playerPoints[keys[k]].Player) && PlayerExtensions.IsDead(playerPoints[keys[k]].Player))
                 {
-                    if (playerPoints[keys[k]].mapTask != null)
+                    if (playerPoints[keys[k]].NameLabel != null)
                     {
-                        playerPoints[keys[k]].mapTask.Text = "";
+                        playerPoints[keys[k]].NameLabel.Text = "";
                     }
                 }
 
-                if (TaskTask.PlayerDataNotNull(playerPoints[keys[k]].m_RequestTask) && !TaskTask.IsDisconnected(playerPoints[keys[k]].m_RequestTask) && (!TaskTask.IsDead(playerPoints[keys[k]].m_RequestTask) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
+                if (PlayerExtensions.PlayerDataNotNull(playerPoints[keys[k]].Player) && !PlayerExtensions.IsDisconnected(playerPoints[keys[k]].Player) && (!PlayerExtensions.IsDead(playerPoints[keys[k]].Player) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
                 {
-                    var player = playerPoints[keys[k]].m_RequestTask;
+                    var player = playerPoints[keys[k]].Player;
 
                     // For a dead player the point follows their body. Until a body exists,
-                    // m_BroadcasterTask is null and the point stays hidden.
-                    if (TaskTask.IsDead(player))
+                    // Target is null and the point stays hidden.
+                    if (PlayerExtensions.IsDead(player))
                     {
                         var deadBody = IssuerTask.GetDeadBodyById(player.PlayerId);
                         if (deadBody != null)
                         {
-                            playerPoints[keys[k]].m_BroadcasterTask = deadBody.transform;
+                            playerPoints[keys[k]].Target = deadBody.transform;
                         }
                         else
                         {
-                            playerPoints[keys[k]].m_BroadcasterTask = null;
+                            playerPoints[keys[k]].Target = null;
                         }
                     }
                     else
                     {
-                        playerPoints[keys[k]].m_BroadcasterTask = player.transform;
+                        playerPoints[keys[k]].Target = player.transform;
                     }
 
-                    if (playerPoints[keys[k]].m_BroadcasterTask != null)
+                    if (playerPoints[keys[k]].Target != null)
                     {
-                        var pos = playerPoints[keys[k]].m_BroadcasterTask.position;
+                        var pos = playerPoints[keys[k]].Target.position;
                         // World position to map position: divide by MapScale, then mirror x when
                         // the ship is flipped. With MapScale 5, world (25, -10) becomes (5, -2),
                         // or (-5, -2) if the ship's x scale is negative. z is pinned to -1 so the
@@ -424,70 +424,70 @@ namespace TownOfImpostors.Common
                         pos /= ShipStatus.Instance.MapScale;
                         pos.x *= Mathf.Sign(ShipStatus.Instance.transform.localScale.x);
                         pos.z = -1f;
-                        if (playerPoints[keys[k]].objectTask != null)
+                        if (playerPoints[keys[k]].Point != null)
                         {
-                            playerPoints[keys[k]].objectTask.transform.localPosition = pos;
+                            playerPoints[keys[k]].Point.transform.localPosition = pos;
                             // Tracker reveals take priority over scanner reveals. A tracked player
                             // is shown in their own colours with their name, and a scanned player
                             // in the client colour with no name.
                             if (RevealedByTracker(player))
                             {
-                                playerPoints[keys[k]].objectTask.enabled = true;
-                                if (playerPoints[keys[k]].mapTask != null)
+                                playerPoints[keys[k]].Point.enabled = true;
+                                if (playerPoints[keys[k]].NameLabel != null)
                                 {
-                                    playerPoints[keys[k]].mapTask.Text = TaskTask.GetPlayerName(player);
+                                    playerPoints[keys[k]].NameLabel.Text = PlayerExtensions.GetPlayerName(player);
                                 }
                                 // When Setter.val is set, a tracked player is also drawn in the
                                 // client colour and their name is hidden, the same as a scanner
                                 // reveal.
                                 if (Setter.val)
                                 {
-                                    if (playerPoints[keys[k]].mapTask != null)
+                                    if (playerPoints[keys[k]].NameLabel != null)
                                     {
-                                        playerPoints[keys[k]].mapTask.Text = "";
+                                        playerPoints[keys[k]].NameLabel.Text = "";
                                     }
-                                    playerPoints[keys[k]].objectTask.material.SetColor("_BackColor", Setter._Client);
-                                    playerPoints[keys[k]].objectTask.material.SetColor("_BodyColor", Setter._Client);
+                                    playerPoints[keys[k]].Point.material.SetColor("_BackColor", Setter._Client);
+                                    playerPoints[keys[k]].Point.material.SetColor("_BodyColor", Setter._Client);
                                 }
                                 else
                                 {
-                                    playerPoints[keys[k]].objectTask.material.SetColor("_BackColor", GlobalPredicate.SearchTests()[TaskTask.GetColorId(playerPoints[keys[k]].m_RequestTask)]);
-                                    playerPoints[keys[k]].objectTask.material.SetColor("_BodyColor", GlobalPredicate.CloneTests()[TaskTask.GetColorId(playerPoints[keys[k]].m_RequestTask)]);
+                                    playerPoints[keys[k]].Point.material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(playerPoints[keys[k]].Player)]);
+                                    playerPoints[keys[k]].Point.material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(playerPoints[keys[k]].Player)]);
                                 }
                             }
                             else if (RevealedByScanner(player))
                             {
-                                playerPoints[keys[k]].objectTask.enabled = true;
-                                if (playerPoints[keys[k]].mapTask != null)
+                                playerPoints[keys[k]].Point.enabled = true;
+                                if (playerPoints[keys[k]].NameLabel != null)
                                 {
-                                    playerPoints[keys[k]].mapTask.Text = "";
+                                    playerPoints[keys[k]].NameLabel.Text = "";
                                 }
-                                playerPoints[keys[k]].objectTask.material.SetColor("_BackColor", Setter._Client);
-                                playerPoints[keys[k]].objectTask.material.SetColor("_BodyColor", Setter._Client);
+                                playerPoints[keys[k]].Point.material.SetColor("_BackColor", Setter._Client);
+                                playerPoints[keys[k]].Point.material.SetColor("_BodyColor", Setter._Client);
                             }
                             else
                             {
-                                playerPoints[keys[k]].objectTask.enabled = false;
-                                if (playerPoints[keys[k]].mapTask != null)
+                                playerPoints[keys[k]].Point.enabled = false;
+                                if (playerPoints[keys[k]].NameLabel != null)
                                 {
-                                    playerPoints[keys[k]].mapTask.Text = "";
+                                    playerPoints[keys[k]].NameLabel.Text = "";
                                 }
                             }
                         }
                     }
                     else
                     {
-                        if (playerPoints[keys[k]].objectTask != null)
+                        if (playerPoints[keys[k]].Point != null)
                         {
-                            playerPoints[keys[k]].objectTask.enabled = false;
+                            playerPoints[keys[k]].Point.enabled = false;
                         }
                     }
                 }
                 else
                 {
-                    if (playerPoints[keys[k]].objectTask != null)
+                    if (playerPoints[keys[k]].Point != null)
                     {
-                        playerPoints[keys[k]].objectTask.enabled = false;
+                        playerPoints[keys[k]].Point.enabled = false;
                     }
                 }
             }
@@ -501,9 +501,9 @@ namespace TownOfImpostors.Common
         {
             for (int i = 0; i < trackers.Count; i++)
             {
-                if (trackers[i]._InstanceTask != null && trackers[i].m_ModelTask != null && !TaskTask.IsDisconnected(trackers[i].m_ModelTask) && (!TaskTask.IsDead(trackers[i].m_ModelTask) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
+                if (trackers[i].WorldObject != null && trackers[i].TrackedPlayer != null && !PlayerExtensions.IsDisconnected(trackers[i].TrackedPlayer) && (!PlayerExtensions.IsDead(trackers[i].TrackedPlayer) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
                 {
-                    if (refPlayer.PlayerId == trackers[i].m_ModelTask.PlayerId)
+                    if (refPlayer.PlayerId == trackers[i].TrackedPlayer.PlayerId)
                     {
                         return true;
                     }
@@ -520,17 +520,17 @@ namespace TownOfImpostors.Common
         {
             for (int i = 0; i < scanners.Count; i++)
             {
-                if (scanners[i]._DatabaseTask != null && refPlayer != null && !TaskTask.IsDisconnected(refPlayer) && (!TaskTask.IsDead(refPlayer) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
+                if (scanners[i].WorldObject != null && refPlayer != null && !PlayerExtensions.IsDisconnected(refPlayer) && (!PlayerExtensions.IsDead(refPlayer) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
                 {
                     var transform = refPlayer.transform;
-                    if (TaskTask.IsDead(refPlayer))
+                    if (PlayerExtensions.IsDead(refPlayer))
                     {
                         transform = IssuerTask.GetDeadBodyById(refPlayer.PlayerId)?.transform;
                     }
 
                     if (transform != null)
                     {
-                        if (Vector2.Distance(transform.position, scanners[i]._DatabaseTask.transform.position) <= EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerRadius))
+                        if (Vector2.Distance(transform.position, scanners[i].WorldObject.transform.position) <= EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerRadius))
                         {
                             return true;
                         }
@@ -544,33 +544,33 @@ namespace TownOfImpostors.Common
         {
             for (int i = 0; i < scanners.Count; i++)
             {
-                if (scanners[i]._DatabaseTask != null && scanners[i]._ManagerTask != null)
+                if (scanners[i].WorldObject != null && scanners[i].MapIcon != null)
                 {
-                    var pos = scanners[i]._DatabaseTask.transform.position;
+                    var pos = scanners[i].WorldObject.transform.position;
                     pos /= ShipStatus.Instance.MapScale;
                     pos.x *= Mathf.Sign(ShipStatus.Instance.transform.localScale.x);
                     pos.z = -1f;
-                    scanners[i]._ManagerTask.transform.localPosition = pos;
+                    scanners[i].MapIcon.transform.localPosition = pos;
                     // The radius ring shares the icon's centre.
-                    scanners[i].m_SerializerTask.transform.localPosition = pos;
+                    scanners[i].MapRadius.transform.localPosition = pos;
                 }
             }
             for (int i = 0; i < trackers.Count; i++)
             {
-                if (trackers[i]._InstanceTask != null && trackers[i].methodTask != null)
+                if (trackers[i].WorldObject != null && trackers[i].MapIcon != null)
                 {
-                    if (trackers[i].m_ModelTask != null && trackers[i].eventTask != null && !TaskTask.IsDisconnected(trackers[i].m_ModelTask) && (!TaskTask.IsDead(trackers[i].m_ModelTask) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
+                    if (trackers[i].TrackedPlayer != null && trackers[i].Target != null && !PlayerExtensions.IsDisconnected(trackers[i].TrackedPlayer) && (!PlayerExtensions.IsDead(trackers[i].TrackedPlayer) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
                     {
                         // An attached tracker is moved onto its target every frame, plus
                         // markerOffset. Its map point therefore shows where the target is, not
                         // where the tracker was dropped.
-                        trackers[i]._InstanceTask.transform.position = trackers[i].eventTask.position + markerOffset;
+                        trackers[i].WorldObject.transform.position = trackers[i].Target.position + markerOffset;
                     }
-                    var pos = trackers[i]._InstanceTask.transform.position;
+                    var pos = trackers[i].WorldObject.transform.position;
                     pos /= ShipStatus.Instance.MapScale;
                     pos.x *= Mathf.Sign(ShipStatus.Instance.transform.localScale.x);
                     pos.z = -1f;
-                    trackers[i].methodTask.transform.localPosition = pos;
+                    trackers[i].MapIcon.transform.localPosition = pos;
                 }
             }
         }
@@ -585,9 +585,9 @@ namespace TownOfImpostors.Common
             {
                 if (scanners[i] != null)
                 {
-                    if (scanners[i]._DatabaseTask != null) Object.Destroy(scanners[i]._DatabaseTask);
-                    if (scanners[i]._ManagerTask?.gameObject != null) Object.Destroy(scanners[i]._ManagerTask.gameObject);
-                    if (scanners[i].m_SerializerTask?.gameObject != null) Object.Destroy(scanners[i].m_SerializerTask.gameObject);
+                    if (scanners[i].WorldObject != null) Object.Destroy(scanners[i].WorldObject);
+                    if (scanners[i].MapIcon?.gameObject != null) Object.Destroy(scanners[i].MapIcon.gameObject);
+                    if (scanners[i].MapRadius?.gameObject != null) Object.Destroy(scanners[i].MapRadius.gameObject);
                     scanners.RemoveAt(i);
                     i--;
                 }
@@ -596,13 +596,13 @@ namespace TownOfImpostors.Common
             {
                 if (trackers[i] != null)
                 {
-                    if (trackers[i].m_CallbackTask != null)
+                    if (trackers[i].Arrow != null)
                     {
-                        dic.Remove(trackers[i].m_CallbackTask);
+                        Arrows.Remove(trackers[i].Arrow);
                     }
-                    if (trackers[i]._InstanceTask != null) Object.Destroy(trackers[i]._InstanceTask);
-                    if (trackers[i].methodTask?.gameObject != null) Object.Destroy(trackers[i].methodTask.gameObject);
-                    if (trackers[i].m_CallbackTask?.m_AccountTask != null) Object.Destroy(trackers[i].m_CallbackTask.m_AccountTask);
+                    if (trackers[i].WorldObject != null) Object.Destroy(trackers[i].WorldObject);
+                    if (trackers[i].MapIcon?.gameObject != null) Object.Destroy(trackers[i].MapIcon.gameObject);
+                    if (trackers[i].Arrow?.ParentObject != null) Object.Destroy(trackers[i].Arrow.ParentObject);
                     trackers.RemoveAt(i);
                     i--;
                 }
@@ -618,47 +618,47 @@ namespace TownOfImpostors.Common
             playerPoints.Clear();
             scanners.Clear();
             trackers.Clear();
-            dic.Clear();
+            Arrows.Clear();
             herePointTemplate = null;
             mapRoot = null;
         }
 
-        private static Dictionary<byte, BasePredicateQueue> playerPoints = new Dictionary<byte, BasePredicateQueue>();
-        private static List<MockTask> scanners = new List<MockTask>();
-        private static List<MessageTask> trackers = new List<MessageTask>();
-        public class BasePredicateQueue
+        private static Dictionary<byte, PlayerPoint> playerPoints = new Dictionary<byte, PlayerPoint>();
+        private static List<Scanner> scanners = new List<Scanner>();
+        private static List<Tracker> trackers = new List<Tracker>();
+        public class PlayerPoint
         {
-            public PlayerControl m_RequestTask;
-            public SpriteRenderer objectTask;
-            public TextRenderer mapTask;
-            public Transform m_BroadcasterTask;
+            public PlayerControl Player;
+            public SpriteRenderer Point;
+            public TextRenderer NameLabel;
+            public Transform Target;
         }
-        public class MessageTask
+        public class Tracker
         {
-            public GameObject _InstanceTask;
-            public SpriteRenderer _ConfigTask;
-            public SpriteRenderer methodTask;
-            public float processTask;
-            public PlayerControl m_ModelTask;
-            public PrototypeTask m_CallbackTask;
-            public Transform eventTask;
+            public GameObject WorldObject;
+            public SpriteRenderer WorldRenderer;
+            public SpriteRenderer MapIcon;
+            public float TimeLeft;
+            public PlayerControl TrackedPlayer;
+            public TrackingArrow Arrow;
+            public Transform Target;
         }
-        public class MockTask
+        public class Scanner
         {
-            public GameObject _DatabaseTask;
-            public SpriteRenderer m_ParamsTask;
-            public SpriteRenderer _ManagerTask;
-            public SpriteRenderer m_SerializerTask;
-            public float _QueueTask;
+            public GameObject WorldObject;
+            public SpriteRenderer WorldRenderer;
+            public SpriteRenderer MapIcon;
+            public SpriteRenderer MapRadius;
+            public float TimeLeft;
             public List<byte> _DicTask;
         }
 
-        public class PrototypeTask
+        public class TrackingArrow
         {
-            public PlayerControl _ParameterTask;
-            public GameObject m_AccountTask;
-            public ArrowBehaviour _ServiceTask;
-            public Transform _InterceptorTask;
+            public PlayerControl TargetPlayer;
+            public GameObject ParentObject;
+            public ArrowBehaviour Arrow;
+            public Transform DeadBody;
         }
     }
 }

@@ -8,10 +8,10 @@ using UnityEngine;
 
 namespace TownOfImpostors.Common
 {
-    public static class Code
+    public static class VentPatches
     {
         [HarmonyPatch(typeof(Vent), "AFIBGDGMNEA")]
-        public static class GetterTaskComp
+        public static class VentEnterPatch
         {
             /// <summary>
             /// Runs when a player enters a vent. Depending on CanVentWithBody, a carried body is
@@ -20,7 +20,7 @@ namespace TownOfImpostors.Common
             public static void Prefix(Vent __instance, [HarmonyArgument(0)] PlayerControl pc)
             {
                 Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage(pc.PlayerId + " entered vent");
-                if (TaskTask.IsLocalPlayer(pc))
+                if (PlayerExtensions.IsLocalPlayer(pc))
                 {
                     // Marks that the local player is inside a vent.
                     Queues.ThreadPredicate.m_DescriptorPredicate = true;
@@ -54,7 +54,7 @@ namespace TownOfImpostors.Common
         }
 
         [HarmonyPatch(typeof(Vent), "NFFLCEOEGNF")]
-        public static class WatcherTask
+        public static class VentExitPatch
         {
             /// <summary>
             /// On vent exit, shows the pet again and moves any carried body out through the vent.
@@ -62,11 +62,11 @@ namespace TownOfImpostors.Common
             public static void Postfix(Vent __instance, [HarmonyArgument(0)] PlayerControl pc)
             {
                 // Holds the vent this exit came from, for matching vents by Id below.
-                VentIdMatcher _Queue = new VentIdMatcher();
-                _Queue._Vent = __instance;
+                VentIdMatcher ventMatcher = new VentIdMatcher();
+                ventMatcher._Vent = __instance;
 
                 Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage(pc.PlayerId + " exited vent");
-                if (TaskTask.IsLocalPlayer(pc))
+                if (PlayerExtensions.IsLocalPlayer(pc))
                 {
                     Queues.ThreadPredicate.m_DescriptorPredicate = false;
                 }
@@ -108,20 +108,20 @@ namespace TownOfImpostors.Common
                         if (Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer != null)
                         {
                             Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.gameObject.SetActive(true);
-                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.transform.position = TaskTask.GetPlayerRenderer(pc).gameObject.transform.position;
+                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.transform.position = PlayerExtensions.GetPlayerRenderer(pc).gameObject.transform.position;
                             // The body's player id is read before DropBody, which may clear the
                             // carry entry the id comes from.
-                            byte number = Queues.ThreadPredicate.systemPredicate[pc.PlayerId].m_WriterIssuer.PlayerId;
+                            byte bodyPlayerId = Queues.ThreadPredicate.systemPredicate[pc.PlayerId].m_WriterIssuer.PlayerId;
                             // First throws if no vent with a matching Id exists. The exiting vent
                             // is found by its own Id, so at least one match is expected.
-                            Vent vent = Enumerable.First(Enumerable.Where(UnityEngine.Object.FindObjectsOfType<Vent>(), new Func<Vent, bool>(_Queue.IsSameVent)));
+                            Vent vent = Enumerable.First(Enumerable.Where(UnityEngine.Object.FindObjectsOfType<Vent>(), new Func<Vent, bool>(ventMatcher.IsSameVent)));
                             var playerbody = Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer;
                             Composer.StructPredicate.DropBody(pc.PlayerId);
                             playerbody.transform.position = vent.transform.position;
                             playerbody.gameObject.SetActive(true);
                             // The body is placed at the exit vent first and then picked up again
                             // by the same player, so it reappears with the carrier.
-                            Composer.StructPredicate.DragBody(pc.PlayerId, number);
+                            Composer.StructPredicate.DragBody(pc.PlayerId, bodyPlayerId);
                         }
                     }
                 }
@@ -137,7 +137,7 @@ namespace TownOfImpostors.Common
         }
 
         [HarmonyPatch(typeof(Vent), nameof(Vent.CanUse))]
-        public static class MapperTask
+        public static class VentCanUsePatch
         {
             /// <summary>
             /// Lets Plumbers, and Jesters when JesterCanUseVents is on, use vents when alive.
@@ -149,22 +149,22 @@ namespace TownOfImpostors.Common
                 couldUse = false;
                 // If the original check is skipped, the result is the distance to the vent. It is
                 // measured only when use is allowed, so float.MaxValue is reported otherwise.
-                float num = float.MaxValue;
-                PlayerControl playerControl = TaskTask.GetPlayerControl(playerInfo);
+                float distance = float.MaxValue;
+                PlayerControl playerControl = PlayerExtensions.GetPlayerControl(playerInfo);
                 // && binds tighter than ||, so JesterCanUseVents gates only the Jester. Every role
                 // must still be alive with player data.
-                if ((Composer.ValTaskComp.IsPlumber(playerControl.PlayerId) || Composer.ValTaskComp.IsJester(playerControl.PlayerId) && Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanUseVents)) && TaskTask.PlayerDataNotNull(playerControl) && !TaskTask.IsDead(playerControl))
+                if ((Composer.ValTaskComp.IsPlumber(playerControl.PlayerId) || Composer.ValTaskComp.IsJester(playerControl.PlayerId) && Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanUseVents)) && PlayerExtensions.PlayerDataNotNull(playerControl) && !PlayerExtensions.IsDead(playerControl))
                 {
                     couldUse = true;
                     canUse = couldUse;
                     if (canUse)
                     {
-                        num = Vector2.Distance(playerControl.GetTruePosition(), __instance.transform.position);
+                        distance = Vector2.Distance(playerControl.GetTruePosition(), __instance.transform.position);
                         // In range only when distance <= UsableDistance. couldUse stays true even
                         // when the player is out of range.
-                        canUse &= (num <= __instance.UsableDistance);
+                        canUse &= (distance <= __instance.UsableDistance);
                     }
-                    __result = num;
+                    __result = distance;
                     return false;
                 }
 
