@@ -21,7 +21,7 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(players, local);
             foreach (var key in on) Set(key, 1);
-            foreach (var pair in ValTaskComp.m_Listener) Set(pair.Value._SystemTask, (byte)(pair.Key == role ? 10 : 0));
+            foreach (var pair in CustomRoles.Roles) Set(pair.Value.CountOption, (byte)(pair.Key == role ? 10 : 0));
             Game.StartRound((byte)(players - 1));
         }
 
@@ -205,7 +205,7 @@ namespace TownOfImpostors.Tests
             Game.CompleteTask(informant, informant.myTasks[0]);
             Game.Frame();
 
-            var colour = ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask.m_FactoryTask;
+            var colour = CustomRoles.Roles[TabAppearance.Informant].Info.Color;
             Assert.Equal("Player0\nInformant", informant.nameText.Text);
             Assert.Equal(colour, informant.nameText.Color);
             Assert.Contains("[FF0000FF]AN INFORMANT HAS BEEN REVEALED!\n[FFFFFFFF]", Notices(PlayerControl.LocalPlayer));

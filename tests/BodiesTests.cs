@@ -21,8 +21,8 @@ namespace TownOfImpostors.Tests
         private static void Round(int players, byte impostor, TabAppearance? role = null, int local = 0)
         {
             Host.Lobby(players, local);
-            foreach (var entry in ValTaskComp.m_Listener.Values) Set(entry._SystemTask, 0);
-            if (role != null) Set(ValTaskComp.m_Listener[role.Value]._SystemTask, (byte)(players - 1));
+            foreach (var entry in CustomRoles.Roles.Values) Set(entry.CountOption, 0);
+            if (role != null) Set(CustomRoles.Roles[role.Value].CountOption, (byte)(players - 1));
             Game.StartRound(impostor);
             Game.Frame(30f);
         }
@@ -178,7 +178,7 @@ namespace TownOfImpostors.Tests
             Assert.False(Player(1).JCLEEAHKPKG.FGNJJFABIHJ);
             Assert.Equal(20.5f, Player(1).transform.position.x, 2);
             Assert.True(body == null);
-            Assert.False(ValTaskComp.IsDoctor(1));
+            Assert.False(CustomRoles.IsDoctor(1));
             Assert.False(DefinitionPredicateQueue.tokenPredicate.gameObject.activeSelf);
 
             var second = Kill(4, 3);

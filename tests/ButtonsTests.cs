@@ -18,10 +18,10 @@ namespace TownOfImpostors.Tests
         /// <summary>Every custom role is drawn for no one, except those given, drawn for up to <paramref name="count"/> players.</summary>
         private static void OnlyRoles(byte count, params TabAppearance[] roles)
         {
-            foreach (var role in ValTaskComp.m_Listener)
+            foreach (var role in CustomRoles.Roles)
             {
-                Set(role.Value._SystemTask, roles.Contains(role.Key) ? count : (byte)0);
-                Set(role.Value._ProccesorTask, 100);
+                Set(role.Value.CountOption, roles.Contains(role.Key) ? count : (byte)0);
+                Set(role.Value.ChanceOption, 100);
             }
         }
 
@@ -120,7 +120,7 @@ namespace TownOfImpostors.Tests
             Host.Lobby(local: 0);
             OnlyRoles(3, TabAppearance.Sheriff);
             Game.StartRound(1, 4);
-            Assert.True(ValTaskComp.IsSheriff(0));
+            Assert.True(CustomRoles.IsSheriff(0));
             MoveTo(1, 1f);
             Game.Frame();
             Assert.True(Kill.gameObject.activeSelf);
@@ -182,8 +182,8 @@ namespace TownOfImpostors.Tests
             Game.StartRound(target == "impostor" ? new byte[] { 1 } : new byte[] { 2 });
             if (target == "jester")
             {
-                ValTaskComp.m_Listener[TabAppearance.Sheriff].m_RefTask.Remove(1);
-                ValTaskComp.m_Listener[TabAppearance.Jester].m_RefTask.Add(1);
+                CustomRoles.Roles[TabAppearance.Sheriff].PlayerIds.Remove(1);
+                CustomRoles.Roles[TabAppearance.Jester].PlayerIds.Add(1);
             }
             MoveTo(1, 1f);
             WriterPredicate.m_AdapterPredicate = DateTime.MinValue;

@@ -22,7 +22,7 @@ namespace TownOfImpostors.Tests
         private static PlayerControl Round(int players, int local, byte[] impostors, params (LcidList, byte)[] options)
         {
             Host.Lobby(players, local);
-            foreach (var role in ValTaskComp.m_Listener.Values) Set(role._SystemTask, 0);
+            foreach (var role in CustomRoles.Roles.Values) Set(role.CountOption, 0);
             Set(LcidList.LoversModifier, 0);
             foreach (var (option, value) in options) Set(option, value);
             Game.StartRound(impostors);

@@ -23,13 +23,13 @@ namespace TownOfImpostors.Tests
         private static void Round(int players, byte[] impostors, byte[] lovers = null, int local = 0)
         {
             Host.Lobby(players, local);
-            foreach (var role in ValTaskComp.m_Listener.Values) Set(role._SystemTask, 0);
+            foreach (var role in CustomRoles.Roles.Values) Set(role.CountOption, 0);
             Set(LcidList.LoversModifier, (byte)(lovers == null ? 0 : 1));
             Game.StartRound(impostors);
-            var pair = ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask;
+            var pair = CustomRoles.Modifiers[ModifierType.Lovers].PlayerIds;
             pair.Clear();
             if (lovers != null) pair.AddRange(lovers);
-            Customer.SetLovers();
+            LoversManager.SetLovers();
         }
 
         private static bool Dead(int id) => Player(id).JCLEEAHKPKG.FGNJJFABIHJ;

@@ -19,16 +19,16 @@ namespace TownOfImpostors.Tests
         /// <summary>Every custom role is drawn for no one, except those given, each for one player.</summary>
         private static void OnlyRoles(params TabAppearance[] roles)
         {
-            foreach (var role in ValTaskComp.m_Listener)
+            foreach (var role in CustomRoles.Roles)
             {
-                Set(role.Value._SystemTask, roles.Contains(role.Key) ? (byte)1 : (byte)0);
-                Set(role.Value._ProccesorTask, 100);
+                Set(role.Value.CountOption, roles.Contains(role.Key) ? (byte)1 : (byte)0);
+                Set(role.Value.ChanceOption, 100);
             }
         }
 
         private static GameData.OFKOJOKOOAK Info(int id) => Player(id).JCLEEAHKPKG;
 
-        private static byte Holder(TabAppearance role) => ValTaskComp.m_Listener[role].m_RefTask.Single();
+        private static byte Holder(TabAppearance role) => CustomRoles.Roles[role].PlayerIds.Single();
 
         private static void MoveTo(int id, Vector3 position) => Player(id).transform.position = position;
 
@@ -39,8 +39,8 @@ namespace TownOfImpostors.Tests
             writer.StartMessage(2);
             writer.WritePacked(Player(0).NetId);
             writer.Write((byte)143);
-            foreach (var key in ValTaskComp.m_Listener.Keys) writer.WriteBytesAndSize(roles.Where(r => r.role == key).Select(r => r.id).ToArray());
-            foreach (var key in ValTaskComp._Printer.Keys) writer.WriteBytesAndSize(new byte[0]);
+            foreach (var key in CustomRoles.Roles.Keys) writer.WriteBytesAndSize(roles.Where(r => r.role == key).Select(r => r.id).ToArray());
+            foreach (var key in CustomRoles.Modifiers.Keys) writer.WriteBytesAndSize(new byte[0]);
             writer.EndMessage();
             Game.Deliver(writer.ToByteArray());
         }
@@ -123,7 +123,7 @@ namespace TownOfImpostors.Tests
             Set(LcidList.JesterCanUseVents, 1);
             Set(LcidList.JesterBloodyFootprints, 1);
             Game.StartRound(0);
-            Assert.True(ValTaskComp.IsJester(1));
+            Assert.True(CustomRoles.IsJester(1));
 
             MoveTo(1, Vent0.transform.position);
             Vent0.Use();
@@ -186,7 +186,7 @@ namespace TownOfImpostors.Tests
             Set(LcidList.ArsonistMustRefuel, 1);
             Set(LcidList.ArsonistDouseCount, 1);
             Game.StartRound(0, 1);
-            Assert.True(ValTaskComp.IsArsonist(2));
+            Assert.True(CustomRoles.IsArsonist(2));
             GameData.Instance.RecomputeTaskCounts();
             Assert.Equal(0, GameData.Instance.TotalTasks);
 
@@ -255,7 +255,7 @@ namespace TownOfImpostors.Tests
             OnlyRoles(TabAppearance.Arsonist);
             Set(LcidList.GameContinuesWithArsonist, 1);
             Game.StartRound(1, 2);
-            Assert.True(ValTaskComp.IsArsonist(0));
+            Assert.True(CustomRoles.IsArsonist(0));
 
             Game.Frame();
             ShipStatus.Instance.PBKIGLMJEDH(JBJHCLOILBF.ImpostorByKill);
@@ -272,7 +272,7 @@ namespace TownOfImpostors.Tests
             Host.Lobby(2, local: 1);
             OnlyRoles(TabAppearance.Plumber);
             Game.StartRound(0);
-            Assert.True(ValTaskComp.IsPlumber(1));
+            Assert.True(CustomRoles.IsPlumber(1));
             if (dead) Game.RpcMurderPlayer(Player(0), Player(1));
 
             MoveTo(1, Vent0.transform.position);

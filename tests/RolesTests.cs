@@ -25,12 +25,12 @@ namespace TownOfImpostors.Tests
         /// <summary>Each role's Count option becomes the number of times it is named here; every other role's becomes 0.</summary>
         private static void Roles(params TabAppearance[] roles)
         {
-            foreach (var pair in ValTaskComp.m_Listener) Set(pair.Value._SystemTask, roles.Count(r => r == pair.Key));
+            foreach (var pair in CustomRoles.Roles) Set(pair.Value.CountOption, roles.Count(r => r == pair.Key));
         }
 
-        private static List<byte> Holders(TabAppearance role) => ValTaskComp.m_Listener[role].m_RefTask;
+        private static List<byte> Holders(TabAppearance role) => CustomRoles.Roles[role].PlayerIds;
 
-        private static List<byte> Lovers => ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask;
+        private static List<byte> Lovers => CustomRoles.Modifiers[ModifierType.Lovers].PlayerIds;
 
         /// <summary>The payloads of the messages with this call id in the outbox, after the net id and the call id.</summary>
         private static IEnumerable<(byte[] Bytes, MessageReader Payload)> Sent(SpaceController call)
@@ -69,12 +69,12 @@ namespace TownOfImpostors.Tests
             Assert.Equal(2, Lovers.Count);
 
             var rpc = Sent(SpaceController.AsignComposer).Single().Payload;
-            foreach (var worker in ValTaskComp.m_Listener.Values) Assert.Equal(worker.m_RefTask, rpc.ReadBytesAndSize());
+            foreach (var worker in CustomRoles.Roles.Values) Assert.Equal(worker.PlayerIds, rpc.ReadBytesAndSize());
             Assert.Equal(Lovers, rpc.ReadBytesAndSize());
 
-            var sheriffInfo = ValTaskComp.m_Listener[TabAppearance.Sheriff].descriptorTask;
+            var sheriffInfo = CustomRoles.Roles[TabAppearance.Sheriff].Info;
             Assert.Equal("Player" + sheriff + "\nSheriff", Player(sheriff).nameText.Text);
-            Assert.Equal(sheriffInfo.m_FactoryTask, Player(sheriff).nameText.Color);
+            Assert.Equal(sheriffInfo.Color, Player(sheriff).nameText.Color);
             Assert.Equal("Player" + jester, Player(jester).nameText.Text);
         }
 
@@ -114,7 +114,7 @@ namespace TownOfImpostors.Tests
             Game.StartRound(2, 3);
 
             Assert.Contains(Lovers.Single(), new byte[] { 2, 3 });
-            Assert.False(ValTaskComp.LoversExist());
+            Assert.False(CustomRoles.LoversExist());
         }
 
         [Fact]
@@ -125,7 +125,7 @@ namespace TownOfImpostors.Tests
             Set(LcidList.LoversModifier, 1);
             Game.StartRound(4);
             var message = Sent(SpaceController.AsignComposer).Single().Bytes;
-            var roles = ValTaskComp.m_Listener.ToDictionary(pair => pair.Key, pair => pair.Value.m_RefTask.ToList());
+            var roles = CustomRoles.Roles.ToDictionary(pair => pair.Key, pair => pair.Value.PlayerIds.ToList());
             var lovers = Lovers.ToList();
             byte sheriff = roles[TabAppearance.Sheriff].Single();
 
@@ -136,7 +136,7 @@ namespace TownOfImpostors.Tests
 
             foreach (var pair in roles) Assert.Equal(pair.Value, Holders(pair.Key));
             Assert.Equal(lovers, Lovers);
-            Assert.Equal(new[] { lovers[0], lovers[1] }, new[] { Customer._Candidate.PlayerId, Customer.item.PlayerId });
+            Assert.Equal(new[] { lovers[0], lovers[1] }, new[] { LoversManager.Lover1.PlayerId, LoversManager.Lover2.PlayerId });
             Assert.Equal("Player" + sheriff + "\nSheriff", PlayerControl.LocalPlayer.nameText.Text);
         }
 
@@ -148,12 +148,12 @@ namespace TownOfImpostors.Tests
         {
             StartAs(role, lovers: true);
 
-            var info = ValTaskComp.m_Listener[role].descriptorTask;
+            var info = CustomRoles.Roles[role].Info;
             var intro = Game.Intro.__4__this;
-            Assert.Equal(info.m_ConfigurationTask, intro.Title.Text);
-            Assert.Equal(info.m_FactoryTask, intro.Title.Color);
-            Assert.Equal(info.m_FactoryTask, intro.BackgroundBar.material.GetColor("_Color"));
-            Assert.Equal(info.specificationTask + loveLine, intro.ImpostorText.Text);
+            Assert.Equal(info.Name, intro.Title.Text);
+            Assert.Equal(info.Color, intro.Title.Color);
+            Assert.Equal(info.Color, intro.BackgroundBar.material.GetColor("_Color"));
+            Assert.Equal(info.Description + loveLine, intro.ImpostorText.Text);
             Assert.Equal(teamSize, Game.Intro.yourTeam.Count);
             Assert.Contains(PlayerControl.LocalPlayer, Game.Intro.yourTeam);
         }
@@ -168,7 +168,7 @@ namespace TownOfImpostors.Tests
 
             var top = new List<string>();
             if (lover) top.Add("[" + LoveColour + "]In Love with[FFFFFFFF] Player1\n");
-            top.Add(ValTaskComp.m_Listener[role].descriptorTask.m_StrategyTask + "\n");
+            top.Add(CustomRoles.Roles[role].Info.TaskText + "\n");
             if (!lover) top.Add("[FFFFFFFF]Fake Tasks:[FFFFFFFF]");
             var tasks = PlayerControl.LocalPlayer.myTasks;
             Assert.Equal(top, tasks.Take(top.Count).Select(task => (task as ImportantTextTask)?.Text));
@@ -208,11 +208,11 @@ namespace TownOfImpostors.Tests
             Roles(win == "Arsonist" ? TabAppearance.Arsonist : TabAppearance.Jester);
             Set(LcidList.LoversModifier, win == "Lovers" ? 1 : 0);
             Game.StartRound(2);
-            var holder = ValTaskComp.m_Listener.Values.SelectMany(worker => worker.m_RefTask).Single();
+            var holder = CustomRoles.Roles.Values.SelectMany(worker => worker.PlayerIds).Single();
             var winners = win == "Lovers" ? Lovers.ToList() : win == "none" ? new List<byte> { (byte)(1 - holder) } : new List<byte> { holder };
             if (win == "Jester") ProcessPredicateWorker.JesterFlag = true;
             if (win == "Arsonist") Field.initializer = true;
-            if (win == "Lovers") Customer._Authentication = true;
+            if (win == "Lovers") LoversManager.LoversWin = true;
             text ??= holder == 0 ? "Defeat" : "Victory";
 
             Game.EndRound(JBJHCLOILBF.HumansByVote);
@@ -220,7 +220,7 @@ namespace TownOfImpostors.Tests
             Assert.Equal(winners.Select(id => Player(id).JCLEEAHKPKG.JCLLONBMJCP).OrderBy(n => n), DIJKKMDMDCM.BDGOKPKHCNB.Select(w => w.GEDNCGBDPKC).OrderBy(n => n));
             Assert.Equal(text, Game.EndScreen.WinText.Text);
             if (win == "none") return;
-            var colour = win == "Lovers" ? ValTaskComp._Printer[AdviseFlags.Lovers].templateTask : ValTaskComp.m_Listener[win == "Jester" ? TabAppearance.Jester : TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
+            var colour = win == "Lovers" ? CustomRoles.Modifiers[ModifierType.Lovers].Color : CustomRoles.Roles[win == "Jester" ? TabAppearance.Jester : TabAppearance.Arsonist].Info.Color;
             Assert.Equal(colour, Game.EndScreen.WinText.Color);
             Assert.Equal(colour, Game.EndScreen.BackgroundBar.material.color);
         }

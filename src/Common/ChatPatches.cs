@@ -94,7 +94,7 @@ namespace TownOfImpostors.Common {
 				if (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer)) {
 					// Only an impostor lover with impostor comms enabled gets the button and can
 					// switch between the two channels.
-					if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
+					if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
 						loverChatToggleText.enabled = true;
 						LoverToggleButtonObject.SetActive(true);
 					} else if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
@@ -103,7 +103,7 @@ namespace TownOfImpostors.Common {
 						// Impostor comms is the only channel here, so the mode is forced on and
 						// the toggle stays hidden.
 						impostorChat = true;
-					} else if (ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
+					} else if (CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
 						loverChatToggleText.enabled = true;
 						LoverToggleButtonObject.SetActive(false);
 						// Lovers chat is the only channel here, so the mode is forced off.
@@ -133,7 +133,7 @@ namespace TownOfImpostors.Common {
 						loverChatToggleText.Color = new Color(1, 0, 0, 1);
 						loverChatToggleText.Text = "Impostor Comms";
 					} else{
-						loverChatToggleText.Color = ValTaskComp._Printer[AdviseFlags.Lovers].templateTask;
+						loverChatToggleText.Color = CustomRoles.Modifiers[ModifierType.Lovers].Color;
 						loverChatToggleText.Text = "Lovers Chat";
 					}
 				}
@@ -157,7 +157,7 @@ namespace TownOfImpostors.Common {
 				if (!PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
 				    MethodPredicateWorker.attr ||
 				    PlayerExtensions.IsDead(pc) ||
-				    !(PlayerExtensions.IsImpostor(pc) || ValTaskComp.IsLover(pc.PlayerId))) return true;
+				    !(PlayerExtensions.IsImpostor(pc) || CustomRoles.IsLover(pc.PlayerId))) return true;
 
 				// Impostor chat and message with prefix
 				if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && resultsString.StartsWith("!IMP")) {
@@ -169,7 +169,7 @@ namespace TownOfImpostors.Common {
 				}
 
 				// Lover chat with prefix
-				if (ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId) && resultsString.StartsWith("!LOV")) {
+				if (CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId) && resultsString.StartsWith("!LOV")) {
 					resultsString = resultsString.Remove(0, 4);
 					resultsString = "<color=#FF5EDCFF>Lovers Chat: </color>"
 						+ resultsString;
@@ -194,7 +194,7 @@ namespace TownOfImpostors.Common {
 				if (!PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
 				    MethodPredicateWorker.attr ||
 				    __instance.NBMAKCGBKEH < 3 ||
-				    (!PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && !ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) ||
+				    (!PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && !CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId)) ||
 				    PlayerExtensions.IsDead(PlayerControl.LocalPlayer)) return;
 
 				// Send regular or impostor chat
@@ -208,7 +208,7 @@ namespace TownOfImpostors.Common {
 				}
 
 				// Send regular or lover chat
-				if (ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
+				if (CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
 					__instance.TextArea.text = "!LOV" + __instance.TextArea.text;
 				}
 			}
@@ -348,9 +348,9 @@ namespace TownOfImpostors.Workers {
 			public static void Prefix(GameData __instance) {
 				for (var i = 0; i < __instance.AllPlayers.Count; i++) {
 					if (__instance.AllPlayers[i] == null) continue;
-					if (ValTaskComp.IsJester(__instance.AllPlayers[i]
+					if (CustomRoles.IsJester(__instance.AllPlayers[i]
 						.GetPlayerId())
-						|| ValTaskComp.IsArsonist(__instance.AllPlayers[i]
+						|| CustomRoles.IsArsonist(__instance.AllPlayers[i]
 							.GetPlayerId()))
 						__instance.AllPlayers[i].SetImpostor(true);
 				}
@@ -358,9 +358,9 @@ namespace TownOfImpostors.Workers {
 			public static void Postfix(GameData __instance) {
 				for (int i = 0; i < __instance.AllPlayers.Count; i++) {
 					if (__instance.AllPlayers[i] == null) continue;
-					if (ValTaskComp.IsJester(__instance.AllPlayers[i]
+					if (CustomRoles.IsJester(__instance.AllPlayers[i]
 						.GetPlayerId())
-						|| ValTaskComp.IsArsonist(__instance.AllPlayers[i]
+						|| CustomRoles.IsArsonist(__instance.AllPlayers[i]
 							.GetPlayerId()))
 						__instance.AllPlayers[i].SetImpostor(false);
 				}
@@ -375,7 +375,7 @@ namespace TownOfImpostors.Workers {
 		public static class RefuelStageClosePatch {
 			public static void Prefix(RefuelStage __instance) {
 				if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel)) {
-					if (ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId)) {
+					if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId)) {
 						if (__instance.KNAMGBIICAG) {
 							Field.m_Event = EventPredicateWorker.GetValueFromReference(LcidList.ArsonistDouseCount);
 						}
@@ -389,7 +389,7 @@ namespace TownOfImpostors.Workers {
 		public static class ConsoleUsePatch {
 			public static bool Prefix(Console __instance) {
 				if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel)) {
-					if (ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId)) {
+					if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId)) {
 						if (__instance.gameObject.name == "gasCanConsole" || __instance.gameObject.name == "panel_gascan" || __instance.gameObject.name == "task_gas") {
 							NormalPlayerTask taskPrefab = null;
 
@@ -452,7 +452,7 @@ namespace TownOfImpostors.Workers {
 				canUse = couldUse = false;
 				var playerControl = playerInfo.GetPlayerControl();
 
-				if (ValTaskComp.IsJester(playerControl.PlayerId)) {
+				if (CustomRoles.IsJester(playerControl.PlayerId)) {
 					if (!__instance.AllowImpostor && EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanFixSabotages)) {
 						couldUse = canUse = false;
 						return false;
@@ -463,7 +463,7 @@ namespace TownOfImpostors.Workers {
 					}
 				}
 
-				if (ValTaskComp.IsArsonist(playerControl.PlayerId)) {
+				if (CustomRoles.IsArsonist(playerControl.PlayerId)) {
 					if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel)) {
 						if (__instance.gameObject.name == "gasCanConsole"
 							|| __instance.gameObject.name == "panel_gascan" || __instance.gameObject.name == "task_gas") {
@@ -512,7 +512,7 @@ namespace TownOfImpostors.Common {
 			public static void Postfix() {
 				// Check if ejected player is a jester
 				if (ExileController.Instance?.KLHCDCKJHKC != null &&
-				    ValTaskComp.IsJester(
+				    CustomRoles.IsJester(
 					    ExileController.Instance.KLHCDCKJHKC.GetPlayerId()))
 					ProcessPredicateWorker.JesterFlag = true;
 			}
@@ -535,7 +535,7 @@ namespace TownOfImpostors.Common {
 				// remain alive.
 				for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
 					if (PlayerControl.AllPlayerControls[i] != null) {
-						if (ValTaskComp.IsJester(PlayerControl.AllPlayerControls[i].PlayerId)) {
+						if (CustomRoles.IsJester(PlayerControl.AllPlayerControls[i].PlayerId)) {
 							PlayerControl.AllPlayerControls[i].Revive();
 							PlayerControl.AllPlayerControls[i].SetDead(false);
 							PlayerControl.AllPlayerControls[i].SetImpostor(true);
@@ -563,14 +563,14 @@ namespace TownOfImpostors.Common {
 					{
 						case StringNames.ExileTextPN:
 						case StringNames.ExileTextSN:
-							var roleKeys = ValTaskComp.m_Listener.Keys.ToList();
+							var roleKeys = CustomRoles.Roles.Keys.ToList();
 							for (int i = 0; i < roleKeys.Count; i++) {
-								ValTaskComp.DatabasePredicateWorker conf = null;
-								if (ValTaskComp.m_Listener.TryGetValue(roleKeys[i], out conf)) {
-									if (conf.m_RefTask.Contains(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())) {
+								CustomRoles.RoleEntry conf = null;
+								if (CustomRoles.Roles.TryGetValue(roleKeys[i], out conf)) {
+									if (conf.PlayerIds.Contains(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())) {
 										// Each role that holds the exiled player overwrites the
 										// text, so the last match in the key list wins.
-										__result = ExileController.Instance.KLHCDCKJHKC.GetPlayerNameWithoutRole() + conf.descriptorTask.m_ObserverTask;
+										__result = ExileController.Instance.KLHCDCKJHKC.GetPlayerNameWithoutRole() + conf.Info.ExileText;
 									}
 								}
 							}
@@ -578,19 +578,19 @@ namespace TownOfImpostors.Common {
 						case StringNames.ImpostorsRemainP:
 						case StringNames.ImpostorsRemainS:
 							// A Jester's ejection blanks the remaining-impostors line.
-							if (ValTaskComp.IsJester(ExileController.Instance.KLHCDCKJHKC.GetPlayerId()))
+							if (CustomRoles.IsJester(ExileController.Instance.KLHCDCKJHKC.GetPlayerId()))
 								__result = "";
 							break;
 					}
 
-					TabAppearance exiledRole = ValTaskComp.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId());
+					TabAppearance exiledRole = CustomRoles.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId());
 					string roleDescSuffix = "";
 					if (exiledRole == TabAppearance.Crewmate) {
-						roleDescSuffix = ValTaskComp.tag.m_ConfigurationTask;
+						roleDescSuffix = CustomRoles.CrewmateInfo.Name;
 					} else if (exiledRole == TabAppearance.Impostor) {
-						roleDescSuffix = ValTaskComp.m_Template.m_ConfigurationTask;
+						roleDescSuffix = CustomRoles.ImpostorInfo.Name;
 					} else {
-						roleDescSuffix = ValTaskComp.m_Listener[ValTaskComp.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())].descriptorTask.m_ConfigurationTask;
+						roleDescSuffix = CustomRoles.Roles[CustomRoles.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())].Info.Name;
 					}
 
 					// This runs for every string while an exiled player is set, removing the

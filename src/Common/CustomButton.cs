@@ -78,17 +78,17 @@ namespace TownOfImpostors.Common
 
             var impostor = PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer);
 
-            var doctor = ValTaskComp.IsDoctor(PlayerControl.LocalPlayer.PlayerId);
+            var doctor = CustomRoles.IsDoctor(PlayerControl.LocalPlayer.PlayerId);
 
-            var agent = ValTaskComp.IsAgent(PlayerControl.LocalPlayer.PlayerId);
+            var agent = CustomRoles.IsAgent(PlayerControl.LocalPlayer.PlayerId);
 
-            var arsonist = ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId);
+            var arsonist = CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId);
 
-            var trickster = ValTaskComp.IsTrickster(PlayerControl.LocalPlayer.PlayerId);
+            var trickster = CustomRoles.IsTrickster(PlayerControl.LocalPlayer.PlayerId);
 
-            var operative = ValTaskComp.IsOperative(PlayerControl.LocalPlayer.PlayerId);
+            var operative = CustomRoles.IsOperative(PlayerControl.LocalPlayer.PlayerId);
 
-            var jester = ValTaskComp.IsJester(PlayerControl.LocalPlayer.PlayerId);
+            var jester = CustomRoles.IsJester(PlayerControl.LocalPlayer.PlayerId);
 
 
             // Values not listed here hide the button. Crew means any non-impostor, so special crew

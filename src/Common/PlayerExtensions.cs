@@ -117,22 +117,22 @@ namespace TownOfImpostors.Common
 
         public static bool IsLocalPlayer(this byte playerId) => playerId == PlayerControl.LocalPlayer.PlayerId;
 
-        public static void SetRoleNameColor(this PlayerControl playerControl, ValTaskComp.MerchantTask roleInfo) => playerControl.nameText.Color = roleInfo.m_FactoryTask;
+        public static void SetRoleNameColor(this PlayerControl playerControl, CustomRoles.RoleInfo roleInfo) => playerControl.nameText.Color = roleInfo.Color;
 
         /// <summary>
-        /// Writes the name followed by a second line holding roleInfo.m_ConfigurationTask.
+        /// Writes the name followed by a second line holding roleInfo.Name.
         /// </summary>
-        public static void SetRoleName(this PlayerControl playerControl, ValTaskComp.MerchantTask roleInfo) 
+        public static void SetRoleName(this PlayerControl playerControl, CustomRoles.RoleInfo roleInfo) 
         {
             // Any earlier role line is dropped before appending, so repeated calls keep exactly
             // one role line.
             string nameWithoutRole = playerControl.GetPlayerName().Split('\n')[0];
             // The stored name and the visible label are both written so they stay identical.
-            playerControl.SetPlayerName(nameWithoutRole + "\n" + roleInfo.m_ConfigurationTask);
-            playerControl.nameText.Text = nameWithoutRole + "\n" + roleInfo.m_ConfigurationTask;
+            playerControl.SetPlayerName(nameWithoutRole + "\n" + roleInfo.Name);
+            playerControl.nameText.Text = nameWithoutRole + "\n" + roleInfo.Name;
         }
 
-        public static void SetupName(this PlayerControl playerControl, ValTaskComp.MerchantTask roleInfo) 
+        public static void SetupName(this PlayerControl playerControl, CustomRoles.RoleInfo roleInfo) 
         {
             playerControl.SetRoleNameColor(roleInfo);
             playerControl.SetRoleName(roleInfo);
@@ -140,16 +140,16 @@ namespace TownOfImpostors.Common
 
         public static void SetupName(this PlayerControl playerControl, TabAppearance roleTitle) 
         {
-            // Falls back to ValTaskComp.tag when the title is neither Template nor a key of
-            // m_Listener.
-            ValTaskComp.MerchantTask roleInfo = ValTaskComp.tag;
+            // Falls back to CustomRoles.tag when the title is neither Template nor a key of
+            // Roles.
+            CustomRoles.RoleInfo roleInfo = CustomRoles.CrewmateInfo;
             if (roleTitle == TabAppearance.Impostor)
             {
-                roleInfo = ValTaskComp.m_Template;
+                roleInfo = CustomRoles.ImpostorInfo;
             }
-            else if (ValTaskComp.m_Listener.ContainsKey(roleTitle))
+            else if (CustomRoles.Roles.ContainsKey(roleTitle))
             {
-                roleInfo = ValTaskComp.m_Listener[roleTitle].descriptorTask;
+                roleInfo = CustomRoles.Roles[roleTitle].Info;
             }
 
             playerControl.SetRoleNameColor(roleInfo);

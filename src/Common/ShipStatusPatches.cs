@@ -73,9 +73,9 @@ namespace TownOfImpostors.Common
 
                 // Field.initializer is set once the Arsonist has been flagged as impostor to win,
                 // which blocks the lovers win from then on.
-                if (aliveCount <= 3 && !Field.initializer && Customer._Authentication)
+                if (aliveCount <= 3 && !Field.initializer && LoversManager.LoversWin)
                 {
-                    Customer.SetupLoverWin();
+                    LoversManager.SetupLoverWin();
                 }
             }
         }
@@ -101,7 +101,7 @@ namespace TownOfImpostors.Common
                                 // is the Arsonist made impostor and the ending allowed.
                                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                                 {
-                                    if (!ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId) && !PlayerControl.AllPlayerControls[i].IsDisconnected() && !PlayerControl.AllPlayerControls[i].IsDead())
+                                    if (!CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId) && !PlayerControl.AllPlayerControls[i].IsDisconnected() && !PlayerControl.AllPlayerControls[i].IsDead())
                                     {
                                         return false;
                                     }

@@ -32,7 +32,7 @@ namespace TownOfImpostors.Common
                     {
                         if (Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer != null)
                         {
-                            Composer.StructPredicate.DropBody(pc.PlayerId);
+                            Composer.RpcHandler.DropBody(pc.PlayerId);
                         }
                     }
                 }
@@ -116,12 +116,12 @@ namespace TownOfImpostors.Common
                             // is found by its own Id, so at least one match is expected.
                             Vent vent = Enumerable.First(Enumerable.Where(UnityEngine.Object.FindObjectsOfType<Vent>(), new Func<Vent, bool>(ventMatcher.IsSameVent)));
                             var playerbody = Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer;
-                            Composer.StructPredicate.DropBody(pc.PlayerId);
+                            Composer.RpcHandler.DropBody(pc.PlayerId);
                             playerbody.transform.position = vent.transform.position;
                             playerbody.gameObject.SetActive(true);
                             // The body is placed at the exit vent first and then picked up again
                             // by the same player, so it reappears with the carrier.
-                            Composer.StructPredicate.DragBody(pc.PlayerId, bodyPlayerId);
+                            Composer.RpcHandler.DragBody(pc.PlayerId, bodyPlayerId);
                         }
                     }
                 }
@@ -153,7 +153,7 @@ namespace TownOfImpostors.Common
                 PlayerControl playerControl = PlayerExtensions.GetPlayerControl(playerInfo);
                 // && binds tighter than ||, so JesterCanUseVents gates only the Jester. Every role
                 // must still be alive with player data.
-                if ((Composer.ValTaskComp.IsPlumber(playerControl.PlayerId) || Composer.ValTaskComp.IsJester(playerControl.PlayerId) && Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanUseVents)) && PlayerExtensions.PlayerDataNotNull(playerControl) && !PlayerExtensions.IsDead(playerControl))
+                if ((Composer.CustomRoles.IsPlumber(playerControl.PlayerId) || Composer.CustomRoles.IsJester(playerControl.PlayerId) && Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanUseVents)) && PlayerExtensions.PlayerDataNotNull(playerControl) && !PlayerExtensions.IsDead(playerControl))
                 {
                     couldUse = true;
                     canUse = couldUse;

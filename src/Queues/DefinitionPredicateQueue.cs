@@ -50,7 +50,7 @@ namespace TownOfImpostors.Queues
 
             _SpecificationPredicate.transform.position += new Vector3(-0.297f, 0.8f, 0f);
 
-            _SpecificationPredicate.color = ValTaskComp.m_Listener[TabAppearance.Doctor].descriptorTask.m_FactoryTask;
+            _SpecificationPredicate.color = CustomRoles.Roles[TabAppearance.Doctor].Info.Color;
 
             _SpecificationPredicate.gameObject.layer = 5;
 
@@ -66,7 +66,7 @@ namespace TownOfImpostors.Queues
         {
             if (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer))
             {
-                if (ValTaskComp.IsDoctor(PlayerControl.LocalPlayer.PlayerId))
+                if (CustomRoles.IsDoctor(PlayerControl.LocalPlayer.PlayerId))
                 {
                     // Only the doctor refreshes the closest body. productPredicate keeps its old
                     // value when no body is near.
@@ -100,7 +100,7 @@ namespace TownOfImpostors.Queues
                     {
                         // The RPC is sent for configurationPredicate, the player chosen when the
                         // revive started.
-                        TownOfImpostors.Composer.StructPredicate.RpcRevivePlayer(configurationPredicate.PlayerId, PlayerControl.LocalPlayer.PlayerId);
+                        TownOfImpostors.Composer.RpcHandler.RpcRevivePlayer(configurationPredicate.PlayerId, PlayerControl.LocalPlayer.PlayerId);
                         ModelPredicateWorker.m_ComposerPredicate?.StartCooldown();
                         StopReviving();
                     }
@@ -130,7 +130,7 @@ namespace TownOfImpostors.Queues
                 {
                     if (ThreadPredicate.systemPredicate[PlayerControl.LocalPlayer.PlayerId]._HelperIssuer != null)
                     {
-                        StructPredicate.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
+                        RpcHandler.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
                     }
                 }
 

@@ -26,7 +26,7 @@ public class FilterQueue : CustomButton
         // IsCoolingDown() returning true suppresses the ignite.
         if (CanUse() && !IsCoolingDown())
         {
-            StructPredicate.RpcIgnite();
+            RpcHandler.RpcIgnite();
         }
     }
 

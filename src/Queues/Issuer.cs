@@ -25,7 +25,7 @@ public class Issuer : CustomButton
     {
         if (CanUse())
         {
-            StructPredicate.RpcJesterBloodyPrintsOff(PlayerControl.LocalPlayer.PlayerId);
+            RpcHandler.RpcJesterBloodyPrintsOff(PlayerControl.LocalPlayer.PlayerId);
         }
     }
 

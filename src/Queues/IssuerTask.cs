@@ -22,14 +22,14 @@ namespace TownOfImpostors.Queues {
         /// player data, is alive and is still connected.
         /// </summary>
         public static void CheckWinConditions() {
-            Customer.CheckLoverWin();
+            LoversManager.CheckLoverWin();
             if (PlayerExtensions.PlayerDataNotNull(Field._Rule) && !PlayerExtensions.IsDead(Field._Rule) && !PlayerExtensions.IsDisconnected(Field._Rule)) {
                 bool onlyArsonistLeft = true;
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
                     PlayerControl player = PlayerControl.AllPlayerControls[i];
                     // Dead or disconnected players never block the win. Any one living, connected
                     // non-arsonist stops the scan.
-                    if (!ValTaskComp.IsArsonist(player.PlayerId) && !PlayerExtensions.IsDisconnected(player) && !PlayerExtensions.IsDead(player)) {
+                    if (!CustomRoles.IsArsonist(player.PlayerId) && !PlayerExtensions.IsDisconnected(player) && !PlayerExtensions.IsDead(player)) {
                         onlyArsonistLeft = false;
                         break;
                     }

@@ -22,7 +22,7 @@ namespace TownOfImpostors.Queues
             // When the base invokes onCooldownEnd, the disguise is removed exactly as on a
             // click.
             onShow = () => StartCooldown();
-            onCooldownEnd = () => StructPredicate.RpcDeactivateDisguise(PlayerControl.LocalPlayer.PlayerId);
+            onCooldownEnd = () => RpcHandler.RpcDeactivateDisguise(PlayerControl.LocalPlayer.PlayerId);
             killButtonManager.TimerText.transform.localPosition = killButtonManager.TimerText.transform.localPosition + new Vector3(-0.15f, 0.1f, 0f);
             killButtonManager.TimerText.transform.localScale = new Vector3(0.6f, 0.6f);
             showTimerText = true;
@@ -32,7 +32,7 @@ namespace TownOfImpostors.Queues
         {
             if (CanUse())
             {
-                StructPredicate.RpcDeactivateDisguise(PlayerControl.LocalPlayer.PlayerId);
+                RpcHandler.RpcDeactivateDisguise(PlayerControl.LocalPlayer.PlayerId);
             }
         }
 

@@ -26,7 +26,7 @@ namespace TownOfImpostors.Queues
                     {
                         if (MockPredicateWorker._ContextPredicate != null)
                         {
-                            StructPredicate.RpcImpostorFriendlyFire();
+                            RpcHandler.RpcImpostorFriendlyFire();
                             // Friendly fire replaces the normal kill only when a context target
                             // exists.
                             return false;
@@ -38,18 +38,18 @@ namespace TownOfImpostors.Queues
                     // afterwards.
                     if (PlayerControl.LocalPlayer.IsImpostor() && (DatabasePredicate.m_SerializerPredicate?.KillButton != null && !DatabasePredicate.m_SerializerPredicate.KillButton.isCoolingDown) && DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
                     {
-                        StructPredicate.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
+                        RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
                     }
 
-                    if (ValTaskComp.IsSheriff(PlayerControl.LocalPlayer.PlayerId) && WriterPredicate.SheriffKillTimer() <= 0f)
+                    if (CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId) && WriterPredicate.SheriffKillTimer() <= 0f)
                     {
                         if (DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
                         {
-                            StructPredicate.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
+                            RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
                         }
                         else if (WriterPredicate._HelperPredicate != null)
                         {
-                            StructPredicate.RpcSheriffKill();
+                            RpcHandler.RpcSheriffKill();
                         }
                         // Once the sheriff's timer has run out, the normal kill is always
                         // suppressed, even when no target was hit.

@@ -80,7 +80,7 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static void DetectiveUpdate()
         {
-            if (PlayerControl.LocalPlayer != null && TownOfImpostors.Composer.ValTaskComp.IsDetective(PlayerControl.LocalPlayer.PlayerId))
+            if (PlayerControl.LocalPlayer != null && TownOfImpostors.Composer.CustomRoles.IsDetective(PlayerControl.LocalPlayer.PlayerId))
             {
                 UpdateFootprints();
 
@@ -132,7 +132,7 @@ namespace TownOfImpostors.Queues
                     AddPrint(refPlayer, false);
                     // A blood print is stacked on the plain one for a recent killer, or for a
                     // jester when LeavingBloodyPrints is set.
-                    if (_ListPredicate.ContainsKey(refPlayer.PlayerId) || (ValTaskComp.IsJester(refPlayer.PlayerId) && ProcessPredicateWorker.LeavingBloodyPrints))
+                    if (_ListPredicate.ContainsKey(refPlayer.PlayerId) || (CustomRoles.IsJester(refPlayer.PlayerId) && ProcessPredicateWorker.LeavingBloodyPrints))
                     {
                         AddPrint(refPlayer, true);
                     }

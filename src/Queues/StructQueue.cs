@@ -29,10 +29,10 @@ public class StructQueue : CustomButton
             {
                 if (ThreadPredicate.systemPredicate[PlayerControl.LocalPlayer.PlayerId]._HelperIssuer != null)
                 {
-                    StructPredicate.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
+                    RpcHandler.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
                 }
             }
-            StructPredicate.RpcSwapDecoy(PlayerControl.LocalPlayer.PlayerId);
+            RpcHandler.RpcSwapDecoy(PlayerControl.LocalPlayer.PlayerId);
             StartCooldown();
         }
     }
@@ -41,7 +41,7 @@ public class StructQueue : CustomButton
     {
         // Non-impostors always pass the impostor checks. Impostors need both DecoySwapAbility and
         // DecoyAbility on. Tricksters, impostor or not, also need TricksterSwapAbility.
-        if (PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoySwapAbility)) && ((ValTaskComp.IsTrickster(PlayerControl.LocalPlayer.PlayerId) == false || EventPredicateWorker.GetBoolFromReference(LcidList.TricksterSwapAbility))) && !(PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == true && EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility) == false))
+        if (PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoySwapAbility)) && ((CustomRoles.IsTrickster(PlayerControl.LocalPlayer.PlayerId) == false || EventPredicateWorker.GetBoolFromReference(LcidList.TricksterSwapAbility))) && !(PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == true && EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility) == false))
         {
             return base.ButtonEnabled();
         }

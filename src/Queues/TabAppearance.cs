@@ -1,7 +1,7 @@
 namespace TownOfImpostors.Queues
 {
     /// <summary>
-    /// Role key of ValTaskComp.m_Listener, in the order of MerchantTask.m_DecoratorTask.
+    /// Role key of CustomRoles.Roles, in the order of RoleInfo.Id.
     /// </summary>
     public enum TabAppearance
     {

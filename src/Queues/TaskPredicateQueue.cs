@@ -195,51 +195,51 @@ namespace TownOfImpostors.Queues
             {
                 for (int j = 0; j < PlayerControl.AllPlayerControls.Count; ++j)
                 {
-                    if (PlayerControl.AllPlayerControls[j].PlayerDataNotNull() && ValTaskComp.HasNoSpecialRole(PlayerControl.AllPlayerControls[j].PlayerId) && !PlayerControl.AllPlayerControls[j].IsImpostor())
+                    if (PlayerControl.AllPlayerControls[j].PlayerDataNotNull() && CustomRoles.HasNoSpecialRole(PlayerControl.AllPlayerControls[j].PlayerId) && !PlayerControl.AllPlayerControls[j].IsImpostor())
                     {
-                        PlayerControl.AllPlayerControls[j].SetupName(ValTaskComp.tag);
+                        PlayerControl.AllPlayerControls[j].SetupName(CustomRoles.CrewmateInfo);
                         // AddOriginalLook runs before the first write so that the player's entry
                         // in Mapping.expression exists. The stored name is taken after SetupName,
                         // so it holds the updated name.
                         if (Mapping.expression.ContainsKey(PlayerControl.AllPlayerControls[j].PlayerId))
                         {
                             Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask = PlayerControl.AllPlayerControls[j].GetPlayerName();
-                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask    = ValTaskComp.tag.m_FactoryTask;
+                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask    = CustomRoles.CrewmateInfo.Color;
                         }
                         else
                         {
                             Mapping.AddOriginalLook(PlayerControl.AllPlayerControls[j]);
                             Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask = PlayerControl.AllPlayerControls[j].GetPlayerName();
-                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask = ValTaskComp.tag.m_FactoryTask;
+                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask = CustomRoles.CrewmateInfo.Color;
                         }
                     }
                 }
 
-                List<TabAppearance> msgStrings = ValTaskComp.m_Listener.Keys.ToList();
+                List<TabAppearance> msgStrings = CustomRoles.Roles.Keys.ToList();
 
                 for(int i = 0; i < msgStrings.Count; ++i)
                 {
-                    ValTaskComp.DatabasePredicateWorker predicate = ValTaskComp.m_Listener[msgStrings[i]];
+                    CustomRoles.RoleEntry predicate = CustomRoles.Roles[msgStrings[i]];
 
-                    if (predicate.descriptorTask.threadTask)
+                    if (predicate.Info.IsCrewmate)
                     {
-                        for (int j = 0; j < predicate.m_RefTask.Count; ++j)
+                        for (int j = 0; j < predicate.PlayerIds.Count; ++j)
                         {
-                            PlayerControl playerByRef = predicate.m_RefTask[j].GetPlayerById();
+                            PlayerControl playerByRef = predicate.PlayerIds[j].GetPlayerById();
 
                             if (playerByRef != null)
                             {
-                                playerByRef.SetupName(predicate.descriptorTask);
+                                playerByRef.SetupName(predicate.Info);
                                 if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
                                 {
                                     Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = predicate.descriptorTask.m_FactoryTask;
+                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = predicate.Info.Color;
                                 }
                                 else
                                 {
                                     Mapping.AddOriginalLook(playerByRef);
                                     Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = predicate.descriptorTask.m_FactoryTask;
+                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = predicate.Info.Color;
                                 }
                             }
                         }
@@ -249,30 +249,30 @@ namespace TownOfImpostors.Queues
         }
 
         /// <summary>
-        /// This indexes m_Listener without first checking for the key, so the arsonist entry has to
+        /// This indexes Roles without first checking for the key, so the arsonist entry has to
         /// be present. RevealJester works the same way for the jester entry.
         /// </summary>
         public static void RevealArsonist()
         {
             if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeArsonistAfterTasks))
             {
-                for (int j = 0; j < ValTaskComp.m_Listener[TabAppearance.Arsonist].m_RefTask.Count; ++j)
+                for (int j = 0; j < CustomRoles.Roles[TabAppearance.Arsonist].PlayerIds.Count; ++j)
                 {
-                    PlayerControl playerByRef = ValTaskComp.m_Listener[TabAppearance.Arsonist].m_RefTask[j].GetPlayerById();
+                    PlayerControl playerByRef = CustomRoles.Roles[TabAppearance.Arsonist].PlayerIds[j].GetPlayerById();
 
                     if (playerByRef != null)
                     {
-                        playerByRef.SetupName(ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask);
+                        playerByRef.SetupName(CustomRoles.Roles[TabAppearance.Arsonist].Info);
                         if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
                         {
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Arsonist].Info.Color;
                         }
                         else
                         {
                             Mapping.AddOriginalLook(playerByRef);
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Arsonist].Info.Color;
                         }
                     }
                 }
@@ -283,23 +283,23 @@ namespace TownOfImpostors.Queues
         {
             if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeJesterAfterTasks))
             {
-                for (int j = 0; j < ValTaskComp.m_Listener[TabAppearance.Jester].m_RefTask.Count; ++j)
+                for (int j = 0; j < CustomRoles.Roles[TabAppearance.Jester].PlayerIds.Count; ++j)
                 {
-                    PlayerControl playerByRef = ValTaskComp.m_Listener[TabAppearance.Jester].m_RefTask[j].GetPlayerById();
+                    PlayerControl playerByRef = CustomRoles.Roles[TabAppearance.Jester].PlayerIds[j].GetPlayerById();
 
                     if (playerByRef != null)
                     {
-                        playerByRef.SetupName(ValTaskComp.m_Listener[TabAppearance.Jester].descriptorTask);
+                        playerByRef.SetupName(CustomRoles.Roles[TabAppearance.Jester].Info);
                         if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
                         {
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Jester].descriptorTask.m_FactoryTask;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Jester].Info.Color;
                         }
                         else
                         {
                             Mapping.AddOriginalLook(playerByRef);
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Jester].descriptorTask.m_FactoryTask;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Jester].Info.Color;
                         }
                     }
                 }
@@ -377,17 +377,17 @@ namespace TownOfImpostors.Queues
             }
             else if (PlayerControl.LocalPlayer.IsImpostor())
             {
-                refPlayer.SetupName(ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask);
+                refPlayer.SetupName(CustomRoles.Roles[TabAppearance.Informant].Info);
                 if (Mapping.expression.ContainsKey(refPlayer.PlayerId))
                 {
                     Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
-                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask    = ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask.m_FactoryTask;
+                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Informant].Info.Color;
                 }
                 else
                 {
                     Mapping.AddOriginalLook(refPlayer);
                     Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
-                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask = ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask.m_FactoryTask;
+                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask = CustomRoles.Roles[TabAppearance.Informant].Info.Color;
                 }
 
                 bool visible            = true;
@@ -441,17 +441,17 @@ namespace TownOfImpostors.Queues
             {
                 if (PlayerControl.AllPlayerControls[j].PlayerDataNotNull() && PlayerControl.AllPlayerControls[j].IsImpostor())
                 {
-                    PlayerControl.AllPlayerControls[j].SetupName(ValTaskComp.m_Template);
+                    PlayerControl.AllPlayerControls[j].SetupName(CustomRoles.ImpostorInfo);
                     if (Mapping.expression.ContainsKey(PlayerControl.AllPlayerControls[j].PlayerId))
                     {
                         Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask  = PlayerControl.AllPlayerControls[j].GetPlayerName();
-                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask     = ValTaskComp.m_Template.m_FactoryTask;
+                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask     = CustomRoles.ImpostorInfo.Color;
                     }
                     else
                     {
                         Mapping.AddOriginalLook(PlayerControl.AllPlayerControls[j]);
                         Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask  = PlayerControl.AllPlayerControls[j].GetPlayerName();
-                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask     = ValTaskComp.m_Template.m_FactoryTask;
+                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask     = CustomRoles.ImpostorInfo.Color;
                     }
 
 

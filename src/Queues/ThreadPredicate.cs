@@ -117,7 +117,7 @@ namespace TownOfImpostors.Queues
 
             for (int i = 0; i < playerIds.Count; i++)
             {
-                StructPredicate.RpcDropBody(playerIds[i]);
+                RpcHandler.RpcDropBody(playerIds[i]);
             }
         }
 

@@ -79,7 +79,7 @@ namespace TownOfImpostors.Workers
                 CheckDelayedActions();
                 TaskPredicateQueue.Update();
                 Wrapper.Update();
-                if (ValTaskComp.IsOperative(PlayerControl.LocalPlayer.PlayerId))
+                if (CustomRoles.IsOperative(PlayerControl.LocalPlayer.PlayerId))
                 {
                     // Common.OperativeGadgets updates only while IsOperative holds for the local player.
                     Common.OperativeGadgets.Update();
@@ -105,7 +105,7 @@ namespace TownOfImpostors.Workers
                 }
                 if (PlayerControl.LocalPlayer != null)
                 {
-                    if (ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
+                    if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
                     {
                         Wrappers.Field.Update();
                     }
@@ -120,7 +120,7 @@ namespace TownOfImpostors.Workers
                 // Chat is forced visible for impostors when ImpostorComms is on, and for lovers
                 // regardless of that option.
                 if ((PlayerControl.LocalPlayer != null && PlayerControl.LocalPlayer.IsImpostor() && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) ||
-                    ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId))
+                    CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId))
                 {
                     if (__instance.Chat != null && !__instance.Chat.isActiveAndEnabled)
                     {
@@ -148,7 +148,7 @@ namespace TownOfImpostors.Workers
                         }
                         bool alive = !PlayerControl.LocalPlayer.IsDead();
                         MockPredicateWorker._ContextPredicate = alive && PlayerControl.LocalPlayer.IsImpostor() && LcidList.ImpostorsCanKillEachOther.GetBoolFromReference() && closest != null && closest.IsImpostor() ? closest : null;
-                        if (ValTaskComp.IsSheriff(PlayerControl.LocalPlayer.PlayerId))
+                        if (CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId))
                         {
                             _ManagerPredicate.gameObject.SetActive(alive);
                             _ManagerPredicate.renderer.sprite = WriterPredicate.testPredicate;
@@ -163,7 +163,7 @@ namespace TownOfImpostors.Workers
                                 _ManagerPredicate.PerformKill();
                             }
                         }
-                        if (alive && (PlayerControl.LocalPlayer.IsImpostor() || ValTaskComp.IsSheriff(PlayerControl.LocalPlayer.PlayerId)))
+                        if (alive && (PlayerControl.LocalPlayer.IsImpostor() || CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId)))
                         {
                             Wrapper.CheckDecoyTargets();
                         }

@@ -2,13 +2,13 @@ using TownOfImpostors.Common;
 using UnityEngine;
 using TownOfImpostors.Composer;
 using TownOfImpostors.Queues;
-using static TownOfImpostors.Composer.ValTaskComp;
+using static TownOfImpostors.Composer.CustomRoles;
 
 namespace TownOfImpostors.Workers;
 
 /// <summary>
-/// Static tables for the settings menu. The static constructor fills them from ValTaskComp, so
-/// ValTaskComp's tables must already hold every TabAppearance and AdviseFlags key used below, or
+/// Static tables for the settings menu. The static constructor fills them from CustomRoles, so
+/// CustomRoles's tables must already hold every TabAppearance and ModifierType key used below, or
 /// the type initializer throws.
 /// </summary>
 public static class EventPredicateWorker
@@ -88,100 +88,100 @@ public static class EventPredicateWorker
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Sheriff,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Sheriff].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Sheriff].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Sheriff].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Sheriff].Info.Color,
                 _VisitorIssuer = 4,
                 _FacadeIssuer = "SRF",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Sheriff].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Sheriff].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Doctor,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Doctor].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Doctor].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Doctor].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Doctor].Info.Color,
                 _VisitorIssuer = 5,
                 _FacadeIssuer = "DOC",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Doctor].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Doctor].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Impostor,
-                m_TagIssuer = ValTaskComp.m_Template.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Template.m_FactoryTask,
+                m_TagIssuer = CustomRoles.ImpostorInfo.ColorHex,
+                m_TemplateIssuer = CustomRoles.ImpostorInfo.Color,
                 _VisitorIssuer = 6,
                 _FacadeIssuer = "IMP"
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Jester,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Jester].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Jester].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Jester].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Jester].Info.Color,
                 _VisitorIssuer = 7,
                 _FacadeIssuer = "JES",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Jester].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Jester].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Agent,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Agent].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Agent].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Agent].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Agent].Info.Color,
                 _VisitorIssuer = 8,
                 _FacadeIssuer = "AGT",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Agent].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Agent].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Detective,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Detective].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Detective].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Detective].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Detective].Info.Color,
                 _VisitorIssuer = 9,
                 _FacadeIssuer = "DEC",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Detective].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Detective].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Plumber,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Plumber].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Plumber].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Plumber].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Plumber].Info.Color,
                 _VisitorIssuer = 10,
                 _FacadeIssuer = "PLU",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Plumber].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Plumber].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Arsonist,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Arsonist].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Arsonist].Info.Color,
                 _VisitorIssuer = 11,
                 _FacadeIssuer = "ARS",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Arsonist].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Informant,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Informant].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Informant].Info.Color,
                 _VisitorIssuer = 12,
                 _FacadeIssuer = "INF",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Informant].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Informant].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Trickster,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Trickster].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Trickster].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Trickster].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Trickster].Info.Color,
                 _VisitorIssuer = 13,
                 _FacadeIssuer = "TKR",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Trickster].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Trickster].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Operative,
-                m_TagIssuer = ValTaskComp.m_Listener[TabAppearance.Operative].descriptorTask.m_TokenTask,
-                m_TemplateIssuer = ValTaskComp.m_Listener[TabAppearance.Operative].descriptorTask.m_FactoryTask,
+                m_TagIssuer = CustomRoles.Roles[TabAppearance.Operative].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Operative].Info.Color,
                 _VisitorIssuer = 14,
                 _FacadeIssuer = "OPE",
-                m_AlgoIssuer = ValTaskComp.m_Listener[TabAppearance.Operative].descriptorTask
+                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Operative].Info
             }
         };
 
@@ -195,8 +195,8 @@ public static class EventPredicateWorker
                 policyIssuer = "Lovers",
                 registryIssuer = LcidList.LoversModifier,
                 m_StubIssuer = LcidList.LoversModifierChance,
-                roleIssuer = ValTaskComp._Printer[AdviseFlags.Lovers].templateTask,
-                m_ProxyIssuer = ValTaskComp._Printer[AdviseFlags.Lovers]._VisitorTask
+                roleIssuer = CustomRoles.Modifiers[ModifierType.Lovers].Color,
+                m_ProxyIssuer = CustomRoles.Modifiers[ModifierType.Lovers].ColorHex
             }
         };
 
@@ -221,7 +221,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.CustomRoleOnEject,
                 observerIssuer = "Custom Role Eject Confirmation",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.General
             },
             new CollectionPredicateQueue
@@ -230,7 +230,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.SameRolesKnowEachOther,
                 observerIssuer = "Same Roles Know Each Other",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.General
             },
             new CollectionPredicateQueue
@@ -239,7 +239,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.CommsSabotageAnonymous,
                 observerIssuer = "Comms Sabotage Causes Anonymity",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.General
             },
             new CollectionPredicateQueue
@@ -248,7 +248,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.GhostsUseCrewmateVision,
                 observerIssuer = "Ghosts Use Crewmate Vision",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.General
             },
             new CollectionPredicateQueue
@@ -257,7 +257,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.ImpostorsCanKillEachOther,
                 observerIssuer = "Impostors Can Kill Each Other",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.General
             },
             new CollectionPredicateQueue
@@ -266,7 +266,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.GameContinuesWithArsonist,
                 observerIssuer = "Game Continues With Arsonist",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.General
             },
             new CollectionPredicateQueue
@@ -275,7 +275,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.DisableBodyReporting,
                 observerIssuer = "Disable Body Reporting",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.General
             },
             // Modifiers
@@ -286,7 +286,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.LoversModifierChance,
                 observerIssuer = "% [FF5EDCFF]Lovers[FFFFFFFF] Modifier Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Modifiers
             },
             new CollectionPredicateQueue
@@ -295,7 +295,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.LoversModifier,
                 observerIssuer = "Enable [FF5EDCFF]Lovers[FFFFFFFF] Modifier",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Modifiers
             },
             new CollectionPredicateQueue
@@ -304,7 +304,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.LoversDieTogether,
                 observerIssuer = "[FF5EDCFF]Lovers[FFFFFFFF] Die Together",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Modifiers
             },
             // Sheriff
@@ -314,7 +314,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.SheriffChance,
                 observerIssuer = "% Sheriff Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Sheriff
             },
             new CollectionPredicateQueue
@@ -323,7 +323,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.SheriffCount,
                 observerIssuer = "# Max Sheriff Count",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Sheriff,
                 m_RefIssuer = 0,
                 systemIssuer = 10
@@ -334,7 +334,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 25,
                 _ThreadIssuer = LcidList.SheriffKillCooldown,
                 observerIssuer = "Sheriff Kill Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Sheriff,
                 m_RefIssuer = 5,
                 systemIssuer = 120
@@ -345,7 +345,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.ShowSheriff,
                 observerIssuer = "Show Sheriff",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Sheriff
             },
             new CollectionPredicateQueue
@@ -354,7 +354,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.SheriffCanKillNonImpostors,
                 observerIssuer = "Innocent Target Also Dies",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Sheriff
             },
             new CollectionPredicateQueue
@@ -363,7 +363,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.CanKillJester,
                 observerIssuer = "Jester Is Enemy",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Sheriff
             },
             new CollectionPredicateQueue
@@ -372,7 +372,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.CanKillArsonist,
                 observerIssuer = "Arsonist Is Enemy",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Sheriff
             },
             // Doctor
@@ -382,7 +382,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.DoctorChance,
                 observerIssuer = "% Doctor Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Doctor
             },
             new CollectionPredicateQueue
@@ -391,7 +391,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.DoctorCount,
                 observerIssuer = "# Max Doctor Count",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Doctor,
                 m_RefIssuer = 0,
                 systemIssuer = 10
@@ -402,7 +402,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 30,
                 _ThreadIssuer = LcidList.DoctorReviveCooldown,
                 observerIssuer = "Doctor Revive Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Doctor,
                 m_RefIssuer = 5,
                 systemIssuer = 120
@@ -413,7 +413,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.DoctorReviveTime,
                 observerIssuer = "Doctor Revive Time",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Doctor,
                 m_RefIssuer = 0,
                 systemIssuer = 15,
@@ -425,7 +425,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.CooldownOnFailedRevive,
                 observerIssuer = "Start Cooldown On Failed Revives",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Doctor
             },
             new CollectionPredicateQueue
@@ -434,7 +434,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.DoctorDragAndDrop,
                 observerIssuer = "Doctor Drag And Drop Ability",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Doctor
             },
             new CollectionPredicateQueue
@@ -443,7 +443,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.MedbayReviveOnly,
                 observerIssuer = "Medbay Revive Only",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Doctor
             },
             new CollectionPredicateQueue
@@ -452,7 +452,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.LoseRoleOnRevive,
                 observerIssuer = "Crewmates Lose Role On Revive",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Doctor
             },
 
@@ -463,7 +463,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.DragAndDropAbility,
                 observerIssuer = "Enable Drag And Drop Ability",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor
             },
             new CollectionPredicateQueue
@@ -472,7 +472,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.CanVentWithBody,
                 observerIssuer = "Can Vent With Body",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor
             },
             new CollectionPredicateQueue
@@ -481,7 +481,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.DisguiseAbility,
                 observerIssuer = "Enable Disguise Ability",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor
             },
             new CollectionPredicateQueue
@@ -490,7 +490,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 15,
                 _ThreadIssuer = LcidList.DisguiseCooldown,
                 observerIssuer = "Disguise Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor,
                 m_RefIssuer = 5,
                 systemIssuer = 120
@@ -501,7 +501,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 10,
                 _ThreadIssuer = LcidList.DisguiseDuration,
                 observerIssuer = "Disguise Duration",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor,
                 m_RefIssuer = 5,
                 systemIssuer = 120
@@ -512,7 +512,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.DisposeBodyAbility,
                 observerIssuer = "Enable Dispose Body Ability",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor
             },
             new CollectionPredicateQueue
@@ -521,7 +521,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 30,
                 _ThreadIssuer = LcidList.DisposeBodyCooldown,
                 observerIssuer = "Dispose Body Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor,
                 m_RefIssuer = 5,
                 systemIssuer = 120
@@ -532,7 +532,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.DecoyAbility,
                 observerIssuer = "Enable Decoy Ability",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor
             },
             new CollectionPredicateQueue
@@ -541,7 +541,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 10,
                 _ThreadIssuer = LcidList.DecoyCooldown,
                 observerIssuer = "Decoy Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor,
                 m_RefIssuer = 1,
                 systemIssuer = 60,
@@ -553,7 +553,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 30,
                 _ThreadIssuer = LcidList.DecoyDuration,
                 observerIssuer = "Decoy Duration",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor,
                 m_RefIssuer = 1,
                 systemIssuer = 60,
@@ -565,7 +565,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.DecoySwapAbility,
                 observerIssuer = "Enable Decoy Swap Ability",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor
             },
             new CollectionPredicateQueue
@@ -574,7 +574,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 5,
                 _ThreadIssuer = LcidList.DecoySwapCooldown,
                 observerIssuer = "Decoy Swap Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor,
                 m_RefIssuer = 1,
                 systemIssuer = 60,
@@ -586,7 +586,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.ImpostorComms,
                 observerIssuer = "Enable Impostor Messaging",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Impostor
             },
 
@@ -597,7 +597,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.JesterChance,
                 observerIssuer = "% Jester Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Jester
             },
             new CollectionPredicateQueue
@@ -606,7 +606,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.JesterToggle,
                 observerIssuer = "Enable Jester",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Jester
             },
             new CollectionPredicateQueue
@@ -615,7 +615,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.JesterCanFixSabotages,
                 observerIssuer = "Jester Can Fix Sabotages",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Jester
             },
             new CollectionPredicateQueue
@@ -624,7 +624,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.JesterWinsFromSheriffKill,
                 observerIssuer = "Jester Wins From Sheriff Kill",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Jester
             },
             new CollectionPredicateQueue
@@ -633,7 +633,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.JesterBloodyFootprints,
                 observerIssuer = "Jester Bloody Footprints Ability",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Jester
             },
             new CollectionPredicateQueue
@@ -642,7 +642,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.JesterBodyDrag,
                 observerIssuer = "Jester Body Drag Ability",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Jester
             },
             new CollectionPredicateQueue
@@ -651,7 +651,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.JesterCanUseVents,
                 observerIssuer = "Jester Can Use Vents",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Jester
             },
             // Agent
@@ -661,7 +661,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.AgentChance,
                 observerIssuer = "% Agent Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Agent
             },
             new CollectionPredicateQueue
@@ -670,7 +670,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.AgentCount,
                 observerIssuer = "# Max Agent Count",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Agent,
                 m_RefIssuer = 0,
                 systemIssuer = 10
@@ -681,7 +681,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 5,
                 _ThreadIssuer = LcidList.AgentTechCooldown,
                 observerIssuer = "Agent Tech Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Agent,
                 m_RefIssuer = 1,
                 systemIssuer = 30,
@@ -693,7 +693,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.AgentAdminMapUseToggle,
                 observerIssuer = "Can Use Admin Map",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Agent
             },
             new CollectionPredicateQueue
@@ -702,7 +702,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.AgentCameraUseToggle,
                 observerIssuer = "Can Use Cameras",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Agent
             },
             new CollectionPredicateQueue
@@ -711,7 +711,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.AgentDoorLogsUseToggle,
                 observerIssuer = "Can Use Door Logs",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Agent
             },
             new CollectionPredicateQueue
@@ -720,7 +720,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.AgentVitalsUseToggle,
                 observerIssuer = "Can Use Vitals",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Agent
             },
             new CollectionPredicateQueue
@@ -729,7 +729,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.AgentShareCooldown,
                 observerIssuer = "Agent Abilities Share Cooldown",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Agent
             },
 
@@ -740,7 +740,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.DetectiveChance,
                 observerIssuer = "% Detective Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Detective
             },
             new CollectionPredicateQueue
@@ -749,7 +749,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.DetectiveCount,
                 observerIssuer = "# Max Detective Count",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Detective,
                 m_RefIssuer = 0,
                 systemIssuer = 10
@@ -760,7 +760,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 10,
                 _ThreadIssuer = LcidList.FootprintDuration,
                 observerIssuer = "Footprint Duration",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Detective,
                 m_RefIssuer = 5,
                 systemIssuer = 30
@@ -771,7 +771,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.AnonymousFootprints,
                 observerIssuer = "Anonymous Footprints",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Detective
             },
             new CollectionPredicateQueue
@@ -780,7 +780,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.ExtraInformationOnReport,
                 observerIssuer = "Extra Information On Report",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Detective
             },
             new CollectionPredicateQueue
@@ -789,7 +789,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.KillersLeaveBloodyPrints,
                 observerIssuer = "Killers Leave Bloody Prints",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Detective
             },
             new CollectionPredicateQueue
@@ -798,7 +798,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 5,
                 _ThreadIssuer = LcidList.BloodyPrintsDuration,
                 observerIssuer = "Bloody Prints Duration",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Detective,
                 m_RefIssuer = 2.5f,
                 systemIssuer = 30
@@ -809,7 +809,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.DisguisedFootprints,
                 observerIssuer = "Disguised Footprints",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Detective
             },
 
@@ -820,7 +820,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.PlumberChance,
                 observerIssuer = "% Plumber Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Plumber
             },
             new CollectionPredicateQueue
@@ -829,7 +829,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.PlumberCount,
                 observerIssuer = "# Max Plumber Count",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Plumber,
                 m_RefIssuer = 0,
                 systemIssuer = 10
@@ -842,7 +842,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.ArsonistChance,
                 observerIssuer = "% Arsonist Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Arsonist
             },
             new CollectionPredicateQueue
@@ -851,7 +851,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.ArsonistToggle,
                 observerIssuer = "Enable Arsonist",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Arsonist
             },
             new CollectionPredicateQueue
@@ -860,7 +860,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 5,
                 _ThreadIssuer = LcidList.ArsonistDouseTime,
                 observerIssuer = "Douse Time",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Arsonist,
                 m_RefIssuer = 0,
                 systemIssuer = 15,
@@ -872,7 +872,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.ArsonistCanFixSabotages,
                 observerIssuer = "Arsonist Can Fix Sabotages",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Arsonist
             },
             new CollectionPredicateQueue
@@ -881,7 +881,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.ArsonistMustRefuel,
                 observerIssuer = "Arsonist Must Refuel",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Arsonist
             },
             new CollectionPredicateQueue
@@ -890,7 +890,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 3,
                 _ThreadIssuer = LcidList.ArsonistDouseCount,
                 observerIssuer = "# Douses Stored",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Arsonist,
                 m_RefIssuer = 1,
                 systemIssuer = 9
@@ -903,7 +903,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.InformantChance,
                 observerIssuer = "% Informant Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Informant
             },
             new CollectionPredicateQueue
@@ -912,7 +912,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.InformantCount,
                 observerIssuer = "# Max Informant Count",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Informant,
                 m_RefIssuer = 0,
                 systemIssuer = 10
@@ -923,7 +923,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.ImpostorNotified,
                 observerIssuer = "Impostors Are Notified",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Informant
             },
             new CollectionPredicateQueue
@@ -932,7 +932,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.TasksLeftWhenImpostorsNotified,
                 observerIssuer = "Tasks Left When Impostors Notified",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Informant,
                 m_RefIssuer = 0,
                 systemIssuer = 10
@@ -943,7 +943,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.ShowInformantArrows,
                 observerIssuer = "Show Arrows (Informants And Impostors)",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Informant
             },
             new CollectionPredicateQueue
@@ -952,7 +952,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.SeeJesterAfterTasks,
                 observerIssuer = "See Jester After Tasks",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Informant
             },
             new CollectionPredicateQueue
@@ -961,7 +961,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.SeeArsonistAfterTasks,
                 observerIssuer = "See Arsonist After Tasks",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Informant
             },
             new CollectionPredicateQueue
@@ -970,7 +970,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.SeeCrewmatesAfterTasks,
                 observerIssuer = "See Crewmate Roles After Tasks",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Informant
             },
             new CollectionPredicateQueue
@@ -979,7 +979,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.HighlightNamesInMeetings,
                 observerIssuer = "Highlight Names In Meetings",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Informant
             },
 
@@ -990,7 +990,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.TricksterChance,
                 observerIssuer = "% Trickster Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Trickster
             },
             new CollectionPredicateQueue
@@ -999,7 +999,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.TricksterCount,
                 observerIssuer = "# Max Trickster Count",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Trickster,
                 m_RefIssuer = 0,
                 systemIssuer = 10
@@ -1010,7 +1010,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 10,
                 _ThreadIssuer = LcidList.TricksterDecoyCooldown,
                 observerIssuer = "Trickster Decoy Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Trickster,
                 m_RefIssuer = 1,
                 systemIssuer = 60,
@@ -1022,7 +1022,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 30,
                 _ThreadIssuer = LcidList.TricksterDecoyDuration,
                 observerIssuer = "Trickster Decoy Duration",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Trickster,
                 m_RefIssuer = 1,
                 systemIssuer = 60,
@@ -1034,7 +1034,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.TricksterSwapAbility,
                 observerIssuer = "Enable Trickster Swap Ability",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Trickster
             },
             new CollectionPredicateQueue
@@ -1043,7 +1043,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 5,
                 _ThreadIssuer = LcidList.TricksterSwapCooldown,
                 observerIssuer = "Trickster Swap Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Trickster,
                 m_RefIssuer = 1,
                 systemIssuer = 60,
@@ -1057,7 +1057,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 100,
                 _ThreadIssuer = LcidList.OperativeChance,
                 observerIssuer = "% Operative Chance",
-                _StrategyIssuer = InheritAttributes.Percentage,
+                _StrategyIssuer = OptionType.Percentage,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative
             },
             new CollectionPredicateQueue
@@ -1066,7 +1066,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.OperativeCount,
                 observerIssuer = "# Max Operative Count",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative,
                 m_RefIssuer = 0,
                 systemIssuer = 10
@@ -1077,7 +1077,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 2,
                 _ThreadIssuer = LcidList.OperativeTrackerCharges,
                 observerIssuer = "# Max Tracker Storage",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative,
                 m_RefIssuer = 0,
                 systemIssuer = 5
@@ -1088,7 +1088,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 15,
                 _ThreadIssuer = LcidList.OperativeTrackerDuration,
                 observerIssuer = "Tracker Duration",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative,
                 m_RefIssuer = 5,
                 systemIssuer = 60,
@@ -1100,7 +1100,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 10,
                 _ThreadIssuer = LcidList.OperativeTrackerCooldown,
                 observerIssuer = "Tracker Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative,
                 m_RefIssuer = 1,
                 systemIssuer = 60,
@@ -1112,7 +1112,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.OperativeScannerCharges,
                 observerIssuer = "# Max Sensor Charges",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative,
                 m_RefIssuer = 1,
                 systemIssuer = 10
@@ -1123,7 +1123,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 3,
                 _ThreadIssuer = LcidList.OperativeScannerRadius,
                 observerIssuer = "Sensor Radius",
-                _StrategyIssuer = InheritAttributes.Number,
+                _StrategyIssuer = OptionType.Number,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative,
                 m_RefIssuer = 1,
                 systemIssuer = 10
@@ -1134,7 +1134,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 20,
                 _ThreadIssuer = LcidList.OperativeScannerDuration,
                 observerIssuer = "Sensor Duration",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative,
                 m_RefIssuer = 5,
                 systemIssuer = 60,
@@ -1146,7 +1146,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 15,
                 _ThreadIssuer = LcidList.OperativeScannerCooldown,
                 observerIssuer = "Sensor Cooldown",
-                _StrategyIssuer = InheritAttributes.NumberCD,
+                _StrategyIssuer = OptionType.NumberCD,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative,
                 m_RefIssuer = 1,
                 systemIssuer = 60,
@@ -1158,7 +1158,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 0,
                 _ThreadIssuer = LcidList.OperativeShowTrackingArrows,
                 observerIssuer = "Show Tracking Arrows",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative
             },
             new CollectionPredicateQueue
@@ -1167,7 +1167,7 @@ public static class EventPredicateWorker
                 m_SpecificationIssuer = 1,
                 _ThreadIssuer = LcidList.OperativeTrackDeadBodies,
                 observerIssuer = "Track Dead Bodies",
-                _StrategyIssuer = InheritAttributes.Toggle,
+                _StrategyIssuer = OptionType.Toggle,
                 _DescriptorIssuer = CallbackPredicateWorker.Operative
             }
 
@@ -1263,7 +1263,7 @@ public static class EventPredicateWorker
         /// </summary>
         public string observerIssuer;
 
-        public InheritAttributes _StrategyIssuer;
+        public OptionType _StrategyIssuer;
 
         public CallbackPredicateWorker _DescriptorIssuer;
 
@@ -1310,7 +1310,7 @@ public static class EventPredicateWorker
         /// Left null for the Settings, Summary, General, Modifiers and Impostor tabs, so any code
         /// that reads it must handle null.
         /// </summary>
-        public MerchantTask m_AlgoIssuer;
+        public RoleInfo m_AlgoIssuer;
 
         /// <summary>
         /// Set true only on the Settings and Summary tabs.
@@ -1324,7 +1324,7 @@ public static class EventPredicateWorker
 
     /// <summary>
     /// One modifier: its name, its enable and chance option keys, and the colour and string taken
-    /// from ValTaskComp._Printer.
+    /// from CustomRoles.Modifiers.
     /// </summary>
     public class AnnotationIssuer
     {

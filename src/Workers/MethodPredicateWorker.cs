@@ -82,7 +82,7 @@ namespace TownOfImpostors.Workers
                 if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.HighlightNamesInMeetings))
                 {
                     // The local Informant only sees roles once it has an entry in m_Manager.
-                    if (PlayerControl.LocalPlayer != null && Composer.ValTaskComp.IsInformant(PlayerControl.LocalPlayer.PlayerId) && Queues.TaskPredicateQueue.m_Manager.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+                    if (PlayerControl.LocalPlayer != null && Composer.CustomRoles.IsInformant(PlayerControl.LocalPlayer.PlayerId) && Queues.TaskPredicateQueue.m_Manager.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
                     {
                         for (int x = 0; x < __instance.DHCOPOOJCLN.Count; x++)
                         {
@@ -99,34 +99,34 @@ namespace TownOfImpostors.Workers
                                         // special role shows in the impostor colour.
                                         if (Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[y]) && Common.PlayerExtensions.IsImpostor(PlayerControl.AllPlayerControls[y]))
                                         {
-                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Template });
+                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.ImpostorInfo });
                                         }
-                                        else if (Composer.ValTaskComp.IsJester(PlayerControl.AllPlayerControls[y].PlayerId))
+                                        else if (Composer.CustomRoles.IsJester(PlayerControl.AllPlayerControls[y].PlayerId))
                                         {
                                             if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeJesterAfterTasks))
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Listener[Queues.TabAppearance.Jester].descriptorTask });
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[Queues.TabAppearance.Jester].Info });
                                             }
                                         }
-                                        else if (Composer.ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[y].PlayerId))
+                                        else if (Composer.CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[y].PlayerId))
                                         {
                                             if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeArsonistAfterTasks))
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Listener[Queues.TabAppearance.Arsonist].descriptorTask });
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[Queues.TabAppearance.Arsonist].Info });
                                             }
                                         }
                                         else if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeCrewmatesAfterTasks))
                                         {
-                                            Queues.TabAppearance s = Composer.ValTaskComp.GetRole(PlayerControl.AllPlayerControls[y].PlayerId);
+                                            Queues.TabAppearance s = Composer.CustomRoles.GetRole(PlayerControl.AllPlayerControls[y].PlayerId);
                                             // An Impostor result is skipped. Crewmate falls back to
                                             // the plain tag colour.
                                             if (s != Queues.TabAppearance.Crewmate && s != Queues.TabAppearance.Impostor)
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.m_Listener[s].descriptorTask });
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[s].Info });
                                             }
                                             else if (s == Queues.TabAppearance.Crewmate)
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.ValTaskComp.tag });
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.CrewmateInfo });
                                             }
                                         }
                                     }
@@ -144,11 +144,11 @@ namespace TownOfImpostors.Workers
                             {
                                 for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
                                 {
-                                    if (PlayerControl.AllPlayerControls[a] != null && Composer.ValTaskComp.IsInformant(PlayerControl.AllPlayerControls[a].PlayerId) && Queues.TaskPredicateQueue.m_Manager.ContainsKey(PlayerControl.AllPlayerControls[a].PlayerId))
+                                    if (PlayerControl.AllPlayerControls[a] != null && Composer.CustomRoles.IsInformant(PlayerControl.AllPlayerControls[a].PlayerId) && Queues.TaskPredicateQueue.m_Manager.ContainsKey(PlayerControl.AllPlayerControls[a].PlayerId))
                                     {
                                         if (Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[u].NameText.Text) == Queues.IssuerTask.RemoveLineBreakFromName(PlayerControl.AllPlayerControls[a].nameText.Text))
                                         {
-                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[u], _WorkerTask = Composer.ValTaskComp.m_Listener[Queues.TabAppearance.Informant].descriptorTask });
+                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[u], _WorkerTask = Composer.CustomRoles.Roles[Queues.TabAppearance.Informant].Info });
                                         }
                                     }
                                 }
@@ -167,18 +167,18 @@ namespace TownOfImpostors.Workers
             {
                 // Copies the keys to a list so the loop does not enumerate the dictionary
                 // directly.
-                List<Queues.TabAppearance> keys = Composer.ValTaskComp.m_Listener.Keys.ToList();
+                List<Queues.TabAppearance> keys = Composer.CustomRoles.Roles.Keys.ToList();
                 for (int v = 0; v < keys.Count; v++)
                 {
-                    Composer.ValTaskComp.DatabasePredicateWorker descriptor = null;
-                    if (Composer.ValTaskComp.m_Listener.TryGetValue(keys[v], out descriptor))
+                    Composer.CustomRoles.RoleEntry descriptor = null;
+                    if (Composer.CustomRoles.Roles.TryGetValue(keys[v], out descriptor))
                     {
-                        if (descriptor.m_RefTask.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && keys[v] == Queues.TabAppearance.Sheriff))
+                        if (descriptor.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && keys[v] == Queues.TabAppearance.Sheriff))
                         {
                             List<PlayerControl> pList = new List<PlayerControl>();
-                            for (int w = 0; w < descriptor.m_RefTask.Count; w++)
+                            for (int w = 0; w < descriptor.PlayerIds.Count; w++)
                             {
-                                pList.Add(Queues.IssuerTask.GetPlayerById(descriptor.m_RefTask[w]));
+                                pList.Add(Queues.IssuerTask.GetPlayerById(descriptor.PlayerIds[w]));
                             }
 
                             for (int x = 0; x < pList.Count; x++)
@@ -189,9 +189,9 @@ namespace TownOfImpostors.Workers
                                     {
                                         // The local player is always coloured in their own role,
                                         // even when same-role players stay hidden.
-                                        if ((Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SameRolesKnowEachOther) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && Composer.ValTaskComp.IsSheriff(pList[x].PlayerId))) || Common.PlayerExtensions.IsLocalPlayer(pList[x]))
+                                        if ((Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SameRolesKnowEachOther) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && Composer.CustomRoles.IsSheriff(pList[x].PlayerId))) || Common.PlayerExtensions.IsLocalPlayer(pList[x]))
                                         {
-                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[y], _WorkerTask = descriptor.descriptorTask });
+                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[y], _WorkerTask = descriptor.Info });
                                         }
                                     }
                                 }
@@ -209,7 +209,7 @@ namespace TownOfImpostors.Workers
             {
                 for (int m = 0; m < m_Invocation.Count; m++)
                 {
-                    m_Invocation[m].statusTask.NameText.Text = "[" + m_Invocation[m]._WorkerTask.m_TokenTask + "]" + m_Invocation[m].statusTask.NameText.Text + "[FFFFFFFF]";
+                    m_Invocation[m].statusTask.NameText.Text = "[" + m_Invocation[m]._WorkerTask.ColorHex + "]" + m_Invocation[m].statusTask.NameText.Text + "[FFFFFFFF]";
                 }
             }
 
@@ -225,10 +225,10 @@ namespace TownOfImpostors.Workers
                     {
                         for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
                         {
-                            if ((Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[z].NameText.Text) == Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Composer.ValTaskComp.IsLover(PlayerControl.AllPlayerControls[a].PlayerId)))
+                            if ((Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[z].NameText.Text) == Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Composer.CustomRoles.IsLover(PlayerControl.AllPlayerControls[a].PlayerId)))
                             {
                                 ProccesorPredicate.m_ListenerPredicate.LogMessage("Added Lover Icon");
-                                Composer.Customer.CreateLoverIconInVoteArea(__instance.DHCOPOOJCLN[z]);
+                                Composer.LoversManager.CreateLoverIconInVoteArea(__instance.DHCOPOOJCLN[z]);
                                 // Once set, the heart pass is skipped until the next meeting start
                                 // or close.
                                 m_Watcher = true;
@@ -272,7 +272,7 @@ namespace TownOfImpostors.Workers
                         if (!m_Watcher)
                         {
                             // Hearts are only shown to a player who is a lover themselves.
-                            if (Composer.ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId) && Composer.ValTaskComp.LoversExist())
+                            if (Composer.CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId) && Composer.CustomRoles.LoversExist())
                             {
                                 AddLoverHearts(__instance);
                             }
@@ -293,23 +293,23 @@ namespace TownOfImpostors.Workers
                                         {
                                             if (Common.PlayerExtensions.IsLocalPlayer(PlayerControl.AllPlayerControls[a]))
                                             {
-                                                if (Composer.ValTaskComp.HasNoSpecialRole(PlayerControl.AllPlayerControls[a].PlayerId))
+                                                if (Composer.CustomRoles.HasNoSpecialRole(PlayerControl.AllPlayerControls[a].PlayerId))
                                                 {
                                                     if (Common.PlayerExtensions.IsImpostor(PlayerControl.AllPlayerControls[a]))
                                                     {
                                                         // A player with no special role gets the impostor or
-                                                        // plain colour, because m_Listener holds only
+                                                        // plain colour, because Roles holds only
                                                         // special roles.
-                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.m_Template.m_TokenTask + "]" + Common.PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
+                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.CustomRoles.ImpostorInfo.ColorHex + "]" + Common.PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
                                                     }
                                                     else
                                                     {
-                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.tag.m_TokenTask + "]" + Common.PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
+                                                        __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.CustomRoles.CrewmateInfo.ColorHex + "]" + Common.PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.ValTaskComp.m_Listener[Composer.ValTaskComp.GetRole(PlayerControl.AllPlayerControls[a].PlayerId)].descriptorTask.m_TokenTask + "]" + Common.PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
+                                                    __instance.DHCOPOOJCLN[s].NameText.Text = "[" + Composer.CustomRoles.Roles[Composer.CustomRoles.GetRole(PlayerControl.AllPlayerControls[a].PlayerId)].Info.ColorHex + "]" + Common.PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[a]) + "[FFFFFFFF]";
                                                 }
                                             }
                                             else
@@ -333,7 +333,7 @@ namespace TownOfImpostors.Workers
         public class ParserTask
         {
             public PlayerVoteArea statusTask;
-            public Composer.ValTaskComp.MerchantTask _WorkerTask;
+            public Composer.CustomRoles.RoleInfo _WorkerTask;
         }
     }
 }

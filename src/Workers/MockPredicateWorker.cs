@@ -75,7 +75,7 @@ namespace TownOfImpostors.Workers
                 //When the game starts for non host players it's possible for the game to assign
                 //their role before they receive the network updates from the host telling them
                 //their role. This makes sure the special roles are still set on the players.
-                ValTaskComp.SetSpecialCustomRoles();
+                CustomRoles.SetSpecialCustomRoles();
             }
         }
 
@@ -97,49 +97,49 @@ namespace TownOfImpostors.Workers
                     {
                         byte _playerId1 = message.ReadByte();
                         byte _playerId2 = message.ReadByte();
-                        StructPredicate.DragBody(_playerId1, _playerId2);
+                        RpcHandler.DragBody(_playerId1, _playerId2);
                     }
 
                     else if(callId == (int)SpaceController.DropNboy)
                     {
                         byte _playerId = message.ReadByte(); 
-                        StructPredicate.DropBody(_playerId);
+                        RpcHandler.DropBody(_playerId);
                     }
 
                     else if(callId == (int)SpaceController.ReviveObject)
                     {
                         byte _playerId = message.ReadByte(); 
                         byte _searchPredicate = message.ReadByte();
-                        StructPredicate.RevivePlayer(_playerId, _searchPredicate);
+                        RpcHandler.RevivePlayer(_playerId, _searchPredicate);
                     }
 
                     else if(callId == (int)SpaceController.AsignComposer)
                     {
-                        StructPredicate.SetRoles(message);
+                        RpcHandler.SetRoles(message);
                     }
 
                     else if(callId == (int)SpaceController.SynOphenFlags)
                     {
-                        StructPredicate.SyncSettings(message);
+                        RpcHandler.SyncSettings(message);
                     }
 
                     else if(callId == (int)SpaceController.NodeQuery)
                     {
-                        StructPredicate.SheriffKill(message);
+                        RpcHandler.SheriffKill(message);
                     }
 
                     else if(callId == (int)SpaceController.DataPredicate)
                     {
                         PlayerControl _sourcePlayer = IssuerTask.GetPlayerById(message.ReadByte());
                         PlayerControl _clientPlayer = IssuerTask.GetPlayerById(message.ReadByte());
-                        StructPredicate.ActivateDisguise(_sourcePlayer, _clientPlayer);
+                        RpcHandler.ActivateDisguise(_sourcePlayer, _clientPlayer);
                     }
 
                     else if(callId == (int)SpaceController.SirverionCarrot)
                     {
                         PlayerControl _sourcePlayer = IssuerTask.GetPlayerById(message.ReadByte());
                         PlayerControl _clientPlayer = IssuerTask.GetPlayerById(message.ReadByte());
-                        StructPredicate.ActivateDisguise(_sourcePlayer, _clientPlayer);
+                        RpcHandler.ActivateDisguise(_sourcePlayer, _clientPlayer);
                     }
 
                     else if(callId == (int)SpaceController.RosePredicate) 
@@ -150,7 +150,7 @@ namespace TownOfImpostors.Workers
                     else if(callId == (int)SpaceController.TestPredicate) 
                     {
                         byte _context = message.ReadByte();
-                        StructPredicate.DisposeBody(_context);
+                        RpcHandler.DisposeBody(_context);
                     }
 
                     else if(callId == (int)SpaceController.ControlPredicate) 
@@ -160,12 +160,12 @@ namespace TownOfImpostors.Workers
 
                     else if(callId == (int)SpaceController.SearchComposer)
                     {
-                        StructPredicate.Ignite();
+                        RpcHandler.Ignite();
                     }
 
                     else if(callId == (int)SpaceController.ApplicationFlags) 
                     {
-                        StructPredicate.ImpostorFriendlyFireKill(message);
+                        RpcHandler.ImpostorFriendlyFireKill(message);
                     }
 
                     else if(callId == (int)SpaceController.RepeatQueue)
@@ -222,7 +222,7 @@ namespace TownOfImpostors.Workers
         {  
             public static bool Prefix(PlayerControl __instance, [HarmonyArgument(0)] PlayerControl victim) 
             {
-                if(ValTaskComp.IsSheriff(__instance.PlayerId)) 
+                if(CustomRoles.IsSheriff(__instance.PlayerId)) 
                 {
                     PlayerExtensions.SetImpostor(__instance, true);
                     if(PlayerExtensions.IsLocalPlayer(__instance))
@@ -237,7 +237,7 @@ namespace TownOfImpostors.Workers
 
             public static void Postfix(PlayerControl __instance, [HarmonyArgument(0)] PlayerControl victim)
             {
-                if(ValTaskComp.IsSheriff(__instance.PlayerId)) 
+                if(CustomRoles.IsSheriff(__instance.PlayerId)) 
                 {
                     PlayerExtensions.SetImpostor(__instance, false);
                 }
@@ -273,7 +273,7 @@ namespace TownOfImpostors.Workers
 
                 if(ThreadPredicate.systemPredicate != null && ThreadPredicate.systemPredicate.ContainsKey(__instance.PlayerId)) 
                 {
-                    StructPredicate.DropBody(__instance.PlayerId);
+                    RpcHandler.DropBody(__instance.PlayerId);
                 }
 
                 if(Wrapper.Decoys.ContainsKey(__instance.PlayerId)) 
@@ -281,11 +281,11 @@ namespace TownOfImpostors.Workers
                     Wrapper.DestroyDecoy(__instance.PlayerId);
                 }
 
-                if(EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && ValTaskComp.LoversExist() && EventPredicateWorker.GetBoolFromReference(LcidList.LoversDieTogether)) 
+                if(EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && CustomRoles.LoversExist() && EventPredicateWorker.GetBoolFromReference(LcidList.LoversDieTogether)) 
                 {
-                    if(ValTaskComp.IsLover(__instance.PlayerId))
+                    if(CustomRoles.IsLover(__instance.PlayerId))
                     {
-                        PlayerControl _loveOne = ValTaskComp.GetLover(__instance.PlayerId);
+                        PlayerControl _loveOne = CustomRoles.GetLover(__instance.PlayerId);
                         if(_loveOne != null)
                         {
                             if(PlayerExtensions.IsImpostor(_loveOne)) {
@@ -328,7 +328,7 @@ namespace TownOfImpostors.Workers
             {
                 if(PlayerControl.AllPlayerControls.Count > 1) 
                 {
-                    StructPredicate.RpcSyncSettings();
+                    RpcHandler.RpcSyncSettings();
                 }
             }
         }
@@ -343,7 +343,7 @@ namespace TownOfImpostors.Workers
                     return false;
                 }
 
-                StructPredicate.RpcDropAllBodies();
+                RpcHandler.RpcDropAllBodies();
                 ThreadPredicate.ClearBloodSplats();
                 return true;
             }
@@ -354,7 +354,7 @@ namespace TownOfImpostors.Workers
         {
             public static void Prefix(GameData.OFKOJOKOOAK __instance)
             {
-                StructPredicate.RpcDropAllBodies();
+                RpcHandler.RpcDropAllBodies();
                 ThreadPredicate.ClearBloodSplats();
             }
         }
@@ -375,7 +375,7 @@ namespace TownOfImpostors.Workers
             if(PlayerControl.LocalPlayer != null && PlayerExtensions.IsLocalPlayer(__instance))
             {
                 // Add fake tasks text
-                if(ValTaskComp.IsJester(PlayerControl.LocalPlayer.PlayerId) || ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
+                if(CustomRoles.IsJester(PlayerControl.LocalPlayer.PlayerId) || CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
                 {
                     GameObject _gameObject = new GameObject("FakeTasks");
                     ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
@@ -386,18 +386,18 @@ namespace TownOfImpostors.Workers
                 }
 
                 // Add Color/Role Description Text
-                List<TabAppearance> _entriesProcco = ValTaskComp.m_Listener.Keys.ToList();
+                List<TabAppearance> _entriesProcco = CustomRoles.Roles.Keys.ToList();
                 for(int i = 0; i < _entriesProcco.Count; i++)
                 {
-                    ValTaskComp.DatabasePredicateWorker _databaseWorker = null;
-                    if(ValTaskComp.m_Listener.TryGetValue(_entriesProcco[i], out _databaseWorker)) {
-                        if(_databaseWorker.m_RefTask.Contains(PlayerControl.LocalPlayer.PlayerId))
+                    CustomRoles.RoleEntry _databaseWorker = null;
+                    if(CustomRoles.Roles.TryGetValue(_entriesProcco[i], out _databaseWorker)) {
+                        if(_databaseWorker.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId))
                         {
                             GameObject _gameObject = new GameObject("RoleDescription");
                             ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
                             _queryProcco.GJAPPOMNAIO(999u);
                             _queryProcco.transform.SetParent(__instance.transform, false);
-                            _queryProcco.Text = _databaseWorker.descriptorTask.m_StrategyTask + "\n";
+                            _queryProcco.Text = _databaseWorker.Info.TaskText + "\n";
                             __instance.myTasks.Insert(0, _queryProcco);
                             break;
                         }
@@ -405,22 +405,22 @@ namespace TownOfImpostors.Workers
                 }
 
                 // Add Lovers partner name
-                if(ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask.Count == 2 && ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId))
+                if(CustomRoles.Modifiers[ModifierType.Lovers].PlayerIds.Count == 2 && CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId))
                 {
                     GameObject _gameObject = new GameObject("LoverDescription");
                     ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
                     _queryProcco.GJAPPOMNAIO(999u);
                     _queryProcco.transform.SetParent(__instance.transform, false);
                     string _loveText = "";
-                    if(PlayerExtensions.IsLocalPlayer(Customer._Candidate)) 
+                    if(PlayerExtensions.IsLocalPlayer(LoversManager.Lover1)) 
                     {
-                        _loveText = PlayerExtensions.GetPlayerName(Customer.item);
+                        _loveText = PlayerExtensions.GetPlayerName(LoversManager.Lover2);
                     }
                     else 
                     {
-                        _loveText = PlayerExtensions.GetPlayerName(Customer._Candidate);
+                        _loveText = PlayerExtensions.GetPlayerName(LoversManager.Lover1);
                     }
-                    _queryProcco.Text = $"[{ValTaskComp._Printer[AdviseFlags.Lovers]._VisitorTask}]In Love with[FFFFFFFF] {_loveText}\n";
+                    _queryProcco.Text = $"[{CustomRoles.Modifiers[ModifierType.Lovers].ColorHex}]In Love with[FFFFFFFF] {_loveText}\n";
                     __instance.myTasks.Insert(0, _queryProcco);
                 }
             }
@@ -443,7 +443,7 @@ namespace TownOfImpostors.Workers
             {
                 if(__instance != null && __instance.myTasks != null && PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer))
                 {
-                    if(ValTaskComp.IsInformant(__instance.PlayerId)) 
+                    if(CustomRoles.IsInformant(__instance.PlayerId)) 
                     {
                         int _counterProcco = 0;
                         for(int i = 0; i < __instance.myTasks.Count; i++) 

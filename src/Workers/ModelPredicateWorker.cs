@@ -42,15 +42,15 @@ namespace TownOfImpostors.Workers
         public static ConsumerQueue mapperPredicate = null;
         public static FilterQueue _InvocationPredicate = null;
 
-        public static Definition _AttrPredicate = null;
-        public static Schema codePredicate = null;
-        public static Definition rulesPredicate = null;
-        public static Schema mappingPredicate = null;
+        public static DecoyButton _AttrPredicate = null;
+        public static DestroyDecoyButton codePredicate = null;
+        public static DecoyButton rulesPredicate = null;
+        public static DestroyDecoyButton mappingPredicate = null;
         public static StructQueue expressionPredicate = null;
         public static StructQueue _ComparatorPredicate = null;
 
         public static TrackerButton m_AdvisorPredicate = null;
-        public static Attribute _ExceptionPredicate = null;
+        public static ScannerButton _ExceptionPredicate = null;
         public static PrinterIssuerWrapper fieldPredicate = null;
         public static ListenerIssuerWrapper m_IdentifierPredicate = null;
         public static RequestPredicateWorker _RulePredicate = null;
@@ -151,10 +151,10 @@ namespace TownOfImpostors.Workers
                     _ButtonPredicate = new FilterQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_DEFINITION:
-                    _ButtonPredicate = new Definition(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new DecoyButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_SCHEMA:
-                    _ButtonPredicate = new Schema(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new DestroyDecoyButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_STRUCT:
                     _ButtonPredicate = new StructQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -163,7 +163,7 @@ namespace TownOfImpostors.Workers
                     _ButtonPredicate = new TrackerButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_ATTRIBUTE:
-                    _ButtonPredicate = new Attribute(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new ScannerButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_REQUEST:
                     _ButtonPredicate = new RequestPredicateWorker(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -414,14 +414,14 @@ namespace TownOfImpostors.Workers
             _InvocationPredicate = (FilterQueue)CreateCustomButton(ButtonCategory.Arsonist, __instance, LcidList.ZeroCooldown, Thread.SMUGGLE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FILTER, ButtonGroup.Five, groupOrder: 1);
 
-            _AttrPredicate = (Definition)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyCooldown, Thread.DECOY_SPRITE, 
+            _AttrPredicate = (DecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyCooldown, Thread.DECOY_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ButtonGroup.Two, groupOrder: 4);
-            codePredicate = (Schema)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyDuration, Thread.HIDE_SPRITE, 
+            codePredicate = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyDuration, Thread.HIDE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ButtonGroup.Two, groupOrder: 4);
             
-            rulesPredicate = (Definition)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyCooldown, Thread.KIDNAP_SPRITE, 
+            rulesPredicate = (DecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyCooldown, Thread.KIDNAP_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ButtonGroup.Six);
-            mappingPredicate = (Schema)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyDuration, Thread.SAVE_SPRITE, 
+            mappingPredicate = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyDuration, Thread.SAVE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ButtonGroup.Six);
             
             expressionPredicate = (StructQueue)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoySwapCooldown, Thread.JAILOR_JAIL_SPRITE, 
@@ -432,7 +432,7 @@ namespace TownOfImpostors.Workers
             // Default group order 0; the next button uses 1 and so gets its own slot.
             m_AdvisorPredicate = (TrackerButton)CreateCustomButton(ButtonCategory.Operative, __instance, LcidList.OperativeTrackerCooldown, Thread.ATA_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DECORATOR, ButtonGroup.Seven);
-            _ExceptionPredicate = (Attribute)CreateCustomButton(ButtonCategory.Operative, __instance, LcidList.OperativeScannerCooldown, Thread.MONIT_SPRITE, 
+            _ExceptionPredicate = (ScannerButton)CreateCustomButton(ButtonCategory.Operative, __instance, LcidList.OperativeScannerCooldown, Thread.MONIT_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ATTRIBUTE, ButtonGroup.Seven, groupOrder: 1);
 
             // The group TYPE_IMPOSTOR is a key of _InitializerPredicate, so these buttons are laid

@@ -37,7 +37,7 @@ namespace TownOfImpostors.Workers
         {
             if (CanUse() && !IsCoolingDown())
             {
-                StructPredicate.RpcActivateDisguise();
+                RpcHandler.RpcActivateDisguise();
                 StartCooldown();
             }
         }

@@ -25,7 +25,7 @@ public class RequestPredicateWorker : CustomButton
     {
         if (CanUse())
         {
-            StructPredicate.RpcJesterBloodyPrintsOn(PlayerControl.LocalPlayer.PlayerId);
+            RpcHandler.RpcJesterBloodyPrintsOn(PlayerControl.LocalPlayer.PlayerId);
         }
     }
 

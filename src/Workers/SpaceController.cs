@@ -1,7 +1,7 @@
 namespace TownOfImpostors.Workers
 {
     /// <summary>
-    /// Custom RPC ids, sent as a byte; the numbers are those StructPredicate writes.
+    /// Custom RPC ids, sent as a byte; the numbers are those RpcHandler writes.
     /// </summary>
     public enum SpaceController
     {

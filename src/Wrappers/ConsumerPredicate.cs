@@ -66,8 +66,8 @@ namespace TownOfImpostors.Wrappers
             SetupGameActions();
             Observer.SetTextureInformation();
             Merchant.SetTextureInformation();
-            ValTaskComp.LoadCustomRoles();
-            ValTaskComp.LoadModifiers();
+            CustomRoles.LoadCustomRoles();
+            CustomRoles.LoadModifiers();
             Repository.Setup();
             // Patches go live only after every step above, SetupGameActions included. The round
             // hooks therefore always find both handlers registered.
@@ -89,11 +89,11 @@ namespace TownOfImpostors.Wrappers
                 }
                 ProcessPredicateWorker.Reset();
 
-                Customer.GameStartReset();
+                LoversManager.GameStartReset();
                 Field.GameStartReset();
-                // Runs after Customer.GameStartReset, so the reset comes before the lovers are
+                // Runs after LoversManager.GameStartReset, so the reset comes before the lovers are
                 // chosen.
-                Customer.SetLovers();
+                LoversManager.SetLovers();
 
                 // Cleared first, so a round without a Jester leaves both null. The loop keeps only
                 // the first Jester found.
@@ -101,7 +101,7 @@ namespace TownOfImpostors.Wrappers
                 ProcessPredicateWorker.JesterInfo = null;
                 for (int j = 0; j < PlayerControl.AllPlayerControls.Count; j++)
                 {
-                    if (ValTaskComp.IsJester(PlayerControl.AllPlayerControls[j].PlayerId))
+                    if (CustomRoles.IsJester(PlayerControl.AllPlayerControls[j].PlayerId))
                     {
                         ProcessPredicateWorker.Jester = PlayerControl.AllPlayerControls[j];
                         ProcessPredicateWorker.JesterInfo = ProcessPredicateWorker.Jester.JCLEEAHKPKG;
@@ -115,7 +115,7 @@ namespace TownOfImpostors.Wrappers
                 Field._Param = null;
                 for (int k = 0; k < PlayerControl.AllPlayerControls.Count; k++)
                 {
-                    if (ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[k].PlayerId))
+                    if (CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[k].PlayerId))
                     {
                         Field._Rule = PlayerControl.AllPlayerControls[k];
                         Field._Param = Field._Rule.JCLEEAHKPKG;
@@ -146,9 +146,9 @@ namespace TownOfImpostors.Wrappers
                 TaskPredicateQueue.Reset();
                 Wrapper.Reset();
                 OperativeGadgets.Reset();
-                Customer.GameEndReset();
+                LoversManager.GameEndReset();
                 ModelPredicateWorker.ClearButtons();
-                ValTaskComp.ClearAllRoles();
+                CustomRoles.ClearAllRoles();
                 IssuerTask.Reset();
                 DatabasePredicate.paramsPredicate.Clear();
             };

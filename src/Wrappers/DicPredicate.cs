@@ -105,7 +105,7 @@ namespace TownOfImpostors.Wrappers
 				{
 					if (option.Title == (StringNames)EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer)
 					{
-						if (EventPredicateWorker.m_MessagePredicate[i]._StrategyIssuer == Composer.InheritAttributes.Toggle)
+						if (EventPredicateWorker.m_MessagePredicate[i]._StrategyIssuer == Composer.OptionType.Toggle)
 							EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = Convert.ToByte(option.GetBool());
 						else
 							EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = Convert.ToByte(option.GetInt());
@@ -153,16 +153,16 @@ namespace TownOfImpostors.Wrappers
 						{
 							switch (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer)
 							{
-								case Composer.InheritAttributes.Number:
+								case Composer.OptionType.Number:
 									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddNumberOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j].m_RefIssuer, EventPredicateWorker.m_MessagePredicate[j].systemIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
 									break;
-								case Composer.InheritAttributes.Percentage:
+								case Composer.OptionType.Percentage:
 									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddPercentageOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
 									break;
-								case Composer.InheritAttributes.NumberCD:
+								case Composer.OptionType.NumberCD:
 									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddTimerNumberOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j].m_RefIssuer, EventPredicateWorker.m_MessagePredicate[j].systemIssuer, EventPredicateWorker.m_MessagePredicate[j]._ProccesorIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
 									break;
-								case Composer.InheritAttributes.Toggle:
+								case Composer.OptionType.Toggle:
 									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddToggleOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
 									break;
 							}
@@ -537,10 +537,10 @@ namespace TownOfImpostors.Wrappers
 					builder.AppendLine(string.Format("Crewmates:"));
 					for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
 					{
-						// Crewmates are sections whose m_AlgoIssuer.threadTask is true, and
+						// Crewmates are sections whose m_AlgoIssuer.IsCrewmate is true, and
 						// Neutral are those where it is false. Sections with a null m_AlgoIssuer,
 						// or flagged _StateIssuer or creatorIssuer, are left out of both lists.
-						if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer || EventPredicateWorker.m_MapPredicate[i].creatorIssuer || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer == null || !EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer.threadTask) continue;
+						if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer || EventPredicateWorker.m_MapPredicate[i].creatorIssuer || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer == null || !EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer.IsCrewmate) continue;
 
 						for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
 						{
@@ -560,7 +560,7 @@ namespace TownOfImpostors.Wrappers
 					builder.AppendLine(string.Format("Neutral:"));
 					for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
 					{
-						if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer || EventPredicateWorker.m_MapPredicate[i].creatorIssuer || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer == null || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer.threadTask) continue;
+						if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer || EventPredicateWorker.m_MapPredicate[i].creatorIssuer || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer == null || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer.IsCrewmate) continue;
 
 						for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
 						{
@@ -603,16 +603,16 @@ namespace TownOfImpostors.Wrappers
 							{
 								if (EventPredicateWorker.m_MessagePredicate[j]._DescriptorIssuer == EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
 								{
-									if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.Toggle)
+									if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.OptionType.Toggle)
 									{
 										string val = EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer == 1 ? "On" : "Off";
 										builder.AppendLine(EventPredicateWorker.m_MessagePredicate[j].observerIssuer + ": " + val);
 									}
-									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.NumberCD)
+									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.OptionType.NumberCD)
 									{
 										builder.AppendLine(string.Format("{0}: {1}s", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
 									}
-									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.InheritAttributes.Percentage)
+									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.OptionType.Percentage)
 									{
 										builder.AppendLine(string.Format("{0}: {1}%", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
 									}

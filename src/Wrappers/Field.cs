@@ -55,7 +55,7 @@ namespace TownOfImpostors.Wrappers
             _Method = PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer).sprite;
             m_Process = PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer).material;
 
-            if (ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel))
+            if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel))
             {
                 m_Event = EventPredicateWorker.GetValueFromReference(LcidList.ArsonistDouseCount);
                 AddArrow();
@@ -74,7 +74,7 @@ namespace TownOfImpostors.Wrappers
             m_Config.transform.SetParent(PlayerControl.LocalPlayer.transform, false);
             m_Config.sprite = Visitor.state[Thread.ArsonistProgressMid];
             m_Config.transform.position += new Vector3(-0.297f, 0.8f, 0);
-            m_Config.color = ValTaskComp.m_Listener[TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
+            m_Config.color = CustomRoles.Roles[TabAppearance.Arsonist].Info.Color;
             m_Config.gameObject.layer = 5;
             m_Config.sortingOrder = 1;
 

@@ -22,7 +22,7 @@ namespace TownOfImpostors.Wrappers
             // checked again at click time.
             if (CanUse() && !IsCoolingDown())
             {
-                StructPredicate.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
+                RpcHandler.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
             }
         }
 

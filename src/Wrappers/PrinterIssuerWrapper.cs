@@ -21,7 +21,7 @@ namespace TownOfImpostors.Wrappers
             if (CanUse() && !IsCoolingDown())
             {
                 // The RPC carries both the dragger's id and the target's ParentId.
-                StructPredicate.RpcDragBody(PlayerControl.LocalPlayer.PlayerId, ThreadPredicate._StrategyPredicate.ParentId);
+                RpcHandler.RpcDragBody(PlayerControl.LocalPlayer.PlayerId, ThreadPredicate._StrategyPredicate.ParentId);
             }
         }
 

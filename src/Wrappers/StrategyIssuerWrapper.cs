@@ -20,7 +20,7 @@ public class StrategyIssuerWrapper : CustomButton
         if (CanUse() && !IsCoolingDown())
         {
             // CanUse has already confirmed a held body and a nearby vent before this RPC is sent.
-            StructPredicate.RpcDisposeBody(PlayerControl.LocalPlayer.PlayerId);
+            RpcHandler.RpcDisposeBody(PlayerControl.LocalPlayer.PlayerId);
             StartCooldown();
         }
     }

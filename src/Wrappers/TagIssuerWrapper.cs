@@ -18,12 +18,12 @@ namespace TownOfImpostors.Wrappers
             /// </summary>
             public static void Prefix(MDIMNFHLFBN __instance)
             {
-                if (ValTaskComp.IsJester(PlayerControl.LocalPlayer.PlayerId))
+                if (CustomRoles.IsJester(PlayerControl.LocalPlayer.PlayerId))
                 {
                     __instance.yourTeam.Clear();
                     __instance.yourTeam.Add(PlayerControl.LocalPlayer);
                 }
-                if (ValTaskComp.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
+                if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
                 {
                     __instance.yourTeam.Clear();
                     __instance.yourTeam.Add(PlayerControl.LocalPlayer);
@@ -32,66 +32,66 @@ namespace TownOfImpostors.Wrappers
 
             public static void Postfix(MDIMNFHLFBN __instance)
             {
-                // Players with no special role get the default name setup: m_Template for
+                // Players with no special role get the default name setup: ImpostorInfo for
                 // impostors, tag for everyone else.
-                if (ValTaskComp.HasNoSpecialRole(PlayerControl.LocalPlayer.PlayerId))
+                if (CustomRoles.HasNoSpecialRole(PlayerControl.LocalPlayer.PlayerId))
                 {
                     if (PlayerControl.LocalPlayer.IsImpostor())
                     {
-                        PlayerControl.LocalPlayer.SetupName(ValTaskComp.m_Template);
+                        PlayerControl.LocalPlayer.SetupName(CustomRoles.ImpostorInfo);
                     }
                     else
                     {
-                        PlayerControl.LocalPlayer.SetupName(ValTaskComp.tag);
+                        PlayerControl.LocalPlayer.SetupName(CustomRoles.CrewmateInfo);
                     }
                 }
                 else
                 {
-                    // Keys are copied before the search. The first role whose m_RefTask holds the
+                    // Keys are copied before the search. The first role whose PlayerIds holds the
                     // local player sets the title, colors, subtitle and name, and then the loop
                     // stops.
-                    var _localIndex = ValTaskComp.m_Listener.Keys.ToList();
+                    var _localIndex = CustomRoles.Roles.Keys.ToList();
                     for (int i = 0; i < _localIndex.Count; i++)
                     {
-                        ValTaskComp.DatabasePredicateWorker value = null;
-                        if (ValTaskComp.m_Listener.TryGetValue(_localIndex[i], out value))
+                        CustomRoles.RoleEntry value = null;
+                        if (CustomRoles.Roles.TryGetValue(_localIndex[i], out value))
                         {
-                            if (value.m_RefTask.Contains(PlayerControl.LocalPlayer.PlayerId))
+                            if (value.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId))
                             {
-                                __instance.__4__this.Title.Text = value.descriptorTask.m_ConfigurationTask;
-                                __instance.__4__this.Title.Color = value.descriptorTask.m_FactoryTask;
+                                __instance.__4__this.Title.Text = value.Info.Name;
+                                __instance.__4__this.Title.Color = value.Info.Color;
                                 // The bar is tinted through the material's "_Color" so it matches
                                 // the title color.
-                                __instance.__4__this.BackgroundBar.material.SetColor("_Color", value.descriptorTask.m_FactoryTask);
-                                __instance.__4__this.ImpostorText.Text = value.descriptorTask.specificationTask;
-                                PlayerControl.LocalPlayer.SetupName(value.descriptorTask);
+                                __instance.__4__this.BackgroundBar.material.SetColor("_Color", value.Info.Color);
+                                __instance.__4__this.ImpostorText.Text = value.Info.Description;
+                                PlayerControl.LocalPlayer.SetupName(value.Info);
                                 break;
                             }
                         }
                     }
                 }
                 // The lover notice needs both the modifier option and existing lovers.
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && ValTaskComp.LoversExist())
+                if (EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && CustomRoles.LoversExist())
                 {
-                    if (ValTaskComp.IsLover(PlayerControl.LocalPlayer.PlayerId))
+                    if (CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId))
                     {
-                        PlayerControl lover = ValTaskComp.GetLover(PlayerControl.LocalPlayer.PlayerId);
+                        PlayerControl lover = CustomRoles.GetLover(PlayerControl.LocalPlayer.PlayerId);
                         // ImpostorText is forced active, enabled and white so the notice shows
                         // whatever the intro set before.
                         __instance.__4__this.ImpostorText.gameObject.SetActive(true);
                         __instance.__4__this.ImpostorText.Color = new UnityEngine.Color(1f, 1f, 1f, 1f);
                         __instance.__4__this.ImpostorText.enabled = true;
 
-                        Customer.CreateLoverIcon(lover);
+                        LoversManager.CreateLoverIcon(lover);
                         // With no special role the notice replaces the subtitle. With a role it is
                         // appended under the role description.
-                        if (ValTaskComp.HasNoSpecialRole(PlayerControl.LocalPlayer.PlayerId))
+                        if (CustomRoles.HasNoSpecialRole(PlayerControl.LocalPlayer.PlayerId))
                         {
-                            __instance.__4__this.ImpostorText.Text = "\n[" + ValTaskComp._Printer[AdviseFlags.Lovers]._VisitorTask + "]You are in love with[FFFFFFFF] " + lover.name;
+                            __instance.__4__this.ImpostorText.Text = "\n[" + CustomRoles.Modifiers[ModifierType.Lovers].ColorHex + "]You are in love with[FFFFFFFF] " + lover.name;
                         }
                         else
                         {
-                            __instance.__4__this.ImpostorText.Text += "\n[" + ValTaskComp._Printer[AdviseFlags.Lovers]._VisitorTask + "]You are in love with[FFFFFFFF] " + lover.name;
+                            __instance.__4__this.ImpostorText.Text += "\n[" + CustomRoles.Modifiers[ModifierType.Lovers].ColorHex + "]You are in love with[FFFFFFFF] " + lover.name;
                         }
                     }
                 }

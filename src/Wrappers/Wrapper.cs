@@ -65,7 +65,7 @@ public static class Wrapper
         if (Wrapper.IsSetup)
         {
             // && binds tighter than ||, so this reads as (impostor and swap ability) or trickster.
-            if (TownOfImpostors.Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.EventPredicateWorker.GetBoolFromReference(TownOfImpostors.Common.LcidList.DecoySwapAbility) || TownOfImpostors.Composer.ValTaskComp.IsTrickster(PlayerControl.LocalPlayer.PlayerId))
+            if (TownOfImpostors.Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.EventPredicateWorker.GetBoolFromReference(TownOfImpostors.Common.LcidList.DecoySwapAbility) || TownOfImpostors.Composer.CustomRoles.IsTrickster(PlayerControl.LocalPlayer.PlayerId))
             {
                 if (Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
                 {
@@ -408,7 +408,7 @@ public static class Wrapper
         {
             killer.SetKillTimer(TownOfImpostors.Common.PaletteAndSettings.GetImpostorKillCooldownSetting());
         }
-        else if (TownOfImpostors.Composer.ValTaskComp.IsSheriff(killer.PlayerId) && TownOfImpostors.Common.PlayerExtensions.IsLocalPlayer(killer))
+        else if (TownOfImpostors.Composer.CustomRoles.IsSheriff(killer.PlayerId) && TownOfImpostors.Common.PlayerExtensions.IsLocalPlayer(killer))
         {
             TownOfImpostors.Queues.WriterPredicate.m_AdapterPredicate = System.DateTime.UtcNow;
         }

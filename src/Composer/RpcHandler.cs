@@ -13,32 +13,32 @@ using Object = UnityEngine.Object;
 
 namespace TownOfImpostors.Composer
 {
-    public static class StructPredicate
+    public static class RpcHandler
     {
        
         public static void RpcSetRoles()
         {
               ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Setting Roles");
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte) SpaceController.AsignComposer, SendOption.None, -1);
-            var rulesList = ValTaskComp.m_Listener.Keys.ToList();
-            for (var i = 0; i < rulesList.Count; i++)
+            var roleKeys = CustomRoles.Roles.Keys.ToList();
+            for (var i = 0; i < roleKeys.Count; i++)
             {
             
-                if (ValTaskComp.
-                        m_Listener.TryGetValue(rulesList[i], out _)) refCheck.WriteBytesAndSize(ValTaskComp.m_Listener[rulesList[i]].m_RefTask.ToArray());
+                if (CustomRoles.
+                        Roles.TryGetValue(roleKeys[i], out _)) writer.WriteBytesAndSize(CustomRoles.Roles[roleKeys[i]].PlayerIds.ToArray());
             }
 
-            var globalList = ValTaskComp._Printer.Keys.ToList();
-            for (var h = 0; h < globalList.Count; h++)
+            var modifierKeys = CustomRoles.Modifiers.Keys.ToList();
+            for (var h = 0; h < modifierKeys.Count; h++)
             {
               
-                if (ValTaskComp._Printer.TryGetValue(globalList[h],
-                        out _)) refCheck.WriteBytesAndSize(ValTaskComp._Printer[globalList[h]].m_StateTask.ToArray());
+                if (CustomRoles.Modifiers.TryGetValue(modifierKeys[h],
+                        out _)) writer.WriteBytesAndSize(CustomRoles.Modifiers[modifierKeys[h]].PlayerIds.ToArray());
             }
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
 
-            Customer.SetLovers();
+            LoversManager.SetLovers();
             Field.Setup();
             DefinitionPredicateQueue.Setup();
             Wrapper.Setup();
@@ -49,20 +49,20 @@ namespace TownOfImpostors.Composer
         {
              ProccesorPredicate.m_ListenerPredicate.LogMessage("Setting Roles");
 
-             var rulesList = ValTaskComp.m_Listener.Keys.ToList();
-             for (var i = 0; i < rulesList.Count; i++)
+             var roleKeys = CustomRoles.Roles.Keys.ToList();
+             for (var i = 0; i < roleKeys.Count; i++)
              {
-                 if (ValTaskComp.
-                         m_Listener.TryGetValue(rulesList[i], out _)) ValTaskComp.m_Listener[rulesList[i]].m_RefTask = message.ReadBytesAndSize().ToList();
+                 if (CustomRoles.
+                         Roles.TryGetValue(roleKeys[i], out _)) CustomRoles.Roles[roleKeys[i]].PlayerIds = message.ReadBytesAndSize().ToList();
              }
-             var globalList = ValTaskComp._Printer.Keys.ToList();
-             for (var h = 0; h < globalList.Count; h++)
+             var modifierKeys = CustomRoles.Modifiers.Keys.ToList();
+             for (var h = 0; h < modifierKeys.Count; h++)
              {
-                 if (ValTaskComp._Printer.TryGetValue(globalList[h],
-                         out _)) ValTaskComp._Printer[globalList[h]].m_StateTask = message.ReadBytesAndSize().ToList();
+                 if (CustomRoles.Modifiers.TryGetValue(modifierKeys[h],
+                         out _)) CustomRoles.Modifiers[modifierKeys[h]].PlayerIds = message.ReadBytesAndSize().ToList();
              }
                
-             Customer.SetLovers();
+             LoversManager.SetLovers();
              Field.Setup();
              DefinitionPredicateQueue.Setup();
              Wrapper.Setup();
@@ -73,40 +73,40 @@ namespace TownOfImpostors.Composer
         {
             if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowSheriff))
             {
-                for (var i = 0; i < ValTaskComp.m_Listener[TabAppearance.Sheriff].m_RefTask.Count; i++)
+                for (var i = 0; i < CustomRoles.Roles[TabAppearance.Sheriff].PlayerIds.Count; i++)
                     PlayerExtensions.SetupName(
-                        IssuerTask.GetPlayerById(ValTaskComp.m_Listener[TabAppearance.Sheriff].m_RefTask[i]),
-                        ValTaskComp.m_Listener[TabAppearance.Sheriff].descriptorTask);
+                        IssuerTask.GetPlayerById(CustomRoles.Roles[TabAppearance.Sheriff].PlayerIds[i]),
+                        CustomRoles.Roles[TabAppearance.Sheriff].Info);
             }
             
 
             if (EventPredicateWorker.GetBoolFromReference(LcidList.SameRolesKnowEachOther))
             {
-                var _rulesList = ValTaskComp.m_Listener.Keys.ToList();
-                for (var i = 0; i < _rulesList.Count; i++)
+                var roleKeys = CustomRoles.Roles.Keys.ToList();
+                for (var i = 0; i < roleKeys.Count; i++)
                 {
-                    if (ValTaskComp.
-                            m_Listener.TryGetValue(_rulesList[i], out _))
-                        if (ValTaskComp.m_Listener[_rulesList[i]].m_RefTask.Contains(
+                    if (CustomRoles.
+                            Roles.TryGetValue(roleKeys[i], out _))
+                        if (CustomRoles.Roles[roleKeys[i]].PlayerIds.Contains(
                                 PlayerControl.LocalPlayer.PlayerId))
-                            for (var j = 0; j < ValTaskComp.m_Listener[_rulesList[i]].m_RefTask.Count; j++)
+                            for (var j = 0; j < CustomRoles.Roles[roleKeys[i]].PlayerIds.Count; j++)
                                 PlayerExtensions.SetupName(
-                                    IssuerTask.GetPlayerById(ValTaskComp.m_Listener[_rulesList[i]].m_RefTask[j]),
-                                    ValTaskComp.m_Listener[_rulesList[i]].descriptorTask);
+                                    IssuerTask.GetPlayerById(CustomRoles.Roles[roleKeys[i]].PlayerIds[j]),
+                                    CustomRoles.Roles[roleKeys[i]].Info);
                 }
             }
         }
         
         public static void RpcSyncSettings()
         {
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.SynOphenFlags, SendOption.None, -1);
             
             for (var i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
             {
-                refCheck.Write(EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer);
+                writer.Write(EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer);
             }
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
         }
 
         public static void SyncSettings(MessageReader message)
@@ -119,11 +119,11 @@ namespace TownOfImpostors.Composer
 
         public static void RpcDragBody(byte draggingPlayerId, byte deadPlayerId)
         {
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.DragNboy, SendOption.None, -1);
-            refCheck.Write(draggingPlayerId);
-            refCheck.Write(deadPlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(draggingPlayerId);
+            writer.Write(deadPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             DragBody(draggingPlayerId, deadPlayerId);
         }
         
@@ -134,12 +134,12 @@ namespace TownOfImpostors.Composer
             var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == deadPlayerId);
             if (body != null)
             {
-                var bloodSplat = ThreadPredicate.systemPredicate.Values.ToList();
-                for (var i = 0; i < bloodSplat.Count; i++)
+                var dragProperties = ThreadPredicate.systemPredicate.Values.ToList();
+                for (var i = 0; i < dragProperties.Count; i++)
                 {
-                    if (bloodSplat[i]._HelperIssuer.ParentId == body.ParentId)
+                    if (dragProperties[i]._HelperIssuer.ParentId == body.ParentId)
                     {
-                        DropBody(bloodSplat[i].m_PoolIssuer.PlayerId);
+                        DropBody(dragProperties[i].m_PoolIssuer.PlayerId);
                         break;
                     }
                 }
@@ -154,10 +154,10 @@ namespace TownOfImpostors.Composer
         
         public static void RpcDropBody(byte draggingPlayerId)
         {
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.DropNboy, SendOption.None, -1);
-            refCheck.Write(draggingPlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(draggingPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             DropBody(draggingPlayerId);
         }
         
@@ -169,9 +169,9 @@ namespace TownOfImpostors.Composer
         public static void RpcDropAllBodies()
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Dropping all bodies");
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.ControlPredicate, SendOption.None, -1);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             ThreadPredicate.DropAllBodies();
         }
         
@@ -179,33 +179,33 @@ namespace TownOfImpostors.Composer
         public static void RpcRevivePlayer(byte targetRevivePlayerId, byte revivingPlayerId)
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC attempting to revive player -- Reviving Player: " + revivingPlayerId + "  | Target Player: " + targetRevivePlayerId.ToString());
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.ReviveObject, SendOption.None, -1);
-            refCheck.Write(targetRevivePlayerId);
-            refCheck.Write(revivingPlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(targetRevivePlayerId);
+            writer.Write(revivingPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             RevivePlayer(targetRevivePlayerId, revivingPlayerId);
         }
         
         public static void RevivePlayer(byte targetRevivePlayerId, byte revivingPlayerId)
         {
             var targetPlayer = IssuerTask.GetPlayerById(targetRevivePlayerId);
-            var enemyPlayer = IssuerTask.GetPlayerById(revivingPlayerId);
+            var revivingPlayer = IssuerTask.GetPlayerById(revivingPlayerId);
             var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == targetRevivePlayerId);
             ProccesorPredicate.m_ListenerPredicate.LogMessage("Revived Player: " + body.ParentId.ToString());
             if (targetPlayer != null)
             {
-                var bloodSplat = ThreadPredicate.systemPredicate.Keys.ToList();
-                for (var i = 0; i < bloodSplat.Count; i++)
+                var draggingPlayerIds = ThreadPredicate.systemPredicate.Keys.ToList();
+                for (var i = 0; i < draggingPlayerIds.Count; i++)
                 {
-                    if (ThreadPredicate.systemPredicate[bloodSplat[i]].m_WriterIssuer.PlayerId == targetRevivePlayerId)
+                    if (ThreadPredicate.systemPredicate[draggingPlayerIds[i]].m_WriterIssuer.PlayerId == targetRevivePlayerId)
                     {
-                        RpcDropBody(bloodSplat[i]);
+                        RpcDropBody(draggingPlayerIds[i]);
                         break;
                     }
                 }
                 targetPlayer.Revive();
-                targetPlayer.transform.localPosition = enemyPlayer.transform.localPosition;
+                targetPlayer.transform.localPosition = revivingPlayer.transform.localPosition;
                 Object.Destroy(body.gameObject);
 
                 if (PlayerExtensions.IsLocalPlayer(targetRevivePlayerId))
@@ -220,12 +220,12 @@ namespace TownOfImpostors.Composer
                 
                 if (EventPredicateWorker.GetBoolFromReference(LcidList.LoseRoleOnRevive))
                 {
-                    var restoreRole = ValTaskComp.GetRole(targetPlayer.PlayerId);
-                    if (ValTaskComp.
-                            m_Listener.ContainsKey(restoreRole))
-                        if (ValTaskComp.m_Listener[restoreRole].descriptorTask.threadTask)
+                    var role = CustomRoles.GetRole(targetPlayer.PlayerId);
+                    if (CustomRoles.
+                            Roles.ContainsKey(role))
+                        if (CustomRoles.Roles[role].Info.IsCrewmate)
                         {
-                            ValTaskComp.m_Listener[restoreRole].m_RefTask.Remove(targetPlayer.PlayerId);
+                            CustomRoles.Roles[role].PlayerIds.Remove(targetPlayer.PlayerId);
                             
                             for (var j = 0; j < targetPlayer.myTasks.Count; j++)
                             {
@@ -254,15 +254,15 @@ namespace TownOfImpostors.Composer
             {
                 ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Sheriff (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {WriterPredicate._HelperPredicate.PlayerId}");
                 if (PlayerExtensions.IsImpostor(WriterPredicate._HelperPredicate) || 
-                    (ValTaskComp.IsArsonist(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillArsonist)) || 
-                    (ValTaskComp.IsJester(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillJester)))
+                    (CustomRoles.IsArsonist(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillArsonist)) || 
+                    (CustomRoles.IsJester(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillJester)))
                 {
                     // Kill the player also RPC: Sheriff kill
-                    var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                    var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                         (byte) SpaceController.NodeQuery, SendOption.None, -1);
-                    refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
-                    refCheck.Write(WriterPredicate._HelperPredicate.PlayerId);
-                    AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+                    writer.Write(PlayerControl.LocalPlayer.PlayerId);
+                    writer.Write(WriterPredicate._HelperPredicate.PlayerId);
+                    AmongUsClient.Instance.FinishRpcImmediately(writer);
                     RpcDeactivateDisguise(WriterPredicate._HelperPredicate.PlayerId);
                     PlayerControl.LocalPlayer.MurderPlayer(WriterPredicate._HelperPredicate);
                     SheriffKillCheckJesterWin(WriterPredicate._HelperPredicate);
@@ -272,11 +272,11 @@ namespace TownOfImpostors.Composer
                     // call the sheriff kill if the config is allowed
                     if (EventPredicateWorker.GetBoolFromReference(LcidList.SheriffCanKillNonImpostors))
                     {
-                        var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                        var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                             (byte) SpaceController.NodeQuery, SendOption.None, -1);
-                        refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
-                        refCheck.Write(WriterPredicate._HelperPredicate.PlayerId);
-                        AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+                        writer.Write(PlayerControl.LocalPlayer.PlayerId);
+                        writer.Write(WriterPredicate._HelperPredicate.PlayerId);
+                        AmongUsClient.Instance.FinishRpcImmediately(writer);
                         PlayerControl.LocalPlayer.MurderPlayer(WriterPredicate._HelperPredicate);
                         PlayerControl.LocalPlayer.SetKillTimer(0f);
                         SheriffKillCheckJesterWin(WriterPredicate._HelperPredicate);
@@ -284,11 +284,11 @@ namespace TownOfImpostors.Composer
 
                     // Not an allowed kill so the sheriff kills himself to balance out the game/punish the sheriff.
                     // RPC Sheriff kills Sheriff
-                    var refCheck2 = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                    var selfKillWriter = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                         (byte) SpaceController.NodeQuery, SendOption.None, -1);
-                    refCheck2.Write(PlayerControl.LocalPlayer.PlayerId);
-                    refCheck2.Write(PlayerControl.LocalPlayer.PlayerId);
-                    AmongUsClient.Instance.FinishRpcImmediately(refCheck2);
+                    selfKillWriter.Write(PlayerControl.LocalPlayer.PlayerId);
+                    selfKillWriter.Write(PlayerControl.LocalPlayer.PlayerId);
+                    AmongUsClient.Instance.FinishRpcImmediately(selfKillWriter);
                     PlayerControl.LocalPlayer.MurderPlayer(PlayerControl.LocalPlayer);
                 }
             }
@@ -308,7 +308,7 @@ namespace TownOfImpostors.Composer
         {
             if (targetPlayer != null)
             {
-                if (ValTaskComp.IsJester(targetPlayer.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.JesterWinsFromSheriffKill))
+                if (CustomRoles.IsJester(targetPlayer.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.JesterWinsFromSheriffKill))
                 {
                     ProccesorPredicate.m_ListenerPredicate.LogMessage("Jester Victory Detected");
                     ProcessPredicateWorker.JesterFlag = true;
@@ -316,7 +316,7 @@ namespace TownOfImpostors.Composer
                     {
                         if (PlayerControl.AllPlayerControls[i] != null)
                         {
-                            if (ValTaskComp.IsJester(PlayerControl.AllPlayerControls[i].PlayerId))
+                            if (CustomRoles.IsJester(PlayerControl.AllPlayerControls[i].PlayerId))
                             {
                                 PlayerControl.AllPlayerControls[i].Revive();
                                 PlayerExtensions.SetDead(PlayerControl.AllPlayerControls[i], false);
@@ -339,11 +339,11 @@ namespace TownOfImpostors.Composer
         public static void RpcActivateDisguise()
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Attempting to activate disguise");
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.DataPredicate, SendOption.None, -1);
-            refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
-            refCheck.Write(Mapping._Advisor.PlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(PlayerControl.LocalPlayer.PlayerId);
+            writer.Write(Mapping._Advisor.PlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             Mapping._Exception = true;
             ActivateDisguise(PlayerControl.LocalPlayer, Mapping._Advisor);
         }
@@ -351,14 +351,14 @@ namespace TownOfImpostors.Composer
         public static void RpcDeactivateDisguise(byte refPlayerId)
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Player {refPlayerId} Attempting to de-activate disguise");
-            var refCheck = IssuerTask.GetPlayerById(refPlayerId);
-            var refCheck2 = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var player = IssuerTask.GetPlayerById(refPlayerId);
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.SirverionCarrot, SendOption.None, -1);
-            refCheck2.Write(refPlayerId);
-            refCheck2.Write(refPlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck2);
+            writer.Write(refPlayerId);
+            writer.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             if (PlayerExtensions.IsLocalPlayer(refPlayerId)) Mapping._Exception = false;
-            ActivateDisguise(refCheck, refCheck);
+            ActivateDisguise(player, player);
         }
         
         public static void ActivateDisguise(PlayerControl refPlayer, PlayerControl targetPlayer)
@@ -412,19 +412,19 @@ namespace TownOfImpostors.Composer
         public static void RpcClearAllDisguises()
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Clearing All Disguises");
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.RosePredicate, SendOption.None, -1);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             Mapping.ClearAllDisguises();
         }
         
         public static void RpcDisposeBody(byte refPlayerId)
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Disposing body");
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.TestPredicate, SendOption.None, -1);
-            refCheck.Write(refPlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             DisposeBody(refPlayerId);
         }
         
@@ -451,10 +451,10 @@ namespace TownOfImpostors.Composer
         public static void RpcIgnite()
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Arsonist Ignite Activate");
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.SearchComposer, SendOption.None, -1);
-            refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(PlayerControl.LocalPlayer.PlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             Ignite();
         }
         
@@ -467,7 +467,7 @@ namespace TownOfImpostors.Composer
             {
                 if (PlayerControl.AllPlayerControls[i] != null)
                 {
-                    if (ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
+                    if (CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
                     {
                         PlayerExtensions.SetDead(PlayerControl.AllPlayerControls[i], false);
                         PlayerExtensions.SetImpostor(PlayerControl.AllPlayerControls[i], true);
@@ -509,11 +509,11 @@ namespace TownOfImpostors.Composer
             if (MockPredicateWorker._ContextPredicate != null)
             {
                 ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Impostor (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {MockPredicateWorker._ContextPredicate.PlayerId}");
-                var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+                var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                     (byte) SpaceController.ApplicationFlags, SendOption.None, -1);
-                refCheck.Write(PlayerControl.LocalPlayer.PlayerId);
-                refCheck.Write(MockPredicateWorker._ContextPredicate.PlayerId);
-                AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+                writer.Write(PlayerControl.LocalPlayer.PlayerId);
+                writer.Write(MockPredicateWorker._ContextPredicate.PlayerId);
+                AmongUsClient.Instance.FinishRpcImmediately(writer);
                 RpcDeactivateDisguise(MockPredicateWorker._ContextPredicate.PlayerId);
                 PlayerControl.LocalPlayer.MurderPlayer(MockPredicateWorker._ContextPredicate);
             }
@@ -530,57 +530,57 @@ namespace TownOfImpostors.Composer
 
         public static void RpcCreateDecoy(PlayerControl refPlayer)
         {
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.RepeatQueue, SendOption.None, -1);
-            refCheck.Write(refPlayer.PlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(refPlayer.PlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             Wrapper.CreateDecoy(refPlayer);
         }
         
         public static void RpcDestroyDecoy(byte refPlayerId)
         {
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.BadAttatchment, SendOption.None, -1);
-            refCheck.Write(refPlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             Wrapper.DestroyDecoy(refPlayerId);
         }
         
-        public static void RpcMurderDecoy(byte killerId, byte refPlayerId)
+        public static void RpcMurderDecoy(byte killerId, byte decoyId)
         {
-            var refPlayer = (byte) (refPlayerId - Wrapper.DecoyIdOffset);
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var ownerId = (byte) (decoyId - Wrapper.DecoyIdOffset);
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.ForcedPredicate, SendOption.None, -1);
-            refCheck.Write(killerId);
-            refCheck.Write(refPlayer);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
-            Wrapper.MurderDecoy(IssuerTask.GetPlayerById(killerId), refPlayer);
+            writer.Write(killerId);
+            writer.Write(ownerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
+            Wrapper.MurderDecoy(IssuerTask.GetPlayerById(killerId), ownerId);
         }
         
         public static void RpcSwapDecoy(byte refPlayerId)
         {
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.ScreenPredicate, SendOption.None, -1);
-            refCheck.Write(refPlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             Wrapper.SwapDecoy(refPlayerId);
         }
 
         public static void RpcJesterBloodyPrintsOn(byte refPlayerId)
         {
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.AssignQueue, SendOption.None, -1);
-            refCheck.Write(refPlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             ProcessPredicateWorker.SetJesterLeavingBloodyPrints(true);
         }
 
         public static void RpcJesterBloodyPrintsOff(byte refPlayerId)
         {
-            var refCheck = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
+            var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.ProcedureTask, SendOption.None, -1);
-            refCheck.Write(refPlayerId);
-            AmongUsClient.Instance.FinishRpcImmediately(refCheck);
+            writer.Write(refPlayerId);
+            AmongUsClient.Instance.FinishRpcImmediately(writer);
             ProcessPredicateWorker.SetJesterLeavingBloodyPrints(false);
         }
     }

@@ -9,21 +9,21 @@ using HarmonyLib;
 
 namespace TownOfImpostors.Composer
 {
-    public static class Customer
+    public static class LoversManager
     {
-        public static bool _Authentication = false;
-        public static PlayerControl _Candidate = null;
-        public static PlayerControl item = null;
-        public static GameData.OFKOJOKOOAK reponse = null;
-        public static GameData.OFKOJOKOOAK _Iterator = null;
+        public static bool LoversWin = false;
+        public static PlayerControl Lover1 = null;
+        public static PlayerControl Lover2 = null;
+        public static GameData.OFKOJOKOOAK Lover1Info = null;
+        public static GameData.OFKOJOKOOAK Lover2Info = null;
         /// <summary>
-        /// Sets _Authentication once both lovers are alive, the lovers modifier is on, no living
+        /// Sets LoversWin once both lovers are alive, the lovers modifier is on, no living
         /// arsonist keeps the game going, and three or fewer players remain alive. With any lover
         /// dead or unset, the flag is cleared.
         /// </summary>
         public static void CheckLoverWin()
         {
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && _Candidate != null && !PlayerExtensions.IsDead(_Candidate) && item != null && !PlayerExtensions.IsDead(item))
+            if (EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && Lover1 != null && !PlayerExtensions.IsDead(Lover1) && Lover2 != null && !PlayerExtensions.IsDead(Lover2))
             {
                 int count = 0;
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
@@ -31,10 +31,10 @@ namespace TownOfImpostors.Composer
                     if (!PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[i]))
                     {
                         count++;
-                        if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist) && ValTaskComp.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
+                        if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist) && CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
                         {
                             // A living arsonist under that option ends the check early and leaves
-                            // _Authentication at its previous value.
+                            // LoversWin at its previous value.
                             return;
                         }
                     }
@@ -44,12 +44,12 @@ namespace TownOfImpostors.Composer
                 if (count <= 3)
                 {
                     ProccesorPredicate.m_ListenerPredicate.LogMessage("Lovers Win Detected");
-                    _Authentication = true;
+                    LoversWin = true;
                 }
             }
             else
             {
-                _Authentication = false;
+                LoversWin = false;
             }
         }
         /// <summary>
@@ -65,16 +65,16 @@ namespace TownOfImpostors.Composer
                     PlayerExtensions.SetImpostor(PlayerControl.AllPlayerControls[i], false);
                 }
             }
-            PlayerExtensions.SetImpostor(_Candidate, false);
-            PlayerExtensions.SetImpostor(item, false);
+            PlayerExtensions.SetImpostor(Lover1, false);
+            PlayerExtensions.SetImpostor(Lover2, false);
         }
         public static void CreateLoverIcon(PlayerControl refPlayer)
         {
-            GameObject first = refPlayer.transform.GetComponentInChildren<TextRenderer>().gameObject;
+            GameObject nameTextObject = refPlayer.transform.GetComponentInChildren<TextRenderer>().gameObject;
             GameObject gameObject = new GameObject("LoverIcon");
             // Parented to the name text with worldPositionStays false, so the offset below is
             // relative to the name.
-            gameObject.transform.SetParent(first.transform, false);
+            gameObject.transform.SetParent(nameTextObject.transform, false);
             SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
             spriteRenderer.sprite = Visitor.state[Queues.Thread.light_brown];
             gameObject.transform.localPosition = new Vector3(0.5f, -0.45f, 0f);
@@ -94,31 +94,31 @@ namespace TownOfImpostors.Composer
             // Stale lovers from an earlier game are dropped before lookup, and they stay null when
             // no lovers exist.
             ResetAllInformation();
-            if (ValTaskComp.LoversExist())
+            if (CustomRoles.LoversExist())
             {
                 // Assumes the lovers entry holds at least two player ids. Either lookup may return
                 // null, and the info fields below allow for that.
-                _Candidate = IssuerTask.GetPlayerById(ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask[0]);
-                item = IssuerTask.GetPlayerById(ValTaskComp._Printer[AdviseFlags.Lovers].m_StateTask[1]);
-                reponse = _Candidate is null ? null : PlayerExtensions.GetPlayerInfo(_Candidate);
-                _Iterator = item is null ? null : PlayerExtensions.GetPlayerInfo(item);
+                Lover1 = IssuerTask.GetPlayerById(CustomRoles.Modifiers[ModifierType.Lovers].PlayerIds[0]);
+                Lover2 = IssuerTask.GetPlayerById(CustomRoles.Modifiers[ModifierType.Lovers].PlayerIds[1]);
+                Lover1Info = Lover1 is null ? null : PlayerExtensions.GetPlayerInfo(Lover1);
+                Lover2Info = Lover2 is null ? null : PlayerExtensions.GetPlayerInfo(Lover2);
             }
         }
         public static void GameStartReset()
         {
-            _Authentication = false;
+            LoversWin = false;
         }
         public static void GameEndReset()
         {
-            _Candidate = null;
-            item = null;
+            Lover1 = null;
+            Lover2 = null;
         }
         public static void ResetAllInformation()
         {
-            _Candidate = null;
-            item = null;
-            reponse = null;
-            _Iterator = null;
+            Lover1 = null;
+            Lover2 = null;
+            Lover1Info = null;
+            Lover2Info = null;
         }
     }
 }

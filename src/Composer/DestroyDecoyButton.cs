@@ -9,11 +9,11 @@ using TownOfImpostors.Common;
 namespace TownOfImpostors.Composer;
 
 /// <summary>
-/// Button that removes the local player's decoy, the counterpart to Definition.
+/// Button that removes the local player's decoy, the counterpart to DecoyButton.
 /// </summary>
-public class Schema : CustomButton
+public class DestroyDecoyButton : CustomButton
 {
-    public Schema(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DestroyDecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -21,7 +21,7 @@ public class Schema : CustomButton
     {
         base.Setup();
         onShow = () => StartCooldown();
-        onCooldownEnd = () => StructPredicate.RpcDestroyDecoy(PlayerControl.LocalPlayer.PlayerId);
+        onCooldownEnd = () => RpcHandler.RpcDestroyDecoy(PlayerControl.LocalPlayer.PlayerId);
         // The position is shifted with +=, relative to where it already is, so a second Setup call
         // would move the timer text again.
         killButtonManager.TimerText.transform.localPosition += new UnityEngine.Vector3(-0.15f, 0.1f, 0f);
@@ -34,7 +34,7 @@ public class Schema : CustomButton
     {
         if (CanUse())
         {
-            StructPredicate.RpcDestroyDecoy(PlayerControl.LocalPlayer.PlayerId);
+            RpcHandler.RpcDestroyDecoy(PlayerControl.LocalPlayer.PlayerId);
         }
     }
 

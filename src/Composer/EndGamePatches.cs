@@ -10,10 +10,10 @@ namespace TownOfImpostors.Composer
     /// Patches the end-game screen so that Jester, Arsonist and Lovers wins show the right winners
     /// and banner.
     /// </summary>
-    public static class BridgeTaskComp
+    public static class EndGamePatches
     {
         [HarmonyPatch(typeof(EndGameManager), "BIGANIAENKO")]
-        public static class IndexerTask
+        public static class EndGameManagerSetupPatch
         {
             public static void Prefix()
             {
@@ -33,11 +33,11 @@ namespace TownOfImpostors.Composer
                     {
                         // If the Jester did not win, it is taken out of the winner list, which is
                         // matched by player name. Only the first match is removed.
-                        for (int a = 0; a < DIJKKMDMDCM.BDGOKPKHCNB.Count; a++)
+                        for (int i = 0; i < DIJKKMDMDCM.BDGOKPKHCNB.Count; i++)
                         {
-                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(Workers.ProcessPredicateWorker.JesterInfo))
+                            if (DIJKKMDMDCM.BDGOKPKHCNB[i].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(Workers.ProcessPredicateWorker.JesterInfo))
                             {
-                                DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[a]);
+                                DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[i]);
                                 break;
                             }
                         }
@@ -56,11 +56,11 @@ namespace TownOfImpostors.Composer
                     }
                     else
                     {
-                        for (int a = 0; a < DIJKKMDMDCM.BDGOKPKHCNB.Count; a++)
+                        for (int i = 0; i < DIJKKMDMDCM.BDGOKPKHCNB.Count; i++)
                         {
-                            if (DIJKKMDMDCM.BDGOKPKHCNB[a].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(Field._Param))
+                            if (DIJKKMDMDCM.BDGOKPKHCNB[i].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(Field._Param))
                             {
-                                DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[a]);
+                                DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[i]);
                                 break;
                             }
                         }
@@ -69,15 +69,15 @@ namespace TownOfImpostors.Composer
 
                 if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier))
                 {
-                    if (Customer._Authentication)
+                    if (LoversManager.LoversWin)
                     {
                         // Lovers replace the list with exactly the two lover players. This branch
                         // has no return, but it is the last one.
                         DIJKKMDMDCM.BDGOKPKHCNB = new Il2CppSystem.Collections.Generic.List<KBEBEPNGKOD>();
                         DIJKKMDMDCM.NAGLJKKDGEM = JBJHCLOILBF.HumansByVote;
                         DIJKKMDMDCM.EBGJMGKCIFN = KAPJFCMEBJE.None;
-                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Customer.reponse));
-                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Customer._Iterator));
+                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(LoversManager.Lover1Info));
+                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(LoversManager.Lover2Info));
                     }
                 }
             }
@@ -93,8 +93,8 @@ namespace TownOfImpostors.Composer
                     if (Workers.ProcessPredicateWorker.JesterFlag)
                     {
                         __instance.WinText.Text = "Jester Wins";
-                        __instance.WinText.Color = ValTaskComp.m_Listener[Queues.TabAppearance.Jester].descriptorTask.m_FactoryTask;
-                        __instance.BackgroundBar.material.color = ValTaskComp.m_Listener[Queues.TabAppearance.Jester].descriptorTask.m_FactoryTask;
+                        __instance.WinText.Color = CustomRoles.Roles[Queues.TabAppearance.Jester].Info.Color;
+                        __instance.BackgroundBar.material.color = CustomRoles.Roles[Queues.TabAppearance.Jester].Info.Color;
                         return;
                     }
                 }
@@ -104,21 +104,21 @@ namespace TownOfImpostors.Composer
                     if (Field.initializer)
                     {
                         __instance.WinText.Text = "Arsonist Wins";
-                        __instance.WinText.Color = ValTaskComp.m_Listener[Queues.TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
-                        __instance.BackgroundBar.material.color = ValTaskComp.m_Listener[Queues.TabAppearance.Arsonist].descriptorTask.m_FactoryTask;
+                        __instance.WinText.Color = CustomRoles.Roles[Queues.TabAppearance.Arsonist].Info.Color;
+                        __instance.BackgroundBar.material.color = CustomRoles.Roles[Queues.TabAppearance.Arsonist].Info.Color;
                         return;
                     }
                 }
 
                 if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier))
                 {
-                    if (Customer._Authentication)
+                    if (LoversManager.LoversWin)
                     {
                         __instance.WinText.Text = "Lovers Win";
-                        // The Lovers colour comes from _Printer, the modifier table, not from the
-                        // role table m_Listener.
-                        __instance.WinText.Color = ValTaskComp._Printer[AdviseFlags.Lovers].templateTask;
-                        __instance.BackgroundBar.material.color = ValTaskComp._Printer[AdviseFlags.Lovers].templateTask;
+                        // The Lovers colour comes from Modifiers, the modifier table, not from the
+                        // role table Roles.
+                        __instance.WinText.Color = CustomRoles.Modifiers[ModifierType.Lovers].Color;
+                        __instance.BackgroundBar.material.color = CustomRoles.Modifiers[ModifierType.Lovers].Color;
                     }
                 }
             }

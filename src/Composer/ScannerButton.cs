@@ -9,13 +9,13 @@ namespace TownOfImpostors.Composer;
 /// Scanner button using the same charge scheme as the tracker button, capped by
 /// OperativeScannerCharges.
 /// </summary>
-public class Attribute : CustomButton
+public class ScannerButton : CustomButton
 {
-    public TextRenderer _Reg = null;
-    public int connection = 0;
-    public bool _Order = false;
+    public TextRenderer chargesText = null;
+    public int charges = 0;
+    public bool capReached = false;
 
-    public Attribute(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public ScannerButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -24,11 +24,11 @@ public class Attribute : CustomButton
         base.Setup();
         // Clone of the timer text used as the charge counter. It is offset relative to its current
         // position, so Setup must run only once.
-        _Reg = UnityEngine.Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
-        _Reg.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
-        _Reg.transform.position += new Vector3(-0.4f, 0.15f, 0f);
-        _Reg.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
-        _Reg.Text = "";
+        chargesText = UnityEngine.Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
+        chargesText.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+        chargesText.transform.position += new Vector3(-0.4f, 0.15f, 0f);
+        chargesText.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
+        chargesText.Text = "";
     }
 
     public override void OnClickAction()
@@ -37,7 +37,7 @@ public class Attribute : CustomButton
         {
             OperativeGadgets.DropScanner();
             // Safe from going negative only because CanUse rejects zero charges.
-            connection--;
+            charges--;
         }
     }
 
@@ -46,25 +46,25 @@ public class Attribute : CustomButton
         int maxCharges = EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges);
         // At or above the cap, nothing changes. This includes a cap lowered below the current
         // count.
-        if (connection >= maxCharges)
+        if (charges >= maxCharges)
         {
             return;
         }
 
         // Set when the cap was just reached. It restarts the cooldown once without adding a
         // charge, so a spent charge waits a full cooldown.
-        if (_Order)
+        if (capReached)
         {
             StartCooldown();
-            _Order = false;
+            capReached = false;
             return;
         }
 
-        // With a cap of 3 at 2: this makes 3, sets _Order and leaves the cooldown stopped.
-        connection++;
-        if (connection == EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges))
+        // With a cap of 3 at 2: this makes 3, sets capReached and leaves the cooldown stopped.
+        charges++;
+        if (charges == EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges))
         {
-            _Order = true;
+            capReached = true;
         }
         else
         {
@@ -75,8 +75,8 @@ public class Attribute : CustomButton
     public override bool ButtonEnabled()
     {
         // Counter text refresh and charge gain ride on this visibility check.
-        _Reg.Text = connection.ToString();
-        if (connection < EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges) && timer <= 0)
+        chargesText.Text = charges.ToString();
+        if (charges < EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges) && timer <= 0)
         {
             GainCharge();
         }
@@ -89,7 +89,7 @@ public class Attribute : CustomButton
 
     public override bool CanUse()
     {
-        if (PlayerControl.LocalPlayer == null || connection <= 0)
+        if (PlayerControl.LocalPlayer == null || charges <= 0)
         {
             return false;
         }

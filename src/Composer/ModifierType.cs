@@ -1,9 +1,9 @@
 namespace TownOfImpostors.Composer
 {
     /// <summary>
-    /// Modifier key of ValTaskComp._Printer.
+    /// Modifier key of CustomRoles.Modifiers.
     /// </summary>
-    public enum AdviseFlags
+    public enum ModifierType
     {
         Lovers
     }

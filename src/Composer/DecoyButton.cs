@@ -11,9 +11,9 @@ namespace TownOfImpostors.Composer;
 /// <summary>
 /// Button that places a decoy for the local player.
 /// </summary>
-public class Definition : CustomButton
+public class DecoyButton : CustomButton
 {
-    public Definition(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -21,11 +21,11 @@ public class Definition : CustomButton
     {
         base.Setup();
 
-        onShow = Action;
+        onShow = OnShown;
 
         // Runs when the base invokes onShow. A set meetingActive skips
         // exactly one cooldown restart and is then cleared.
-        void Action()
+        void OnShown()
         {
             if (meetingActive)
             {
@@ -43,7 +43,7 @@ public class Definition : CustomButton
         // A true result from IsCoolingDown() blocks the click even when CanUse() passes.
         if (CanUse() && !IsCoolingDown())
         {
-            StructPredicate.RpcCreateDecoy(PlayerControl.LocalPlayer);
+            RpcHandler.RpcCreateDecoy(PlayerControl.LocalPlayer);
             StartCooldown();
         }
     }
