@@ -17,7 +17,7 @@ namespace TownOfImpostors.Tests
         /// A round in which every crewmate draws <paramref name="role"/> and the last player is the impostor,
         /// with the toggles <paramref name="on"/> switched on before it starts.
         /// </summary>
-        private static void Round(TabAppearance role, int players, int local, params LcidList[] on)
+        private static void Round(Role role, int players, int local, params LcidList[] on)
         {
             Host.Lobby(players, local);
             foreach (var key in on) Set(key, 1);
@@ -31,7 +31,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void AgentOpensEachConsoleFromAfarAndStartsItsCooldown()
         {
-            Round(TabAppearance.Agent, 3, 0);
+            Round(Role.Agent, 3, 0);
             Game.Frame(6f);
             var agent = PlayerControl.LocalPlayer;
 
@@ -53,7 +53,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void DoorLogShowsNamesWithoutTheirRoleLine()
         {
-            Round(TabAppearance.Agent, 3, 0, LcidList.SameRolesKnowEachOther);
+            Round(Role.Agent, 3, 0, LcidList.SameRolesKnowEachOther);
             Game.Frame(6f);
             Assert.Equal("Player0\nAgent", PlayerControl.LocalPlayer.JCLEEAHKPKG.JCLLONBMJCP);
 
@@ -78,7 +78,7 @@ namespace TownOfImpostors.Tests
         [InlineData(LcidList.AgentVitalsUseToggle, 3)]
         public void AgentButtonIsHiddenWithItsOptionOffOrItsConsoleGone(LcidList toggle, int index)
         {
-            Round(TabAppearance.Agent, 3, 0);
+            Round(Role.Agent, 3, 0);
             Set(toggle, 0);
             Game.Frame();
             Assert.False(AgentButtons[index].killButtonManager.gameObject.activeSelf);
@@ -98,7 +98,7 @@ namespace TownOfImpostors.Tests
         [InlineData(1)]
         public void SharedCooldownCoversAllFourOnlyWithItsOption(byte shared)
         {
-            Round(TabAppearance.Agent, 3, 0);
+            Round(Role.Agent, 3, 0);
             Set(LcidList.AgentShareCooldown, shared);
             Game.Frame(6f);
 
@@ -118,7 +118,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void TrackerSticksToTheFirstPlayerWhoComesCloseAndShowsThemUntilItRunsOut()
         {
-            Round(TabAppearance.Operative, 3, 0, LcidList.OperativeShowTrackingArrows);
+            Round(Role.Operative, 3, 0, LcidList.OperativeShowTrackingArrows);
             Game.Frame(11f);
             var crewmate = PlayerControl.AllPlayerControls[1];
 
@@ -143,7 +143,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void TrackerWithoutChargeDropsNothing()
         {
-            Round(TabAppearance.Operative, 3, 0);
+            Round(Role.Operative, 3, 0);
             Game.Frame();
 
             Click(ModelPredicateWorker.m_AdvisorPredicate);
@@ -154,7 +154,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void ScannerShowsPlayersInItsRadiusGreyAndUnnamedForItsDuration()
         {
-            Round(TabAppearance.Operative, 3, 0);
+            Round(Role.Operative, 3, 0);
             Game.Frame(16f);
 
             Click(ModelPredicateWorker._ExceptionPredicate);
@@ -171,7 +171,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void ScannerDoesNotShowAPlayerOutsideItsRadius()
         {
-            Round(TabAppearance.Operative, 3, 0);
+            Round(Role.Operative, 3, 0);
             Game.Frame(16f);
 
             Click(ModelPredicateWorker._ExceptionPredicate);
@@ -184,7 +184,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void WithDeadBodyTrackingTheScannerShowsABodyInItsRadiusWhereverTheGhostGoes()
         {
-            Round(TabAppearance.Operative, 4, 0, LcidList.OperativeTrackDeadBodies);
+            Round(Role.Operative, 4, 0, LcidList.OperativeTrackDeadBodies);
             Game.Frame(16f);
 
             Click(ModelPredicateWorker._ExceptionPredicate);
@@ -199,13 +199,13 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void ImpostorsSeeTheInformantOnceFewEnoughTasksAreLeft()
         {
-            Round(TabAppearance.Informant, 3, 2, LcidList.ShowInformantArrows);
+            Round(Role.Informant, 3, 2, LcidList.ShowInformantArrows);
             var informant = PlayerControl.AllPlayerControls[0];
 
             Game.CompleteTask(informant, informant.myTasks[0]);
             Game.Frame();
 
-            var colour = CustomRoles.Roles[TabAppearance.Informant].Info.Color;
+            var colour = CustomRoles.Roles[Role.Informant].Info.Color;
             Assert.Equal("Player0\nInformant", informant.nameText.Text);
             Assert.Equal(colour, informant.nameText.Color);
             Assert.Contains("[FF0000FF]AN INFORMANT HAS BEEN REVEALED!\n[FFFFFFFF]", Notices(PlayerControl.LocalPlayer));
@@ -216,7 +216,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void InformantWithNoTaskLeftIsRevealedAndSeesTheImpostorsInMeetingsToo()
         {
-            Round(TabAppearance.Informant, 3, 0, LcidList.ShowInformantArrows, LcidList.SeeCrewmatesAfterTasks);
+            Round(Role.Informant, 3, 0, LcidList.ShowInformantArrows, LcidList.SeeCrewmatesAfterTasks);
             var informant = PlayerControl.LocalPlayer;
             var impostor = PlayerControl.AllPlayerControls[2];
 
@@ -238,7 +238,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void ImpostorsAreNotToldWhileTheInformantHasMoreTasksLeft()
         {
-            Round(TabAppearance.Informant, 3, 2);
+            Round(Role.Informant, 3, 2);
             Set(LcidList.TasksLeftWhenImpostorsNotified, 0);
             var informant = PlayerControl.AllPlayerControls[0];
             var tasks = Enumerable.Range(0, 2).Select(id =>

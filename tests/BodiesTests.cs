@@ -18,7 +18,7 @@ namespace TownOfImpostors.Tests
         /// A round where <paramref name="impostor"/> is the impostor and every crewmate draws <paramref name="role"/>
         /// (or none); one long first frame runs out the cooldowns that the round start sets.
         /// </summary>
-        private static void Round(int players, byte impostor, TabAppearance? role = null, int local = 0)
+        private static void Round(int players, byte impostor, Role? role = null, int local = 0)
         {
             Host.Lobby(players, local);
             foreach (var entry in CustomRoles.Roles.Values) Set(entry.CountOption, 0);
@@ -102,11 +102,11 @@ namespace TownOfImpostors.Tests
             Assert.Equal(dropped, body.transform.position.x, 2);
 
             Receive(0, 140, 0, 1);
-            Assert.True(ThreadPredicate.systemPredicate.ContainsKey(0));
+            Assert.True(BodyDragging.DraggedBodies.ContainsKey(0));
             AmongUsClient.Instance.Outbox.Clear();
             PlayerControl.LocalPlayer.CmdReportDeadBody(Player(1).JCLEEAHKPKG);
             Assert.Contains(Sent(), m => m.call == 151);
-            Assert.Empty(ThreadPredicate.systemPredicate);
+            Assert.Empty(BodyDragging.DraggedBodies);
         }
 
         [Fact]
@@ -124,8 +124,8 @@ namespace TownOfImpostors.Tests
 
             Click(ModelPredicateWorker.parserPredicate);
             Assert.Contains(Sent(), m => m.call == 150 && m.payload.SequenceEqual(new byte[] { 0 }));
-            Assert.Contains(ThreadPredicate.m_RefPredicate, splat => splat.transform.parent == vent.transform);
-            Assert.False(ThreadPredicate.systemPredicate.ContainsKey(0));
+            Assert.Contains(BodyDragging.BloodSplats, splat => splat.transform.parent == vent.transform);
+            Assert.False(BodyDragging.DraggedBodies.ContainsKey(0));
             Assert.True(body == null);
         }
 
@@ -145,20 +145,20 @@ namespace TownOfImpostors.Tests
 
             vents[0].AFIBGDGMNEA(PlayerControl.LocalPlayer);
             Game.Frame();
-            Assert.Equal(canVentWithBody, ThreadPredicate.systemPredicate.ContainsKey(0));
+            Assert.Equal(canVentWithBody, BodyDragging.DraggedBodies.ContainsKey(0));
             Assert.Equal(!canVentWithBody, body.gameObject.activeSelf);
             if (!canVentWithBody) return;
 
             vents[1].NFFLCEOEGNF(PlayerControl.LocalPlayer);
             Assert.True(body.gameObject.activeSelf);
             Assert.Equal((Vector2)vents[1].transform.position, (Vector2)body.transform.position);
-            Assert.Same(body, ThreadPredicate.systemPredicate[0]._HelperIssuer);
+            Assert.Same(body, BodyDragging.DraggedBodies[0].Body);
         }
 
         [Fact]
         public void DoctorRevivesAfterTheBarFillsAndTheRevivedLoseTheirRole()
         {
-            Round(5, 4, TabAppearance.Doctor);
+            Round(5, 4, Role.Doctor);
             Set(LcidList.DoctorReviveTime, 2);
             Set(LcidList.LoseRoleOnRevive, 1);
             Place(Player(1), 20f);
@@ -169,8 +169,8 @@ namespace TownOfImpostors.Tests
 
             Click(ModelPredicateWorker.m_ComposerPredicate);
             for (int i = 0; i < 2; i++) Game.Frame(0.5f);
-            Assert.True(DefinitionPredicateQueue.tokenPredicate.gameObject.activeSelf);
-            Assert.Equal(0.5f, DefinitionPredicateQueue._SpecificationPredicate.transform.localScale.x, 2);
+            Assert.True(DoctorRevive.ProgressBarBack.gameObject.activeSelf);
+            Assert.Equal(0.5f, DoctorRevive.ProgressBar.transform.localScale.x, 2);
             Assert.DoesNotContain(Sent(), m => m.call == 142);
 
             for (int i = 0; i < 2; i++) Game.Frame(0.5f);
@@ -179,7 +179,7 @@ namespace TownOfImpostors.Tests
             Assert.Equal(20.5f, Player(1).transform.position.x, 2);
             Assert.True(body == null);
             Assert.False(CustomRoles.IsDoctor(1));
-            Assert.False(DefinitionPredicateQueue.tokenPredicate.gameObject.activeSelf);
+            Assert.False(DoctorRevive.ProgressBarBack.gameObject.activeSelf);
 
             var second = Kill(4, 3);
             Receive(2, 142, 3, 2);
@@ -191,7 +191,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void ARevivedCrewmateKilledAgainLeavesOneBodyAndIsRevivedAgain()
         {
-            Round(5, 4, TabAppearance.Doctor);
+            Round(5, 4, Role.Doctor);
             Set(LcidList.DoctorReviveTime, 2);
             Place(PlayerControl.LocalPlayer, 20.5f);
             for (int revive = 0; revive < 2; revive++)
@@ -210,7 +210,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void TheReviveGoesToTheChosenBodyWhenAnotherComesCloser()
         {
-            Round(5, 4, TabAppearance.Doctor);
+            Round(5, 4, Role.Doctor);
             Set(LcidList.DoctorReviveTime, 2);
             Place(Player(1), 20f);
             Place(Player(3), 21.2f);
@@ -242,18 +242,18 @@ namespace TownOfImpostors.Tests
 
             Click(ModelPredicateWorker.m_ContainerPredicate);
             Assert.DoesNotContain(Sent(), m => m.call == 140);
-            Assert.Empty(ThreadPredicate.systemPredicate);
+            Assert.Empty(BodyDragging.DraggedBodies);
         }
 
         [Theory]
         [InlineData(LcidList.DragAndDropAbility, null)]
-        [InlineData(LcidList.DoctorDragAndDrop, TabAppearance.Doctor)]
-        [InlineData(LcidList.JesterBodyDrag, TabAppearance.Jester)]
-        public void WithItsOptionOffARoleGetsNoDragButton(LcidList option, TabAppearance? role)
+        [InlineData(LcidList.DoctorDragAndDrop, Role.Doctor)]
+        [InlineData(LcidList.JesterBodyDrag, Role.Jester)]
+        public void WithItsOptionOffARoleGetsNoDragButton(LcidList option, Role? role)
         {
             Round(3, (byte)(role == null ? 0 : 2), role);
-            var button = role == TabAppearance.Doctor ? ModelPredicateWorker._IndexerPredicate
-                : role == TabAppearance.Jester ? ModelPredicateWorker.fieldPredicate : ModelPredicateWorker.m_ContainerPredicate;
+            var button = role == Role.Doctor ? ModelPredicateWorker._IndexerPredicate
+                : role == Role.Jester ? ModelPredicateWorker.fieldPredicate : ModelPredicateWorker.m_ContainerPredicate;
             Set(option, 1);
             Game.Frame();
             Assert.True(button.killButtonManager.gameObject.activeSelf);
@@ -269,7 +269,7 @@ namespace TownOfImpostors.Tests
         [InlineData("doctor dies")]
         public void ACancelledReviveRevivesNobodyAndStartsTheCooldown(string why)
         {
-            Round(5, 4, TabAppearance.Doctor);
+            Round(5, 4, Role.Doctor);
             Set(LcidList.DoctorReviveTime, 2);
             Set(LcidList.CooldownOnFailedRevive, 1);
             Place(Player(1), 20f);
@@ -287,14 +287,14 @@ namespace TownOfImpostors.Tests
 
             Assert.DoesNotContain(Sent(), m => m.call == 142);
             Assert.True(Player(1).JCLEEAHKPKG.FGNJJFABIHJ);
-            Assert.False(DefinitionPredicateQueue._MerchantPredicate);
+            Assert.False(DoctorRevive.IsReviving);
             Assert.True(ModelPredicateWorker.m_ComposerPredicate.IsCoolingDown());
         }
 
         [Fact]
         public void MedbayReviveOnlyRefusesAReviveOutsideThoseRooms()
         {
-            Round(5, 4, TabAppearance.Doctor);
+            Round(5, 4, Role.Doctor);
             Set(LcidList.DoctorReviveTime, 2);
             Kill(4, 1);
             Place(PlayerControl.LocalPlayer, 2.5f);
@@ -302,13 +302,13 @@ namespace TownOfImpostors.Tests
 
             Click(ModelPredicateWorker.m_ComposerPredicate);
             Game.Frame();
-            Assert.False(DefinitionPredicateQueue._MerchantPredicate);
+            Assert.False(DoctorRevive.IsReviving);
 
             Set(LcidList.MedbayReviveOnly, 0);
             Game.Frame();
             Click(ModelPredicateWorker.m_ComposerPredicate);
             Game.Frame();
-            Assert.True(DefinitionPredicateQueue._MerchantPredicate);
+            Assert.True(DoctorRevive.IsReviving);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace TownOfImpostors.Tests
     {
 
         /// <summary>Every custom role is drawn for no one, except those given, drawn for up to <paramref name="count"/> players.</summary>
-        private static void OnlyRoles(byte count, params TabAppearance[] roles)
+        private static void OnlyRoles(byte count, params Role[] roles)
         {
             foreach (var role in CustomRoles.Roles)
             {
@@ -118,31 +118,31 @@ namespace TownOfImpostors.Tests
         public void SheriffKillsTheImpostorWithQAndAnotherClientPerformsTheSameKill()
         {
             Host.Lobby(local: 0);
-            OnlyRoles(3, TabAppearance.Sheriff);
+            OnlyRoles(3, Role.Sheriff);
             Game.StartRound(1, 4);
             Assert.True(CustomRoles.IsSheriff(0));
             MoveTo(1, 1f);
             Game.Frame();
             Assert.True(Kill.gameObject.activeSelf);
-            Assert.Same(WriterPredicate.testPredicate, Kill.renderer.sprite);
+            Assert.Same(Sheriff.KillButtonSprite, Kill.renderer.sprite);
             Assert.Same(Player(1), Kill.CurrentTarget);
             Assert.Equal("31", Kill.TimerText.Text);
 
-            WriterPredicate.m_AdapterPredicate = DateTime.UtcNow.AddSeconds(-60);
+            Sheriff.LastKillTime = DateTime.UtcNow.AddSeconds(-60);
             Game.Frame(0.02f, KeyCode.Q);
             Assert.True(Dead(1));
             Assert.False(Dead(0));
             Assert.False(Player(0).JCLEEAHKPKG.CIDDOFDJHJH);
-            Assert.True(SingletonPredicateQueue._ListPredicate.ContainsKey(0));
-            Assert.InRange(WriterPredicate.SheriffKillTimer(), 24f, 25f);
+            Assert.True(Detective.KillTimes.ContainsKey(0));
+            Assert.InRange(Sheriff.SheriffKillTimer(), 24f, 25f);
             var kill = Sent().Single(m => m.call == 146);
             Assert.Equal(new byte[] { 0, 1 }, kill.payload);
             Game.StartMeeting(Player(2), null);
             Game.CloseMeeting(null);
-            Assert.InRange(WriterPredicate.SheriffKillTimer(), 32f, 33f);
+            Assert.InRange(Sheriff.SheriffKillTimer(), 32f, 33f);
 
             Host.Lobby(local: 2);
-            OnlyRoles(3, TabAppearance.Sheriff);
+            OnlyRoles(3, Role.Sheriff);
             Game.StartRound(1, 4);
             Game.Deliver(kill.message);
             Assert.True(Dead(1));
@@ -153,10 +153,10 @@ namespace TownOfImpostors.Tests
         public void TheSheriffsCooldownBlocksASecondKill()
         {
             Host.Lobby(local: 0);
-            OnlyRoles(3, TabAppearance.Sheriff);
+            OnlyRoles(3, Role.Sheriff);
             Game.StartRound(1, 2);
             MoveTo(1, 1f);
-            WriterPredicate.m_AdapterPredicate = DateTime.MinValue;
+            Sheriff.LastKillTime = DateTime.MinValue;
             Game.Frame(0.02f, KeyCode.Q);
             Assert.True(Dead(1));
             MoveTo(2, 1f);
@@ -176,17 +176,17 @@ namespace TownOfImpostors.Tests
         public void SheriffTargetCases(string target, bool nonImpostorsToo, bool canKillJester, bool targetDies, bool sheriffDies)
         {
             Host.Lobby(3, local: 0);
-            OnlyRoles(2, TabAppearance.Sheriff);
+            OnlyRoles(2, Role.Sheriff);
             Set(LcidList.SheriffCanKillNonImpostors, (byte)(nonImpostorsToo ? 1 : 0));
             Set(LcidList.CanKillJester, (byte)(canKillJester ? 1 : 0));
             Game.StartRound(target == "impostor" ? new byte[] { 1 } : new byte[] { 2 });
             if (target == "jester")
             {
-                CustomRoles.Roles[TabAppearance.Sheriff].PlayerIds.Remove(1);
-                CustomRoles.Roles[TabAppearance.Jester].PlayerIds.Add(1);
+                CustomRoles.Roles[Role.Sheriff].PlayerIds.Remove(1);
+                CustomRoles.Roles[Role.Jester].PlayerIds.Add(1);
             }
             MoveTo(1, 1f);
-            WriterPredicate.m_AdapterPredicate = DateTime.MinValue;
+            Sheriff.LastKillTime = DateTime.MinValue;
             Game.Frame();
             Click(Kill);
             Assert.Equal(targetDies, Dead(1));

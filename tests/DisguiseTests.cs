@@ -228,7 +228,7 @@ namespace TownOfImpostors.Tests
         public void KillButtonTakesADecoyAndEndsInItsPlace(bool sheriff)
         {
             var me = sheriff ? Round(3, 0, new byte[] { 2 }, (LcidList.SheriffCount, 2)) : Round(3, 0, new byte[] { 0 });
-            WriterPredicate.m_AdapterPredicate = DateTime.MinValue;
+            Sheriff.LastKillTime = DateTime.MinValue;
             Place(1, 1.5f);
             Receive(1, 154, 1);
             Place(1, 6f);

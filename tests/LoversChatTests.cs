@@ -259,7 +259,7 @@ namespace TownOfImpostors.Tests
                 Host.Lobby(3);
                 // The plug-in indexes the folder when it loads and adds the hats on the first lookup:
                 // both are done again here, since an earlier test may already have loaded it.
-                Merchant.SetTextureInformation();
+                CustomHats.SetTextureInformation();
                 HatManagerPatches.GetHatByIdPatch.hatsLoaded = false;
                 var hats = DestroyableSingleton<HatManager>.Instance;
 

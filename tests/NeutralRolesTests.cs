@@ -17,7 +17,7 @@ namespace TownOfImpostors.Tests
     {
 
         /// <summary>Every custom role is drawn for no one, except those given, each for one player.</summary>
-        private static void OnlyRoles(params TabAppearance[] roles)
+        private static void OnlyRoles(params Role[] roles)
         {
             foreach (var role in CustomRoles.Roles)
             {
@@ -28,12 +28,12 @@ namespace TownOfImpostors.Tests
 
         private static GameData.OFKOJOKOOAK Info(int id) => Player(id).JCLEEAHKPKG;
 
-        private static byte Holder(TabAppearance role) => CustomRoles.Roles[role].PlayerIds.Single();
+        private static byte Holder(Role role) => CustomRoles.Roles[role].PlayerIds.Single();
 
         private static void MoveTo(int id, Vector3 position) => Player(id).transform.position = position;
 
         /// <summary>The host's role message (RPC 143) as received: the players of each role given, no lovers.</summary>
-        private static void DeliverRoles(params (TabAppearance role, byte id)[] roles)
+        private static void DeliverRoles(params (Role role, byte id)[] roles)
         {
             var writer = MessageWriter.Get(SendOption.None);
             writer.StartMessage(2);
@@ -64,14 +64,14 @@ namespace TownOfImpostors.Tests
         public void JesterVotedOutOrShotBySheriffIsRevivedAloneAndWins(bool bySheriff)
         {
             Host.Lobby(5);
-            OnlyRoles(TabAppearance.Jester, TabAppearance.Sheriff);
+            OnlyRoles(Role.Jester, Role.Sheriff);
             Set(LcidList.JesterWinsFromSheriffKill, 1);
             Game.StartRound(4);
             Game.Frame();
-            byte jester = Holder(TabAppearance.Jester);
+            byte jester = Holder(Role.Jester);
             string name = Info(jester).JCLLONBMJCP.Split('\n')[0];
 
-            if (bySheriff) Receive(Holder(TabAppearance.Sheriff), 146, Holder(TabAppearance.Sheriff), jester);
+            if (bySheriff) Receive(Holder(Role.Sheriff), 146, Holder(Role.Sheriff), jester);
             else
             {
                 Game.StartMeeting(Player(0), null);
@@ -92,9 +92,9 @@ namespace TownOfImpostors.Tests
         public void CrewmateVotedOutDoesNotEndTheRound()
         {
             Host.Lobby(5);
-            OnlyRoles(TabAppearance.Jester);
+            OnlyRoles(Role.Jester);
             Game.StartRound(4);
-            byte crewmate = (byte)Enumerable.Range(0, 4).First(id => id != Holder(TabAppearance.Jester));
+            byte crewmate = (byte)Enumerable.Range(0, 4).First(id => id != Holder(Role.Jester));
 
             Game.StartMeeting(Player(0), null);
             Game.CloseMeeting(Player(crewmate));
@@ -119,7 +119,7 @@ namespace TownOfImpostors.Tests
         public void JesterVentsFixesSabotagesTogglesBloodPrintsAndHasNoCountedTasks()
         {
             Host.Lobby(2, local: 1);
-            OnlyRoles(TabAppearance.Jester);
+            OnlyRoles(Role.Jester);
             Set(LcidList.JesterCanUseVents, 1);
             Set(LcidList.JesterBloodyFootprints, 1);
             Game.StartRound(0);
@@ -160,7 +160,7 @@ namespace TownOfImpostors.Tests
         public void JesterWithoutSabotageFixingCannotUseASabotageConsole()
         {
             Host.Lobby(2, local: 1);
-            OnlyRoles(TabAppearance.Jester);
+            OnlyRoles(Role.Jester);
             Set(LcidList.JesterCanFixSabotages, 0);
             Game.StartRound(0);
             var comms = ShipConsole("CommsConsole");
@@ -182,7 +182,7 @@ namespace TownOfImpostors.Tests
         public void ArsonistDousesRefuelsIgnitesAndWins()
         {
             Host.Lobby(3, local: 2);
-            OnlyRoles(TabAppearance.Arsonist);
+            OnlyRoles(Role.Arsonist);
             Set(LcidList.ArsonistMustRefuel, 1);
             Set(LcidList.ArsonistDouseCount, 1);
             Game.StartRound(0, 1);
@@ -237,7 +237,7 @@ namespace TownOfImpostors.Tests
         public void IgniteIsRefusedWhileSomeoneIsUndoused()
         {
             Host.Lobby(3, local: 2);
-            OnlyRoles(TabAppearance.Arsonist);
+            OnlyRoles(Role.Arsonist);
             Game.StartRound(0, 1);
             Douse(0);
             int sent = AmongUsClient.Instance.Outbox.Count;
@@ -252,7 +252,7 @@ namespace TownOfImpostors.Tests
         public void RoundGoesOnWhileTheArsonistAndOthersLive()
         {
             Host.Lobby(3);
-            OnlyRoles(TabAppearance.Arsonist);
+            OnlyRoles(Role.Arsonist);
             Set(LcidList.GameContinuesWithArsonist, 1);
             Game.StartRound(1, 2);
             Assert.True(CustomRoles.IsArsonist(0));
@@ -270,7 +270,7 @@ namespace TownOfImpostors.Tests
         public void LivingPlumberVentsDeadPlumberCannot(bool dead)
         {
             Host.Lobby(2, local: 1);
-            OnlyRoles(TabAppearance.Plumber);
+            OnlyRoles(Role.Plumber);
             Game.StartRound(0);
             Assert.True(CustomRoles.IsPlumber(1));
             if (dead) Game.RpcMurderPlayer(Player(0), Player(1));
@@ -284,14 +284,14 @@ namespace TownOfImpostors.Tests
         /// <summary>The prints laid when the player steps one unit right, as (colour, blood print).</summary>
         private static List<(Color color, bool blood)> PrintsOfStep(int id)
         {
-            int before = SingletonPredicateQueue._PoolPredicate.Count;
+            int before = Detective.Footprints.Count;
             MoveTo(id, Player(id).transform.position + new Vector3(1f, 0f, 0f));
             Game.Frame(0.3f);
-            return SingletonPredicateQueue._PoolPredicate.Skip(before).Select(p =>
-                (p.m_OrderIssuer.color, p.m_OrderIssuer.sprite == Visitor.state[Thread.m_PredicateThread])).ToList();
+            return Detective.Footprints.Skip(before).Select(p =>
+                (p.PrintRenderer.color, p.PrintRenderer.sprite == Visitor.state[SpriteName.m_PredicateThread])).ToList();
         }
 
-        private static Color Grey => SingletonPredicateQueue._ErrorPredicate;
+        private static Color Grey => Detective.AnonymousFootprintColor;
 
         private static Color ColourOf(int id) => (Color)PaletteAndSettings.GetBodyColors()[Info(id).JFHFMIKFHGG];
 
@@ -301,7 +301,7 @@ namespace TownOfImpostors.Tests
             Host.Lobby(5, local: 4);
             OnlyRoles();
             Game.StartRound(0, 1);
-            DeliverRoles((TabAppearance.Detective, 4), (TabAppearance.Jester, 3));
+            DeliverRoles((Role.Detective, 4), (Role.Jester, 3));
             Game.Frame(0.3f);
         }
 
@@ -327,7 +327,7 @@ namespace TownOfImpostors.Tests
 
             Game.RpcMurderPlayer(Player(0), Player(2));
             Assert.Equal(new[] { false, true }, PrintsOfStep(0).Select(p => p.blood));
-            SingletonPredicateQueue._ListPredicate[0] = DateTime.UtcNow.AddSeconds(-6);
+            Detective.KillTimes[0] = DateTime.UtcNow.AddSeconds(-6);
             Game.Frame(0.3f);
             Assert.Equal(new[] { false }, PrintsOfStep(0).Select(p => p.blood));
 

@@ -27,7 +27,7 @@ namespace TownOfImpostors.Tests
         private static ToggleOption Header(CallbackPredicateWorker section) => Game.OptionsMenu.GetComponentsInChildren<ToggleOption>().Single(r => r.Title == (StringNames)section);
 
         /// <summary>The lobby button showing this icon, or null.</summary>
-        private static ButtonBehavior LobbyButton(Thread icon) =>
+        private static ButtonBehavior LobbyButton(SpriteName icon) =>
             Object.FindObjectsOfType<ButtonBehavior>().SingleOrDefault(b => b.GetComponent<SpriteRenderer>()?.sprite == Visitor.state[icon]);
 
         private static ButtonBehavior Shortcut(CallbackPredicateWorker section) =>
@@ -165,20 +165,20 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(5, local: 1);
             EventPredicateWorker.m_RequestPredicate = 0;
-            Assert.Null(LobbyButton(Thread.YellowIcon));
-            Assert.Null(LobbyButton(Thread.RedIcon));
-            Assert.Null(LobbyButton(Thread.GreenIcon));
+            Assert.Null(LobbyButton(SpriteName.YellowIcon));
+            Assert.Null(LobbyButton(SpriteName.RedIcon));
+            Assert.Null(LobbyButton(SpriteName.GreenIcon));
 
-            LobbyButton(Thread.Backward).OnClick.Invoke();
+            LobbyButton(SpriteName.Backward).OnClick.Invoke();
             Assert.Contains("(14/14)", SettingsText());
-            LobbyButton(Thread.Forward).OnClick.Invoke();
-            LobbyButton(Thread.Forward).OnClick.Invoke();
+            LobbyButton(SpriteName.Forward).OnClick.Invoke();
+            LobbyButton(SpriteName.Forward).OnClick.Invoke();
             Assert.Contains("(1/14)", SettingsText());
             Shortcut(CallbackPredicateWorker.Doctor).OnClick.Invoke();
             Assert.Contains("(5/14)", SettingsText());
 
             Host.Lobby();
-            var buttons = new[] { Thread.Forward, Thread.Backward, Thread.YellowIcon, Thread.RedIcon, Thread.GreenIcon }.Select(LobbyButton).Append(Shortcut(CallbackPredicateWorker.Doctor)).ToList();
+            var buttons = new[] { SpriteName.Forward, SpriteName.Backward, SpriteName.YellowIcon, SpriteName.RedIcon, SpriteName.GreenIcon }.Select(LobbyButton).Append(Shortcut(CallbackPredicateWorker.Doctor)).ToList();
             Assert.All(buttons, b => Assert.True(b != null));
             Game.StartRound(4);
             Assert.All(buttons, b => Assert.True(b == null));
@@ -189,7 +189,7 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby();
             Game.Frame();
-            var reset = LobbyButton(Thread.YellowIcon);
+            var reset = LobbyButton(SpriteName.YellowIcon);
             Assert.Equal(0.5f, reset.GetComponent<SpriteRenderer>().color.a);
             foreach (var option in Options) option.m_SpecificationIssuer = (byte)(option.tokenIssuer + 1);
             Game.Frame();
@@ -214,14 +214,14 @@ namespace TownOfImpostors.Tests
                 Number(LcidList.SheriffKillCooldown).Increase();
                 Toggle(LcidList.ShowSheriff).Toggle();
                 var saved = Snapshot();
-                LobbyButton(Thread.RedIcon).OnClick.Invoke();
+                LobbyButton(SpriteName.RedIcon).OnClick.Invoke();
                 var lines = File.ReadAllLines(SettingsFile);
                 Assert.Equal(Options.Length, lines.Length);
                 Assert.Contains("SheriffKillCooldown 27", lines);
 
                 foreach (var option in Options) option.m_SpecificationIssuer = option.tokenIssuer;
                 AmongUsClient.Instance.Outbox.Clear();
-                LobbyButton(Thread.GreenIcon).OnClick.Invoke();
+                LobbyButton(SpriteName.GreenIcon).OnClick.Invoke();
                 Assert.Equal(saved, Snapshot());
                 Assert.Equal(saved, LastSyncValues());
             }
@@ -240,11 +240,11 @@ namespace TownOfImpostors.Tests
                 Host.Lobby();
                 EventPredicateWorker.GetCustomGameOption(LcidList.SheriffCount).m_SpecificationIssuer = 3;
                 var before = Snapshot();
-                LobbyButton(Thread.GreenIcon).OnClick.Invoke();
+                LobbyButton(SpriteName.GreenIcon).OnClick.Invoke();
                 Assert.Equal(before, Snapshot());
 
                 File.WriteAllLines(SettingsFile, new[] { "NoSuchOption 7", "DoctorCount 4" });
-                LobbyButton(Thread.GreenIcon).OnClick.Invoke();
+                LobbyButton(SpriteName.GreenIcon).OnClick.Invoke();
                 Assert.Equal(4, Stored(LcidList.DoctorCount));
                 Assert.Equal(3, Stored(LcidList.SheriffCount));
             }

@@ -23,12 +23,12 @@ namespace TownOfImpostors.Tests
         }
 
         /// <summary>Each role's Count option becomes the number of times it is named here; every other role's becomes 0.</summary>
-        private static void Roles(params TabAppearance[] roles)
+        private static void Roles(params Role[] roles)
         {
             foreach (var pair in CustomRoles.Roles) Set(pair.Value.CountOption, roles.Count(r => r == pair.Key));
         }
 
-        private static List<byte> Holders(TabAppearance role) => CustomRoles.Roles[role].PlayerIds;
+        private static List<byte> Holders(Role role) => CustomRoles.Roles[role].PlayerIds;
 
         private static List<byte> Lovers => CustomRoles.Modifiers[ModifierType.Lovers].PlayerIds;
 
@@ -44,7 +44,7 @@ namespace TownOfImpostors.Tests
         }
 
         /// <summary>Two players: the local player 0 holds <paramref name="role"/>, player 1 is the impostor.</summary>
-        private static void StartAs(TabAppearance role, bool lovers)
+        private static void StartAs(Role role, bool lovers)
         {
             Host.Lobby(2);
             Roles(role);
@@ -56,13 +56,13 @@ namespace TownOfImpostors.Tests
         public void HostDrawsRolesSendsThemAndShowsTheSheriff()
         {
             Host.Lobby(5);
-            Roles(TabAppearance.Sheriff, TabAppearance.Jester, TabAppearance.Arsonist);
+            Roles(Role.Sheriff, Role.Jester, Role.Arsonist);
             Set(LcidList.LoversModifier, 1);
             Set(LcidList.ShowSheriff, 1);
 
             Game.StartRound(0);
 
-            byte sheriff = Holders(TabAppearance.Sheriff).Single(), jester = Holders(TabAppearance.Jester).Single(), arsonist = Holders(TabAppearance.Arsonist).Single();
+            byte sheriff = Holders(Role.Sheriff).Single(), jester = Holders(Role.Jester).Single(), arsonist = Holders(Role.Arsonist).Single();
             Assert.Equal(3, new[] { sheriff, jester, arsonist }.Distinct().Count(id => id != 0));
             Assert.Equal(jester, ProcessPredicateWorker.Jester.PlayerId);
             Assert.Equal(arsonist, Field._Rule.PlayerId);
@@ -72,7 +72,7 @@ namespace TownOfImpostors.Tests
             foreach (var worker in CustomRoles.Roles.Values) Assert.Equal(worker.PlayerIds, rpc.ReadBytesAndSize());
             Assert.Equal(Lovers, rpc.ReadBytesAndSize());
 
-            var sheriffInfo = CustomRoles.Roles[TabAppearance.Sheriff].Info;
+            var sheriffInfo = CustomRoles.Roles[Role.Sheriff].Info;
             Assert.Equal("Player" + sheriff + "\nSheriff", Player(sheriff).nameText.Text);
             Assert.Equal(sheriffInfo.Color, Player(sheriff).nameText.Color);
             Assert.Equal("Player" + jester, Player(jester).nameText.Text);
@@ -90,25 +90,25 @@ namespace TownOfImpostors.Tests
 
             Game.StartRound();
 
-            Assert.Empty(Holders(TabAppearance.Sheriff));
+            Assert.Empty(Holders(Role.Sheriff));
         }
 
         [Fact]
         public void ImpostorsGetNoCrewRole()
         {
             Host.Lobby(5);
-            Roles(Enumerable.Repeat(TabAppearance.Sheriff, 5).ToArray());
+            Roles(Enumerable.Repeat(Role.Sheriff, 5).ToArray());
 
             Game.StartRound(3, 4);
 
-            Assert.Equal(new byte[] { 0, 1, 2 }, Holders(TabAppearance.Sheriff).OrderBy(id => id));
+            Assert.Equal(new byte[] { 0, 1, 2 }, Holders(Role.Sheriff).OrderBy(id => id));
         }
 
         [Fact]
         public void LoversAreNeitherJesterNorArsonistNorTwoImpostors()
         {
             Host.Lobby(4);
-            Roles(TabAppearance.Jester, TabAppearance.Arsonist);
+            Roles(Role.Jester, Role.Arsonist);
             Set(LcidList.LoversModifier, 1);
 
             Game.StartRound(2, 3);
@@ -121,13 +121,13 @@ namespace TownOfImpostors.Tests
         public void ClientTakesTheHostsRolesAndLovers()
         {
             Host.Lobby(5);
-            Roles(TabAppearance.Sheriff, TabAppearance.Doctor);
+            Roles(Role.Sheriff, Role.Doctor);
             Set(LcidList.LoversModifier, 1);
             Game.StartRound(4);
             var message = Sent(SpaceController.AsignComposer).Single().Bytes;
             var roles = CustomRoles.Roles.ToDictionary(pair => pair.Key, pair => pair.Value.PlayerIds.ToList());
             var lovers = Lovers.ToList();
-            byte sheriff = roles[TabAppearance.Sheriff].Single();
+            byte sheriff = roles[Role.Sheriff].Single();
 
             Host.Lobby(5, sheriff);
             Set(LcidList.SameRolesKnowEachOther, 1);
@@ -141,10 +141,10 @@ namespace TownOfImpostors.Tests
         }
 
         [Theory]
-        [InlineData(TabAppearance.Sheriff, 2, "\n[" + LoveColour + "]You are in love with[FFFFFFFF] Player1")]
-        [InlineData(TabAppearance.Jester, 1, "")]
-        [InlineData(TabAppearance.Arsonist, 1, "")]
-        public void IntroShowsTheRoleTheTeamAndThePartner(TabAppearance role, int teamSize, string loveLine)
+        [InlineData(Role.Sheriff, 2, "\n[" + LoveColour + "]You are in love with[FFFFFFFF] Player1")]
+        [InlineData(Role.Jester, 1, "")]
+        [InlineData(Role.Arsonist, 1, "")]
+        public void IntroShowsTheRoleTheTeamAndThePartner(Role role, int teamSize, string loveLine)
         {
             StartAs(role, lovers: true);
 
@@ -159,10 +159,10 @@ namespace TownOfImpostors.Tests
         }
 
         [Theory]
-        [InlineData(TabAppearance.Sheriff, true)]
-        [InlineData(TabAppearance.Jester, false)]
-        [InlineData(TabAppearance.Arsonist, false)]
-        public void TaskListStartsWithTheRoleAndThePartner(TabAppearance role, bool lover)
+        [InlineData(Role.Sheriff, true)]
+        [InlineData(Role.Jester, false)]
+        [InlineData(Role.Arsonist, false)]
+        public void TaskListStartsWithTheRoleAndThePartner(Role role, bool lover)
         {
             StartAs(role, lovers: true);
 
@@ -182,7 +182,7 @@ namespace TownOfImpostors.Tests
         public void MeetingColoursNamesByRoleAndResultsCutThem(byte impostor, LcidList? option, byte[] coloured)
         {
             Host.Lobby(3);
-            Roles(TabAppearance.Sheriff, TabAppearance.Sheriff);
+            Roles(Role.Sheriff, Role.Sheriff);
             if (option != null) Set(option.Value, 1);
             Game.StartRound(impostor);
 
@@ -205,7 +205,7 @@ namespace TownOfImpostors.Tests
         public void EndScreenNamesTheSpecialWinners(string win, string text)
         {
             Host.Lobby(3);
-            Roles(win == "Arsonist" ? TabAppearance.Arsonist : TabAppearance.Jester);
+            Roles(win == "Arsonist" ? Role.Arsonist : Role.Jester);
             Set(LcidList.LoversModifier, win == "Lovers" ? 1 : 0);
             Game.StartRound(2);
             var holder = CustomRoles.Roles.Values.SelectMany(worker => worker.PlayerIds).Single();
@@ -220,7 +220,7 @@ namespace TownOfImpostors.Tests
             Assert.Equal(winners.Select(id => Player(id).JCLEEAHKPKG.JCLLONBMJCP).OrderBy(n => n), DIJKKMDMDCM.BDGOKPKHCNB.Select(w => w.GEDNCGBDPKC).OrderBy(n => n));
             Assert.Equal(text, Game.EndScreen.WinText.Text);
             if (win == "none") return;
-            var colour = win == "Lovers" ? CustomRoles.Modifiers[ModifierType.Lovers].Color : CustomRoles.Roles[win == "Jester" ? TabAppearance.Jester : TabAppearance.Arsonist].Info.Color;
+            var colour = win == "Lovers" ? CustomRoles.Modifiers[ModifierType.Lovers].Color : CustomRoles.Roles[win == "Jester" ? Role.Jester : Role.Arsonist].Info.Color;
             Assert.Equal(colour, Game.EndScreen.WinText.Color);
             Assert.Equal(colour, Game.EndScreen.BackgroundBar.material.color);
         }

@@ -15,7 +15,7 @@ namespace TownOfImpostors.Tests
 
             string label = DestroyableSingleton<TranslationController>.Instance.GetStringWithDefault((StringNames)6000, "none", null);
             Assert.Equal("CUSTOM", label);
-            foreach (Thread name in Enum.GetValues(typeof(Thread)))
+            foreach (SpriteName name in Enum.GetValues(typeof(SpriteName)))
                 Assert.True(Visitor.state.ContainsKey(name), name + " has no sprite");
         }
     }

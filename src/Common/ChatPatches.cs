@@ -13,8 +13,8 @@ using TownOfImpostors.Queues;
 using TownOfImpostors.Workers;
 using TownOfImpostors.Wrappers;
 using static TownOfImpostors.Common.PlayerExtensions;
-using static TownOfImpostors.Queues.Merchant;
-using static TownOfImpostors.Queues.SchemaPredicateQueue;
+using static TownOfImpostors.Queues.CustomHats;
+using static TownOfImpostors.Queues.ImageLoader;
 
 namespace TownOfImpostors.Common {
 	/// <summary>
@@ -36,7 +36,7 @@ namespace TownOfImpostors.Common {
 			LoverToggleButtonObject.transform.localPosition = new Vector3(3.7f, 2.7f, 0);
 			loverToggleButtonSprite = LoverToggleButtonObject.AddComponent<SpriteRenderer>();
 			loverToggleButtonSprite.sprite =
-				Visitor.state[Thread.LoverToggleButtonSprite];
+				Visitor.state[SpriteName.LoverToggleButtonSprite];
 
 			var button = LoverToggleButtonObject.AddComponent<ButtonBehavior>();
 			var buttonCollider = LoverToggleButtonObject.AddComponent<BoxCollider2D>();
@@ -74,7 +74,7 @@ namespace TownOfImpostors.Common {
 
 				// The button is created here only when its sprite is loaded. Otherwise
 				// ChatUpdatePatch creates it on the first update.
-				if (Visitor.state.ContainsKey(Thread.LoverToggleButtonSprite)) {
+				if (Visitor.state.ContainsKey(SpriteName.LoverToggleButtonSprite)) {
 					SetupLoverToggleButton(__instance);
 				}
 			}
@@ -88,7 +88,7 @@ namespace TownOfImpostors.Common {
 				}
 				if (loverToggleButtonSprite.sprite == null) {
 					loverToggleButtonSprite.sprite =
-						Visitor.state[Thread.LoverToggleButtonSprite];
+						Visitor.state[SpriteName.LoverToggleButtonSprite];
 				}
 
 				if (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer)) {
@@ -225,9 +225,9 @@ namespace TownOfImpostors.Wrappers {
 
 			private static HatBehaviour CreateOtherHat(
 				string name,
-				ErrorTask hatInfo) {
+				HatInfo hatInfo) {
 				try {
-					using var sr = new StreamReader(hatInfo.m_ListTask);
+					using var sr = new StreamReader(hatInfo.ImagePath);
 					var hat = new HatBehaviour();
 
 					var tex = new Texture2D(2, 2, TextureFormat.ARGB32, false);
@@ -254,8 +254,8 @@ namespace TownOfImpostors.Wrappers {
 					// hats (98) from bundled ones (99).
 					hat.Order = 98;
 					hat.ProductId = "+" + name;
-					hat.InFront = hatInfo._BaseTask;
-					hat.NoBounce = hatInfo._CollectionTask;
+					hat.InFront = hatInfo.InFront;
+					hat.NoBounce = hatInfo.NoBounce;
 					hat.ChipOffset = new Vector2(0f, 0.35f);
 					return hat;
 				}
@@ -267,13 +267,13 @@ namespace TownOfImpostors.Wrappers {
 				}
 			}
 
-			private static HatBehaviour CreateMainHat(string name, ErrorTask hatInfo) {
+			private static HatBehaviour CreateMainHat(string name, HatInfo hatInfo) {
 				var hat = new HatBehaviour();
 
 				var tex = new Texture2D(2, 2, TextureFormat.ARGB32, false);
 				var assembly = Assembly.GetExecutingAssembly();
-				using var stream = assembly.GetManifestResourceStream(hatInfo.m_ListTask);
-				var data = IssuerTask.ReadFully(stream);
+				using var stream = assembly.GetManifestResourceStream(hatInfo.ImagePath);
+				var data = Utils.ReadFully(stream);
 				LoadImage(tex, data, false);
 
 				float pixelsPerUnit = tex.width * .75f;
@@ -285,8 +285,8 @@ namespace TownOfImpostors.Wrappers {
 				hat.name = name;
 				hat.Order = 99;
 				hat.ProductId = "+" + name;
-				hat.InFront = hatInfo._BaseTask;
-				hat.NoBounce = hatInfo._CollectionTask;
+				hat.InFront = hatInfo.InFront;
+				hat.NoBounce = hatInfo.NoBounce;
 				hat.ChipOffset = new Vector2(0f, 0.35f);
 				return hat;
 			}
@@ -297,15 +297,15 @@ namespace TownOfImpostors.Wrappers {
 					// GetHatById call, and a load that fails part way is never retried.
 					if (!hatsLoaded) {
 						hatsLoaded = true;
-						List<string> mainHatNames = _Token.Keys.ToList();
-						List<string> otherHatNames = m_Specification.Keys.ToList();
+						List<string> mainHatNames = MainHats.Keys.ToList();
+						List<string> otherHatNames = OtherHats.Keys.ToList();
 
 						// Create main hats
 						for (int i = 0; i < mainHatNames.Count; i++) {
 							__instance.AllHats.Add(
 								CreateMainHat(
 									mainHatNames[i],
-									_Token[mainHatNames[i]]));
+									MainHats[mainHatNames[i]]));
 						}
 
 						// Create other hats
@@ -313,7 +313,7 @@ namespace TownOfImpostors.Wrappers {
 							__instance.AllHats.Add(
 								CreateOtherHat(
 									otherHatNames[i],
-									m_Specification[otherHatNames[i]]));
+									OtherHats[otherHatNames[i]]));
 						}
 
 						// h2 is compared with h1, so hats end up sorted by ProductId in descending
@@ -583,11 +583,11 @@ namespace TownOfImpostors.Common {
 							break;
 					}
 
-					TabAppearance exiledRole = CustomRoles.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId());
+					Role exiledRole = CustomRoles.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId());
 					string roleDescSuffix = "";
-					if (exiledRole == TabAppearance.Crewmate) {
+					if (exiledRole == Role.Crewmate) {
 						roleDescSuffix = CustomRoles.CrewmateInfo.Name;
-					} else if (exiledRole == TabAppearance.Impostor) {
+					} else if (exiledRole == Role.Impostor) {
 						roleDescSuffix = CustomRoles.ImpostorInfo.Name;
 					} else {
 						roleDescSuffix = CustomRoles.Roles[CustomRoles.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())].Info.Name;

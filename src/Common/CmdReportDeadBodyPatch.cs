@@ -21,9 +21,9 @@ namespace TownOfImpostors.Common
                 {
                     // Nothing is shown for an emergency meeting (no reported player), when the
                     // reported player has no stored record, or when the chat object is absent.
-                    if (playerInfo != null && SingletonPredicateQueue._BasePredicate.ContainsKey(playerInfo.GetPlayerId()))
+                    if (playerInfo != null && Detective.DeadPlayers.ContainsKey(playerInfo.GetPlayerId()))
                     {
-                        string message = SingletonPredicateQueue.GetReportMessage(SingletonPredicateQueue._BasePredicate[playerInfo.GetPlayerId()]);
+                        string message = Detective.GetReportMessage(Detective.DeadPlayers[playerInfo.GetPlayerId()]);
 
                         if (DatabasePredicate.m_SerializerPredicate != null)
                         {

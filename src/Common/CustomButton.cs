@@ -12,7 +12,7 @@ namespace TownOfImpostors.Common
     {
         public KillButtonManager killButtonManager;
         public HudManager hudManager;
-        public global::TownOfImpostors.Queues.Thread spriteName;
+        public global::TownOfImpostors.Queues.SpriteName spriteName;
         public Color defaultColor = new Color(255, 255, 255);
         public Color defaultTimerColor = new Color(255, 255, 255);
         public bool useCustomColor = false;
@@ -42,7 +42,7 @@ namespace TownOfImpostors.Common
         public CustomButton(ButtonCategory category,
             HudManager hudManager,
             LcidList cooldownReference,
-            global::TownOfImpostors.Queues.Thread spriteName,
+            global::TownOfImpostors.Queues.SpriteName spriteName,
             Vector2 positionOffset
             )
         {

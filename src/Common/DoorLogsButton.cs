@@ -12,7 +12,7 @@ namespace TownOfImpostors.Common;
 /// </summary>
 public class DoorLogsButton : CustomButton
 {
-    public DoorLogsButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DoorLogsButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 

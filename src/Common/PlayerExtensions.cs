@@ -138,12 +138,12 @@ namespace TownOfImpostors.Common
             playerControl.SetRoleName(roleInfo);
         }
 
-        public static void SetupName(this PlayerControl playerControl, TabAppearance roleTitle) 
+        public static void SetupName(this PlayerControl playerControl, Role roleTitle) 
         {
             // Falls back to CustomRoles.tag when the title is neither Template nor a key of
             // Roles.
             CustomRoles.RoleInfo roleInfo = CustomRoles.CrewmateInfo;
-            if (roleTitle == TabAppearance.Impostor)
+            if (roleTitle == Role.Impostor)
             {
                 roleInfo = CustomRoles.ImpostorInfo;
             }

@@ -86,7 +86,7 @@ namespace TownOfImpostors.Common
             public static bool Prefix([HarmonyArgument(0)] GameOverReason endReason)
             {
                 // Win conditions are checked for every end reason, before the reason filter below.
-                IssuerTask.CheckWinConditions();
+                Utils.CheckWinConditions();
 
                 if (endReason == GameOverReason.ImpostorByVote || endReason == GameOverReason.HumansByVote || endReason == GameOverReason.HumansDisconnect || endReason == GameOverReason.ImpostorDisconnect || endReason == GameOverReason.ImpostorByKill)
                 {
@@ -123,7 +123,7 @@ namespace TownOfImpostors.Common
         {
             public static bool Prefix(ref bool __result)
             {
-                IssuerTask.CheckWinConditions();
+                Utils.CheckWinConditions();
                 if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist))
                 {
                     if (Field._Rule.PlayerDataNotNull())

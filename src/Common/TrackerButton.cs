@@ -15,7 +15,7 @@ public class TrackerButton : CustomButton
     public int charges = 0;
     public bool maxChargesReached = false;
 
-    public TrackerButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public TrackerButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 

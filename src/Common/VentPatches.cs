@@ -23,14 +23,14 @@ namespace TownOfImpostors.Common
                 if (PlayerExtensions.IsLocalPlayer(pc))
                 {
                     // Marks that the local player is inside a vent.
-                    Queues.ThreadPredicate.m_DescriptorPredicate = true;
+                    Queues.BodyDragging.LocalPlayerInVent = true;
                 }
 
                 if (!Workers.EventPredicateWorker.GetBoolFromReference(LcidList.CanVentWithBody))
                 {
-                    if (Queues.ThreadPredicate.systemPredicate.ContainsKey(pc.PlayerId))
+                    if (Queues.BodyDragging.DraggedBodies.ContainsKey(pc.PlayerId))
                     {
-                        if (Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer != null)
+                        if (Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body != null)
                         {
                             Composer.RpcHandler.DropBody(pc.PlayerId);
                         }
@@ -38,15 +38,15 @@ namespace TownOfImpostors.Common
                 }
                 else
                 {
-                    if (Queues.ThreadPredicate.systemPredicate.ContainsKey(pc.PlayerId))
+                    if (Queues.BodyDragging.DraggedBodies.ContainsKey(pc.PlayerId))
                     {
-                        if (Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer != null)
+                        if (Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body != null)
                         {
                             // The animator and first child are turned off before the body object
                             // itself, so nothing on the body keeps animating while it is hidden.
-                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.GetComponent<Animator>().enabled = false;
-                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.transform.GetChild(0).gameObject.SetActive(false);
-                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.gameObject.SetActive(false);
+                            Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body.GetComponent<Animator>().enabled = false;
+                            Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body.transform.GetChild(0).gameObject.SetActive(false);
+                            Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body.gameObject.SetActive(false);
                         }
                     }
                 }
@@ -68,7 +68,7 @@ namespace TownOfImpostors.Common
                 Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage(pc.PlayerId + " exited vent");
                 if (PlayerExtensions.IsLocalPlayer(pc))
                 {
-                    Queues.ThreadPredicate.m_DescriptorPredicate = false;
+                    Queues.BodyDragging.LocalPlayerInVent = false;
                 }
 
                 if (pc.CurrentPet != null)
@@ -103,19 +103,19 @@ namespace TownOfImpostors.Common
 
                 if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.CanVentWithBody))
                 {
-                    if (Queues.ThreadPredicate.systemPredicate.ContainsKey(pc.PlayerId))
+                    if (Queues.BodyDragging.DraggedBodies.ContainsKey(pc.PlayerId))
                     {
-                        if (Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer != null)
+                        if (Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body != null)
                         {
-                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.gameObject.SetActive(true);
-                            Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer.transform.position = PlayerExtensions.GetPlayerRenderer(pc).gameObject.transform.position;
+                            Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body.gameObject.SetActive(true);
+                            Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body.transform.position = PlayerExtensions.GetPlayerRenderer(pc).gameObject.transform.position;
                             // The body's player id is read before DropBody, which may clear the
                             // carry entry the id comes from.
-                            byte bodyPlayerId = Queues.ThreadPredicate.systemPredicate[pc.PlayerId].m_WriterIssuer.PlayerId;
+                            byte bodyPlayerId = Queues.BodyDragging.DraggedBodies[pc.PlayerId].DeadPlayer.PlayerId;
                             // First throws if no vent with a matching Id exists. The exiting vent
                             // is found by its own Id, so at least one match is expected.
                             Vent vent = Enumerable.First(Enumerable.Where(UnityEngine.Object.FindObjectsOfType<Vent>(), new Func<Vent, bool>(ventMatcher.IsSameVent)));
-                            var playerbody = Queues.ThreadPredicate.systemPredicate[pc.PlayerId]._HelperIssuer;
+                            var playerbody = Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body;
                             Composer.RpcHandler.DropBody(pc.PlayerId);
                             playerbody.transform.position = vent.transform.position;
                             playerbody.gameObject.SetActive(true);

@@ -12,7 +12,7 @@ namespace TownOfImpostors.Composer
 {
     public static class CustomRoles
     {
-        public static Dictionary<TabAppearance, RoleEntry> Roles = new();
+        public static Dictionary<Role, RoleEntry> Roles = new();
         public static Dictionary<ModifierType, ModifierInfo> Modifiers = new();
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace TownOfImpostors.Composer
         /// </summary>
         public static void LoadCustomRoles()
         {
-            Roles.Add(TabAppearance.Sheriff, new RoleEntry()
+            Roles.Add(Role.Sheriff, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -89,7 +89,7 @@ namespace TownOfImpostors.Composer
                 ChanceOption = LcidList.SheriffChance,
             });
 
-            Roles.Add(TabAppearance.Doctor, new RoleEntry()
+            Roles.Add(Role.Doctor, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -107,7 +107,7 @@ namespace TownOfImpostors.Composer
                 ChanceOption = LcidList.DoctorChance,
             });
 
-            Roles.Add(TabAppearance.Jester, new RoleEntry()
+            Roles.Add(Role.Jester, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -125,7 +125,7 @@ namespace TownOfImpostors.Composer
                 ChanceOption = LcidList.JesterChance,
             });
 
-            Roles.Add(TabAppearance.Agent, new RoleEntry()
+            Roles.Add(Role.Agent, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -143,7 +143,7 @@ namespace TownOfImpostors.Composer
                 ChanceOption = LcidList.AgentChance,
             });
 
-            Roles.Add(TabAppearance.Detective, new RoleEntry()
+            Roles.Add(Role.Detective, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -161,7 +161,7 @@ namespace TownOfImpostors.Composer
                 ChanceOption = LcidList.DetectiveChance,
             });
 
-            Roles.Add(TabAppearance.Plumber, new RoleEntry()
+            Roles.Add(Role.Plumber, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -179,7 +179,7 @@ namespace TownOfImpostors.Composer
                 ChanceOption = LcidList.PlumberChance,
             });
 
-            Roles.Add(TabAppearance.Arsonist, new RoleEntry()
+            Roles.Add(Role.Arsonist, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -197,7 +197,7 @@ namespace TownOfImpostors.Composer
                 ChanceOption = LcidList.ArsonistChance,
             });
 
-            Roles.Add(TabAppearance.Informant, new RoleEntry()
+            Roles.Add(Role.Informant, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -215,7 +215,7 @@ namespace TownOfImpostors.Composer
                 ChanceOption = LcidList.InformantChance,
             });
 
-            Roles.Add(TabAppearance.Trickster, new RoleEntry()
+            Roles.Add(Role.Trickster, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -233,7 +233,7 @@ namespace TownOfImpostors.Composer
                 ChanceOption = LcidList.TricksterChance,
             });
 
-            Roles.Add(TabAppearance.Operative, new RoleEntry()
+            Roles.Add(Role.Operative, new RoleEntry()
             {
                 Info = new RoleInfo()
                 {
@@ -315,7 +315,7 @@ namespace TownOfImpostors.Composer
         /// Custom roles take priority. Otherwise the player falls back to Crewmate, or to Impostor
         /// when the player is an impostor or the id matches no player.
         /// </summary>
-        public static TabAppearance GetRole(this byte playerId)
+        public static Role GetRole(this byte playerId)
         {
             var player = playerId.GetPlayerById();
             var roleKeys = Roles.Keys.ToList();
@@ -331,7 +331,7 @@ namespace TownOfImpostors.Composer
                 }
             }
 
-            return player != null && !player.IsImpostor() ? TabAppearance.Crewmate : TabAppearance.Impostor;
+            return player != null && !player.IsImpostor() ? Role.Crewmate : Role.Impostor;
         }
         /// <summary>
         /// These checks index the dictionary directly, so they throw if LoadCustomRoles has not
@@ -339,43 +339,43 @@ namespace TownOfImpostors.Composer
         /// </summary>
         public static bool IsAgent(this byte playerId)
         {
-            return Roles[TabAppearance.Agent].PlayerIds.Contains(playerId);
+            return Roles[Role.Agent].PlayerIds.Contains(playerId);
         }
         public static bool IsSheriff(this byte playerId)
         {
-            return Roles[TabAppearance.Sheriff].PlayerIds.Contains(playerId);
+            return Roles[Role.Sheriff].PlayerIds.Contains(playerId);
         }
         public static bool IsDoctor(this byte playerId)
         {
-            return Roles[TabAppearance.Doctor].PlayerIds.Contains(playerId);
+            return Roles[Role.Doctor].PlayerIds.Contains(playerId);
         }
         public static bool IsJester(this byte playerId)
         {
-            return Roles[TabAppearance.Jester].PlayerIds.Contains(playerId);
+            return Roles[Role.Jester].PlayerIds.Contains(playerId);
         }
         public static bool IsDetective(this byte playerId)
         {
-            return Roles[TabAppearance.Detective].PlayerIds.Contains(playerId);
+            return Roles[Role.Detective].PlayerIds.Contains(playerId);
         }
         public static bool IsPlumber(this byte playerId)
         {
-            return Roles[TabAppearance.Plumber].PlayerIds.Contains(playerId);
+            return Roles[Role.Plumber].PlayerIds.Contains(playerId);
         }
         public static bool IsArsonist(this byte playerId)
         {
-            return Roles[TabAppearance.Arsonist].PlayerIds.Contains(playerId);
+            return Roles[Role.Arsonist].PlayerIds.Contains(playerId);
         }
         public static bool IsInformant(this byte playerId)
         {
-            return Roles[TabAppearance.Informant].PlayerIds.Contains(playerId);
+            return Roles[Role.Informant].PlayerIds.Contains(playerId);
         }
         public static bool IsTrickster(this byte playerId)
         {
-            return Roles[TabAppearance.Trickster].PlayerIds.Contains(playerId);
+            return Roles[Role.Trickster].PlayerIds.Contains(playerId);
         }
         public static bool IsOperative(this byte playerId)
         {
-            return Roles[TabAppearance.Operative].PlayerIds.Contains(playerId);
+            return Roles[Role.Operative].PlayerIds.Contains(playerId);
         }
         public static bool IsLover(this byte playerId)
         {
@@ -429,7 +429,7 @@ namespace TownOfImpostors.Composer
             // order then follows the shuffle instead of the game's player order.
             allPlayers = allPlayers.Select(x => new Tests<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.PatchTests).Select(pair => pair.AssetTests).ToList();
 
-            var roles = new List<TabAppearance>();
+            var roles = new List<Role>();
 
             // Generate Roles
             var roleKeys = Roles.Keys.ToList();

@@ -13,7 +13,7 @@ namespace TownOfImpostors.Composer;
 /// </summary>
 public class DecoyButton : CustomButton
 {
-    public DecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -65,7 +65,7 @@ public class DecoyButton : CustomButton
         {
             return false;
         }
-        else if (PlayerControl.LocalPlayer.inVent || ThreadPredicate.m_DescriptorPredicate)
+        else if (PlayerControl.LocalPlayer.inVent || BodyDragging.LocalPlayerInVent)
         {
             return false;
         }

@@ -13,7 +13,7 @@ namespace TownOfImpostors.Composer;
 /// </summary>
 public class DestroyDecoyButton : CustomButton
 {
-    public DestroyDecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DestroyDecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 

@@ -93,8 +93,8 @@ namespace TownOfImpostors.Composer
                     if (Workers.ProcessPredicateWorker.JesterFlag)
                     {
                         __instance.WinText.Text = "Jester Wins";
-                        __instance.WinText.Color = CustomRoles.Roles[Queues.TabAppearance.Jester].Info.Color;
-                        __instance.BackgroundBar.material.color = CustomRoles.Roles[Queues.TabAppearance.Jester].Info.Color;
+                        __instance.WinText.Color = CustomRoles.Roles[Queues.Role.Jester].Info.Color;
+                        __instance.BackgroundBar.material.color = CustomRoles.Roles[Queues.Role.Jester].Info.Color;
                         return;
                     }
                 }
@@ -104,8 +104,8 @@ namespace TownOfImpostors.Composer
                     if (Field.initializer)
                     {
                         __instance.WinText.Text = "Arsonist Wins";
-                        __instance.WinText.Color = CustomRoles.Roles[Queues.TabAppearance.Arsonist].Info.Color;
-                        __instance.BackgroundBar.material.color = CustomRoles.Roles[Queues.TabAppearance.Arsonist].Info.Color;
+                        __instance.WinText.Color = CustomRoles.Roles[Queues.Role.Arsonist].Info.Color;
+                        __instance.BackgroundBar.material.color = CustomRoles.Roles[Queues.Role.Arsonist].Info.Color;
                         return;
                     }
                 }

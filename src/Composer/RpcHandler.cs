@@ -40,7 +40,7 @@ namespace TownOfImpostors.Composer
 
             LoversManager.SetLovers();
             Field.Setup();
-            DefinitionPredicateQueue.Setup();
+            DoctorRevive.Setup();
             Wrapper.Setup();
             SetRoleColors();
         }
@@ -64,7 +64,7 @@ namespace TownOfImpostors.Composer
                
              LoversManager.SetLovers();
              Field.Setup();
-             DefinitionPredicateQueue.Setup();
+             DoctorRevive.Setup();
              Wrapper.Setup();
              SetRoleColors();
         }
@@ -73,10 +73,10 @@ namespace TownOfImpostors.Composer
         {
             if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowSheriff))
             {
-                for (var i = 0; i < CustomRoles.Roles[TabAppearance.Sheriff].PlayerIds.Count; i++)
+                for (var i = 0; i < CustomRoles.Roles[Role.Sheriff].PlayerIds.Count; i++)
                     PlayerExtensions.SetupName(
-                        IssuerTask.GetPlayerById(CustomRoles.Roles[TabAppearance.Sheriff].PlayerIds[i]),
-                        CustomRoles.Roles[TabAppearance.Sheriff].Info);
+                        Utils.GetPlayerById(CustomRoles.Roles[Role.Sheriff].PlayerIds[i]),
+                        CustomRoles.Roles[Role.Sheriff].Info);
             }
             
 
@@ -91,7 +91,7 @@ namespace TownOfImpostors.Composer
                                 PlayerControl.LocalPlayer.PlayerId))
                             for (var j = 0; j < CustomRoles.Roles[roleKeys[i]].PlayerIds.Count; j++)
                                 PlayerExtensions.SetupName(
-                                    IssuerTask.GetPlayerById(CustomRoles.Roles[roleKeys[i]].PlayerIds[j]),
+                                    Utils.GetPlayerById(CustomRoles.Roles[roleKeys[i]].PlayerIds[j]),
                                     CustomRoles.Roles[roleKeys[i]].Info);
                 }
             }
@@ -129,25 +129,25 @@ namespace TownOfImpostors.Composer
         
         public static void DragBody(byte draggingPlayerId, byte deadPlayerId)
         {
-            var draggingPlayer = IssuerTask.GetPlayerById(draggingPlayerId);
-            var deadPlayer = IssuerTask.GetPlayerById(deadPlayerId);
+            var draggingPlayer = Utils.GetPlayerById(draggingPlayerId);
+            var deadPlayer = Utils.GetPlayerById(deadPlayerId);
             var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == deadPlayerId);
             if (body != null)
             {
-                var dragProperties = ThreadPredicate.systemPredicate.Values.ToList();
+                var dragProperties = BodyDragging.DraggedBodies.Values.ToList();
                 for (var i = 0; i < dragProperties.Count; i++)
                 {
-                    if (dragProperties[i]._HelperIssuer.ParentId == body.ParentId)
+                    if (dragProperties[i].Body.ParentId == body.ParentId)
                     {
-                        DropBody(dragProperties[i].m_PoolIssuer.PlayerId);
+                        DropBody(dragProperties[i].DraggingPlayer.PlayerId);
                         break;
                     }
                 }
-                ThreadPredicate.AddDragBodyProperty(draggingPlayerId, draggingPlayer, deadPlayer, body, body.transform.localPosition);
+                BodyDragging.AddDragBodyProperty(draggingPlayerId, draggingPlayer, deadPlayer, body, body.transform.localPosition);
 
-                if (SingletonPredicateQueue._BasePredicate.ContainsKey(deadPlayerId))
+                if (Detective.DeadPlayers.ContainsKey(deadPlayerId))
                 {
-                    SingletonPredicateQueue._BasePredicate[deadPlayerId]._CollectionIssuer = true;
+                    Detective.DeadPlayers[deadPlayerId].WasMoved = true;
                 }
             }
         }
@@ -163,7 +163,7 @@ namespace TownOfImpostors.Composer
         
         public static void DropBody(byte draggingPlayerId)
         {
-            ThreadPredicate.RemoveDragBodyProperty(draggingPlayerId);
+            BodyDragging.RemoveDragBodyProperty(draggingPlayerId);
         }
         
         public static void RpcDropAllBodies()
@@ -172,7 +172,7 @@ namespace TownOfImpostors.Composer
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.ControlPredicate, SendOption.None, -1);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            ThreadPredicate.DropAllBodies();
+            BodyDragging.DropAllBodies();
         }
         
       
@@ -189,16 +189,16 @@ namespace TownOfImpostors.Composer
         
         public static void RevivePlayer(byte targetRevivePlayerId, byte revivingPlayerId)
         {
-            var targetPlayer = IssuerTask.GetPlayerById(targetRevivePlayerId);
-            var revivingPlayer = IssuerTask.GetPlayerById(revivingPlayerId);
+            var targetPlayer = Utils.GetPlayerById(targetRevivePlayerId);
+            var revivingPlayer = Utils.GetPlayerById(revivingPlayerId);
             var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == targetRevivePlayerId);
             ProccesorPredicate.m_ListenerPredicate.LogMessage("Revived Player: " + body.ParentId.ToString());
             if (targetPlayer != null)
             {
-                var draggingPlayerIds = ThreadPredicate.systemPredicate.Keys.ToList();
+                var draggingPlayerIds = BodyDragging.DraggedBodies.Keys.ToList();
                 for (var i = 0; i < draggingPlayerIds.Count; i++)
                 {
-                    if (ThreadPredicate.systemPredicate[draggingPlayerIds[i]].m_WriterIssuer.PlayerId == targetRevivePlayerId)
+                    if (BodyDragging.DraggedBodies[draggingPlayerIds[i]].DeadPlayer.PlayerId == targetRevivePlayerId)
                     {
                         RpcDropBody(draggingPlayerIds[i]);
                         break;
@@ -215,7 +215,7 @@ namespace TownOfImpostors.Composer
                         PlayerExtensions.ResetName(targetPlayer);
                     }
                     targetPlayer.myTasks.RemoveAt(0);
-                    WriterPredicate.m_AdapterPredicate = DateTime.UtcNow;
+                    Sheriff.LastKillTime = DateTime.UtcNow;
                 }
                 
                 if (EventPredicateWorker.GetBoolFromReference(LcidList.LoseRoleOnRevive))
@@ -243,29 +243,29 @@ namespace TownOfImpostors.Composer
                             }
                         }
 
-                    SingletonPredicateQueue.RemoveAllFootprints();
+                    Detective.RemoveAllFootprints();
                 }
             }
         }
 
         public static void RpcSheriffKill()
         {
-            if (WriterPredicate._HelperPredicate != null)
+            if (Sheriff.Target != null)
             {
-                ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Sheriff (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {WriterPredicate._HelperPredicate.PlayerId}");
-                if (PlayerExtensions.IsImpostor(WriterPredicate._HelperPredicate) || 
-                    (CustomRoles.IsArsonist(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillArsonist)) || 
-                    (CustomRoles.IsJester(WriterPredicate._HelperPredicate.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillJester)))
+                ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Sheriff (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {Sheriff.Target.PlayerId}");
+                if (PlayerExtensions.IsImpostor(Sheriff.Target) || 
+                    (CustomRoles.IsArsonist(Sheriff.Target.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillArsonist)) || 
+                    (CustomRoles.IsJester(Sheriff.Target.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillJester)))
                 {
                     // Kill the player also RPC: Sheriff kill
                     var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                         (byte) SpaceController.NodeQuery, SendOption.None, -1);
                     writer.Write(PlayerControl.LocalPlayer.PlayerId);
-                    writer.Write(WriterPredicate._HelperPredicate.PlayerId);
+                    writer.Write(Sheriff.Target.PlayerId);
                     AmongUsClient.Instance.FinishRpcImmediately(writer);
-                    RpcDeactivateDisguise(WriterPredicate._HelperPredicate.PlayerId);
-                    PlayerControl.LocalPlayer.MurderPlayer(WriterPredicate._HelperPredicate);
-                    SheriffKillCheckJesterWin(WriterPredicate._HelperPredicate);
+                    RpcDeactivateDisguise(Sheriff.Target.PlayerId);
+                    PlayerControl.LocalPlayer.MurderPlayer(Sheriff.Target);
+                    SheriffKillCheckJesterWin(Sheriff.Target);
                 }
                 else
                 {
@@ -275,11 +275,11 @@ namespace TownOfImpostors.Composer
                         var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                             (byte) SpaceController.NodeQuery, SendOption.None, -1);
                         writer.Write(PlayerControl.LocalPlayer.PlayerId);
-                        writer.Write(WriterPredicate._HelperPredicate.PlayerId);
+                        writer.Write(Sheriff.Target.PlayerId);
                         AmongUsClient.Instance.FinishRpcImmediately(writer);
-                        PlayerControl.LocalPlayer.MurderPlayer(WriterPredicate._HelperPredicate);
+                        PlayerControl.LocalPlayer.MurderPlayer(Sheriff.Target);
                         PlayerControl.LocalPlayer.SetKillTimer(0f);
-                        SheriffKillCheckJesterWin(WriterPredicate._HelperPredicate);
+                        SheriffKillCheckJesterWin(Sheriff.Target);
                     }
 
                     // Not an allowed kill so the sheriff kills himself to balance out the game/punish the sheriff.
@@ -296,8 +296,8 @@ namespace TownOfImpostors.Composer
         
         public static void SheriffKill(MessageReader message)
         {
-            var playerKilling = IssuerTask.GetPlayerById(message.ReadByte());
-            var playerTarget = IssuerTask.GetPlayerById(message.ReadByte());
+            var playerKilling = Utils.GetPlayerById(message.ReadByte());
+            var playerTarget = Utils.GetPlayerById(message.ReadByte());
             playerKilling.SetKillTimer(0f);
             playerKilling.MurderPlayer(playerTarget);
             SheriffKillCheckJesterWin(playerTarget);
@@ -351,7 +351,7 @@ namespace TownOfImpostors.Composer
         public static void RpcDeactivateDisguise(byte refPlayerId)
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Player {refPlayerId} Attempting to de-activate disguise");
-            var player = IssuerTask.GetPlayerById(refPlayerId);
+            var player = Utils.GetPlayerById(refPlayerId);
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)SpaceController.SirverionCarrot, SendOption.None, -1);
             writer.Write(refPlayerId);
@@ -431,16 +431,16 @@ namespace TownOfImpostors.Composer
         public static void DisposeBody(byte refPlayerId)
         {
             ProccesorPredicate.m_ListenerPredicate.LogMessage("Body disposed by player: " + refPlayerId.ToString());
-            if (ThreadPredicate.systemPredicate.TryGetValue(refPlayerId,
+            if (BodyDragging.DraggedBodies.TryGetValue(refPlayerId,
                 out _))
             {
-                if (ThreadPredicate.systemPredicate[refPlayerId].m_PoolIssuer != null)
+                if (BodyDragging.DraggedBodies[refPlayerId].DraggingPlayer != null)
                 {
-                    ThreadPredicate.CreateBloodSplat(IssuerTask.GetClosestVent(ThreadPredicate.systemPredicate[refPlayerId].m_PoolIssuer, false));
+                    BodyDragging.CreateBloodSplat(Utils.GetClosestVent(BodyDragging.DraggedBodies[refPlayerId].DraggingPlayer, false));
                 }
-                if (ThreadPredicate.systemPredicate[refPlayerId]._HelperIssuer != null)
+                if (BodyDragging.DraggedBodies[refPlayerId].Body != null)
                 {
-                    var body = ThreadPredicate.systemPredicate[refPlayerId]._HelperIssuer;
+                    var body = BodyDragging.DraggedBodies[refPlayerId].Body;
                     DropBody(refPlayerId);
                     Object.Destroy(body.gameObject);
 
@@ -484,7 +484,7 @@ namespace TownOfImpostors.Composer
             var arsonistImageFlood = new GameObject("ArsonistWinOverlay");
             arsonistImageFlood.transform.SetParent(DatabasePredicate.m_SerializerPredicate.transform, false);
             var arsonistImageSR = arsonistImageFlood.AddComponent<SpriteRenderer>();
-            arsonistImageSR.sprite = Visitor.state[Thread.ArsonistWinOverlay];
+            arsonistImageSR.sprite = Visitor.state[SpriteName.ArsonistWinOverlay];
             arsonistImageFlood.layer = 5;
             arsonistImageSR.sortingOrder = -5;
             arsonistImageFlood.transform.position = new Vector3(0f, 0f, 0f);
@@ -495,7 +495,7 @@ namespace TownOfImpostors.Composer
             var arsonistImageFlood2 = new GameObject("ArsonistWinOverlay2");
             arsonistImageFlood2.transform.SetParent(DatabasePredicate.m_SerializerPredicate.transform, false);
             var arsonistImageSR2 = arsonistImageFlood2.AddComponent<SpriteRenderer>();
-            arsonistImageSR2.sprite = Visitor.state[Thread.ArsonistWinOverlay];
+            arsonistImageSR2.sprite = Visitor.state[SpriteName.ArsonistWinOverlay];
             arsonistImageFlood2.layer = 5;
             arsonistImageSR2.sortingOrder = 5;
             arsonistImageFlood2.transform.position = new Vector3(0f, 0f, 0f);
@@ -521,8 +521,8 @@ namespace TownOfImpostors.Composer
         
         public static void ImpostorFriendlyFireKill(MessageReader message)
         {
-            var playerKilling = IssuerTask.GetPlayerById(message.ReadByte());
-            var playerTarget = IssuerTask.GetPlayerById(message.ReadByte());
+            var playerKilling = Utils.GetPlayerById(message.ReadByte());
+            var playerTarget = Utils.GetPlayerById(message.ReadByte());
             playerKilling.SetKillTimer(0f);
             playerKilling.MurderPlayer(playerTarget);
             ProccesorPredicate.m_ListenerPredicate.LogMessage("Impostor Friendly Fire Kill: " + playerKilling.PlayerId.ToString() + " has killed " + playerTarget.PlayerId.ToString());
@@ -554,7 +554,7 @@ namespace TownOfImpostors.Composer
             writer.Write(killerId);
             writer.Write(ownerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            Wrapper.MurderDecoy(IssuerTask.GetPlayerById(killerId), ownerId);
+            Wrapper.MurderDecoy(Utils.GetPlayerById(killerId), ownerId);
         }
         
         public static void RpcSwapDecoy(byte refPlayerId)

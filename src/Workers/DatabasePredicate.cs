@@ -77,7 +77,7 @@ namespace TownOfImpostors.Workers
                 if (!PlayerControl.LocalPlayer.PlayerDataNotNull()) return;
 
                 CheckDelayedActions();
-                TaskPredicateQueue.Update();
+                RoleReveals.Update();
                 Wrapper.Update();
                 if (CustomRoles.IsOperative(PlayerControl.LocalPlayer.PlayerId))
                 {
@@ -128,10 +128,10 @@ namespace TownOfImpostors.Workers
                     }
                 }
                 ModelPredicateWorker.HudUpdate();
-                ThreadPredicate.DragBodySearchUpdate();
-                ThreadPredicate.DragBodyMoveUpdate();
-                DefinitionPredicateQueue.RevivePluginUpdate();
-                SingletonPredicateQueue.DetectiveUpdate();
+                BodyDragging.DragBodySearchUpdate();
+                BodyDragging.DragBodyMoveUpdate();
+                DoctorRevive.RevivePluginUpdate();
+                Detective.DetectiveUpdate();
 
                 if (PlayerControl.LocalPlayer.PlayerDataNotNull())
                 {
@@ -141,8 +141,8 @@ namespace TownOfImpostors.Workers
                     {
                         // The closest living player, the target of the sheriff and of friendly
                         // fire when it stands within kill distance.
-                        var closest = IssuerTask.GetClosestPlayer(PlayerControl.LocalPlayer, true);
-                        if (closest != null && IssuerTask.GetTrueDistBetweenPlayers(closest, PlayerControl.LocalPlayer) > PaletteAndSettings.GetKillDistanceSetting())
+                        var closest = Utils.GetClosestPlayer(PlayerControl.LocalPlayer, true);
+                        if (closest != null && Utils.GetTrueDistBetweenPlayers(closest, PlayerControl.LocalPlayer) > PaletteAndSettings.GetKillDistanceSetting())
                         {
                             closest = null;
                         }
@@ -151,13 +151,13 @@ namespace TownOfImpostors.Workers
                         if (CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId))
                         {
                             _ManagerPredicate.gameObject.SetActive(alive);
-                            _ManagerPredicate.renderer.sprite = WriterPredicate.testPredicate;
-                            WriterPredicate._HelperPredicate = closest;
+                            _ManagerPredicate.renderer.sprite = Sheriff.KillButtonSprite;
+                            Sheriff.Target = closest;
                             _ManagerPredicate.SetTarget(closest);
-                            // For the sheriff, the current timer comes from WriterPredicate and
+                            // For the sheriff, the current timer comes from Sheriff and
                             // the maximum from the SheriffKillCooldown option. Q triggers the
                             // kill.
-                            _ManagerPredicate.SetCoolDown(WriterPredicate.SheriffKillTimer(), EventPredicateWorker.GetValueFromReference(LcidList.SheriffKillCooldown));
+                            _ManagerPredicate.SetCoolDown(Sheriff.SheriffKillTimer(), EventPredicateWorker.GetValueFromReference(LcidList.SheriffKillCooldown));
                             if (Input.GetKeyDown(KeyCode.Q))
                             {
                                 _ManagerPredicate.PerformKill();

@@ -8,7 +8,7 @@ namespace TownOfImpostors.Workers;
 
 /// <summary>
 /// Static tables for the settings menu. The static constructor fills them from CustomRoles, so
-/// CustomRoles's tables must already hold every TabAppearance and ModifierType key used below, or
+/// CustomRoles's tables must already hold every Role and ModifierType key used below, or
 /// the type initializer throws.
 /// </summary>
 public static class EventPredicateWorker
@@ -88,20 +88,20 @@ public static class EventPredicateWorker
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Sheriff,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Sheriff].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Sheriff].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Sheriff].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Sheriff].Info.Color,
                 _VisitorIssuer = 4,
                 _FacadeIssuer = "SRF",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Sheriff].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Sheriff].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Doctor,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Doctor].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Doctor].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Doctor].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Doctor].Info.Color,
                 _VisitorIssuer = 5,
                 _FacadeIssuer = "DOC",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Doctor].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Doctor].Info
             },
             new ListenerIssuer
             {
@@ -114,74 +114,74 @@ public static class EventPredicateWorker
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Jester,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Jester].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Jester].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Jester].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Jester].Info.Color,
                 _VisitorIssuer = 7,
                 _FacadeIssuer = "JES",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Jester].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Jester].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Agent,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Agent].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Agent].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Agent].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Agent].Info.Color,
                 _VisitorIssuer = 8,
                 _FacadeIssuer = "AGT",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Agent].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Agent].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Detective,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Detective].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Detective].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Detective].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Detective].Info.Color,
                 _VisitorIssuer = 9,
                 _FacadeIssuer = "DEC",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Detective].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Detective].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Plumber,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Plumber].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Plumber].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Plumber].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Plumber].Info.Color,
                 _VisitorIssuer = 10,
                 _FacadeIssuer = "PLU",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Plumber].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Plumber].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Arsonist,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Arsonist].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Arsonist].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Arsonist].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Arsonist].Info.Color,
                 _VisitorIssuer = 11,
                 _FacadeIssuer = "ARS",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Arsonist].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Arsonist].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Informant,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Informant].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Informant].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Informant].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Informant].Info.Color,
                 _VisitorIssuer = 12,
                 _FacadeIssuer = "INF",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Informant].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Informant].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Trickster,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Trickster].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Trickster].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Trickster].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Trickster].Info.Color,
                 _VisitorIssuer = 13,
                 _FacadeIssuer = "TKR",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Trickster].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Trickster].Info
             },
             new ListenerIssuer
             {
                 m_PrinterIssuer = CallbackPredicateWorker.Operative,
-                m_TagIssuer = CustomRoles.Roles[TabAppearance.Operative].Info.ColorHex,
-                m_TemplateIssuer = CustomRoles.Roles[TabAppearance.Operative].Info.Color,
+                m_TagIssuer = CustomRoles.Roles[Role.Operative].Info.ColorHex,
+                m_TemplateIssuer = CustomRoles.Roles[Role.Operative].Info.Color,
                 _VisitorIssuer = 14,
                 _FacadeIssuer = "OPE",
-                m_AlgoIssuer = CustomRoles.Roles[TabAppearance.Operative].Info
+                m_AlgoIssuer = CustomRoles.Roles[Role.Operative].Info
             }
         };
 

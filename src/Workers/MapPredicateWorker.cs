@@ -6,11 +6,11 @@ using TownOfImpostors.Queues;
 namespace TownOfImpostors.Workers
 {
     /// <summary>
-    /// Revive button for the body held in DefinitionPredicateQueue.utilsPredicate.
+    /// Revive button for the body held in DoctorRevive.ClosestBody.
     /// </summary>
     public class MapPredicateWorker : CustomButton
     {
-        public MapPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName,
+        public MapPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName,
         Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
         /// <summary>
         /// Radius around the med scanner that counts as being in the Laboratory.
@@ -21,7 +21,7 @@ namespace TownOfImpostors.Workers
         {
             if (CanUse() && !IsCoolingDown())
             {
-                DefinitionPredicateQueue.StartReviving(DefinitionPredicateQueue.productPredicate);
+                DoctorRevive.StartReviving(DoctorRevive.ClosestBodyOwner);
             }
         }
 
@@ -47,11 +47,11 @@ namespace TownOfImpostors.Workers
             }
             else
             {
-                if (DefinitionPredicateQueue.utilsPredicate != null)
+                if (DoctorRevive.ClosestBody != null)
                 {
                     // Uses transform positions here, not GetTruePosition, and requires the body
                     // within 0.75 units.
-                    float distBody = Vector2.Distance(DefinitionPredicateQueue.utilsPredicate.transform.localPosition, 
+                    float distBody = Vector2.Distance(DoctorRevive.ClosestBody.transform.localPosition, 
                     PlayerControl.LocalPlayer.transform.localPosition);
                     if (distBody > 0.75f)
                     {

@@ -81,8 +81,8 @@ namespace TownOfImpostors.Workers
             {
                 if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.HighlightNamesInMeetings))
                 {
-                    // The local Informant only sees roles once it has an entry in m_Manager.
-                    if (PlayerControl.LocalPlayer != null && Composer.CustomRoles.IsInformant(PlayerControl.LocalPlayer.PlayerId) && Queues.TaskPredicateQueue.m_Manager.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+                    // The local Informant only sees roles once it has an entry in RevealedPlayers.
+                    if (PlayerControl.LocalPlayer != null && Composer.CustomRoles.IsInformant(PlayerControl.LocalPlayer.PlayerId) && Queues.RoleReveals.RevealedPlayers.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
                     {
                         for (int x = 0; x < __instance.DHCOPOOJCLN.Count; x++)
                         {
@@ -91,7 +91,7 @@ namespace TownOfImpostors.Workers
                                 // Vote areas and players are matched by name text with line breaks
                                 // removed, because the vote area text can carry extra lines. The
                                 // double negative is plain equality.
-                                if (!(Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[x].NameText.Text) != Queues.IssuerTask.RemoveLineBreakFromName(PlayerControl.AllPlayerControls[y].nameText.Text)))
+                                if (!(Queues.Utils.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[x].NameText.Text) != Queues.Utils.RemoveLineBreakFromName(PlayerControl.AllPlayerControls[y].nameText.Text)))
                                 {
                                     if (PlayerControl.AllPlayerControls[y] != null)
                                     {
@@ -105,26 +105,26 @@ namespace TownOfImpostors.Workers
                                         {
                                             if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeJesterAfterTasks))
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[Queues.TabAppearance.Jester].Info });
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[Queues.Role.Jester].Info });
                                             }
                                         }
                                         else if (Composer.CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[y].PlayerId))
                                         {
                                             if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeArsonistAfterTasks))
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[Queues.TabAppearance.Arsonist].Info });
+                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[Queues.Role.Arsonist].Info });
                                             }
                                         }
                                         else if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeCrewmatesAfterTasks))
                                         {
-                                            Queues.TabAppearance s = Composer.CustomRoles.GetRole(PlayerControl.AllPlayerControls[y].PlayerId);
+                                            Queues.Role s = Composer.CustomRoles.GetRole(PlayerControl.AllPlayerControls[y].PlayerId);
                                             // An Impostor result is skipped. Crewmate falls back to
                                             // the plain tag colour.
-                                            if (s != Queues.TabAppearance.Crewmate && s != Queues.TabAppearance.Impostor)
+                                            if (s != Queues.Role.Crewmate && s != Queues.Role.Impostor)
                                             {
                                                 m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[s].Info });
                                             }
-                                            else if (s == Queues.TabAppearance.Crewmate)
+                                            else if (s == Queues.Role.Crewmate)
                                             {
                                                 m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.CrewmateInfo });
                                             }
@@ -135,7 +135,7 @@ namespace TownOfImpostors.Workers
                         }
                     }
                     // The other side of the Informant pass: impostors can be shown which player is
-                    // the Informant, once that Informant has an m_Manager entry.
+                    // the Informant, once that Informant has an RevealedPlayers entry.
                     if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ImpostorNotified))
                     {
                         if (Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) && Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer))
@@ -144,11 +144,11 @@ namespace TownOfImpostors.Workers
                             {
                                 for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
                                 {
-                                    if (PlayerControl.AllPlayerControls[a] != null && Composer.CustomRoles.IsInformant(PlayerControl.AllPlayerControls[a].PlayerId) && Queues.TaskPredicateQueue.m_Manager.ContainsKey(PlayerControl.AllPlayerControls[a].PlayerId))
+                                    if (PlayerControl.AllPlayerControls[a] != null && Composer.CustomRoles.IsInformant(PlayerControl.AllPlayerControls[a].PlayerId) && Queues.RoleReveals.RevealedPlayers.ContainsKey(PlayerControl.AllPlayerControls[a].PlayerId))
                                     {
-                                        if (Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[u].NameText.Text) == Queues.IssuerTask.RemoveLineBreakFromName(PlayerControl.AllPlayerControls[a].nameText.Text))
+                                        if (Queues.Utils.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[u].NameText.Text) == Queues.Utils.RemoveLineBreakFromName(PlayerControl.AllPlayerControls[a].nameText.Text))
                                         {
-                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[u], _WorkerTask = Composer.CustomRoles.Roles[Queues.TabAppearance.Informant].Info });
+                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[u], _WorkerTask = Composer.CustomRoles.Roles[Queues.Role.Informant].Info });
                                         }
                                     }
                                 }
@@ -167,25 +167,25 @@ namespace TownOfImpostors.Workers
             {
                 // Copies the keys to a list so the loop does not enumerate the dictionary
                 // directly.
-                List<Queues.TabAppearance> keys = Composer.CustomRoles.Roles.Keys.ToList();
+                List<Queues.Role> keys = Composer.CustomRoles.Roles.Keys.ToList();
                 for (int v = 0; v < keys.Count; v++)
                 {
                     Composer.CustomRoles.RoleEntry descriptor = null;
                     if (Composer.CustomRoles.Roles.TryGetValue(keys[v], out descriptor))
                     {
-                        if (descriptor.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && keys[v] == Queues.TabAppearance.Sheriff))
+                        if (descriptor.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && keys[v] == Queues.Role.Sheriff))
                         {
                             List<PlayerControl> pList = new List<PlayerControl>();
                             for (int w = 0; w < descriptor.PlayerIds.Count; w++)
                             {
-                                pList.Add(Queues.IssuerTask.GetPlayerById(descriptor.PlayerIds[w]));
+                                pList.Add(Queues.Utils.GetPlayerById(descriptor.PlayerIds[w]));
                             }
 
                             for (int x = 0; x < pList.Count; x++)
                             {
                                 for (int y = 0; y < __instance.DHCOPOOJCLN.Count; y++)
                                 {
-                                    if (pList[x] != null && Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[y].NameText.Text) == Queues.IssuerTask.RemoveLineBreakFromName(pList[x].nameText.Text))
+                                    if (pList[x] != null && Queues.Utils.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[y].NameText.Text) == Queues.Utils.RemoveLineBreakFromName(pList[x].nameText.Text))
                                     {
                                         // The local player is always coloured in their own role,
                                         // even when same-role players stay hidden.
@@ -225,7 +225,7 @@ namespace TownOfImpostors.Workers
                     {
                         for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
                         {
-                            if ((Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[z].NameText.Text) == Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Composer.CustomRoles.IsLover(PlayerControl.AllPlayerControls[a].PlayerId)))
+                            if ((Queues.Utils.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[z].NameText.Text) == Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Composer.CustomRoles.IsLover(PlayerControl.AllPlayerControls[a].PlayerId)))
                             {
                                 ProccesorPredicate.m_ListenerPredicate.LogMessage("Added Lover Icon");
                                 Composer.LoversManager.CreateLoverIconInVoteArea(__instance.DHCOPOOJCLN[z]);
@@ -289,7 +289,7 @@ namespace TownOfImpostors.Workers
                                 {
                                     for (int a = 0; a < PlayerControl.AllPlayerControls.Count; a++)
                                     {
-                                        if (Queues.IssuerTask.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[s].NameText.Text) == Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[a]))
+                                        if (Queues.Utils.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[s].NameText.Text) == Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[a]))
                                         {
                                             if (Common.PlayerExtensions.IsLocalPlayer(PlayerControl.AllPlayerControls[a]))
                                             {

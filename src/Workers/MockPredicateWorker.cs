@@ -130,15 +130,15 @@ namespace TownOfImpostors.Workers
 
                     else if(callId == (int)SpaceController.DataPredicate)
                     {
-                        PlayerControl _sourcePlayer = IssuerTask.GetPlayerById(message.ReadByte());
-                        PlayerControl _clientPlayer = IssuerTask.GetPlayerById(message.ReadByte());
+                        PlayerControl _sourcePlayer = Utils.GetPlayerById(message.ReadByte());
+                        PlayerControl _clientPlayer = Utils.GetPlayerById(message.ReadByte());
                         RpcHandler.ActivateDisguise(_sourcePlayer, _clientPlayer);
                     }
 
                     else if(callId == (int)SpaceController.SirverionCarrot)
                     {
-                        PlayerControl _sourcePlayer = IssuerTask.GetPlayerById(message.ReadByte());
-                        PlayerControl _clientPlayer = IssuerTask.GetPlayerById(message.ReadByte());
+                        PlayerControl _sourcePlayer = Utils.GetPlayerById(message.ReadByte());
+                        PlayerControl _clientPlayer = Utils.GetPlayerById(message.ReadByte());
                         RpcHandler.ActivateDisguise(_sourcePlayer, _clientPlayer);
                     }
 
@@ -155,7 +155,7 @@ namespace TownOfImpostors.Workers
 
                     else if(callId == (int)SpaceController.ControlPredicate) 
                     {
-                        ThreadPredicate.DropAllBodies();
+                        BodyDragging.DropAllBodies();
                     }
 
                     else if(callId == (int)SpaceController.SearchComposer)
@@ -171,7 +171,7 @@ namespace TownOfImpostors.Workers
                     else if(callId == (int)SpaceController.RepeatQueue)
                     {
                         /// Set CreateDecoy
-                        Wrapper.CreateDecoy(IssuerTask.GetPlayerById(message.ReadByte()));
+                        Wrapper.CreateDecoy(Utils.GetPlayerById(message.ReadByte()));
                     }
 
                     else if(callId == (int)SpaceController.BadAttatchment)
@@ -183,7 +183,7 @@ namespace TownOfImpostors.Workers
                     else if(callId == (int)SpaceController.ForcedPredicate)
                     {
                         /// Set MurderDecoy
-                        PlayerControl _sourcePlayer = IssuerTask.GetPlayerById(message.ReadByte());
+                        PlayerControl _sourcePlayer = Utils.GetPlayerById(message.ReadByte());
                         byte _clientPlayer = message.ReadByte();
                         Wrapper.MurderDecoy(_sourcePlayer, _clientPlayer);
                     }
@@ -229,7 +229,7 @@ namespace TownOfImpostors.Workers
                     {
                         //Record when we killed someone to prevent the
                         //body from getting chucked into an ejection screen.
-                        WriterPredicate.m_AdapterPredicate = DateTime.UtcNow;
+                        Sheriff.LastKillTime = DateTime.UtcNow;
                     }
                 }
                 return true;
@@ -244,7 +244,7 @@ namespace TownOfImpostors.Workers
 
                 if(EventPredicateWorker.GetBoolFromReference(LcidList.KillersLeaveBloodyPrints)) 
                 {
-                    SingletonPredicateQueue.AddKiller(__instance);
+                    Detective.AddKiller(__instance);
                 }
             }
         }
@@ -254,7 +254,7 @@ namespace TownOfImpostors.Workers
         {
             public static void Postfix(PlayerControl __instance)
             {
-                SingletonPredicateQueue.AddDeadPlayer(__instance);
+                Detective.AddDeadPlayer(__instance);
 
                 // Reset sprites to prevent another instance of dragging shenanigans
                 List<DeadBody> _attempts = UnityEngine.Object.FindObjectsOfType<DeadBody>().ToList();
@@ -271,7 +271,7 @@ namespace TownOfImpostors.Workers
                     }
                 }
 
-                if(ThreadPredicate.systemPredicate != null && ThreadPredicate.systemPredicate.ContainsKey(__instance.PlayerId)) 
+                if(BodyDragging.DraggedBodies != null && BodyDragging.DraggedBodies.ContainsKey(__instance.PlayerId)) 
                 {
                     RpcHandler.DropBody(__instance.PlayerId);
                 }
@@ -301,11 +301,11 @@ namespace TownOfImpostors.Workers
                     }
                 }
 
-                IssuerTask.CheckWinConditions();
+                Utils.CheckWinConditions();
 
                 ShipStatus.Instance.BeginCalled = true;
 
-                IssuerTask.UpdateDeadBodies();
+                Utils.UpdateDeadBodies();
             }
         }
 
@@ -314,7 +314,7 @@ namespace TownOfImpostors.Workers
         {
             public static void Postfix(PlayerControl __instance) 
             {
-                IssuerTask.UpdateDeadBodies();
+                Utils.UpdateDeadBodies();
             }
         }
 
@@ -344,7 +344,7 @@ namespace TownOfImpostors.Workers
                 }
 
                 RpcHandler.RpcDropAllBodies();
-                ThreadPredicate.ClearBloodSplats();
+                BodyDragging.ClearBloodSplats();
                 return true;
             }
         }
@@ -355,7 +355,7 @@ namespace TownOfImpostors.Workers
             public static void Prefix(GameData.OFKOJOKOOAK __instance)
             {
                 RpcHandler.RpcDropAllBodies();
-                ThreadPredicate.ClearBloodSplats();
+                BodyDragging.ClearBloodSplats();
             }
         }
 
@@ -386,7 +386,7 @@ namespace TownOfImpostors.Workers
                 }
 
                 // Add Color/Role Description Text
-                List<TabAppearance> _entriesProcco = CustomRoles.Roles.Keys.ToList();
+                List<Role> _entriesProcco = CustomRoles.Roles.Keys.ToList();
                 for(int i = 0; i < _entriesProcco.Count; i++)
                 {
                     CustomRoles.RoleEntry _databaseWorker = null;
@@ -458,14 +458,14 @@ namespace TownOfImpostors.Workers
                                 _counterProcco++;
                             }
                         }
-                        TaskPredicateQueue.RevealInformant(__instance, _counterProcco);
+                        RoleReveals.RevealInformant(__instance, _counterProcco);
 
                         if(_counterProcco <= 0 &&  PlayerExtensions.IsLocalPlayer(__instance))
                         {
-                            TaskPredicateQueue.RevealImpostors();
-                            TaskPredicateQueue.RevealJester();
-                            TaskPredicateQueue.RevealArsonist();
-                            TaskPredicateQueue.RevealCrewmates();
+                            RoleReveals.RevealImpostors();
+                            RoleReveals.RevealJester();
+                            RoleReveals.RevealArsonist();
+                            RoleReveals.RevealCrewmates();
                         }
                     }
                 }

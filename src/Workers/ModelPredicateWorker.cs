@@ -28,33 +28,33 @@ namespace TownOfImpostors.Workers
         public static ListenerIssuerWrapper m_ValuePredicate = null;
         public static MapPredicateWorker m_ComposerPredicate = null;
         public static ObjectPredicateWorker readerPredicate = null;
-        public static ProducerQueue recordPredicate = null;
+        public static UndisguiseButton recordPredicate = null;
         public static RefIssuerWrapper serverPredicate = null;
         public static StrategyIssuerWrapper parserPredicate = null;
 
         public static Collection m_StatusPredicate = null;
-        public static PublisherQueue _WorkerPredicate = null;
+        public static RemoteCamerasButton _WorkerPredicate = null;
         public static DoorLogsButton resolverPredicate = null;
         public static DescriptorIssuerWrapper getterPredicate = null;
 
         public static PrinterIssuerWrapper _IndexerPredicate = null;
         public static ListenerIssuerWrapper watcherPredicate = null;
-        public static ConsumerQueue mapperPredicate = null;
-        public static FilterQueue _InvocationPredicate = null;
+        public static DouseButton mapperPredicate = null;
+        public static IgniteButton _InvocationPredicate = null;
 
         public static DecoyButton _AttrPredicate = null;
         public static DestroyDecoyButton codePredicate = null;
         public static DecoyButton rulesPredicate = null;
         public static DestroyDecoyButton mappingPredicate = null;
-        public static StructQueue expressionPredicate = null;
-        public static StructQueue _ComparatorPredicate = null;
+        public static SwapDecoyButton expressionPredicate = null;
+        public static SwapDecoyButton _ComparatorPredicate = null;
 
         public static TrackerButton m_AdvisorPredicate = null;
         public static ScannerButton _ExceptionPredicate = null;
         public static PrinterIssuerWrapper fieldPredicate = null;
         public static ListenerIssuerWrapper m_IdentifierPredicate = null;
         public static RequestPredicateWorker _RulePredicate = null;
-        public static Issuer m_ParamPredicate = null;
+        public static BloodyPrintsOffButton m_ParamPredicate = null;
 
         /// <summary>
         /// Starts the cooldown of each agent tech button that exists; a field still null, before
@@ -104,7 +104,7 @@ namespace TownOfImpostors.Workers
         /// within the group, and registers it both globally and in its group list. The caller casts
         /// the result to the type it asked for.
         /// </summary>
-        public static CustomButton CreateCustomButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset, 
+        public static CustomButton CreateCustomButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, Vector2 positionOffset, 
                                                             CSharpSymbolType buttonType, ButtonGroup buttonGroup = ButtonGroup.None, int groupOrder = 0)
         {
             CustomButton _ButtonPredicate = null; 
@@ -124,7 +124,7 @@ namespace TownOfImpostors.Workers
                     _ButtonPredicate = new ObjectPredicateWorker(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_PRODUCER:
-                    _ButtonPredicate = new ProducerQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new UndisguiseButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_REF:
                     _ButtonPredicate = new RefIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -136,7 +136,7 @@ namespace TownOfImpostors.Workers
                     _ButtonPredicate = new Collection(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_PUBLISHER:
-                    _ButtonPredicate = new PublisherQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new RemoteCamerasButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_FACTORY:
                     _ButtonPredicate = new DoorLogsButton(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -145,10 +145,10 @@ namespace TownOfImpostors.Workers
                     _ButtonPredicate = new DescriptorIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_CONSUMER:
-                    _ButtonPredicate = new ConsumerQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new DouseButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_FILTER:
-                    _ButtonPredicate = new FilterQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new IgniteButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_DEFINITION:
                     _ButtonPredicate = new DecoyButton(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -157,7 +157,7 @@ namespace TownOfImpostors.Workers
                     _ButtonPredicate = new DestroyDecoyButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_STRUCT:
-                    _ButtonPredicate = new StructQueue(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new SwapDecoyButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_DECORATOR:
                     _ButtonPredicate = new TrackerButton(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -169,7 +169,7 @@ namespace TownOfImpostors.Workers
                     _ButtonPredicate = new RequestPredicateWorker(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case CSharpSymbolType.BUTTON_TYPE_ISSUER:
-                    _ButtonPredicate = new Issuer(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    _ButtonPredicate = new BloodyPrintsOffButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
             }
 
@@ -365,86 +365,86 @@ namespace TownOfImpostors.Workers
             // global or group lists.
             ClearButtons();
             // The kill button sprite is prepared before any button is built.
-            WriterPredicate.CreateKillButtonSprite();
+            Sheriff.CreateKillButtonSprite();
 
             // For Impostors //
 
-            m_ContainerPredicate = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.ZeroCooldown, Thread.IS_INVISTION_SPRITE, 
+            m_ContainerPredicate = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.ZeroCooldown, SpriteName.IS_INVISTION_SPRITE, 
                                                     new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ButtonGroup.Two, groupOrder: 0);
             // Shares group order 0 with the button above, so the two share one slot and one key,
             // and only the enabled one answers that key.
-            m_ValuePredicate = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.ZeroCooldown, Thread.XRAY_SPRITE, 
+            m_ValuePredicate = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.ZeroCooldown, SpriteName.XRAY_SPRITE, 
                                                     new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ButtonGroup.Two, groupOrder: 0);
 
-            _IndexerPredicate = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Doctor, __instance, LcidList.ZeroCooldown, Thread.IS_VAMPIRING_SPRITE, 
+            _IndexerPredicate = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Doctor, __instance, LcidList.ZeroCooldown, SpriteName.IS_VAMPIRING_SPRITE, 
                                                     new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ButtonGroup.Four, groupOrder: 1);
-            watcherPredicate = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Doctor, __instance, LcidList.ZeroCooldown, Thread.BITE_SPRITE, 
+            watcherPredicate = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Doctor, __instance, LcidList.ZeroCooldown, SpriteName.BITE_SPRITE, 
                                                     new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ButtonGroup.Four, groupOrder: 1);
 
-            parserPredicate = (StrategyIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DisposeBodyCooldown, Thread.DISPOSE_BODY_SPRITE, 
+            parserPredicate = (StrategyIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DisposeBodyCooldown, SpriteName.DISPOSE_BODY_SPRITE, 
                                                 new Vector2(1f, 0f), CSharpSymbolType.BUTTON_TYPE_STRATEGY, ButtonGroup.Two, groupOrder: 1);
             // Group order 0 in TYPE_FOUR, ahead of the two order-1 buttons created above; slot
             // order still follows creation order within the group.
-            m_ComposerPredicate = (MapPredicateWorker)CreateCustomButton(ButtonCategory.Doctor, __instance, LcidList.DoctorReviveCooldown, Thread.REANIMATE_SPRITE, 
+            m_ComposerPredicate = (MapPredicateWorker)CreateCustomButton(ButtonCategory.Doctor, __instance, LcidList.DoctorReviveCooldown, SpriteName.REANIMATE_SPRITE, 
                                                 Vector2.zero, CSharpSymbolType.BUTTON_TYPE_MAP, ButtonGroup.Four, groupOrder: 0);
 
-            readerPredicate = (ObjectPredicateWorker)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DisguiseCooldown, Thread.DISGUISE_SPRITE, 
+            readerPredicate = (ObjectPredicateWorker)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DisguiseCooldown, SpriteName.DISGUISE_SPRITE, 
                                                 new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_OBJECT, ButtonGroup.Two, groupOrder: 2);
-            recordPredicate = (ProducerQueue)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DisguiseDuration, Thread.UNDISGUISE_SPRITE, 
+            recordPredicate = (UndisguiseButton)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DisguiseDuration, SpriteName.UNDISGUISE_SPRITE, 
                                                 new Vector2(2f, 0f), CSharpSymbolType.BUTTON_TYPE_PRODUCER, ButtonGroup.Two, groupOrder: 2);
             
-            serverPredicate = (RefIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.ZeroCooldown, Thread.SWITCH_SPRITE, 
+            serverPredicate = (RefIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.ZeroCooldown, SpriteName.SWITCH_SPRITE, 
                                                 new Vector2(3f, 0f), CSharpSymbolType.BUTTON_TYPE_REF, ButtonGroup.Two, groupOrder: 3);
 
-            m_StatusPredicate = (Collection)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_SPRITE, 
+            m_StatusPredicate = (Collection)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, SpriteName.TECH_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_COLLECTION, ButtonGroup.Three, groupOrder: 0);
 
-            _WorkerPredicate = (PublisherQueue)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECHSET_SPRITE, 
+            _WorkerPredicate = (RemoteCamerasButton)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, SpriteName.TECHSET_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PUBLISHER, ButtonGroup.Three, groupOrder: 1);
             
-            resolverPredicate = (DoorLogsButton)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_DEACTIVATING_SPRITE, 
+            resolverPredicate = (DoorLogsButton)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, SpriteName.TECH_DEACTIVATING_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FACTORY, ButtonGroup.Three, groupOrder: 2);
             
-            getterPredicate = (DescriptorIssuerWrapper)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, Thread.TECH_ACTIVE_SPRITE, 
+            getterPredicate = (DescriptorIssuerWrapper)CreateCustomButton(ButtonCategory.Agent, __instance, LcidList.AgentTechCooldown, SpriteName.TECH_ACTIVE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DESCRIPTOR, ButtonGroup.Three, groupOrder: 3);
 
             // No groupOrder is given, so this takes the default 0.
-            mapperPredicate = (ConsumerQueue)CreateCustomButton(ButtonCategory.Arsonist, __instance, LcidList.ZeroCooldown, Thread.TELEPORT_SPRITE, 
+            mapperPredicate = (DouseButton)CreateCustomButton(ButtonCategory.Arsonist, __instance, LcidList.ZeroCooldown, SpriteName.TELEPORT_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_CONSUMER, ButtonGroup.Five);
-            _InvocationPredicate = (FilterQueue)CreateCustomButton(ButtonCategory.Arsonist, __instance, LcidList.ZeroCooldown, Thread.SMUGGLE_SPRITE, 
+            _InvocationPredicate = (IgniteButton)CreateCustomButton(ButtonCategory.Arsonist, __instance, LcidList.ZeroCooldown, SpriteName.SMUGGLE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_FILTER, ButtonGroup.Five, groupOrder: 1);
 
-            _AttrPredicate = (DecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyCooldown, Thread.DECOY_SPRITE, 
+            _AttrPredicate = (DecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyCooldown, SpriteName.DECOY_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ButtonGroup.Two, groupOrder: 4);
-            codePredicate = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyDuration, Thread.HIDE_SPRITE, 
+            codePredicate = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoyDuration, SpriteName.HIDE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ButtonGroup.Two, groupOrder: 4);
             
-            rulesPredicate = (DecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyCooldown, Thread.KIDNAP_SPRITE, 
+            rulesPredicate = (DecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyCooldown, SpriteName.KIDNAP_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DEFINITION, ButtonGroup.Six);
-            mappingPredicate = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyDuration, Thread.SAVE_SPRITE, 
+            mappingPredicate = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterDecoyDuration, SpriteName.SAVE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_SCHEMA, ButtonGroup.Six);
             
-            expressionPredicate = (StructQueue)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoySwapCooldown, Thread.JAILOR_JAIL_SPRITE, 
+            expressionPredicate = (SwapDecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, LcidList.DecoySwapCooldown, SpriteName.JAILOR_JAIL_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ButtonGroup.Two, groupOrder: 5);
-            _ComparatorPredicate = (StructQueue)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterSwapCooldown, Thread.EXECUTE_SPRITE, 
+            _ComparatorPredicate = (SwapDecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, LcidList.TricksterSwapCooldown, SpriteName.EXECUTE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_STRUCT, ButtonGroup.Six, groupOrder: 1);
 
             // Default group order 0; the next button uses 1 and so gets its own slot.
-            m_AdvisorPredicate = (TrackerButton)CreateCustomButton(ButtonCategory.Operative, __instance, LcidList.OperativeTrackerCooldown, Thread.ATA_SPRITE, 
+            m_AdvisorPredicate = (TrackerButton)CreateCustomButton(ButtonCategory.Operative, __instance, LcidList.OperativeTrackerCooldown, SpriteName.ATA_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_DECORATOR, ButtonGroup.Seven);
-            _ExceptionPredicate = (ScannerButton)CreateCustomButton(ButtonCategory.Operative, __instance, LcidList.OperativeScannerCooldown, Thread.MONIT_SPRITE, 
+            _ExceptionPredicate = (ScannerButton)CreateCustomButton(ButtonCategory.Operative, __instance, LcidList.OperativeScannerCooldown, SpriteName.MONIT_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ATTRIBUTE, ButtonGroup.Seven, groupOrder: 1);
 
             // The group TYPE_IMPOSTOR is a key of _InitializerPredicate, so these buttons are laid
             // out like any other group.
-            fieldPredicate = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, Thread.MARK_SPRITE, 
+            fieldPredicate = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, SpriteName.MARK_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_PRINTER, ButtonGroup.Impostor);
-            m_IdentifierPredicate = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, Thread.MARK_ACTIVE_SPRITE, 
+            m_IdentifierPredicate = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, SpriteName.MARK_ACTIVE_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_LISTENER, ButtonGroup.Impostor);
 
-            _RulePredicate = (RequestPredicateWorker)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, Thread.RATCHET_SPRITE, 
+            _RulePredicate = (RequestPredicateWorker)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, SpriteName.RATCHET_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_REQUEST, ButtonGroup.Impostor, groupOrder: 1);
-            m_ParamPredicate = (Issuer)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, Thread.GOON_SPRITE, 
+            m_ParamPredicate = (BloodyPrintsOffButton)CreateCustomButton(ButtonCategory.Jester, __instance, LcidList.ZeroCooldown, SpriteName.GOON_SPRITE, 
                                                 new Vector2(0f, 0f), CSharpSymbolType.BUTTON_TYPE_ISSUER, ButtonGroup.Impostor, groupOrder: 1);
         }
     }

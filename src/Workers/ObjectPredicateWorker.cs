@@ -11,7 +11,7 @@ namespace TownOfImpostors.Workers
     /// </summary>
     public class ObjectPredicateWorker : CustomButton
     {
-        public ObjectPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName,
+        public ObjectPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName,
             Vector2 positionOffset
         ) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
 

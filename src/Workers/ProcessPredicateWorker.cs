@@ -15,7 +15,7 @@ public static class ProcessPredicateWorker
     public static bool LeavingBloodyPrints;
 
     /// <summary>
-    /// Removes every jester task whose type is not in m_DefinitionTask. Removals are gathered first
+    /// Removes every jester task whose type is not in SabotageTaskTypes. Removals are gathered first
     /// because RemoveTask changes myTasks during the loop.
     /// </summary>
     public static void ClearJesterTasks()
@@ -28,7 +28,7 @@ public static class ProcessPredicateWorker
         List<PlayerTask> list = new List<PlayerTask>();
         for (int i = 0; i < Jester.myTasks.Count; i++)
         {
-            if (!IssuerTask.m_DefinitionTask.Contains(Jester.myTasks[i].TaskType))
+            if (!Utils.SabotageTaskTypes.Contains(Jester.myTasks[i].TaskType))
             {
                 list.Add(Jester.myTasks[i]);
             }

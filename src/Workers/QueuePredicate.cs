@@ -10,9 +10,9 @@ namespace TownOfImpostors.Workers
         [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.Close))]
         public static void Postfix(MeetingHud __instance)
         {
-            // When a meeting closes, m_AdapterPredicate is set to eight seconds from now, in UTC.
-            WriterPredicate.m_AdapterPredicate = DateTime.UtcNow;
-            WriterPredicate.m_AdapterPredicate = WriterPredicate.m_AdapterPredicate.AddSeconds(8);
+            // When a meeting closes, LastKillTime is set to eight seconds from now, in UTC.
+            Sheriff.LastKillTime = DateTime.UtcNow;
+            Sheriff.LastKillTime = Sheriff.LastKillTime.AddSeconds(8);
         }
     }
 }

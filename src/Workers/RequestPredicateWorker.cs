@@ -12,7 +12,7 @@ namespace TownOfImpostors.Workers;
 /// </summary>
 public class RequestPredicateWorker : CustomButton
 {
-    public RequestPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public RequestPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -31,7 +31,7 @@ public class RequestPredicateWorker : CustomButton
 
     public override bool ButtonEnabled()
     {
-        // Needs ProcessPredicateWorker.LeavingBloodyPrints clear. Issuer needs it set, so the on and
+        // Needs ProcessPredicateWorker.LeavingBloodyPrints clear. BloodyPrintsOffButton needs it set, so the on and
         // off buttons never show together.
         if (PlayerControl.LocalPlayer != null && EventPredicateWorker.GetBoolFromReference(LcidList.JesterBloodyFootprints) && ProcessPredicateWorker.LeavingBloodyPrints == false)
         {

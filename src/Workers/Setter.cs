@@ -186,8 +186,8 @@ namespace TownOfImpostors.Workers
                         {
                             // Body colours are looked up through the dead player's id, which is
                             // the key stored when the body was registered.
-                            sr.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(IssuerTask.GetPlayerById(list2[i]))], _Client, 1 - _Value));
-                            sr.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(IssuerTask.GetPlayerById(list2[i]))], _Client, 1 - _Value));
+                            sr.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(list2[i]))], _Client, 1 - _Value));
+                            sr.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(list2[i]))], _Client, 1 - _Value));
                         }
                     }
                 }
@@ -272,8 +272,8 @@ namespace TownOfImpostors.Workers
                     {
                         if (sr.material != null)
                         {
-                            sr.material.SetColor("_BackColor", Color.Lerp(_Client, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(IssuerTask.GetPlayerById(list2[i]))], 1 - _Value));
-                            sr.material.SetColor("_BodyColor", Color.Lerp(_Client, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(IssuerTask.GetPlayerById(list2[i]))], 1 - _Value));
+                            sr.material.SetColor("_BackColor", Color.Lerp(_Client, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(list2[i]))], 1 - _Value));
+                            sr.material.SetColor("_BodyColor", Color.Lerp(_Client, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(list2[i]))], 1 - _Value));
                         }
                     }
                 }

@@ -166,7 +166,7 @@ namespace TownOfImpostors.Workers
 
             // Takes its sprite from a shared lookup, so that entry must already be loaded when the
             // lobby starts.
-            renderer.sprite = Wrappers.Visitor.state[Queues.Thread.RedIcon];
+            renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.RedIcon];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => SaveSettings()));
@@ -196,7 +196,7 @@ namespace TownOfImpostors.Workers
             selector.size = new Vector2(0.5f, 0.5f);
             setButton.layer = 5;
 
-            renderer.sprite = Wrappers.Visitor.state[Queues.Thread.GreenIcon];
+            renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.GreenIcon];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => LoadSettings()));
@@ -226,7 +226,7 @@ namespace TownOfImpostors.Workers
             selector.size = new Vector2(0.5f, 0.5f);
             setButton.layer = 5;
 
-            renderer.sprite = Wrappers.Visitor.state[Queues.Thread.Backward];
+            renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.Backward];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => HandleCustomOptionsButtonToggle(false)));
@@ -256,7 +256,7 @@ namespace TownOfImpostors.Workers
             selector.size = new Vector2(0.5f, 0.5f);
             setButton.layer = 5;
 
-            renderer.sprite = Wrappers.Visitor.state[Queues.Thread.Forward];
+            renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.Forward];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => HandleCustomOptionsButtonToggle(true)));
@@ -286,7 +286,7 @@ namespace TownOfImpostors.Workers
             selector.size = new Vector2(0.7f, 0.7f);
             resetButton.layer = 5;
 
-            _Resolver.sprite = Wrappers.Visitor.state[Queues.Thread.YellowIcon];
+            _Resolver.sprite = Wrappers.Visitor.state[Queues.SpriteName.YellowIcon];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() =>

@@ -64,8 +64,8 @@ namespace TownOfImpostors.Wrappers
             // Assigned before any setup call, so it is already set when those calls run.
             ProccesorPredicate.m_ListenerPredicate = Log;
             SetupGameActions();
-            Observer.SetTextureInformation();
-            Merchant.SetTextureInformation();
+            SpriteResources.SetTextureInformation();
+            CustomHats.SetTextureInformation();
             CustomRoles.LoadCustomRoles();
             CustomRoles.LoadModifiers();
             Repository.Setup();
@@ -128,28 +128,28 @@ namespace TownOfImpostors.Wrappers
                 ConsoleCache.TryGetConsolesAndButtons();
 
                 // Round start time plus six seconds, in UTC.
-                WriterPredicate.m_AdapterPredicate = System.DateTime.UtcNow;
-                WriterPredicate.m_AdapterPredicate = WriterPredicate.m_AdapterPredicate.AddSeconds(6.0);
+                Sheriff.LastKillTime = System.DateTime.UtcNow;
+                Sheriff.LastKillTime = Sheriff.LastKillTime.AddSeconds(6.0);
             };
 
             // Round end clears all per-round state, so nothing carries over into the next round.
             BroadcasterPredicateWorker._System += delegate ()
             {
-                WriterPredicate.Reset();
-                DefinitionPredicateQueue.Reset();
-                ThreadPredicate.Reset();
+                Sheriff.Reset();
+                DoctorRevive.Reset();
+                BodyDragging.Reset();
                 Mapping.Reset();
                 ConsoleCache.Reset();
-                SingletonPredicateQueue.Reset();
+                Detective.Reset();
                 Field.GameEndReset();
                 Setter.Reset();
-                TaskPredicateQueue.Reset();
+                RoleReveals.Reset();
                 Wrapper.Reset();
                 OperativeGadgets.Reset();
                 LoversManager.GameEndReset();
                 ModelPredicateWorker.ClearButtons();
                 CustomRoles.ClearAllRoles();
-                IssuerTask.Reset();
+                Utils.Reset();
                 DatabasePredicate.paramsPredicate.Clear();
             };
         }

@@ -10,7 +10,7 @@ namespace TownOfImpostors.Wrappers;
 /// </summary>
 public class DescriptorIssuerWrapper : CustomButton
 {
-    public DescriptorIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DescriptorIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 

@@ -78,7 +78,7 @@ namespace TownOfImpostors.Wrappers
 		{
 			public static void Postfix(GameOptionsMenu __instance)
 			{
-				if (!InstancePredicate.m_MethodPredicate)
+				if (!VersionText.HasReactorText)
 				{
 					// Sets the scroll limit to half a unit per row. With 40 rows, for example, the
 					// limit is 20.
@@ -500,7 +500,7 @@ namespace TownOfImpostors.Wrappers
 			static void Prefix()
 			{
 				// Shrinks the settings text once, on first use, to 0.6 scale.
-				if (!InstancePredicate.m_MethodPredicate)
+				if (!VersionText.HasReactorText)
 				{
 					if (accountPredicate == null)
 					{

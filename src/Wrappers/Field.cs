@@ -65,16 +65,16 @@ namespace TownOfImpostors.Wrappers
             // starts 0.297 further left so that scaling its x grows it from the left.
             m_Instance = new GameObject("ProgressBarBack").AddComponent<SpriteRenderer>();
             m_Instance.transform.SetParent(PlayerControl.LocalPlayer.transform, false);
-            m_Instance.sprite = Visitor.state[Thread.ArsonistProgressBack];
+            m_Instance.sprite = Visitor.state[SpriteName.ArsonistProgressBack];
             m_Instance.transform.position += new Vector3(0, 0.8f, 0);
             m_Instance.gameObject.layer = 5;
             m_Instance.sortingOrder = 0;
 
             m_Config = new GameObject("ProgressBar").AddComponent<SpriteRenderer>();
             m_Config.transform.SetParent(PlayerControl.LocalPlayer.transform, false);
-            m_Config.sprite = Visitor.state[Thread.ArsonistProgressMid];
+            m_Config.sprite = Visitor.state[SpriteName.ArsonistProgressMid];
             m_Config.transform.position += new Vector3(-0.297f, 0.8f, 0);
-            m_Config.color = CustomRoles.Roles[TabAppearance.Arsonist].Info.Color;
+            m_Config.color = CustomRoles.Roles[Role.Arsonist].Info.Color;
             m_Config.gameObject.layer = 5;
             m_Config.sortingOrder = 1;
 
@@ -111,7 +111,7 @@ namespace TownOfImpostors.Wrappers
                 arrowBehaviour.image = sprite;
 
                 arrow.layer = 5;
-                sprite.sprite = Visitor.state[Thread.DousingArrow];
+                sprite.sprite = Visitor.state[SpriteName.DousingArrow];
                 sprite.sortingOrder = -5;
                 sprite.flipX = false;
                 m_Mock = arrowBehaviour;
@@ -178,7 +178,7 @@ namespace TownOfImpostors.Wrappers
             List<PlayerTask> taskList = new List<PlayerTask>();
             for (int i = 0; i < _Rule.myTasks.Count; i++)
             {
-                if (!IssuerTask.m_DefinitionTask.Contains(_Rule.myTasks[i].TaskType))
+                if (!Utils.SabotageTaskTypes.Contains(_Rule.myTasks[i].TaskType))
                 {
                     taskList.Add(_Rule.myTasks[i]);
                 }
@@ -264,7 +264,7 @@ namespace TownOfImpostors.Wrappers
 
                 // Dousing stops if the target vents or dies, the local player dies, or the gap
                 // goes past 1.0.
-                if (_Object.inVent || PlayerExtensions.IsDead(_Object) || PlayerExtensions.IsDead(PlayerControl.LocalPlayer) || IssuerTask.GetTrueDistBetweenPlayers(PlayerControl.LocalPlayer, _Object) > 1.0)
+                if (_Object.inVent || PlayerExtensions.IsDead(_Object) || PlayerExtensions.IsDead(PlayerControl.LocalPlayer) || Utils.GetTrueDistBetweenPlayers(PlayerControl.LocalPlayer, _Object) > 1.0)
                 {
                     StopDousing();
                 }
@@ -281,7 +281,7 @@ namespace TownOfImpostors.Wrappers
                         GameObject indicator = new GameObject("DousedIndicator");
                         indicator.transform.SetParent(holder.transform, false);
                         SpriteRenderer sprite = indicator.AddComponent<SpriteRenderer>();
-                        sprite.sprite = Visitor.state[Thread.DousingIndicator];
+                        sprite.sprite = Visitor.state[SpriteName.DousingIndicator];
                         indicator.transform.localPosition = new Vector3(-0.5f, -0.4f, 0f);
 
                         GameObject ind = new GameObject("DousedPlayerIcon");
@@ -337,14 +337,14 @@ namespace TownOfImpostors.Wrappers
                 }
                 else
                 {
-                    if (raycastObjects && IssuerTask.AnyObjectsBetween(refplayer, PlayerControl.AllPlayerControls[i]))
+                    if (raycastObjects && Utils.AnyObjectsBetween(refplayer, PlayerControl.AllPlayerControls[i]))
                     {
                         continue;
                     }
 
                     if (PlayerControl.AllPlayerControls[i].PlayerId != refplayer.PlayerId)
                     {
-                        double distance = IssuerTask.GetTrueDistBetweenPlayers(PlayerControl.AllPlayerControls[i], refplayer);
+                        double distance = Utils.GetTrueDistBetweenPlayers(PlayerControl.AllPlayerControls[i], refplayer);
                         if (distance < num)
                         {
                             num = distance;

@@ -8,11 +8,11 @@ namespace TownOfImpostors.Wrappers
 {
     /// <summary>
     /// Button that drops the body the local player is carrying. It only shows while the local
-    /// player has an entry whose _HelperIssuer is non-null.
+    /// player has an entry whose Body is non-null.
     /// </summary>
     public class ListenerIssuerWrapper : CustomButton
     {
-        public ListenerIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+        public ListenerIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
         {
         }
 
@@ -33,11 +33,11 @@ namespace TownOfImpostors.Wrappers
             if (PlayerControl.LocalPlayer == null || category == ButtonCategory.Impostor && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
                 || category == ButtonCategory.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
                 || category == ButtonCategory.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
-            if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
+            if (BodyDragging.DraggedBodies.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
             {
-                if (ThreadPredicate.systemPredicate.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out ThreadPredicate.MapperTaskComp playerTasks))
+                if (BodyDragging.DraggedBodies.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out BodyDragging.DragInfo playerTasks))
                 {
-                    if (playerTasks._HelperIssuer == null)
+                    if (playerTasks.Body == null)
                     {
                         return false;
                     }
@@ -54,17 +54,17 @@ namespace TownOfImpostors.Wrappers
         public override bool CanUse()
         {
             if (PlayerControl.LocalPlayer == null) return false;
-            if (!ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
+            if (!BodyDragging.DraggedBodies.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
             {
                 return false;
             }
             // Dropping is blocked while the local player is in a vent or while
-            // ThreadPredicate.m_DescriptorPredicate is set.
-            if (PlayerControl.LocalPlayer.inVent || ThreadPredicate.m_DescriptorPredicate)
+            // BodyDragging.LocalPlayerInVent is set.
+            if (PlayerControl.LocalPlayer.inVent || BodyDragging.LocalPlayerInVent)
             {
                 return false;
             }
-            if (ThreadPredicate.systemPredicate[PlayerControl.LocalPlayer.PlayerId]?._HelperIssuer == null)
+            if (BodyDragging.DraggedBodies[PlayerControl.LocalPlayer.PlayerId]?.Body == null)
             {
                 return false;
             }

@@ -55,11 +55,11 @@ namespace TownOfImpostors.Wrappers
         public static PlayerControl GetDisguise(this PlayerControl playerControl)
         {
             // Throws KeyNotFoundException when the player has no entry; check IsDisguised first.
-            return IssuerTask.GetPlayerById(m_Comparator[playerControl.PlayerId]);
+            return Utils.GetPlayerById(m_Comparator[playerControl.PlayerId]);
         }
         public static PlayerControl GetDisguise(this GameData.OFKOJOKOOAK playerInfo)
         {
-            return IssuerTask.GetPlayerById(m_Comparator[PlayerExtensions.GetPlayerId(playerInfo)]);
+            return Utils.GetPlayerById(m_Comparator[PlayerExtensions.GetPlayerId(playerInfo)]);
         }
         /// <summary>
         /// Keyed by player id; holds each player's original look.

@@ -7,12 +7,12 @@ using UnityEngine;
 namespace TownOfImpostors.Wrappers
 {
     /// <summary>
-    /// Button that starts dragging the body in ThreadPredicate._StrategyPredicate. It hides while
+    /// Button that starts dragging the body in BodyDragging.ClosestDeadBody. It hides while
     /// the local player already holds one.
     /// </summary>
     public class PrinterIssuerWrapper : CustomButton
     {
-        public PrinterIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+        public PrinterIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
         {
         }
 
@@ -21,7 +21,7 @@ namespace TownOfImpostors.Wrappers
             if (CanUse() && !IsCoolingDown())
             {
                 // The RPC carries both the dragger's id and the target's ParentId.
-                RpcHandler.RpcDragBody(PlayerControl.LocalPlayer.PlayerId, ThreadPredicate._StrategyPredicate.ParentId);
+                RpcHandler.RpcDragBody(PlayerControl.LocalPlayer.PlayerId, BodyDragging.ClosestDeadBody.ParentId);
             }
         }
 
@@ -31,12 +31,12 @@ namespace TownOfImpostors.Wrappers
                 || category == ButtonCategory.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
                 || category == ButtonCategory.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
             // Unlike the drop button, a missing entry does not hide this button. Only a non-null
-            // _HelperIssuer does.
-            if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
+            // Body does.
+            if (BodyDragging.DraggedBodies.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
             {
-                if (ThreadPredicate.systemPredicate.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out ThreadPredicate.MapperTaskComp playerTasks))
+                if (BodyDragging.DraggedBodies.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out BodyDragging.DragInfo playerTasks))
                 {
-                    if (playerTasks._HelperIssuer != null)
+                    if (playerTasks.Body != null)
                     {
                         return false;
                     }
@@ -48,19 +48,19 @@ namespace TownOfImpostors.Wrappers
         public override bool CanUse()
         {
             if (PlayerControl.LocalPlayer == null) return false;
-            if (PlayerControl.LocalPlayer.inVent || ThreadPredicate.m_DescriptorPredicate)
+            if (PlayerControl.LocalPlayer.inVent || BodyDragging.LocalPlayerInVent)
             {
                 return false;
             }
-            // For the Doctor category, DefinitionPredicateQueue._MerchantPredicate blocks
+            // For the Doctor category, DoctorRevive.IsReviving blocks
             // dragging.
-            if (category == ButtonCategory.Doctor && DefinitionPredicateQueue._MerchantPredicate)
+            if (category == ButtonCategory.Doctor && DoctorRevive.IsReviving)
             {
                 return false;
             }
-            if (ThreadPredicate._StrategyPredicate != null)
+            if (BodyDragging.ClosestDeadBody != null)
             {
-                var distance = Vector2.Distance(ThreadPredicate._StrategyPredicate.transform.localPosition, PlayerControl.LocalPlayer.transform.localPosition);
+                var distance = Vector2.Distance(BodyDragging.ClosestDeadBody.transform.localPosition, PlayerControl.LocalPlayer.transform.localPosition);
                 // Reach is 0.75 units in local coordinates. A target 0.8 away is refused, and so
                 // is having no target at all.
                 if (distance > 0.75f)

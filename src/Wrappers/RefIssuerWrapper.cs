@@ -14,7 +14,7 @@ namespace TownOfImpostors.Wrappers
     public class RefIssuerWrapper : CustomButton
     {
         public RefIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, 
-            Thread spriteName, Vector2 positionOffset) 
+            SpriteName spriteName, Vector2 positionOffset) 
             : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
 
         public SpriteRenderer writer = null;
@@ -80,7 +80,7 @@ namespace TownOfImpostors.Wrappers
             GameObject SilencerOutlineSpaceObject = new GameObject("DNAFlashOutlineSprite");
             SilencerOutlineSpaceObject.transform.SetParent(killButtonManager.transform, false);
             SpriteRenderer DNAFlashOutlineSprite = SilencerOutlineSpaceObject.AddComponent<SpriteRenderer>();
-            DNAFlashOutlineSprite.sprite = Visitor.state[Thread.DNAFlashOutlineSprite];
+            DNAFlashOutlineSprite.sprite = Visitor.state[SpriteName.DNAFlashOutlineSprite];
             SilencerOutlineSpaceObject.layer = 5;
             SilencerOutlineSpaceObject.transform.position = new Vector3(0f, 0f, 0f);
             SilencerOutlineSpaceObject.transform.localPosition = new Vector3(0f, 0f, -4f);
@@ -88,7 +88,7 @@ namespace TownOfImpostors.Wrappers
             GameObject SilencerOutlineSpaceObject2 = new GameObject("DNAFlashLayerSprite");
             SilencerOutlineSpaceObject2.transform.SetParent(killButtonManager.transform, false);
             SpriteRenderer DNAFlashLayerSprite = SilencerOutlineSpaceObject2.AddComponent<SpriteRenderer>();
-            DNAFlashLayerSprite.sprite = Visitor.state[Thread.DNAFlashLayerSprite];
+            DNAFlashLayerSprite.sprite = Visitor.state[SpriteName.DNAFlashLayerSprite];
             SilencerOutlineSpaceObject2.layer = 5;
             SilencerOutlineSpaceObject2.transform.position = new Vector3(0f, 0f, 0f);
             SilencerOutlineSpaceObject2.transform.localPosition = new Vector3(0f, 0f, -3f);
@@ -96,7 +96,7 @@ namespace TownOfImpostors.Wrappers
             GameObject SilencerOutlineSpaceObject3 = new GameObject("DNASampleTextSprite");
             SilencerOutlineSpaceObject3.transform.SetParent(killButtonManager.transform, false);
             SpriteRenderer DNASampleTextSprite = SilencerOutlineSpaceObject3.AddComponent<SpriteRenderer>();
-            DNASampleTextSprite.sprite = Visitor.state[Thread.DNASampleTextSprite];
+            DNASampleTextSprite.sprite = Visitor.state[SpriteName.DNASampleTextSprite];
             SilencerOutlineSpaceObject3.layer = 5;
             SilencerOutlineSpaceObject3.transform.position = new Vector3(0f, 0f, 0f);
             SilencerOutlineSpaceObject3.transform.localPosition = new Vector3(0f, 0f, -5f);
@@ -104,7 +104,7 @@ namespace TownOfImpostors.Wrappers
             GameObject SilencerOutlineSpaceObject4 = new GameObject("DNAFlashLiquidSprite");
             SilencerOutlineSpaceObject4.transform.SetParent(killButtonManager.transform, false);
             adapter = SilencerOutlineSpaceObject4.AddComponent<SpriteRenderer>();
-            adapter.sprite = Visitor.state[Thread.DNAFlashLiquidSprite];
+            adapter.sprite = Visitor.state[SpriteName.DNAFlashLiquidSprite];
             SilencerOutlineSpaceObject4.layer = 5;
             SilencerOutlineSpaceObject4.transform.position = new Vector3(0f, 0f, 0f);
             SilencerOutlineSpaceObject4.transform.localPosition = new Vector3(0f, 0f, -2f);
@@ -119,13 +119,13 @@ namespace TownOfImpostors.Wrappers
                 // MaxValue means no candidate yet, so any decoy beats it when no player or body
                 // was found.
                 float DistanceFromBodyDNA = float.MaxValue;
-                PlayerControl onlyLivingPlayer = IssuerTask.GetClosestPlayer(PlayerControl.LocalPlayer, true);
-                DeadBody deadBody = IssuerTask.GetClosestDeadBody(PlayerControl.LocalPlayer, true);
+                PlayerControl onlyLivingPlayer = Utils.GetClosestPlayer(PlayerControl.LocalPlayer, true);
+                DeadBody deadBody = Utils.GetClosestDeadBody(PlayerControl.LocalPlayer, true);
                 PlayerControl decoy = Wrapper.GetClosestDecoy(PlayerControl.LocalPlayer, true);
                 PlayerControl targetDNA = null;
                 if (onlyLivingPlayer == null && deadBody != null)
                 {
-                    targetDNA = IssuerTask.GetPlayerById(deadBody.ParentId);
+                    targetDNA = Utils.GetPlayerById(deadBody.ParentId);
                     // The body is measured by its transform position, while living players use
                     // GetTruePosition.
                     DistanceFromBodyDNA = Vector3.Distance(PlayerControl.LocalPlayer.GetTruePosition(), 
@@ -146,7 +146,7 @@ namespace TownOfImpostors.Wrappers
                     // On a tie, the living player is chosen over the body.
                     if (DistanceFromPlayerDNA > DistanceFromBody)
                     {
-                        targetDNA = IssuerTask.GetPlayerById(deadBody.ParentId);
+                        targetDNA = Utils.GetPlayerById(deadBody.ParentId);
                         DistanceFromBodyDNA = DistanceFromBody;
                     }
                     else
@@ -165,7 +165,7 @@ namespace TownOfImpostors.Wrappers
                         DistanceFromBodyDNA = DistanceDecoy;
                         // The decoy's PlayerId is offset by Wrapper.DecoyIdOffset, and subtracting it
                         // gives the id that is looked up.
-                        targetDNA = IssuerTask.GetPlayerById((byte)(decoy.PlayerId - Wrapper.DecoyIdOffset));
+                        targetDNA = Utils.GetPlayerById((byte)(decoy.PlayerId - Wrapper.DecoyIdOffset));
                     }
                 }
                 // This checks the local player's renderer, not the target's, because the preview

@@ -11,7 +11,7 @@ namespace TownOfImpostors.Wrappers;
 /// </summary>
 public class StrategyIssuerWrapper : CustomButton
 {
-    public StrategyIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public StrategyIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -44,15 +44,15 @@ public class StrategyIssuerWrapper : CustomButton
         {
             return false;
         }
-        else if (ThreadPredicate.IsNearVent(PlayerControl.LocalPlayer) == false)
+        else if (BodyDragging.IsNearVent(PlayerControl.LocalPlayer) == false)
         {
             return false;
         }
-        else if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        else if (BodyDragging.DraggedBodies.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
         {
             return false;
         }
-        else if (ThreadPredicate.systemPredicate[PlayerControl.LocalPlayer.PlayerId]?._HelperIssuer == null)
+        else if (BodyDragging.DraggedBodies[PlayerControl.LocalPlayer.PlayerId]?.Body == null)
         {
             return false;
         }

@@ -113,7 +113,7 @@ public static class Wrapper
         SpriteRenderer arrowRenderer = obj2.AddComponent<SpriteRenderer>();
         // Unity layer 5 is the built-in UI layer.
         obj2.layer = 5;
-        arrowRenderer.sprite = Visitor.state[TownOfImpostors.Queues.Thread.bitIssuer];
+        arrowRenderer.sprite = Visitor.state[TownOfImpostors.Queues.SpriteName.bitIssuer];
         arrowRenderer.sortingOrder = -5;
         arrowRenderer.flipX = true;
         arrowRenderer.flipY = true;
@@ -357,7 +357,7 @@ public static class Wrapper
             Vector2 val = refPlayer.transform.position;
             Vector2 vector = new Vector2(targetPlayer.transform.position.x, targetPlayer.transform.position.y) - val;
             float magnitude = vector.magnitude;
-            return IEPBCHBGDOA.HKFKKEKGLHF(val, vector.normalized, magnitude, TownOfImpostors.Queues.IssuerTask.m_SingletonTask);
+            return IEPBCHBGDOA.HKFKKEKGLHF(val, vector.normalized, magnitude, TownOfImpostors.Queues.Utils.ShipAndObjectsLayerMask);
         }
 
         return false;
@@ -410,7 +410,7 @@ public static class Wrapper
         }
         else if (TownOfImpostors.Composer.CustomRoles.IsSheriff(killer.PlayerId) && TownOfImpostors.Common.PlayerExtensions.IsLocalPlayer(killer))
         {
-            TownOfImpostors.Queues.WriterPredicate.m_AdapterPredicate = System.DateTime.UtcNow;
+            TownOfImpostors.Queues.Sheriff.LastKillTime = System.DateTime.UtcNow;
         }
         PlayerPhysics myPhysics = killer.MyPhysics;
         KillAnimation.SetMovement(killer, false);
@@ -464,7 +464,7 @@ public static class Wrapper
     {
         GameObject obj = new GameObject("Smoke");
         SpriteRenderer spriteRenderer = obj.AddComponent<SpriteRenderer>();
-        spriteRenderer.sprite = ((Random.Range(0, 2) == 0) ? Visitor.state[TownOfImpostors.Queues.Thread.proleptIssuer] : Visitor.state[TownOfImpostors.Queues.Thread.semaphoreIssuer]);
+        spriteRenderer.sprite = ((Random.Range(0, 2) == 0) ? Visitor.state[TownOfImpostors.Queues.SpriteName.proleptIssuer] : Visitor.state[TownOfImpostors.Queues.SpriteName.semaphoreIssuer]);
         Vector3 direction = Random.insideUnitCircle;
         obj.transform.position = origin;
         float scale = Random.Range(0.7f, 1.3f);
@@ -485,7 +485,7 @@ public static class Wrapper
     /// </summary>
     public static void SwapDecoy(byte refPlayerId)
     {
-        PlayerControl playerById = TownOfImpostors.Queues.IssuerTask.GetPlayerById(refPlayerId);
+        PlayerControl playerById = TownOfImpostors.Queues.Utils.GetPlayerById(refPlayerId);
         uint petId = TownOfImpostors.Common.PlayerExtensions.GetPetId(playerById);
         if (Mapping.IsDisguised(playerById))
         {
@@ -544,7 +544,7 @@ public static class Wrapper
     /// </summary>
     public static void SetDecoyFlip(byte refPlayerId)
     {
-        PlayerControl playerById = TownOfImpostors.Queues.IssuerTask.GetPlayerById(refPlayerId);
+        PlayerControl playerById = TownOfImpostors.Queues.Utils.GetPlayerById(refPlayerId);
         bool flipX = TownOfImpostors.Common.PlayerExtensions.GetPlayerRenderer(playerById).flipX;
         bool flipX2 = Wrapper.Decoys[refPlayerId].BodyRenderer.flipX;
         Wrapper.Decoys[refPlayerId].BodyRenderer.flipX = flipX;

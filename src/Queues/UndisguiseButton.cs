@@ -9,10 +9,10 @@ namespace TownOfImpostors.Queues
     /// <summary>
     /// Button that takes off the local player's disguise.
     /// </summary>
-    public class ProducerQueue : CustomButton
+    public class UndisguiseButton : CustomButton
     {
-        public ProducerQueue(
-            ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, 
+        public UndisguiseButton(
+            ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, 
             Vector2 positionOffset
         ) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
 

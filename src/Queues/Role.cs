@@ -3,7 +3,7 @@ namespace TownOfImpostors.Queues
     /// <summary>
     /// Role key of CustomRoles.Roles, in the order of RoleInfo.Id.
     /// </summary>
-    public enum TabAppearance
+    public enum Role
     {
         Crewmate,
         Impostor,

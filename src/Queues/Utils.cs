@@ -8,14 +8,14 @@ using UnhollowerBaseLib;
 using UnityEngine;
 
 namespace TownOfImpostors.Queues {
-    public static class IssuerTask {
+    public static class Utils {
         /// <summary>
         /// Built once when the class is first used, from the "Ship" and "Objects" layers; every
         /// between-check in this class uses this mask.
         /// </summary>
-        public static readonly int m_SingletonTask = LayerMask.GetMask(new Il2CppStringArray(new string[] { "Ship", "Objects" }));
-        public static List<CBFIAGIGOFA> m_DefinitionTask = new List<CBFIAGIGOFA>() { (CBFIAGIGOFA)19, (CBFIAGIGOFA)17, (CBFIAGIGOFA)16, (CBFIAGIGOFA)35, (CBFIAGIGOFA)20 };
-        public static Dictionary<byte, DeadBody> propertyTask = new Dictionary<byte, DeadBody>();
+        public static readonly int ShipAndObjectsLayerMask = LayerMask.GetMask(new Il2CppStringArray(new string[] { "Ship", "Objects" }));
+        public static List<CBFIAGIGOFA> SabotageTaskTypes = new List<CBFIAGIGOFA>() { (CBFIAGIGOFA)19, (CBFIAGIGOFA)17, (CBFIAGIGOFA)16, (CBFIAGIGOFA)35, (CBFIAGIGOFA)20 };
+        public static Dictionary<byte, DeadBody> DeadBodies = new Dictionary<byte, DeadBody>();
 
         /// <summary>
         /// The lovers check always runs first. The second check applies only while Field._Rule has
@@ -74,7 +74,7 @@ namespace TownOfImpostors.Queues {
                 float distance = direction.magnitude;
                 // Passes the origin, the unit direction and the full length, so only the segment
                 // up to the target is checked.
-                return IEPBCHBGDOA.HKFKKEKGLHF(origin, direction.normalized, distance, m_SingletonTask);
+                return IEPBCHBGDOA.HKFKKEKGLHF(origin, direction.normalized, distance, ShipAndObjectsLayerMask);
             }
             return false;
         }
@@ -84,7 +84,7 @@ namespace TownOfImpostors.Queues {
                 Vector2 origin = refPlayer.GetTruePosition();
                 Vector2 direction = targetPos - origin;
                 float distance = direction.magnitude;
-                return IEPBCHBGDOA.HKFKKEKGLHF(origin, direction.normalized, distance, m_SingletonTask);
+                return IEPBCHBGDOA.HKFKKEKGLHF(origin, direction.normalized, distance, ShipAndObjectsLayerMask);
             }
             return false;
         }
@@ -164,8 +164,8 @@ namespace TownOfImpostors.Queues {
             double closestDistance = double.MaxValue;
             DeadBody closest = null;
             List<DeadBody> bodies = new List<DeadBody>();
-            if (propertyTask != null) {
-                bodies = propertyTask.Values.ToList();
+            if (DeadBodies != null) {
+                bodies = DeadBodies.Values.ToList();
             }
             if (bodies != null && bodies.Count > 0) {
                 for (int i = 0; i < bodies.Count; i++) {
@@ -195,8 +195,8 @@ namespace TownOfImpostors.Queues {
         }
 
         public static DeadBody GetDeadBodyById(byte id) {
-            if (propertyTask.ContainsKey(id)) {
-                return propertyTask[id];
+            if (DeadBodies.ContainsKey(id)) {
+                return DeadBodies[id];
             }
             return null;
         }
@@ -206,11 +206,11 @@ namespace TownOfImpostors.Queues {
         /// leaving the cache partly filled after the Clear.
         /// </summary>
         public static void UpdateDeadBodies() {
-            propertyTask.Clear();
+            DeadBodies.Clear();
             List<DeadBody> bodies = UnityEngine.Object.FindObjectsOfType<DeadBody>().ToList();
             if (bodies != null && bodies.Count > 0) {
                 for (int i = 0; i < bodies.Count; i++) {
-                    propertyTask.Add(bodies[i].ParentId, bodies[i]);
+                    DeadBodies.Add(bodies[i].ParentId, bodies[i]);
                 }
             }
         }
@@ -282,7 +282,7 @@ namespace TownOfImpostors.Queues {
         }
 
         public static void Reset() {
-            propertyTask.Clear();
+            DeadBodies.Clear();
         }
 
         public static string RemoveLineBreakFromName(string name) {

@@ -12,93 +12,93 @@ namespace TownOfImpostors.Queues
     /// Version text, credits and the streamer-mode toggle on the main menu, plus extra lines under
     /// the ping display.
     /// </summary>
-    internal static class InstancePredicate
+    internal static class VersionText
     {
         /// <summary>
         /// The menu text object whose text contains "Reactor". When none is found, the
         /// VersionShower's own text is used instead.
         /// </summary>
-        public static TextRenderer m_ConfigPredicate = null;
-        public static bool m_MethodPredicate = false;
+        public static TextRenderer ReactorText = null;
+        public static bool HasReactorText = false;
         /// <summary>
         /// Base menu text without the streamer-mode line. It is kept so the full text can be
         /// rebuilt without appending the line twice.
         /// </summary>
-        public static string m_ProcessPredicate = "";
-        public static string _ModelPredicate = "";
+        public static string BaseText = "";
+        public static string StreamerModeLine = "";
         /// <summary>
         /// Streamer mode starts off and is flipped only by ToggleStreamerMode.
         /// </summary>
-        public static bool m_CallbackPredicate = false;
-        public static SpriteRenderer _EventPredicate = null;
-        public static Sprite _MockPredicate = null;
+        public static bool StreamerMode = false;
+        public static SpriteRenderer StreamerButtonRenderer = null;
+        public static Sprite StreamerButtonSprite = null;
 
         [HarmonyPatch(typeof(VersionShower), "Start")]
         private static class VersionShowerStartPatch
         {
             private static void Postfix(VersionShower __instance)
             {
-                TextRenderer[] array = UnityEngine.Object.FindObjectsOfType<TextRenderer>();
+                TextRenderer[] textRenderers = UnityEngine.Object.FindObjectsOfType<TextRenderer>();
                 int i;
                 // If several TextRenderers contain "Reactor", the last one found wins.
-                for (i = 0; i < array.Length; i++)
+                for (i = 0; i < textRenderers.Length; i++)
                 {
-                    if (array[i].Text.Contains("Reactor"))
+                    if (textRenderers[i].Text.Contains("Reactor"))
                     {
-                        m_ConfigPredicate = array[i];
+                        ReactorText = textRenderers[i];
                     }
                 }
-                var onText = m_CallbackPredicate ? "On" : "Off";
+                var onText = StreamerMode ? "On" : "Off";
                 // Unity's bool conversion treats a destroyed object as false, not only null.
-                if (m_ConfigPredicate)
+                if (ReactorText)
                 {
-                    m_MethodPredicate = true;
-                    m_ConfigPredicate.Text += "\n[FFA500FF]Town Of Impostors v1.8.1\nMod by Alex (Alex#0001)\nArt by Sam (Sam#0002)[FFFFFFFF]\n[15EA2AFF]invite.example/town[FFFFFFFF]";
-                    m_ProcessPredicate = m_ConfigPredicate.Text;
+                    HasReactorText = true;
+                    ReactorText.Text += "\n[FFA500FF]Town Of Impostors v1.8.1\nMod by Alex (Alex#0001)\nArt by Sam (Sam#0002)[FFFFFFFF]\n[15EA2AFF]invite.example/town[FFFFFFFF]";
+                    BaseText = ReactorText.Text;
                 }
                 else
                 {
-                    m_MethodPredicate = false;
+                    HasReactorText = false;
                     // Without the "Reactor" text, the credits go onto the game's version text,
                     // prefixed with the game name.
                     __instance.text.Text = "Among Us " + __instance.text.Text + "\n[FFA500FF]Town Of Impostors v1.8.1\nMod by Alex (Alex#0001)\nArt by Sam (Sam#0002)[FFFFFFFF]\n[15EA2AFF]invite.example/town[FFFFFFFF]";
-                    m_ProcessPredicate = __instance.text.Text;
+                    BaseText = __instance.text.Text;
                 }
                 // The streamer line is appended only after the base text is stored, so
-                // m_ProcessPredicate never includes it.
-                _ModelPredicate = "\n[1FB8FFFF]Streamer Mode: " + onText + "[FFFFFFFF]";
-                if (m_ConfigPredicate)
+                // BaseText never includes it.
+                StreamerModeLine = "\n[1FB8FFFF]Streamer Mode: " + onText + "[FFFFFFFF]";
+                if (ReactorText)
                 {
-                    m_ConfigPredicate.Text = m_ProcessPredicate + _ModelPredicate;
+                    ReactorText.Text = BaseText + StreamerModeLine;
                 }
                 else
                 {
-                    __instance.text.Text = m_ProcessPredicate + _ModelPredicate;
+                    __instance.text.Text = BaseText + StreamerModeLine;
                 }
-                GameObject gameObject = GameObject.Find("BottomButtons");
+                GameObject bottomButtons = GameObject.Find("BottomButtons");
                 // The toggle button is created only when a "BottomButtons" object exists.
-                if (gameObject != null)
+                if (bottomButtons != null)
                 {
-                    var path = m_CallbackPredicate ? "TownOfImpostors.Resources.UI.stream_mode_on.png" : "TownOfImpostors.Resources.UI.stream_mode.png";
+                    var path = StreamerMode ? "TownOfImpostors.Resources.UI.stream_mode_on.png" : "TownOfImpostors.Resources.UI.stream_mode.png";
                     // The sprite rect reads texture.width and texture.height after loading, so it
                     // covers the loaded image rather than the initial 2x2 size.
                     Texture2D texture = new Texture2D(2, 2, TextureFormat.ARGB32, false);
                     var assembly = Assembly.GetExecutingAssembly();
                     using var stream = assembly.GetManifestResourceStream(path);
-                    var bytesArray = IssuerTask.ReadFully(stream);
-                    SchemaPredicateQueue.LoadImage(texture, bytesArray, false);
+                    var bytesArray = Utils.ReadFully(stream);
+                    ImageLoader.LoadImage(texture, bytesArray, false);
                     // Pivot at the center, 175 pixels per unit.
-                    _MockPredicate = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 175f);
-                    GameObject gameObject2 = new GameObject("StreamerModeButton");
-                    gameObject2.transform.SetParent(gameObject.transform, false);
+                    StreamerButtonSprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 175f);
+                    GameObject streamerButton = new GameObject("StreamerModeButton");
+                    streamerButton.transform.SetParent(bottomButtons.transform, false);
                     // Layer 5 is Unity's built-in UI layer.
-                    gameObject2.layer = 5;
-                    gameObject2.transform.position = new Vector3(0f, 0f, 0f);
-                    gameObject2.transform.localPosition = new Vector3(0f, 0f, 0f);
-                    _EventPredicate = gameObject2.AddComponent<SpriteRenderer>();
-                    _EventPredicate.sprite = _MockPredicate;
-                    PassiveButton passiveButton = gameObject2.AddComponent<PassiveButton>();
-                    BoxCollider2D boxCollider = gameObject2.AddComponent<BoxCollider2D>();
+                    streamerButton.layer = 5;
+                    streamerButton.transform.position = new Vector3(0f, 0f, 0f);
+                    streamerButton.transform.localPosition = new Vector3(0f, 0f, 0f);
+                    StreamerButtonRenderer = streamerButton.AddComponent<SpriteRenderer>();
+                    StreamerButtonRenderer.sprite = StreamerButtonSprite;
+                    PassiveButton passiveButton = streamerButton.AddComponent<PassiveButton>();
+                    BoxCollider2D boxCollider = streamerButton.AddComponent<BoxCollider2D>();
                     boxCollider.isTrigger = true;
                     boxCollider.size = new Vector2(0.75f, 0.75f);
                     // Hover events are replaced with empty ones and the click event is rebuilt, so
@@ -118,28 +118,28 @@ namespace TownOfImpostors.Queues
         /// Flips streamer mode, swaps the button image and rebuilds the menu text from the stored
         /// base plus the new streamer line. It writes to the button created in the Start postfix.
         /// </summary>
-        public static void ToggleStreamerMode(VersionShower __instance)
+        public static void ToggleStreamerMode(VersionShower versionShower)
         {
-            m_CallbackPredicate = !m_CallbackPredicate;
-            var onText = m_CallbackPredicate ? "On" : "Off";
-            _ModelPredicate = "\n[1FB8FFFF]Streamer Mode: " + onText + "[FFFFFFFF]";
-            var path = m_CallbackPredicate ? "TownOfImpostors.Resources.UI.stream_mode_on.png" : "TownOfImpostors.Resources.UI.stream_mode.png";
+            StreamerMode = !StreamerMode;
+            var onText = StreamerMode ? "On" : "Off";
+            StreamerModeLine = "\n[1FB8FFFF]Streamer Mode: " + onText + "[FFFFFFFF]";
+            var path = StreamerMode ? "TownOfImpostors.Resources.UI.stream_mode_on.png" : "TownOfImpostors.Resources.UI.stream_mode.png";
             Texture2D texture = new Texture2D(2, 2, TextureFormat.ARGB32, false);
             var assembly = Assembly.GetExecutingAssembly();
             using var stream = assembly.GetManifestResourceStream(path);
-            var bytesArray = IssuerTask.ReadFully(stream);
-            SchemaPredicateQueue.LoadImage(texture, bytesArray, false);
-            Object.Destroy(_MockPredicate.texture);
-            Object.Destroy(_MockPredicate);
-            _MockPredicate = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 175f);
-            _EventPredicate.sprite = _MockPredicate;
-            if (m_ConfigPredicate)
+            var bytesArray = Utils.ReadFully(stream);
+            ImageLoader.LoadImage(texture, bytesArray, false);
+            Object.Destroy(StreamerButtonSprite.texture);
+            Object.Destroy(StreamerButtonSprite);
+            StreamerButtonSprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 175f);
+            StreamerButtonRenderer.sprite = StreamerButtonSprite;
+            if (ReactorText)
             {
-                m_ConfigPredicate.Text = m_ProcessPredicate + _ModelPredicate;
+                ReactorText.Text = BaseText + StreamerModeLine;
             }
             else
             {
-                __instance.text.Text = m_ProcessPredicate + _ModelPredicate;
+                versionShower.text.Text = BaseText + StreamerModeLine;
             }
         }
 
@@ -153,28 +153,28 @@ namespace TownOfImpostors.Queues
                 if (PlayerControl.LocalPlayer.PlayerDataNotNull() && PlayerControl.LocalPlayer.HatRenderer?.Hat != null)
                 {
                     var hatName = PlayerControl.LocalPlayer.HatRenderer.Hat.name;
-                    // _Token is checked before m_Specification, so a hat in both uses the _Token
-                    // entry. An empty or null m_WriterTask credits "the community".
-                    if (Merchant._Token.ContainsKey(hatName))
+                    // MainHats is checked before OtherHats, so a hat in both uses the MainHats
+                    // entry. An empty or null Author credits "the community".
+                    if (CustomHats.MainHats.ContainsKey(hatName))
                     {
-                        if (!string.IsNullOrEmpty(Merchant._Token[hatName].m_WriterTask))
+                        if (!string.IsNullOrEmpty(CustomHats.MainHats[hatName].Author))
                         {
-                            __instance.text.Text += "\n[1FB8FFFF]" + Merchant._Token[hatName].poolTask + " by " + Merchant._Token[hatName].m_WriterTask + "[FFFFFFFF]";
+                            __instance.text.Text += "\n[1FB8FFFF]" + CustomHats.MainHats[hatName].DisplayName + " by " + CustomHats.MainHats[hatName].Author + "[FFFFFFFF]";
                         }
                         else
                         {
-                            __instance.text.Text += "\n[1FB8FFFF]" + Merchant._Token[hatName].poolTask + " by the community[FFFFFFFF]";
+                            __instance.text.Text += "\n[1FB8FFFF]" + CustomHats.MainHats[hatName].DisplayName + " by the community[FFFFFFFF]";
                         }
                     }
-                    else if (Merchant.m_Specification.ContainsKey(hatName))
+                    else if (CustomHats.OtherHats.ContainsKey(hatName))
                     {
-                        if (!string.IsNullOrEmpty(Merchant.m_Specification[hatName].m_WriterTask))
+                        if (!string.IsNullOrEmpty(CustomHats.OtherHats[hatName].Author))
                         {
-                            __instance.text.Text += "\n[1FB8FFFF]" + Merchant.m_Specification[hatName].poolTask + " by " + Merchant.m_Specification[hatName].m_WriterTask + "[FFFFFFFF]";
+                            __instance.text.Text += "\n[1FB8FFFF]" + CustomHats.OtherHats[hatName].DisplayName + " by " + CustomHats.OtherHats[hatName].Author + "[FFFFFFFF]";
                         }
                         else
                         {
-                            __instance.text.Text += "\n[1FB8FFFF]" + Merchant.m_Specification[hatName].poolTask + " by the community[FFFFFFFF]";
+                            __instance.text.Text += "\n[1FB8FFFF]" + CustomHats.OtherHats[hatName].DisplayName + " by the community[FFFFFFFF]";
                         }
                     }
                 }

@@ -3,14 +3,14 @@ using HarmonyLib;
 
 namespace TownOfImpostors.Queues
 { 
-    public static class IssuerPredicateQueue
+    public static class StreamerModePatches
     {
         [HarmonyPatch(typeof(GameStartManager), nameof(GameStartManager.Start))]
-        public static class ManagerPredicateWorker
+        public static class GameStartManagerStartPatch
          {
              private static void Postfix(GameStartManager __instance)
              {
-                 if (InstancePredicate.m_CallbackPredicate)
+                 if (VersionText.StreamerMode)
                  {
                      // In hidden-code mode, the lobby code is put on the clipboard before the room
                      // name field is blanked.
@@ -21,11 +21,11 @@ namespace TownOfImpostors.Queues
          }
 
         [HarmonyPatch(typeof(TextBox), nameof(TextBox.SetText))]
-        public static class InterpreterTask
+        public static class TextBoxSetTextPatch
         {
             private static void Postfix(TextBox __instance)
             {
-                if (InstancePredicate.m_CallbackPredicate)
+                if (VersionText.StreamerMode)
                 {
                     // Only the GameIdText box is masked. Its display shows one asterisk per
                     // character typed.

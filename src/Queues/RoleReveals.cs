@@ -9,51 +9,51 @@ using TownOfImpostors.Composer;
 namespace TownOfImpostors.Queues
 {
     /// <summary>
-    /// Per-round state for informant reveals. m_Manager holds the revealed players by PlayerId,
-    /// m_Serializer holds those among them seen dead, and m_Params holds one arrow per target.
+    /// Per-round state for informant reveals. RevealedPlayers holds the revealed players by PlayerId,
+    /// DeadRevealedPlayers holds those among them seen dead, and Arrows holds one arrow per target.
     /// Reset clears all three between rounds.
     /// </summary>
-    public static class TaskPredicateQueue
+    public static class RoleReveals
     {
-        public static List<RuleTask> m_Params                  = new List<RuleTask>();
-        public static Dictionary<byte, PlayerControl> m_Manager     = new Dictionary<byte, PlayerControl>();
-        public static HashSet<byte> m_Serializer            = new HashSet<byte>();
+        public static List<TargetArrow> Arrows                  = new List<TargetArrow>();
+        public static Dictionary<byte, PlayerControl> RevealedPlayers     = new Dictionary<byte, PlayerControl>();
+        public static HashSet<byte> DeadRevealedPlayers            = new HashSet<byte>();
 
         /// <summary>
-        /// Ties one arrow to the player it points at. m_ParamTask is the target and
-        /// m_InitializerTask is the arrow component.
+        /// Ties one arrow to the player it points at. Target is the target and
+        /// Arrow is the arrow component.
         /// </summary>
-        public class RuleTask
+        public class TargetArrow
         {
-            public PlayerControl  m_ParamTask;
-            public ArrowBehaviour m_InitializerTask;
+            public PlayerControl  Target;
+            public ArrowBehaviour Arrow;
         }
 
         public static void Update()
         {
             // The keys are copied first because RevealInformantProcess can call
-            // AddRevealedInformant, and changing m_Manager while enumerating its key view would
+            // AddRevealedInformant, and changing RevealedPlayers while enumerating its key view would
             // throw.
-            List<byte> source = m_Manager.Keys.ToList();
+            List<byte> playerIds = RevealedPlayers.Keys.ToList();
 
-            for (int i = 0; i < source.Count; ++i)
+            for (int i = 0; i < playerIds.Count; ++i)
             {
                 PlayerControl target = null;
 
-                if (m_Manager.TryGetValue(source[i], out target))
+                if (RevealedPlayers.TryGetValue(playerIds[i], out target))
                 {
                     if (target != null && target.PlayerDataNotNull())
                     {
                         if (target.IsDead())
                         {
-                            if (!m_Serializer.Contains(target.PlayerId))
+                            if (!DeadRevealedPlayers.Contains(target.PlayerId))
                             {
-                                m_Serializer.Add(target.PlayerId);
+                                DeadRevealedPlayers.Add(target.PlayerId);
                             }
-                            // This only holds once every tracked player in m_Manager is also in
-                            // m_Serializer, which means all of them are dead. The local impostor's
+                            // This only holds once every tracked player in RevealedPlayers is also in
+                            // DeadRevealedPlayers, which means all of them are dead. The local impostor's
                             // notice with Id 998 is then taken off the task list.
-                            if (m_Manager.Count == m_Serializer.Count)
+                            if (RevealedPlayers.Count == DeadRevealedPlayers.Count)
                             {
                                 if (PlayerControl.LocalPlayer.PlayerDataNotNull())
                                 {
@@ -65,11 +65,11 @@ namespace TownOfImpostors.Queues
                                             // advances, so the item right after a removed one is
                                             // not checked in this pass. A second entry with Id 998
                                             // sitting right behind the first would stay.
-                                            for (int pg = 0; pg < PlayerControl.LocalPlayer.myTasks.Count; ++pg)
+                                            for (int taskIndex = 0; taskIndex < PlayerControl.LocalPlayer.myTasks.Count; ++taskIndex)
                                             {
-                                                if (PlayerControl.LocalPlayer.myTasks[pg].Id == 998)
+                                                if (PlayerControl.LocalPlayer.myTasks[taskIndex].Id == 998)
                                                 {
-                                                    PlayerControl.LocalPlayer.myTasks.RemoveAt(pg);
+                                                    PlayerControl.LocalPlayer.myTasks.RemoveAt(taskIndex);
                                                 }
                                             }
                                         }
@@ -80,50 +80,50 @@ namespace TownOfImpostors.Queues
                         else
                         {
                             // A tracked player who was dead but is alive again runs the reveal
-                            // once more, and is then dropped from m_Serializer so it does not
+                            // once more, and is then dropped from DeadRevealedPlayers so it does not
                             // repeat every frame.
-                            if (m_Serializer.Contains(target.PlayerId))
+                            if (DeadRevealedPlayers.Contains(target.PlayerId))
                             {
                                 RevealInformantProcess(target);
-                                m_Serializer.Remove(target.PlayerId);
+                                DeadRevealedPlayers.Remove(target.PlayerId);
                             }
                         }
                     }
                 }
             }
             
-            for(int i = 0; i < m_Params.Count; ++i)
+            for(int i = 0; i < Arrows.Count; ++i)
             {
-                if (m_Params[i].m_ParamTask != null)
+                if (Arrows[i].Target != null)
                 {
                     // The arrow is hidden while its target is dead or while a meeting or exile
                     // screen is up. It is shown again as soon as none of these apply.
-                    if (m_Params[i].m_ParamTask.IsDead() || MeetingHud.Instance != null || ExileController.Instance != null)
+                    if (Arrows[i].Target.IsDead() || MeetingHud.Instance != null || ExileController.Instance != null)
                     {
-                        m_Params[i].m_InitializerTask.gameObject.SetActive(false);
+                        Arrows[i].Arrow.gameObject.SetActive(false);
                     }
                     else
                     {
-                        m_Params[i].m_InitializerTask.gameObject.SetActive(true);
+                        Arrows[i].Arrow.gameObject.SetActive(true);
                     }
                     // The target position is set every frame, even while the arrow is hidden, so
                     // it is current the moment the arrow shows again.
-                    m_Params[i].m_InitializerTask.target = m_Params[i].m_ParamTask.transform.position;
+                    Arrows[i].Arrow.target = Arrows[i].Target.transform.position;
 
                     // Unity reports eulerAngles.z in the range 0 to 360. Angles above 90 and up to
                     // 270 mean the arrow points left, so the sprite is flipped vertically to keep
                     // it upright; 0 and the range above 270 keep it unflipped.
-                    if (m_Params[i].m_InitializerTask.transform.eulerAngles.z > 0         && m_Params[i].m_InitializerTask.transform.eulerAngles.z <= 90)
+                    if (Arrows[i].Arrow.transform.eulerAngles.z > 0         && Arrows[i].Arrow.transform.eulerAngles.z <= 90)
                     {
-                        m_Params[i].m_InitializerTask.image.flipY = false;
+                        Arrows[i].Arrow.image.flipY = false;
                     }
-                    else if (m_Params[i].m_InitializerTask.transform.eulerAngles.z > 90   && m_Params[i].m_InitializerTask.transform.eulerAngles.z <= 270)
+                    else if (Arrows[i].Arrow.transform.eulerAngles.z > 90   && Arrows[i].Arrow.transform.eulerAngles.z <= 270)
                     {
-                        m_Params[i].m_InitializerTask.image.flipY = true;
+                        Arrows[i].Arrow.image.flipY = true;
                     }
                     else
                     {
-                        m_Params[i].m_InitializerTask.image.flipY = false;
+                        Arrows[i].Arrow.image.flipY = false;
                     }
                 }
             }
@@ -137,11 +137,11 @@ namespace TownOfImpostors.Queues
         {
             if (targetPlayer != null)
             {
-                for (int j = 0; j < m_Params.Count; ++j)
+                for (int j = 0; j < Arrows.Count; ++j)
                 {
-                    if (m_Params[j].m_ParamTask != null)
+                    if (Arrows[j].Target != null)
                     {
-                        if (m_Params[j].m_ParamTask.PlayerId == targetPlayer.PlayerId)
+                        if (Arrows[j].Target.PlayerId == targetPlayer.PlayerId)
                         {
                             return;
                         }
@@ -150,22 +150,22 @@ namespace TownOfImpostors.Queues
 
                 // The arrow hangs under a parent object that is a child of the target, so it is
                 // cleaned up along with the target's object.
-                var arrowPrefab              = new GameObject("InformantArrowParent");
-                arrowPrefab.transform.SetParent(targetPlayer.transform, false);
+                var arrowParent              = new GameObject("InformantArrowParent");
+                arrowParent.transform.SetParent(targetPlayer.transform, false);
                 
-                var informantArrowPrefab     = new GameObject("InformantArrow");
-                informantArrowPrefab.transform.SetParent(arrowPrefab.transform, false);
+                var arrowObject     = new GameObject("InformantArrow");
+                arrowObject.transform.SetParent(arrowParent.transform, false);
                 
-                var arrow                    = informantArrowPrefab.AddComponent<ArrowBehaviour>();
+                var arrow                    = arrowObject.AddComponent<ArrowBehaviour>();
                                 
-                var arrowSpriteRenderer      = informantArrowPrefab.AddComponent<SpriteRenderer>();
+                var arrowSpriteRenderer      = arrowObject.AddComponent<SpriteRenderer>();
                 
                 arrow.image                  = arrowSpriteRenderer;
                 
                 // Layer 5 is Unity's built-in UI layer.
-                informantArrowPrefab.layer   = 5;
+                arrowObject.layer   = 5;
                 
-                arrowSpriteRenderer.sprite   = Visitor.state[Thread.Arrow];
+                arrowSpriteRenderer.sprite   = Visitor.state[SpriteName.Arrow];
                 arrowSpriteRenderer.sortingOrder = -5;
                 // The arrow uses the target's player material, and both of its colour slots are
                 // set to one value so the arrow is drawn in a single colour.
@@ -176,10 +176,10 @@ namespace TownOfImpostors.Queues
 
                 arrowSpriteRenderer.flipX = true;
                                 
-                m_Params.Add(new RuleTask
+                Arrows.Add(new TargetArrow
                 {
-                    m_ParamTask        = targetPlayer,
-                    m_InitializerTask  = arrow
+                    Target        = targetPlayer,
+                    Arrow  = arrow
                 });
             }
         }
@@ -215,31 +215,31 @@ namespace TownOfImpostors.Queues
                     }
                 }
 
-                List<TabAppearance> msgStrings = CustomRoles.Roles.Keys.ToList();
+                List<Role> roles = CustomRoles.Roles.Keys.ToList();
 
-                for(int i = 0; i < msgStrings.Count; ++i)
+                for(int i = 0; i < roles.Count; ++i)
                 {
-                    CustomRoles.RoleEntry predicate = CustomRoles.Roles[msgStrings[i]];
+                    CustomRoles.RoleEntry roleEntry = CustomRoles.Roles[roles[i]];
 
-                    if (predicate.Info.IsCrewmate)
+                    if (roleEntry.Info.IsCrewmate)
                     {
-                        for (int j = 0; j < predicate.PlayerIds.Count; ++j)
+                        for (int j = 0; j < roleEntry.PlayerIds.Count; ++j)
                         {
-                            PlayerControl playerByRef = predicate.PlayerIds[j].GetPlayerById();
+                            PlayerControl playerByRef = roleEntry.PlayerIds[j].GetPlayerById();
 
                             if (playerByRef != null)
                             {
-                                playerByRef.SetupName(predicate.Info);
+                                playerByRef.SetupName(roleEntry.Info);
                                 if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
                                 {
                                     Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = predicate.Info.Color;
+                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = roleEntry.Info.Color;
                                 }
                                 else
                                 {
                                     Mapping.AddOriginalLook(playerByRef);
                                     Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = predicate.Info.Color;
+                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = roleEntry.Info.Color;
                                 }
                             }
                         }
@@ -256,23 +256,23 @@ namespace TownOfImpostors.Queues
         {
             if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeArsonistAfterTasks))
             {
-                for (int j = 0; j < CustomRoles.Roles[TabAppearance.Arsonist].PlayerIds.Count; ++j)
+                for (int j = 0; j < CustomRoles.Roles[Role.Arsonist].PlayerIds.Count; ++j)
                 {
-                    PlayerControl playerByRef = CustomRoles.Roles[TabAppearance.Arsonist].PlayerIds[j].GetPlayerById();
+                    PlayerControl playerByRef = CustomRoles.Roles[Role.Arsonist].PlayerIds[j].GetPlayerById();
 
                     if (playerByRef != null)
                     {
-                        playerByRef.SetupName(CustomRoles.Roles[TabAppearance.Arsonist].Info);
+                        playerByRef.SetupName(CustomRoles.Roles[Role.Arsonist].Info);
                         if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
                         {
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Arsonist].Info.Color;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Arsonist].Info.Color;
                         }
                         else
                         {
                             Mapping.AddOriginalLook(playerByRef);
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Arsonist].Info.Color;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Arsonist].Info.Color;
                         }
                     }
                 }
@@ -283,23 +283,23 @@ namespace TownOfImpostors.Queues
         {
             if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeJesterAfterTasks))
             {
-                for (int j = 0; j < CustomRoles.Roles[TabAppearance.Jester].PlayerIds.Count; ++j)
+                for (int j = 0; j < CustomRoles.Roles[Role.Jester].PlayerIds.Count; ++j)
                 {
-                    PlayerControl playerByRef = CustomRoles.Roles[TabAppearance.Jester].PlayerIds[j].GetPlayerById();
+                    PlayerControl playerByRef = CustomRoles.Roles[Role.Jester].PlayerIds[j].GetPlayerById();
 
                     if (playerByRef != null)
                     {
-                        playerByRef.SetupName(CustomRoles.Roles[TabAppearance.Jester].Info);
+                        playerByRef.SetupName(CustomRoles.Roles[Role.Jester].Info);
                         if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
                         {
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Jester].Info.Color;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Jester].Info.Color;
                         }
                         else
                         {
                             Mapping.AddOriginalLook(playerByRef);
                             Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Jester].Info.Color;
+                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Jester].Info.Color;
                         }
                     }
                 }
@@ -307,13 +307,13 @@ namespace TownOfImpostors.Queues
         }
 
         /// <summary>
-        /// Adding the same player twice is ignored, so a player is only counted once in m_Manager.
+        /// Adding the same player twice is ignored, so a player is only counted once in RevealedPlayers.
         /// </summary>
         public static void AddRevealedInformant(PlayerControl refPlayer)
         {
-            if (!m_Manager.ContainsKey(refPlayer.PlayerId))
+            if (!RevealedPlayers.ContainsKey(refPlayer.PlayerId))
             {
-                m_Manager.Add(refPlayer.PlayerId, refPlayer);
+                RevealedPlayers.Add(refPlayer.PlayerId, refPlayer);
             }
         }
 
@@ -326,7 +326,7 @@ namespace TownOfImpostors.Queues
         {
             if (EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorNotified))
             {
-                if (!m_Manager.ContainsKey(refPlayer.PlayerId))
+                if (!RevealedPlayers.ContainsKey(refPlayer.PlayerId))
                 {
                     if (remainingTasks <= EventPredicateWorker.GetValueFromReference(LcidList.TasksLeftWhenImpostorsNotified))
                     {
@@ -347,7 +347,7 @@ namespace TownOfImpostors.Queues
             {
                 // The notice uses task Id 998. If one is already in the list, no second copy is
                 // added.
-                bool visible = true;
+                bool showNotice = true;
 
                 if (PlayerControl.LocalPlayer != null)
                 {
@@ -357,40 +357,40 @@ namespace TownOfImpostors.Queues
                         {
                             if (PlayerControl.LocalPlayer.myTasks[i].Id == 998)
                             {
-                                visible = false;
+                                showNotice = false;
                             }
                         }
                     }
                 }
                 
-                if (visible)
+                if (showNotice)
                 {
-                    var text = new GameObject("RevealedText").AddComponent<ImportantTextTask>();
-                    text.GJAPPOMNAIO(998);
-                    text.transform.SetParent(refPlayer.transform, false);
+                    var revealedText = new GameObject("RevealedText").AddComponent<ImportantTextTask>();
+                    revealedText.GJAPPOMNAIO(998);
+                    revealedText.transform.SetParent(refPlayer.transform, false);
 
-                    text.Text = "[FF0000FF]YOU ARE REVEALED!\n[FFFFFFFF]";
+                    revealedText.Text = "[FF0000FF]YOU ARE REVEALED!\n[FFFFFFFF]";
 
                     // The notice is inserted at index 0 so it is listed above the real tasks.
-                    refPlayer.myTasks.Insert(0, text);
+                    refPlayer.myTasks.Insert(0, revealedText);
                 }
             }
             else if (PlayerControl.LocalPlayer.IsImpostor())
             {
-                refPlayer.SetupName(CustomRoles.Roles[TabAppearance.Informant].Info);
+                refPlayer.SetupName(CustomRoles.Roles[Role.Informant].Info);
                 if (Mapping.expression.ContainsKey(refPlayer.PlayerId))
                 {
                     Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
-                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask    = CustomRoles.Roles[TabAppearance.Informant].Info.Color;
+                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Informant].Info.Color;
                 }
                 else
                 {
                     Mapping.AddOriginalLook(refPlayer);
                     Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
-                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask = CustomRoles.Roles[TabAppearance.Informant].Info.Color;
+                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask = CustomRoles.Roles[Role.Informant].Info.Color;
                 }
 
-                bool visible            = true;
+                bool showNotice            = true;
 
                 if (PlayerControl.LocalPlayer.PlayerDataNotNull())
                 {
@@ -402,14 +402,14 @@ namespace TownOfImpostors.Queues
                             {
                                 if (PlayerControl.LocalPlayer.myTasks[i].Id == 998)
                                 {
-                                    visible = false;
+                                    showNotice = false;
                                 }
                             }
                         }
                     }
                 }
 
-                if (visible)
+                if (showNotice)
                 {
                     var informantRevealedText = new GameObject("InformantRevealedText").AddComponent<ImportantTextTask>();
                     informantRevealedText.GJAPPOMNAIO(998);
@@ -425,7 +425,7 @@ namespace TownOfImpostors.Queues
 
                 if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowInformantArrows))
                 {
-                    TaskPredicateQueue.AddArrow(refPlayer);
+                    RoleReveals.AddArrow(refPlayer);
                 }
             }
         }
@@ -460,18 +460,18 @@ namespace TownOfImpostors.Queues
                     {
                         if (PlayerControl.LocalPlayer.myTasks != null)
                         {
-                            bool visible = false;
+                            bool noticeShown = false;
 
                             for (int i = 0; i < PlayerControl.LocalPlayer.myTasks.Count; ++i)
                             {
                                 if (PlayerControl.LocalPlayer.myTasks[i].Id == 997)
                                 {
-                                    visible = true;
+                                    noticeShown = true;
                                     break;
                                 }
                             }
 
-                            if (!visible)
+                            if (!noticeShown)
                             {
                                 var informantInformedText = new GameObject("InformantInformedText").AddComponent<ImportantTextTask>();
                                 informantInformedText.GJAPPOMNAIO(997);
@@ -487,7 +487,7 @@ namespace TownOfImpostors.Queues
 
                     if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowInformantArrows))
                     {
-                        TaskPredicateQueue.AddArrow(PlayerControl.AllPlayerControls[j]);
+                        RoleReveals.AddArrow(PlayerControl.AllPlayerControls[j]);
                     }
                 }
             }
@@ -498,9 +498,9 @@ namespace TownOfImpostors.Queues
 
         public static void Reset()
         {
-            m_Manager.Clear();
-            m_Serializer.Clear();
-            m_Params.Clear();
+            RevealedPlayers.Clear();
+            DeadRevealedPlayers.Clear();
+            Arrows.Clear();
         }
     }
 }

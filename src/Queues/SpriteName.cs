@@ -4,7 +4,7 @@ namespace TownOfImpostors.Queues
     /// Key of each embedded sprite. Common/OperativeGadgets.cs reads the map markers by number (32, 46, 47
     /// and 48), so the members keep their declared order.
     /// </summary>
-    public enum Thread
+    public enum SpriteName
     {
         ATA_SPRITE,
         Arrow,

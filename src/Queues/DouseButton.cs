@@ -15,11 +15,11 @@ namespace TownOfImpostors.Queues;
 /// <summary>
 /// Douse button, with an optional fuel counter.
 /// </summary>
-public class ConsumerQueue : CustomButton
+public class DouseButton : CustomButton
 {
-    public TextRenderer m_Pool = null;
+    public TextRenderer FuelText = null;
 
-    public ConsumerQueue(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DouseButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -28,11 +28,11 @@ public class ConsumerQueue : CustomButton
         base.Setup();
         // A cloned timer text in orange-red shows the remaining fuel. It stays blank unless
         // ArsonistMustRefuel is on.
-        m_Pool = Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
-        m_Pool.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
-        m_Pool.transform.position += new Vector3(-0.3f, 0.15f, 0f);
-        m_Pool.Color = new Color(1f, 0.2f, 0f, 1f);
-        m_Pool.Text = "";
+        FuelText = Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
+        FuelText.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+        FuelText.transform.position += new Vector3(-0.3f, 0.15f, 0f);
+        FuelText.Color = new Color(1f, 0.2f, 0f, 1f);
+        FuelText.Text = "";
     }
 
     public override void OnClickAction()
@@ -60,15 +60,15 @@ public class ConsumerQueue : CustomButton
     {
         // CanUse also refreshes the counter text. With refuelling required it shows Field.m_Event,
         // otherwise it is cleared.
-        if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel) && m_Pool != null)
+        if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel) && FuelText != null)
         {
-            m_Pool.Text = Field.m_Event.ToString();
+            FuelText.Text = Field.m_Event.ToString();
         }
         else
         {
-            if (m_Pool != null)
+            if (FuelText != null)
             {
-                m_Pool.Text = "";
+                FuelText.Text = "";
             }
         }
         // Blocked while Field.m_Request is set, or when refuelling is required and Field.m_Event

@@ -10,9 +10,9 @@ namespace TownOfImpostors.Queues;
 /// <summary>
 /// Opens the cameras remotely.
 /// </summary>
-public class PublisherQueue : CustomButton
+public class RemoteCamerasButton : CustomButton
 {
-    public PublisherQueue(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public RemoteCamerasButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -22,10 +22,10 @@ public class PublisherQueue : CustomButton
         {
             // CameraConsole's range is stretched to 99999 just for this click, then put back to
             // the saved value. The save must come before the override.
-            float _Bufferredistance = ConsoleCache.CameraConsole.usableDistance;
+            float savedDistance = ConsoleCache.CameraConsole.usableDistance;
             ConsoleCache.CameraConsole.usableDistance = 99999f;
             ConsoleCache.CameraPassiveButton.OnClick.Invoke();
-            ConsoleCache.CameraConsole.usableDistance = _Bufferredistance;
+            ConsoleCache.CameraConsole.usableDistance = savedDistance;
             StartCooldown();
             // With AgentShareCooldown set, all agent abilities start their cooldowns together.
             if (EventPredicateWorker.GetBoolFromReference(LcidList.AgentShareCooldown))

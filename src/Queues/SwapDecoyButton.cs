@@ -13,9 +13,9 @@ namespace TownOfImpostors.Queues;
 /// <summary>
 /// Swaps the local player with their decoy.
 /// </summary>
-public class StructQueue : CustomButton
+public class SwapDecoyButton : CustomButton
 {
-    public StructQueue(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public SwapDecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -25,9 +25,9 @@ public class StructQueue : CustomButton
         {
             // A held body is dropped before the swap. Both checks guard the indexer against a
             // missing entry.
-            if (ThreadPredicate.systemPredicate.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+            if (BodyDragging.DraggedBodies.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
             {
-                if (ThreadPredicate.systemPredicate[PlayerControl.LocalPlayer.PlayerId]._HelperIssuer != null)
+                if (BodyDragging.DraggedBodies[PlayerControl.LocalPlayer.PlayerId].Body != null)
                 {
                     RpcHandler.RpcDropBody(PlayerControl.LocalPlayer.PlayerId);
                 }
@@ -56,7 +56,7 @@ public class StructQueue : CustomButton
         {
             return false;
         }
-        else if (PlayerControl.LocalPlayer.inVent || ThreadPredicate.m_DescriptorPredicate)
+        else if (PlayerControl.LocalPlayer.inVent || BodyDragging.LocalPlayerInVent)
         {
             return false;
         }

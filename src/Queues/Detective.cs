@@ -12,54 +12,54 @@ namespace TownOfImpostors.Queues
     /// Footprint trails for the detective, the window in which killers leave bloody prints, and
     /// body-report records. All are keyed by PlayerId.
     /// </summary>
-    public static class SingletonPredicateQueue
+    public static class Detective
     {
         /// <summary>
         /// Seconds between footprint checks.
         /// </summary>
-        public static float _ConnectionPredicate = 0.25f;
+        public static float FootprintInterval = 0.25f;
         /// <summary>
         /// Time gathered towards the next check. Only AddPrint resets it.
         /// </summary>
-        public static float m_OrderPredicate = 0f;
+        public static float FootprintTimer = 0f;
         /// <summary>
         /// World units a player must move from their last print before a new one is laid.
         /// </summary>
-        public static float m_PagePredicate = 0.5f;
+        public static float FootprintDistance = 0.5f;
 
-        public static Color _ErrorPredicate = new Color(0.5921569f, 0.62352943f, 0.6784314f, 1f);
+        public static Color AnonymousFootprintColor = new Color(0.5921569f, 0.62352943f, 0.6784314f, 1f);
 
         /// <summary>
         /// Killer PlayerId mapped to the UTC time of the kill. While an entry exists, that player's
         /// prints also get a blood print.
         /// </summary>
-        public static Dictionary<byte, DateTime> _ListPredicate = new Dictionary<byte, DateTime>();
-        public static Dictionary<byte, PageIssuer> _BasePredicate = new Dictionary<byte, PageIssuer>();
+        public static Dictionary<byte, DateTime> KillTimes = new Dictionary<byte, DateTime>();
+        public static Dictionary<byte, DeadPlayer> DeadPlayers = new Dictionary<byte, DeadPlayer>();
 
-        public static Dictionary<byte, Vector3> collectionPredicate = new Dictionary<byte, Vector3>();
+        public static Dictionary<byte, Vector3> LastPrintPositions = new Dictionary<byte, Vector3>();
 
-        public static List<FacadeIssuerWrapper> _PoolPredicate = new List<FacadeIssuerWrapper>();
+        public static List<Footprint> Footprints = new List<Footprint>();
 
         /// <summary>
         /// One footprint: its object, its full lifetime, its remaining lifetime and its renderer.
         /// </summary>
-        public class FacadeIssuerWrapper
+        public class Footprint
         {
-            public GameObject attributeIssuer;
-            public float regIssuer;
-            public float m_ConnectionIssuer;
-            public SpriteRenderer m_OrderIssuer;
+            public GameObject PrintObject;
+            public float Lifetime;
+            public float RemainingTime;
+            public SpriteRenderer PrintRenderer;
         }
 
         /// <summary>
         /// Record of a dead body: when the kill happened and whether the body was moved.
         /// </summary>
-        public class PageIssuer
+        public class DeadPlayer
         {
-            public byte errorIssuer;
-            public byte m_ListIssuer;
-            public DateTime baseIssuer;
-            public bool _CollectionIssuer;
+            public byte PlayerId;
+            public byte BodyId;
+            public DateTime KillTime;
+            public bool WasMoved;
         }
 
         /// <summary>
@@ -68,9 +68,9 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static void AddKiller(PlayerControl refPlayer)
         {
-            if (refPlayer != null && !SingletonPredicateQueue._ListPredicate.ContainsKey(refPlayer.PlayerId))
+            if (refPlayer != null && !Detective.KillTimes.ContainsKey(refPlayer.PlayerId))
             {
-                SingletonPredicateQueue._ListPredicate.Add(refPlayer.PlayerId, DateTime.UtcNow);
+                Detective.KillTimes.Add(refPlayer.PlayerId, DateTime.UtcNow);
             }
         }
 
@@ -84,10 +84,10 @@ namespace TownOfImpostors.Queues
             {
                 UpdateFootprints();
 
-                m_OrderPredicate += Time.deltaTime;
+                FootprintTimer += Time.deltaTime;
                 // Once the interval has passed, players are checked every frame until one lays a
                 // print, because only AddPrint resets the timer.
-                if (m_OrderPredicate >= _ConnectionPredicate)
+                if (FootprintTimer >= FootprintInterval)
                 {
                     for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                     {
@@ -101,11 +101,11 @@ namespace TownOfImpostors.Queues
                 // Killer expiry runs every frame, whether or not the interval has passed.
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
-                    if (_ListPredicate.ContainsKey(PlayerControl.AllPlayerControls[i].PlayerId))
+                    if (KillTimes.ContainsKey(PlayerControl.AllPlayerControls[i].PlayerId))
                     {
-                        if ((DateTime.UtcNow - _ListPredicate[PlayerControl.AllPlayerControls[i].PlayerId]).Seconds > EventPredicateWorker.GetValueFromReference(LcidList.BloodyPrintsDuration))
+                        if ((DateTime.UtcNow - KillTimes[PlayerControl.AllPlayerControls[i].PlayerId]).Seconds > EventPredicateWorker.GetValueFromReference(LcidList.BloodyPrintsDuration))
                         {
-                            _ListPredicate.Remove(PlayerControl.AllPlayerControls[i].PlayerId);
+                            KillTimes.Remove(PlayerControl.AllPlayerControls[i].PlayerId);
                         }
                     }
                 }
@@ -118,21 +118,21 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static void CreateFootprint(PlayerControl refPlayer)
         {
-            if (!collectionPredicate.ContainsKey(refPlayer.PlayerId))
+            if (!LastPrintPositions.ContainsKey(refPlayer.PlayerId))
             {
-                collectionPredicate.Add(refPlayer.PlayerId, refPlayer.transform.position);
+                LastPrintPositions.Add(refPlayer.PlayerId, refPlayer.transform.position);
 
             }
 
             // Players in a vent leave no prints, and their last print spot is kept.
             if (!refPlayer.inVent)
             {
-                if (Vector3.Distance(refPlayer.transform.position, collectionPredicate[refPlayer.PlayerId]) > m_PagePredicate)
+                if (Vector3.Distance(refPlayer.transform.position, LastPrintPositions[refPlayer.PlayerId]) > FootprintDistance)
                 {
                     AddPrint(refPlayer, false);
                     // A blood print is stacked on the plain one for a recent killer, or for a
                     // jester when LeavingBloodyPrints is set.
-                    if (_ListPredicate.ContainsKey(refPlayer.PlayerId) || (CustomRoles.IsJester(refPlayer.PlayerId) && ProcessPredicateWorker.LeavingBloodyPrints))
+                    if (KillTimes.ContainsKey(refPlayer.PlayerId) || (CustomRoles.IsJester(refPlayer.PlayerId) && ProcessPredicateWorker.LeavingBloodyPrints))
                     {
                         AddPrint(refPlayer, true);
                     }
@@ -148,8 +148,8 @@ namespace TownOfImpostors.Queues
             // Direction of travel in the XY plane. Moving along +x gives Quaternion.Euler(0,0,90)
             // * (1,0,0) = (0,1,0). LookRotation then returns angle 0, and the offset below makes
             // it -90.
-            Vector3 perpendicular = (new Vector3(refPlayer.transform.position.x, refPlayer.transform.position.y, 0) - new Vector3(collectionPredicate[refPlayer.PlayerId].x, collectionPredicate[refPlayer.PlayerId].y, 0)).normalized;
-            Vector3 rotation = Quaternion.LookRotation(Vector3.forward, (Quaternion.Euler(0, 0, 90) * perpendicular)).eulerAngles;
+            Vector3 direction = (new Vector3(refPlayer.transform.position.x, refPlayer.transform.position.y, 0) - new Vector3(LastPrintPositions[refPlayer.PlayerId].x, LastPrintPositions[refPlayer.PlayerId].y, 0)).normalized;
+            Vector3 rotation = Quaternion.LookRotation(Vector3.forward, (Quaternion.Euler(0, 0, 90) * direction)).eulerAngles;
 
             gameObject.transform.eulerAngles = rotation + new Vector3(0, 0, -90);
 
@@ -166,7 +166,7 @@ namespace TownOfImpostors.Queues
                 // The anonymous option or Setter.val makes every print the same grey.
                 if (EventPredicateWorker.GetBoolFromReference(LcidList.AnonymousFootprints) || Workers.Setter.val)
                 {
-                    spriteRenderer.color = SingletonPredicateQueue._ErrorPredicate;
+                    spriteRenderer.color = Detective.AnonymousFootprintColor;
                 }
                 else
                 {
@@ -174,8 +174,8 @@ namespace TownOfImpostors.Queues
                     {
                         // A disguised player's print takes the colour of the player whose id
                         // Mapping.m_Comparator holds for them.
-                        var pl = IssuerTask.GetPlayerById(Mapping.m_Comparator[refPlayer.PlayerId]);
-                        spriteRenderer.color = PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(pl)];
+                        var disguisePlayer = Utils.GetPlayerById(Mapping.m_Comparator[refPlayer.PlayerId]);
+                        spriteRenderer.color = PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(disguisePlayer)];
                     }
                     else
                     {
@@ -183,12 +183,12 @@ namespace TownOfImpostors.Queues
                     }
                 }
 
-                spriteRenderer.sprite = Visitor.state[Thread._PoolThread];
+                spriteRenderer.sprite = Visitor.state[SpriteName._PoolThread];
                 spriteRenderer.sortingOrder = 0;
             }
             else
             {
-                spriteRenderer.sprite = Visitor.state[Thread.m_PredicateThread];
+                spriteRenderer.sprite = Visitor.state[SpriteName.m_PredicateThread];
                 spriteRenderer.sortingOrder = 0;
                 // The blood print is nudged slightly toward the camera so it draws over the plain
                 // print at the same spot.
@@ -197,33 +197,33 @@ namespace TownOfImpostors.Queues
 
             // The print spot is updated and the shared timer reset here, so the interval counts
             // from the last print laid by anyone.
-            SingletonPredicateQueue.collectionPredicate[refPlayer.PlayerId] = refPlayer.transform.position;
-            SingletonPredicateQueue.m_OrderPredicate = 0;
+            Detective.LastPrintPositions[refPlayer.PlayerId] = refPlayer.transform.position;
+            Detective.FootprintTimer = 0;
 
             // Lives 5 seconds. Both values start equal, so alpha starts at 1.
-            _PoolPredicate.Add(new FacadeIssuerWrapper()
+            Footprints.Add(new Footprint()
             {
-                attributeIssuer = gameObject,
-                regIssuer = 5.0f,
-                m_ConnectionIssuer = 5.0f,
-                m_OrderIssuer = spriteRenderer
+                PrintObject = gameObject,
+                Lifetime = 5.0f,
+                RemainingTime = 5.0f,
+                PrintRenderer = spriteRenderer
             }
            );
         }
 
         public static void UpdateFootprints()
         {
-            for (int i = 0; i < _PoolPredicate.Count; i++)
+            for (int i = 0; i < Footprints.Count; i++)
             {
-                _PoolPredicate[i].m_ConnectionIssuer -= Time.deltaTime;
+                Footprints[i].RemainingTime -= Time.deltaTime;
 
                 // Alpha is remaining over total: 2.5 s left of 5 gives 0.5.
-                _PoolPredicate[i].m_OrderIssuer.color = new Color(_PoolPredicate[i].m_OrderIssuer.color.r, _PoolPredicate[i].m_OrderIssuer.color.g, _PoolPredicate[i].m_OrderIssuer.color.b, _PoolPredicate[i].m_ConnectionIssuer / _PoolPredicate[i].regIssuer);
+                Footprints[i].PrintRenderer.color = new Color(Footprints[i].PrintRenderer.color.r, Footprints[i].PrintRenderer.color.g, Footprints[i].PrintRenderer.color.b, Footprints[i].RemainingTime / Footprints[i].Lifetime);
 
-                if (_PoolPredicate[i].m_ConnectionIssuer <= 0)
+                if (Footprints[i].RemainingTime <= 0)
                 {
-                    UnityEngine.Object.Destroy(_PoolPredicate[i].attributeIssuer);
-                    _PoolPredicate.RemoveAt(i);
+                    UnityEngine.Object.Destroy(Footprints[i].PrintObject);
+                    Footprints.RemoveAt(i);
                     i--;
                 }
             }
@@ -231,20 +231,20 @@ namespace TownOfImpostors.Queues
 
         public static void RemoveAllFootprints()
         {
-            for (int i = 0; i < _PoolPredicate.Count; i++)
+            for (int i = 0; i < Footprints.Count; i++)
             {
-                UnityEngine.Object.Destroy(_PoolPredicate[i].attributeIssuer);
+                UnityEngine.Object.Destroy(Footprints[i].PrintObject);
             }
-            _PoolPredicate.Clear();
+            Footprints.Clear();
         }
 
         /// <summary>
         /// Elapsed time is rounded to whole seconds, e.g. 12.6 s shows as 13.
         /// </summary>
-        public static string GetReportMessage(PageIssuer info)
+        public static string GetReportMessage(DeadPlayer info)
         {
             string movedStr;
-            if (info._CollectionIssuer)
+            if (info.WasMoved)
             {
                 movedStr = "<color=red>was</color>";
             }
@@ -253,7 +253,7 @@ namespace TownOfImpostors.Queues
                 movedStr = "<color=red>was not</color>";
             }
 
-            return string.Format("<color=#a52a2aff>Body Report:</color> This individual was killed <color=red>{0}</color>s ago. ", Math.Round((float)(DateTime.UtcNow - info.baseIssuer).TotalMilliseconds / 1000)) + "The body " + movedStr + " moved.";
+            return string.Format("<color=#a52a2aff>Body Report:</color> This individual was killed <color=red>{0}</color>s ago. ", Math.Round((float)(DateTime.UtcNow - info.KillTime).TotalMilliseconds / 1000)) + "The body " + movedStr + " moved.";
         }
 
         /// <summary>
@@ -262,40 +262,40 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static void AddDeadPlayer(PlayerControl targetPlayer)
         {
-            PageIssuer deadPlayer = new PageIssuer()
+            DeadPlayer deadPlayer = new DeadPlayer()
             {
-                errorIssuer = targetPlayer.PlayerId,
-                m_ListIssuer = targetPlayer.PlayerId,
-                baseIssuer = DateTime.UtcNow,
-                _CollectionIssuer = false
+                PlayerId = targetPlayer.PlayerId,
+                BodyId = targetPlayer.PlayerId,
+                KillTime = DateTime.UtcNow,
+                WasMoved = false
             };
 
-            if (_BasePredicate.ContainsKey(targetPlayer.PlayerId))
+            if (DeadPlayers.ContainsKey(targetPlayer.PlayerId))
             {
-                SingletonPredicateQueue._BasePredicate[targetPlayer.PlayerId] = deadPlayer;
+                Detective.DeadPlayers[targetPlayer.PlayerId] = deadPlayer;
             }
             else
             {
-                SingletonPredicateQueue._BasePredicate.Add(targetPlayer.PlayerId, deadPlayer);
+                Detective.DeadPlayers.Add(targetPlayer.PlayerId, deadPlayer);
             }
         }
 
         public static void Reset()
         {
             // Only the interval and the timer are restored. The spawn distance is left as it is.
-            SingletonPredicateQueue._ConnectionPredicate = 0.25f;
-            SingletonPredicateQueue.m_OrderPredicate = 0;
+            Detective.FootprintInterval = 0.25f;
+            Detective.FootprintTimer = 0;
 
             // Print objects are destroyed before the list is cleared so none stay in the scene.
-            for (int i = 0; i < _PoolPredicate.Count; i++)
+            for (int i = 0; i < Footprints.Count; i++)
             {
-                UnityEngine.Object.Destroy(_PoolPredicate[i].attributeIssuer);
+                UnityEngine.Object.Destroy(Footprints[i].PrintObject);
             }
-            _PoolPredicate.Clear();
+            Footprints.Clear();
 
-            SingletonPredicateQueue.collectionPredicate.Clear();
-            SingletonPredicateQueue._BasePredicate.Clear();
-            SingletonPredicateQueue._ListPredicate.Clear();
+            Detective.LastPrintPositions.Clear();
+            Detective.DeadPlayers.Clear();
+            Detective.KillTimes.Clear();
         }
 
     }

@@ -15,9 +15,9 @@ namespace TownOfImpostors.Queues;
 /// <summary>
 /// Ignite button.
 /// </summary>
-public class FilterQueue : CustomButton
+public class IgniteButton : CustomButton
 {
-    public FilterQueue(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public IgniteButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 

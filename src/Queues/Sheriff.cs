@@ -8,16 +8,16 @@ namespace TownOfImpostors.Queues
     /// <summary>
     /// Sheriff kill cooldown timing and the kill button sprite.
     /// </summary>
-    public static class WriterPredicate
+    public static class Sheriff
     {
-        public static PlayerControl _HelperPredicate;
-        public static DateTime m_AdapterPredicate;
+        public static PlayerControl Target;
+        public static DateTime LastKillTime;
 
-        public static Sprite testPredicate;
+        public static Sprite KillButtonSprite;
 
         public static void CreateKillButtonSprite()
         {
-            testPredicate = Visitor.state[Thread.m_MapThread];
+            KillButtonSprite = Visitor.state[SpriteName.m_MapThread];
         }
 
         /// <summary>
@@ -26,17 +26,17 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static float SheriffKillTimer()
         {
-            TimeSpan timeSpan = DateTime.UtcNow - WriterPredicate.m_AdapterPredicate;
+            TimeSpan elapsed = DateTime.UtcNow - Sheriff.LastKillTime;
 
-            float num = TownOfImpostors.Workers.EventPredicateWorker.GetValueFromReference(LcidList.SheriffKillCooldown) * 1000;
+            float cooldownMs = TownOfImpostors.Workers.EventPredicateWorker.GetValueFromReference(LcidList.SheriffKillCooldown) * 1000;
 
-            if (num - (float)timeSpan.TotalMilliseconds < 0)
+            if (cooldownMs - (float)elapsed.TotalMilliseconds < 0)
             {
                 return 0;
             }
             else
             {
-                return (num - (float)timeSpan.TotalMilliseconds) / 1000;
+                return (cooldownMs - (float)elapsed.TotalMilliseconds) / 1000;
             }
         }
 
@@ -45,7 +45,7 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static void Reset()
         {
-            WriterPredicate._HelperPredicate = null;
+            Sheriff.Target = null;
         }
     }
 }

@@ -6,14 +6,14 @@ using TownOfImpostors.Common;
 namespace TownOfImpostors.Queues
 {
     [HarmonyPatch]
-    public static class PropertyPredicateQueue
+    public static class KillButtonPatches
     {
         /// <summary>
         /// Harmony prefix on PerformKill: returning false skips the game's own kill, returning true
         /// lets it run.
         /// </summary>
         [HarmonyPatch(typeof(KillButtonManager), nameof(KillButtonManager.PerformKill))]
-        public static class CandidateIssuer
+        public static class KillButtonManagerPerformKillPatch
         {
             // ReSharper disable once InconsistentNaming
             public static bool Prefix(Il2CppSystem.Reflection.MethodBase __originalMethod, KillButtonManager __instance)
@@ -41,13 +41,13 @@ namespace TownOfImpostors.Queues
                         RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
                     }
 
-                    if (CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId) && WriterPredicate.SheriffKillTimer() <= 0f)
+                    if (CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId) && Sheriff.SheriffKillTimer() <= 0f)
                     {
                         if (DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
                         {
                             RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
                         }
-                        else if (WriterPredicate._HelperPredicate != null)
+                        else if (Sheriff.Target != null)
                         {
                             RpcHandler.RpcSheriffKill();
                         }

@@ -5,28 +5,28 @@ using TownOfImpostors.Common;
 
 namespace TownOfImpostors.Queues
 {
-    public static class ProcQueue
+    public static class SecurityLogPatches
     {
         /// <summary>
         /// Harmony prefix swaps each player's name for its role-free form before the security log
         /// updates, and the postfix puts the saved names back afterwards.
         /// </summary>
         [HarmonyPatch(typeof(SecurityLogGame), nameof(SecurityLogGame.Update))]
-        public static class StatusTaskComp
+        public static class SecurityLogGameUpdatePatch
         {
-            public static Dictionary<byte, string> m_ImporterTask = new Dictionary<byte, string>();
+            public static Dictionary<byte, string> SavedNames = new Dictionary<byte, string>();
             public static void Prefix()
             {
                 // Cleared on every update so that the postfix only restores names saved during
                 // this frame.
-                m_ImporterTask.Clear();
+                SavedNames.Clear();
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
                     if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
                     {
                         // Add throws on a duplicate PlayerId, so each id must appear only once in
                         // AllPlayerControls.
-                        m_ImporterTask.Add(PlayerControl.AllPlayerControls[i].PlayerId, PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[i]));
+                        SavedNames.Add(PlayerControl.AllPlayerControls[i].PlayerId, PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[i]));
                         PlayerExtensions.SetPlayerName(PlayerControl.AllPlayerControls[i], PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[i]));
                     }
                 }
@@ -39,7 +39,7 @@ namespace TownOfImpostors.Queues
                     // skipped again.
                     if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]))
                     {
-                        PlayerExtensions.SetPlayerName(PlayerControl.AllPlayerControls[i], m_ImporterTask[PlayerControl.AllPlayerControls[i].PlayerId]);
+                        PlayerExtensions.SetPlayerName(PlayerControl.AllPlayerControls[i], SavedNames[PlayerControl.AllPlayerControls[i].PlayerId]);
                     }
                 }
             }

@@ -10,9 +10,9 @@ namespace TownOfImpostors.Queues;
 /// <summary>
 /// Button that turns the local player's bloody footprints off.
 /// </summary>
-public class Issuer : CustomButton
+public class BloodyPrintsOffButton : CustomButton
 {
-    public Issuer(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, Thread spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public BloodyPrintsOffButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
