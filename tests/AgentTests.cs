@@ -17,7 +17,7 @@ namespace TownOfImpostors.Tests
         /// A round in which every crewmate draws <paramref name="role"/> and the last player is the impostor,
         /// with the toggles <paramref name="on"/> switched on before it starts.
         /// </summary>
-        private static void Round(Role role, int players, int local, params LcidList[] on)
+        private static void Round(Role role, int players, int local, params OptionReference[] on)
         {
             Host.Lobby(players, local);
             foreach (var key in on) Set(key, 1);
@@ -26,7 +26,7 @@ namespace TownOfImpostors.Tests
         }
 
         private static CustomButton[] AgentButtons => new CustomButton[]
-            { ModelPredicateWorker.m_StatusPredicate, ModelPredicateWorker._WorkerPredicate, ModelPredicateWorker.resolverPredicate, ModelPredicateWorker.getterPredicate };
+            { CustomButtonManager.AdminMapButton, CustomButtonManager.CamerasButton, CustomButtonManager.DoorLogButton, CustomButtonManager.VitalsButton };
 
         [Fact]
         public void AgentOpensEachConsoleFromAfarAndStartsItsCooldown()
@@ -35,13 +35,13 @@ namespace TownOfImpostors.Tests
             Game.Frame(6f);
             var agent = PlayerControl.LocalPlayer;
 
-            Click(ModelPredicateWorker.m_StatusPredicate);
+            Click(CustomButtonManager.AdminMapButton);
             Assert.True(MapBehaviour.Instance.gameObject.activeSelf);
-            Click(ModelPredicateWorker._WorkerPredicate);
+            Click(CustomButtonManager.CamerasButton);
             Assert.StartsWith("SurveillanceMinigame", Minigame.Instance.name);
-            Click(ModelPredicateWorker.resolverPredicate);
+            Click(CustomButtonManager.DoorLogButton);
             Assert.IsType<SecurityLogGame>(Minigame.Instance);
-            Click(ModelPredicateWorker.getterPredicate);
+            Click(CustomButtonManager.VitalsButton);
             Assert.IsType<VitalsMinigame>(Minigame.Instance);
 
             Assert.Equal(Vector3.zero, agent.transform.position);
@@ -53,11 +53,11 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void DoorLogShowsNamesWithoutTheirRoleLine()
         {
-            Round(Role.Agent, 3, 0, LcidList.SameRolesKnowEachOther);
+            Round(Role.Agent, 3, 0, OptionReference.SameRolesKnowEachOther);
             Game.Frame(6f);
             Assert.Equal("Player0\nAgent", PlayerControl.LocalPlayer.JCLEEAHKPKG.JCLLONBMJCP);
 
-            Click(ModelPredicateWorker.resolverPredicate);
+            Click(CustomButtonManager.DoorLogButton);
             Game.Frame();
 
             Assert.Equal(new[] { "Player0", "Player1", "Player2" }, ((SecurityLogGame)Minigame.Instance).Lines);
@@ -72,11 +72,11 @@ namespace TownOfImpostors.Tests
         }
 
         [Theory]
-        [InlineData(LcidList.AgentAdminMapUseToggle, 0)]
-        [InlineData(LcidList.AgentCameraUseToggle, 1)]
-        [InlineData(LcidList.AgentDoorLogsUseToggle, 2)]
-        [InlineData(LcidList.AgentVitalsUseToggle, 3)]
-        public void AgentButtonIsHiddenWithItsOptionOffOrItsConsoleGone(LcidList toggle, int index)
+        [InlineData(OptionReference.AgentAdminMapUseToggle, 0)]
+        [InlineData(OptionReference.AgentCameraUseToggle, 1)]
+        [InlineData(OptionReference.AgentDoorLogsUseToggle, 2)]
+        [InlineData(OptionReference.AgentVitalsUseToggle, 3)]
+        public void AgentButtonIsHiddenWithItsOptionOffOrItsConsoleGone(OptionReference toggle, int index)
         {
             Round(Role.Agent, 3, 0);
             Set(toggle, 0);
@@ -99,13 +99,13 @@ namespace TownOfImpostors.Tests
         public void SharedCooldownCoversAllFourOnlyWithItsOption(byte shared)
         {
             Round(Role.Agent, 3, 0);
-            Set(LcidList.AgentShareCooldown, shared);
+            Set(OptionReference.AgentShareCooldown, shared);
             Game.Frame(6f);
 
-            Click(ModelPredicateWorker._WorkerPredicate);
+            Click(CustomButtonManager.CamerasButton);
 
-            Assert.True(ModelPredicateWorker._WorkerPredicate.IsCoolingDown());
-            Assert.All(AgentButtons.Where(b => b != ModelPredicateWorker._WorkerPredicate), b => Assert.Equal(shared == 1, b.IsCoolingDown()));
+            Assert.True(CustomButtonManager.CamerasButton.IsCoolingDown());
+            Assert.All(AgentButtons.Where(b => b != CustomButtonManager.CamerasButton), b => Assert.Equal(shared == 1, b.IsCoolingDown()));
         }
         /// <summary>The Operative's map point of each other player, in player order.</summary>
         private static SpriteRenderer[] MapPoints()
@@ -118,11 +118,11 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void TrackerSticksToTheFirstPlayerWhoComesCloseAndShowsThemUntilItRunsOut()
         {
-            Round(Role.Operative, 3, 0, LcidList.OperativeShowTrackingArrows);
+            Round(Role.Operative, 3, 0, OptionReference.OperativeShowTrackingArrows);
             Game.Frame(11f);
             var crewmate = PlayerControl.AllPlayerControls[1];
 
-            Click(ModelPredicateWorker.m_AdvisorPredicate);
+            Click(CustomButtonManager.TrackerButton);
             crewmate.transform.position = new Vector3(0.5f, 0f, 0f);
             Game.Frame();
 
@@ -146,7 +146,7 @@ namespace TownOfImpostors.Tests
             Round(Role.Operative, 3, 0);
             Game.Frame();
 
-            Click(ModelPredicateWorker.m_AdvisorPredicate);
+            Click(CustomButtonManager.TrackerButton);
 
             Assert.Null(GameObject.Find("TrackerObject"));
         }
@@ -157,13 +157,13 @@ namespace TownOfImpostors.Tests
             Round(Role.Operative, 3, 0);
             Game.Frame(16f);
 
-            Click(ModelPredicateWorker._ExceptionPredicate);
+            Click(CustomButtonManager.ScannerButton);
             Game.Frame();
 
             var point = MapPoints()[0];
             Assert.True(point.enabled);
             Assert.Equal("", point.GetComponentInChildren<TextRenderer>().Text);
-            Assert.Equal(Setter._Client, point.material.GetColor("_BodyColor"));
+            Assert.Equal(CommsAnonymity.AnonymousColor, point.material.GetColor("_BodyColor"));
             Game.Frame(20f);
             Assert.False(point.enabled);
         }
@@ -174,7 +174,7 @@ namespace TownOfImpostors.Tests
             Round(Role.Operative, 3, 0);
             Game.Frame(16f);
 
-            Click(ModelPredicateWorker._ExceptionPredicate);
+            Click(CustomButtonManager.ScannerButton);
             PlayerControl.AllPlayerControls[1].transform.position = new Vector3(3.1f, 0f, 0f);
             Game.Frame();
 
@@ -184,10 +184,10 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void WithDeadBodyTrackingTheScannerShowsABodyInItsRadiusWhereverTheGhostGoes()
         {
-            Round(Role.Operative, 4, 0, LcidList.OperativeTrackDeadBodies);
+            Round(Role.Operative, 4, 0, OptionReference.OperativeTrackDeadBodies);
             Game.Frame(16f);
 
-            Click(ModelPredicateWorker._ExceptionPredicate);
+            Click(CustomButtonManager.ScannerButton);
             Game.RpcMurderPlayer(PlayerControl.AllPlayerControls[3], PlayerControl.AllPlayerControls[1]);
             PlayerControl.AllPlayerControls[1].transform.position = new Vector3(10f, 0f, 0f);
             Game.Frame();
@@ -199,7 +199,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void ImpostorsSeeTheInformantOnceFewEnoughTasksAreLeft()
         {
-            Round(Role.Informant, 3, 2, LcidList.ShowInformantArrows);
+            Round(Role.Informant, 3, 2, OptionReference.ShowInformantArrows);
             var informant = PlayerControl.AllPlayerControls[0];
 
             Game.CompleteTask(informant, informant.myTasks[0]);
@@ -216,7 +216,7 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void InformantWithNoTaskLeftIsRevealedAndSeesTheImpostorsInMeetingsToo()
         {
-            Round(Role.Informant, 3, 0, LcidList.ShowInformantArrows, LcidList.SeeCrewmatesAfterTasks);
+            Round(Role.Informant, 3, 0, OptionReference.ShowInformantArrows, OptionReference.SeeCrewmatesAfterTasks);
             var informant = PlayerControl.LocalPlayer;
             var impostor = PlayerControl.AllPlayerControls[2];
 
@@ -239,7 +239,7 @@ namespace TownOfImpostors.Tests
         public void ImpostorsAreNotToldWhileTheInformantHasMoreTasksLeft()
         {
             Round(Role.Informant, 3, 2);
-            Set(LcidList.TasksLeftWhenImpostorsNotified, 0);
+            Set(OptionReference.TasksLeftWhenImpostorsNotified, 0);
             var informant = PlayerControl.AllPlayerControls[0];
             var tasks = Enumerable.Range(0, 2).Select(id =>
             {

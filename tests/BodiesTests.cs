@@ -69,7 +69,7 @@ namespace TownOfImpostors.Tests
             Game.Frame();
             AmongUsClient.Instance.Outbox.Clear();
 
-            Click(ModelPredicateWorker.m_ContainerPredicate);
+            Click(CustomButtonManager.ImpostorDragButton);
             Assert.Contains(Sent(), m => m.call == 140 && m.payload.SequenceEqual(new byte[] { 0, 1 }));
 
             Walk(PlayerControl.LocalPlayer, new Vector2(-2.5f, 0f), 60);
@@ -77,8 +77,8 @@ namespace TownOfImpostors.Tests
             Assert.True(Gap(body, PlayerControl.LocalPlayer) < 1f);
 
             Game.Frame();
-            Assert.True(ModelPredicateWorker.m_ValuePredicate.killButtonManager.gameObject.activeSelf);
-            Click(ModelPredicateWorker.m_ValuePredicate);
+            Assert.True(CustomButtonManager.ImpostorDropButton.killButtonManager.gameObject.activeSelf);
+            Click(CustomButtonManager.ImpostorDropButton);
             Assert.Contains(Sent(), m => m.call == 141 && m.payload.SequenceEqual(new byte[] { 0 }));
             float dropped = body.transform.position.x;
             Walk(PlayerControl.LocalPlayer, new Vector2(2.5f, 0f), 30);
@@ -116,13 +116,13 @@ namespace TownOfImpostors.Tests
             var body = Kill(0, 1);
             Place(PlayerControl.LocalPlayer, 1.5f);
             Game.Frame();
-            Click(ModelPredicateWorker.m_ContainerPredicate);
+            Click(CustomButtonManager.ImpostorDragButton);
             var vent = Object.FindObjectsOfType<Vent>().First(v => v.Id == 0);
             Place(PlayerControl.LocalPlayer, vent.transform.position.x + 0.3f, vent.transform.position.y);
             Game.Frame();
             AmongUsClient.Instance.Outbox.Clear();
 
-            Click(ModelPredicateWorker.parserPredicate);
+            Click(CustomButtonManager.DisposeBodyButton);
             Assert.Contains(Sent(), m => m.call == 150 && m.payload.SequenceEqual(new byte[] { 0 }));
             Assert.Contains(BodyDragging.BloodSplats, splat => splat.transform.parent == vent.transform);
             Assert.False(BodyDragging.DraggedBodies.ContainsKey(0));
@@ -135,11 +135,11 @@ namespace TownOfImpostors.Tests
         public void VentingWithABodyHidesItOrDropsIt(bool canVentWithBody)
         {
             Round(5, 0);
-            Set(LcidList.CanVentWithBody, (byte)(canVentWithBody ? 1 : 0));
+            Set(OptionReference.CanVentWithBody, (byte)(canVentWithBody ? 1 : 0));
             var body = Kill(0, 1);
             Place(PlayerControl.LocalPlayer, 1.5f);
             Game.Frame();
-            Click(ModelPredicateWorker.m_ContainerPredicate);
+            Click(CustomButtonManager.ImpostorDragButton);
             var vents = Object.FindObjectsOfType<Vent>().OrderBy(v => v.Id).ToArray();
             Place(PlayerControl.LocalPlayer, vents[0].transform.position.x, vents[0].transform.position.y);
 
@@ -159,15 +159,15 @@ namespace TownOfImpostors.Tests
         public void DoctorRevivesAfterTheBarFillsAndTheRevivedLoseTheirRole()
         {
             Round(5, 4, Role.Doctor);
-            Set(LcidList.DoctorReviveTime, 2);
-            Set(LcidList.LoseRoleOnRevive, 1);
+            Set(OptionReference.DoctorReviveTime, 2);
+            Set(OptionReference.LoseRoleOnRevive, 1);
             Place(Player(1), 20f);
             var body = Kill(4, 1);
             Place(PlayerControl.LocalPlayer, 20.5f);
             Game.Frame();
             AmongUsClient.Instance.Outbox.Clear();
 
-            Click(ModelPredicateWorker.m_ComposerPredicate);
+            Click(CustomButtonManager.ReviveButton);
             for (int i = 0; i < 2; i++) Game.Frame(0.5f);
             Assert.True(DoctorRevive.ProgressBarBack.gameObject.activeSelf);
             Assert.Equal(0.5f, DoctorRevive.ProgressBar.transform.localScale.x, 2);
@@ -192,7 +192,7 @@ namespace TownOfImpostors.Tests
         public void ARevivedCrewmateKilledAgainLeavesOneBodyAndIsRevivedAgain()
         {
             Round(5, 4, Role.Doctor);
-            Set(LcidList.DoctorReviveTime, 2);
+            Set(OptionReference.DoctorReviveTime, 2);
             Place(PlayerControl.LocalPlayer, 20.5f);
             for (int revive = 0; revive < 2; revive++)
             {
@@ -200,7 +200,7 @@ namespace TownOfImpostors.Tests
                 var body = Kill(4, 1);
                 Assert.Single(Object.FindObjectsOfType<DeadBody>());
                 Game.Frame(30f);
-                Click(ModelPredicateWorker.m_ComposerPredicate);
+                Click(CustomButtonManager.ReviveButton);
                 for (int i = 0; i < 4; i++) Game.Frame(0.5f);
                 Assert.False(Player(1).JCLEEAHKPKG.FGNJJFABIHJ);
                 Assert.True(body == null);
@@ -211,14 +211,14 @@ namespace TownOfImpostors.Tests
         public void TheReviveGoesToTheChosenBodyWhenAnotherComesCloser()
         {
             Round(5, 4, Role.Doctor);
-            Set(LcidList.DoctorReviveTime, 2);
+            Set(OptionReference.DoctorReviveTime, 2);
             Place(Player(1), 20f);
             Place(Player(3), 21.2f);
             Kill(4, 1);
             Kill(4, 3);
             Place(PlayerControl.LocalPlayer, 20.5f);
             Game.Frame();
-            Click(ModelPredicateWorker.m_ComposerPredicate);
+            Click(CustomButtonManager.ReviveButton);
             Place(PlayerControl.LocalPlayer, 20.9f);
             AmongUsClient.Instance.Outbox.Clear();
             for (int i = 0; i < 4; i++) Game.Frame(0.5f);
@@ -240,20 +240,20 @@ namespace TownOfImpostors.Tests
             Game.Frame();
             AmongUsClient.Instance.Outbox.Clear();
 
-            Click(ModelPredicateWorker.m_ContainerPredicate);
+            Click(CustomButtonManager.ImpostorDragButton);
             Assert.DoesNotContain(Sent(), m => m.call == 140);
             Assert.Empty(BodyDragging.DraggedBodies);
         }
 
         [Theory]
-        [InlineData(LcidList.DragAndDropAbility, null)]
-        [InlineData(LcidList.DoctorDragAndDrop, Role.Doctor)]
-        [InlineData(LcidList.JesterBodyDrag, Role.Jester)]
-        public void WithItsOptionOffARoleGetsNoDragButton(LcidList option, Role? role)
+        [InlineData(OptionReference.DragAndDropAbility, null)]
+        [InlineData(OptionReference.DoctorDragAndDrop, Role.Doctor)]
+        [InlineData(OptionReference.JesterBodyDrag, Role.Jester)]
+        public void WithItsOptionOffARoleGetsNoDragButton(OptionReference option, Role? role)
         {
             Round(3, (byte)(role == null ? 0 : 2), role);
-            var button = role == Role.Doctor ? ModelPredicateWorker._IndexerPredicate
-                : role == Role.Jester ? ModelPredicateWorker.fieldPredicate : ModelPredicateWorker.m_ContainerPredicate;
+            var button = role == Role.Doctor ? CustomButtonManager.DoctorDragButton
+                : role == Role.Jester ? CustomButtonManager.JesterDragButton : CustomButtonManager.ImpostorDragButton;
             Set(option, 1);
             Game.Frame();
             Assert.True(button.killButtonManager.gameObject.activeSelf);
@@ -270,13 +270,13 @@ namespace TownOfImpostors.Tests
         public void ACancelledReviveRevivesNobodyAndStartsTheCooldown(string why)
         {
             Round(5, 4, Role.Doctor);
-            Set(LcidList.DoctorReviveTime, 2);
-            Set(LcidList.CooldownOnFailedRevive, 1);
+            Set(OptionReference.DoctorReviveTime, 2);
+            Set(OptionReference.CooldownOnFailedRevive, 1);
             Place(Player(1), 20f);
             var body = Kill(4, 1);
             Place(PlayerControl.LocalPlayer, 20.5f);
             Game.Frame();
-            Click(ModelPredicateWorker.m_ComposerPredicate);
+            Click(CustomButtonManager.ReviveButton);
             Game.Frame(0.5f);
 
             if (why == "walks away") Place(PlayerControl.LocalPlayer, 22f);
@@ -288,25 +288,25 @@ namespace TownOfImpostors.Tests
             Assert.DoesNotContain(Sent(), m => m.call == 142);
             Assert.True(Player(1).JCLEEAHKPKG.FGNJJFABIHJ);
             Assert.False(DoctorRevive.IsReviving);
-            Assert.True(ModelPredicateWorker.m_ComposerPredicate.IsCoolingDown());
+            Assert.True(CustomButtonManager.ReviveButton.IsCoolingDown());
         }
 
         [Fact]
         public void MedbayReviveOnlyRefusesAReviveOutsideThoseRooms()
         {
             Round(5, 4, Role.Doctor);
-            Set(LcidList.DoctorReviveTime, 2);
+            Set(OptionReference.DoctorReviveTime, 2);
             Kill(4, 1);
             Place(PlayerControl.LocalPlayer, 2.5f);
             Game.Frame();
 
-            Click(ModelPredicateWorker.m_ComposerPredicate);
+            Click(CustomButtonManager.ReviveButton);
             Game.Frame();
             Assert.False(DoctorRevive.IsReviving);
 
-            Set(LcidList.MedbayReviveOnly, 0);
+            Set(OptionReference.MedbayReviveOnly, 0);
             Game.Frame();
-            Click(ModelPredicateWorker.m_ComposerPredicate);
+            Click(CustomButtonManager.ReviveButton);
             Game.Frame();
             Assert.True(DoctorRevive.IsReviving);
         }

@@ -52,21 +52,21 @@ namespace TownOfImpostors.Tests
         public void AbilityButtonsAreClonedShownCooledDimmedKeyedAndDestroyed()
         {
             Host.Lobby(local: 1);
-            var buttons = ModelPredicateWorker.bridgePredicate.ToList();
+            var buttons = CustomButtonManager.Buttons.ToList();
             Assert.Equal(27, buttons.Count);
             Assert.Equal(27, buttons.Select(b => b.killButtonManager).Distinct().Count());
             Assert.DoesNotContain(Kill, buttons.Select(b => b.killButtonManager));
 
             OnlyRoles(0);
-            Set(LcidList.DecoyCooldown, 20);
+            Set(OptionReference.DecoyCooldown, 20);
             Game.StartRound(1);
-            var decoy = ModelPredicateWorker._AttrPredicate;
-            var drag = ModelPredicateWorker.m_ContainerPredicate;
+            var decoy = CustomButtonManager.DecoyButton;
+            var drag = CustomButtonManager.ImpostorDragButton;
             Assert.Equal(20f, decoy.timer);
             Game.Frame(0.5f);
             Assert.Equal(19.5f, decoy.timer);
             Assert.True(decoy.killButtonManager.gameObject.activeSelf);
-            Assert.False(ModelPredicateWorker.m_ComposerPredicate.killButtonManager.gameObject.activeSelf);
+            Assert.False(CustomButtonManager.ReviveButton.killButtonManager.gameObject.activeSelf);
             Assert.Equal(1f, decoy.killButtonManager.renderer.color.a);
             Assert.Equal(0.3f, drag.killButtonManager.renderer.color.a);
             Assert.Equal(KeyCode.Z, decoy.hotkey);
@@ -79,7 +79,7 @@ namespace TownOfImpostors.Tests
             Assert.Equal(20f, decoy.timer);
 
             Game.EndRound(JBJHCLOILBF.ImpostorByKill);
-            Assert.Empty(ModelPredicateWorker.bridgePredicate);
+            Assert.Empty(CustomButtonManager.Buttons);
             Assert.All(buttons, b => Assert.True(b.killButtonManager == null));
         }
 
@@ -95,7 +95,7 @@ namespace TownOfImpostors.Tests
             if (when == "dead") Player(2).MurderPlayer(Player(1));
             if (when == "meeting") Game.StartMeeting(Player(0), null);
             Game.Frame();
-            Assert.False(ModelPredicateWorker._AttrPredicate.killButtonManager.gameObject.activeSelf);
+            Assert.False(CustomButtonManager.DecoyButton.killButtonManager.gameObject.activeSelf);
         }
 
         [Fact]
@@ -105,7 +105,7 @@ namespace TownOfImpostors.Tests
             OnlyRoles(0);
             Game.StartRound(1);
             Game.Frame();
-            var decoy = ModelPredicateWorker._AttrPredicate;
+            var decoy = CustomButtonManager.DecoyButton;
             Assert.True(decoy.IsCoolingDown());
             int sent = AmongUsClient.Instance.Outbox.Count;
             Click(decoy.killButtonManager);
@@ -177,8 +177,8 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(3, local: 0);
             OnlyRoles(2, Role.Sheriff);
-            Set(LcidList.SheriffCanKillNonImpostors, (byte)(nonImpostorsToo ? 1 : 0));
-            Set(LcidList.CanKillJester, (byte)(canKillJester ? 1 : 0));
+            Set(OptionReference.SheriffCanKillNonImpostors, (byte)(nonImpostorsToo ? 1 : 0));
+            Set(OptionReference.CanKillJester, (byte)(canKillJester ? 1 : 0));
             Game.StartRound(target == "impostor" ? new byte[] { 1 } : new byte[] { 2 });
             if (target == "jester")
             {
@@ -199,7 +199,7 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(6, local: 1);
             OnlyRoles(0);
-            Set(LcidList.ImpostorsCanKillEachOther, 1);
+            Set(OptionReference.ImpostorsCanKillEachOther, 1);
             Game.StartRound(1, 2);
             MoveTo(2, 3f);
             Game.Frame();

@@ -19,11 +19,11 @@ namespace TownOfImpostors.Tests
     {
 
         /// <summary>A round with the given impostors, where no special role is drawn but the options given.</summary>
-        private static PlayerControl Round(int players, int local, byte[] impostors, params (LcidList, byte)[] options)
+        private static PlayerControl Round(int players, int local, byte[] impostors, params (OptionReference, byte)[] options)
         {
             Host.Lobby(players, local);
             foreach (var role in CustomRoles.Roles.Values) Set(role.CountOption, 0);
-            Set(LcidList.LoversModifier, 0);
+            Set(OptionReference.LoversModifier, 0);
             foreach (var (option, value) in options) Set(option, value);
             Game.StartRound(impostors);
             Game.Frame();
@@ -79,7 +79,7 @@ namespace TownOfImpostors.Tests
             var me = Round(4, 0, new byte[] { 0 });
             DressUp(Player(1));
             Place(1, 0.5f);
-            Click(ModelPredicateWorker.serverPredicate);
+            Click(CustomButtonManager.SampleDnaButton);
             Game.Frame(16f);
             Game.Frame();
             return me;
@@ -108,15 +108,15 @@ namespace TownOfImpostors.Tests
             var log = new StringWriter();
             var console = System.Console.Out;
             System.Console.SetOut(log);
-            try { Click(ModelPredicateWorker.serverPredicate); }
+            try { Click(CustomButtonManager.SampleDnaButton); }
             finally { System.Console.SetOut(console); }
 
             Assert.Same(Player(1), Mapping._Advisor);
             Assert.Contains("Taken DNA from player 1", log.ToString());
-            var preview = ModelPredicateWorker.serverPredicate.writer;
+            var preview = CustomButtonManager.SampleDnaButton.writer;
             Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[1], preview.material.GetColor("_BodyColor"));
             Assert.Equal((Color)GLNPIJPGGNJ.CHIIBPFJACF[1], preview.material.GetColor("_BackColor"));
-            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[1], ModelPredicateWorker.serverPredicate.adapter.color);
+            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[1], CustomButtonManager.SampleDnaButton.adapter.color);
             Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[0], me.LNMJKMLHMIM.material.GetColor("_BodyColor"));
         }
 
@@ -126,13 +126,13 @@ namespace TownOfImpostors.Tests
         public void DisguiseWearsTheSampleUntilUndisguisedOrTimedOut(bool click)
         {
             var me = SampleOfPlayer1();
-            Click(ModelPredicateWorker.readerPredicate);
+            Click(CustomButtonManager.DisguiseButton);
             Assert.True(WasSent(147, 0, 1));
             AssertLooks(me, 1, 1, 5, "Pet1", "Player1");
 
             Game.Frame();
             Game.Frame();
-            var undisguise = ModelPredicateWorker.recordPredicate;
+            var undisguise = CustomButtonManager.UndisguiseButton;
             Assert.Equal("10", undisguise.killButtonManager.TimerText.Text);
             if (click) Click(undisguise);
             else
@@ -172,7 +172,7 @@ namespace TownOfImpostors.Tests
         public void MeetingClearsDisguisesAndDecoys()
         {
             var me = SampleOfPlayer1();
-            Click(ModelPredicateWorker.readerPredicate);
+            Click(CustomButtonManager.DisguiseButton);
             Receive(2, 154, 2);
             me.CmdReportDeadBody(null);
             AssertLooks(me, 0, 0, 0, "Pet0", "Player0");
@@ -182,11 +182,11 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void TricksterPlacesADecoyWithAnArrowAndHidesIt()
         {
-            var me = Round(3, 0, new byte[] { 2 }, (LcidList.TricksterCount, 2));
+            var me = Round(3, 0, new byte[] { 2 }, (OptionReference.TricksterCount, 2));
             DressUp(me);
             Game.Frame(11f);
             Game.Frame();
-            Click(ModelPredicateWorker.rulesPredicate);
+            Click(CustomButtonManager.TricksterDecoyButton);
             Assert.True(WasSent(154, 0));
             var decoy = Wrapper.Decoys[0].Decoy;
             Assert.Equal(200, decoy.PlayerId);
@@ -200,7 +200,7 @@ namespace TownOfImpostors.Tests
             Assert.True(Wrapper.DecoyArrow.gameObject.activeSelf);
             Assert.Equal(Vector3.zero, Wrapper.DecoyArrow.target);
 
-            Click(ModelPredicateWorker.mappingPredicate);
+            Click(CustomButtonManager.TricksterDestroyDecoyButton);
             Assert.True(WasSent(155, 0));
             Assert.True(decoy == null);
             Assert.Empty(Wrapper.Decoys);
@@ -210,13 +210,13 @@ namespace TownOfImpostors.Tests
         [Fact]
         public void SwapTradesPlacesWithTheDecoy()
         {
-            var me = Round(3, 0, new byte[] { 2 }, (LcidList.TricksterCount, 2));
+            var me = Round(3, 0, new byte[] { 2 }, (OptionReference.TricksterCount, 2));
             Game.Frame(11f);
             Game.Frame();
-            Click(ModelPredicateWorker.rulesPredicate);
+            Click(CustomButtonManager.TricksterDecoyButton);
             me.transform.position = new Vector3(3f, 1f, 0f);
             Game.Frame();
-            Click(ModelPredicateWorker._ComparatorPredicate);
+            Click(CustomButtonManager.TricksterSwapButton);
             Assert.True(WasSent(157, 0));
             Assert.Equal(Vector3.zero, me.transform.position);
             Assert.Equal(new Vector3(3f, 1f, 0f), Wrapper.Decoys[0].Decoy.transform.position);
@@ -227,7 +227,7 @@ namespace TownOfImpostors.Tests
         [InlineData(true)]
         public void KillButtonTakesADecoyAndEndsInItsPlace(bool sheriff)
         {
-            var me = sheriff ? Round(3, 0, new byte[] { 2 }, (LcidList.SheriffCount, 2)) : Round(3, 0, new byte[] { 0 });
+            var me = sheriff ? Round(3, 0, new byte[] { 2 }, (OptionReference.SheriffCount, 2)) : Round(3, 0, new byte[] { 0 });
             Sheriff.LastKillTime = DateTime.MinValue;
             Place(1, 1.5f);
             Receive(1, 154, 1);
@@ -260,11 +260,11 @@ namespace TownOfImpostors.Tests
         {
             var me = Round(4, 0, new byte[] { 0 });
             Place(1, 0.8f);
-            Click(ModelPredicateWorker.serverPredicate);
+            Click(CustomButtonManager.SampleDnaButton);
             Assert.Null(Mapping._Advisor);
             Game.Frame(16f);
             Game.Frame();
-            Click(ModelPredicateWorker.readerPredicate);
+            Click(CustomButtonManager.DisguiseButton);
             Assert.DoesNotContain(Sent(), m => m.id == 147);
             Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[0], me.LNMJKMLHMIM.material.GetColor("_BodyColor"));
             Assert.Equal("Player0", me.nameText.Text.Split('\n')[0]);
@@ -276,7 +276,7 @@ namespace TownOfImpostors.Tests
             Round(4, 0, new byte[] { 0 });
             Game.Frame(11f);
             Game.Frame();
-            Click(ModelPredicateWorker._AttrPredicate);
+            Click(CustomButtonManager.DecoyButton);
             Assert.True(WasSent(154, 0));
             Game.Frame();
             Game.Frame(30.5f);
@@ -291,9 +291,9 @@ namespace TownOfImpostors.Tests
             Round(4, 0, new byte[] { 0 });
             Game.Frame(11f);
             Game.Frame();
-            Click(ModelPredicateWorker._AttrPredicate);
+            Click(CustomButtonManager.DecoyButton);
             Game.Frame();
-            ModelPredicateWorker._AttrPredicate.killButtonManager.GetComponentInChildren<PassiveButton>()?.OnClick.Invoke();
+            CustomButtonManager.DecoyButton.killButtonManager.GetComponentInChildren<PassiveButton>()?.OnClick.Invoke();
             Assert.Single(Sent(), m => m.id == 154);
             Assert.Single(Wrapper.Decoys);
         }

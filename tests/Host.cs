@@ -22,12 +22,12 @@ namespace TownOfImpostors.Tests
             PluginLoader.Load<ConsumerPredicate>();
             MeetingHud.Instance?.Close();
             ShipStatus.Instance?.OnDestroy();
-            foreach (var option in EventPredicateWorker.m_MessagePredicate) option.m_SpecificationIssuer = option.tokenIssuer;
+            foreach (var option in CustomGameOptions.Options) option.Value = option.DefaultValue;
             Game.Lobby(players, local);
         }
 
-        public static void Set(LcidList key, byte value) =>
-            EventPredicateWorker.m_MessagePredicate.First(o => o._ThreadIssuer == key).m_SpecificationIssuer = value;
+        public static void Set(OptionReference key, byte value) =>
+            CustomGameOptions.Options.First(o => o.Reference == key).Value = value;
 
         public static PlayerControl Player(int id) => PlayerControl.AllPlayerControls.First(p => p.PlayerId == id);
 

@@ -24,7 +24,7 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(players, local);
             foreach (var role in CustomRoles.Roles.Values) Set(role.CountOption, 0);
-            Set(LcidList.LoversModifier, (byte)(lovers == null ? 0 : 1));
+            Set(OptionReference.LoversModifier, (byte)(lovers == null ? 0 : 1));
             Game.StartRound(impostors);
             var pair = CustomRoles.Modifiers[ModifierType.Lovers].PlayerIds;
             pair.Clear();
@@ -43,7 +43,7 @@ namespace TownOfImpostors.Tests
         public void ALoverKilledTakesThePartnerAlongOnlyWithDieTogether(bool dieTogether)
         {
             Round(5, new byte[] { 4 }, new byte[] { 1, 2 });
-            Set(LcidList.LoversDieTogether, (byte)(dieTogether ? 1 : 0));
+            Set(OptionReference.LoversDieTogether, (byte)(dieTogether ? 1 : 0));
 
             Player(4).MurderPlayer(Player(1));
 
@@ -190,9 +190,9 @@ namespace TownOfImpostors.Tests
             Assert.NotEqual("Player1", player.nameText.Text);
             for (int i = 0; i < 60; i++) Game.Frame();
 
-            Assert.Equal(Setter._Client, player.LNMJKMLHMIM.material.GetColor("_BodyColor"));
-            Near(Setter._Client, body.material.GetColor("_BodyColor"));
-            Near(Setter._Client, decoy.BodyRenderer.material.GetColor("_BodyColor"));
+            Assert.Equal(CommsAnonymity.AnonymousColor, player.LNMJKMLHMIM.material.GetColor("_BodyColor"));
+            Near(CommsAnonymity.AnonymousColor, body.material.GetColor("_BodyColor"));
+            Near(CommsAnonymity.AnonymousColor, decoy.BodyRenderer.material.GetColor("_BodyColor"));
             Assert.Equal("", decoy.NameText.Text);
             Assert.Equal(0f, player.HatRenderer.FrontLayer.color.a);
             Assert.True(player.CurrentPet.rend.color.a < 0.03f);
@@ -234,7 +234,7 @@ namespace TownOfImpostors.Tests
         public void WithBodyReportingDisabledOnlyTheEmergencyButtonCallsAMeeting()
         {
             Round(4, new byte[] { 3 });
-            Set(LcidList.DisableBodyReporting, 1);
+            Set(OptionReference.DisableBodyReporting, 1);
             Player(3).MurderPlayer(Player(1));
             Game.Frame();
 

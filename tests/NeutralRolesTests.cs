@@ -65,7 +65,7 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(5);
             OnlyRoles(Role.Jester, Role.Sheriff);
-            Set(LcidList.JesterWinsFromSheriffKill, 1);
+            Set(OptionReference.JesterWinsFromSheriffKill, 1);
             Game.StartRound(4);
             Game.Frame();
             byte jester = Holder(Role.Jester);
@@ -101,7 +101,7 @@ namespace TownOfImpostors.Tests
             Game.Frame();
 
             Assert.True(Info(crewmate).FGNJJFABIHJ);
-            Assert.False(ProcessPredicateWorker.JesterFlag);
+            Assert.False(JesterState.JesterWon);
             Assert.NotNull(ShipStatus.Instance);
         }
         private static Vent Vent0 => ShipStatus.Instance.GetComponentsInChildren<Vent>().First(v => v.Id == 0);
@@ -120,8 +120,8 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(2, local: 1);
             OnlyRoles(Role.Jester);
-            Set(LcidList.JesterCanUseVents, 1);
-            Set(LcidList.JesterBloodyFootprints, 1);
+            Set(OptionReference.JesterCanUseVents, 1);
+            Set(OptionReference.JesterBloodyFootprints, 1);
             Game.StartRound(0);
             Assert.True(CustomRoles.IsJester(1));
 
@@ -141,19 +141,19 @@ namespace TownOfImpostors.Tests
             Assert.Equal(0, GameData.Instance.TotalTasks);
             Assert.False(Info(1).CIDDOFDJHJH);
 
-            var on = ModelPredicateWorker._RulePredicate;
-            var off = ModelPredicateWorker.m_ParamPredicate;
+            var on = CustomButtonManager.BloodyPrintsOnButton;
+            var off = CustomButtonManager.BloodyPrintsOffButton;
             Game.Frame();
             Assert.True(on.killButtonManager.gameObject.activeSelf);
             Assert.False(off.killButtonManager.gameObject.activeSelf);
             Click(on);
             Assert.Equal(new byte[] { 158, 1 }, LastSent());
-            Assert.True(ProcessPredicateWorker.LeavingBloodyPrints);
+            Assert.True(JesterState.LeavingBloodyPrints);
             Game.Frame();
             Assert.False(on.killButtonManager.gameObject.activeSelf);
             Click(off);
             Assert.Equal(new byte[] { 159, 1 }, LastSent());
-            Assert.False(ProcessPredicateWorker.LeavingBloodyPrints);
+            Assert.False(JesterState.LeavingBloodyPrints);
         }
 
         [Fact]
@@ -161,7 +161,7 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(2, local: 1);
             OnlyRoles(Role.Jester);
-            Set(LcidList.JesterCanFixSabotages, 0);
+            Set(OptionReference.JesterCanFixSabotages, 0);
             Game.StartRound(0);
             var comms = ShipConsole("CommsConsole");
             MoveTo(1, comms.transform.position);
@@ -173,7 +173,7 @@ namespace TownOfImpostors.Tests
         {
             MoveTo(id, Player(2).transform.position + new Vector3(0.5f, 0f, 0f));
             Game.Frame();
-            Click(ModelPredicateWorker.mapperPredicate);
+            Click(CustomButtonManager.DouseButton);
             for (int i = 0; i < 6; i++) Game.Frame(1f);
         }
 
@@ -183,8 +183,8 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(3, local: 2);
             OnlyRoles(Role.Arsonist);
-            Set(LcidList.ArsonistMustRefuel, 1);
-            Set(LcidList.ArsonistDouseCount, 1);
+            Set(OptionReference.ArsonistMustRefuel, 1);
+            Set(OptionReference.ArsonistDouseCount, 1);
             Game.StartRound(0, 1);
             Assert.True(CustomRoles.IsArsonist(2));
             GameData.Instance.RecomputeTaskCounts();
@@ -192,7 +192,7 @@ namespace TownOfImpostors.Tests
 
             MoveTo(0, new Vector3(4.5f, 0f, 0f));
             Game.Frame();
-            Click(ModelPredicateWorker.mapperPredicate);
+            Click(CustomButtonManager.DouseButton);
             Game.Frame(1f);
             Assert.True(Field.m_Config.gameObject.activeSelf);
             Assert.Equal(0.2f, Field.m_Config.transform.localScale.x, 3);
@@ -204,13 +204,13 @@ namespace TownOfImpostors.Tests
             Douse(0);
             Assert.True(Field._Broadcaster.ContainsKey(0));
             Assert.NotNull(Player(0).nameText.transform.Find("DousedIndicator"));
-            Assert.NotNull(DatabasePredicate.m_SerializerPredicate.transform.Find("DousedPlayerIcon"));
+            Assert.NotNull(HudPatches.Hud.transform.Find("DousedPlayerIcon"));
             var gasCan = ShipConsole("gasCanConsole");
             Assert.True(Field.m_Mock.gameObject.activeSelf);
             Assert.Equal(gasCan.transform.position, Field.m_Mock.target);
             MoveTo(1, Player(2).transform.position + new Vector3(0.5f, 0f, 0f));
             Game.Frame();
-            Assert.False(ModelPredicateWorker.mapperPredicate.CanUse());
+            Assert.False(CustomButtonManager.DouseButton.CanUse());
 
             MoveTo(2, gasCan.transform.position);
             gasCan.Use();
@@ -222,7 +222,7 @@ namespace TownOfImpostors.Tests
             Assert.False(Field.m_Mock.gameObject.activeSelf);
 
             Douse(1);
-            Click(ModelPredicateWorker._InvocationPredicate);
+            Click(CustomButtonManager.IgniteButton);
             Assert.Equal(new byte[] { 152, 2 }, LastSent());
             Assert.True(Info(0).FGNJJFABIHJ && Info(1).FGNJJFABIHJ);
             Assert.True(Info(2).CIDDOFDJHJH);
@@ -242,7 +242,7 @@ namespace TownOfImpostors.Tests
             Douse(0);
             int sent = AmongUsClient.Instance.Outbox.Count;
 
-            Click(ModelPredicateWorker._InvocationPredicate);
+            Click(CustomButtonManager.IgniteButton);
 
             Assert.Equal(sent, AmongUsClient.Instance.Outbox.Count);
             Assert.False(Info(0).FGNJJFABIHJ || Info(1).FGNJJFABIHJ);
@@ -253,7 +253,7 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(3);
             OnlyRoles(Role.Arsonist);
-            Set(LcidList.GameContinuesWithArsonist, 1);
+            Set(OptionReference.GameContinuesWithArsonist, 1);
             Game.StartRound(1, 2);
             Assert.True(CustomRoles.IsArsonist(0));
 
@@ -310,12 +310,12 @@ namespace TownOfImpostors.Tests
         public void DetectiveSeesColouredGreyDisguisedAndBloodyFootprints()
         {
             DetectiveRound();
-            Set(LcidList.AnonymousFootprints, 0);
+            Set(OptionReference.AnonymousFootprints, 0);
 
             Assert.Equal(new[] { (ColourOf(1), false) }, PrintsOfStep(1));
-            Set(LcidList.AnonymousFootprints, 1);
+            Set(OptionReference.AnonymousFootprints, 1);
             Assert.Equal(new[] { (Grey, false) }, PrintsOfStep(1));
-            Set(LcidList.AnonymousFootprints, 0);
+            Set(OptionReference.AnonymousFootprints, 0);
             Game.SabotageComms();
             Game.Frame();
             Assert.Equal(new[] { (Grey, false) }, PrintsOfStep(1));

@@ -14,23 +14,23 @@ namespace TownOfImpostors.Tests
     {
         private static readonly string SettingsFile = Path.Combine(Directory.GetCurrentDirectory(), "TownOfImpostorsSettings.txt");
 
-        private static EventPredicateWorker.CollectionPredicateQueue[] Options => EventPredicateWorker.m_MessagePredicate;
+        private static CustomGameOptions.CustomGameOption[] Options => CustomGameOptions.Options;
 
-        private static byte Stored(LcidList id) => EventPredicateWorker.GetCustomGameOption(id).m_SpecificationIssuer;
+        private static byte Stored(OptionReference id) => CustomGameOptions.GetCustomGameOption(id).Value;
 
-        private static byte[] Snapshot() => Options.Select(o => o.m_SpecificationIssuer).ToArray();
+        private static byte[] Snapshot() => Options.Select(o => o.Value).ToArray();
 
-        private static NumberOption Number(LcidList id) => Game.OptionsMenu.GetComponentsInChildren<NumberOption>().Single(r => r.Title == (StringNames)id);
+        private static NumberOption Number(OptionReference id) => Game.OptionsMenu.GetComponentsInChildren<NumberOption>().Single(r => r.Title == (StringNames)id);
 
-        private static ToggleOption Toggle(LcidList id) => Game.OptionsMenu.GetComponentsInChildren<ToggleOption>().Single(r => r.Title == (StringNames)id);
+        private static ToggleOption Toggle(OptionReference id) => Game.OptionsMenu.GetComponentsInChildren<ToggleOption>().Single(r => r.Title == (StringNames)id);
 
-        private static ToggleOption Header(CallbackPredicateWorker section) => Game.OptionsMenu.GetComponentsInChildren<ToggleOption>().Single(r => r.Title == (StringNames)section);
+        private static ToggleOption Header(OptionSection section) => Game.OptionsMenu.GetComponentsInChildren<ToggleOption>().Single(r => r.Title == (StringNames)section);
 
         /// <summary>The lobby button showing this icon, or null.</summary>
         private static ButtonBehavior LobbyButton(SpriteName icon) =>
             Object.FindObjectsOfType<ButtonBehavior>().SingleOrDefault(b => b.GetComponent<SpriteRenderer>()?.sprite == Visitor.state[icon]);
 
-        private static ButtonBehavior Shortcut(CallbackPredicateWorker section) =>
+        private static ButtonBehavior Shortcut(OptionSection section) =>
             Object.FindObjectsOfType<ButtonBehavior>().Single(b => b.name == section.ToString());
 
         private static string SettingsText()
@@ -67,20 +67,20 @@ namespace TownOfImpostors.Tests
             var rows = menu.IGFJIPMAJHF.ToArray();
             Assert.Equal(3 + 13 + Options.Length, rows.Length);
             Assert.Equal(StringNames.GameKillCooldown, rows[0].Title);
-            Assert.Equal((StringNames)CallbackPredicateWorker.General, rows[3].Title);
+            Assert.Equal((StringNames)OptionSection.General, rows[3].Title);
             Assert.Equal(rows.Length * 0.5f, menu.GetComponentInParent<Scroller>().YBounds.max);
 
-            Assert.EndsWith("Sheriff[FFFFFFFF]", Header(CallbackPredicateWorker.Sheriff).TitleText.Text);
-            var percent = Number(LcidList.SheriffChance);
+            Assert.EndsWith("Sheriff[FFFFFFFF]", Header(OptionSection.Sheriff).TitleText.Text);
+            var percent = Number(OptionReference.SheriffChance);
             Assert.Equal(("% Sheriff Chance", 100f, 0f, 100f, 5f), (percent.TitleText.Text, percent.Value, percent.ValidRange.min, percent.ValidRange.max, percent.Increment));
-            var seconds = Number(LcidList.SheriffKillCooldown);
+            var seconds = Number(OptionReference.SheriffKillCooldown);
             Assert.Equal(("Sheriff Kill Cooldown", 25f, 5f, 120f, 2.5f), (seconds.TitleText.Text, seconds.Value, seconds.ValidRange.min, seconds.ValidRange.max, seconds.Increment));
-            var number = Number(LcidList.SheriffCount);
+            var number = Number(OptionReference.SheriffCount);
             Assert.Equal(("# Max Sheriff Count", 1f, 0f, 10f), (number.TitleText.Text, number.Value, number.ValidRange.min, number.ValidRange.max));
-            Assert.Equal("Custom Role Eject Confirmation", Toggle(LcidList.CustomRoleOnEject).TitleText.Text);
-            Assert.True(Toggle(LcidList.CustomRoleOnEject).CheckMark.enabled);
-            Assert.False(Toggle(LcidList.ShowSheriff).CheckMark.enabled);
-            Assert.Equal("Sheriff", DestroyableSingleton<TranslationController>.Instance.GetString((StringNames)CallbackPredicateWorker.Sheriff, null));
+            Assert.Equal("Custom Role Eject Confirmation", Toggle(OptionReference.CustomRoleOnEject).TitleText.Text);
+            Assert.True(Toggle(OptionReference.CustomRoleOnEject).CheckMark.enabled);
+            Assert.False(Toggle(OptionReference.ShowSheriff).CheckMark.enabled);
+            Assert.Equal("Sheriff", DestroyableSingleton<TranslationController>.Instance.GetString((StringNames)OptionSection.Sheriff, null));
         }
 
         [Fact]
@@ -88,11 +88,11 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby();
             Game.OpenOptionsMenu();
-            Number(LcidList.SheriffChance).Decrease();
-            Toggle(LcidList.ShowSheriff).Toggle();
+            Number(OptionReference.SheriffChance).Decrease();
+            Toggle(OptionReference.ShowSheriff).Toggle();
 
-            Assert.Equal(95, Stored(LcidList.SheriffChance));
-            Assert.Equal(1, Stored(LcidList.ShowSheriff));
+            Assert.Equal(95, Stored(OptionReference.SheriffChance));
+            Assert.Equal(1, Stored(OptionReference.ShowSheriff));
             var sync = LastSync();
             var host = Snapshot();
             Assert.Equal(host, LastSyncValues());
@@ -109,8 +109,8 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby();
             Game.OpenOptionsMenu();
-            Number(LcidList.SheriffKillCooldown).Increase();
-            Toggle(LcidList.ShowSheriff).Toggle();
+            Number(OptionReference.SheriffKillCooldown).Increase();
+            Toggle(OptionReference.ShowSheriff).Toggle();
             var host = Snapshot();
             var bytes = PlayerControl.GameOptions.ToBytes();
 
@@ -126,19 +126,19 @@ namespace TownOfImpostors.Tests
             Host.Lobby();
             Game.OpenOptionsMenu();
             Game.CloseOptionsMenu();
-            EventPredicateWorker.GetCustomGameOption(LcidList.SheriffKillCooldown).m_SpecificationIssuer = 30;
-            EventPredicateWorker.GetCustomGameOption(LcidList.ShowSheriff).m_SpecificationIssuer = 1;
+            CustomGameOptions.GetCustomGameOption(OptionReference.SheriffKillCooldown).Value = 30;
+            CustomGameOptions.GetCustomGameOption(OptionReference.ShowSheriff).Value = 1;
 
             Game.OpenOptionsMenu();
-            var seconds = Number(LcidList.SheriffKillCooldown);
-            var toggle = Toggle(LcidList.ShowSheriff);
+            var seconds = Number(OptionReference.SheriffKillCooldown);
+            var toggle = Toggle(OptionReference.ShowSheriff);
             Assert.Equal(("Sheriff Kill Cooldown", 30f), (seconds.TitleText.Text, seconds.Value));
             Assert.Equal(("Show Sheriff", true), (toggle.TitleText.Text, toggle.CheckMark.enabled));
-            Assert.EndsWith("Sheriff[FFFFFFFF]", Header(CallbackPredicateWorker.Sheriff).TitleText.Text);
+            Assert.EndsWith("Sheriff[FFFFFFFF]", Header(OptionSection.Sheriff).TitleText.Text);
             seconds.Increase();
             toggle.Toggle();
-            Assert.Equal(32, Stored(LcidList.SheriffKillCooldown));
-            Assert.Equal(0, Stored(LcidList.ShowSheriff));
+            Assert.Equal(32, Stored(OptionReference.SheriffKillCooldown));
+            Assert.Equal(0, Stored(OptionReference.ShowSheriff));
         }
 
         [Theory]
@@ -148,7 +148,7 @@ namespace TownOfImpostors.Tests
         public void TheLobbyTextShowsTheChosenPage(int page, string[] lines)
         {
             Host.Lobby();
-            EventPredicateWorker.m_RequestPredicate = page;
+            CustomGameOptions.HudPage = page;
 
             string text = SettingsText();
             int at = -1;
@@ -164,7 +164,7 @@ namespace TownOfImpostors.Tests
         public void PagingAndShortcutsAreForEveryoneResetSaveLoadForTheHostOnlyAndAllGoAtRoundStart()
         {
             Host.Lobby(5, local: 1);
-            EventPredicateWorker.m_RequestPredicate = 0;
+            CustomGameOptions.HudPage = 0;
             Assert.Null(LobbyButton(SpriteName.YellowIcon));
             Assert.Null(LobbyButton(SpriteName.RedIcon));
             Assert.Null(LobbyButton(SpriteName.GreenIcon));
@@ -174,11 +174,11 @@ namespace TownOfImpostors.Tests
             LobbyButton(SpriteName.Forward).OnClick.Invoke();
             LobbyButton(SpriteName.Forward).OnClick.Invoke();
             Assert.Contains("(1/14)", SettingsText());
-            Shortcut(CallbackPredicateWorker.Doctor).OnClick.Invoke();
+            Shortcut(OptionSection.Doctor).OnClick.Invoke();
             Assert.Contains("(5/14)", SettingsText());
 
             Host.Lobby();
-            var buttons = new[] { SpriteName.Forward, SpriteName.Backward, SpriteName.YellowIcon, SpriteName.RedIcon, SpriteName.GreenIcon }.Select(LobbyButton).Append(Shortcut(CallbackPredicateWorker.Doctor)).ToList();
+            var buttons = new[] { SpriteName.Forward, SpriteName.Backward, SpriteName.YellowIcon, SpriteName.RedIcon, SpriteName.GreenIcon }.Select(LobbyButton).Append(Shortcut(OptionSection.Doctor)).ToList();
             Assert.All(buttons, b => Assert.True(b != null));
             Game.StartRound(4);
             Assert.All(buttons, b => Assert.True(b == null));
@@ -191,13 +191,13 @@ namespace TownOfImpostors.Tests
             Game.Frame();
             var reset = LobbyButton(SpriteName.YellowIcon);
             Assert.Equal(0.5f, reset.GetComponent<SpriteRenderer>().color.a);
-            foreach (var option in Options) option.m_SpecificationIssuer = (byte)(option.tokenIssuer + 1);
+            foreach (var option in Options) option.Value = (byte)(option.DefaultValue + 1);
             Game.Frame();
             Assert.Equal(1f, reset.GetComponent<SpriteRenderer>().color.a);
 
             AmongUsClient.Instance.Outbox.Clear();
             reset.OnClick.Invoke();
-            Assert.All(Options, o => Assert.Equal(o.tokenIssuer, o.m_SpecificationIssuer));
+            Assert.All(Options, o => Assert.Equal(o.DefaultValue, o.Value));
             Assert.Single(AmongUsClient.Instance.Outbox, m => CallId(m) == 145);
             Game.Frame();
             Assert.Equal(0.5f, reset.GetComponent<SpriteRenderer>().color.a);
@@ -211,15 +211,15 @@ namespace TownOfImpostors.Tests
             {
                 Host.Lobby();
                 Game.OpenOptionsMenu();
-                Number(LcidList.SheriffKillCooldown).Increase();
-                Toggle(LcidList.ShowSheriff).Toggle();
+                Number(OptionReference.SheriffKillCooldown).Increase();
+                Toggle(OptionReference.ShowSheriff).Toggle();
                 var saved = Snapshot();
                 LobbyButton(SpriteName.RedIcon).OnClick.Invoke();
                 var lines = File.ReadAllLines(SettingsFile);
                 Assert.Equal(Options.Length, lines.Length);
                 Assert.Contains("SheriffKillCooldown 27", lines);
 
-                foreach (var option in Options) option.m_SpecificationIssuer = option.tokenIssuer;
+                foreach (var option in Options) option.Value = option.DefaultValue;
                 AmongUsClient.Instance.Outbox.Clear();
                 LobbyButton(SpriteName.GreenIcon).OnClick.Invoke();
                 Assert.Equal(saved, Snapshot());
@@ -238,15 +238,15 @@ namespace TownOfImpostors.Tests
             try
             {
                 Host.Lobby();
-                EventPredicateWorker.GetCustomGameOption(LcidList.SheriffCount).m_SpecificationIssuer = 3;
+                CustomGameOptions.GetCustomGameOption(OptionReference.SheriffCount).Value = 3;
                 var before = Snapshot();
                 LobbyButton(SpriteName.GreenIcon).OnClick.Invoke();
                 Assert.Equal(before, Snapshot());
 
                 File.WriteAllLines(SettingsFile, new[] { "NoSuchOption 7", "DoctorCount 4" });
                 LobbyButton(SpriteName.GreenIcon).OnClick.Invoke();
-                Assert.Equal(4, Stored(LcidList.DoctorCount));
-                Assert.Equal(3, Stored(LcidList.SheriffCount));
+                Assert.Equal(4, Stored(OptionReference.DoctorCount));
+                Assert.Equal(3, Stored(OptionReference.SheriffCount));
             }
             finally
             {

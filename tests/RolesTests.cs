@@ -16,10 +16,10 @@ namespace TownOfImpostors.Tests
     {
         private const string LoveColour = "FF5EDCFF";
 
-        private static void Set(LcidList key, int value)
+        private static void Set(OptionReference key, int value)
         {
-            foreach (var option in EventPredicateWorker.m_MessagePredicate)
-                if (option._ThreadIssuer == key) option.m_SpecificationIssuer = (byte)value;
+            foreach (var option in CustomGameOptions.Options)
+                if (option.Reference == key) option.Value = (byte)value;
         }
 
         /// <summary>Each role's Count option becomes the number of times it is named here; every other role's becomes 0.</summary>
@@ -33,7 +33,7 @@ namespace TownOfImpostors.Tests
         private static List<byte> Lovers => CustomRoles.Modifiers[ModifierType.Lovers].PlayerIds;
 
         /// <summary>The payloads of the messages with this call id in the outbox, after the net id and the call id.</summary>
-        private static IEnumerable<(byte[] Bytes, MessageReader Payload)> Sent(SpaceController call)
+        private static IEnumerable<(byte[] Bytes, MessageReader Payload)> Sent(CustomRpc call)
         {
             foreach (var bytes in AmongUsClient.Instance.Outbox)
             {
@@ -48,7 +48,7 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(2);
             Roles(role);
-            Set(LcidList.LoversModifier, lovers ? 1 : 0);
+            Set(OptionReference.LoversModifier, lovers ? 1 : 0);
             Game.StartRound(1);
         }
 
@@ -57,18 +57,18 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(5);
             Roles(Role.Sheriff, Role.Jester, Role.Arsonist);
-            Set(LcidList.LoversModifier, 1);
-            Set(LcidList.ShowSheriff, 1);
+            Set(OptionReference.LoversModifier, 1);
+            Set(OptionReference.ShowSheriff, 1);
 
             Game.StartRound(0);
 
             byte sheriff = Holders(Role.Sheriff).Single(), jester = Holders(Role.Jester).Single(), arsonist = Holders(Role.Arsonist).Single();
             Assert.Equal(3, new[] { sheriff, jester, arsonist }.Distinct().Count(id => id != 0));
-            Assert.Equal(jester, ProcessPredicateWorker.Jester.PlayerId);
+            Assert.Equal(jester, JesterState.Jester.PlayerId);
             Assert.Equal(arsonist, Field._Rule.PlayerId);
             Assert.Equal(2, Lovers.Count);
 
-            var rpc = Sent(SpaceController.AsignComposer).Single().Payload;
+            var rpc = Sent(CustomRpc.SetRoles).Single().Payload;
             foreach (var worker in CustomRoles.Roles.Values) Assert.Equal(worker.PlayerIds, rpc.ReadBytesAndSize());
             Assert.Equal(Lovers, rpc.ReadBytesAndSize());
 
@@ -85,8 +85,8 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(5);
             Roles();
-            Set(LcidList.SheriffCount, count);
-            Set(LcidList.SheriffChance, chance);
+            Set(OptionReference.SheriffCount, count);
+            Set(OptionReference.SheriffChance, chance);
 
             Game.StartRound();
 
@@ -109,7 +109,7 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(4);
             Roles(Role.Jester, Role.Arsonist);
-            Set(LcidList.LoversModifier, 1);
+            Set(OptionReference.LoversModifier, 1);
 
             Game.StartRound(2, 3);
 
@@ -122,15 +122,15 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(5);
             Roles(Role.Sheriff, Role.Doctor);
-            Set(LcidList.LoversModifier, 1);
+            Set(OptionReference.LoversModifier, 1);
             Game.StartRound(4);
-            var message = Sent(SpaceController.AsignComposer).Single().Bytes;
+            var message = Sent(CustomRpc.SetRoles).Single().Bytes;
             var roles = CustomRoles.Roles.ToDictionary(pair => pair.Key, pair => pair.Value.PlayerIds.ToList());
             var lovers = Lovers.ToList();
             byte sheriff = roles[Role.Sheriff].Single();
 
             Host.Lobby(5, sheriff);
-            Set(LcidList.SameRolesKnowEachOther, 1);
+            Set(OptionReference.SameRolesKnowEachOther, 1);
             Assert.Empty(Lovers);
             Game.Deliver(message);
 
@@ -177,9 +177,9 @@ namespace TownOfImpostors.Tests
 
         [Theory]
         [InlineData(2, null, new byte[] { 0 })]
-        [InlineData(2, LcidList.SameRolesKnowEachOther, new byte[] { 0, 1 })]
-        [InlineData(0, LcidList.ShowSheriff, new byte[] { 1, 2 })]
-        public void MeetingColoursNamesByRoleAndResultsCutThem(byte impostor, LcidList? option, byte[] coloured)
+        [InlineData(2, OptionReference.SameRolesKnowEachOther, new byte[] { 0, 1 })]
+        [InlineData(0, OptionReference.ShowSheriff, new byte[] { 1, 2 })]
+        public void MeetingColoursNamesByRoleAndResultsCutThem(byte impostor, OptionReference? option, byte[] coloured)
         {
             Host.Lobby(3);
             Roles(Role.Sheriff, Role.Sheriff);
@@ -206,11 +206,11 @@ namespace TownOfImpostors.Tests
         {
             Host.Lobby(3);
             Roles(win == "Arsonist" ? Role.Arsonist : Role.Jester);
-            Set(LcidList.LoversModifier, win == "Lovers" ? 1 : 0);
+            Set(OptionReference.LoversModifier, win == "Lovers" ? 1 : 0);
             Game.StartRound(2);
             var holder = CustomRoles.Roles.Values.SelectMany(worker => worker.PlayerIds).Single();
             var winners = win == "Lovers" ? Lovers.ToList() : win == "none" ? new List<byte> { (byte)(1 - holder) } : new List<byte> { holder };
-            if (win == "Jester") ProcessPredicateWorker.JesterFlag = true;
+            if (win == "Jester") JesterState.JesterWon = true;
             if (win == "Arsonist") Field.initializer = true;
             if (win == "Lovers") LoversManager.LoversWin = true;
             text ??= holder == 0 ? "Defeat" : "Victory";
@@ -230,7 +230,7 @@ namespace TownOfImpostors.Tests
             var writer = MessageWriter.Get(SendOption.None);
             writer.StartMessage(2);
             writer.WritePacked(Player(playerId).NetId);
-            writer.Write((byte)SpaceController.VersionHandshake);
+            writer.Write((byte)CustomRpc.VersionHandshake);
             writer.Write(playerId);
             writer.Write(version);
             writer.EndMessage();
@@ -251,12 +251,12 @@ namespace TownOfImpostors.Tests
             Game.Frame();
             Game.Frame();
 
-            var sent = Sent(SpaceController.VersionHandshake).Single().Payload;
+            var sent = Sent(CustomRpc.VersionHandshake).Single().Payload;
             Assert.Equal(0, sent.ReadByte());
             Assert.Equal("1.8.1", sent.ReadString());
             SendVersion(1, "1.8.1");
             SendVersion(2, "1.8.1");
-            Assert.Equal("1.8.1", SchemaTask.m_AttributeTask[2]);
+            Assert.Equal("1.8.1", VersionMismatchChecker.PlayerVersions[2]);
             Assert.Contains("Town Of Impostors\nv1.8.1", PingLine());
         }
 

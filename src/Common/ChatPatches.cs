@@ -94,10 +94,10 @@ namespace TownOfImpostors.Common {
 				if (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer)) {
 					// Only an impostor lover with impostor comms enabled gets the button and can
 					// switch between the two channels.
-					if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
+					if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && CustomGameOptions.GetBoolFromReference(OptionReference.ImpostorComms) && CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId)) {
 						loverChatToggleText.enabled = true;
 						LoverToggleButtonObject.SetActive(true);
-					} else if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
+					} else if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && CustomGameOptions.GetBoolFromReference(OptionReference.ImpostorComms)) {
 						loverChatToggleText.enabled = true;
 						LoverToggleButtonObject.SetActive(false);
 						// Impostor comms is the only channel here, so the mode is forced on and
@@ -155,12 +155,12 @@ namespace TownOfImpostors.Common {
 
 				// Skip if the local player data does not exist or if it's a dead player
 				if (!PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
-				    MethodPredicateWorker.attr ||
+				    MeetingHudPatches.InMeeting ||
 				    PlayerExtensions.IsDead(pc) ||
 				    !(PlayerExtensions.IsImpostor(pc) || CustomRoles.IsLover(pc.PlayerId))) return true;
 
 				// Impostor chat and message with prefix
-				if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms) && resultsString.StartsWith("!IMP")) {
+				if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && CustomGameOptions.GetBoolFromReference(OptionReference.ImpostorComms) && resultsString.StartsWith("!IMP")) {
 					// This strips the four-character tag that SendChatHackPatch added, before the
 					// channel label is put in front.
 					resultsString = resultsString.Remove(0, 4);
@@ -192,13 +192,13 @@ namespace TownOfImpostors.Common {
 			public static void Prefix(ChatController __instance) {
 				// Skip if the local player data does not exist or if it's a dead player
 				if (!PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) ||
-				    MethodPredicateWorker.attr ||
+				    MeetingHudPatches.InMeeting ||
 				    __instance.NBMAKCGBKEH < 3 ||
 				    (!PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && !CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId)) ||
 				    PlayerExtensions.IsDead(PlayerControl.LocalPlayer)) return;
 
 				// Send regular or impostor chat
-				if (impostorChat && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) {
+				if (impostorChat && CustomGameOptions.GetBoolFromReference(OptionReference.ImpostorComms)) {
 					// The tag goes into the text box before the original SendChat reads it, and
 					// receivers strip it in AddChatHackPatch. The impostor check comes first, so
 					// an impostor who is also a lover sends to impostors whenever the toggle is
@@ -260,7 +260,7 @@ namespace TownOfImpostors.Wrappers {
 					return hat;
 				}
 				catch (IOException exception) {
-					ProccesorPredicate.m_ListenerPredicate.LogError(exception.Message);
+					PluginLog.Log.LogError(exception.Message);
 					// The error is logged and rethrown, so one unreadable file aborts the whole
 					// load in Prefix.
 					throw;
@@ -328,7 +328,7 @@ namespace TownOfImpostors.Wrappers {
 					return true;
 				}
 				catch (Exception error) {
-					ProccesorPredicate.m_ListenerPredicate.LogError(error);
+					PluginLog.Log.LogError(error);
 					throw;
 				}
 			}
@@ -374,10 +374,10 @@ namespace TownOfImpostors.Workers {
 		[HarmonyPatch(typeof(RefuelStage), nameof(RefuelStage.Close))]
 		public static class RefuelStageClosePatch {
 			public static void Prefix(RefuelStage __instance) {
-				if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel)) {
+				if (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel)) {
 					if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId)) {
 						if (__instance.KNAMGBIICAG) {
-							Field.m_Event = EventPredicateWorker.GetValueFromReference(LcidList.ArsonistDouseCount);
+							Field.m_Event = CustomGameOptions.GetValueFromReference(OptionReference.ArsonistDouseCount);
 						}
 					}
 				}
@@ -388,7 +388,7 @@ namespace TownOfImpostors.Workers {
 		[HarmonyPatch(typeof(Console), nameof(Console.Use))]
 		public static class ConsoleUsePatch {
 			public static bool Prefix(Console __instance) {
-				if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel)) {
+				if (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel)) {
 					if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId)) {
 						if (__instance.gameObject.name == "gasCanConsole" || __instance.gameObject.name == "panel_gascan" || __instance.gameObject.name == "task_gas") {
 							NormalPlayerTask taskPrefab = null;
@@ -453,18 +453,18 @@ namespace TownOfImpostors.Workers {
 				var playerControl = playerInfo.GetPlayerControl();
 
 				if (CustomRoles.IsJester(playerControl.PlayerId)) {
-					if (!__instance.AllowImpostor && EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanFixSabotages)) {
+					if (!__instance.AllowImpostor && CustomGameOptions.GetBoolFromReference(OptionReference.JesterCanFixSabotages)) {
 						couldUse = canUse = false;
 						return false;
 					}
-					if (!EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanFixSabotages)) {
+					if (!CustomGameOptions.GetBoolFromReference(OptionReference.JesterCanFixSabotages)) {
 						couldUse = canUse = false;
 						return false;
 					}
 				}
 
 				if (CustomRoles.IsArsonist(playerControl.PlayerId)) {
-					if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel)) {
+					if (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel)) {
 						if (__instance.gameObject.name == "gasCanConsole"
 							|| __instance.gameObject.name == "panel_gascan" || __instance.gameObject.name == "task_gas") {
 							// couldUse is always true at a gas can, but canUse also needs the
@@ -482,11 +482,11 @@ namespace TownOfImpostors.Workers {
 						}
 					}
 
-					if (!__instance.AllowImpostor && EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistCanFixSabotages)) {
+					if (!__instance.AllowImpostor && CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistCanFixSabotages)) {
 						couldUse = canUse = false;
 						return false;
 					}
-					if (!EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistCanFixSabotages)) {
+					if (!CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistCanFixSabotages)) {
 						couldUse = canUse = false;
 						return false;
 					}
@@ -514,7 +514,7 @@ namespace TownOfImpostors.Common {
 				if (ExileController.Instance?.KLHCDCKJHKC != null &&
 				    CustomRoles.IsJester(
 					    ExileController.Instance.KLHCDCKJHKC.GetPlayerId()))
-					ProcessPredicateWorker.JesterFlag = true;
+					JesterState.JesterWon = true;
 			}
 		}
 
@@ -528,7 +528,7 @@ namespace TownOfImpostors.Common {
 				if (ExileController.Instance == null ||
 					obj != ExileController.Instance.gameObject) return;
 
-				if (!ProcessPredicateWorker.JesterFlag) return;
+				if (!JesterState.JesterWon) return;
 
 				// Once a Jester has been ejected, every Jester is revived as an impostor and every
 				// other player is killed by exile and cleared of impostor status, so only Jesters
@@ -554,7 +554,7 @@ namespace TownOfImpostors.Common {
 		[HarmonyPatch(typeof(TranslationController), nameof(TranslationController.GetString), new Type[]{ typeof(StringNames), typeof(Il2CppReferenceArray<Il2CppSystem.Object>)})]
 		public static class ExileTextPatch {
 			public static void Postfix(ref string __result, [HarmonyArgument(0)] StringNames stringName) {
-				if(EventPredicateWorker.GetBoolFromReference(LcidList.CustomRoleOnEject)) {
+				if(CustomGameOptions.GetBoolFromReference(OptionReference.CustomRoleOnEject)) {
 					// GetString is patched for every string, so it returns at once unless an
 					// ejected player is being shown.
 					if (ExileController.Instance == null || ExileController.Instance.KLHCDCKJHKC == null) { return; }

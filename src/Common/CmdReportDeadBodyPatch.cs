@@ -25,9 +25,9 @@ namespace TownOfImpostors.Common
                     {
                         string message = Detective.GetReportMessage(Detective.DeadPlayers[playerInfo.GetPlayerId()]);
 
-                        if (DatabasePredicate.m_SerializerPredicate != null)
+                        if (HudPatches.Hud != null)
                         {
-                            DatabasePredicate.m_SerializerPredicate.Chat.AddChat(PlayerControl.LocalPlayer, message);
+                            HudPatches.Hud.Chat.AddChat(PlayerControl.LocalPlayer, message);
                         }
                     }
                 }

@@ -68,22 +68,22 @@ namespace TownOfImpostors.Common
             // A missing console is only logged. Its fields stay null, so callers must check them.
             if (CameraConsole == null)
             {
-                TownOfImpostors.Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage("Could not find a CameraConsole");
+                TownOfImpostors.Workers.PluginLog.Log.LogMessage("Could not find a CameraConsole");
             }
 
             if (DoorLogsConsole == null)
             {
-                TownOfImpostors.Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage("Could not find a DoorLogsConsole");
+                TownOfImpostors.Workers.PluginLog.Log.LogMessage("Could not find a DoorLogsConsole");
             }
 
             if (VitalsConsole == null)
             {
-                TownOfImpostors.Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage("Could not find a VitalsConsole");
+                TownOfImpostors.Workers.PluginLog.Log.LogMessage("Could not find a VitalsConsole");
             }
 
             if (AdminMapConsole == null)
             {
-                TownOfImpostors.Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage("Could not find a AdminMapConsole");
+                TownOfImpostors.Workers.PluginLog.Log.LogMessage("Could not find a AdminMapConsole");
             }
         }
 

@@ -24,7 +24,7 @@ namespace TownOfImpostors.Common
         public bool cooldownEndHandled = false;
         public bool showTimerText = false;
         public ButtonCategory category;
-        public LcidList cooldownReference = LcidList.ZeroCooldown;
+        public OptionReference cooldownReference = OptionReference.ZeroCooldown;
         public bool IsCoolingDown()
         {
             return timer > 0f;
@@ -41,7 +41,7 @@ namespace TownOfImpostors.Common
         public KeyCode hotkey = KeyCode.Keypad0;
         public CustomButton(ButtonCategory category,
             HudManager hudManager,
-            LcidList cooldownReference,
+            OptionReference cooldownReference,
             global::TownOfImpostors.Queues.SpriteName spriteName,
             Vector2 positionOffset
             )
@@ -123,7 +123,7 @@ namespace TownOfImpostors.Common
 
         public byte GetCooldown()
         {
-            return EventPredicateWorker.GetValueFromReference(cooldownReference);
+            return CustomGameOptions.GetValueFromReference(cooldownReference);
         }
 
         public virtual void Setup()

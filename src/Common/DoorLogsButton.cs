@@ -12,7 +12,7 @@ namespace TownOfImpostors.Common;
 /// </summary>
 public class DoorLogsButton : CustomButton
 {
-    public DoorLogsButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DoorLogsButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -29,9 +29,9 @@ public class DoorLogsButton : CustomButton
             ConsoleCache.DoorLogsConsole.usableDistance = savedDistance;
             StartCooldown();
             // With AgentShareCooldown on, using one agent ability puts all of them on cooldown.
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.AgentShareCooldown))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.AgentShareCooldown))
             {
-                ModelPredicateWorker.SetAllAgentAbilitiesOnCooldown();
+                CustomButtonManager.SetAllAgentAbilitiesOnCooldown();
             }
         }
     }
@@ -39,7 +39,7 @@ public class DoorLogsButton : CustomButton
     public override bool ButtonEnabled()
     {
         // Hidden on maps where DoorLogsConsole is null, or when the door log toggle is off.
-        if (PlayerControl.LocalPlayer != null && ConsoleCache.DoorLogsConsole != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentDoorLogsUseToggle))
+        if (PlayerControl.LocalPlayer != null && ConsoleCache.DoorLogsConsole != null && CustomGameOptions.GetBoolFromReference(OptionReference.AgentDoorLogsUseToggle))
         {
             return base.ButtonEnabled();
         }

@@ -19,8 +19,8 @@ namespace TownOfImpostors.Common
         /// </summary>
         public static void Setup()
         {
-            DatabasePredicate.m_SerializerPredicate.OpenMap();
-            DatabasePredicate.m_SerializerPredicate.OpenMap();
+            HudPatches.Hud.OpenMap();
+            HudPatches.Hud.OpenMap();
 
             if (MapBehaviour.Instance?.HerePoint != null)
             {
@@ -82,7 +82,7 @@ namespace TownOfImpostors.Common
                 {
                     // Arrows are hidden during meetings and exile screens, and for dead targets
                     // unless dead-body tracking is on.
-                    if ((PlayerExtensions.IsDead(Arrows[i].TargetPlayer) && !EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)) || (MeetingHud.Instance != null || ExileController.Instance != null))
+                    if ((PlayerExtensions.IsDead(Arrows[i].TargetPlayer) && !CustomGameOptions.GetBoolFromReference(OptionReference.OperativeTrackDeadBodies)) || (MeetingHud.Instance != null || ExileController.Instance != null))
                     {
                         Arrows[i].Arrow.gameObject.SetActive(false);
                     }
@@ -117,10 +117,10 @@ namespace TownOfImpostors.Common
 
                     if (Arrows[i].Arrow?.image != null && Arrows[i].Arrow?.image?.material != null)
                     {
-                        if (Setter.val)
+                        if (CommsAnonymity.IsActive)
                         {
-                            Arrows[i].Arrow.image.material.SetColor("_BackColor", Setter._Client);
-                            Arrows[i].Arrow.image.material.SetColor("_BodyColor", Setter._Client);
+                            Arrows[i].Arrow.image.material.SetColor("_BackColor", CommsAnonymity.AnonymousColor);
+                            Arrows[i].Arrow.image.material.SetColor("_BodyColor", CommsAnonymity.AnonymousColor);
                         }
                         else
                         {
@@ -174,8 +174,8 @@ namespace TownOfImpostors.Common
                 // The material is taken from the player's renderer so the arrow accepts the
                 // _BackColor and _BodyColor properties.
                 render.material = PlayerExtensions.GetPlayerRenderer(targetPlayer).material;
-                render.material.SetColor("_BackColor", Setter._Client);
-                render.material.SetColor("_BodyColor", Setter._Client);
+                render.material.SetColor("_BackColor", CommsAnonymity.AnonymousColor);
+                render.material.SetColor("_BodyColor", CommsAnonymity.AnonymousColor);
                 render.flipX = true;
 
                 var trackingArrow = new TrackingArrow
@@ -215,7 +215,7 @@ namespace TownOfImpostors.Common
             mapIcon.color = new Color(1f, 1f, 1f, 0.7f);
             mapIcon.transform.localScale *= 0.7f;
 
-            trackers.Add(new Tracker { WorldObject = gameObject, WorldRenderer = render, MapIcon = mapIcon, TimeLeft = EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerDuration), TrackedPlayer = null });
+            trackers.Add(new Tracker { WorldObject = gameObject, WorldRenderer = render, MapIcon = mapIcon, TimeLeft = CustomGameOptions.GetValueFromReference(OptionReference.OperativeTrackerDuration), TrackedPlayer = null });
         }
 
         /// <summary>
@@ -244,9 +244,9 @@ namespace TownOfImpostors.Common
             // The radius sprite is scaled from world units into map units. With a radius of 2.5
             // and a MapScale of 5, the factor is 2.5 / (5 / 2.5) = 1.25 times the template's
             // scale.
-            mapRadius.transform.localScale *= EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerRadius) / (ShipStatus.Instance.MapScale / 2.5f);
+            mapRadius.transform.localScale *= CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerRadius) / (ShipStatus.Instance.MapScale / 2.5f);
 
-            scanners.Add(new Scanner { WorldObject = gameObject, WorldRenderer = render, MapIcon = mapIcon, MapRadius = mapRadius, TimeLeft = EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerDuration), _DicTask = new List<byte>() });
+            scanners.Add(new Scanner { WorldObject = gameObject, WorldRenderer = render, MapIcon = mapIcon, MapRadius = mapRadius, TimeLeft = CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerDuration), _DicTask = new List<byte>() });
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace TownOfImpostors.Common
                         // its arrow.
                         if (PlayerExtensions.IsDead(trackers[i].TrackedPlayer))
                         {
-                            if (EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies))
+                            if (CustomGameOptions.GetBoolFromReference(OptionReference.OperativeTrackDeadBodies))
                             {
                                 var deadBody = Utils.GetDeadBodyById(trackers[i].TrackedPlayer.PlayerId);
                                 if (deadBody != null)
@@ -328,7 +328,7 @@ namespace TownOfImpostors.Common
                                 {
                                     trackers[i].TrackedPlayer = PlayerControl.AllPlayerControls[j];
                                     trackers[i].Target = PlayerControl.AllPlayerControls[j].transform;
-                                    if (EventPredicateWorker.GetBoolFromReference(LcidList.OperativeShowTrackingArrows))
+                                    if (CustomGameOptions.GetBoolFromReference(OptionReference.OperativeShowTrackingArrows))
                                     {
                                         trackers[i].Arrow = AddArrow(PlayerControl.AllPlayerControls[j]);
                                     }
@@ -391,7 +391,7 @@ namespace TownOfImpostors.Common
                     }
                 }
 
-                if (PlayerExtensions.PlayerDataNotNull(playerPoints[keys[k]].Player) && !PlayerExtensions.IsDisconnected(playerPoints[keys[k]].Player) && (!PlayerExtensions.IsDead(playerPoints[keys[k]].Player) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
+                if (PlayerExtensions.PlayerDataNotNull(playerPoints[keys[k]].Player) && !PlayerExtensions.IsDisconnected(playerPoints[keys[k]].Player) && (!PlayerExtensions.IsDead(playerPoints[keys[k]].Player) || CustomGameOptions.GetBoolFromReference(OptionReference.OperativeTrackDeadBodies)))
                 {
                     var player = playerPoints[keys[k]].Player;
 
@@ -437,17 +437,17 @@ namespace TownOfImpostors.Common
                                 {
                                     playerPoints[keys[k]].NameLabel.Text = PlayerExtensions.GetPlayerName(player);
                                 }
-                                // When Setter.val is set, a tracked player is also drawn in the
+                                // When CommsAnonymity.val is set, a tracked player is also drawn in the
                                 // client colour and their name is hidden, the same as a scanner
                                 // reveal.
-                                if (Setter.val)
+                                if (CommsAnonymity.IsActive)
                                 {
                                     if (playerPoints[keys[k]].NameLabel != null)
                                     {
                                         playerPoints[keys[k]].NameLabel.Text = "";
                                     }
-                                    playerPoints[keys[k]].Point.material.SetColor("_BackColor", Setter._Client);
-                                    playerPoints[keys[k]].Point.material.SetColor("_BodyColor", Setter._Client);
+                                    playerPoints[keys[k]].Point.material.SetColor("_BackColor", CommsAnonymity.AnonymousColor);
+                                    playerPoints[keys[k]].Point.material.SetColor("_BodyColor", CommsAnonymity.AnonymousColor);
                                 }
                                 else
                                 {
@@ -462,8 +462,8 @@ namespace TownOfImpostors.Common
                                 {
                                     playerPoints[keys[k]].NameLabel.Text = "";
                                 }
-                                playerPoints[keys[k]].Point.material.SetColor("_BackColor", Setter._Client);
-                                playerPoints[keys[k]].Point.material.SetColor("_BodyColor", Setter._Client);
+                                playerPoints[keys[k]].Point.material.SetColor("_BackColor", CommsAnonymity.AnonymousColor);
+                                playerPoints[keys[k]].Point.material.SetColor("_BodyColor", CommsAnonymity.AnonymousColor);
                             }
                             else
                             {
@@ -501,7 +501,7 @@ namespace TownOfImpostors.Common
         {
             for (int i = 0; i < trackers.Count; i++)
             {
-                if (trackers[i].WorldObject != null && trackers[i].TrackedPlayer != null && !PlayerExtensions.IsDisconnected(trackers[i].TrackedPlayer) && (!PlayerExtensions.IsDead(trackers[i].TrackedPlayer) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
+                if (trackers[i].WorldObject != null && trackers[i].TrackedPlayer != null && !PlayerExtensions.IsDisconnected(trackers[i].TrackedPlayer) && (!PlayerExtensions.IsDead(trackers[i].TrackedPlayer) || CustomGameOptions.GetBoolFromReference(OptionReference.OperativeTrackDeadBodies)))
                 {
                     if (refPlayer.PlayerId == trackers[i].TrackedPlayer.PlayerId)
                     {
@@ -520,7 +520,7 @@ namespace TownOfImpostors.Common
         {
             for (int i = 0; i < scanners.Count; i++)
             {
-                if (scanners[i].WorldObject != null && refPlayer != null && !PlayerExtensions.IsDisconnected(refPlayer) && (!PlayerExtensions.IsDead(refPlayer) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
+                if (scanners[i].WorldObject != null && refPlayer != null && !PlayerExtensions.IsDisconnected(refPlayer) && (!PlayerExtensions.IsDead(refPlayer) || CustomGameOptions.GetBoolFromReference(OptionReference.OperativeTrackDeadBodies)))
                 {
                     var transform = refPlayer.transform;
                     if (PlayerExtensions.IsDead(refPlayer))
@@ -530,7 +530,7 @@ namespace TownOfImpostors.Common
 
                     if (transform != null)
                     {
-                        if (Vector2.Distance(transform.position, scanners[i].WorldObject.transform.position) <= EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerRadius))
+                        if (Vector2.Distance(transform.position, scanners[i].WorldObject.transform.position) <= CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerRadius))
                         {
                             return true;
                         }
@@ -559,7 +559,7 @@ namespace TownOfImpostors.Common
             {
                 if (trackers[i].WorldObject != null && trackers[i].MapIcon != null)
                 {
-                    if (trackers[i].TrackedPlayer != null && trackers[i].Target != null && !PlayerExtensions.IsDisconnected(trackers[i].TrackedPlayer) && (!PlayerExtensions.IsDead(trackers[i].TrackedPlayer) || EventPredicateWorker.GetBoolFromReference(LcidList.OperativeTrackDeadBodies)))
+                    if (trackers[i].TrackedPlayer != null && trackers[i].Target != null && !PlayerExtensions.IsDisconnected(trackers[i].TrackedPlayer) && (!PlayerExtensions.IsDead(trackers[i].TrackedPlayer) || CustomGameOptions.GetBoolFromReference(OptionReference.OperativeTrackDeadBodies)))
                     {
                         // An attached tracker is moved onto its target every frame, plus
                         // markerOffset. Its map point therefore shows where the target is, not

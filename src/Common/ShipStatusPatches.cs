@@ -15,13 +15,13 @@ namespace TownOfImpostors.Common
         public static class ShipStatusStartPatch
         {
             /// <summary>
-            /// Load registers the handlers before PatchAll, so m_Ref is never null when this
+            /// Load registers the handlers before PatchAll, so OnGameStart is never null when this
             /// postfix runs.
             /// </summary>
             public static void Postfix()
             {
                 // Game Start / Intro Start
-                BroadcasterPredicateWorker.m_Ref.Invoke();
+                GameEvents.OnGameStart.Invoke();
             }
         }
 
@@ -34,7 +34,7 @@ namespace TownOfImpostors.Common
             public static void Prefix()
             {
                 // Game End
-                BroadcasterPredicateWorker._System.Invoke();
+                GameEvents.OnGameEnd.Invoke();
             }
         }
 
@@ -45,7 +45,7 @@ namespace TownOfImpostors.Common
             {
                 // While the option is on and the Arsonist is alive and connected, the lovers check
                 // below is skipped entirely.
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist))
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.GameContinuesWithArsonist))
                 {
                     if (Field._Rule.PlayerDataNotNull())
                     {
@@ -90,7 +90,7 @@ namespace TownOfImpostors.Common
 
                 if (endReason == GameOverReason.ImpostorByVote || endReason == GameOverReason.HumansByVote || endReason == GameOverReason.HumansDisconnect || endReason == GameOverReason.ImpostorDisconnect || endReason == GameOverReason.ImpostorByKill)
                 {
-                    if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist))
+                    if (CustomGameOptions.GetBoolFromReference(OptionReference.GameContinuesWithArsonist))
                     {
                         if (Field._Rule.PlayerDataNotNull())
                         {
@@ -124,7 +124,7 @@ namespace TownOfImpostors.Common
             public static bool Prefix(ref bool __result)
             {
                 Utils.CheckWinConditions();
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist))
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.GameContinuesWithArsonist))
                 {
                     if (Field._Rule.PlayerDataNotNull())
                     {
@@ -155,7 +155,7 @@ namespace TownOfImpostors.Common
                     return false;
                 }
 
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.GhostsUseCrewmateVision))
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.GhostsUseCrewmateVision))
                 {
                     // A dead, non-impostor local player with the option on gets 5 times
                     // OJCJDCMDKKC, so a value of 0.5 gives 2.5. Everyone else keeps the game's own

@@ -15,7 +15,7 @@ public class TrackerButton : CustomButton
     public int charges = 0;
     public bool maxChargesReached = false;
 
-    public TrackerButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public TrackerButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -38,7 +38,7 @@ public class TrackerButton : CustomButton
     /// </summary>
     private void GainCharge()
     {
-        if (charges < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges))
+        if (charges < CustomGameOptions.GetValueFromReference(OptionReference.OperativeTrackerCharges))
         {
             if (maxChargesReached == true)
                 {
@@ -50,7 +50,7 @@ public class TrackerButton : CustomButton
                 // With a maximum of 2 from 0: each call adds 1 until 2 is reached. Using one drops
                 // to 1. The next call only restarts the cooldown, and a later call restores 2.
                 charges++;
-                if (charges == EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges))
+                if (charges == CustomGameOptions.GetValueFromReference(OptionReference.OperativeTrackerCharges))
                 {
                     maxChargesReached = true;
                 }
@@ -77,7 +77,7 @@ public class TrackerButton : CustomButton
         // Besides deciding visibility, this refreshes the counter and may grant a charge. It must
         // keep running even while the button cannot be used.
         chargeText.Text = charges.ToString();
-        if (charges < EventPredicateWorker.GetValueFromReference(LcidList.OperativeTrackerCharges) && timer <= 0)
+        if (charges < CustomGameOptions.GetValueFromReference(OptionReference.OperativeTrackerCharges) && timer <= 0)
         {
             GainCharge();
         }

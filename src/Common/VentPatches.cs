@@ -19,14 +19,14 @@ namespace TownOfImpostors.Common
             /// </summary>
             public static void Prefix(Vent __instance, [HarmonyArgument(0)] PlayerControl pc)
             {
-                Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage(pc.PlayerId + " entered vent");
+                Workers.PluginLog.Log.LogMessage(pc.PlayerId + " entered vent");
                 if (PlayerExtensions.IsLocalPlayer(pc))
                 {
                     // Marks that the local player is inside a vent.
                     Queues.BodyDragging.LocalPlayerInVent = true;
                 }
 
-                if (!Workers.EventPredicateWorker.GetBoolFromReference(LcidList.CanVentWithBody))
+                if (!Workers.CustomGameOptions.GetBoolFromReference(OptionReference.CanVentWithBody))
                 {
                     if (Queues.BodyDragging.DraggedBodies.ContainsKey(pc.PlayerId))
                     {
@@ -65,7 +65,7 @@ namespace TownOfImpostors.Common
                 VentIdMatcher ventMatcher = new VentIdMatcher();
                 ventMatcher._Vent = __instance;
 
-                Workers.ProccesorPredicate.m_ListenerPredicate.LogMessage(pc.PlayerId + " exited vent");
+                Workers.PluginLog.Log.LogMessage(pc.PlayerId + " exited vent");
                 if (PlayerExtensions.IsLocalPlayer(pc))
                 {
                     Queues.BodyDragging.LocalPlayerInVent = false;
@@ -75,7 +75,7 @@ namespace TownOfImpostors.Common
                 {
                     // With anonymous comms active, the pet stays fully transparent (alpha 0) so it
                     // cannot identify the player.
-                    if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.CommsSabotageAnonymous) && Workers.Setter.val)
+                    if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.CommsSabotageAnonymous) && Workers.CommsAnonymity.IsActive)
                     {
                         if (pc.CurrentPet.rend != null)
                         {
@@ -101,7 +101,7 @@ namespace TownOfImpostors.Common
                     }
                 }
 
-                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.CanVentWithBody))
+                if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.CanVentWithBody))
                 {
                     if (Queues.BodyDragging.DraggedBodies.ContainsKey(pc.PlayerId))
                     {
@@ -153,7 +153,7 @@ namespace TownOfImpostors.Common
                 PlayerControl playerControl = PlayerExtensions.GetPlayerControl(playerInfo);
                 // && binds tighter than ||, so JesterCanUseVents gates only the Jester. Every role
                 // must still be alive with player data.
-                if ((Composer.CustomRoles.IsPlumber(playerControl.PlayerId) || Composer.CustomRoles.IsJester(playerControl.PlayerId) && Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterCanUseVents)) && PlayerExtensions.PlayerDataNotNull(playerControl) && !PlayerExtensions.IsDead(playerControl))
+                if ((Composer.CustomRoles.IsPlumber(playerControl.PlayerId) || Composer.CustomRoles.IsJester(playerControl.PlayerId) && Workers.CustomGameOptions.GetBoolFromReference(OptionReference.JesterCanUseVents)) && PlayerExtensions.PlayerDataNotNull(playerControl) && !PlayerExtensions.IsDead(playerControl))
                 {
                     couldUse = true;
                     canUse = couldUse;

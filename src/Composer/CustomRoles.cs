@@ -54,8 +54,8 @@ namespace TownOfImpostors.Composer
         {
             public RoleInfo Info;
             public List<byte> PlayerIds;
-            public LcidList CountOption;
-            public LcidList ChanceOption;
+            public OptionReference CountOption;
+            public OptionReference ChanceOption;
         }
         public class ModifierInfo
         {
@@ -85,8 +85,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[FFA100FF]You are a Sheriff \nFind and shoot the Impostor[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.SheriffCount,
-                ChanceOption = LcidList.SheriffChance,
+                CountOption = OptionReference.SheriffCount,
+                ChanceOption = OptionReference.SheriffChance,
             });
 
             Roles.Add(Role.Doctor, new RoleEntry()
@@ -103,8 +103,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[2142FFFF]You are a Doctor \nYou can revive dead bodies[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.DoctorCount,
-                ChanceOption = LcidList.DoctorChance,
+                CountOption = OptionReference.DoctorCount,
+                ChanceOption = OptionReference.DoctorChance,
             });
 
             Roles.Add(Role.Jester, new RoleEntry()
@@ -121,8 +121,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[E336C3FF]You are a Jester \nGet yourself ejected to win[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.JesterToggle,
-                ChanceOption = LcidList.JesterChance,
+                CountOption = OptionReference.JesterToggle,
+                ChanceOption = OptionReference.JesterChance,
             });
 
             Roles.Add(Role.Agent, new RoleEntry()
@@ -139,8 +139,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[63B1FFFF]You are an Agent \nAccess Map Intel from anywhere[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.AgentCount,
-                ChanceOption = LcidList.AgentChance,
+                CountOption = OptionReference.AgentCount,
+                ChanceOption = OptionReference.AgentChance,
             });
 
             Roles.Add(Role.Detective, new RoleEntry()
@@ -157,8 +157,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[B34B22FF]You are a Detective \nInvestigate footsteps \nReport bodies for more information[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.DetectiveCount,
-                ChanceOption = LcidList.DetectiveChance,
+                CountOption = OptionReference.DetectiveCount,
+                ChanceOption = OptionReference.DetectiveChance,
             });
 
             Roles.Add(Role.Plumber, new RoleEntry()
@@ -175,8 +175,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[DBFC03FF]You are a Plumber \nYou can use vents to travel around[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.PlumberCount,
-                ChanceOption = LcidList.PlumberChance,
+                CountOption = OptionReference.PlumberCount,
+                ChanceOption = OptionReference.PlumberChance,
             });
 
             Roles.Add(Role.Arsonist, new RoleEntry()
@@ -193,8 +193,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[F25124FF]You are an Arsonist \nDouse everyone \nThen ignite them all to win[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.ArsonistToggle,
-                ChanceOption = LcidList.ArsonistChance,
+                CountOption = OptionReference.ArsonistToggle,
+                ChanceOption = OptionReference.ArsonistChance,
             });
 
             Roles.Add(Role.Informant, new RoleEntry()
@@ -211,8 +211,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[068C25FF]You are an Informant \nFinish all your tasks \nThen see the Impostors[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.InformantCount,
-                ChanceOption = LcidList.InformantChance,
+                CountOption = OptionReference.InformantCount,
+                ChanceOption = OptionReference.InformantChance,
             });
 
             Roles.Add(Role.Trickster, new RoleEntry()
@@ -229,8 +229,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[B0B0B0FF]You are a Trickster \nCreate Decoys \nTrick the Impostors[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.TricksterCount,
-                ChanceOption = LcidList.TricksterChance,
+                CountOption = OptionReference.TricksterCount,
+                ChanceOption = OptionReference.TricksterChance,
             });
 
             Roles.Add(Role.Operative, new RoleEntry()
@@ -247,8 +247,8 @@ namespace TownOfImpostors.Composer
                     TaskText = $"[22758BFF]You are an Operative \nPlace down Gadgets \nTrack other Players[FFFFFFFF]",
                 },
                 PlayerIds = new List<byte>(),
-                CountOption = LcidList.OperativeCount,
-                ChanceOption = LcidList.OperativeChance,
+                CountOption = OptionReference.OperativeCount,
+                ChanceOption = OptionReference.OperativeChance,
             });
         }
         public static void LoadModifiers()
@@ -476,10 +476,10 @@ namespace TownOfImpostors.Composer
             }
 
             // Lovers
-            if (LcidList.LoversModifier.GetBoolFromReference())
+            if (OptionReference.LoversModifier.GetBoolFromReference())
             {
                 var chance = UnityEngine.Random.Range(0f, 100f);
-                if (chance <= LcidList.LoversModifierChance.GetValueFromReference())
+                if (chance <= OptionReference.LoversModifierChance.GetValueFromReference())
                 {
                     var lovers = new List<byte>();
 
@@ -523,14 +523,14 @@ namespace TownOfImpostors.Composer
             // The holders are reset before searching, so a game with no jester leaves them null
             // rather than pointing at the last game's player. Only the first jester found is
             // stored.
-            ProcessPredicateWorker.Jester = null;
-            ProcessPredicateWorker.JesterInfo = null;
+            JesterState.Jester = null;
+            JesterState.JesterInfo = null;
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
                 if (PlayerControl.AllPlayerControls[i].PlayerId.IsJester())
                 {
-                    ProcessPredicateWorker.Jester = PlayerControl.AllPlayerControls[i];
-                    ProcessPredicateWorker.JesterInfo = ProcessPredicateWorker.Jester.JCLEEAHKPKG;
+                    JesterState.Jester = PlayerControl.AllPlayerControls[i];
+                    JesterState.JesterInfo = JesterState.Jester.JCLEEAHKPKG;
                     break;
                 }
             }

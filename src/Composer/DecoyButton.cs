@@ -13,7 +13,7 @@ namespace TownOfImpostors.Composer;
 /// </summary>
 public class DecoyButton : CustomButton
 {
-    public DecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DecoyButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -52,7 +52,7 @@ public class DecoyButton : CustomButton
     {
         // Non-impostors always qualify, impostors only with DecoyAbility on. Hidden once the
         // player has a key in Wrapper.Decoys, which is when DestroyDecoyButton shows instead.
-        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || CustomGameOptions.GetBoolFromReference(OptionReference.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
         {
             return base.ButtonEnabled();
         }

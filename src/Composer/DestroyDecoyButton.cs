@@ -13,7 +13,7 @@ namespace TownOfImpostors.Composer;
 /// </summary>
 public class DestroyDecoyButton : CustomButton
 {
-    public DestroyDecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DestroyDecoyButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -42,7 +42,7 @@ public class DestroyDecoyButton : CustomButton
     {
         // Same role rule as DecoyButton but inverted on Wrapper.Decoys. This one shows only while
         // the player already has a key there.
-        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || CustomGameOptions.GetBoolFromReference(OptionReference.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
         {
             return base.ButtonEnabled();
         }

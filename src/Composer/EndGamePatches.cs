@@ -19,14 +19,14 @@ namespace TownOfImpostors.Composer
             {
                 // Order matters: the first role whose win flag is set replaces the winner list and
                 // returns, so Jester wins over Arsonist and Arsonist wins over Lovers.
-                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterToggle) && Workers.ProcessPredicateWorker.JesterInfo != null)
+                if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.JesterToggle) && Workers.JesterState.JesterInfo != null)
                 {
-                    if (Workers.ProcessPredicateWorker.JesterFlag)
+                    if (Workers.JesterState.JesterWon)
                     {
                         DIJKKMDMDCM.BDGOKPKHCNB = new Il2CppSystem.Collections.Generic.List<KBEBEPNGKOD>();
                         DIJKKMDMDCM.NAGLJKKDGEM = JBJHCLOILBF.ImpostorByVote;
                         DIJKKMDMDCM.EBGJMGKCIFN = KAPJFCMEBJE.None;
-                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Workers.ProcessPredicateWorker.JesterInfo));
+                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Workers.JesterState.JesterInfo));
                         return;
                     }
                     else
@@ -35,7 +35,7 @@ namespace TownOfImpostors.Composer
                         // matched by player name. Only the first match is removed.
                         for (int i = 0; i < DIJKKMDMDCM.BDGOKPKHCNB.Count; i++)
                         {
-                            if (DIJKKMDMDCM.BDGOKPKHCNB[i].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(Workers.ProcessPredicateWorker.JesterInfo))
+                            if (DIJKKMDMDCM.BDGOKPKHCNB[i].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(Workers.JesterState.JesterInfo))
                             {
                                 DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[i]);
                                 break;
@@ -44,7 +44,7 @@ namespace TownOfImpostors.Composer
                     }
                 }
                 
-                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistToggle) && Field._Param != null)
+                if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistToggle) && Field._Param != null)
                 {
                     if (Field.initializer)
                     {
@@ -67,7 +67,7 @@ namespace TownOfImpostors.Composer
                     }
                 }
 
-                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier))
+                if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.LoversModifier))
                 {
                     if (LoversManager.LoversWin)
                     {
@@ -88,9 +88,9 @@ namespace TownOfImpostors.Composer
             /// </summary>
             public static void Postfix(EndGameManager __instance)
             {
-                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.JesterToggle))
+                if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.JesterToggle))
                 {
-                    if (Workers.ProcessPredicateWorker.JesterFlag)
+                    if (Workers.JesterState.JesterWon)
                     {
                         __instance.WinText.Text = "Jester Wins";
                         __instance.WinText.Color = CustomRoles.Roles[Queues.Role.Jester].Info.Color;
@@ -99,7 +99,7 @@ namespace TownOfImpostors.Composer
                     }
                 }
 
-                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistToggle))
+                if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistToggle))
                 {
                     if (Field.initializer)
                     {
@@ -110,7 +110,7 @@ namespace TownOfImpostors.Composer
                     }
                 }
 
-                if (Workers.EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier))
+                if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.LoversModifier))
                 {
                     if (LoversManager.LoversWin)
                     {

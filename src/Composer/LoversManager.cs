@@ -23,7 +23,7 @@ namespace TownOfImpostors.Composer
         /// </summary>
         public static void CheckLoverWin()
         {
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && Lover1 != null && !PlayerExtensions.IsDead(Lover1) && Lover2 != null && !PlayerExtensions.IsDead(Lover2))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.LoversModifier) && Lover1 != null && !PlayerExtensions.IsDead(Lover1) && Lover2 != null && !PlayerExtensions.IsDead(Lover2))
             {
                 int count = 0;
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
@@ -31,7 +31,7 @@ namespace TownOfImpostors.Composer
                     if (!PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[i]))
                     {
                         count++;
-                        if (EventPredicateWorker.GetBoolFromReference(LcidList.GameContinuesWithArsonist) && CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
+                        if (CustomGameOptions.GetBoolFromReference(OptionReference.GameContinuesWithArsonist) && CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
                         {
                             // A living arsonist under that option ends the check early and leaves
                             // LoversWin at its previous value.
@@ -43,7 +43,7 @@ namespace TownOfImpostors.Composer
                 // is alive.
                 if (count <= 3)
                 {
-                    ProccesorPredicate.m_ListenerPredicate.LogMessage("Lovers Win Detected");
+                    PluginLog.Log.LogMessage("Lovers Win Detected");
                     LoversWin = true;
                 }
             }

@@ -18,9 +18,9 @@ namespace TownOfImpostors.Composer
        
         public static void RpcSetRoles()
         {
-              ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Setting Roles");
+              PluginLog.Log.LogMessage("RPC: Setting Roles");
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte) SpaceController.AsignComposer, SendOption.None, -1);
+                (byte) CustomRpc.SetRoles, SendOption.None, -1);
             var roleKeys = CustomRoles.Roles.Keys.ToList();
             for (var i = 0; i < roleKeys.Count; i++)
             {
@@ -47,7 +47,7 @@ namespace TownOfImpostors.Composer
         
         public static void SetRoles(MessageReader message)
         {
-             ProccesorPredicate.m_ListenerPredicate.LogMessage("Setting Roles");
+             PluginLog.Log.LogMessage("Setting Roles");
 
              var roleKeys = CustomRoles.Roles.Keys.ToList();
              for (var i = 0; i < roleKeys.Count; i++)
@@ -71,7 +71,7 @@ namespace TownOfImpostors.Composer
 
         public static void SetRoleColors()
         {
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowSheriff))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.ShowSheriff))
             {
                 for (var i = 0; i < CustomRoles.Roles[Role.Sheriff].PlayerIds.Count; i++)
                     PlayerExtensions.SetupName(
@@ -80,7 +80,7 @@ namespace TownOfImpostors.Composer
             }
             
 
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.SameRolesKnowEachOther))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.SameRolesKnowEachOther))
             {
                 var roleKeys = CustomRoles.Roles.Keys.ToList();
                 for (var i = 0; i < roleKeys.Count; i++)
@@ -100,27 +100,27 @@ namespace TownOfImpostors.Composer
         public static void RpcSyncSettings()
         {
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.SynOphenFlags, SendOption.None, -1);
+                (byte)CustomRpc.SyncSettings, SendOption.None, -1);
             
-            for (var i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+            for (var i = 0; i < CustomGameOptions.Options.Length; i++)
             {
-                writer.Write(EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer);
+                writer.Write(CustomGameOptions.Options[i].Value);
             }
             AmongUsClient.Instance.FinishRpcImmediately(writer);
         }
 
         public static void SyncSettings(MessageReader message)
         {
-            for (var i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+            for (var i = 0; i < CustomGameOptions.Options.Length; i++)
             {
-                EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = message.ReadByte();
+                CustomGameOptions.Options[i].Value = message.ReadByte();
             }
         }
 
         public static void RpcDragBody(byte draggingPlayerId, byte deadPlayerId)
         {
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.DragNboy, SendOption.None, -1);
+                (byte)CustomRpc.DragBody, SendOption.None, -1);
             writer.Write(draggingPlayerId);
             writer.Write(deadPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
@@ -155,7 +155,7 @@ namespace TownOfImpostors.Composer
         public static void RpcDropBody(byte draggingPlayerId)
         {
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.DropNboy, SendOption.None, -1);
+                (byte)CustomRpc.DropBody, SendOption.None, -1);
             writer.Write(draggingPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
             DropBody(draggingPlayerId);
@@ -168,9 +168,9 @@ namespace TownOfImpostors.Composer
         
         public static void RpcDropAllBodies()
         {
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Dropping all bodies");
+            PluginLog.Log.LogMessage("RPC: Dropping all bodies");
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.ControlPredicate, SendOption.None, -1);
+                (byte)CustomRpc.DropAllBodies, SendOption.None, -1);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
             BodyDragging.DropAllBodies();
         }
@@ -178,9 +178,9 @@ namespace TownOfImpostors.Composer
       
         public static void RpcRevivePlayer(byte targetRevivePlayerId, byte revivingPlayerId)
         {
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC attempting to revive player -- Reviving Player: " + revivingPlayerId + "  | Target Player: " + targetRevivePlayerId.ToString());
+            PluginLog.Log.LogMessage("RPC attempting to revive player -- Reviving Player: " + revivingPlayerId + "  | Target Player: " + targetRevivePlayerId.ToString());
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.ReviveObject, SendOption.None, -1);
+                (byte)CustomRpc.RevivePlayer, SendOption.None, -1);
             writer.Write(targetRevivePlayerId);
             writer.Write(revivingPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
@@ -192,7 +192,7 @@ namespace TownOfImpostors.Composer
             var targetPlayer = Utils.GetPlayerById(targetRevivePlayerId);
             var revivingPlayer = Utils.GetPlayerById(revivingPlayerId);
             var body = Object.FindObjectsOfType<DeadBody>().FirstOrDefault(b => b.ParentId == targetRevivePlayerId);
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("Revived Player: " + body.ParentId.ToString());
+            PluginLog.Log.LogMessage("Revived Player: " + body.ParentId.ToString());
             if (targetPlayer != null)
             {
                 var draggingPlayerIds = BodyDragging.DraggedBodies.Keys.ToList();
@@ -210,7 +210,7 @@ namespace TownOfImpostors.Composer
 
                 if (PlayerExtensions.IsLocalPlayer(targetRevivePlayerId))
                 {
-                    if (EventPredicateWorker.GetBoolFromReference(LcidList.LoseRoleOnRevive))
+                    if (CustomGameOptions.GetBoolFromReference(OptionReference.LoseRoleOnRevive))
                     {
                         PlayerExtensions.ResetName(targetPlayer);
                     }
@@ -218,7 +218,7 @@ namespace TownOfImpostors.Composer
                     Sheriff.LastKillTime = DateTime.UtcNow;
                 }
                 
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.LoseRoleOnRevive))
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.LoseRoleOnRevive))
                 {
                     var role = CustomRoles.GetRole(targetPlayer.PlayerId);
                     if (CustomRoles.
@@ -252,14 +252,14 @@ namespace TownOfImpostors.Composer
         {
             if (Sheriff.Target != null)
             {
-                ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Sheriff (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {Sheriff.Target.PlayerId}");
+                PluginLog.Log.LogMessage($"RPC: Sheriff (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {Sheriff.Target.PlayerId}");
                 if (PlayerExtensions.IsImpostor(Sheriff.Target) || 
-                    (CustomRoles.IsArsonist(Sheriff.Target.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillArsonist)) || 
-                    (CustomRoles.IsJester(Sheriff.Target.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.CanKillJester)))
+                    (CustomRoles.IsArsonist(Sheriff.Target.PlayerId) && CustomGameOptions.GetBoolFromReference(OptionReference.CanKillArsonist)) || 
+                    (CustomRoles.IsJester(Sheriff.Target.PlayerId) && CustomGameOptions.GetBoolFromReference(OptionReference.CanKillJester)))
                 {
                     // Kill the player also RPC: Sheriff kill
                     var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                        (byte) SpaceController.NodeQuery, SendOption.None, -1);
+                        (byte) CustomRpc.SheriffKill, SendOption.None, -1);
                     writer.Write(PlayerControl.LocalPlayer.PlayerId);
                     writer.Write(Sheriff.Target.PlayerId);
                     AmongUsClient.Instance.FinishRpcImmediately(writer);
@@ -270,10 +270,10 @@ namespace TownOfImpostors.Composer
                 else
                 {
                     // call the sheriff kill if the config is allowed
-                    if (EventPredicateWorker.GetBoolFromReference(LcidList.SheriffCanKillNonImpostors))
+                    if (CustomGameOptions.GetBoolFromReference(OptionReference.SheriffCanKillNonImpostors))
                     {
                         var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                            (byte) SpaceController.NodeQuery, SendOption.None, -1);
+                            (byte) CustomRpc.SheriffKill, SendOption.None, -1);
                         writer.Write(PlayerControl.LocalPlayer.PlayerId);
                         writer.Write(Sheriff.Target.PlayerId);
                         AmongUsClient.Instance.FinishRpcImmediately(writer);
@@ -285,7 +285,7 @@ namespace TownOfImpostors.Composer
                     // Not an allowed kill so the sheriff kills himself to balance out the game/punish the sheriff.
                     // RPC Sheriff kills Sheriff
                     var selfKillWriter = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                        (byte) SpaceController.NodeQuery, SendOption.None, -1);
+                        (byte) CustomRpc.SheriffKill, SendOption.None, -1);
                     selfKillWriter.Write(PlayerControl.LocalPlayer.PlayerId);
                     selfKillWriter.Write(PlayerControl.LocalPlayer.PlayerId);
                     AmongUsClient.Instance.FinishRpcImmediately(selfKillWriter);
@@ -301,17 +301,17 @@ namespace TownOfImpostors.Composer
             playerKilling.SetKillTimer(0f);
             playerKilling.MurderPlayer(playerTarget);
             SheriffKillCheckJesterWin(playerTarget);
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("Sheriff kill: " + playerKilling.PlayerId.ToString() + " has killed " + playerTarget.PlayerId.ToString());
+            PluginLog.Log.LogMessage("Sheriff kill: " + playerKilling.PlayerId.ToString() + " has killed " + playerTarget.PlayerId.ToString());
         }
         
         public static void SheriffKillCheckJesterWin(PlayerControl targetPlayer)
         {
             if (targetPlayer != null)
             {
-                if (CustomRoles.IsJester(targetPlayer.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.JesterWinsFromSheriffKill))
+                if (CustomRoles.IsJester(targetPlayer.PlayerId) && CustomGameOptions.GetBoolFromReference(OptionReference.JesterWinsFromSheriffKill))
                 {
-                    ProccesorPredicate.m_ListenerPredicate.LogMessage("Jester Victory Detected");
-                    ProcessPredicateWorker.JesterFlag = true;
+                    PluginLog.Log.LogMessage("Jester Victory Detected");
+                    JesterState.JesterWon = true;
                     for (var i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                     {
                         if (PlayerControl.AllPlayerControls[i] != null)
@@ -338,9 +338,9 @@ namespace TownOfImpostors.Composer
         
         public static void RpcActivateDisguise()
         {
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Attempting to activate disguise");
+            PluginLog.Log.LogMessage("RPC: Attempting to activate disguise");
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.DataPredicate, SendOption.None, -1);
+                (byte)CustomRpc.ActivateDisguise, SendOption.None, -1);
             writer.Write(PlayerControl.LocalPlayer.PlayerId);
             writer.Write(Mapping._Advisor.PlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
@@ -350,10 +350,10 @@ namespace TownOfImpostors.Composer
 
         public static void RpcDeactivateDisguise(byte refPlayerId)
         {
-            ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Player {refPlayerId} Attempting to de-activate disguise");
+            PluginLog.Log.LogMessage($"RPC: Player {refPlayerId} Attempting to de-activate disguise");
             var player = Utils.GetPlayerById(refPlayerId);
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.SirverionCarrot, SendOption.None, -1);
+                (byte)CustomRpc.DeactivateDisguise, SendOption.None, -1);
             writer.Write(refPlayerId);
             writer.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
@@ -366,7 +366,7 @@ namespace TownOfImpostors.Composer
             Mapping.StoreOriginalLooks();
             if (Mapping.IsDisguised(refPlayer)) Mapping.m_Comparator.Remove(refPlayer.PlayerId);
             if (refPlayer.PlayerId != targetPlayer.PlayerId) Mapping.m_Comparator.Add(refPlayer.PlayerId, targetPlayer.PlayerId);
-            ProccesorPredicate.m_ListenerPredicate.LogMessage($"Disguise: Reference Player {refPlayer.PlayerId} | Target Player {targetPlayer.PlayerId}");
+            PluginLog.Log.LogMessage($"Disguise: Reference Player {refPlayer.PlayerId} | Target Player {targetPlayer.PlayerId}");
             var state = Mapping.expression[targetPlayer.PlayerId];      
             if (refPlayer.MyPhysics != null) refPlayer.MyPhysics.SetSkin(state.rulesTask);
             if (refPlayer.HatRenderer != null) refPlayer.HatRenderer.SetHat(state.m_MappingTask, state._CodeTask);
@@ -390,10 +390,10 @@ namespace TownOfImpostors.Composer
                     refPlayer.CurrentPet.shadowRend.color = new Color(1f, 1f, 1f, 0.0f);
                 }
             }
-            if (Setter.val)
+            if (CommsAnonymity.IsActive)
             {
-                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", Setter._Client);
-                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", Setter._Client);
+                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", CommsAnonymity.AnonymousColor);
+                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", CommsAnonymity.AnonymousColor);
             }
             else
             {
@@ -411,18 +411,18 @@ namespace TownOfImpostors.Composer
 
         public static void RpcClearAllDisguises()
         {
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Clearing All Disguises");
+            PluginLog.Log.LogMessage("RPC: Clearing All Disguises");
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.RosePredicate, SendOption.None, -1);
+                (byte)CustomRpc.ClearAllDisguises, SendOption.None, -1);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
             Mapping.ClearAllDisguises();
         }
         
         public static void RpcDisposeBody(byte refPlayerId)
         {
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Disposing body");
+            PluginLog.Log.LogMessage("RPC: Disposing body");
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.TestPredicate, SendOption.None, -1);
+                (byte)CustomRpc.DisposeBody, SendOption.None, -1);
             writer.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
             DisposeBody(refPlayerId);
@@ -430,7 +430,7 @@ namespace TownOfImpostors.Composer
         
         public static void DisposeBody(byte refPlayerId)
         {
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("Body disposed by player: " + refPlayerId.ToString());
+            PluginLog.Log.LogMessage("Body disposed by player: " + refPlayerId.ToString());
             if (BodyDragging.DraggedBodies.TryGetValue(refPlayerId,
                 out _))
             {
@@ -450,9 +450,9 @@ namespace TownOfImpostors.Composer
         
         public static void RpcIgnite()
         {
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC: Arsonist Ignite Activate");
+            PluginLog.Log.LogMessage("RPC: Arsonist Ignite Activate");
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.SearchComposer, SendOption.None, -1);
+                (byte)CustomRpc.Ignite, SendOption.None, -1);
             writer.Write(PlayerControl.LocalPlayer.PlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
             Ignite();
@@ -482,7 +482,7 @@ namespace TownOfImpostors.Composer
                 }
             }
             var arsonistImageFlood = new GameObject("ArsonistWinOverlay");
-            arsonistImageFlood.transform.SetParent(DatabasePredicate.m_SerializerPredicate.transform, false);
+            arsonistImageFlood.transform.SetParent(HudPatches.Hud.transform, false);
             var arsonistImageSR = arsonistImageFlood.AddComponent<SpriteRenderer>();
             arsonistImageSR.sprite = Visitor.state[SpriteName.ArsonistWinOverlay];
             arsonistImageFlood.layer = 5;
@@ -493,7 +493,7 @@ namespace TownOfImpostors.Composer
             arsonistImageSR.color = new Color(1f, 1f, 1f, 0.35f);
                 
             var arsonistImageFlood2 = new GameObject("ArsonistWinOverlay2");
-            arsonistImageFlood2.transform.SetParent(DatabasePredicate.m_SerializerPredicate.transform, false);
+            arsonistImageFlood2.transform.SetParent(HudPatches.Hud.transform, false);
             var arsonistImageSR2 = arsonistImageFlood2.AddComponent<SpriteRenderer>();
             arsonistImageSR2.sprite = Visitor.state[SpriteName.ArsonistWinOverlay];
             arsonistImageFlood2.layer = 5;
@@ -506,16 +506,16 @@ namespace TownOfImpostors.Composer
         
         public static void RpcImpostorFriendlyFire()
         {
-            if (MockPredicateWorker._ContextPredicate != null)
+            if (PlayerControlPatches.FriendlyFireTarget != null)
             {
-                ProccesorPredicate.m_ListenerPredicate.LogMessage($"RPC: Impostor (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {MockPredicateWorker._ContextPredicate.PlayerId}");
+                PluginLog.Log.LogMessage($"RPC: Impostor (PlayerID: {PlayerControl.LocalPlayer.PlayerId}) Attempted to Kill PlayerID: {PlayerControlPatches.FriendlyFireTarget.PlayerId}");
                 var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                    (byte) SpaceController.ApplicationFlags, SendOption.None, -1);
+                    (byte) CustomRpc.ImpostorFriendlyFire, SendOption.None, -1);
                 writer.Write(PlayerControl.LocalPlayer.PlayerId);
-                writer.Write(MockPredicateWorker._ContextPredicate.PlayerId);
+                writer.Write(PlayerControlPatches.FriendlyFireTarget.PlayerId);
                 AmongUsClient.Instance.FinishRpcImmediately(writer);
-                RpcDeactivateDisguise(MockPredicateWorker._ContextPredicate.PlayerId);
-                PlayerControl.LocalPlayer.MurderPlayer(MockPredicateWorker._ContextPredicate);
+                RpcDeactivateDisguise(PlayerControlPatches.FriendlyFireTarget.PlayerId);
+                PlayerControl.LocalPlayer.MurderPlayer(PlayerControlPatches.FriendlyFireTarget);
             }
         }
         
@@ -525,13 +525,13 @@ namespace TownOfImpostors.Composer
             var playerTarget = Utils.GetPlayerById(message.ReadByte());
             playerKilling.SetKillTimer(0f);
             playerKilling.MurderPlayer(playerTarget);
-            ProccesorPredicate.m_ListenerPredicate.LogMessage("Impostor Friendly Fire Kill: " + playerKilling.PlayerId.ToString() + " has killed " + playerTarget.PlayerId.ToString());
+            PluginLog.Log.LogMessage("Impostor Friendly Fire Kill: " + playerKilling.PlayerId.ToString() + " has killed " + playerTarget.PlayerId.ToString());
         }
 
         public static void RpcCreateDecoy(PlayerControl refPlayer)
         {
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.RepeatQueue, SendOption.None, -1);
+                (byte)CustomRpc.CreateDecoy, SendOption.None, -1);
             writer.Write(refPlayer.PlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
             Wrapper.CreateDecoy(refPlayer);
@@ -540,7 +540,7 @@ namespace TownOfImpostors.Composer
         public static void RpcDestroyDecoy(byte refPlayerId)
         {
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.BadAttatchment, SendOption.None, -1);
+                (byte)CustomRpc.DestroyDecoy, SendOption.None, -1);
             writer.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
             Wrapper.DestroyDecoy(refPlayerId);
@@ -550,7 +550,7 @@ namespace TownOfImpostors.Composer
         {
             var ownerId = (byte) (decoyId - Wrapper.DecoyIdOffset);
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.ForcedPredicate, SendOption.None, -1);
+                (byte)CustomRpc.MurderDecoy, SendOption.None, -1);
             writer.Write(killerId);
             writer.Write(ownerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
@@ -560,7 +560,7 @@ namespace TownOfImpostors.Composer
         public static void RpcSwapDecoy(byte refPlayerId)
         {
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.ScreenPredicate, SendOption.None, -1);
+                (byte)CustomRpc.SwapDecoy, SendOption.None, -1);
             writer.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
             Wrapper.SwapDecoy(refPlayerId);
@@ -569,19 +569,19 @@ namespace TownOfImpostors.Composer
         public static void RpcJesterBloodyPrintsOn(byte refPlayerId)
         {
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.AssignQueue, SendOption.None, -1);
+                (byte)CustomRpc.JesterBloodyPrintsOn, SendOption.None, -1);
             writer.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            ProcessPredicateWorker.SetJesterLeavingBloodyPrints(true);
+            JesterState.SetJesterLeavingBloodyPrints(true);
         }
 
         public static void RpcJesterBloodyPrintsOff(byte refPlayerId)
         {
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
-                (byte)SpaceController.ProcedureTask, SendOption.None, -1);
+                (byte)CustomRpc.JesterBloodyPrintsOff, SendOption.None, -1);
             writer.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            ProcessPredicateWorker.SetJesterLeavingBloodyPrints(false);
+            JesterState.SetJesterLeavingBloodyPrints(false);
         }
     }
 }

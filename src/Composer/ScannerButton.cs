@@ -15,7 +15,7 @@ public class ScannerButton : CustomButton
     public int charges = 0;
     public bool capReached = false;
 
-    public ScannerButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public ScannerButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -43,7 +43,7 @@ public class ScannerButton : CustomButton
 
     private void GainCharge()
     {
-        int maxCharges = EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges);
+        int maxCharges = CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerCharges);
         // At or above the cap, nothing changes. This includes a cap lowered below the current
         // count.
         if (charges >= maxCharges)
@@ -62,7 +62,7 @@ public class ScannerButton : CustomButton
 
         // With a cap of 3 at 2: this makes 3, sets capReached and leaves the cooldown stopped.
         charges++;
-        if (charges == EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges))
+        if (charges == CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerCharges))
         {
             capReached = true;
         }
@@ -76,7 +76,7 @@ public class ScannerButton : CustomButton
     {
         // Counter text refresh and charge gain ride on this visibility check.
         chargesText.Text = charges.ToString();
-        if (charges < EventPredicateWorker.GetValueFromReference(LcidList.OperativeScannerCharges) && timer <= 0)
+        if (charges < CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerCharges) && timer <= 0)
         {
             GainCharge();
         }

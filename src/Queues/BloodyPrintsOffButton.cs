@@ -12,7 +12,7 @@ namespace TownOfImpostors.Queues;
 /// </summary>
 public class BloodyPrintsOffButton : CustomButton
 {
-    public BloodyPrintsOffButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public BloodyPrintsOffButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -31,9 +31,9 @@ public class BloodyPrintsOffButton : CustomButton
 
     public override bool ButtonEnabled()
     {
-        // Shown only while the footprint option is on and ProcessPredicateWorker.LeavingBloodyPrints is
+        // Shown only while the footprint option is on and JesterState.LeavingBloodyPrints is
         // set. The on-button needs that flag clear, so only one of the pair shows at a time.
-        if ((PlayerControl.LocalPlayer != null && EventPredicateWorker.GetBoolFromReference(LcidList.JesterBloodyFootprints)) && ProcessPredicateWorker.LeavingBloodyPrints)
+        if ((PlayerControl.LocalPlayer != null && CustomGameOptions.GetBoolFromReference(OptionReference.JesterBloodyFootprints)) && JesterState.LeavingBloodyPrints)
         {
             return base.ButtonEnabled();
         }

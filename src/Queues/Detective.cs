@@ -103,7 +103,7 @@ namespace TownOfImpostors.Queues
                 {
                     if (KillTimes.ContainsKey(PlayerControl.AllPlayerControls[i].PlayerId))
                     {
-                        if ((DateTime.UtcNow - KillTimes[PlayerControl.AllPlayerControls[i].PlayerId]).Seconds > EventPredicateWorker.GetValueFromReference(LcidList.BloodyPrintsDuration))
+                        if ((DateTime.UtcNow - KillTimes[PlayerControl.AllPlayerControls[i].PlayerId]).Seconds > CustomGameOptions.GetValueFromReference(OptionReference.BloodyPrintsDuration))
                         {
                             KillTimes.Remove(PlayerControl.AllPlayerControls[i].PlayerId);
                         }
@@ -132,7 +132,7 @@ namespace TownOfImpostors.Queues
                     AddPrint(refPlayer, false);
                     // A blood print is stacked on the plain one for a recent killer, or for a
                     // jester when LeavingBloodyPrints is set.
-                    if (KillTimes.ContainsKey(refPlayer.PlayerId) || (CustomRoles.IsJester(refPlayer.PlayerId) && ProcessPredicateWorker.LeavingBloodyPrints))
+                    if (KillTimes.ContainsKey(refPlayer.PlayerId) || (CustomRoles.IsJester(refPlayer.PlayerId) && JesterState.LeavingBloodyPrints))
                     {
                         AddPrint(refPlayer, true);
                     }
@@ -163,14 +163,14 @@ namespace TownOfImpostors.Queues
 
             if (!bloodprint)
             {
-                // The anonymous option or Setter.val makes every print the same grey.
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.AnonymousFootprints) || Workers.Setter.val)
+                // The anonymous option or CommsAnonymity.val makes every print the same grey.
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.AnonymousFootprints) || Workers.CommsAnonymity.IsActive)
                 {
                     spriteRenderer.color = Detective.AnonymousFootprintColor;
                 }
                 else
                 {
-                    if (Mapping.IsDisguised(refPlayer) && EventPredicateWorker.GetBoolFromReference(LcidList.DisguisedFootprints))
+                    if (Mapping.IsDisguised(refPlayer) && CustomGameOptions.GetBoolFromReference(OptionReference.DisguisedFootprints))
                     {
                         // A disguised player's print takes the colour of the player whose id
                         // Mapping.m_Comparator holds for them.

@@ -88,7 +88,7 @@ namespace TownOfImpostors.Queues
 
                     // Fill width grows from 0 to 1. With a 10 s revive time and 4 s left, the x
                     // scale is 0.6.
-                    DoctorRevive.ProgressBar.transform.localScale = new Vector3(1 - (DoctorRevive.ReviveTimer / TownOfImpostors.Workers.EventPredicateWorker.GetValueFromReference(LcidList.DoctorReviveTime)), 1, 1);
+                    DoctorRevive.ProgressBar.transform.localScale = new Vector3(1 - (DoctorRevive.ReviveTimer / TownOfImpostors.Workers.CustomGameOptions.GetValueFromReference(OptionReference.DoctorReviveTime)), 1, 1);
 
                     // Cancels if the target is alive again or the doctor is more than 1 unit from
                     // the body.
@@ -101,7 +101,7 @@ namespace TownOfImpostors.Queues
                         // The RPC is sent for RevivingPlayer, the player chosen when the
                         // revive started.
                         TownOfImpostors.Composer.RpcHandler.RpcRevivePlayer(RevivingPlayer.PlayerId, PlayerControl.LocalPlayer.PlayerId);
-                        ModelPredicateWorker.m_ComposerPredicate?.StartCooldown();
+                        CustomButtonManager.ReviveButton?.StartCooldown();
                         StopReviving();
                     }
                 }
@@ -140,7 +140,7 @@ namespace TownOfImpostors.Queues
                 RevivingBody = ClosestBody;
 
                 // The timer starts at the full revive time and counts down to 0.
-                DoctorRevive.ReviveTimer = TownOfImpostors.Workers.EventPredicateWorker.GetValueFromReference(LcidList.DoctorReviveTime);
+                DoctorRevive.ReviveTimer = TownOfImpostors.Workers.CustomGameOptions.GetValueFromReference(OptionReference.DoctorReviveTime);
             }
         }
 
@@ -152,9 +152,9 @@ namespace TownOfImpostors.Queues
         {
             if (IsReviving)
             {
-                if (TownOfImpostors.Workers.EventPredicateWorker.GetBoolFromReference(LcidList.CooldownOnFailedRevive))
+                if (TownOfImpostors.Workers.CustomGameOptions.GetBoolFromReference(OptionReference.CooldownOnFailedRevive))
                 {
-                    ModelPredicateWorker.m_ComposerPredicate?.StartCooldown();
+                    CustomButtonManager.ReviveButton?.StartCooldown();
                 }
             }
             DoctorRevive.IsReviving = false;

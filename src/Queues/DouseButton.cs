@@ -19,7 +19,7 @@ public class DouseButton : CustomButton
 {
     public TextRenderer FuelText = null;
 
-    public DouseButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DouseButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -60,7 +60,7 @@ public class DouseButton : CustomButton
     {
         // CanUse also refreshes the counter text. With refuelling required it shows Field.m_Event,
         // otherwise it is cleared.
-        if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel) && FuelText != null)
+        if (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel) && FuelText != null)
         {
             FuelText.Text = Field.m_Event.ToString();
         }
@@ -73,7 +73,7 @@ public class DouseButton : CustomButton
         }
         // Blocked while Field.m_Request is set, or when refuelling is required and Field.m_Event
         // is zero or less.
-        if (PlayerControl.LocalPlayer == null || Field.m_Request || (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel) && !(Field.m_Event > 0)))
+        if (PlayerControl.LocalPlayer == null || Field.m_Request || (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel) && !(Field.m_Event > 0)))
         {
             return false;
         }

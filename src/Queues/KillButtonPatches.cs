@@ -20,11 +20,11 @@ namespace TownOfImpostors.Queues
             {
                 // Every custom path needs a local player with data and a kill button that is off
                 // cooldown; otherwise the normal kill goes ahead.
-                if (PlayerControl.LocalPlayer.PlayerDataNotNull() && (DatabasePredicate.m_SerializerPredicate?.KillButton != null && !DatabasePredicate.m_SerializerPredicate.KillButton.isCoolingDown))
+                if (PlayerControl.LocalPlayer.PlayerDataNotNull() && (HudPatches.Hud?.KillButton != null && !HudPatches.Hud.KillButton.isCoolingDown))
                 {
-                    if (EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorsCanKillEachOther) && PlayerControl.LocalPlayer.IsImpostor())
+                    if (CustomGameOptions.GetBoolFromReference(OptionReference.ImpostorsCanKillEachOther) && PlayerControl.LocalPlayer.IsImpostor())
                     {
-                        if (MockPredicateWorker._ContextPredicate != null)
+                        if (PlayerControlPatches.FriendlyFireTarget != null)
                         {
                             RpcHandler.RpcImpostorFriendlyFire();
                             // Friendly fire replaces the normal kill only when a context target
@@ -36,16 +36,16 @@ namespace TownOfImpostors.Queues
                     // Player IDs of 200 or more count as decoys. A null target makes the lifted
                     // comparison false. There is no return here, so the normal kill still runs
                     // afterwards.
-                    if (PlayerControl.LocalPlayer.IsImpostor() && (DatabasePredicate.m_SerializerPredicate?.KillButton != null && !DatabasePredicate.m_SerializerPredicate.KillButton.isCoolingDown) && DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
+                    if (PlayerControl.LocalPlayer.IsImpostor() && (HudPatches.Hud?.KillButton != null && !HudPatches.Hud.KillButton.isCoolingDown) && HudPatches.Hud?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
                     {
-                        RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
+                        RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, HudPatches.Hud.KillButton.CurrentTarget.PlayerId);
                     }
 
                     if (CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId) && Sheriff.SheriffKillTimer() <= 0f)
                     {
-                        if (DatabasePredicate.m_SerializerPredicate?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
+                        if (HudPatches.Hud?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
                         {
-                            RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId);
+                            RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, HudPatches.Hud.KillButton.CurrentTarget.PlayerId);
                         }
                         else if (Sheriff.Target != null)
                         {

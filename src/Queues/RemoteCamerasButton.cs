@@ -12,7 +12,7 @@ namespace TownOfImpostors.Queues;
 /// </summary>
 public class RemoteCamerasButton : CustomButton
 {
-    public RemoteCamerasButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public RemoteCamerasButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -28,9 +28,9 @@ public class RemoteCamerasButton : CustomButton
             ConsoleCache.CameraConsole.usableDistance = savedDistance;
             StartCooldown();
             // With AgentShareCooldown set, all agent abilities start their cooldowns together.
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.AgentShareCooldown))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.AgentShareCooldown))
             {
-                ModelPredicateWorker.SetAllAgentAbilitiesOnCooldown();
+                CustomButtonManager.SetAllAgentAbilitiesOnCooldown();
             }
         }
     }
@@ -38,7 +38,7 @@ public class RemoteCamerasButton : CustomButton
     public override bool ButtonEnabled()
     {
         // Hidden when the map has no CameraConsole or the camera toggle is off.
-        if (PlayerControl.LocalPlayer != null && ConsoleCache.CameraConsole != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentCameraUseToggle))
+        if (PlayerControl.LocalPlayer != null && ConsoleCache.CameraConsole != null && CustomGameOptions.GetBoolFromReference(OptionReference.AgentCameraUseToggle))
         {
             return base.ButtonEnabled();
         }

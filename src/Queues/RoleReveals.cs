@@ -171,8 +171,8 @@ namespace TownOfImpostors.Queues
                 // set to one value so the arrow is drawn in a single colour.
                 arrowSpriteRenderer.material = targetPlayer.GetPlayerRenderer().material;
 
-                arrowSpriteRenderer.material.SetColor("_BackColor", Setter._Client);
-                arrowSpriteRenderer.material.SetColor("_BodyColor", Setter._Client);
+                arrowSpriteRenderer.material.SetColor("_BackColor", CommsAnonymity.AnonymousColor);
+                arrowSpriteRenderer.material.SetColor("_BodyColor", CommsAnonymity.AnonymousColor);
 
                 arrowSpriteRenderer.flipX = true;
                                 
@@ -191,7 +191,7 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static void RevealCrewmates()
         {
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeCrewmatesAfterTasks))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.SeeCrewmatesAfterTasks))
             {
                 for (int j = 0; j < PlayerControl.AllPlayerControls.Count; ++j)
                 {
@@ -254,7 +254,7 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static void RevealArsonist()
         {
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeArsonistAfterTasks))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.SeeArsonistAfterTasks))
             {
                 for (int j = 0; j < CustomRoles.Roles[Role.Arsonist].PlayerIds.Count; ++j)
                 {
@@ -281,7 +281,7 @@ namespace TownOfImpostors.Queues
 
         public static void RevealJester()
         {
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.SeeJesterAfterTasks))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.SeeJesterAfterTasks))
             {
                 for (int j = 0; j < CustomRoles.Roles[Role.Jester].PlayerIds.Count; ++j)
                 {
@@ -324,11 +324,11 @@ namespace TownOfImpostors.Queues
         /// </summary>
         public static void RevealInformant(PlayerControl refPlayer, int remainingTasks)
         {
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorNotified))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.ImpostorNotified))
             {
                 if (!RevealedPlayers.ContainsKey(refPlayer.PlayerId))
                 {
-                    if (remainingTasks <= EventPredicateWorker.GetValueFromReference(LcidList.TasksLeftWhenImpostorsNotified))
+                    if (remainingTasks <= CustomGameOptions.GetValueFromReference(OptionReference.TasksLeftWhenImpostorsNotified))
                     {
                         RevealInformantProcess(refPlayer);
                     }
@@ -423,7 +423,7 @@ namespace TownOfImpostors.Queues
                 // their death and any later revival.
                 AddRevealedInformant(refPlayer);
 
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowInformantArrows))
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.ShowInformantArrows))
                 {
                     RoleReveals.AddArrow(refPlayer);
                 }
@@ -485,7 +485,7 @@ namespace TownOfImpostors.Queues
                     }
 
 
-                    if (EventPredicateWorker.GetBoolFromReference(LcidList.ShowInformantArrows))
+                    if (CustomGameOptions.GetBoolFromReference(OptionReference.ShowInformantArrows))
                     {
                         RoleReveals.AddArrow(PlayerControl.AllPlayerControls[j]);
                     }

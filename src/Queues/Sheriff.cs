@@ -28,7 +28,7 @@ namespace TownOfImpostors.Queues
         {
             TimeSpan elapsed = DateTime.UtcNow - Sheriff.LastKillTime;
 
-            float cooldownMs = TownOfImpostors.Workers.EventPredicateWorker.GetValueFromReference(LcidList.SheriffKillCooldown) * 1000;
+            float cooldownMs = TownOfImpostors.Workers.CustomGameOptions.GetValueFromReference(OptionReference.SheriffKillCooldown) * 1000;
 
             if (cooldownMs - (float)elapsed.TotalMilliseconds < 0)
             {

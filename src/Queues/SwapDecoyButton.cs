@@ -15,7 +15,7 @@ namespace TownOfImpostors.Queues;
 /// </summary>
 public class SwapDecoyButton : CustomButton
 {
-    public SwapDecoyButton(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public SwapDecoyButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -41,7 +41,7 @@ public class SwapDecoyButton : CustomButton
     {
         // Non-impostors always pass the impostor checks. Impostors need both DecoySwapAbility and
         // DecoyAbility on. Tricksters, impostor or not, also need TricksterSwapAbility.
-        if (PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || EventPredicateWorker.GetBoolFromReference(LcidList.DecoySwapAbility)) && ((CustomRoles.IsTrickster(PlayerControl.LocalPlayer.PlayerId) == false || EventPredicateWorker.GetBoolFromReference(LcidList.TricksterSwapAbility))) && !(PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == true && EventPredicateWorker.GetBoolFromReference(LcidList.DecoyAbility) == false))
+        if (PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || CustomGameOptions.GetBoolFromReference(OptionReference.DecoySwapAbility)) && ((CustomRoles.IsTrickster(PlayerControl.LocalPlayer.PlayerId) == false || CustomGameOptions.GetBoolFromReference(OptionReference.TricksterSwapAbility))) && !(PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == true && CustomGameOptions.GetBoolFromReference(OptionReference.DecoyAbility) == false))
         {
             return base.ButtonEnabled();
         }

@@ -12,7 +12,7 @@ namespace TownOfImpostors.Queues
     public class UndisguiseButton : CustomButton
     {
         public UndisguiseButton(
-            ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, 
+            ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, 
             Vector2 positionOffset
         ) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
 
@@ -43,7 +43,7 @@ namespace TownOfImpostors.Queues
         public override bool ButtonEnabled()
         {
             if (PlayerControl.LocalPlayer == null ||
-            !EventPredicateWorker.GetBoolFromReference(LcidList.DisguiseAbility) ||
+            !CustomGameOptions.GetBoolFromReference(OptionReference.DisguiseAbility) ||
             !Mapping._Exception)
             {
                 return false;

@@ -178,8 +178,8 @@ namespace TownOfImpostors.Queues
                         }
                     }
                 }
-                // The warning goes after the credits whenever SchemaTask reports a mismatch.
-                if (SchemaTask.CheckForVersionMismatch())
+                // The warning goes after the credits whenever VersionMismatchChecker reports a mismatch.
+                if (VersionMismatchChecker.CheckForVersionMismatch())
                 {
                     __instance.text.Text += "\n[FF0000FF]Warning: Player Version Mismatch[FFFFFFFF]";
                 }

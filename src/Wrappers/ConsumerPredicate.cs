@@ -47,12 +47,12 @@ namespace TownOfImpostors.Wrappers
         {
             public static bool Prefix([HarmonyArgument(0)] StringNames stringNames, ref string __result)
             {
-                // Only string id 6000 is intercepted. It is cast to LcidList and the enum member
+                // Only string id 6000 is intercepted. It is cast to OptionReference and the enum member
                 // name comes back in place of a translation. Returning false skips the original
                 // lookup, and every other id falls through to it.
-                if ((int)stringNames == (int)LcidList.CUSTOM)
+                if ((int)stringNames == (int)OptionReference.CUSTOM)
                 {
-                    __result = ((LcidList)stringNames).ToString();
+                    __result = ((OptionReference)stringNames).ToString();
                     return false;
                 }
                 return true;
@@ -62,7 +62,7 @@ namespace TownOfImpostors.Wrappers
         public override void Load()
         {
             // Assigned before any setup call, so it is already set when those calls run.
-            ProccesorPredicate.m_ListenerPredicate = Log;
+            PluginLog.Log = Log;
             SetupGameActions();
             SpriteResources.SetTextureInformation();
             CustomHats.SetTextureInformation();
@@ -81,13 +81,13 @@ namespace TownOfImpostors.Wrappers
         /// </summary>
         public static void SetupGameActions()
         {
-            BroadcasterPredicateWorker.m_Ref += delegate ()
+            GameEvents.OnGameStart += delegate ()
             {
-                for (int i = 0; i < ModelPredicateWorker.bridgePredicate.Count; i++)
+                for (int i = 0; i < CustomButtonManager.Buttons.Count; i++)
                 {
-                    ModelPredicateWorker.bridgePredicate[i].StartCooldown();
+                    CustomButtonManager.Buttons[i].StartCooldown();
                 }
-                ProcessPredicateWorker.Reset();
+                JesterState.Reset();
 
                 LoversManager.GameStartReset();
                 Field.GameStartReset();
@@ -97,14 +97,14 @@ namespace TownOfImpostors.Wrappers
 
                 // Cleared first, so a round without a Jester leaves both null. The loop keeps only
                 // the first Jester found.
-                ProcessPredicateWorker.Jester = null;
-                ProcessPredicateWorker.JesterInfo = null;
+                JesterState.Jester = null;
+                JesterState.JesterInfo = null;
                 for (int j = 0; j < PlayerControl.AllPlayerControls.Count; j++)
                 {
                     if (CustomRoles.IsJester(PlayerControl.AllPlayerControls[j].PlayerId))
                     {
-                        ProcessPredicateWorker.Jester = PlayerControl.AllPlayerControls[j];
-                        ProcessPredicateWorker.JesterInfo = ProcessPredicateWorker.Jester.JCLEEAHKPKG;
+                        JesterState.Jester = PlayerControl.AllPlayerControls[j];
+                        JesterState.JesterInfo = JesterState.Jester.JCLEEAHKPKG;
                         break;
                     }
                 }
@@ -123,7 +123,7 @@ namespace TownOfImpostors.Wrappers
                     }
                 }
 
-                Status.DestroyLobbyButtons();
+                LobbyButtons.DestroyLobbyButtons();
 
                 ConsoleCache.TryGetConsolesAndButtons();
 
@@ -133,7 +133,7 @@ namespace TownOfImpostors.Wrappers
             };
 
             // Round end clears all per-round state, so nothing carries over into the next round.
-            BroadcasterPredicateWorker._System += delegate ()
+            GameEvents.OnGameEnd += delegate ()
             {
                 Sheriff.Reset();
                 DoctorRevive.Reset();
@@ -142,15 +142,15 @@ namespace TownOfImpostors.Wrappers
                 ConsoleCache.Reset();
                 Detective.Reset();
                 Field.GameEndReset();
-                Setter.Reset();
+                CommsAnonymity.Reset();
                 RoleReveals.Reset();
                 Wrapper.Reset();
                 OperativeGadgets.Reset();
                 LoversManager.GameEndReset();
-                ModelPredicateWorker.ClearButtons();
+                CustomButtonManager.ClearButtons();
                 CustomRoles.ClearAllRoles();
                 Utils.Reset();
-                DatabasePredicate.paramsPredicate.Clear();
+                HudPatches.DelayedActions.Clear();
             };
         }
 

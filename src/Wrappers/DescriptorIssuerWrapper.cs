@@ -10,7 +10,7 @@ namespace TownOfImpostors.Wrappers;
 /// </summary>
 public class DescriptorIssuerWrapper : CustomButton
 {
-    public DescriptorIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DescriptorIssuerWrapper(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -30,9 +30,9 @@ public class DescriptorIssuerWrapper : CustomButton
             PlayerControl.LocalPlayer.transform.position = playerPosition;
             StartCooldown();
             // With AgentShareCooldown on, all agent abilities go on cooldown together.
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.AgentShareCooldown))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.AgentShareCooldown))
             {
-                ModelPredicateWorker.SetAllAgentAbilitiesOnCooldown();
+                CustomButtonManager.SetAllAgentAbilitiesOnCooldown();
             }
         }
     }
@@ -40,7 +40,7 @@ public class DescriptorIssuerWrapper : CustomButton
     public override bool ButtonEnabled()
     {
         // Requires VitalsConsole on the current map and the vitals toggle on.
-        if (PlayerControl.LocalPlayer != null && ConsoleCache.VitalsConsole != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentVitalsUseToggle))
+        if (PlayerControl.LocalPlayer != null && ConsoleCache.VitalsConsole != null && CustomGameOptions.GetBoolFromReference(OptionReference.AgentVitalsUseToggle))
         {
             return base.ButtonEnabled();
         }

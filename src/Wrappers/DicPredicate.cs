@@ -24,7 +24,7 @@ namespace TownOfImpostors.Wrappers
 		public class InvocationTaskComp
 		{
 			public OptionBehaviour _ItemIssuer;
-			public LcidList _ReponseIssuer;
+			public OptionReference _ReponseIssuer;
 		}
 
 
@@ -33,23 +33,23 @@ namespace TownOfImpostors.Wrappers
 		{
 			// Returns false to skip the game's lookup when the id belongs to an option or a
 			// section, so the game never resolves these ids itself. Option ids map to
-			// observerIssuer. Section ids map to the enum name of m_PrinterIssuer. Any other id
+			// Title. Section ids map to the enum name of Section. Any other id
 			// falls through to the game.
 			public static bool Prefix([HarmonyArgument(0)] StringNames stringName, ref string __result)
 			{
-				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				for (int i = 0; i < CustomGameOptions.Options.Length; i++)
 				{
-					if (stringName == (StringNames)EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer)
+					if (stringName == (StringNames)CustomGameOptions.Options[i].Reference)
 					{
-						__result = EventPredicateWorker.m_MessagePredicate[i].observerIssuer;
+						__result = CustomGameOptions.Options[i].Title;
 						return false;
 					}
 				}
-				for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+				for (int i = 0; i < CustomGameOptions.Tabs.Length; i++)
 				{
-					if (stringName == (StringNames)EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+					if (stringName == (StringNames)CustomGameOptions.Tabs[i].Section)
 					{
-						__result = EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString();
+						__result = CustomGameOptions.Tabs[i].Section.ToString();
 						return false;
 					}
 				}
@@ -101,14 +101,14 @@ namespace TownOfImpostors.Wrappers
 			{
 				if (!AmongUsClient.Instance || AmongUsClient.Instance.HostId != AmongUsClient.Instance.ClientId) return;
 
-				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				for (int i = 0; i < CustomGameOptions.Options.Length; i++)
 				{
-					if (option.Title == (StringNames)EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer)
+					if (option.Title == (StringNames)CustomGameOptions.Options[i].Reference)
 					{
-						if (EventPredicateWorker.m_MessagePredicate[i]._StrategyIssuer == Composer.OptionType.Toggle)
-							EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = Convert.ToByte(option.GetBool());
+						if (CustomGameOptions.Options[i].OptionType == Composer.OptionType.Toggle)
+							CustomGameOptions.Options[i].Value = Convert.ToByte(option.GetBool());
 						else
-							EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = Convert.ToByte(option.GetInt());
+							CustomGameOptions.Options[i].Value = Convert.ToByte(option.GetInt());
 						break;
 					}
 				}
@@ -124,7 +124,7 @@ namespace TownOfImpostors.Wrappers
 
 			/// <summary>
 			/// Builds the custom rows below the game's own rows. Each section not flagged
-			/// _StateIssuer gets a header, then one row per option whose _DescriptorIssuer equals
+			/// IsOverviewTab gets a header, then one row per option whose Section equals
 			/// that section. _optionIndex and the lists are reset first because Start runs again
 			/// each time the menu is created.
 			/// </summary>
@@ -140,30 +140,30 @@ namespace TownOfImpostors.Wrappers
 				_optionIndex = 0;
 				customOptions.Clear();
 				addedOptions.Clear();
-				for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; ++i)
+				for (int i = 0; i < CustomGameOptions.Tabs.Length; ++i)
 				{
-					if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer) continue;
+					if (CustomGameOptions.Tabs[i].IsOverviewTab) continue;
 
 
-					AddHeader(ref __instance, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString(), EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, (StringNames)EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer);
+					AddHeader(ref __instance, CustomGameOptions.Tabs[i].Section.ToString(), CustomGameOptions.Tabs[i].HexColor, (StringNames)CustomGameOptions.Tabs[i].Section);
 
-					for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; ++j)
+					for (int j = 0; j < CustomGameOptions.Options.Length; ++j)
 					{
-						if (EventPredicateWorker.m_MessagePredicate[j]._DescriptorIssuer == EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+						if (CustomGameOptions.Options[j].Section == CustomGameOptions.Tabs[i].Section)
 						{
-							switch (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer)
+							switch (CustomGameOptions.Options[j].OptionType)
 							{
 								case Composer.OptionType.Number:
-									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddNumberOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j].m_RefIssuer, EventPredicateWorker.m_MessagePredicate[j].systemIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
+									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddNumberOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value, CustomGameOptions.Options[j].MinValue, CustomGameOptions.Options[j].MaxValue), _ReponseIssuer = CustomGameOptions.Options[j].Reference });
 									break;
 								case Composer.OptionType.Percentage:
-									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddPercentageOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
+									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddPercentageOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value), _ReponseIssuer = CustomGameOptions.Options[j].Reference });
 									break;
 								case Composer.OptionType.NumberCD:
-									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddTimerNumberOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j].m_RefIssuer, EventPredicateWorker.m_MessagePredicate[j].systemIssuer, EventPredicateWorker.m_MessagePredicate[j]._ProccesorIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
+									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddTimerNumberOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value, CustomGameOptions.Options[j].MinValue, CustomGameOptions.Options[j].MaxValue, CustomGameOptions.Options[j].Increment), _ReponseIssuer = CustomGameOptions.Options[j].Reference });
 									break;
 								case Composer.OptionType.Toggle:
-									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddToggleOption(ref __instance, (StringNames)EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer), _ReponseIssuer = EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer });
+									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddToggleOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value), _ReponseIssuer = CustomGameOptions.Options[j].Reference });
 									break;
 							}
 						}
@@ -215,17 +215,17 @@ namespace TownOfImpostors.Wrappers
 				var text = pingTracker.GetComponent<TextRenderer>();
 				var textMeshPro = pingTracker.GetComponent<MeshRenderer>();
 				int activeBookmarks = 0;
-				for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; ++i)
+				for (int i = 0; i < CustomGameOptions.Tabs.Length; ++i)
 				{
-					// Sections flagged _StateIssuer get no bookmark, except Settings. Settings
+					// Sections flagged IsOverviewTab get no bookmark, except Settings. Settings
 					// always scrolls to the top, at position 0.
-					if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer && EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer != CallbackPredicateWorker.Settings) continue;
+					if (CustomGameOptions.Tabs[i].IsOverviewTab && CustomGameOptions.Tabs[i].Section != OptionSection.Settings) continue;
 
-					var bookmark = new GameObject(EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString() + "_bookmark");
+					var bookmark = new GameObject(CustomGameOptions.Tabs[i].Section.ToString() + "_bookmark");
 					bookmark.transform.SetParent(__instance.transform, false);
 					var button = bookmark.AddComponent<ButtonBehavior>();
 					var collider = bookmark.AddComponent<BoxCollider2D>();
-					var bookmarkText = new GameObject(EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString() + "_bookmark_text");
+					var bookmarkText = new GameObject(CustomGameOptions.Tabs[i].Section.ToString() + "_bookmark_text");
 					bookmarkText.transform.SetParent(bookmark.transform, false);
 					bookmarkText.layer = 5;
 					bookmarkText.transform.position += new Vector3(0f, 0.1f, 0f);
@@ -233,8 +233,8 @@ namespace TownOfImpostors.Wrappers
 					var mesh = bookmarkText.GetComponent<MeshRenderer>();
 					mesh.material = textMeshPro.material;
 					textDisplay.FontData = text.FontData;
-					textDisplay.Text = EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString();
-					textDisplay.Color = EventPredicateWorker.m_MapPredicate[i].m_TemplateIssuer;
+					textDisplay.Text = CustomGameOptions.Tabs[i].Section.ToString();
+					textDisplay.Color = CustomGameOptions.Tabs[i].Color;
 					textDisplay.scale = 0.5f;
 					textDisplay.scaleToFit = true;
 					textDisplay.maxWidth = 0.6f;
@@ -250,7 +250,7 @@ namespace TownOfImpostors.Wrappers
 					button.OnClick = new Button.ButtonClickedEvent();
 
 					float scrollPosition = 0f;
-					if (EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer == CallbackPredicateWorker.Settings)
+					if (CustomGameOptions.Tabs[i].Section == OptionSection.Settings)
 					{
 						scrollPosition = 0f;
 					}
@@ -258,7 +258,7 @@ namespace TownOfImpostors.Wrappers
 					{
 						for (int j = 0; j < __instance.IGFJIPMAJHF.Count; j++)
 						{
-							if ((__instance.IGFJIPMAJHF)[j].Title == (StringNames)EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+							if ((__instance.IGFJIPMAJHF)[j].Title == (StringNames)CustomGameOptions.Tabs[i].Section)
 							{
 								// Each row is 0.5 units tall. A header at index 20 gives a scroll
 								// position of 10. Without a break, the last matching row wins.
@@ -444,15 +444,15 @@ namespace TownOfImpostors.Wrappers
 			/// </summary>
 			static bool Prefix(ref NumberOption __instance)
 			{
-				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				for (int i = 0; i < CustomGameOptions.Options.Length; i++)
 				{
-					if (__instance.Title == (StringNames)EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer)
+					if (__instance.Title == (StringNames)CustomGameOptions.Options[i].Reference)
 					{
 						string text = "";
 						TranslationPatch.Prefix(__instance.Title, ref text);
 						__instance.TitleText.Text = text;
 						__instance.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(SetterIssuer.OnValueChanged);
-						__instance.Value = EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer;
+						__instance.Value = CustomGameOptions.Options[i].Value;
 						__instance.enabled = true;
 						return false;
 					}
@@ -466,14 +466,14 @@ namespace TownOfImpostors.Wrappers
 		{
 			static bool Prefix(ref ToggleOption __instance)
 			{
-				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				for (int i = 0; i < CustomGameOptions.Options.Length; i++)
 				{
-					if (__instance.Title == (StringNames)EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer)
+					if (__instance.Title == (StringNames)CustomGameOptions.Options[i].Reference)
 					{
 						string text = "";
 						TranslationPatch.Prefix(__instance.Title, ref text);
 						__instance.TitleText.Text = text;
-						__instance.CheckMark.enabled = (EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer == 1 ? true : false);
+						__instance.CheckMark.enabled = (CustomGameOptions.Options[i].Value == 1 ? true : false);
 						__instance.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(SetterIssuer.OnValueChanged);
 						__instance.enabled = true;
 						return false;
@@ -482,11 +482,11 @@ namespace TownOfImpostors.Wrappers
 
 				// Section headers only get their colored title. Returning false keeps the game
 				// from resetting them.
-				for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+				for (int i = 0; i < CustomGameOptions.Tabs.Length; i++)
 				{
-					if (__instance.Title == (StringNames)EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+					if (__instance.Title == (StringNames)CustomGameOptions.Tabs[i].Section)
 					{
-						__instance.TitleText.Text = string.Format("[{0}]{1}[FFFFFFFF]", EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString());
+						__instance.TitleText.Text = string.Format("[{0}]{1}[FFFFFFFF]", CustomGameOptions.Tabs[i].HexColor, CustomGameOptions.Tabs[i].Section.ToString());
 						return false;
 					}
 				}
@@ -516,75 +516,75 @@ namespace TownOfImpostors.Wrappers
 			}
 
 			/// <summary>
-			/// m_RequestPredicate selects the page. Page 0 shows the game's text under a title.
-			/// Page 1 lists spawn chances. Any other page lists each section whose _VisitorIssuer
+			/// HudPage selects the page. Page 0 shows the game's text under a title.
+			/// Page 1 lists spawn chances. Any other page lists each section whose Page
 			/// equals that page number.
 			/// </summary>
 			static void Postfix(ref string __result)
 			{
 				StringBuilder builder;
-				if (EventPredicateWorker.m_RequestPredicate == 0)
+				if (CustomGameOptions.HudPage == 0)
 				{
 					builder = new StringBuilder();
-					builder.AppendLine(string.Format("[FFA500FF]{0} ({1}/{2})[FFFFFFFF]", "Town Of Impostors", EventPredicateWorker.m_RequestPredicate, EventPredicateWorker._ObjectPredicate));
+					builder.AppendLine(string.Format("[FFA500FF]{0} ({1}/{2})[FFFFFFFF]", "Town Of Impostors", CustomGameOptions.HudPage, CustomGameOptions.MaxHudPage));
 					builder.AppendLine(__result);
 				}
-				else if (EventPredicateWorker.m_RequestPredicate == 1)
+				else if (CustomGameOptions.HudPage == 1)
 				{
 					builder = new StringBuilder();
-					builder.AppendLine(string.Format("[FFA500FF]{0} ({1}/{2})[FFFFFFFF]", "Town Of Impostors", EventPredicateWorker.m_RequestPredicate, EventPredicateWorker._ObjectPredicate));
+					builder.AppendLine(string.Format("[FFA500FF]{0} ({1}/{2})[FFFFFFFF]", "Town Of Impostors", CustomGameOptions.HudPage, CustomGameOptions.MaxHudPage));
 					builder.AppendLine();
 					builder.AppendLine(string.Format("Crewmates:"));
-					for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+					for (int i = 0; i < CustomGameOptions.Tabs.Length; i++)
 					{
-						// Crewmates are sections whose m_AlgoIssuer.IsCrewmate is true, and
-						// Neutral are those where it is false. Sections with a null m_AlgoIssuer,
-						// or flagged _StateIssuer or creatorIssuer, are left out of both lists.
-						if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer || EventPredicateWorker.m_MapPredicate[i].creatorIssuer || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer == null || !EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer.IsCrewmate) continue;
+						// Crewmates are sections whose RoleInfo.IsCrewmate is true, and
+						// Neutral are those where it is false. Sections with a null RoleInfo,
+						// or flagged IsOverviewTab or IsModifierTab, are left out of both lists.
+						if (CustomGameOptions.Tabs[i].IsOverviewTab || CustomGameOptions.Tabs[i].IsModifierTab || CustomGameOptions.Tabs[i].RoleInfo == null || !CustomGameOptions.Tabs[i].RoleInfo.IsCrewmate) continue;
 
-						for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
+						for (int j = 0; j < CustomGameOptions.Options.Length; j++)
 						{
-							if (EventPredicateWorker.m_MessagePredicate[j]._DescriptorIssuer == EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+							if (CustomGameOptions.Options[j].Section == CustomGameOptions.Tabs[i].Section)
 							{
-								if (EventPredicateWorker.m_MessagePredicate[j].observerIssuer.StartsWith("%"))
+								if (CustomGameOptions.Options[j].Title.StartsWith("%"))
 								{
 									// Assumes the entry right after each "%" option holds the
 									// maximum count. Reordering the option array breaks this
 									// pairing.
-									builder.AppendLine(string.Format("[{0}]{1}[FFFFFFFF]: ", EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer) + string.Format("{0}% (Max: {1})", EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j + 1].m_SpecificationIssuer));
+									builder.AppendLine(string.Format("[{0}]{1}[FFFFFFFF]: ", CustomGameOptions.Tabs[i].HexColor, CustomGameOptions.Tabs[i].Section) + string.Format("{0}% (Max: {1})", CustomGameOptions.Options[j].Value, CustomGameOptions.Options[j + 1].Value));
 								}
 							}
 						}
 					}
 					builder.AppendLine();
 					builder.AppendLine(string.Format("Neutral:"));
-					for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+					for (int i = 0; i < CustomGameOptions.Tabs.Length; i++)
 					{
-						if (EventPredicateWorker.m_MapPredicate[i]._StateIssuer || EventPredicateWorker.m_MapPredicate[i].creatorIssuer || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer == null || EventPredicateWorker.m_MapPredicate[i].m_AlgoIssuer.IsCrewmate) continue;
+						if (CustomGameOptions.Tabs[i].IsOverviewTab || CustomGameOptions.Tabs[i].IsModifierTab || CustomGameOptions.Tabs[i].RoleInfo == null || CustomGameOptions.Tabs[i].RoleInfo.IsCrewmate) continue;
 
-						for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
+						for (int j = 0; j < CustomGameOptions.Options.Length; j++)
 						{
-							if (EventPredicateWorker.m_MessagePredicate[j]._DescriptorIssuer == EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+							if (CustomGameOptions.Options[j].Section == CustomGameOptions.Tabs[i].Section)
 							{
-								if (EventPredicateWorker.m_MessagePredicate[j].observerIssuer.StartsWith("%"))
+								if (CustomGameOptions.Options[j].Title.StartsWith("%"))
 								{
-									builder.AppendLine(string.Format("[{0}]{1}[FFFFFFFF]: ", EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer) + string.Format("{0}% (Max: {1})", EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer, EventPredicateWorker.m_MessagePredicate[j + 1].m_SpecificationIssuer));
+									builder.AppendLine(string.Format("[{0}]{1}[FFFFFFFF]: ", CustomGameOptions.Tabs[i].HexColor, CustomGameOptions.Tabs[i].Section) + string.Format("{0}% (Max: {1})", CustomGameOptions.Options[j].Value, CustomGameOptions.Options[j + 1].Value));
 								}
 							}
 						}
 					}
 					builder.AppendLine();
 					builder.AppendLine(string.Format("Modifiers:"));
-					for (int i = 0; i < EventPredicateWorker.m_BroadcasterPredicate.Length; i++)
+					for (int i = 0; i < CustomGameOptions.Modifiers.Length; i++)
 					{
-						for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
+						for (int j = 0; j < CustomGameOptions.Options.Length; j++)
 						{
-							if (EventPredicateWorker.m_MessagePredicate[j]._ThreadIssuer == EventPredicateWorker.m_BroadcasterPredicate[i].m_StubIssuer)
+							if (CustomGameOptions.Options[j].Reference == CustomGameOptions.Modifiers[i].ChanceReference)
 							{
 								// Modifier pairs work the same way: entry j holds the chance, and
 								// entry j + 1 holds an on/off flag.
-								string val = EventPredicateWorker.m_MessagePredicate[j + 1].m_SpecificationIssuer == 1 ? "On" : "Off";
-								builder.AppendLine("[" + EventPredicateWorker.m_BroadcasterPredicate[i].m_ProxyIssuer + "]" + EventPredicateWorker.m_BroadcasterPredicate[i].policyIssuer + "[FFFFFFFF]: " + string.Format("{0} ({1}%)", val, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
+								string val = CustomGameOptions.Options[j + 1].Value == 1 ? "On" : "Off";
+								builder.AppendLine("[" + CustomGameOptions.Modifiers[i].HexColor + "]" + CustomGameOptions.Modifiers[i].Name + "[FFFFFFFF]: " + string.Format("{0} ({1}%)", val, CustomGameOptions.Options[j].Value));
 							}
 						}
 					}
@@ -592,33 +592,33 @@ namespace TownOfImpostors.Wrappers
 				else
 				{
 					builder = new StringBuilder();
-					builder.AppendLine(string.Format("[FFA500FF]{0} ({1}/{2})[FFFFFFFF]", "Town Of Impostors", EventPredicateWorker.m_RequestPredicate, EventPredicateWorker._ObjectPredicate));
-					for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+					builder.AppendLine(string.Format("[FFA500FF]{0} ({1}/{2})[FFFFFFFF]", "Town Of Impostors", CustomGameOptions.HudPage, CustomGameOptions.MaxHudPage));
+					for (int i = 0; i < CustomGameOptions.Tabs.Length; i++)
 					{
-						if (EventPredicateWorker.m_MapPredicate[i]._VisitorIssuer == EventPredicateWorker.m_RequestPredicate)
+						if (CustomGameOptions.Tabs[i].Page == CustomGameOptions.HudPage)
 						{
 							builder.AppendLine();
-							builder.AppendLine(string.Format("[{0}]{1}[FFFFFFFF]", EventPredicateWorker.m_MapPredicate[i].m_TagIssuer, EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString()));
-							for (int j = 0; j < EventPredicateWorker.m_MessagePredicate.Length; j++)
+							builder.AppendLine(string.Format("[{0}]{1}[FFFFFFFF]", CustomGameOptions.Tabs[i].HexColor, CustomGameOptions.Tabs[i].Section.ToString()));
+							for (int j = 0; j < CustomGameOptions.Options.Length; j++)
 							{
-								if (EventPredicateWorker.m_MessagePredicate[j]._DescriptorIssuer == EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer)
+								if (CustomGameOptions.Options[j].Section == CustomGameOptions.Tabs[i].Section)
 								{
-									if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.OptionType.Toggle)
+									if (CustomGameOptions.Options[j].OptionType == Composer.OptionType.Toggle)
 									{
-										string val = EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer == 1 ? "On" : "Off";
-										builder.AppendLine(EventPredicateWorker.m_MessagePredicate[j].observerIssuer + ": " + val);
+										string val = CustomGameOptions.Options[j].Value == 1 ? "On" : "Off";
+										builder.AppendLine(CustomGameOptions.Options[j].Title + ": " + val);
 									}
-									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.OptionType.NumberCD)
+									else if (CustomGameOptions.Options[j].OptionType == Composer.OptionType.NumberCD)
 									{
-										builder.AppendLine(string.Format("{0}: {1}s", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
+										builder.AppendLine(string.Format("{0}: {1}s", CustomGameOptions.Options[j].Title, CustomGameOptions.Options[j].Value));
 									}
-									else if (EventPredicateWorker.m_MessagePredicate[j]._StrategyIssuer == Composer.OptionType.Percentage)
+									else if (CustomGameOptions.Options[j].OptionType == Composer.OptionType.Percentage)
 									{
-										builder.AppendLine(string.Format("{0}: {1}%", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
+										builder.AppendLine(string.Format("{0}: {1}%", CustomGameOptions.Options[j].Title, CustomGameOptions.Options[j].Value));
 									}
 									else
 									{
-										builder.AppendLine(string.Format("{0}: {1}", EventPredicateWorker.m_MessagePredicate[j].observerIssuer, EventPredicateWorker.m_MessagePredicate[j].m_SpecificationIssuer));
+										builder.AppendLine(string.Format("{0}: {1}", CustomGameOptions.Options[j].Title, CustomGameOptions.Options[j].Value));
 									}
 								}
 							}
@@ -635,14 +635,14 @@ namespace TownOfImpostors.Wrappers
 		{
 			static void Postfix([HarmonyArgument(0)] Il2CppSystem.IO.BinaryReader reader)
 			{
-				// Reads one byte per m_MessagePredicate entry, in array order, as SerializePatch
+				// Reads one byte per Options entry, in array order, as SerializePatch
 				// writes them. A failed read is swallowed and leaves that entry's value as it was,
 				// so short data keeps the current values for the tail.
-				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				for (int i = 0; i < CustomGameOptions.Options.Length; i++)
 				{
 					try
 					{
-						EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = reader.ReadByte();
+						CustomGameOptions.Options[i].Value = reader.ReadByte();
 					}
 					catch { }
 				}
@@ -656,11 +656,11 @@ namespace TownOfImpostors.Wrappers
 					{
 						if (((object)customOptions[i]._ItemIssuer).GetType() == typeof(NumberOption))
 						{
-							((NumberOption)customOptions[i]._ItemIssuer).Value = EventPredicateWorker.GetValueFromReference(customOptions[i]._ReponseIssuer);
+							((NumberOption)customOptions[i]._ItemIssuer).Value = CustomGameOptions.GetValueFromReference(customOptions[i]._ReponseIssuer);
 						}
 						else if (((object)customOptions[i]._ItemIssuer).GetType() == typeof(ToggleOption))
 						{
-							((ToggleOption)customOptions[i]._ItemIssuer).CheckMark.enabled = (EventPredicateWorker.GetValueFromReference(customOptions[i]._ReponseIssuer) == 1 ? true : false);
+							((ToggleOption)customOptions[i]._ItemIssuer).CheckMark.enabled = (CustomGameOptions.GetValueFromReference(customOptions[i]._ReponseIssuer) == 1 ? true : false);
 						}
 					}
 				}
@@ -675,11 +675,11 @@ namespace TownOfImpostors.Wrappers
 				// Same byte-per-entry layout as the BinaryReader overload. This path does not
 				// refresh the visible menu widgets; only the BinaryReader path updates
 				// customOptions.
-				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				for (int i = 0; i < CustomGameOptions.Options.Length; i++)
 				{
 					try
 					{
-						EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = reader.ReadByte();
+						CustomGameOptions.Options[i].Value = reader.ReadByte();
 					}
 					catch { }
 				}
@@ -689,14 +689,14 @@ namespace TownOfImpostors.Wrappers
 		[HarmonyPatch(typeof(IGDMNKLDEPI), nameof(IGDMNKLDEPI.BKHEOGPCJNC), new Type[] { typeof(Il2CppSystem.IO.BinaryWriter), typeof(byte) })]
 		private static class SerializePatch
 		{
-			// Appends one byte per entry of m_MessagePredicate after the game's own settings, in
+			// Appends one byte per entry of Options after the game's own settings, in
 			// array order. Both deserialize postfixes read the bytes back in the same order. So
 			// adding, removing or reordering entries changes the layout that is read back.
 			static void Postfix([HarmonyArgument(0)] Il2CppSystem.IO.BinaryWriter writer)
 			{
-				for (int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+				for (int i = 0; i < CustomGameOptions.Options.Length; i++)
 				{
-					writer.Write(EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer);
+					writer.Write(CustomGameOptions.Options[i].Value);
 				}
 			}
 		}

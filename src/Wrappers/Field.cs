@@ -55,9 +55,9 @@ namespace TownOfImpostors.Wrappers
             _Method = PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer).sprite;
             m_Process = PlayerExtensions.GetPlayerRenderer(PlayerControl.LocalPlayer).material;
 
-            if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId) && EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel))
+            if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId) && CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel))
             {
-                m_Event = EventPredicateWorker.GetValueFromReference(LcidList.ArsonistDouseCount);
+                m_Event = CustomGameOptions.GetValueFromReference(OptionReference.ArsonistDouseCount);
                 AddArrow();
             }
 
@@ -84,7 +84,7 @@ namespace TownOfImpostors.Wrappers
         }
         public static void AddArrow()
         {
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel))
             {
                 // Several object names are tried because the refuel console has a different name
                 // depending on the map.
@@ -127,7 +127,7 @@ namespace TownOfImpostors.Wrappers
             DousingTargetUpdate();
             CheckDousedPlayers();
 
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.ArsonistMustRefuel))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel))
             {
                 if (database != null)
                 {
@@ -260,7 +260,7 @@ namespace TownOfImpostors.Wrappers
 
                 // Fill ratio is 1 - remaining/total; with a total of 3 and 1 left the scale is
                 // about 0.67. A total of 0 divides by zero.
-                m_Config.transform.localScale = new Vector3(1f - m_Message / EventPredicateWorker.GetValueFromReference(LcidList.ArsonistDouseTime), 1f, 1f);
+                m_Config.transform.localScale = new Vector3(1f - m_Message / CustomGameOptions.GetValueFromReference(OptionReference.ArsonistDouseTime), 1f, 1f);
 
                 // Dousing stops if the target vents or dies, the local player dies, or the gap
                 // goes past 1.0.
@@ -285,7 +285,7 @@ namespace TownOfImpostors.Wrappers
                         indicator.transform.localPosition = new Vector3(-0.5f, -0.4f, 0f);
 
                         GameObject ind = new GameObject("DousedPlayerIcon");
-                        ind.transform.SetParent(DatabasePredicate.m_SerializerPredicate.transform, false);
+                        ind.transform.SetParent(HudPatches.Hud.transform, false);
                         ind.transform.localScale = new Vector3(0.25f, 0.25f, 0.25f);
                         SpriteRenderer sprit = ind.AddComponent<SpriteRenderer>();
                         AspectPosition aspectPosition = ind.AddComponent<AspectPosition>();
@@ -359,7 +359,7 @@ namespace TownOfImpostors.Wrappers
         {
             m_Request = true;
             _Object = targetPlayer;
-            m_Message = EventPredicateWorker.GetValueFromReference(LcidList.ArsonistDouseTime);
+            m_Message = CustomGameOptions.GetValueFromReference(OptionReference.ArsonistDouseTime);
             // Fill begins empty. m_Config is used without a null check here, so Setup must have
             // run.
             m_Config.transform.localScale = new Vector3(0f, 1f, 1f);

@@ -12,7 +12,7 @@ namespace TownOfImpostors.Wrappers
     /// </summary>
     public class ListenerIssuerWrapper : CustomButton
     {
-        public ListenerIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+        public ListenerIssuerWrapper(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
         {
         }
 
@@ -30,9 +30,9 @@ namespace TownOfImpostors.Wrappers
         {
             // Each category is gated by its own option. A category not listed here passes this
             // check.
-            if (PlayerControl.LocalPlayer == null || category == ButtonCategory.Impostor && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
-                || category == ButtonCategory.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
-                || category == ButtonCategory.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
+            if (PlayerControl.LocalPlayer == null || category == ButtonCategory.Impostor && !CustomGameOptions.GetBoolFromReference(OptionReference.DragAndDropAbility)
+                || category == ButtonCategory.Doctor && !CustomGameOptions.GetBoolFromReference(OptionReference.DoctorDragAndDrop)
+                || category == ButtonCategory.Jester && !CustomGameOptions.GetBoolFromReference(OptionReference.JesterBodyDrag)) return false;
             if (BodyDragging.DraggedBodies.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
             {
                 if (BodyDragging.DraggedBodies.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out BodyDragging.DragInfo playerTasks))

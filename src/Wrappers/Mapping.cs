@@ -130,19 +130,19 @@ namespace TownOfImpostors.Wrappers
                                     PlayerControl.AllPlayerControls[j].SetPet(expression[list[i]].expressionTask);
                                     PlayerControl.AllPlayerControls[j].SetName(expression[list[i]]._ComparatorTask, false);
                                     PlayerControl.AllPlayerControls[j].nameText.Color = expression[list[i]].m_AdvisorTask;
-                                    // While Setter.val is set, restored pets are made fully
-                                    // transparent (alpha 0) and handed to Setter.
-                                    if (PlayerControl.AllPlayerControls[j].CurrentPet != null && Workers.Setter.val)
+                                    // While CommsAnonymity.val is set, restored pets are made fully
+                                    // transparent (alpha 0) and handed to CommsAnonymity.
+                                    if (PlayerControl.AllPlayerControls[j].CurrentPet != null && Workers.CommsAnonymity.IsActive)
                                     {
                                         if (PlayerControl.AllPlayerControls[j].CurrentPet.rend != null)
                                         {
-                                            Workers.Setter.AddRenderer(PlayerControl.AllPlayerControls[j].CurrentPet.rend);
+                                            Workers.CommsAnonymity.AddRenderer(PlayerControl.AllPlayerControls[j].CurrentPet.rend);
                                             PlayerControl.AllPlayerControls[j].CurrentPet.rend.color = new Color(1f, 1f, 1f, 0f);
                                         }
 
                                         if (PlayerControl.AllPlayerControls[j].CurrentPet.shadowRend != null)
                                         {
-                                            Workers.Setter.AddRenderer(PlayerControl.AllPlayerControls[j].CurrentPet.shadowRend);
+                                            Workers.CommsAnonymity.AddRenderer(PlayerControl.AllPlayerControls[j].CurrentPet.shadowRend);
                                             PlayerControl.AllPlayerControls[j].CurrentPet.shadowRend.color = new Color(1f, 1f, 1f, 0f);
                                         }
                                     }

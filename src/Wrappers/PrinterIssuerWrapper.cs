@@ -12,7 +12,7 @@ namespace TownOfImpostors.Wrappers
     /// </summary>
     public class PrinterIssuerWrapper : CustomButton
     {
-        public PrinterIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+        public PrinterIssuerWrapper(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
         {
         }
 
@@ -27,9 +27,9 @@ namespace TownOfImpostors.Wrappers
 
         public override bool ButtonEnabled()
         {
-            if (PlayerControl.LocalPlayer == null || category == ButtonCategory.Impostor && !EventPredicateWorker.GetBoolFromReference(LcidList.DragAndDropAbility)
-                || category == ButtonCategory.Doctor && !EventPredicateWorker.GetBoolFromReference(LcidList.DoctorDragAndDrop)
-                || category == ButtonCategory.Jester && !EventPredicateWorker.GetBoolFromReference(LcidList.JesterBodyDrag)) return false;
+            if (PlayerControl.LocalPlayer == null || category == ButtonCategory.Impostor && !CustomGameOptions.GetBoolFromReference(OptionReference.DragAndDropAbility)
+                || category == ButtonCategory.Doctor && !CustomGameOptions.GetBoolFromReference(OptionReference.DoctorDragAndDrop)
+                || category == ButtonCategory.Jester && !CustomGameOptions.GetBoolFromReference(OptionReference.JesterBodyDrag)) return false;
             // Unlike the drop button, a missing entry does not hide this button. Only a non-null
             // Body does.
             if (BodyDragging.DraggedBodies.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))

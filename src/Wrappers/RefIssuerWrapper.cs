@@ -13,7 +13,7 @@ namespace TownOfImpostors.Wrappers
     /// </summary>
     public class RefIssuerWrapper : CustomButton
     {
-        public RefIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, 
+        public RefIssuerWrapper(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, 
             SpriteName spriteName, Vector2 positionOffset) 
             : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
 
@@ -177,7 +177,7 @@ namespace TownOfImpostors.Wrappers
                     // click does nothing and the previous sample is kept.
                     if (DistanceFromBodyDNA < 0.75f)
                     {
-                        ProccesorPredicate.m_ListenerPredicate.LogMessage("Taken DNA from player " + targetDNA.PlayerId);
+                        PluginLog.Log.LogMessage("Taken DNA from player " + targetDNA.PlayerId);
                         // The disguise button's CanUse stays false while this is null.
                         Mapping._Advisor = targetDNA;
                         if (test == null)
@@ -214,7 +214,7 @@ namespace TownOfImpostors.Wrappers
         public override bool ButtonEnabled()
         {
             if (PlayerControl.LocalPlayer == null || 
-            !EventPredicateWorker.GetBoolFromReference(LcidList.DisguiseAbility))
+            !CustomGameOptions.GetBoolFromReference(OptionReference.DisguiseAbility))
             {
                 return false;
             }

@@ -11,7 +11,7 @@ namespace TownOfImpostors.Wrappers;
 /// </summary>
 public class StrategyIssuerWrapper : CustomButton
 {
-    public StrategyIssuerWrapper(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public StrategyIssuerWrapper(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -31,7 +31,7 @@ public class StrategyIssuerWrapper : CustomButton
         {
             return false;
         }
-        else if (EventPredicateWorker.GetBoolFromReference(LcidList.DisposeBodyAbility) == false)
+        else if (CustomGameOptions.GetBoolFromReference(OptionReference.DisposeBodyAbility) == false)
         {
             return false;
         }

@@ -71,7 +71,7 @@ namespace TownOfImpostors.Wrappers
                     }
                 }
                 // The lover notice needs both the modifier option and existing lovers.
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && CustomRoles.LoversExist())
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.LoversModifier) && CustomRoles.LoversExist())
                 {
                     if (CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId))
                     {

@@ -36,7 +36,7 @@ namespace TownOfImpostors.Wrappers
                     // sprite. Lookups into Sprites for it must handle the absent key.
                     if (stream == null)
                     {
-                        ProccesorPredicate.m_ListenerPredicate.LogMessage("Failed to find texture at path: " + info.ResourcePath);
+                        PluginLog.Log.LogMessage("Failed to find texture at path: " + info.ResourcePath);
                         continue;
                     }
                     var buffer = Utils.ReadFully(stream);

@@ -65,7 +65,7 @@ public static class Wrapper
         if (Wrapper.IsSetup)
         {
             // && binds tighter than ||, so this reads as (impostor and swap ability) or trickster.
-            if (TownOfImpostors.Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.EventPredicateWorker.GetBoolFromReference(TownOfImpostors.Common.LcidList.DecoySwapAbility) || TownOfImpostors.Composer.CustomRoles.IsTrickster(PlayerControl.LocalPlayer.PlayerId))
+            if (TownOfImpostors.Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.CustomGameOptions.GetBoolFromReference(TownOfImpostors.Common.OptionReference.DecoySwapAbility) || TownOfImpostors.Composer.CustomRoles.IsTrickster(PlayerControl.LocalPlayer.PlayerId))
             {
                 if (Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
                 {
@@ -93,7 +93,7 @@ public static class Wrapper
                 }
             }
         }
-        else if (TownOfImpostors.Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.EventPredicateWorker.GetBoolFromReference(TownOfImpostors.Common.LcidList.DecoySwapAbility))
+        else if (TownOfImpostors.Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && TownOfImpostors.Workers.CustomGameOptions.GetBoolFromReference(TownOfImpostors.Common.OptionReference.DecoySwapAbility))
         {
             Wrapper.Setup();
         }
@@ -135,34 +135,34 @@ public static class Wrapper
         if (closestDecoy != null)
         {
             float num = Vector3.Distance(closestDecoy.transform.position, PlayerControl.LocalPlayer.transform.position);
-            if (TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget != null)
+            if (TownOfImpostors.Workers.HudPatches.Hud.KillButton.CurrentTarget != null)
             {
-                float num2 = Vector3.Distance(TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.transform.position, PlayerControl.LocalPlayer.transform.position);
+                float num2 = Vector3.Distance(TownOfImpostors.Workers.HudPatches.Hud.KillButton.CurrentTarget.transform.position, PlayerControl.LocalPlayer.transform.position);
                 // If the existing target is closer, it is left unchanged.
                 if (num < num2)
                 {
                     if (num <= IGDMNKLDEPI.FECFGOOCIJL[PlayerControl.GameOptions.MLLMFMOMIAC])
                     {
-                        TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.SetTarget(closestDecoy);
+                        TownOfImpostors.Workers.HudPatches.Hud.KillButton.SetTarget(closestDecoy);
                     }
                     else
                     {
-                        TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.SetTarget(null);
+                        TownOfImpostors.Workers.HudPatches.Hud.KillButton.SetTarget(null);
                     }
                 }
             }
             else if (num <= IGDMNKLDEPI.FECFGOOCIJL[PlayerControl.GameOptions.MLLMFMOMIAC])
             {
-                TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.SetTarget(closestDecoy);
+                TownOfImpostors.Workers.HudPatches.Hud.KillButton.SetTarget(closestDecoy);
             }
             else
             {
-                TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.SetTarget(null);
+                TownOfImpostors.Workers.HudPatches.Hud.KillButton.SetTarget(null);
             }
         }
-        else if (TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget != null && TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.CurrentTarget.PlayerId >= Wrapper.DecoyIdOffset)
+        else if (TownOfImpostors.Workers.HudPatches.Hud.KillButton.CurrentTarget != null && TownOfImpostors.Workers.HudPatches.Hud.KillButton.CurrentTarget.PlayerId >= Wrapper.DecoyIdOffset)
         {
-            TownOfImpostors.Workers.DatabasePredicate.m_SerializerPredicate.KillButton.SetTarget(null);
+            TownOfImpostors.Workers.HudPatches.Hud.KillButton.SetTarget(null);
         }
     }
 
@@ -192,10 +192,10 @@ public static class Wrapper
         // Clears any highlight outline that was copied with the material.
         spriteRenderer.material.SetFloat("_Outline", 0f);
         spriteRenderer.flipX = flipX;
-        if (TownOfImpostors.Workers.Setter.val)
+        if (TownOfImpostors.Workers.CommsAnonymity.IsActive)
         {
-            spriteRenderer.material.SetColor("_BackColor", TownOfImpostors.Workers.Setter._Client);
-            spriteRenderer.material.SetColor("_BodyColor", TownOfImpostors.Workers.Setter._Client);
+            spriteRenderer.material.SetColor("_BackColor", TownOfImpostors.Workers.CommsAnonymity.AnonymousColor);
+            spriteRenderer.material.SetColor("_BodyColor", TownOfImpostors.Workers.CommsAnonymity.AnonymousColor);
         }
         playerControl2.PlayerId = (byte)(refPlayer.PlayerId + Wrapper.DecoyIdOffset);
         playerControl2.transform.position = refPlayer.transform.position;
@@ -226,10 +226,10 @@ public static class Wrapper
         // FrontLayer is dereferenced here without ?., so a missing hat layer throws even though
         // the lines above tolerate null.
         spriteRenderer2.enabled = playerControl.HatRenderer.FrontLayer.enabled;
-        if (TownOfImpostors.Workers.Setter.val)
+        if (TownOfImpostors.Workers.CommsAnonymity.IsActive)
         {
             spriteRenderer2.color = new Color(1f, 1f, 1f, 0f);
-            TownOfImpostors.Workers.Setter.AddHatRenderer(spriteRenderer2);
+            TownOfImpostors.Workers.CommsAnonymity.AddHatRenderer(spriteRenderer2);
         }
         // The front hat is pulled slightly toward the camera and the back hat pushed slightly
         // away, so they sort around the body.
@@ -242,10 +242,10 @@ public static class Wrapper
         spriteRenderer3.material = playerControl.HatRenderer.BackLayer?.material;
         spriteRenderer3.flipX = flipX;
         spriteRenderer3.enabled = playerControl.HatRenderer.BackLayer.enabled;
-        if (TownOfImpostors.Workers.Setter.val)
+        if (TownOfImpostors.Workers.CommsAnonymity.IsActive)
         {
             spriteRenderer3.color = new Color(1f, 1f, 1f, 0f);
-            TownOfImpostors.Workers.Setter.AddHatRenderer(spriteRenderer3);
+            TownOfImpostors.Workers.CommsAnonymity.AddHatRenderer(spriteRenderer3);
         }
         gameObject3.transform.position += new Vector3(0f, 0f, 1E-06f);
         gameObject3.layer = 8;
@@ -259,10 +259,10 @@ public static class Wrapper
             spriteRenderer4 = skinLayer.GetComponent<SpriteRenderer>();
             // Throws KeyNotFoundException if the source player was not cached in Setup.
             skinLayer.MPEPCGDPFOD(Wrapper.SkinIds[playerControl.PlayerId], flipX);
-            if (TownOfImpostors.Workers.Setter.val)
+            if (TownOfImpostors.Workers.CommsAnonymity.IsActive)
             {
                 spriteRenderer4.color = new Color(1f, 1f, 1f, 0f);
-                TownOfImpostors.Workers.Setter.AddRenderer(spriteRenderer4);
+                TownOfImpostors.Workers.CommsAnonymity.AddRenderer(spriteRenderer4);
             }
             spriteRenderer4.enabled = true;
             gameObject5.layer = 8;
@@ -305,17 +305,17 @@ public static class Wrapper
             {
                 component.material = playerControl.CurrentPet.rend.material;
             }
-            if (TownOfImpostors.Workers.Setter.val)
+            if (TownOfImpostors.Workers.CommsAnonymity.IsActive)
             {
                 if (petBehaviour2?.rend != null)
                 {
                     petBehaviour2.rend.color = new Color(1f, 1f, 1f, 0f);
-                    TownOfImpostors.Workers.Setter.AddRenderer(petBehaviour2.rend);
+                    TownOfImpostors.Workers.CommsAnonymity.AddRenderer(petBehaviour2.rend);
                 }
                 if (petBehaviour2?.shadowRend != null)
                 {
                     petBehaviour2.shadowRend.color = new Color(1f, 1f, 1f, 0f);
-                    TownOfImpostors.Workers.Setter.AddRenderer(petBehaviour2.shadowRend);
+                    TownOfImpostors.Workers.CommsAnonymity.AddRenderer(petBehaviour2.shadowRend);
                 }
             }
         }
@@ -423,10 +423,10 @@ public static class Wrapper
         component.Play(blurAnim, 1f);
         // The queue key is the current count, so entries get sequential keys while nothing is
         // removed in between.
-        TownOfImpostors.Workers.DatabasePredicate.paramsPredicate.Add(TownOfImpostors.Workers.DatabasePredicate.paramsPredicate.Count, new TownOfImpostors.Workers.DatabasePredicate.PoolPredicateQueue
+        TownOfImpostors.Workers.HudPatches.DelayedActions.Add(TownOfImpostors.Workers.HudPatches.DelayedActions.Count, new TownOfImpostors.Workers.HudPatches.DelayedAction
         {
-            _RepositoryIssuer = blurAnim.length,
-            customerIssuer = delegate
+            TimeLeft = blurAnim.length,
+            Callback = delegate
             {
                 killer.NetTransform.SnapTo(position);
                 component.Play(myPhysics.IdleAnim, 1f);

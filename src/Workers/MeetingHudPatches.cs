@@ -10,26 +10,26 @@ namespace TownOfImpostors.Workers
     /// Holds the Harmony patches that run around a meeting, and the per-frame list of vote areas
     /// waiting to be recoloured.
     /// </summary>
-    public static class MethodPredicateWorker
+    public static class MeetingHudPatches
     {
         /// <summary>
         /// Set when a meeting starts and cleared when it closes.
         /// </summary>
-        public static bool attr = false;
+        public static bool InMeeting = false;
         /// <summary>
         /// Set once lover hearts have been added so later frames do not add them again. It is reset
         /// at meeting start and close, so each meeting gets one set of hearts.
         /// </summary>
-        public static bool m_Watcher = false;
+        public static bool LoverHeartsAdded = false;
 
         /// <summary>
         /// Rebuilt on every meeting update frame: cleared, filled by the role passes, then applied
         /// to the name texts.
         /// </summary>
-        private static List<ParserTask> m_Invocation = new List<ParserTask>();
+        private static List<VoteAreaRole> voteAreaRoles = new List<VoteAreaRole>();
 
         [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.CoIntro))]
-        public static class ResolverTaskComp
+        public static class MeetingHudCoIntroPatch
         {
             /// <summary>
             /// Runs before the meeting intro so decoys, disguises and gadgets are gone and dead
@@ -45,33 +45,33 @@ namespace TownOfImpostors.Workers
         }
 
         [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.Start))]
-        public static class ResolverTask
+        public static class MeetingHudStartPatch
         {
             /// <summary>
             /// Starts each meeting with no hearts drawn, so the lover pass runs again.
             /// </summary>
             public static void Prefix()
             {
-                attr = true;
-                m_Watcher = false;
+                InMeeting = true;
+                LoverHeartsAdded = false;
             }
         }
 
         [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.Close))]
-        public static class GetterTask
+        public static class MeetingHudClosePatch
         {
             /// <summary>
             /// Clears the meeting state so nothing carries over into the next meeting.
             /// </summary>
             public static void Postfix()
             {
-                attr = false;
-                m_Watcher = false;
+                InMeeting = false;
+                LoverHeartsAdded = false;
             }
         }
 
         [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.Update))]
-        public static class ListPredicateQueue
+        public static class MeetingHudUpdatePatch
         {
             /// <summary>
             /// Adds extra colour entries that depend on the Informant role. They only apply when
@@ -79,7 +79,7 @@ namespace TownOfImpostors.Workers
             /// </summary>
             private static void InformantUpdateMeetingHud(MeetingHud __instance)
             {
-                if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.HighlightNamesInMeetings))
+                if (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.HighlightNamesInMeetings))
                 {
                     // The local Informant only sees roles once it has an entry in RevealedPlayers.
                     if (PlayerControl.LocalPlayer != null && Composer.CustomRoles.IsInformant(PlayerControl.LocalPlayer.PlayerId) && Queues.RoleReveals.RevealedPlayers.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
@@ -99,34 +99,34 @@ namespace TownOfImpostors.Workers
                                         // special role shows in the impostor colour.
                                         if (Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[y]) && Common.PlayerExtensions.IsImpostor(PlayerControl.AllPlayerControls[y]))
                                         {
-                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.ImpostorInfo });
+                                            voteAreaRoles.Add(new VoteAreaRole { VoteArea = __instance.DHCOPOOJCLN[x], Role = Composer.CustomRoles.ImpostorInfo });
                                         }
                                         else if (Composer.CustomRoles.IsJester(PlayerControl.AllPlayerControls[y].PlayerId))
                                         {
-                                            if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeJesterAfterTasks))
+                                            if (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.SeeJesterAfterTasks))
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[Queues.Role.Jester].Info });
+                                                voteAreaRoles.Add(new VoteAreaRole { VoteArea = __instance.DHCOPOOJCLN[x], Role = Composer.CustomRoles.Roles[Queues.Role.Jester].Info });
                                             }
                                         }
                                         else if (Composer.CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[y].PlayerId))
                                         {
-                                            if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeArsonistAfterTasks))
+                                            if (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.SeeArsonistAfterTasks))
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[Queues.Role.Arsonist].Info });
+                                                voteAreaRoles.Add(new VoteAreaRole { VoteArea = __instance.DHCOPOOJCLN[x], Role = Composer.CustomRoles.Roles[Queues.Role.Arsonist].Info });
                                             }
                                         }
-                                        else if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SeeCrewmatesAfterTasks))
+                                        else if (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.SeeCrewmatesAfterTasks))
                                         {
-                                            Queues.Role s = Composer.CustomRoles.GetRole(PlayerControl.AllPlayerControls[y].PlayerId);
+                                            Queues.Role role = Composer.CustomRoles.GetRole(PlayerControl.AllPlayerControls[y].PlayerId);
                                             // An Impostor result is skipped. Crewmate falls back to
                                             // the plain tag colour.
-                                            if (s != Queues.Role.Crewmate && s != Queues.Role.Impostor)
+                                            if (role != Queues.Role.Crewmate && role != Queues.Role.Impostor)
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.Roles[s].Info });
+                                                voteAreaRoles.Add(new VoteAreaRole { VoteArea = __instance.DHCOPOOJCLN[x], Role = Composer.CustomRoles.Roles[role].Info });
                                             }
-                                            else if (s == Queues.Role.Crewmate)
+                                            else if (role == Queues.Role.Crewmate)
                                             {
-                                                m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[x], _WorkerTask = Composer.CustomRoles.CrewmateInfo });
+                                                voteAreaRoles.Add(new VoteAreaRole { VoteArea = __instance.DHCOPOOJCLN[x], Role = Composer.CustomRoles.CrewmateInfo });
                                             }
                                         }
                                     }
@@ -136,7 +136,7 @@ namespace TownOfImpostors.Workers
                     }
                     // The other side of the Informant pass: impostors can be shown which player is
                     // the Informant, once that Informant has an RevealedPlayers entry.
-                    if (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ImpostorNotified))
+                    if (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.ImpostorNotified))
                     {
                         if (Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) && Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer))
                         {
@@ -148,7 +148,7 @@ namespace TownOfImpostors.Workers
                                     {
                                         if (Queues.Utils.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[u].NameText.Text) == Queues.Utils.RemoveLineBreakFromName(PlayerControl.AllPlayerControls[a].nameText.Text))
                                         {
-                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[u], _WorkerTask = Composer.CustomRoles.Roles[Queues.Role.Informant].Info });
+                                            voteAreaRoles.Add(new VoteAreaRole { VoteArea = __instance.DHCOPOOJCLN[u], Role = Composer.CustomRoles.Roles[Queues.Role.Informant].Info });
                                         }
                                     }
                                 }
@@ -173,25 +173,25 @@ namespace TownOfImpostors.Workers
                     Composer.CustomRoles.RoleEntry descriptor = null;
                     if (Composer.CustomRoles.Roles.TryGetValue(keys[v], out descriptor))
                     {
-                        if (descriptor.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && keys[v] == Queues.Role.Sheriff))
+                        if (descriptor.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.ShowSheriff) && keys[v] == Queues.Role.Sheriff))
                         {
-                            List<PlayerControl> pList = new List<PlayerControl>();
+                            List<PlayerControl> players = new List<PlayerControl>();
                             for (int w = 0; w < descriptor.PlayerIds.Count; w++)
                             {
-                                pList.Add(Queues.Utils.GetPlayerById(descriptor.PlayerIds[w]));
+                                players.Add(Queues.Utils.GetPlayerById(descriptor.PlayerIds[w]));
                             }
 
-                            for (int x = 0; x < pList.Count; x++)
+                            for (int x = 0; x < players.Count; x++)
                             {
                                 for (int y = 0; y < __instance.DHCOPOOJCLN.Count; y++)
                                 {
-                                    if (pList[x] != null && Queues.Utils.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[y].NameText.Text) == Queues.Utils.RemoveLineBreakFromName(pList[x].nameText.Text))
+                                    if (players[x] != null && Queues.Utils.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[y].NameText.Text) == Queues.Utils.RemoveLineBreakFromName(players[x].nameText.Text))
                                     {
                                         // The local player is always coloured in their own role,
                                         // even when same-role players stay hidden.
-                                        if ((Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.SameRolesKnowEachOther) || (Workers.EventPredicateWorker.GetBoolFromReference(Common.LcidList.ShowSheriff) && Composer.CustomRoles.IsSheriff(pList[x].PlayerId))) || Common.PlayerExtensions.IsLocalPlayer(pList[x]))
+                                        if ((Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.SameRolesKnowEachOther) || (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.ShowSheriff) && Composer.CustomRoles.IsSheriff(players[x].PlayerId))) || Common.PlayerExtensions.IsLocalPlayer(players[x]))
                                         {
-                                            m_Invocation.Add(new ParserTask { statusTask = __instance.DHCOPOOJCLN[y], _WorkerTask = descriptor.Info });
+                                            voteAreaRoles.Add(new VoteAreaRole { VoteArea = __instance.DHCOPOOJCLN[y], Role = descriptor.Info });
                                         }
                                     }
                                 }
@@ -207,9 +207,9 @@ namespace TownOfImpostors.Workers
             /// </summary>
             private static void UpdatePlayerVoteAreas()
             {
-                for (int m = 0; m < m_Invocation.Count; m++)
+                for (int m = 0; m < voteAreaRoles.Count; m++)
                 {
-                    m_Invocation[m].statusTask.NameText.Text = "[" + m_Invocation[m]._WorkerTask.ColorHex + "]" + m_Invocation[m].statusTask.NameText.Text + "[FFFFFFFF]";
+                    voteAreaRoles[m].VoteArea.NameText.Text = "[" + voteAreaRoles[m].Role.ColorHex + "]" + voteAreaRoles[m].VoteArea.NameText.Text + "[FFFFFFFF]";
                 }
             }
 
@@ -227,11 +227,11 @@ namespace TownOfImpostors.Workers
                         {
                             if ((Queues.Utils.RemoveLineBreakFromName(__instance.DHCOPOOJCLN[z].NameText.Text) == Common.PlayerExtensions.GetPlayerNameWithoutRole(PlayerControl.AllPlayerControls[a]) && Composer.CustomRoles.IsLover(PlayerControl.AllPlayerControls[a].PlayerId)))
                             {
-                                ProccesorPredicate.m_ListenerPredicate.LogMessage("Added Lover Icon");
+                                PluginLog.Log.LogMessage("Added Lover Icon");
                                 Composer.LoversManager.CreateLoverIconInVoteArea(__instance.DHCOPOOJCLN[z]);
                                 // Once set, the heart pass is skipped until the next meeting start
                                 // or close.
-                                m_Watcher = true;
+                                LoverHeartsAdded = true;
                             }
                         }
                     }
@@ -263,13 +263,13 @@ namespace TownOfImpostors.Workers
 
                         // Clearing first stops entries from earlier frames from being applied
                         // twice.
-                        m_Invocation.Clear();
+                        voteAreaRoles.Clear();
 
                         UpdateMeetingHud(__instance);
 
                         InformantUpdateMeetingHud(__instance);
 
-                        if (!m_Watcher)
+                        if (!LoverHeartsAdded)
                         {
                             // Hearts are only shown to a player who is a lover themselves.
                             if (Composer.CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId) && Composer.CustomRoles.LoversExist())
@@ -278,10 +278,10 @@ namespace TownOfImpostors.Workers
                             }
                         }
 
-                        // When Setter.val is set, the queued colours are not applied. Only the
+                        // When CommsAnonymity.val is set, the queued colours are not applied. Only the
                         // local player's own name is coloured and every other name is reset to its
                         // name without role.
-                        if (Workers.Setter.val)
+                        if (Workers.CommsAnonymity.IsActive)
                         {
                             if (__instance.DHCOPOOJCLN.Count > 0)
                             {
@@ -330,10 +330,10 @@ namespace TownOfImpostors.Workers
             }
         }
 
-        public class ParserTask
+        public class VoteAreaRole
         {
-            public PlayerVoteArea statusTask;
-            public Composer.CustomRoles.RoleInfo _WorkerTask;
+            public PlayerVoteArea VoteArea;
+            public Composer.CustomRoles.RoleInfo Role;
         }
     }
 }

@@ -9,9 +9,9 @@ namespace TownOfImpostors.Workers
     /// <summary>
     /// Button that puts on a disguise from the DNA sample stored in Mapping._Advisor.
     /// </summary>
-    public class ObjectPredicateWorker : CustomButton
+    public class DisguiseButton : CustomButton
     {
-        public ObjectPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName,
+        public DisguiseButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName,
             Vector2 positionOffset
         ) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
 
@@ -45,7 +45,7 @@ namespace TownOfImpostors.Workers
         public override bool ButtonEnabled()
         {
             if (PlayerControl.LocalPlayer == null ||
-            !EventPredicateWorker.GetBoolFromReference(LcidList.DisguiseAbility) ||
+            !CustomGameOptions.GetBoolFromReference(OptionReference.DisguiseAbility) ||
             Mapping._Exception)
             {
                 return false;
@@ -55,8 +55,8 @@ namespace TownOfImpostors.Workers
 
         public override bool CanUse()
         {
-            // Unusable until a DNA sample has been taken, and also while Setter.val is true.
-            if (PlayerControl.LocalPlayer == null || Setter.val || Mapping._Advisor == null)
+            // Unusable until a DNA sample has been taken, and also while CommsAnonymity.val is true.
+            if (PlayerControl.LocalPlayer == null || CommsAnonymity.IsActive || Mapping._Advisor == null)
             {
                 return false;
             }

@@ -4,13 +4,13 @@ using UnityEngine;
 
 namespace TownOfImpostors.Workers;
 
-public static class ProcessPredicateWorker
+public static class JesterState
 {
     public static PlayerControl Jester;
 
     public static GameData.OFKOJOKOOAK JesterInfo;
 
-    public static bool JesterFlag;
+    public static bool JesterWon;
 
     public static bool LeavingBloodyPrints;
 
@@ -25,24 +25,24 @@ public static class ProcessPredicateWorker
             return;
         }
 
-        List<PlayerTask> list = new List<PlayerTask>();
+        List<PlayerTask> tasksToRemove = new List<PlayerTask>();
         for (int i = 0; i < Jester.myTasks.Count; i++)
         {
             if (!Utils.SabotageTaskTypes.Contains(Jester.myTasks[i].TaskType))
             {
-                list.Add(Jester.myTasks[i]);
+                tasksToRemove.Add(Jester.myTasks[i]);
             }
         }
 
-        for (int j = 0; j < list.Count; j++)
+        for (int j = 0; j < tasksToRemove.Count; j++)
         {
-            Jester.RemoveTask(list[j]);
+            Jester.RemoveTask(tasksToRemove[j]);
         }
     }
 
     public static void SetJesterLeavingBloodyPrints(bool value)
     {
-        ProcessPredicateWorker.LeavingBloodyPrints = value;
+        JesterState.LeavingBloodyPrints = value;
     }
 
     /// <summary>
@@ -50,7 +50,7 @@ public static class ProcessPredicateWorker
     /// </summary>
     public static void Reset()
     {
-        ProcessPredicateWorker.JesterFlag = false;
-        ProcessPredicateWorker.LeavingBloodyPrints = false;
+        JesterState.JesterWon = false;
+        JesterState.LeavingBloodyPrints = false;
     }
 }

@@ -9,24 +9,24 @@ using TownOfImpostors.Wrappers;
 namespace TownOfImpostors.Workers
 {
     /// <summary>
-    /// Fades the local view to grey during a comms sabotage and back afterwards. _Value counts down
-    /// from _Container (1) by deltaTime each frame, so each fade lasts about one second.
+    /// Fades the local view to grey during a comms sabotage and back afterwards. FadeTimeLeft counts down
+    /// from FadeDuration (1) by deltaTime each frame, so each fade lasts about one second.
     /// </summary>
-    public static class Setter
+    public static class CommsAnonymity
     {
         /// <summary>
         /// Flat grey that every player, decoy and body colour is lerped towards while anonymous.
         /// </summary>
-        public static Color _Client = new Color(0.5921569f, 0.62352943f, 0.6784314f, 1f);
-        public static bool val = false;
-        public static bool dispatcher = false;
-        public static bool _Bridge = false;
-        public static float _Container = 1f;
-        public static float _Value = 0f;
-        public static List<SpriteRenderer> _Composer = new List<SpriteRenderer>();
-        public static List<SpriteRenderer> reader = new List<SpriteRenderer>();
-        public static List<SpriteRenderer> _Record = new List<SpriteRenderer>();
-        public static Dictionary<byte, SpriteRenderer> server = new Dictionary<byte, SpriteRenderer>();
+        public static Color AnonymousColor = new Color(0.5921569f, 0.62352943f, 0.6784314f, 1f);
+        public static bool IsActive = false;
+        public static bool EveryoneAnonymous = false;
+        public static bool RestoreDone = false;
+        public static float FadeDuration = 1f;
+        public static float FadeTimeLeft = 0f;
+        public static List<SpriteRenderer> CosmeticRenderers = new List<SpriteRenderer>();
+        public static List<SpriteRenderer> HatRenderers = new List<SpriteRenderer>();
+        public static List<SpriteRenderer> UnusedRenderers = new List<SpriteRenderer>();
+        public static Dictionary<byte, SpriteRenderer> BodyRenderers = new Dictionary<byte, SpriteRenderer>();
         /// <summary>
         /// Runs every frame. val follows whether the local player holds a FixComms task, and
         /// dispatcher makes the start and end transitions fire only once each.
@@ -40,10 +40,10 @@ namespace TownOfImpostors.Workers
                     PlayerTask playerTask = PlayerControl.LocalPlayer.myTasks[i];
                     if (playerTask.TaskType == CBFIAGIGOFA.FixComms)
                     {
-                        val = true;
-                        if (!dispatcher)
+                        IsActive = true;
+                        if (!EveryoneAnonymous)
                         {
-                            dispatcher = true;
+                            EveryoneAnonymous = true;
                             SetEveryPlayerAnonymous();
                         }
                         // Returning here keeps the reset path below from running while the
@@ -52,10 +52,10 @@ namespace TownOfImpostors.Workers
                     }
                 }
             }
-            val = false;
-            if (dispatcher)
+            IsActive = false;
+            if (EveryoneAnonymous)
             {
-                dispatcher = false;
+                EveryoneAnonymous = false;
                 ResetEveryone();
             }
         }
@@ -70,81 +70,81 @@ namespace TownOfImpostors.Workers
                     SetAnonymous(PlayerControl.AllPlayerControls[i]);
                 }
             }
-            var list = Wrapper.Decoys.Values.ToList();
-            for (int i = 0; i < list.Count; i++)
+            var decoys = Wrapper.Decoys.Values.ToList();
+            for (int i = 0; i < decoys.Count; i++)
             {
-                SetDecoyAnonymous(list[i]);
+                SetDecoyAnonymous(decoys[i]);
             }
             // Bodies are keyed by the id of their dead player, so each body is registered only
             // once even across repeated sabotages.
-            var list2 = Object.FindObjectsOfType<DeadBody>().ToList();
-            for (int i = 0; i < list2.Count; i++)
+            var bodies = Object.FindObjectsOfType<DeadBody>().ToList();
+            for (int i = 0; i < bodies.Count; i++)
             {
-                if (!server.ContainsKey(list2[i].ParentId))
+                if (!BodyRenderers.ContainsKey(bodies[i].ParentId))
                 {
-                    server.Add(list2[i].ParentId, list2[i].gameObject.GetComponent<SpriteRenderer>());
+                    BodyRenderers.Add(bodies[i].ParentId, bodies[i].gameObject.GetComponent<SpriteRenderer>());
                 }
             }
-            // Starting the countdown makes SetAnonymouseRoutine fade out over the next frames.
-            _Value = _Container;
+            // Starting the countdown makes SetAnonymousRoutine fade out over the next frames.
+            FadeTimeLeft = FadeDuration;
         }
         public static void Update()
         {
-            if (val)
+            if (IsActive)
             {
-                // Runs every frame in one direction or the other. Once _Value drops to 0, only the
+                // Runs every frame in one direction or the other. Once FadeTimeLeft drops to 0, only the
                 // cheap end branch runs.
-                SetAnonymouseRoutine();
+                SetAnonymousRoutine();
             }
             else
             {
                 ResetEveryoneRoutine();
             }
         }
-        public static void SetAnonymouseRoutine()
+        public static void SetAnonymousRoutine()
         {
-            if (_Value > 0f)
+            if (FadeTimeLeft > 0f)
             {
-                for (int i = 0; i < _Composer.Count; i++)
+                for (int i = 0; i < CosmeticRenderers.Count; i++)
                 {
-                    if (_Composer[i] != null && _Composer[i].material != null)
+                    if (CosmeticRenderers[i] != null && CosmeticRenderers[i].material != null)
                     {
-                        // Cosmetic layers fade from alpha 1 to 0 as _Value falls. For example, at
-                        // _Value 0.25 they sit at alpha 0.25.
-                        _Composer[i].color = new Color(1f, 1f, 1f, _Value / 1f);
+                        // Cosmetic layers fade from alpha 1 to 0 as FadeTimeLeft falls. For example, at
+                        // FadeTimeLeft 0.25 they sit at alpha 0.25.
+                        CosmeticRenderers[i].color = new Color(1f, 1f, 1f, FadeTimeLeft / 1f);
                     }
                 }
-                for (int i = 0; i < reader.Count; i++)
+                for (int i = 0; i < HatRenderers.Count; i++)
                 {
-                    if (reader[i] != null && reader[i].material != null)
+                    if (HatRenderers[i] != null && HatRenderers[i].material != null)
                     {
-                        reader[i].color = new Color(1f, 1f, 1f, _Value / 1f);
+                        HatRenderers[i].color = new Color(1f, 1f, 1f, FadeTimeLeft / 1f);
                     }
                 }
-                var list = Wrapper.Decoys.Values.ToList();
-                for (int i = 0; i < list.Count; i++)
+                var decoys = Wrapper.Decoys.Values.ToList();
+                for (int i = 0; i < decoys.Count; i++)
                 {
-                    if (list[i] != null)
+                    if (decoys[i] != null)
                     {
-                        if (list[i].BodyRenderer != null && list[i].BodyRenderer.material != null)
+                        if (decoys[i].BodyRenderer != null && decoys[i].BodyRenderer.material != null)
                         {
-                            // A lerp weight of 1 - _Value moves decoy colours from the colour for
-                            // their id to grey. At _Value 0.5 the colour is halfway between.
-                            list[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(list[i].SourcePlayer)], _Client, 1 - _Value));
-                            list[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(list[i].SourcePlayer)], _Client, 1 - _Value));
+                            // A lerp weight of 1 - FadeTimeLeft moves decoy colours from the colour for
+                            // their id to grey. At FadeTimeLeft 0.5 the colour is halfway between.
+                            decoys[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(decoys[i].SourcePlayer)], AnonymousColor, 1 - FadeTimeLeft));
+                            decoys[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(decoys[i].SourcePlayer)], AnonymousColor, 1 - FadeTimeLeft));
                         }
-                        if (list[i].NameText != null)
+                        if (decoys[i].NameText != null)
                         {
-                            // The scrambled name shrinks with the fade. At _Value 1 it has 7
+                            // The scrambled name shrinks with the fade. At FadeTimeLeft 1 it has 7
                             // random characters, at 0.5 it has 3 (truncated), and at 0 it is
                             // empty.
-                            int num = (int)(_Value * 7);
-                            System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("", num);
-                            for (int j = 0; j < num; j++)
+                            int nameLength = (int)(FadeTimeLeft * 7);
+                            System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("", nameLength);
+                            for (int j = 0; j < nameLength; j++)
                             {
                                 stringBuilder.Append("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789,./;'#[]<>?:@~{}!-=_+`¬"[Random.Range(0, "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789,./;'#[]<>?:@~{}!-=_+`¬".Length)]);
                             }
-                            list[i].NameText.Text = stringBuilder.ToString();
+                            decoys[i].NameText.Text = stringBuilder.ToString();
                         }
                     }
                 }
@@ -162,13 +162,13 @@ namespace TownOfImpostors.Workers
                         }
                         if (refPlayer != null && PlayerExtensions.PlayerDataNotNull(refPlayer))
                         {
-                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(refPlayer)], _Client, 1 - _Value));
-                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(refPlayer)], _Client, 1 - _Value));
+                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(refPlayer)], AnonymousColor, 1 - FadeTimeLeft));
+                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(refPlayer)], AnonymousColor, 1 - FadeTimeLeft));
                         }
                     }
-                    int num = (int)(_Value * 7);
-                    System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("", num);
-                    for (int j = 0; j < num; j++)
+                    int nameLength = (int)(FadeTimeLeft * 7);
+                    System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("", nameLength);
+                    for (int j = 0; j < nameLength; j++)
                     {
                         stringBuilder.Append("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789,./;'#[]<>?:@~{}!-=_+`¬"[Random.Range(0, "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789,./;'#[]<>?:@~{}!-=_+`¬".Length)]);
                     }
@@ -176,40 +176,40 @@ namespace TownOfImpostors.Workers
                     // scrambled.
                     PlayerControl.AllPlayerControls[i].nameText.Text = stringBuilder.ToString();
                 }
-                var list2 = server.Keys.ToList();
-                for (int i = 0; i < list2.Count; i++)
+                var bodyIds = BodyRenderers.Keys.ToList();
+                for (int i = 0; i < bodyIds.Count; i++)
                 {
-                    server.TryGetValue(list2[i], out SpriteRenderer sr);
+                    BodyRenderers.TryGetValue(bodyIds[i], out SpriteRenderer sr);
                     if (sr != null)
                     {
                         if (sr.material != null)
                         {
                             // Body colours are looked up through the dead player's id, which is
                             // the key stored when the body was registered.
-                            sr.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(list2[i]))], _Client, 1 - _Value));
-                            sr.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(list2[i]))], _Client, 1 - _Value));
+                            sr.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], AnonymousColor, 1 - FadeTimeLeft));
+                            sr.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], AnonymousColor, 1 - FadeTimeLeft));
                         }
                     }
                 }
-                _Value -= Time.deltaTime;
+                FadeTimeLeft -= Time.deltaTime;
             }
             else
             {
                 // After the fade, this branch reapplies full grey, hidden hats and blank names
                 // every frame, overriding anything the game redraws.
-                for (int i = 0; i < reader.Count; i++)
+                for (int i = 0; i < HatRenderers.Count; i++)
                 {
-                    if (reader[i] != null)
+                    if (HatRenderers[i] != null)
                     {
-                        reader[i].color = new Color(1f, 1f, 1f, 0f);
+                        HatRenderers[i].color = new Color(1f, 1f, 1f, 0f);
                     }
                 }
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
                     if (PlayerControl.AllPlayerControls[i] != null && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]) != null && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material != null)
                     {
-                        PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", _Client);
-                        PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", _Client);
+                        PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", AnonymousColor);
+                        PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", AnonymousColor);
                     }
                     if (PlayerControl.AllPlayerControls[i] != null)
                     {
@@ -220,31 +220,31 @@ namespace TownOfImpostors.Workers
         }
         public static void ResetEveryoneRoutine()
         {
-            if (_Value > 0f)
+            if (FadeTimeLeft > 0f)
             {
-                for (int i = 0; i < _Composer.Count; i++)
+                for (int i = 0; i < CosmeticRenderers.Count; i++)
                 {
-                    if (_Composer[i] != null && _Composer[i].material != null)
+                    if (CosmeticRenderers[i] != null && CosmeticRenderers[i].material != null)
                     {
-                        // Mirror of the anonymous fade. Alpha rises as _Value falls, and the lerp
+                        // Mirror of the anonymous fade. Alpha rises as FadeTimeLeft falls, and the lerp
                         // runs from grey back to each player's own colour.
-                        _Composer[i].color = new Color(1f, 1f, 1f, (1 - _Value) / 1f);
+                        CosmeticRenderers[i].color = new Color(1f, 1f, 1f, (1 - FadeTimeLeft) / 1f);
                     }
                 }
-                for (int i = 0; i < reader.Count; i++)
+                for (int i = 0; i < HatRenderers.Count; i++)
                 {
-                    if (reader[i] != null && reader[i].material != null)
+                    if (HatRenderers[i] != null && HatRenderers[i].material != null)
                     {
-                        reader[i].color = new Color(1f, 1f, 1f, (1 - _Value) / 1f);
+                        HatRenderers[i].color = new Color(1f, 1f, 1f, (1 - FadeTimeLeft) / 1f);
                     }
                 }
-                var list = Wrapper.Decoys.Values.ToList();
-                for (int i = 0; i < list.Count; i++)
+                var decoys = Wrapper.Decoys.Values.ToList();
+                for (int i = 0; i < decoys.Count; i++)
                 {
-                    if (list[i] != null && list[i].BodyRenderer != null && list[i].BodyRenderer.material != null)
+                    if (decoys[i] != null && decoys[i].BodyRenderer != null && decoys[i].BodyRenderer.material != null)
                     {
-                        list[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(_Client, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(list[i].SourcePlayer)], 1 - _Value));
-                        list[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(_Client, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(list[i].SourcePlayer)], 1 - _Value));
+                        decoys[i].BodyRenderer.material.SetColor("_BackColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(decoys[i].SourcePlayer)], 1 - FadeTimeLeft));
+                        decoys[i].BodyRenderer.material.SetColor("_BodyColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(decoys[i].SourcePlayer)], 1 - FadeTimeLeft));
                     }
                 }
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
@@ -259,32 +259,32 @@ namespace TownOfImpostors.Workers
                         }
                         if (refPlayer != null && PlayerExtensions.PlayerDataNotNull(refPlayer))
                         {
-                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", Color.Lerp(_Client, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(refPlayer)], 1 - _Value));
-                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", Color.Lerp(_Client, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(refPlayer)], 1 - _Value));
+                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BackColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(refPlayer)], 1 - FadeTimeLeft));
+                            PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material.SetColor("_BodyColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(refPlayer)], 1 - FadeTimeLeft));
                         }
                     }
                 }
-                var list2 = server.Keys.ToList();
-                for (int i = 0; i < list2.Count; i++)
+                var bodyIds = BodyRenderers.Keys.ToList();
+                for (int i = 0; i < bodyIds.Count; i++)
                 {
-                    server.TryGetValue(list2[i], out SpriteRenderer sr);
+                    BodyRenderers.TryGetValue(bodyIds[i], out SpriteRenderer sr);
                     if (sr != null)
                     {
                         if (sr.material != null)
                         {
-                            sr.material.SetColor("_BackColor", Color.Lerp(_Client, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(list2[i]))], 1 - _Value));
-                            sr.material.SetColor("_BodyColor", Color.Lerp(_Client, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(list2[i]))], 1 - _Value));
+                            sr.material.SetColor("_BackColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], 1 - FadeTimeLeft));
+                            sr.material.SetColor("_BodyColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], 1 - FadeTimeLeft));
                         }
                     }
                 }
                 // Decoy names stay scrambled during this fade and are restored only when it ends.
-                _Value -= Time.deltaTime;
+                FadeTimeLeft -= Time.deltaTime;
             }
             else
             {
-                // _Bridge makes the final restore run once per sabotage. ResetEveryone clears it
+                // RestoreDone makes the final restore run once per sabotage. ResetEveryone clears it
                 // again.
-                if (!_Bridge)
+                if (!RestoreDone)
                 {
                     for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                     {
@@ -298,24 +298,24 @@ namespace TownOfImpostors.Workers
                             }
                         }
                     }
-                    var list = Wrapper.Decoys.Values.ToList();
-                    for (int i = 0; i < list.Count; i++)
+                    var decoys = Wrapper.Decoys.Values.ToList();
+                    for (int i = 0; i < decoys.Count; i++)
                     {
-                        if (list[i] != null)
+                        if (decoys[i] != null)
                         {
-                            if (list[i].NameText != null && list[i].SourcePlayer != null)
+                            if (decoys[i].NameText != null && decoys[i].SourcePlayer != null)
                             {
-                                list[i].NameText.Text = PlayerExtensions.GetPlayerName(list[i].SourcePlayer);
+                                decoys[i].NameText.Text = PlayerExtensions.GetPlayerName(decoys[i].SourcePlayer);
                             }
                         }
                     }
                     // The tracked renderers are dropped so the next sabotage collects fresh ones.
                     // The lists would otherwise keep growing with duplicates.
-                    _Composer.Clear();
-                    reader.Clear();
-                    _Record.Clear();
-                    server.Clear();
-                    _Bridge = true;
+                    CosmeticRenderers.Clear();
+                    HatRenderers.Clear();
+                    UnusedRenderers.Clear();
+                    BodyRenderers.Clear();
+                    RestoreDone = true;
                 }
             }
         }
@@ -327,20 +327,20 @@ namespace TownOfImpostors.Workers
         {
             if (decoyData.SkinRenderer != null)
             {
-                _Composer.Add(decoyData.SkinRenderer);
+                CosmeticRenderers.Add(decoyData.SkinRenderer);
             }
             if (decoyData.HatFrontRenderer != null)
             {
-                reader.Add(decoyData.HatFrontRenderer);
+                HatRenderers.Add(decoyData.HatFrontRenderer);
             }
             if (decoyData.HatBackRenderer != null)
             {
-                reader.Add(decoyData.HatBackRenderer);
+                HatRenderers.Add(decoyData.HatBackRenderer);
             }
             if (decoyData.Pet != null)
             {
-                _Composer.Add(decoyData.Pet.rend);
-                _Composer.Add(decoyData.Pet.shadowRend);
+                CosmeticRenderers.Add(decoyData.Pet.rend);
+                CosmeticRenderers.Add(decoyData.Pet.shadowRend);
             }
         }
         public static void SetAnonymous(PlayerControl refPlayer)
@@ -354,19 +354,19 @@ namespace TownOfImpostors.Workers
                     // alpha.
                     if (componentsInChildren[i].gameObject.name == "Skin")
                     {
-                        _Composer.Add(componentsInChildren[i]);
+                        CosmeticRenderers.Add(componentsInChildren[i]);
                     }
                 }
             }
             if (refPlayer.HatRenderer != null)
             {
-                reader.Add(refPlayer.HatRenderer.FrontLayer);
-                reader.Add(refPlayer.HatRenderer.BackLayer);
+                HatRenderers.Add(refPlayer.HatRenderer.FrontLayer);
+                HatRenderers.Add(refPlayer.HatRenderer.BackLayer);
             }
             if (refPlayer.CurrentPet != null)
             {
-                _Composer.Add(refPlayer.CurrentPet.rend);
-                _Composer.Add(refPlayer.CurrentPet.shadowRend);
+                CosmeticRenderers.Add(refPlayer.CurrentPet.rend);
+                CosmeticRenderers.Add(refPlayer.CurrentPet.shadowRend);
             }
             if (refPlayer.NetTransform != null)
             {
@@ -380,35 +380,35 @@ namespace TownOfImpostors.Workers
         /// </summary>
         public static void ResetEveryone()
         {
-            _Bridge = false;
-            _Value = _Container;
+            RestoreDone = false;
+            FadeTimeLeft = FadeDuration;
         }
         public static void AddRenderer(SpriteRenderer sr)
         {
-            _Composer.Add(sr);
+            CosmeticRenderers.Add(sr);
         }
         public static void AddHatRenderer(SpriteRenderer sr)
         {
-            reader.Add(sr);
+            HatRenderers.Add(sr);
         }
         /// <summary>
-        /// Puts every field back to its starting value. _Value 0 means neither routine runs its
+        /// Puts every field back to its starting value. FadeTimeLeft 0 means neither routine runs its
         /// fade branch until a new transition sets it.
         /// </summary>
         public static void Reset()
         {
-            _Composer.Clear();
-            reader.Clear();
-            _Record.Clear();
-            server.Clear();
-            val = false;
-            dispatcher = false;
-            _Bridge = false;
-            _Container = 1f;
-            _Value = 0f;
+            CosmeticRenderers.Clear();
+            HatRenderers.Clear();
+            UnusedRenderers.Clear();
+            BodyRenderers.Clear();
+            IsActive = false;
+            EveryoneAnonymous = false;
+            RestoreDone = false;
+            FadeDuration = 1f;
+            FadeTimeLeft = 0f;
         }
         [HarmonyPatch(typeof(PlayerPhysics), nameof(PlayerPhysics.ResetAnimState))]
-        public static class ConnectionPredicateQueue
+        public static class ResetAnimStatePatch
         {
             /// <summary>
             /// Resetting the animation state would redraw hats, so while anonymous they are forced
@@ -418,7 +418,7 @@ namespace TownOfImpostors.Workers
             {
                 if (__instance.BADPLKHHINK?.HatRenderer != null)
                 {
-                    if (val)
+                    if (IsActive)
                     {
                         if (__instance.BADPLKHHINK.HatRenderer.FrontLayer != null)
                         {
@@ -433,7 +433,7 @@ namespace TownOfImpostors.Workers
             }
         }
         [HarmonyPatch(typeof(MapRoom), nameof(MapRoom.SabotageComms))]
-        public static class OrderPredicateQueue
+        public static class SabotageCommsPatch
         {
             public static void Prefix(MapRoom __instance)
             {

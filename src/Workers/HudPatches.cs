@@ -15,18 +15,18 @@ namespace TownOfImpostors.Workers
     /// sheriff's kill cooldown.
     /// </summary>
     [HarmonyPatch]
-    public static class DatabasePredicate
+    public static class HudPatches
     {
         /// <summary>
-        /// A pending action. _RepositoryIssuer is the seconds left, and customerIssuer runs once
+        /// A pending action. TimeLeft is the seconds left, and Callback runs once
         /// that reaches zero or below.
         /// </summary>
-        public class PoolPredicateQueue
+        public class DelayedAction
         {
-            public float _RepositoryIssuer;
-            public Action customerIssuer;
+            public float TimeLeft;
+            public Action Callback;
         }
-        public static Dictionary<int, PoolPredicateQueue> paramsPredicate = new Dictionary<int, PoolPredicateQueue>();
+        public static Dictionary<int, DelayedAction> DelayedActions = new Dictionary<int, DelayedAction>();
 
         /// <summary>
         /// Counts each pending action down by the frame time and runs those that are due. At 60
@@ -35,19 +35,19 @@ namespace TownOfImpostors.Workers
         public static void CheckDelayedActions()
         {
             // Keys are copied first so entries can be removed inside the loop.
-            List<int> keys = paramsPredicate.Keys.ToList();
+            List<int> keys = DelayedActions.Keys.ToList();
             for (int i = 0; i < keys.Count; i++)
             {
-                PoolPredicateQueue da = paramsPredicate[keys[i]];
-                da._RepositoryIssuer -= Time.deltaTime;
+                DelayedAction delayedAction = DelayedActions[keys[i]];
+                delayedAction.TimeLeft -= Time.deltaTime;
 
-                if (da._RepositoryIssuer <= 0f)
+                if (delayedAction.TimeLeft <= 0f)
                 {
                     // The action runs before its entry is removed. If it throws, the entry stays
                     // and fires again next frame. If it re-adds under the same key, the new entry
                     // is removed at once.
-                    da.customerIssuer();
-                    paramsPredicate.Remove(keys[i]);
+                    delayedAction.Callback();
+                    DelayedActions.Remove(keys[i]);
                 }
             }
         }
@@ -59,14 +59,14 @@ namespace TownOfImpostors.Workers
             {
                 // The HUD is stored and sprites are generated before the custom buttons are
                 // created.
-                m_SerializerPredicate = __instance;
+                Hud = __instance;
                 Visitor.GenerateCustomSprites();
-                ModelPredicateWorker.CreateCustomButtons(__instance);
+                CustomButtonManager.CreateCustomButtons(__instance);
             }
         }
 
-        public static KillButtonManager _ManagerPredicate = null;
-        public static HudManager m_SerializerPredicate = null;
+        public static KillButtonManager KillButton = null;
+        public static HudManager Hud = null;
 
         [HarmonyPatch(typeof(HudManager), nameof(HudManager.Update))]
         public static class HudUpdatePatch
@@ -85,7 +85,7 @@ namespace TownOfImpostors.Workers
                     Common.OperativeGadgets.Update();
                 }
 
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.DisableBodyReporting))
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.DisableBodyReporting))
                 {
                     if (__instance.ReportButton != null && __instance.ReportButton.renderer?.gameObject != null)
                     {
@@ -95,7 +95,7 @@ namespace TownOfImpostors.Workers
                         __instance.ReportButton.renderer.gameObject.SetActive(false);
                     }
                 }
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.GhostsUseCrewmateVision))
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.GhostsUseCrewmateVision))
                 {
                     // Dead non-impostors get the shadow quad turned back on each frame.
                     if (PlayerControl.LocalPlayer.PlayerDataNotNull() && __instance.ShadowQuad?.gameObject != null && !__instance.ShadowQuad.gameObject.activeSelf && PlayerControl.LocalPlayer.IsDead() && !PlayerControl.LocalPlayer.IsImpostor())
@@ -111,15 +111,15 @@ namespace TownOfImpostors.Workers
                     }
                 }
 
-                if (EventPredicateWorker.GetBoolFromReference(LcidList.CommsSabotageAnonymous))
+                if (CustomGameOptions.GetBoolFromReference(OptionReference.CommsSabotageAnonymous))
                 {
-                    Setter.CheckCommsSabotageActive();
-                    Setter.Update();
+                    CommsAnonymity.CheckCommsSabotageActive();
+                    CommsAnonymity.Update();
                 }
 
                 // Chat is forced visible for impostors when ImpostorComms is on, and for lovers
                 // regardless of that option.
-                if ((PlayerControl.LocalPlayer != null && PlayerControl.LocalPlayer.IsImpostor() && EventPredicateWorker.GetBoolFromReference(LcidList.ImpostorComms)) ||
+                if ((PlayerControl.LocalPlayer != null && PlayerControl.LocalPlayer.IsImpostor() && CustomGameOptions.GetBoolFromReference(OptionReference.ImpostorComms)) ||
                     CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId))
                 {
                     if (__instance.Chat != null && !__instance.Chat.isActiveAndEnabled)
@@ -127,7 +127,7 @@ namespace TownOfImpostors.Workers
                         __instance.Chat.SetVisible(true);
                     }
                 }
-                ModelPredicateWorker.HudUpdate();
+                CustomButtonManager.HudUpdate();
                 BodyDragging.DragBodySearchUpdate();
                 BodyDragging.DragBodyMoveUpdate();
                 DoctorRevive.RevivePluginUpdate();
@@ -136,8 +136,8 @@ namespace TownOfImpostors.Workers
                 if (PlayerControl.LocalPlayer.PlayerDataNotNull())
                 {
                     // The kill button is re-read from the HUD every frame.
-                    _ManagerPredicate = __instance.KillButton;
-                    if (_ManagerPredicate != null)
+                    KillButton = __instance.KillButton;
+                    if (KillButton != null)
                     {
                         // The closest living player, the target of the sheriff and of friendly
                         // fire when it stands within kill distance.
@@ -147,20 +147,20 @@ namespace TownOfImpostors.Workers
                             closest = null;
                         }
                         bool alive = !PlayerControl.LocalPlayer.IsDead();
-                        MockPredicateWorker._ContextPredicate = alive && PlayerControl.LocalPlayer.IsImpostor() && LcidList.ImpostorsCanKillEachOther.GetBoolFromReference() && closest != null && closest.IsImpostor() ? closest : null;
+                        PlayerControlPatches.FriendlyFireTarget = alive && PlayerControl.LocalPlayer.IsImpostor() && OptionReference.ImpostorsCanKillEachOther.GetBoolFromReference() && closest != null && closest.IsImpostor() ? closest : null;
                         if (CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId))
                         {
-                            _ManagerPredicate.gameObject.SetActive(alive);
-                            _ManagerPredicate.renderer.sprite = Sheriff.KillButtonSprite;
+                            KillButton.gameObject.SetActive(alive);
+                            KillButton.renderer.sprite = Sheriff.KillButtonSprite;
                             Sheriff.Target = closest;
-                            _ManagerPredicate.SetTarget(closest);
+                            KillButton.SetTarget(closest);
                             // For the sheriff, the current timer comes from Sheriff and
                             // the maximum from the SheriffKillCooldown option. Q triggers the
                             // kill.
-                            _ManagerPredicate.SetCoolDown(Sheriff.SheriffKillTimer(), EventPredicateWorker.GetValueFromReference(LcidList.SheriffKillCooldown));
+                            KillButton.SetCoolDown(Sheriff.SheriffKillTimer(), CustomGameOptions.GetValueFromReference(OptionReference.SheriffKillCooldown));
                             if (Input.GetKeyDown(KeyCode.Q))
                             {
-                                _ManagerPredicate.PerformKill();
+                                KillButton.PerformKill();
                             }
                         }
                         if (alive && (PlayerControl.LocalPlayer.IsImpostor() || CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId)))

@@ -5,7 +5,7 @@ using TownOfImpostors.Queues;
 namespace TownOfImpostors.Workers
 {
     [HarmonyPatch]
-    public static class QueuePredicate
+    public static class SheriffCooldownAfterMeetingPatch
     {
         [HarmonyPatch(typeof(MeetingHud), nameof(MeetingHud.Close))]
         public static void Postfix(MeetingHud __instance)

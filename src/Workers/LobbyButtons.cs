@@ -10,25 +10,25 @@ namespace TownOfImpostors.Workers
 {
     /// <summary>
     /// Harmony patches and builders for the lobby option buttons; every object created here goes
-    /// into m_Worker so DestroyLobbyButtons can remove them all together.
+    /// into Buttons so DestroyLobbyButtons can remove them all together.
     /// </summary>
     [HarmonyPatch]
-    public static class Status
+    public static class LobbyButtons
     {
         /// <summary>
         /// Owns every button GameObject this class creates; it only empties when
         /// DestroyLobbyButtons runs.
         /// </summary>
-        public static List<GameObject> m_Worker = new List<GameObject>();
+        public static List<GameObject> Buttons = new List<GameObject>();
 
         /// <summary>
         /// Holds the reset button's renderer, assigned only when the local player is host, so the
         /// FixedUpdate tint is skipped for everyone else.
         /// </summary>
-        public static SpriteRenderer _Resolver;
+        public static SpriteRenderer ResetButtonRenderer;
 
         /// <summary>
-        /// Adds one text button per entry of m_MapPredicate that jumps straight to that entry's
+        /// Adds one text button per entry of Tabs that jumps straight to that entry's
         /// page, laid out four to a row.
         /// </summary>
         public static void CreateSettingsShortcuts()
@@ -38,21 +38,21 @@ namespace TownOfImpostors.Workers
             PingTracker tracker = UnityEngine.Object.FindObjectOfType<PingTracker>();
             var pingText = tracker.GetComponent<TextRenderer>();
             var pingRenderer = tracker.GetComponent<MeshRenderer>();
-            var refCameraController = GameObject.Find("MenuButton").transform;
+            var menuButton = GameObject.Find("MenuButton").transform;
 
-            for (int i = 0; i < EventPredicateWorker.m_MapPredicate.Length; i++)
+            for (int i = 0; i < CustomGameOptions.Tabs.Length; i++)
             {
                 // Copied to a local before the lambda is built, so each click handler keeps its
                 // own page rather than reading the array later.
-                int page = EventPredicateWorker.m_MapPredicate[i]._VisitorIssuer;
+                int page = CustomGameOptions.Tabs[i].Page;
                 
-                GameObject buttonObj = new GameObject(EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString());
-                buttonObj.transform.SetParent(refCameraController, false);
+                GameObject buttonObj = new GameObject(CustomGameOptions.Tabs[i].Section.ToString());
+                buttonObj.transform.SetParent(menuButton, false);
                 var button = buttonObj.AddComponent<ButtonBehavior>();
                 var buttonCollider = buttonObj.AddComponent<BoxCollider2D>();
                 var aspectPosition = buttonObj.AddComponent<AspectPosition>();
 
-                var textObj = new GameObject(EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString() + "_text");
+                var textObj = new GameObject(CustomGameOptions.Tabs[i].Section.ToString() + "_text");
                 textObj.transform.SetParent(buttonObj.transform, false);
                 textObj.layer = 5;
                 // Raises the label 0.1 above the button's centre.
@@ -62,8 +62,8 @@ namespace TownOfImpostors.Workers
                 text.Centered = true;
                 renderer.material = pingRenderer.material;
                 text.FontData = pingText.FontData;
-                text.Text = EventPredicateWorker.m_MapPredicate[i].m_PrinterIssuer.ToString();
-                text.Color = EventPredicateWorker.m_MapPredicate[i].m_TemplateIssuer;
+                text.Text = CustomGameOptions.Tabs[i].Section.ToString();
+                text.Color = CustomGameOptions.Tabs[i].Color;
                 text.scale = 0.5f;
                 text.scaleToFit = true;
                 text.maxWidth = 0.6f;
@@ -85,7 +85,7 @@ namespace TownOfImpostors.Workers
                 button.OnClick.AddListener((System.Action)(() => JumpToPage(page)));
                 button.OnEnable();
                 buttonObj.gameObject.SetActive(true);
-                m_Worker.Add(buttonObj);
+                Buttons.Add(buttonObj);
             }
         }
 
@@ -93,9 +93,9 @@ namespace TownOfImpostors.Workers
         /// Set by the FixedUpdate patch to true when any option differs from its default; the reset
         /// click does nothing while it is false.
         /// </summary>
-        public static bool getter = false;
+        public static bool OptionsChanged = false;
         [HarmonyPatch(typeof(LobbyBehaviour), nameof(LobbyBehaviour.Start))]
-        public static class PagePredicateQueue
+        public static class LobbyStartPatch
         {
             /// <summary>
             /// Paging and shortcut buttons appear for every player, but reset, save and load are
@@ -113,27 +113,27 @@ namespace TownOfImpostors.Workers
                 }
                 CreateSettingsShortcuts();
                 // Runs after the shortcuts exist so the page count is set before any paging click.
-                EventPredicateWorker.SetMaxHudPage();
+                CustomGameOptions.SetMaxHudPage();
             }
         }
 
         [HarmonyPatch(typeof(LobbyBehaviour), nameof(LobbyBehaviour.FixedUpdate))]
-        public static class ValTask
+        public static class LobbyFixedUpdatePatch
         {
             public static void Postfix()
             {
                 // Each tick the reset icon dims to half alpha and turns fully opaque at the first
                 // option whose value differs from its default.
-                if(_Resolver != null)
+                if(ResetButtonRenderer != null)
                 {
-                    getter = false;
-                    _Resolver.color = new Color(1f, 1f, 1f, .5f);
-                    for(int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+                    OptionsChanged = false;
+                    ResetButtonRenderer.color = new Color(1f, 1f, 1f, .5f);
+                    for(int i = 0; i < CustomGameOptions.Options.Length; i++)
                     {
-                        if(EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer != EventPredicateWorker.m_MessagePredicate[i].tokenIssuer)
+                        if(CustomGameOptions.Options[i].Value != CustomGameOptions.Options[i].DefaultValue)
                         {
-                            _Resolver.color = new Color(1f, 1f, 1f, 1f);
-                            getter = true;
+                            ResetButtonRenderer.color = new Color(1f, 1f, 1f, 1f);
+                            OptionsChanged = true;
                             break;
                         }
                     }
@@ -143,26 +143,26 @@ namespace TownOfImpostors.Workers
 
         public static void CreateSaveSettingsButton()
         {
-            var _refer = GameObject.Find("MenuButton").transform;
+            var menuButton = GameObject.Find("MenuButton").transform;
 
-            GameObject setButton = new GameObject("PrevButton");
-            setButton.transform.SetParent(_refer);
-            var renderer = setButton.AddComponent<SpriteRenderer>();
-            var clickable = setButton.AddComponent<ButtonBehavior>();
-            var selector = setButton.AddComponent<BoxCollider2D>();
-            var position = setButton.AddComponent<AspectPosition>();
+            GameObject saveButton = new GameObject("PrevButton");
+            saveButton.transform.SetParent(menuButton);
+            var renderer = saveButton.AddComponent<SpriteRenderer>();
+            var clickable = saveButton.AddComponent<ButtonBehavior>();
+            var buttonCollider = saveButton.AddComponent<BoxCollider2D>();
+            var aspectPosition = saveButton.AddComponent<AspectPosition>();
 
             // The first SetParent keeps world position, but the second uses false, so the local
             // offset is reapplied under the grandparent before AspectPosition places the button.
-            setButton.transform.SetParent(setButton.transform.parent.parent, false);
+            saveButton.transform.SetParent(saveButton.transform.parent.parent, false);
 
-            position.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
-            position.DistanceFromEdge = new Vector3(1f, 0.85f, 0f);
-            position.AdjustPosition();
+            aspectPosition.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
+            aspectPosition.DistanceFromEdge = new Vector3(1f, 0.85f, 0f);
+            aspectPosition.AdjustPosition();
 
-            selector.isTrigger = true;
-            selector.size = new Vector2(0.5f, 0.5f);
-            setButton.layer = 5;
+            buttonCollider.isTrigger = true;
+            buttonCollider.size = new Vector2(0.5f, 0.5f);
+            saveButton.layer = 5;
 
             // Takes its sprite from a shared lookup, so that entry must already be loaded when the
             // lobby starts.
@@ -171,167 +171,167 @@ namespace TownOfImpostors.Workers
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => SaveSettings()));
             clickable.OnEnable();
-            setButton.gameObject.SetActive(true);
-            m_Worker.Add(setButton);
+            saveButton.gameObject.SetActive(true);
+            Buttons.Add(saveButton);
         }
 
         public static void CreateLoadSettingsButton()
         {
-            var _refer = GameObject.Find("MenuButton").transform;
+            var menuButton = GameObject.Find("MenuButton").transform;
 
-            GameObject setButton = new GameObject("NextButton");
-            setButton.transform.SetParent(_refer, false);
-            var renderer = setButton.AddComponent<SpriteRenderer>();
-            var clickable = setButton.AddComponent<ButtonBehavior>();
-            var selector = setButton.AddComponent<BoxCollider2D>();
-            var position = setButton.AddComponent<AspectPosition>();
+            GameObject loadButton = new GameObject("NextButton");
+            loadButton.transform.SetParent(menuButton, false);
+            var renderer = loadButton.AddComponent<SpriteRenderer>();
+            var clickable = loadButton.AddComponent<ButtonBehavior>();
+            var buttonCollider = loadButton.AddComponent<BoxCollider2D>();
+            var aspectPosition = loadButton.AddComponent<AspectPosition>();
 
-            setButton.transform.SetParent(setButton.transform.parent.parent, false);
+            loadButton.transform.SetParent(loadButton.transform.parent.parent, false);
 
-            position.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
-            position.DistanceFromEdge = new Vector3(1.65f, 0.85f, 0f);
-            position.AdjustPosition();
+            aspectPosition.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
+            aspectPosition.DistanceFromEdge = new Vector3(1.65f, 0.85f, 0f);
+            aspectPosition.AdjustPosition();
 
-            selector.isTrigger = true;
-            selector.size = new Vector2(0.5f, 0.5f);
-            setButton.layer = 5;
+            buttonCollider.isTrigger = true;
+            buttonCollider.size = new Vector2(0.5f, 0.5f);
+            loadButton.layer = 5;
 
             renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.GreenIcon];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => LoadSettings()));
             clickable.OnEnable();
-            setButton.gameObject.SetActive(true);
-            m_Worker.Add(setButton);
+            loadButton.gameObject.SetActive(true);
+            Buttons.Add(loadButton);
         }
 
         public static void CreatePrevSettingsButton()
         {
-            var _refer = GameObject.Find("MenuButton").transform;
+            var menuButton = GameObject.Find("MenuButton").transform;
 
-            GameObject setButton = new GameObject("PrevButton");
-            setButton.transform.SetParent(_refer);
-            var renderer = setButton.AddComponent<SpriteRenderer>();
-            var clickable = setButton.AddComponent<ButtonBehavior>();
-            var selector = setButton.AddComponent<BoxCollider2D>();
-            var position = setButton.AddComponent<AspectPosition>();
+            GameObject prevButton = new GameObject("PrevButton");
+            prevButton.transform.SetParent(menuButton);
+            var renderer = prevButton.AddComponent<SpriteRenderer>();
+            var clickable = prevButton.AddComponent<ButtonBehavior>();
+            var buttonCollider = prevButton.AddComponent<BoxCollider2D>();
+            var aspectPosition = prevButton.AddComponent<AspectPosition>();
 
-            setButton.transform.SetParent(setButton.transform.parent.parent, false);
+            prevButton.transform.SetParent(prevButton.transform.parent.parent, false);
 
-            position.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
-            position.DistanceFromEdge = new Vector3(1f, 0.45f, 0f);
-            position.AdjustPosition();
+            aspectPosition.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
+            aspectPosition.DistanceFromEdge = new Vector3(1f, 0.45f, 0f);
+            aspectPosition.AdjustPosition();
 
-            selector.isTrigger = true;
-            selector.size = new Vector2(0.5f, 0.5f);
-            setButton.layer = 5;
+            buttonCollider.isTrigger = true;
+            buttonCollider.size = new Vector2(0.5f, 0.5f);
+            prevButton.layer = 5;
 
             renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.Backward];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => HandleCustomOptionsButtonToggle(false)));
             clickable.OnEnable();
-            setButton.gameObject.SetActive(true);
-            m_Worker.Add(setButton);
+            prevButton.gameObject.SetActive(true);
+            Buttons.Add(prevButton);
         }
 
         public static void CreateNextSettingsButton()
         {
-            var _refer = GameObject.Find("MenuButton").transform;
+            var menuButton = GameObject.Find("MenuButton").transform;
 
-            GameObject setButton = new GameObject("NextButton");
-            setButton.transform.SetParent(_refer, false);
-            var renderer = setButton.AddComponent<SpriteRenderer>();
-            var clickable = setButton.AddComponent<ButtonBehavior>();
-            var selector = setButton.AddComponent<BoxCollider2D>();
-            var position = setButton.AddComponent<AspectPosition>();
+            GameObject nextButton = new GameObject("NextButton");
+            nextButton.transform.SetParent(menuButton, false);
+            var renderer = nextButton.AddComponent<SpriteRenderer>();
+            var clickable = nextButton.AddComponent<ButtonBehavior>();
+            var buttonCollider = nextButton.AddComponent<BoxCollider2D>();
+            var aspectPosition = nextButton.AddComponent<AspectPosition>();
 
-            setButton.transform.SetParent(setButton.transform.parent.parent, false);
+            nextButton.transform.SetParent(nextButton.transform.parent.parent, false);
 
-            position.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
-            position.DistanceFromEdge = new Vector3(1.65f, 0.45f, 0f);
-            position.AdjustPosition();
+            aspectPosition.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
+            aspectPosition.DistanceFromEdge = new Vector3(1.65f, 0.45f, 0f);
+            aspectPosition.AdjustPosition();
 
-            selector.isTrigger = true;
-            selector.size = new Vector2(0.5f, 0.5f);
-            setButton.layer = 5;
+            buttonCollider.isTrigger = true;
+            buttonCollider.size = new Vector2(0.5f, 0.5f);
+            nextButton.layer = 5;
 
             renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.Forward];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => HandleCustomOptionsButtonToggle(true)));
             clickable.OnEnable();
-            setButton.gameObject.SetActive(true);
-            m_Worker.Add(setButton);
+            nextButton.gameObject.SetActive(true);
+            Buttons.Add(nextButton);
         }
 
         public static void CreateResetSettingsButton()
         {
-            var _refer = GameObject.Find("MenuButton").transform;
+            var menuButton = GameObject.Find("MenuButton").transform;
 
             GameObject resetButton = new GameObject("ResetButton");
-            resetButton.transform.SetParent(_refer);
-            _Resolver = resetButton.AddComponent<SpriteRenderer>();
+            resetButton.transform.SetParent(menuButton);
+            ResetButtonRenderer = resetButton.AddComponent<SpriteRenderer>();
             var clickable = resetButton.AddComponent<ButtonBehavior>();
-            var selector = resetButton.AddComponent<BoxCollider2D>();
-            var position = resetButton.AddComponent<AspectPosition>();
+            var buttonCollider = resetButton.AddComponent<BoxCollider2D>();
+            var aspectPosition = resetButton.AddComponent<AspectPosition>();
 
             resetButton.transform.SetParent(resetButton.transform.parent.parent, false);
 
-            position.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
-            position.DistanceFromEdge = new Vector3(.35f, 0.65f, 0f);
-            position.AdjustPosition();
+            aspectPosition.Alignment = AspectPosition.FMKHPBKCONH.LeftTop;
+            aspectPosition.DistanceFromEdge = new Vector3(.35f, 0.65f, 0f);
+            aspectPosition.AdjustPosition();
 
-            selector.isTrigger = true;
-            selector.size = new Vector2(0.7f, 0.7f);
+            buttonCollider.isTrigger = true;
+            buttonCollider.size = new Vector2(0.7f, 0.7f);
             resetButton.layer = 5;
 
-            _Resolver.sprite = Wrappers.Visitor.state[Queues.SpriteName.YellowIcon];
+            ResetButtonRenderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.YellowIcon];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() =>
             {
                 // Reads the flag set in the last FixedUpdate, so a click when nothing differs from
                 // default sends no sync.
-                if(getter) ResetCustomOptionsToDefault();
+                if(OptionsChanged) ResetCustomOptionsToDefault();
             }));
             clickable.OnEnable();
             resetButton.gameObject.SetActive(true);
-            m_Worker.Add(resetButton);
+            Buttons.Add(resetButton);
         }
 
         public static void DestroyLobbyButtons()
         {
             // DestroyImmediate removes each object now, not at the end of the frame, so new
             // buttons made straight after cannot overlap the old ones.
-            for(int i = 0; i < m_Worker.Count; i++)
+            for(int i = 0; i < Buttons.Count; i++)
             {
-                UnityEngine.Object.DestroyImmediate(m_Worker[i]);
+                UnityEngine.Object.DestroyImmediate(Buttons[i]);
             }
-            m_Worker.Clear();
+            Buttons.Clear();
         }
 
         public static void HandleCustomOptionsButtonToggle(bool forward)
         {
             if(forward)
             {
-                // Wraps past _ObjectPredicate back to 0, so _ObjectPredicate is itself a valid
-                // page: with _ObjectPredicate 2, next cycles 0, 1, 2, 0.
-                EventPredicateWorker.m_RequestPredicate = (EventPredicateWorker.m_RequestPredicate + 1) > EventPredicateWorker._ObjectPredicate ? 0 : (EventPredicateWorker.m_RequestPredicate + 1);
+                // Wraps past MaxHudPage back to 0, so MaxHudPage is itself a valid
+                // page: with MaxHudPage 2, next cycles 0, 1, 2, 0.
+                CustomGameOptions.HudPage = (CustomGameOptions.HudPage + 1) > CustomGameOptions.MaxHudPage ? 0 : (CustomGameOptions.HudPage + 1);
             }
             else
             {
-                // Wraps below 0 to _ObjectPredicate, the mirror of the forward step.
-                EventPredicateWorker.m_RequestPredicate = (EventPredicateWorker.m_RequestPredicate - 1) < 0 ? EventPredicateWorker._ObjectPredicate : (EventPredicateWorker.m_RequestPredicate - 1);
+                // Wraps below 0 to MaxHudPage, the mirror of the forward step.
+                CustomGameOptions.HudPage = (CustomGameOptions.HudPage - 1) < 0 ? CustomGameOptions.MaxHudPage : (CustomGameOptions.HudPage - 1);
             }
         }
 
         public static void ResetCustomOptionsToDefault()
         {
-            for(int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+            for(int i = 0; i < CustomGameOptions.Options.Length; i++)
             {
                 // Writes each option's stored default back as its current value.
-                EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer = EventPredicateWorker.m_MessagePredicate[i].tokenIssuer;
+                CustomGameOptions.Options[i].Value = CustomGameOptions.Options[i].DefaultValue;
             }
             var localPlayer = PlayerControl.LocalPlayer;
             // Sends the settings to the other players after the reset; if there is no local
@@ -341,7 +341,7 @@ namespace TownOfImpostors.Workers
 
         public static void JumpToPage(int page)
         {
-            EventPredicateWorker.m_RequestPredicate = page;
+            CustomGameOptions.HudPage = page;
         }
 
         public static void SaveSettings()
@@ -354,11 +354,11 @@ namespace TownOfImpostors.Workers
             // every line is written.
             using(var file = File.CreateText(path))
 
-            for(int i = 0; i < EventPredicateWorker.m_MessagePredicate.Length; i++)
+            for(int i = 0; i < CustomGameOptions.Options.Length; i++)
             {
                 // Each line is the option's name and its value with one space between, the format
                 // LoadSettings parses.
-                file.WriteLine(EventPredicateWorker.m_MessagePredicate[i]._ThreadIssuer.ToString() + " " + EventPredicateWorker.m_MessagePredicate[i].m_SpecificationIssuer.ToString());
+                file.WriteLine(CustomGameOptions.Options[i].Reference.ToString() + " " + CustomGameOptions.Options[i].Value.ToString());
             }
         }
 
@@ -373,17 +373,17 @@ namespace TownOfImpostors.Workers
                 string line = "";
                 while((line = file.ReadLine()) != null)
                 {
-                    var split = line.Split(' ');
+                    var parts = line.Split(' ');
                     // Lines whose first word is not an option name are skipped, and unknown
                     // options leave their values untouched.
-                    if(Enum.TryParse(split[0], out Common.LcidList option))
+                    if(Enum.TryParse(parts[0], out Common.OptionReference option))
                     {
-                        var opt = EventPredicateWorker.GetCustomGameOption(option);
+                        var opt = CustomGameOptions.GetCustomGameOption(option);
                         if(opt != null)
                         {
                             // The value is parsed as an int and cast to byte, so 300 becomes 44; a
                             // line without a second word or with a non-numeric value throws.
-                            opt.m_SpecificationIssuer = (byte)int.Parse(split[1]);
+                            opt.Value = (byte)int.Parse(parts[1]);
                         }
                     }
                 }

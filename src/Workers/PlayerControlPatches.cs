@@ -15,46 +15,46 @@ using BepInEx.Logging;
 namespace TownOfImpostors.Workers
 {
     [HarmonyPatch]
-    public static class MockPredicateWorker
+    public static class PlayerControlPatches
     {
-        public static PlayerControl _ContextPredicate;
+        public static PlayerControl FriendlyFireTarget;
 
         //This class checks for when each player loads in. Remote players are added
         //to the version dictionary and the local player sends its version number
         //to the others once.
-        public static bool classPredicate = false;
+        public static bool VersionSent = false;
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.FixedUpdate))]
         [HarmonyPostfix]
         public static void VersionMismatchUpdate(PlayerControl __instance)
         {
             if(PlayerExtensions.PlayerDataNotNull(__instance) && __instance.PlayerId < Wrapper.DecoyIdOffset)
             {
-                if(!PlayerExtensions.IsLocalPlayer(__instance) && !SchemaTask.ExistsInDictionary(__instance.PlayerId)) 
+                if(!PlayerExtensions.IsLocalPlayer(__instance) && !VersionMismatchChecker.ExistsInDictionary(__instance.PlayerId)) 
                 {
-                    SchemaTask.AddPlayer(__instance.PlayerId);
+                    VersionMismatchChecker.AddPlayer(__instance.PlayerId);
                 }
-                else if(PlayerExtensions.IsLocalPlayer(__instance) && !classPredicate) 
+                else if(PlayerExtensions.IsLocalPlayer(__instance) && !VersionSent) 
                 {
-                    MessageWriter writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId, (byte) SpaceController.VersionHandshake, Hazel.SendOption.None, -1);
+                    MessageWriter writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId, (byte) CustomRpc.VersionHandshake, Hazel.SendOption.None, -1);
                     writer.Write(PlayerControl.LocalPlayer.PlayerId);
                     writer.Write("1.8.1");
                     AmongUsClient.Instance.FinishRpcImmediately(writer);
-                    classPredicate = true;
+                    VersionSent = true;
                 }
             }
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.Start))]
-        public static class HelperPredicateQueue
+        public static class PlayerControlStartPatch
         {
             public static void Postfix(PlayerControl __instance) 
             {
-                classPredicate = false;
+                VersionSent = false;
             }
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.OnDestroy))]
-        public static class ContainerIssuer
+        public static class PlayerControlOnDestroyPatch
         {
             public static void Postfix(PlayerControl __instance)
             {
@@ -62,13 +62,13 @@ namespace TownOfImpostors.Workers
                 {
                     //If a player crashes, the version information for that player is removed
                     //from the dictionary to prevent a memory leak.
-                    SchemaTask.RemovePlayer(__instance.PlayerId);
+                    VersionMismatchChecker.RemovePlayer(__instance.PlayerId);
                 }
             }
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.RpcSetInfected))]
-        public static class ValueIssuer
+        public static class PlayerControlRpcSetInfectedPatch
         {
             public static void Postfix()
             {
@@ -80,145 +80,145 @@ namespace TownOfImpostors.Workers
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.HandleRpc))]
-        public static class ComposerIssuer
+        public static class PlayerControlHandleRpcPatch
         {
             public static void Prefix([HarmonyArgument(1)] MessageReader message, [HarmonyArgument(0)] int callId)
             {
                 try
                 {
-                    if(callId == (int)SpaceController.VersionHandshake)
+                    if(callId == (int)CustomRpc.VersionHandshake)
                     {
-                        byte _playerId = message.ReadByte();
-                        string _version = message.ReadString();
-                        SchemaTask.SetVersion(_playerId, _version);
+                        byte playerId = message.ReadByte();
+                        string version = message.ReadString();
+                        VersionMismatchChecker.SetVersion(playerId, version);
                     } 
                     
-                    else if(callId == (int)SpaceController.DragNboy)
+                    else if(callId == (int)CustomRpc.DragBody)
                     {
-                        byte _playerId1 = message.ReadByte();
-                        byte _playerId2 = message.ReadByte();
-                        RpcHandler.DragBody(_playerId1, _playerId2);
+                        byte draggingPlayerId = message.ReadByte();
+                        byte deadPlayerId = message.ReadByte();
+                        RpcHandler.DragBody(draggingPlayerId, deadPlayerId);
                     }
 
-                    else if(callId == (int)SpaceController.DropNboy)
+                    else if(callId == (int)CustomRpc.DropBody)
                     {
-                        byte _playerId = message.ReadByte(); 
-                        RpcHandler.DropBody(_playerId);
+                        byte playerId = message.ReadByte(); 
+                        RpcHandler.DropBody(playerId);
                     }
 
-                    else if(callId == (int)SpaceController.ReviveObject)
+                    else if(callId == (int)CustomRpc.RevivePlayer)
                     {
-                        byte _playerId = message.ReadByte(); 
-                        byte _searchPredicate = message.ReadByte();
-                        RpcHandler.RevivePlayer(_playerId, _searchPredicate);
+                        byte playerId = message.ReadByte(); 
+                        byte revivingPlayerId = message.ReadByte();
+                        RpcHandler.RevivePlayer(playerId, revivingPlayerId);
                     }
 
-                    else if(callId == (int)SpaceController.AsignComposer)
+                    else if(callId == (int)CustomRpc.SetRoles)
                     {
                         RpcHandler.SetRoles(message);
                     }
 
-                    else if(callId == (int)SpaceController.SynOphenFlags)
+                    else if(callId == (int)CustomRpc.SyncSettings)
                     {
                         RpcHandler.SyncSettings(message);
                     }
 
-                    else if(callId == (int)SpaceController.NodeQuery)
+                    else if(callId == (int)CustomRpc.SheriffKill)
                     {
                         RpcHandler.SheriffKill(message);
                     }
 
-                    else if(callId == (int)SpaceController.DataPredicate)
+                    else if(callId == (int)CustomRpc.ActivateDisguise)
                     {
-                        PlayerControl _sourcePlayer = Utils.GetPlayerById(message.ReadByte());
-                        PlayerControl _clientPlayer = Utils.GetPlayerById(message.ReadByte());
-                        RpcHandler.ActivateDisguise(_sourcePlayer, _clientPlayer);
+                        PlayerControl sourcePlayer = Utils.GetPlayerById(message.ReadByte());
+                        PlayerControl targetPlayer = Utils.GetPlayerById(message.ReadByte());
+                        RpcHandler.ActivateDisguise(sourcePlayer, targetPlayer);
                     }
 
-                    else if(callId == (int)SpaceController.SirverionCarrot)
+                    else if(callId == (int)CustomRpc.DeactivateDisguise)
                     {
-                        PlayerControl _sourcePlayer = Utils.GetPlayerById(message.ReadByte());
-                        PlayerControl _clientPlayer = Utils.GetPlayerById(message.ReadByte());
-                        RpcHandler.ActivateDisguise(_sourcePlayer, _clientPlayer);
+                        PlayerControl sourcePlayer = Utils.GetPlayerById(message.ReadByte());
+                        PlayerControl targetPlayer = Utils.GetPlayerById(message.ReadByte());
+                        RpcHandler.ActivateDisguise(sourcePlayer, targetPlayer);
                     }
 
-                    else if(callId == (int)SpaceController.RosePredicate) 
+                    else if(callId == (int)CustomRpc.ClearAllDisguises) 
                     {
                         Mapping.ClearAllDisguises();
                     }
 
-                    else if(callId == (int)SpaceController.TestPredicate) 
+                    else if(callId == (int)CustomRpc.DisposeBody) 
                     {
-                        byte _context = message.ReadByte();
-                        RpcHandler.DisposeBody(_context);
+                        byte disposingPlayerId = message.ReadByte();
+                        RpcHandler.DisposeBody(disposingPlayerId);
                     }
 
-                    else if(callId == (int)SpaceController.ControlPredicate) 
+                    else if(callId == (int)CustomRpc.DropAllBodies) 
                     {
                         BodyDragging.DropAllBodies();
                     }
 
-                    else if(callId == (int)SpaceController.SearchComposer)
+                    else if(callId == (int)CustomRpc.Ignite)
                     {
                         RpcHandler.Ignite();
                     }
 
-                    else if(callId == (int)SpaceController.ApplicationFlags) 
+                    else if(callId == (int)CustomRpc.ImpostorFriendlyFire) 
                     {
                         RpcHandler.ImpostorFriendlyFireKill(message);
                     }
 
-                    else if(callId == (int)SpaceController.RepeatQueue)
+                    else if(callId == (int)CustomRpc.CreateDecoy)
                     {
                         /// Set CreateDecoy
                         Wrapper.CreateDecoy(Utils.GetPlayerById(message.ReadByte()));
                     }
 
-                    else if(callId == (int)SpaceController.BadAttatchment)
+                    else if(callId == (int)CustomRpc.DestroyDecoy)
                     {
                         /// Set DestroyDecoy
                         Wrapper.DestroyDecoy(message.ReadByte());
                     }
 
-                    else if(callId == (int)SpaceController.ForcedPredicate)
+                    else if(callId == (int)CustomRpc.MurderDecoy)
                     {
                         /// Set MurderDecoy
-                        PlayerControl _sourcePlayer = Utils.GetPlayerById(message.ReadByte());
-                        byte _clientPlayer = message.ReadByte();
-                        Wrapper.MurderDecoy(_sourcePlayer, _clientPlayer);
+                        PlayerControl sourcePlayer = Utils.GetPlayerById(message.ReadByte());
+                        byte targetPlayer = message.ReadByte();
+                        Wrapper.MurderDecoy(sourcePlayer, targetPlayer);
                     }
 
-                    else if(callId == (int)SpaceController.ScreenPredicate)
+                    else if(callId == (int)CustomRpc.SwapDecoy)
                     {
                         /// Set SwapDecoy
-                        byte _clientPlayer = message.ReadByte();
-                        Wrapper.SwapDecoy(_clientPlayer);
+                        byte targetPlayer = message.ReadByte();
+                        Wrapper.SwapDecoy(targetPlayer);
                     }
 						
-					else if(callId == (int)SpaceController.AssignQueue)
+					else if(callId == (int)CustomRpc.JesterBloodyPrintsOn)
                     {
                         /// Set Bloody Jester
-                        byte _clientPlayer = message.ReadByte();
-                        ProcessPredicateWorker.SetJesterLeavingBloodyPrints(true);
+                        byte targetPlayer = message.ReadByte();
+                        JesterState.SetJesterLeavingBloodyPrints(true);
                     }
 					
-					else if(callId == (int)SpaceController.ProcedureTask)
+					else if(callId == (int)CustomRpc.JesterBloodyPrintsOff)
                     {
                         /// Set Non Bloody Jester
-                        byte _clientPlayer = message.ReadByte();
-                        ProcessPredicateWorker.SetJesterLeavingBloodyPrints(false);
+                        byte targetPlayer = message.ReadByte();
+                        JesterState.SetJesterLeavingBloodyPrints(false);
                     }
                 }
                 catch (Exception ex)
                 {
-                    ProccesorPredicate.m_ListenerPredicate.LogMessage(ex.Message);
-                    ProccesorPredicate.m_ListenerPredicate.LogMessage("RPC Error: Check that all players in the lobby have installed TownOfImpostors and have the same versions.");
+                    PluginLog.Log.LogMessage(ex.Message);
+                    PluginLog.Log.LogMessage("RPC Error: Check that all players in the lobby have installed TownOfImpostors and have the same versions.");
                 }
             }
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.MurderPlayer))]
-        public static class AttrTaskComp
+        public static class PlayerControlMurderPlayerPatch
         {  
             public static bool Prefix(PlayerControl __instance, [HarmonyArgument(0)] PlayerControl victim) 
             {
@@ -242,7 +242,7 @@ namespace TownOfImpostors.Workers
                     PlayerExtensions.SetImpostor(__instance, false);
                 }
 
-                if(EventPredicateWorker.GetBoolFromReference(LcidList.KillersLeaveBloodyPrints)) 
+                if(CustomGameOptions.GetBoolFromReference(OptionReference.KillersLeaveBloodyPrints)) 
                 {
                     Detective.AddKiller(__instance);
                 }
@@ -250,23 +250,23 @@ namespace TownOfImpostors.Workers
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.Die))]
-        public static class RecordIssuer
+        public static class PlayerControlDiePatch
         {
             public static void Postfix(PlayerControl __instance)
             {
                 Detective.AddDeadPlayer(__instance);
 
                 // Reset sprites to prevent another instance of dragging shenanigans
-                List<DeadBody> _attempts = UnityEngine.Object.FindObjectsOfType<DeadBody>().ToList();
-                for(int i = 0; i < _attempts.Count; i++) 
+                List<DeadBody> deadBodies = UnityEngine.Object.FindObjectsOfType<DeadBody>().ToList();
+                for(int i = 0; i < deadBodies.Count; i++) 
                 {
-                    if(!Setter.server.ContainsKey(_attempts[i].ParentId)) 
+                    if(!CommsAnonymity.BodyRenderers.ContainsKey(deadBodies[i].ParentId)) 
                     {
-                        Setter.server.Add(_attempts[i].ParentId, _attempts[i].gameObject.GetComponent<SpriteRenderer>());
-                        if(Setter.val && Setter._Value <= 0f) 
+                        CommsAnonymity.BodyRenderers.Add(deadBodies[i].ParentId, deadBodies[i].gameObject.GetComponent<SpriteRenderer>());
+                        if(CommsAnonymity.IsActive && CommsAnonymity.FadeTimeLeft <= 0f) 
                         {
-                            _attempts[i].GetComponent<SpriteRenderer>().material.SetColor("_BackColor", Setter._Client);
-                            _attempts[i].GetComponent<SpriteRenderer>().material.SetColor("_BodyColor", Setter._Client);
+                            deadBodies[i].GetComponent<SpriteRenderer>().material.SetColor("_BackColor", CommsAnonymity.AnonymousColor);
+                            deadBodies[i].GetComponent<SpriteRenderer>().material.SetColor("_BodyColor", CommsAnonymity.AnonymousColor);
                         }
                     }
                 }
@@ -281,21 +281,21 @@ namespace TownOfImpostors.Workers
                     Wrapper.DestroyDecoy(__instance.PlayerId);
                 }
 
-                if(EventPredicateWorker.GetBoolFromReference(LcidList.LoversModifier) && CustomRoles.LoversExist() && EventPredicateWorker.GetBoolFromReference(LcidList.LoversDieTogether)) 
+                if(CustomGameOptions.GetBoolFromReference(OptionReference.LoversModifier) && CustomRoles.LoversExist() && CustomGameOptions.GetBoolFromReference(OptionReference.LoversDieTogether)) 
                 {
                     if(CustomRoles.IsLover(__instance.PlayerId))
                     {
-                        PlayerControl _loveOne = CustomRoles.GetLover(__instance.PlayerId);
-                        if(_loveOne != null)
+                        PlayerControl lover = CustomRoles.GetLover(__instance.PlayerId);
+                        if(lover != null)
                         {
-                            if(PlayerExtensions.IsImpostor(_loveOne)) {
-                                _loveOne.MurderPlayer(_loveOne);
+                            if(PlayerExtensions.IsImpostor(lover)) {
+                                lover.MurderPlayer(lover);
                             } 
                             else 
                             {
-                                PlayerExtensions.SetImpostor(_loveOne, true);
-                                _loveOne.MurderPlayer(_loveOne);
-                                PlayerExtensions.SetImpostor(_loveOne, false);
+                                PlayerExtensions.SetImpostor(lover, true);
+                                lover.MurderPlayer(lover);
+                                PlayerExtensions.SetImpostor(lover, false);
                             }
                         }
                     }
@@ -310,7 +310,7 @@ namespace TownOfImpostors.Workers
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.Revive))]
-        public static class ServerIssuer
+        public static class PlayerControlRevivePatch
         {
             public static void Postfix(PlayerControl __instance) 
             {
@@ -322,7 +322,7 @@ namespace TownOfImpostors.Workers
         // When a new client joins, the other clients will sync with the host
         // Unfortunately the HudManager update cooldown loop overrides some of this though.
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.RpcSyncSettings))]
-        public static class AccountPredicateWorker
+        public static class PlayerControlRpcSyncSettingsPatch
         {
             public static void Postfix([HarmonyArgument(0)] IGDMNKLDEPI gameOptionsData)
             {
@@ -334,12 +334,12 @@ namespace TownOfImpostors.Workers
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.CmdReportDeadBody))]
-        public static class AnnotationIssuerWrapper
+        public static class PlayerControlCmdReportDeadBodyPatch
         {
             //Prevents the body objects from being destroyed w/o calling OnDestroy() in the prefab
             public static bool Prefix(GameData.OFKOJOKOOAK __instance, [HarmonyArgument(0)] GameData.OFKOJOKOOAK playerInfo)
             {
-                if(playerInfo != null && EventPredicateWorker.GetBoolFromReference(LcidList.DisableBodyReporting)) {
+                if(playerInfo != null && CustomGameOptions.GetBoolFromReference(OptionReference.DisableBodyReporting)) {
                     return false;
                 }
 
@@ -350,7 +350,7 @@ namespace TownOfImpostors.Workers
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.CoStartMeeting))]
-        public static class AdapterPredicateQueue
+        public static class PlayerControlCoStartMeetingPatch
         {
             public static void Prefix(GameData.OFKOJOKOOAK __instance)
             {
@@ -360,45 +360,45 @@ namespace TownOfImpostors.Workers
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.SetTasks))]
-        public static class TestPredicateQueue
+        public static class PlayerControlSetTasksPatch
         {
             public static void Postfix(PlayerControl __instance)
             {
-                MockPredicateWorker.SetImportantTaskText(__instance);
+                PlayerControlPatches.SetImportantTaskText(__instance);
             }
         }
 
-        public static bool tokenizerPredicate = false;
-        private static void SetImportantTaskText(PlayerControl __instance) 
+        public static bool ImportantTaskTextAdded = false;
+        private static void SetImportantTaskText(PlayerControl player) 
         {
             // Gotta keep any custom important tasks going.
-            if(PlayerControl.LocalPlayer != null && PlayerExtensions.IsLocalPlayer(__instance))
+            if(PlayerControl.LocalPlayer != null && PlayerExtensions.IsLocalPlayer(player))
             {
                 // Add fake tasks text
                 if(CustomRoles.IsJester(PlayerControl.LocalPlayer.PlayerId) || CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
                 {
-                    GameObject _gameObject = new GameObject("FakeTasks");
-                    ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
-                    _queryProcco.GJAPPOMNAIO(999u);
-                    _queryProcco.transform.SetParent(__instance.transform, false);
-                    _queryProcco.Text = $"[FFFFFFFF]Fake Tasks:[FFFFFFFF]";
-                    __instance.myTasks.Insert(0, _queryProcco);
+                    GameObject textObject = new GameObject("FakeTasks");
+                    ImportantTextTask textTask = textObject.AddComponent<ImportantTextTask>();
+                    textTask.GJAPPOMNAIO(999u);
+                    textTask.transform.SetParent(player.transform, false);
+                    textTask.Text = $"[FFFFFFFF]Fake Tasks:[FFFFFFFF]";
+                    player.myTasks.Insert(0, textTask);
                 }
 
                 // Add Color/Role Description Text
-                List<Role> _entriesProcco = CustomRoles.Roles.Keys.ToList();
-                for(int i = 0; i < _entriesProcco.Count; i++)
+                List<Role> roles = CustomRoles.Roles.Keys.ToList();
+                for(int i = 0; i < roles.Count; i++)
                 {
-                    CustomRoles.RoleEntry _databaseWorker = null;
-                    if(CustomRoles.Roles.TryGetValue(_entriesProcco[i], out _databaseWorker)) {
-                        if(_databaseWorker.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId))
+                    CustomRoles.RoleEntry roleInfo = null;
+                    if(CustomRoles.Roles.TryGetValue(roles[i], out roleInfo)) {
+                        if(roleInfo.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId))
                         {
-                            GameObject _gameObject = new GameObject("RoleDescription");
-                            ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
-                            _queryProcco.GJAPPOMNAIO(999u);
-                            _queryProcco.transform.SetParent(__instance.transform, false);
-                            _queryProcco.Text = _databaseWorker.Info.TaskText + "\n";
-                            __instance.myTasks.Insert(0, _queryProcco);
+                            GameObject textObject = new GameObject("RoleDescription");
+                            ImportantTextTask textTask = textObject.AddComponent<ImportantTextTask>();
+                            textTask.GJAPPOMNAIO(999u);
+                            textTask.transform.SetParent(player.transform, false);
+                            textTask.Text = roleInfo.Info.TaskText + "\n";
+                            player.myTasks.Insert(0, textTask);
                             break;
                         }
                     }
@@ -407,37 +407,37 @@ namespace TownOfImpostors.Workers
                 // Add Lovers partner name
                 if(CustomRoles.Modifiers[ModifierType.Lovers].PlayerIds.Count == 2 && CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId))
                 {
-                    GameObject _gameObject = new GameObject("LoverDescription");
-                    ImportantTextTask _queryProcco = _gameObject.AddComponent<ImportantTextTask>();
-                    _queryProcco.GJAPPOMNAIO(999u);
-                    _queryProcco.transform.SetParent(__instance.transform, false);
-                    string _loveText = "";
+                    GameObject textObject = new GameObject("LoverDescription");
+                    ImportantTextTask textTask = textObject.AddComponent<ImportantTextTask>();
+                    textTask.GJAPPOMNAIO(999u);
+                    textTask.transform.SetParent(player.transform, false);
+                    string loverName = "";
                     if(PlayerExtensions.IsLocalPlayer(LoversManager.Lover1)) 
                     {
-                        _loveText = PlayerExtensions.GetPlayerName(LoversManager.Lover2);
+                        loverName = PlayerExtensions.GetPlayerName(LoversManager.Lover2);
                     }
                     else 
                     {
-                        _loveText = PlayerExtensions.GetPlayerName(LoversManager.Lover1);
+                        loverName = PlayerExtensions.GetPlayerName(LoversManager.Lover1);
                     }
-                    _queryProcco.Text = $"[{CustomRoles.Modifiers[ModifierType.Lovers].ColorHex}]In Love with[FFFFFFFF] {_loveText}\n";
-                    __instance.myTasks.Insert(0, _queryProcco);
+                    textTask.Text = $"[{CustomRoles.Modifiers[ModifierType.Lovers].ColorHex}]In Love with[FFFFFFFF] {loverName}\n";
+                    player.myTasks.Insert(0, textTask);
                 }
             }
-            tokenizerPredicate = true;
+            ImportantTaskTextAdded = true;
         }
 
         [HarmonyPatch(typeof(PlayerControl.BMAHBGFMEGD), "MoveNext")]
-        public static class ParserIssuer
+        public static class PlayerControlSetTasksMoveNextPatch
         {
             public static void Postfix(PlayerControl __instance)
             {
-                tokenizerPredicate = false;
+                ImportantTaskTextAdded = false;
             }
         }
 
         [HarmonyPatch(typeof(PlayerControl), nameof(PlayerControl.CompleteTask))]
-        public static class ServicePredicateWorker
+        public static class PlayerControlCompleteTaskPatch
         {
             public static void Postfix(PlayerControl __instance) 
             {
@@ -445,7 +445,7 @@ namespace TownOfImpostors.Workers
                 {
                     if(CustomRoles.IsInformant(__instance.PlayerId)) 
                     {
-                        int _counterProcco = 0;
+                        int remainingTasks = 0;
                         for(int i = 0; i < __instance.myTasks.Count; i++) 
                         {
                             if(PlayerExtensions.PlayerDataNotNull(__instance) && PlayerExtensions.IsDead(__instance) && (__instance.myTasks[i].TaskType == default(CBFIAGIGOFA) && __instance.myTasks[i].Id == 0))
@@ -455,12 +455,12 @@ namespace TownOfImpostors.Workers
                             
                             if(!__instance.myTasks[i].IsComplete && __instance.myTasks[i].Id != 999 && __instance.myTasks[i].Id != 997 && __instance.myTasks[i].Id != 998 && __instance.myTasks[i].Id != byte.MaxValue)
                             {
-                                _counterProcco++;
+                                remainingTasks++;
                             }
                         }
-                        RoleReveals.RevealInformant(__instance, _counterProcco);
+                        RoleReveals.RevealInformant(__instance, remainingTasks);
 
-                        if(_counterProcco <= 0 &&  PlayerExtensions.IsLocalPlayer(__instance))
+                        if(remainingTasks <= 0 &&  PlayerExtensions.IsLocalPlayer(__instance))
                         {
                             RoleReveals.RevealImpostors();
                             RoleReveals.RevealJester();

@@ -10,9 +10,9 @@ namespace TownOfImpostors.Workers;
 /// <summary>
 /// Button that turns the local player's bloody footprints on.
 /// </summary>
-public class RequestPredicateWorker : CustomButton
+public class BloodyPrintsOnButton : CustomButton
 {
-    public RequestPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public BloodyPrintsOnButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -31,9 +31,9 @@ public class RequestPredicateWorker : CustomButton
 
     public override bool ButtonEnabled()
     {
-        // Needs ProcessPredicateWorker.LeavingBloodyPrints clear. BloodyPrintsOffButton needs it set, so the on and
+        // Needs JesterState.LeavingBloodyPrints clear. BloodyPrintsOffButton needs it set, so the on and
         // off buttons never show together.
-        if (PlayerControl.LocalPlayer != null && EventPredicateWorker.GetBoolFromReference(LcidList.JesterBloodyFootprints) && ProcessPredicateWorker.LeavingBloodyPrints == false)
+        if (PlayerControl.LocalPlayer != null && CustomGameOptions.GetBoolFromReference(OptionReference.JesterBloodyFootprints) && JesterState.LeavingBloodyPrints == false)
         {
             return base.ButtonEnabled();
         }

@@ -1,10 +1,10 @@
 namespace TownOfImpostors.Workers
 {
-    class ProccesorPredicate
+    class PluginLog
     {
         /// <summary>
         /// Shared BepInEx log source. It must be assigned before any caller logs through it.
         /// </summary>
-        public static BepInEx.Logging.ManualLogSource m_ListenerPredicate;
+        public static BepInEx.Logging.ManualLogSource Log;
     }
 }

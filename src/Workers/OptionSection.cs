@@ -1,5 +1,5 @@
 namespace TownOfImpostors.Workers {
-    public enum CallbackPredicateWorker {
+    public enum OptionSection {
         /// <summary>
         /// The rest follow on: Summary is 4001 and Operative is 4014.
         /// </summary>

@@ -8,9 +8,9 @@ namespace TownOfImpostors.Workers
     /// <summary>
     /// Revive button for the body held in DoctorRevive.ClosestBody.
     /// </summary>
-    public class MapPredicateWorker : CustomButton
+    public class ReviveButton : CustomButton
     {
-        public MapPredicateWorker(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName,
+        public ReviveButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName,
         Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset) { }
         /// <summary>
         /// Radius around the med scanner that counts as being in the Laboratory.
@@ -41,7 +41,7 @@ namespace TownOfImpostors.Workers
             {
                 return false;
             }
-            else if (!IsInMedbay() && EventPredicateWorker.GetBoolFromReference(LcidList.MedbayReviveOnly))
+            else if (!IsInMedbay() && CustomGameOptions.GetBoolFromReference(OptionReference.MedbayReviveOnly))
             {
                 return false;
             }
@@ -71,16 +71,16 @@ namespace TownOfImpostors.Workers
         {
             // Searches the scene on every call. With no scanner present, the Laboratory never
             // qualifies.
-            MedScannerBehaviour medbay = Object.FindObjectOfType<MedScannerBehaviour>();
-            bool result = false;
-            if (PlayerControl.LocalPlayer != null && medbay != null)
+            MedScannerBehaviour medScanner = Object.FindObjectOfType<MedScannerBehaviour>();
+            bool nearScanner = false;
+            if (PlayerControl.LocalPlayer != null && medScanner != null)
             {
-                result = Vector3.Distance(PlayerControl.LocalPlayer.GetTruePosition(), medbay.transform.position) <= medScannerRange;
+                nearScanner = Vector3.Distance(PlayerControl.LocalPlayer.GetTruePosition(), medScanner.transform.position) <= medScannerRange;
             }
             // && binds tighter than ||, so the scanner distance limits only Laboratory; anywhere
             // in MedBay or Medical counts. A missing tracker or room gives null, which matches no
             // room.
-            return (hudManager?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.MedBay || hudManager?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Laboratory && result || hudManager?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Medical);
+            return (hudManager?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.MedBay || hudManager?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Laboratory && nearScanner || hudManager?.roomTracker?.LastRoom?.RoomId == LGBKLKNAINN.Medical);
         }
     }
 }

@@ -10,9 +10,9 @@ namespace TownOfImpostors.Workers;
 /// <summary>
 /// Opens the admin map remotely.
 /// </summary>
-public class Collection : CustomButton
+public class AdminMapButton : CustomButton
 {
-    public Collection(ButtonCategory category, HudManager hudManager, LcidList cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public AdminMapButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -22,15 +22,15 @@ public class Collection : CustomButton
         {
             // The distance is widened only around the Invoke. Restoring it afterwards keeps the
             // normal range for ordinary use of AdminMapConsole.
-            float _Bufferredistance = ConsoleCache.AdminMapConsole.usableDistance;
+            float savedDistance = ConsoleCache.AdminMapConsole.usableDistance;
             ConsoleCache.AdminMapConsole.usableDistance = 99999f;
             ConsoleCache.AdminMapPassiveButton.OnClick.Invoke();
-            ConsoleCache.AdminMapConsole.usableDistance = _Bufferredistance;
+            ConsoleCache.AdminMapConsole.usableDistance = savedDistance;
             StartCooldown();
             // A shared cooldown makes every agent ability wait after any one of them is used.
-            if (EventPredicateWorker.GetBoolFromReference(LcidList.AgentShareCooldown))
+            if (CustomGameOptions.GetBoolFromReference(OptionReference.AgentShareCooldown))
             {
-                ModelPredicateWorker.SetAllAgentAbilitiesOnCooldown();
+                CustomButtonManager.SetAllAgentAbilitiesOnCooldown();
             }
         }
     }
@@ -38,7 +38,7 @@ public class Collection : CustomButton
     public override bool ButtonEnabled()
     {
         // Requires AdminMapConsole on the current map and the admin map toggle on.
-        if (PlayerControl.LocalPlayer != null && ConsoleCache.AdminMapConsole != null && EventPredicateWorker.GetBoolFromReference(LcidList.AgentAdminMapUseToggle))
+        if (PlayerControl.LocalPlayer != null && ConsoleCache.AdminMapConsole != null && CustomGameOptions.GetBoolFromReference(OptionReference.AgentAdminMapUseToggle))
         {
             return base.ButtonEnabled();
         }

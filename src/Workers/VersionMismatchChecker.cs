@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace TownOfImpostors.Workers {
-    public static class SchemaTask {
-        public static Dictionary<byte, string> m_AttributeTask = new Dictionary<byte, string>();
+    public static class VersionMismatchChecker {
+        public static Dictionary<byte, string> PlayerVersions = new Dictionary<byte, string>();
 
         /// <summary>
         /// The entry starts without a reported version. CheckForVersionMismatch counts any value
@@ -11,16 +11,16 @@ namespace TownOfImpostors.Workers {
         /// SetVersion runs.
         /// </summary>
         public static void AddPlayer(byte playerId) {
-            if (m_AttributeTask.ContainsKey(playerId)) {
-                ProccesorPredicate.m_ListenerPredicate.LogError($"VersionMismatchChecker: ID {playerId} has already been added.");
+            if (PlayerVersions.ContainsKey(playerId)) {
+                PluginLog.Log.LogError($"VersionMismatchChecker: ID {playerId} has already been added.");
             } else {
-                m_AttributeTask.Add(playerId, "");
+                PlayerVersions.Add(playerId, "");
             }
         }
 
         public static void RemovePlayer(byte playerId) {
-            if (m_AttributeTask.ContainsKey(playerId)) {
-                m_AttributeTask.Remove(playerId);
+            if (PlayerVersions.ContainsKey(playerId)) {
+                PlayerVersions.Remove(playerId);
             }
         }
 
@@ -29,16 +29,16 @@ namespace TownOfImpostors.Workers {
         /// before AddPlayer is kept. A later AddPlayer for that ID then only logs an error.
         /// </summary>
         public static void SetVersion(byte playerId, string version) {
-            if (m_AttributeTask.ContainsKey(playerId)) {
-                m_AttributeTask[playerId] = version;
+            if (PlayerVersions.ContainsKey(playerId)) {
+                PlayerVersions[playerId] = version;
             } else {
-                ProccesorPredicate.m_ListenerPredicate.LogWarning($"VersionMismatchChecker: ID {playerId} does not exist. Adding Player.");
-                m_AttributeTask.Add(playerId, version);
+                PluginLog.Log.LogWarning($"VersionMismatchChecker: ID {playerId} does not exist. Adding Player.");
+                PlayerVersions.Add(playerId, version);
             }
         }
 
         public static bool ExistsInDictionary(byte playerId) {
-            return m_AttributeTask.ContainsKey(playerId);
+            return PlayerVersions.ContainsKey(playerId);
         }
 
         /// <summary>
@@ -47,11 +47,11 @@ namespace TownOfImpostors.Workers {
         /// </summary>
         public static bool CheckForVersionMismatch() {
             // The keys are copied first, so the loop works on a fixed list of IDs.
-            List<byte> objects = m_AttributeTask.Keys.ToList();
-            for (int i = 0; i < objects.Count; i++) {
-                string result = "";
-                if (m_AttributeTask.TryGetValue(objects[i], out result)) {
-                    if (result != "1.8.1") {
+            List<byte> playerIds = PlayerVersions.Keys.ToList();
+            for (int i = 0; i < playerIds.Count; i++) {
+                string version = "";
+                if (PlayerVersions.TryGetValue(playerIds[i], out version)) {
+                    if (version != "1.8.1") {
                         return true;
                     }
                 } else return true;
@@ -67,7 +67,7 @@ namespace TownOfImpostors.Common {
     /// LoversModifier is 5226 and SheriffKillCooldown is 5002. A group must stay smaller than the
     /// gap to the next start, or values collide.
     /// </summary>
-    public enum LcidList {
+    public enum OptionReference {
         // Basic Settings
         ZeroCooldown = 5000,
         CustomRoleOnEject = 5200,
