@@ -2,7 +2,7 @@
 using BepInEx.IL2CPP;
 using TownOfImpostors.Wrappers;
 
-PluginLoader.Load<ConsumerPredicate>();
+PluginLoader.Load<Plugin>();
 
 Game.Lobby(5);
 System.Console.WriteLine("Lobby of 5 players, the HUD started.");

@@ -111,12 +111,12 @@ namespace TownOfImpostors.Tests
             try { Click(CustomButtonManager.SampleDnaButton); }
             finally { System.Console.SetOut(console); }
 
-            Assert.Same(Player(1), Mapping._Advisor);
+            Assert.Same(Player(1), Disguises.SampledPlayer);
             Assert.Contains("Taken DNA from player 1", log.ToString());
-            var preview = CustomButtonManager.SampleDnaButton.writer;
+            var preview = CustomButtonManager.SampleDnaButton.playerSpriteRenderer;
             Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[1], preview.material.GetColor("_BodyColor"));
             Assert.Equal((Color)GLNPIJPGGNJ.CHIIBPFJACF[1], preview.material.GetColor("_BackColor"));
-            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[1], CustomButtonManager.SampleDnaButton.adapter.color);
+            Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[1], CustomButtonManager.SampleDnaButton.liquidRenderer.color);
             Assert.Equal((Color)GLNPIJPGGNJ.CALCLMEEPGL[0], me.LNMJKMLHMIM.material.GetColor("_BodyColor"));
         }
 
@@ -176,7 +176,7 @@ namespace TownOfImpostors.Tests
             Receive(2, 154, 2);
             me.CmdReportDeadBody(null);
             AssertLooks(me, 0, 0, 0, "Pet0", "Player0");
-            Assert.Empty(Wrapper.Decoys);
+            Assert.Empty(DecoyManager.Decoys);
         }
 
         [Fact]
@@ -188,7 +188,7 @@ namespace TownOfImpostors.Tests
             Game.Frame();
             Click(CustomButtonManager.TricksterDecoyButton);
             Assert.True(WasSent(154, 0));
-            var decoy = Wrapper.Decoys[0].Decoy;
+            var decoy = DecoyManager.Decoys[0].Decoy;
             Assert.Equal(200, decoy.PlayerId);
             Assert.DoesNotContain(decoy, PlayerControl.AllPlayerControls);
             Assert.DoesNotContain(decoy.JCLEEAHKPKG, GameData.Instance.AllPlayers);
@@ -197,14 +197,14 @@ namespace TownOfImpostors.Tests
 
             me.transform.position = new Vector3(3f, 1f, 0f);
             Game.Frame();
-            Assert.True(Wrapper.DecoyArrow.gameObject.activeSelf);
-            Assert.Equal(Vector3.zero, Wrapper.DecoyArrow.target);
+            Assert.True(DecoyManager.DecoyArrow.gameObject.activeSelf);
+            Assert.Equal(Vector3.zero, DecoyManager.DecoyArrow.target);
 
             Click(CustomButtonManager.TricksterDestroyDecoyButton);
             Assert.True(WasSent(155, 0));
             Assert.True(decoy == null);
-            Assert.Empty(Wrapper.Decoys);
-            Assert.NotEmpty(Wrapper.SmokeParticles);
+            Assert.Empty(DecoyManager.Decoys);
+            Assert.NotEmpty(DecoyManager.SmokeParticles);
         }
 
         [Fact]
@@ -219,7 +219,7 @@ namespace TownOfImpostors.Tests
             Click(CustomButtonManager.TricksterSwapButton);
             Assert.True(WasSent(157, 0));
             Assert.Equal(Vector3.zero, me.transform.position);
-            Assert.Equal(new Vector3(3f, 1f, 0f), Wrapper.Decoys[0].Decoy.transform.position);
+            Assert.Equal(new Vector3(3f, 1f, 0f), DecoyManager.Decoys[0].Decoy.transform.position);
         }
 
         [Theory]
@@ -241,7 +241,7 @@ namespace TownOfImpostors.Tests
             Assert.Same(me.KillAnimations[0].BlurAnim, me.MyPhysics.NDIJGONKPMC.Clip);
             Game.Frame(0.6f);
             Assert.Equal(new Vector3(1.5f, 0f, 0f), me.transform.position);
-            Assert.Empty(Wrapper.Decoys);
+            Assert.Empty(DecoyManager.Decoys);
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<DeadBody>());
             Assert.All(PlayerControl.AllPlayerControls, p => Assert.False(p.JCLEEAHKPKG.FGNJJFABIHJ));
         }
@@ -252,7 +252,7 @@ namespace TownOfImpostors.Tests
             Round(4, 3, new byte[] { 0 });
             Receive(1, 154, 1);
             Player(0).MurderPlayer(Player(1));
-            Assert.Empty(Wrapper.Decoys);
+            Assert.Empty(DecoyManager.Decoys);
         }
 
         [Fact]
@@ -261,7 +261,7 @@ namespace TownOfImpostors.Tests
             var me = Round(4, 0, new byte[] { 0 });
             Place(1, 0.8f);
             Click(CustomButtonManager.SampleDnaButton);
-            Assert.Null(Mapping._Advisor);
+            Assert.Null(Disguises.SampledPlayer);
             Game.Frame(16f);
             Game.Frame();
             Click(CustomButtonManager.DisguiseButton);
@@ -282,7 +282,7 @@ namespace TownOfImpostors.Tests
             Game.Frame(30.5f);
             Game.Frame();
             Assert.True(WasSent(155, 0));
-            Assert.Empty(Wrapper.Decoys);
+            Assert.Empty(DecoyManager.Decoys);
         }
 
         [Fact]
@@ -295,7 +295,7 @@ namespace TownOfImpostors.Tests
             Game.Frame();
             CustomButtonManager.DecoyButton.killButtonManager.GetComponentInChildren<PassiveButton>()?.OnClick.Invoke();
             Assert.Single(Sent(), m => m.id == 154);
-            Assert.Single(Wrapper.Decoys);
+            Assert.Single(DecoyManager.Decoys);
         }
     }
 }

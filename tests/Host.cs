@@ -19,7 +19,7 @@ namespace TownOfImpostors.Tests
         /// </summary>
         public static void Lobby(int players = 5, int local = 0)
         {
-            PluginLoader.Load<ConsumerPredicate>();
+            PluginLoader.Load<Plugin>();
             MeetingHud.Instance?.Close();
             ShipStatus.Instance?.OnDestroy();
             foreach (var option in CustomGameOptions.Options) option.Value = option.DefaultValue;

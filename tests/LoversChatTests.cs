@@ -181,7 +181,7 @@ namespace TownOfImpostors.Tests
             Player(3).MurderPlayer(Player(2));
             var body = UnityEngine.Object.FindObjectOfType<DeadBody>().GetComponent<SpriteRenderer>();
             Receive(3, 154, 3);
-            var decoy = Wrapper.Decoys[3];
+            var decoy = DecoyManager.Decoys[3];
             var player = Player(1);
             Color own = player.LNMJKMLHMIM.material.GetColor("_BodyColor");
 

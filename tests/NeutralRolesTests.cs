@@ -194,20 +194,20 @@ namespace TownOfImpostors.Tests
             Game.Frame();
             Click(CustomButtonManager.DouseButton);
             Game.Frame(1f);
-            Assert.True(Field.m_Config.gameObject.activeSelf);
-            Assert.Equal(0.2f, Field.m_Config.transform.localScale.x, 3);
+            Assert.True(ArsonistState.ProgressBar.gameObject.activeSelf);
+            Assert.Equal(0.2f, ArsonistState.ProgressBar.transform.localScale.x, 3);
             MoveTo(0, new Vector3(8f, 0f, 0f));
             for (int i = 0; i < 6; i++) Game.Frame(1f);
-            Assert.False(Field._Broadcaster.ContainsKey(0));
-            Assert.False(Field.m_Config.gameObject.activeSelf);
+            Assert.False(ArsonistState.DousedPlayers.ContainsKey(0));
+            Assert.False(ArsonistState.ProgressBar.gameObject.activeSelf);
 
             Douse(0);
-            Assert.True(Field._Broadcaster.ContainsKey(0));
+            Assert.True(ArsonistState.DousedPlayers.ContainsKey(0));
             Assert.NotNull(Player(0).nameText.transform.Find("DousedIndicator"));
             Assert.NotNull(HudPatches.Hud.transform.Find("DousedPlayerIcon"));
             var gasCan = ShipConsole("gasCanConsole");
-            Assert.True(Field.m_Mock.gameObject.activeSelf);
-            Assert.Equal(gasCan.transform.position, Field.m_Mock.target);
+            Assert.True(ArsonistState.RefuelArrow.gameObject.activeSelf);
+            Assert.Equal(gasCan.transform.position, ArsonistState.RefuelArrow.target);
             MoveTo(1, Player(2).transform.position + new Vector3(0.5f, 0f, 0f));
             Game.Frame();
             Assert.False(CustomButtonManager.DouseButton.CanUse());
@@ -217,9 +217,9 @@ namespace TownOfImpostors.Tests
             var refuel = Assert.IsType<RefuelStage>(Minigame.Instance);
             refuel.KNAMGBIICAG = true;
             refuel.Close();
-            Assert.Equal(1, Field.m_Event);
+            Assert.Equal(1, ArsonistState.DousesLeft);
             Game.Frame();
-            Assert.False(Field.m_Mock.gameObject.activeSelf);
+            Assert.False(ArsonistState.RefuelArrow.gameObject.activeSelf);
 
             Douse(1);
             Click(CustomButtonManager.IgniteButton);
@@ -288,7 +288,7 @@ namespace TownOfImpostors.Tests
             MoveTo(id, Player(id).transform.position + new Vector3(1f, 0f, 0f));
             Game.Frame(0.3f);
             return Detective.Footprints.Skip(before).Select(p =>
-                (p.PrintRenderer.color, p.PrintRenderer.sprite == Visitor.state[SpriteName.m_PredicateThread])).ToList();
+                (p.PrintRenderer.color, p.PrintRenderer.sprite == CustomSprites.Sprites[SpriteName.m_PredicateThread])).ToList();
         }
 
         private static Color Grey => Detective.AnonymousFootprintColor;

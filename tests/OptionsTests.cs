@@ -28,7 +28,7 @@ namespace TownOfImpostors.Tests
 
         /// <summary>The lobby button showing this icon, or null.</summary>
         private static ButtonBehavior LobbyButton(SpriteName icon) =>
-            Object.FindObjectsOfType<ButtonBehavior>().SingleOrDefault(b => b.GetComponent<SpriteRenderer>()?.sprite == Visitor.state[icon]);
+            Object.FindObjectsOfType<ButtonBehavior>().SingleOrDefault(b => b.GetComponent<SpriteRenderer>()?.sprite == CustomSprites.Sprites[icon]);
 
         private static ButtonBehavior Shortcut(OptionSection section) =>
             Object.FindObjectsOfType<ButtonBehavior>().Single(b => b.name == section.ToString());

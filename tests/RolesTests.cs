@@ -65,7 +65,7 @@ namespace TownOfImpostors.Tests
             byte sheriff = Holders(Role.Sheriff).Single(), jester = Holders(Role.Jester).Single(), arsonist = Holders(Role.Arsonist).Single();
             Assert.Equal(3, new[] { sheriff, jester, arsonist }.Distinct().Count(id => id != 0));
             Assert.Equal(jester, JesterState.Jester.PlayerId);
-            Assert.Equal(arsonist, Field._Rule.PlayerId);
+            Assert.Equal(arsonist, ArsonistState.Arsonist.PlayerId);
             Assert.Equal(2, Lovers.Count);
 
             var rpc = Sent(CustomRpc.SetRoles).Single().Payload;
@@ -211,7 +211,7 @@ namespace TownOfImpostors.Tests
             var holder = CustomRoles.Roles.Values.SelectMany(worker => worker.PlayerIds).Single();
             var winners = win == "Lovers" ? Lovers.ToList() : win == "none" ? new List<byte> { (byte)(1 - holder) } : new List<byte> { holder };
             if (win == "Jester") JesterState.JesterWon = true;
-            if (win == "Arsonist") Field.initializer = true;
+            if (win == "Arsonist") ArsonistState.ArsonistWon = true;
             if (win == "Lovers") LoversManager.LoversWin = true;
             text ??= holder == 0 ? "Defeat" : "Victory";
 

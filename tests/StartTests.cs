@@ -16,7 +16,7 @@ namespace TownOfImpostors.Tests
             string label = DestroyableSingleton<TranslationController>.Instance.GetStringWithDefault((StringNames)6000, "none", null);
             Assert.Equal("CUSTOM", label);
             foreach (SpriteName name in Enum.GetValues(typeof(SpriteName)))
-                Assert.True(Visitor.state.ContainsKey(name), name + " has no sprite");
+                Assert.True(CustomSprites.Sprites.ContainsKey(name), name + " has no sprite");
         }
     }
 }

@@ -36,7 +36,7 @@ namespace TownOfImpostors.Common {
 			LoverToggleButtonObject.transform.localPosition = new Vector3(3.7f, 2.7f, 0);
 			loverToggleButtonSprite = LoverToggleButtonObject.AddComponent<SpriteRenderer>();
 			loverToggleButtonSprite.sprite =
-				Visitor.state[SpriteName.LoverToggleButtonSprite];
+				CustomSprites.Sprites[SpriteName.LoverToggleButtonSprite];
 
 			var button = LoverToggleButtonObject.AddComponent<ButtonBehavior>();
 			var buttonCollider = LoverToggleButtonObject.AddComponent<BoxCollider2D>();
@@ -74,7 +74,7 @@ namespace TownOfImpostors.Common {
 
 				// The button is created here only when its sprite is loaded. Otherwise
 				// ChatUpdatePatch creates it on the first update.
-				if (Visitor.state.ContainsKey(SpriteName.LoverToggleButtonSprite)) {
+				if (CustomSprites.Sprites.ContainsKey(SpriteName.LoverToggleButtonSprite)) {
 					SetupLoverToggleButton(__instance);
 				}
 			}
@@ -88,7 +88,7 @@ namespace TownOfImpostors.Common {
 				}
 				if (loverToggleButtonSprite.sprite == null) {
 					loverToggleButtonSprite.sprite =
-						Visitor.state[SpriteName.LoverToggleButtonSprite];
+						CustomSprites.Sprites[SpriteName.LoverToggleButtonSprite];
 				}
 
 				if (PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer)) {
@@ -377,7 +377,7 @@ namespace TownOfImpostors.Workers {
 				if (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel)) {
 					if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId)) {
 						if (__instance.KNAMGBIICAG) {
-							Field.m_Event = CustomGameOptions.GetValueFromReference(OptionReference.ArsonistDouseCount);
+							ArsonistState.DousesLeft = CustomGameOptions.GetValueFromReference(OptionReference.ArsonistDouseCount);
 						}
 					}
 				}

@@ -138,7 +138,7 @@ namespace TownOfImpostors.Common
             killButtonManager.gameObject.SetActive(true);
             killButtonManager.renderer.enabled = true;
 
-            sprite = Visitor.state[spriteName];
+            sprite = CustomSprites.Sprites[spriteName];
             killButtonManager.renderer.sprite = sprite;
 
             killButtonManager.TimerText.scale = 0.7f;

@@ -169,7 +169,7 @@ namespace TownOfImpostors.Common
                 var render = gameObject.AddComponent<SpriteRenderer>();
                 arBehaviour.image = render;
                 gameObject.layer = 5; //UI layer
-                render.sprite = Visitor.state[global::TownOfImpostors.Queues.SpriteName.SAVE_SPRITE];
+                render.sprite = CustomSprites.Sprites[global::TownOfImpostors.Queues.SpriteName.SAVE_SPRITE];
                 render.sortingOrder = -5;
                 // The material is taken from the player's renderer so the arrow accepts the
                 // _BackColor and _BodyColor properties.
@@ -205,13 +205,13 @@ namespace TownOfImpostors.Common
             gameObject.name = "TrackerObject";
             gameObject.transform.localPosition = PlayerControl.LocalPlayer.transform.localPosition + markerOffset;
             var render = gameObject.AddComponent<SpriteRenderer>();
-            render.sprite = Visitor.state[global::TownOfImpostors.Queues.SpriteName.bitIssuer];
+            render.sprite = CustomSprites.Sprites[global::TownOfImpostors.Queues.SpriteName.bitIssuer];
             render.color = new Color(1f, 1f, 1f, 0.7f);
 
             // Needs Setup to have found herePointTemplate and mapRoot first.
             SpriteRenderer mapIcon = Object.Instantiate(herePointTemplate, mapRoot);
             mapIcon.gameObject.name = "TrackerObject_Map";
-            mapIcon.sprite = Visitor.state[global::TownOfImpostors.Queues.SpriteName.bitIssuer];
+            mapIcon.sprite = CustomSprites.Sprites[global::TownOfImpostors.Queues.SpriteName.bitIssuer];
             mapIcon.color = new Color(1f, 1f, 1f, 0.7f);
             mapIcon.transform.localScale *= 0.7f;
 
@@ -228,18 +228,18 @@ namespace TownOfImpostors.Common
             gameObject.name = "ScannerObject";
             gameObject.transform.localPosition = PlayerControl.LocalPlayer.transform.localPosition + markerOffset;
             var render = gameObject.AddComponent<SpriteRenderer>();
-            render.sprite = Visitor.state[global::TownOfImpostors.Queues.SpriteName._WriterThread];
+            render.sprite = CustomSprites.Sprites[global::TownOfImpostors.Queues.SpriteName._WriterThread];
             render.color = new Color(1f, 1f, 1f, 0.7f);
 
             SpriteRenderer mapIcon = Object.Instantiate(herePointTemplate, mapRoot);
             mapIcon.gameObject.name = "ScannerObject_Map";
-            mapIcon.sprite = Visitor.state[global::TownOfImpostors.Queues.SpriteName._WriterThread];
+            mapIcon.sprite = CustomSprites.Sprites[global::TownOfImpostors.Queues.SpriteName._WriterThread];
             mapIcon.color = new Color(1f, 1f, 1f, 0.7f);
             mapIcon.transform.localScale *= 0.7f;
 
             SpriteRenderer mapRadius = Object.Instantiate(herePointTemplate, mapRoot);
             mapRadius.gameObject.name = "ScannerObject_Map_Radius";
-            mapRadius.sprite = Visitor.state[global::TownOfImpostors.Queues.SpriteName.light_brown];
+            mapRadius.sprite = CustomSprites.Sprites[global::TownOfImpostors.Queues.SpriteName.light_brown];
             mapRadius.color = new Color(1f, 1f, 1f, 0.7f);
             // The radius sprite is scaled from world units into map units. With a radius of 2.5
             // and a MapScale of 5, the factor is 2.5 / (5 / 2.5) = 1.25 times the template's

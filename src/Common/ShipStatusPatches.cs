@@ -47,9 +47,9 @@ namespace TownOfImpostors.Common
                 // below is skipped entirely.
                 if (CustomGameOptions.GetBoolFromReference(OptionReference.GameContinuesWithArsonist))
                 {
-                    if (Field._Rule.PlayerDataNotNull())
+                    if (ArsonistState.Arsonist.PlayerDataNotNull())
                     {
-                        if (!Field._Rule.IsDead() && !Field._Rule.IsDisconnected())
+                        if (!ArsonistState.Arsonist.IsDead() && !ArsonistState.Arsonist.IsDisconnected())
                         {
                             return;
                         }
@@ -71,9 +71,9 @@ namespace TownOfImpostors.Common
                     }
                 }
 
-                // Field.initializer is set once the Arsonist has been flagged as impostor to win,
+                // ArsonistState.ArsonistWon is set once the Arsonist has been flagged as impostor to win,
                 // which blocks the lovers win from then on.
-                if (aliveCount <= 3 && !Field.initializer && LoversManager.LoversWin)
+                if (aliveCount <= 3 && !ArsonistState.ArsonistWon && LoversManager.LoversWin)
                 {
                     LoversManager.SetupLoverWin();
                 }
@@ -92,9 +92,9 @@ namespace TownOfImpostors.Common
                 {
                     if (CustomGameOptions.GetBoolFromReference(OptionReference.GameContinuesWithArsonist))
                     {
-                        if (Field._Rule.PlayerDataNotNull())
+                        if (ArsonistState.Arsonist.PlayerDataNotNull())
                         {
-                            if (!Field._Rule.IsDead() && !Field._Rule.IsDisconnected())
+                            if (!ArsonistState.Arsonist.IsDead() && !ArsonistState.Arsonist.IsDisconnected())
                             {
                                 // Any living, connected non-Arsonist cancels this ending by
                                 // returning false. Only when the Arsonist is the last one standing
@@ -107,8 +107,8 @@ namespace TownOfImpostors.Common
                                     }
                                 }
 
-                                Field._Rule.SetImpostor(true);
-                                Field.initializer = true;
+                                ArsonistState.Arsonist.SetImpostor(true);
+                                ArsonistState.ArsonistWon = true;
                             }
                         }
                     }
@@ -126,9 +126,9 @@ namespace TownOfImpostors.Common
                 Utils.CheckWinConditions();
                 if (CustomGameOptions.GetBoolFromReference(OptionReference.GameContinuesWithArsonist))
                 {
-                    if (Field._Rule.PlayerDataNotNull())
+                    if (ArsonistState.Arsonist.PlayerDataNotNull())
                     {
-                        if (!Field._Rule.IsDead() && !Field._Rule.IsDisconnected())
+                        if (!ArsonistState.Arsonist.IsDead() && !ArsonistState.Arsonist.IsDisconnected())
                         {
                             // Death never ends the game while the option is on and the Arsonist is
                             // alive and connected.

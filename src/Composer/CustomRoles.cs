@@ -427,7 +427,7 @@ namespace TownOfImpostors.Composer
 
             // The players are sorted by a random integer key, which shuffles them. Assignment
             // order then follows the shuffle instead of the game's player order.
-            allPlayers = allPlayers.Select(x => new Tests<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.PatchTests).Select(pair => pair.AssetTests).ToList();
+            allPlayers = allPlayers.Select(x => new ValueOrderPair<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.Order).Select(pair => pair.Value).ToList();
 
             var roles = new List<Role>();
 
@@ -485,7 +485,7 @@ namespace TownOfImpostors.Composer
 
                     // The lovers draw reshuffles the players so that a pair is not biased toward
                     // those who drew roles earlier in the first pass.
-                    allPlayers = allPlayers.Select(x => new Tests<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.PatchTests).Select(pair => pair.AssetTests).ToList();
+                    allPlayers = allPlayers.Select(x => new ValueOrderPair<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.Order).Select(pair => pair.Value).ToList();
 
                     var impCount = 0;
                     for (int i = 0; i < allPlayers.Count; i++)
@@ -537,14 +537,14 @@ namespace TownOfImpostors.Composer
 
             // The same reset applies to the arsonist: null when there is none, otherwise the first
             // match.
-            Field._Rule = null;
-            Field._Param = null;
+            ArsonistState.Arsonist = null;
+            ArsonistState.ArsonistInfo = null;
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
                 if (PlayerControl.AllPlayerControls[i].PlayerId.IsArsonist())
                 {
-                    Field._Rule = PlayerControl.AllPlayerControls[i];
-                    Field._Param = Field._Rule.JCLEEAHKPKG;
+                    ArsonistState.Arsonist = PlayerControl.AllPlayerControls[i];
+                    ArsonistState.ArsonistInfo = ArsonistState.Arsonist.JCLEEAHKPKG;
                     break;
                 }
             }

@@ -51,8 +51,8 @@ public class DecoyButton : CustomButton
     public override bool ButtonEnabled()
     {
         // Non-impostors always qualify, impostors only with DecoyAbility on. Hidden once the
-        // player has a key in Wrapper.Decoys, which is when DestroyDecoyButton shows instead.
-        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || CustomGameOptions.GetBoolFromReference(OptionReference.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        // player has a key in DecoyManager.Decoys, which is when DestroyDecoyButton shows instead.
+        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || CustomGameOptions.GetBoolFromReference(OptionReference.DecoyAbility))) && DecoyManager.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
         {
             return base.ButtonEnabled();
         }

@@ -40,9 +40,9 @@ public class DestroyDecoyButton : CustomButton
 
     public override bool ButtonEnabled()
     {
-        // Same role rule as DecoyButton but inverted on Wrapper.Decoys. This one shows only while
+        // Same role rule as DecoyButton but inverted on DecoyManager.Decoys. This one shows only while
         // the player already has a key there.
-        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || CustomGameOptions.GetBoolFromReference(OptionReference.DecoyAbility))) && Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
+        if ((PlayerControl.LocalPlayer != null && (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) == false || CustomGameOptions.GetBoolFromReference(OptionReference.DecoyAbility))) && DecoyManager.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId))
         {
             return base.ButtonEnabled();
         }

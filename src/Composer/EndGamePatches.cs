@@ -44,21 +44,21 @@ namespace TownOfImpostors.Composer
                     }
                 }
                 
-                if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistToggle) && Field._Param != null)
+                if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistToggle) && ArsonistState.ArsonistInfo != null)
                 {
-                    if (Field.initializer)
+                    if (ArsonistState.ArsonistWon)
                     {
                         DIJKKMDMDCM.BDGOKPKHCNB = new Il2CppSystem.Collections.Generic.List<KBEBEPNGKOD>();
                         DIJKKMDMDCM.NAGLJKKDGEM = JBJHCLOILBF.ImpostorByKill;
                         DIJKKMDMDCM.EBGJMGKCIFN = KAPJFCMEBJE.Shown;
-                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(Field._Param));
+                        DIJKKMDMDCM.BDGOKPKHCNB.Add(new KBEBEPNGKOD(ArsonistState.ArsonistInfo));
                         return;
                     }
                     else
                     {
                         for (int i = 0; i < DIJKKMDMDCM.BDGOKPKHCNB.Count; i++)
                         {
-                            if (DIJKKMDMDCM.BDGOKPKHCNB[i].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(Field._Param))
+                            if (DIJKKMDMDCM.BDGOKPKHCNB[i].GEDNCGBDPKC == PlayerExtensions.GetPlayerName(ArsonistState.ArsonistInfo))
                             {
                                 DIJKKMDMDCM.BDGOKPKHCNB.Remove(DIJKKMDMDCM.BDGOKPKHCNB[i]);
                                 break;
@@ -101,7 +101,7 @@ namespace TownOfImpostors.Composer
 
                 if (Workers.CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistToggle))
                 {
-                    if (Field.initializer)
+                    if (ArsonistState.ArsonistWon)
                     {
                         __instance.WinText.Text = "Arsonist Wins";
                         __instance.WinText.Color = CustomRoles.Roles[Queues.Role.Arsonist].Info.Color;

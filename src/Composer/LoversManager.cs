@@ -76,7 +76,7 @@ namespace TownOfImpostors.Composer
             // relative to the name.
             gameObject.transform.SetParent(nameTextObject.transform, false);
             SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
-            spriteRenderer.sprite = Visitor.state[Queues.SpriteName.light_brown];
+            spriteRenderer.sprite = CustomSprites.Sprites[Queues.SpriteName.light_brown];
             gameObject.transform.localPosition = new Vector3(0.5f, -0.45f, 0f);
         }
         public static void CreateLoverIconInVoteArea(PlayerVoteArea voteArea)
@@ -84,7 +84,7 @@ namespace TownOfImpostors.Composer
             GameObject gameObject = new GameObject("LoverIcon");
             gameObject.transform.SetParent(voteArea.transform, false);
             SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
-            spriteRenderer.sprite = Visitor.state[Queues.SpriteName.light_brown];
+            spriteRenderer.sprite = CustomSprites.Sprites[Queues.SpriteName.light_brown];
             gameObject.transform.localPosition = new Vector3(2.9f, -0.1f, -0.1f);
             // Layer 5 is Unity's built-in UI layer, so the icon renders with the meeting UI.
             gameObject.layer = 5;

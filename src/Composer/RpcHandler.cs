@@ -39,9 +39,9 @@ namespace TownOfImpostors.Composer
             AmongUsClient.Instance.FinishRpcImmediately(writer);
 
             LoversManager.SetLovers();
-            Field.Setup();
+            ArsonistState.Setup();
             DoctorRevive.Setup();
-            Wrapper.Setup();
+            DecoyManager.Setup();
             SetRoleColors();
         }
         
@@ -63,9 +63,9 @@ namespace TownOfImpostors.Composer
              }
                
              LoversManager.SetLovers();
-             Field.Setup();
+             ArsonistState.Setup();
              DoctorRevive.Setup();
-             Wrapper.Setup();
+             DecoyManager.Setup();
              SetRoleColors();
         }
 
@@ -236,10 +236,10 @@ namespace TownOfImpostors.Composer
                             }
                             PlayerExtensions.ResetName(targetPlayer);
                     
-                            if (Mapping.expression.ContainsKey(targetRevivePlayerId))
+                            if (Disguises.OriginalLooks.ContainsKey(targetRevivePlayerId))
                             {
-                                Mapping.expression[targetRevivePlayerId]._ComparatorTask = PlayerExtensions.GetPlayerName(targetPlayer);
-                                Mapping.expression[targetRevivePlayerId].m_AdvisorTask = new Color(1f, 1f, 1f, 1f);
+                                Disguises.OriginalLooks[targetRevivePlayerId].Name = PlayerExtensions.GetPlayerName(targetPlayer);
+                                Disguises.OriginalLooks[targetRevivePlayerId].NameColor = new Color(1f, 1f, 1f, 1f);
                             }
                         }
 
@@ -342,10 +342,10 @@ namespace TownOfImpostors.Composer
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)CustomRpc.ActivateDisguise, SendOption.None, -1);
             writer.Write(PlayerControl.LocalPlayer.PlayerId);
-            writer.Write(Mapping._Advisor.PlayerId);
+            writer.Write(Disguises.SampledPlayer.PlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            Mapping._Exception = true;
-            ActivateDisguise(PlayerControl.LocalPlayer, Mapping._Advisor);
+            Disguises.LocalDisguiseActive = true;
+            ActivateDisguise(PlayerControl.LocalPlayer, Disguises.SampledPlayer);
         }
 
         public static void RpcDeactivateDisguise(byte refPlayerId)
@@ -357,28 +357,28 @@ namespace TownOfImpostors.Composer
             writer.Write(refPlayerId);
             writer.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            if (PlayerExtensions.IsLocalPlayer(refPlayerId)) Mapping._Exception = false;
+            if (PlayerExtensions.IsLocalPlayer(refPlayerId)) Disguises.LocalDisguiseActive = false;
             ActivateDisguise(player, player);
         }
         
         public static void ActivateDisguise(PlayerControl refPlayer, PlayerControl targetPlayer)
         {
-            Mapping.StoreOriginalLooks();
-            if (Mapping.IsDisguised(refPlayer)) Mapping.m_Comparator.Remove(refPlayer.PlayerId);
-            if (refPlayer.PlayerId != targetPlayer.PlayerId) Mapping.m_Comparator.Add(refPlayer.PlayerId, targetPlayer.PlayerId);
+            Disguises.StoreOriginalLooks();
+            if (Disguises.IsDisguised(refPlayer)) Disguises.DisguisedAs.Remove(refPlayer.PlayerId);
+            if (refPlayer.PlayerId != targetPlayer.PlayerId) Disguises.DisguisedAs.Add(refPlayer.PlayerId, targetPlayer.PlayerId);
             PluginLog.Log.LogMessage($"Disguise: Reference Player {refPlayer.PlayerId} | Target Player {targetPlayer.PlayerId}");
-            var state = Mapping.expression[targetPlayer.PlayerId];      
-            if (refPlayer.MyPhysics != null) refPlayer.MyPhysics.SetSkin(state.rulesTask);
-            if (refPlayer.HatRenderer != null) refPlayer.HatRenderer.SetHat(state.m_MappingTask, state._CodeTask);
+            var state = Disguises.OriginalLooks[targetPlayer.PlayerId];      
+            if (refPlayer.MyPhysics != null) refPlayer.MyPhysics.SetSkin(state.SkinId);
+            if (refPlayer.HatRenderer != null) refPlayer.HatRenderer.SetHat(state.HatId, state.ColorId);
             if (refPlayer.CurrentPet)
             {
                 Object.Destroy(refPlayer.CurrentPet.gameObject);                
             }
-            refPlayer.CurrentPet = Object.Instantiate(DestroyableSingleton<HatManager>.Instance.AllPets[(int)state.expressionTask]);
+            refPlayer.CurrentPet = Object.Instantiate(DestroyableSingleton<HatManager>.Instance.AllPets[(int)state.PetId]);
             refPlayer.CurrentPet.transform.position = refPlayer.transform.position;
             refPlayer.CurrentPet.Source = refPlayer;
-            refPlayer.nameText.Text = state._ComparatorTask;
-            refPlayer.nameText.Color = state.m_AdvisorTask;
+            refPlayer.nameText.Text = state.Name;
+            refPlayer.nameText.Color = state.NameColor;
             if (refPlayer.CurrentPet != null && refPlayer.inVent)
             {
                 if (refPlayer.CurrentPet.rend != null)
@@ -397,14 +397,14 @@ namespace TownOfImpostors.Composer
             }
             else
             {
-                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[state._CodeTask]);
-                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[state._CodeTask]);
+                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[state.ColorId]);
+                PlayerExtensions.GetPlayerRenderer(refPlayer).material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[state.ColorId]);
             }
             
             if (refPlayer.CurrentPet != null)
             {
-                refPlayer.CurrentPet.rend.material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[state._CodeTask]);
-                refPlayer.CurrentPet.rend.material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[state._CodeTask]);
+                refPlayer.CurrentPet.rend.material.SetColor("_BackColor", PaletteAndSettings.GetShadowColors()[state.ColorId]);
+                refPlayer.CurrentPet.rend.material.SetColor("_BodyColor", PaletteAndSettings.GetBodyColors()[state.ColorId]);
             }
             refPlayer.NetTransform.Halt();
         }
@@ -415,7 +415,7 @@ namespace TownOfImpostors.Composer
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)CustomRpc.ClearAllDisguises, SendOption.None, -1);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            Mapping.ClearAllDisguises();
+            Disguises.ClearAllDisguises();
         }
         
         public static void RpcDisposeBody(byte refPlayerId)
@@ -460,9 +460,9 @@ namespace TownOfImpostors.Composer
         
         public static void Ignite()
         {
-            Field.initializer = true;
-            PlayerExtensions.SetDead(Field._Rule, false);
-            PlayerExtensions.SetImpostor(Field._Rule, true);
+            ArsonistState.ArsonistWon = true;
+            PlayerExtensions.SetDead(ArsonistState.Arsonist, false);
+            PlayerExtensions.SetImpostor(ArsonistState.Arsonist, true);
             for (var i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
                 if (PlayerControl.AllPlayerControls[i] != null)
@@ -476,15 +476,15 @@ namespace TownOfImpostors.Composer
                     {
                         PlayerControl.AllPlayerControls[i].RemoveInfected();
                         PlayerExtensions.SetImpostor(PlayerControl.AllPlayerControls[i], false);
-                        Field._Rule.SetKillTimer(0f);
-                        Field._Rule.MurderPlayer(PlayerControl.AllPlayerControls[i]);
+                        ArsonistState.Arsonist.SetKillTimer(0f);
+                        ArsonistState.Arsonist.MurderPlayer(PlayerControl.AllPlayerControls[i]);
                     }
                 }
             }
             var arsonistImageFlood = new GameObject("ArsonistWinOverlay");
             arsonistImageFlood.transform.SetParent(HudPatches.Hud.transform, false);
             var arsonistImageSR = arsonistImageFlood.AddComponent<SpriteRenderer>();
-            arsonistImageSR.sprite = Visitor.state[SpriteName.ArsonistWinOverlay];
+            arsonistImageSR.sprite = CustomSprites.Sprites[SpriteName.ArsonistWinOverlay];
             arsonistImageFlood.layer = 5;
             arsonistImageSR.sortingOrder = -5;
             arsonistImageFlood.transform.position = new Vector3(0f, 0f, 0f);
@@ -495,7 +495,7 @@ namespace TownOfImpostors.Composer
             var arsonistImageFlood2 = new GameObject("ArsonistWinOverlay2");
             arsonistImageFlood2.transform.SetParent(HudPatches.Hud.transform, false);
             var arsonistImageSR2 = arsonistImageFlood2.AddComponent<SpriteRenderer>();
-            arsonistImageSR2.sprite = Visitor.state[SpriteName.ArsonistWinOverlay];
+            arsonistImageSR2.sprite = CustomSprites.Sprites[SpriteName.ArsonistWinOverlay];
             arsonistImageFlood2.layer = 5;
             arsonistImageSR2.sortingOrder = 5;
             arsonistImageFlood2.transform.position = new Vector3(0f, 0f, 0f);
@@ -534,7 +534,7 @@ namespace TownOfImpostors.Composer
                 (byte)CustomRpc.CreateDecoy, SendOption.None, -1);
             writer.Write(refPlayer.PlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            Wrapper.CreateDecoy(refPlayer);
+            DecoyManager.CreateDecoy(refPlayer);
         }
         
         public static void RpcDestroyDecoy(byte refPlayerId)
@@ -543,18 +543,18 @@ namespace TownOfImpostors.Composer
                 (byte)CustomRpc.DestroyDecoy, SendOption.None, -1);
             writer.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            Wrapper.DestroyDecoy(refPlayerId);
+            DecoyManager.DestroyDecoy(refPlayerId);
         }
         
         public static void RpcMurderDecoy(byte killerId, byte decoyId)
         {
-            var ownerId = (byte) (decoyId - Wrapper.DecoyIdOffset);
+            var ownerId = (byte) (decoyId - DecoyManager.DecoyIdOffset);
             var writer = AmongUsClient.Instance.StartRpcImmediately(PlayerControl.LocalPlayer.NetId,
                 (byte)CustomRpc.MurderDecoy, SendOption.None, -1);
             writer.Write(killerId);
             writer.Write(ownerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            Wrapper.MurderDecoy(Utils.GetPlayerById(killerId), ownerId);
+            DecoyManager.MurderDecoy(Utils.GetPlayerById(killerId), ownerId);
         }
         
         public static void RpcSwapDecoy(byte refPlayerId)
@@ -563,7 +563,7 @@ namespace TownOfImpostors.Composer
                 (byte)CustomRpc.SwapDecoy, SendOption.None, -1);
             writer.Write(refPlayerId);
             AmongUsClient.Instance.FinishRpcImmediately(writer);
-            Wrapper.SwapDecoy(refPlayerId);
+            DecoyManager.SwapDecoy(refPlayerId);
         }
 
         public static void RpcJesterBloodyPrintsOn(byte refPlayerId)

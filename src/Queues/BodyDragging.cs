@@ -128,7 +128,7 @@ namespace TownOfImpostors.Queues
             gameObject.transform.SetParent(targetVent.transform, false);
 
             SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
-            spriteRenderer.sprite = Visitor.state[SpriteName.m_WriterThread];
+            spriteRenderer.sprite = CustomSprites.Sprites[SpriteName.m_WriterThread];
 
             // The splat is offset from the vent's centre.
             gameObject.transform.position += new Vector3(0.3f, -0.15f, 0f);

@@ -170,11 +170,11 @@ namespace TownOfImpostors.Queues
                 }
                 else
                 {
-                    if (Mapping.IsDisguised(refPlayer) && CustomGameOptions.GetBoolFromReference(OptionReference.DisguisedFootprints))
+                    if (Disguises.IsDisguised(refPlayer) && CustomGameOptions.GetBoolFromReference(OptionReference.DisguisedFootprints))
                     {
                         // A disguised player's print takes the colour of the player whose id
-                        // Mapping.m_Comparator holds for them.
-                        var disguisePlayer = Utils.GetPlayerById(Mapping.m_Comparator[refPlayer.PlayerId]);
+                        // Disguises.DisguisedAs holds for them.
+                        var disguisePlayer = Utils.GetPlayerById(Disguises.DisguisedAs[refPlayer.PlayerId]);
                         spriteRenderer.color = PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(disguisePlayer)];
                     }
                     else
@@ -183,12 +183,12 @@ namespace TownOfImpostors.Queues
                     }
                 }
 
-                spriteRenderer.sprite = Visitor.state[SpriteName._PoolThread];
+                spriteRenderer.sprite = CustomSprites.Sprites[SpriteName._PoolThread];
                 spriteRenderer.sortingOrder = 0;
             }
             else
             {
-                spriteRenderer.sprite = Visitor.state[SpriteName.m_PredicateThread];
+                spriteRenderer.sprite = CustomSprites.Sprites[SpriteName.m_PredicateThread];
                 spriteRenderer.sortingOrder = 0;
                 // The blood print is nudged slightly toward the camera so it draws over the plain
                 // print at the same spot.

@@ -32,7 +32,7 @@ namespace TownOfImpostors.Queues
 
             ProgressBarBack.transform.SetParent(PlayerControl.LocalPlayer.transform, false);
 
-            ProgressBarBack.sprite = Visitor.state[SpriteName._TestThread];
+            ProgressBarBack.sprite = CustomSprites.Sprites[SpriteName._TestThread];
 
             ProgressBarBack.transform.position += new Vector3(0f, 0.8f, 0f);
 
@@ -46,7 +46,7 @@ namespace TownOfImpostors.Queues
 
             ProgressBar.transform.SetParent(PlayerControl.LocalPlayer.transform, false);
 
-            ProgressBar.sprite = Visitor.state[SpriteName._WriterThread];
+            ProgressBar.sprite = CustomSprites.Sprites[SpriteName._WriterThread];
 
             ProgressBar.transform.position += new Vector3(-0.297f, 0.8f, 0f);
 

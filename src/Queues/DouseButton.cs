@@ -39,10 +39,10 @@ public class DouseButton : CustomButton
     {
         if (CanUse() && !IsCoolingDown())
         {
-            // Checked again here although CanUse already required Field.m_Map.
-            if (Field.m_Map != null)
+            // Checked again here although CanUse already required ArsonistState.ClosestTarget.
+            if (ArsonistState.ClosestTarget != null)
             {
-                Field.StartDousing(Field.m_Map);
+                ArsonistState.StartDousing(ArsonistState.ClosestTarget);
             }
         }
     }
@@ -58,11 +58,11 @@ public class DouseButton : CustomButton
 
     public override bool CanUse()
     {
-        // CanUse also refreshes the counter text. With refuelling required it shows Field.m_Event,
+        // CanUse also refreshes the counter text. With refuelling required it shows ArsonistState.DousesLeft,
         // otherwise it is cleared.
         if (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel) && FuelText != null)
         {
-            FuelText.Text = Field.m_Event.ToString();
+            FuelText.Text = ArsonistState.DousesLeft.ToString();
         }
         else
         {
@@ -71,19 +71,19 @@ public class DouseButton : CustomButton
                 FuelText.Text = "";
             }
         }
-        // Blocked while Field.m_Request is set, or when refuelling is required and Field.m_Event
+        // Blocked while ArsonistState.IsDousing is set, or when refuelling is required and ArsonistState.DousesLeft
         // is zero or less.
-        if (PlayerControl.LocalPlayer == null || Field.m_Request || (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel) && !(Field.m_Event > 0)))
+        if (PlayerControl.LocalPlayer == null || ArsonistState.IsDousing || (CustomGameOptions.GetBoolFromReference(OptionReference.ArsonistMustRefuel) && !(ArsonistState.DousesLeft > 0)))
         {
             return false;
         }
         else
         {
-            if (Field.m_Map != null)
+            if (ArsonistState.ClosestTarget != null)
             {
                 // Vector3 converts to Vector2 implicitly, so z is ignored. Offsets (0.6, 0.8) give
                 // exactly 1 and are allowed. Anything farther blocks.
-                float distance = Vector2.Distance(Field.m_Map.transform.localPosition, PlayerControl.LocalPlayer.transform.localPosition);
+                float distance = Vector2.Distance(ArsonistState.ClosestTarget.transform.localPosition, PlayerControl.LocalPlayer.transform.localPosition);
                 if (distance > 1f)
                 {
                     return false;

@@ -32,7 +32,7 @@ public class IgniteButton : CustomButton
 
     public override bool ButtonEnabled()
     {
-        // Visible whenever a local player exists. Whether it can fire depends on Field.m_Callback.
+        // Visible whenever a local player exists. Whether it can fire depends on ArsonistState.AllDoused.
         if (PlayerControl.LocalPlayer == null)
         {
             return false;
@@ -42,8 +42,8 @@ public class IgniteButton : CustomButton
 
     public override bool CanUse()
     {
-        // Unusable until Field.m_Callback is set.
-        if (PlayerControl.LocalPlayer == null || Field.m_Callback == false)
+        // Unusable until ArsonistState.AllDoused is set.
+        if (PlayerControl.LocalPlayer == null || ArsonistState.AllDoused == false)
         {
             return false;
         }

@@ -23,11 +23,11 @@ public static class KillAnimationPatches
         /// </summary>
         public static void Prefix(OverlayKillAnimation __instance, [HarmonyArgument(0)] GameData.OFKOJOKOOAK killerInfo, [HarmonyArgument(1)] GameData.OFKOJOKOOAK victimInfo)
         {
-            if (Mapping.m_Comparator != null && killerInfo != null && victimInfo != null)
+            if (Disguises.DisguisedAs != null && killerInfo != null && victimInfo != null)
             {
-                if (Mapping.IsDisguised(killerInfo))
+                if (Disguises.IsDisguised(killerInfo))
                 {
-                    var disguisePlayer = Mapping.GetDisguise(killerInfo);
+                    var disguisePlayer = Disguises.GetDisguise(killerInfo);
                     if (disguisePlayer != null)
                     {
                         killerInfo.SetColorId(disguisePlayer.GetColorId());
@@ -45,18 +45,18 @@ public static class KillAnimationPatches
         /// </summary>
         public static void Postfix(OverlayKillAnimation __instance, [HarmonyArgument(0)] GameData.OFKOJOKOOAK killerInfo, [HarmonyArgument(1)] GameData.OFKOJOKOOAK victimInfo)
         {
-            if (Mapping.expression != null && killerInfo != null && victimInfo != null)
+            if (Disguises.OriginalLooks != null && killerInfo != null && victimInfo != null)
             {
                 // Only players with a saved entry in expression are restored.
-                if (Mapping.expression.ContainsKey(killerInfo.GetPlayerId()))
+                if (Disguises.OriginalLooks.ContainsKey(killerInfo.GetPlayerId()))
                 {
-                    var savedLook = Mapping.expression[killerInfo.GetPlayerId()];
+                    var savedLook = Disguises.OriginalLooks[killerInfo.GetPlayerId()];
                     if (savedLook != null)
                     {
-                        killerInfo.SetColorId(savedLook._CodeTask);
-                        killerInfo.SetHatId(savedLook.m_MappingTask);
-                        killerInfo.SetSkinId(savedLook.rulesTask);
-                        killerInfo.SetPetId(savedLook.expressionTask);
+                        killerInfo.SetColorId(savedLook.ColorId);
+                        killerInfo.SetHatId(savedLook.HatId);
+                        killerInfo.SetSkinId(savedLook.SkinId);
+                        killerInfo.SetPetId(savedLook.PetId);
                     }
                 }
             }

@@ -36,14 +36,14 @@ namespace TownOfImpostors.Queues
                     // Player IDs of 200 or more count as decoys. A null target makes the lifted
                     // comparison false. There is no return here, so the normal kill still runs
                     // afterwards.
-                    if (PlayerControl.LocalPlayer.IsImpostor() && (HudPatches.Hud?.KillButton != null && !HudPatches.Hud.KillButton.isCoolingDown) && HudPatches.Hud?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
+                    if (PlayerControl.LocalPlayer.IsImpostor() && (HudPatches.Hud?.KillButton != null && !HudPatches.Hud.KillButton.isCoolingDown) && HudPatches.Hud?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.DecoyManager.DecoyIdOffset)
                     {
                         RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, HudPatches.Hud.KillButton.CurrentTarget.PlayerId);
                     }
 
                     if (CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId) && Sheriff.SheriffKillTimer() <= 0f)
                     {
-                        if (HudPatches.Hud?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.Wrapper.DecoyIdOffset)
+                        if (HudPatches.Hud?.KillButton?.CurrentTarget?.PlayerId >= Wrappers.DecoyManager.DecoyIdOffset)
                         {
                             RpcHandler.RpcMurderDecoy(PlayerControl.LocalPlayer.PlayerId, HudPatches.Hud.KillButton.CurrentTarget.PlayerId);
                         }

@@ -165,7 +165,7 @@ namespace TownOfImpostors.Queues
                 // Layer 5 is Unity's built-in UI layer.
                 arrowObject.layer   = 5;
                 
-                arrowSpriteRenderer.sprite   = Visitor.state[SpriteName.Arrow];
+                arrowSpriteRenderer.sprite   = CustomSprites.Sprites[SpriteName.Arrow];
                 arrowSpriteRenderer.sortingOrder = -5;
                 // The arrow uses the target's player material, and both of its colour slots are
                 // set to one value so the arrow is drawn in a single colour.
@@ -199,18 +199,18 @@ namespace TownOfImpostors.Queues
                     {
                         PlayerControl.AllPlayerControls[j].SetupName(CustomRoles.CrewmateInfo);
                         // AddOriginalLook runs before the first write so that the player's entry
-                        // in Mapping.expression exists. The stored name is taken after SetupName,
+                        // in Disguises.OriginalLooks exists. The stored name is taken after SetupName,
                         // so it holds the updated name.
-                        if (Mapping.expression.ContainsKey(PlayerControl.AllPlayerControls[j].PlayerId))
+                        if (Disguises.OriginalLooks.ContainsKey(PlayerControl.AllPlayerControls[j].PlayerId))
                         {
-                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask = PlayerControl.AllPlayerControls[j].GetPlayerName();
-                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask    = CustomRoles.CrewmateInfo.Color;
+                            Disguises.OriginalLooks[PlayerControl.AllPlayerControls[j].PlayerId].Name = PlayerControl.AllPlayerControls[j].GetPlayerName();
+                            Disguises.OriginalLooks[PlayerControl.AllPlayerControls[j].PlayerId].NameColor    = CustomRoles.CrewmateInfo.Color;
                         }
                         else
                         {
-                            Mapping.AddOriginalLook(PlayerControl.AllPlayerControls[j]);
-                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask = PlayerControl.AllPlayerControls[j].GetPlayerName();
-                            Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask = CustomRoles.CrewmateInfo.Color;
+                            Disguises.AddOriginalLook(PlayerControl.AllPlayerControls[j]);
+                            Disguises.OriginalLooks[PlayerControl.AllPlayerControls[j].PlayerId].Name = PlayerControl.AllPlayerControls[j].GetPlayerName();
+                            Disguises.OriginalLooks[PlayerControl.AllPlayerControls[j].PlayerId].NameColor = CustomRoles.CrewmateInfo.Color;
                         }
                     }
                 }
@@ -230,16 +230,16 @@ namespace TownOfImpostors.Queues
                             if (playerByRef != null)
                             {
                                 playerByRef.SetupName(roleEntry.Info);
-                                if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
+                                if (Disguises.OriginalLooks.ContainsKey(playerByRef.PlayerId))
                                 {
-                                    Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = roleEntry.Info.Color;
+                                    Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
+                                    Disguises.OriginalLooks[playerByRef.PlayerId].NameColor = roleEntry.Info.Color;
                                 }
                                 else
                                 {
-                                    Mapping.AddOriginalLook(playerByRef);
-                                    Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                                    Mapping.expression[playerByRef.PlayerId].m_AdvisorTask = roleEntry.Info.Color;
+                                    Disguises.AddOriginalLook(playerByRef);
+                                    Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
+                                    Disguises.OriginalLooks[playerByRef.PlayerId].NameColor = roleEntry.Info.Color;
                                 }
                             }
                         }
@@ -263,16 +263,16 @@ namespace TownOfImpostors.Queues
                     if (playerByRef != null)
                     {
                         playerByRef.SetupName(CustomRoles.Roles[Role.Arsonist].Info);
-                        if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
+                        if (Disguises.OriginalLooks.ContainsKey(playerByRef.PlayerId))
                         {
-                            Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Arsonist].Info.Color;
+                            Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
+                            Disguises.OriginalLooks[playerByRef.PlayerId].NameColor    = CustomRoles.Roles[Role.Arsonist].Info.Color;
                         }
                         else
                         {
-                            Mapping.AddOriginalLook(playerByRef);
-                            Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Arsonist].Info.Color;
+                            Disguises.AddOriginalLook(playerByRef);
+                            Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
+                            Disguises.OriginalLooks[playerByRef.PlayerId].NameColor    = CustomRoles.Roles[Role.Arsonist].Info.Color;
                         }
                     }
                 }
@@ -290,16 +290,16 @@ namespace TownOfImpostors.Queues
                     if (playerByRef != null)
                     {
                         playerByRef.SetupName(CustomRoles.Roles[Role.Jester].Info);
-                        if (Mapping.expression.ContainsKey(playerByRef.PlayerId))
+                        if (Disguises.OriginalLooks.ContainsKey(playerByRef.PlayerId))
                         {
-                            Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Jester].Info.Color;
+                            Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
+                            Disguises.OriginalLooks[playerByRef.PlayerId].NameColor    = CustomRoles.Roles[Role.Jester].Info.Color;
                         }
                         else
                         {
-                            Mapping.AddOriginalLook(playerByRef);
-                            Mapping.expression[playerByRef.PlayerId]._ComparatorTask = playerByRef.GetPlayerName();
-                            Mapping.expression[playerByRef.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Jester].Info.Color;
+                            Disguises.AddOriginalLook(playerByRef);
+                            Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
+                            Disguises.OriginalLooks[playerByRef.PlayerId].NameColor    = CustomRoles.Roles[Role.Jester].Info.Color;
                         }
                     }
                 }
@@ -378,16 +378,16 @@ namespace TownOfImpostors.Queues
             else if (PlayerControl.LocalPlayer.IsImpostor())
             {
                 refPlayer.SetupName(CustomRoles.Roles[Role.Informant].Info);
-                if (Mapping.expression.ContainsKey(refPlayer.PlayerId))
+                if (Disguises.OriginalLooks.ContainsKey(refPlayer.PlayerId))
                 {
-                    Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
-                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask    = CustomRoles.Roles[Role.Informant].Info.Color;
+                    Disguises.OriginalLooks[refPlayer.PlayerId].Name = refPlayer.GetPlayerName();
+                    Disguises.OriginalLooks[refPlayer.PlayerId].NameColor    = CustomRoles.Roles[Role.Informant].Info.Color;
                 }
                 else
                 {
-                    Mapping.AddOriginalLook(refPlayer);
-                    Mapping.expression[refPlayer.PlayerId]._ComparatorTask = refPlayer.GetPlayerName();
-                    Mapping.expression[refPlayer.PlayerId].m_AdvisorTask = CustomRoles.Roles[Role.Informant].Info.Color;
+                    Disguises.AddOriginalLook(refPlayer);
+                    Disguises.OriginalLooks[refPlayer.PlayerId].Name = refPlayer.GetPlayerName();
+                    Disguises.OriginalLooks[refPlayer.PlayerId].NameColor = CustomRoles.Roles[Role.Informant].Info.Color;
                 }
 
                 bool showNotice            = true;
@@ -442,16 +442,16 @@ namespace TownOfImpostors.Queues
                 if (PlayerControl.AllPlayerControls[j].PlayerDataNotNull() && PlayerControl.AllPlayerControls[j].IsImpostor())
                 {
                     PlayerControl.AllPlayerControls[j].SetupName(CustomRoles.ImpostorInfo);
-                    if (Mapping.expression.ContainsKey(PlayerControl.AllPlayerControls[j].PlayerId))
+                    if (Disguises.OriginalLooks.ContainsKey(PlayerControl.AllPlayerControls[j].PlayerId))
                     {
-                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask  = PlayerControl.AllPlayerControls[j].GetPlayerName();
-                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask     = CustomRoles.ImpostorInfo.Color;
+                        Disguises.OriginalLooks[PlayerControl.AllPlayerControls[j].PlayerId].Name  = PlayerControl.AllPlayerControls[j].GetPlayerName();
+                        Disguises.OriginalLooks[PlayerControl.AllPlayerControls[j].PlayerId].NameColor     = CustomRoles.ImpostorInfo.Color;
                     }
                     else
                     {
-                        Mapping.AddOriginalLook(PlayerControl.AllPlayerControls[j]);
-                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId]._ComparatorTask  = PlayerControl.AllPlayerControls[j].GetPlayerName();
-                        Mapping.expression[PlayerControl.AllPlayerControls[j].PlayerId].m_AdvisorTask     = CustomRoles.ImpostorInfo.Color;
+                        Disguises.AddOriginalLook(PlayerControl.AllPlayerControls[j]);
+                        Disguises.OriginalLooks[PlayerControl.AllPlayerControls[j].PlayerId].Name  = PlayerControl.AllPlayerControls[j].GetPlayerName();
+                        Disguises.OriginalLooks[PlayerControl.AllPlayerControls[j].PlayerId].NameColor     = CustomRoles.ImpostorInfo.Color;
                     }
 
 

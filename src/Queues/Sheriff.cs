@@ -17,7 +17,7 @@ namespace TownOfImpostors.Queues
 
         public static void CreateKillButtonSprite()
         {
-            KillButtonSprite = Visitor.state[SpriteName.m_MapThread];
+            KillButtonSprite = CustomSprites.Sprites[SpriteName.m_MapThread];
         }
 
         /// <summary>

@@ -50,9 +50,9 @@ public class SwapDecoyButton : CustomButton
 
     public override bool CanUse()
     {
-        // The player needs a key in Wrapper.Decoys, the same key that hides the decoy button and
+        // The player needs a key in DecoyManager.Decoys, the same key that hides the decoy button and
         // shows the destroy-decoy button.
-        if (PlayerControl.LocalPlayer == null || Wrapper.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
+        if (PlayerControl.LocalPlayer == null || DecoyManager.Decoys.ContainsKey(PlayerControl.LocalPlayer.PlayerId) == false)
         {
             return false;
         }

@@ -37,14 +37,14 @@ namespace TownOfImpostors.Queues
         }
 
         /// <summary>
-        /// Requires Mapping._Exception, the opposite of the put-on button's check. With
+        /// Requires Disguises.LocalDisguiseActive, the opposite of the put-on button's check. With
         /// DisguiseAbility on, at most one of the two buttons is enabled.
         /// </summary>
         public override bool ButtonEnabled()
         {
             if (PlayerControl.LocalPlayer == null ||
             !CustomGameOptions.GetBoolFromReference(OptionReference.DisguiseAbility) ||
-            !Mapping._Exception)
+            !Disguises.LocalDisguiseActive)
             {
                 return false;
             }

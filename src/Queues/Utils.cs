@@ -18,12 +18,12 @@ namespace TownOfImpostors.Queues {
         public static Dictionary<byte, DeadBody> DeadBodies = new Dictionary<byte, DeadBody>();
 
         /// <summary>
-        /// The lovers check always runs first. The second check applies only while Field._Rule has
+        /// The lovers check always runs first. The second check applies only while ArsonistState.Arsonist has
         /// player data, is alive and is still connected.
         /// </summary>
         public static void CheckWinConditions() {
             LoversManager.CheckLoverWin();
-            if (PlayerExtensions.PlayerDataNotNull(Field._Rule) && !PlayerExtensions.IsDead(Field._Rule) && !PlayerExtensions.IsDisconnected(Field._Rule)) {
+            if (PlayerExtensions.PlayerDataNotNull(ArsonistState.Arsonist) && !PlayerExtensions.IsDead(ArsonistState.Arsonist) && !PlayerExtensions.IsDisconnected(ArsonistState.Arsonist)) {
                 bool onlyArsonistLeft = true;
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
                     PlayerControl player = PlayerControl.AllPlayerControls[i];
@@ -35,8 +35,8 @@ namespace TownOfImpostors.Queues {
                     }
                 }
                 if (onlyArsonistLeft) {
-                    PlayerExtensions.SetImpostor(Field._Rule, true);
-                    Field.initializer = true;
+                    PlayerExtensions.SetImpostor(ArsonistState.Arsonist, true);
+                    ArsonistState.ArsonistWon = true;
                 }
             }
         }

@@ -62,7 +62,7 @@ namespace TownOfImpostors.Workers
         public static void SetEveryPlayerAnonymous()
         {
             // Original looks are stored before any renderer is collected or recoloured.
-            Mapping.StoreOriginalLooks();
+            Disguises.StoreOriginalLooks();
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
             {
                 if (PlayerControl.AllPlayerControls[i] != null)
@@ -70,7 +70,7 @@ namespace TownOfImpostors.Workers
                     SetAnonymous(PlayerControl.AllPlayerControls[i]);
                 }
             }
-            var decoys = Wrapper.Decoys.Values.ToList();
+            var decoys = DecoyManager.Decoys.Values.ToList();
             for (int i = 0; i < decoys.Count; i++)
             {
                 SetDecoyAnonymous(decoys[i]);
@@ -121,7 +121,7 @@ namespace TownOfImpostors.Workers
                         HatRenderers[i].color = new Color(1f, 1f, 1f, FadeTimeLeft / 1f);
                     }
                 }
-                var decoys = Wrapper.Decoys.Values.ToList();
+                var decoys = DecoyManager.Decoys.Values.ToList();
                 for (int i = 0; i < decoys.Count; i++)
                 {
                     if (decoys[i] != null)
@@ -155,9 +155,9 @@ namespace TownOfImpostors.Workers
                         PlayerControl refPlayer = PlayerControl.AllPlayerControls[i];
                         // A disguised player fades from the disguise's colours, so the fade starts
                         // from what is actually shown.
-                        if (Mapping.IsDisguised(PlayerControl.AllPlayerControls[i]))
+                        if (Disguises.IsDisguised(PlayerControl.AllPlayerControls[i]))
                         {
-                            refPlayer = Mapping.GetDisguise(PlayerControl.AllPlayerControls[i]);
+                            refPlayer = Disguises.GetDisguise(PlayerControl.AllPlayerControls[i]);
 
                         }
                         if (refPlayer != null && PlayerExtensions.PlayerDataNotNull(refPlayer))
@@ -238,7 +238,7 @@ namespace TownOfImpostors.Workers
                         HatRenderers[i].color = new Color(1f, 1f, 1f, (1 - FadeTimeLeft) / 1f);
                     }
                 }
-                var decoys = Wrapper.Decoys.Values.ToList();
+                var decoys = DecoyManager.Decoys.Values.ToList();
                 for (int i = 0; i < decoys.Count; i++)
                 {
                     if (decoys[i] != null && decoys[i].BodyRenderer != null && decoys[i].BodyRenderer.material != null)
@@ -252,9 +252,9 @@ namespace TownOfImpostors.Workers
                     if (PlayerExtensions.PlayerDataNotNull(PlayerControl.AllPlayerControls[i]) && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]) != null && PlayerExtensions.GetPlayerRenderer(PlayerControl.AllPlayerControls[i]).material != null)
                     {
                         PlayerControl refPlayer = PlayerControl.AllPlayerControls[i];
-                        if (Mapping.IsDisguised(PlayerControl.AllPlayerControls[i]))
+                        if (Disguises.IsDisguised(PlayerControl.AllPlayerControls[i]))
                         {
-                            refPlayer = Mapping.GetDisguise(PlayerControl.AllPlayerControls[i]);
+                            refPlayer = Disguises.GetDisguise(PlayerControl.AllPlayerControls[i]);
 
                         }
                         if (refPlayer != null && PlayerExtensions.PlayerDataNotNull(refPlayer))
@@ -298,7 +298,7 @@ namespace TownOfImpostors.Workers
                             }
                         }
                     }
-                    var decoys = Wrapper.Decoys.Values.ToList();
+                    var decoys = DecoyManager.Decoys.Values.ToList();
                     for (int i = 0; i < decoys.Count; i++)
                     {
                         if (decoys[i] != null)
@@ -323,7 +323,7 @@ namespace TownOfImpostors.Workers
         /// Only tracks the decoy's renderers. The colour and name changes happen each frame in the
         /// routines.
         /// </summary>
-        public static void SetDecoyAnonymous(Wrapper.DecoyInfo decoyData)
+        public static void SetDecoyAnonymous(DecoyManager.DecoyInfo decoyData)
         {
             if (decoyData.SkinRenderer != null)
             {

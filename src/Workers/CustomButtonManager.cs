@@ -24,21 +24,21 @@ namespace TownOfImpostors.Workers
         /// a subset of these same objects.
         /// </summary>
         public static List<CustomButton> Buttons = new List<CustomButton>();
-        public static PrinterIssuerWrapper ImpostorDragButton = null;
-        public static ListenerIssuerWrapper ImpostorDropButton = null;
+        public static DragBodyButton ImpostorDragButton = null;
+        public static DropBodyButton ImpostorDropButton = null;
         public static ReviveButton ReviveButton = null;
         public static DisguiseButton DisguiseButton = null;
         public static UndisguiseButton UndisguiseButton = null;
-        public static RefIssuerWrapper SampleDnaButton = null;
-        public static StrategyIssuerWrapper DisposeBodyButton = null;
+        public static DnaSampleButton SampleDnaButton = null;
+        public static DisposeBodyButton DisposeBodyButton = null;
 
         public static AdminMapButton AdminMapButton = null;
         public static RemoteCamerasButton CamerasButton = null;
         public static DoorLogsButton DoorLogButton = null;
-        public static DescriptorIssuerWrapper VitalsButton = null;
+        public static VitalsButton VitalsButton = null;
 
-        public static PrinterIssuerWrapper DoctorDragButton = null;
-        public static ListenerIssuerWrapper DoctorDropButton = null;
+        public static DragBodyButton DoctorDragButton = null;
+        public static DropBodyButton DoctorDropButton = null;
         public static DouseButton DouseButton = null;
         public static IgniteButton IgniteButton = null;
 
@@ -51,8 +51,8 @@ namespace TownOfImpostors.Workers
 
         public static TrackerButton TrackerButton = null;
         public static ScannerButton ScannerButton = null;
-        public static PrinterIssuerWrapper JesterDragButton = null;
-        public static ListenerIssuerWrapper JesterDropButton = null;
+        public static DragBodyButton JesterDragButton = null;
+        public static DropBodyButton JesterDropButton = null;
         public static BloodyPrintsOnButton BloodyPrintsOnButton = null;
         public static BloodyPrintsOffButton BloodyPrintsOffButton = null;
 
@@ -112,10 +112,10 @@ namespace TownOfImpostors.Workers
             switch (buttonType)
             {
                 case ButtonType.BUTTON_TYPE_DRAG_BODY:
-                    button = new PrinterIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    button = new DragBodyButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case ButtonType.BUTTON_TYPE_DROP_BODY:
-                    button = new ListenerIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    button = new DropBodyButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case ButtonType.BUTTON_TYPE_REVIVE:
                     button = new ReviveButton(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -127,10 +127,10 @@ namespace TownOfImpostors.Workers
                     button = new UndisguiseButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case ButtonType.BUTTON_TYPE_DNA_SAMPLE:
-                    button = new RefIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    button = new DnaSampleButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case ButtonType.BUTTON_TYPE_DISPOSE_BODY:
-                    button = new StrategyIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    button = new DisposeBodyButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case ButtonType.BUTTON_TYPE_ADMIN_MAP:
                     button = new AdminMapButton(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -142,7 +142,7 @@ namespace TownOfImpostors.Workers
                     button = new DoorLogsButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case ButtonType.BUTTON_TYPE_VITALS:
-                    button = new DescriptorIssuerWrapper(category, hudManager, cooldownReference, spriteName, positionOffset);
+                    button = new VitalsButton(category, hudManager, cooldownReference, spriteName, positionOffset);
                     break;
                 case ButtonType.BUTTON_TYPE_DOUSE:
                     button = new DouseButton(category, hudManager, cooldownReference, spriteName, positionOffset);
@@ -317,7 +317,7 @@ namespace TownOfImpostors.Workers
             // still null, and retried every frame until they are set.
             if (SampleDnaButton != null) 
             {
-                if (SampleDnaButton.test == null)
+                if (SampleDnaButton.playerSprite == null)
                 {
                     SampleDnaButton.GetPlayerSpriteAndMaterial();
                 }
@@ -369,19 +369,19 @@ namespace TownOfImpostors.Workers
 
             // For Impostors //
 
-            ImpostorDragButton = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.IS_INVISTION_SPRITE, 
+            ImpostorDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.IS_INVISTION_SPRITE, 
                                                     new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Two, groupOrder: 0);
             // Shares group order 0 with the button above, so the two share one slot and one key,
             // and only the enabled one answers that key.
-            ImpostorDropButton = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.XRAY_SPRITE, 
+            ImpostorDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.XRAY_SPRITE, 
                                                     new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Two, groupOrder: 0);
 
-            DoctorDragButton = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.ZeroCooldown, SpriteName.IS_VAMPIRING_SPRITE, 
+            DoctorDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.ZeroCooldown, SpriteName.IS_VAMPIRING_SPRITE, 
                                                     new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Four, groupOrder: 1);
-            DoctorDropButton = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.ZeroCooldown, SpriteName.BITE_SPRITE, 
+            DoctorDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.ZeroCooldown, SpriteName.BITE_SPRITE, 
                                                     new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Four, groupOrder: 1);
 
-            DisposeBodyButton = (StrategyIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisposeBodyCooldown, SpriteName.DISPOSE_BODY_SPRITE, 
+            DisposeBodyButton = (DisposeBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisposeBodyCooldown, SpriteName.DISPOSE_BODY_SPRITE, 
                                                 new Vector2(1f, 0f), ButtonType.BUTTON_TYPE_DISPOSE_BODY, ButtonGroup.Two, groupOrder: 1);
             // Group order 0 in TYPE_FOUR, ahead of the two order-1 buttons created above; slot
             // order still follows creation order within the group.
@@ -393,7 +393,7 @@ namespace TownOfImpostors.Workers
             UndisguiseButton = (UndisguiseButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisguiseDuration, SpriteName.UNDISGUISE_SPRITE, 
                                                 new Vector2(2f, 0f), ButtonType.BUTTON_TYPE_UNDISGUISE, ButtonGroup.Two, groupOrder: 2);
             
-            SampleDnaButton = (RefIssuerWrapper)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.SWITCH_SPRITE, 
+            SampleDnaButton = (DnaSampleButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.SWITCH_SPRITE, 
                                                 new Vector2(3f, 0f), ButtonType.BUTTON_TYPE_DNA_SAMPLE, ButtonGroup.Two, groupOrder: 3);
 
             AdminMapButton = (AdminMapButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_SPRITE, 
@@ -405,7 +405,7 @@ namespace TownOfImpostors.Workers
             DoorLogButton = (DoorLogsButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_DEACTIVATING_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DOOR_LOG, ButtonGroup.Three, groupOrder: 2);
             
-            VitalsButton = (DescriptorIssuerWrapper)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_ACTIVE_SPRITE, 
+            VitalsButton = (VitalsButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_ACTIVE_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_VITALS, ButtonGroup.Three, groupOrder: 3);
 
             // No groupOrder is given, so this takes the default 0.
@@ -437,9 +437,9 @@ namespace TownOfImpostors.Workers
 
             // The group TYPE_IMPOSTOR is a key of ButtonGroups, so these buttons are laid
             // out like any other group.
-            JesterDragButton = (PrinterIssuerWrapper)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.MARK_SPRITE, 
+            JesterDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.MARK_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Impostor);
-            JesterDropButton = (ListenerIssuerWrapper)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.MARK_ACTIVE_SPRITE, 
+            JesterDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.MARK_ACTIVE_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Impostor);
 
             BloodyPrintsOnButton = (BloodyPrintsOnButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.RATCHET_SPRITE, 

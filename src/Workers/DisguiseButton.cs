@@ -7,7 +7,7 @@ using TownOfImpostors.Common;
 namespace TownOfImpostors.Workers
 {
     /// <summary>
-    /// Button that puts on a disguise from the DNA sample stored in Mapping._Advisor.
+    /// Button that puts on a disguise from the DNA sample stored in Disguises.SampledPlayer.
     /// </summary>
     public class DisguiseButton : CustomButton
     {
@@ -46,7 +46,7 @@ namespace TownOfImpostors.Workers
         {
             if (PlayerControl.LocalPlayer == null ||
             !CustomGameOptions.GetBoolFromReference(OptionReference.DisguiseAbility) ||
-            Mapping._Exception)
+            Disguises.LocalDisguiseActive)
             {
                 return false;
             }
@@ -56,7 +56,7 @@ namespace TownOfImpostors.Workers
         public override bool CanUse()
         {
             // Unusable until a DNA sample has been taken, and also while CommsAnonymity.val is true.
-            if (PlayerControl.LocalPlayer == null || CommsAnonymity.IsActive || Mapping._Advisor == null)
+            if (PlayerControl.LocalPlayer == null || CommsAnonymity.IsActive || Disguises.SampledPlayer == null)
             {
                 return false;
             }

@@ -60,7 +60,7 @@ namespace TownOfImpostors.Workers
                 // The HUD is stored and sprites are generated before the custom buttons are
                 // created.
                 Hud = __instance;
-                Visitor.GenerateCustomSprites();
+                CustomSprites.GenerateCustomSprites();
                 CustomButtonManager.CreateCustomButtons(__instance);
             }
         }
@@ -78,7 +78,7 @@ namespace TownOfImpostors.Workers
 
                 CheckDelayedActions();
                 RoleReveals.Update();
-                Wrapper.Update();
+                DecoyManager.Update();
                 if (CustomRoles.IsOperative(PlayerControl.LocalPlayer.PlayerId))
                 {
                     // Common.OperativeGadgets updates only while IsOperative holds for the local player.
@@ -107,7 +107,7 @@ namespace TownOfImpostors.Workers
                 {
                     if (CustomRoles.IsArsonist(PlayerControl.LocalPlayer.PlayerId))
                     {
-                        Wrappers.Field.Update();
+                        Wrappers.ArsonistState.Update();
                     }
                 }
 
@@ -165,7 +165,7 @@ namespace TownOfImpostors.Workers
                         }
                         if (alive && (PlayerControl.LocalPlayer.IsImpostor() || CustomRoles.IsSheriff(PlayerControl.LocalPlayer.PlayerId)))
                         {
-                            Wrapper.CheckDecoyTargets();
+                            DecoyManager.CheckDecoyTargets();
                         }
                     }
                 }

@@ -166,7 +166,7 @@ namespace TownOfImpostors.Workers
 
             // Takes its sprite from a shared lookup, so that entry must already be loaded when the
             // lobby starts.
-            renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.RedIcon];
+            renderer.sprite = Wrappers.CustomSprites.Sprites[Queues.SpriteName.RedIcon];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => SaveSettings()));
@@ -196,7 +196,7 @@ namespace TownOfImpostors.Workers
             buttonCollider.size = new Vector2(0.5f, 0.5f);
             loadButton.layer = 5;
 
-            renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.GreenIcon];
+            renderer.sprite = Wrappers.CustomSprites.Sprites[Queues.SpriteName.GreenIcon];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => LoadSettings()));
@@ -226,7 +226,7 @@ namespace TownOfImpostors.Workers
             buttonCollider.size = new Vector2(0.5f, 0.5f);
             prevButton.layer = 5;
 
-            renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.Backward];
+            renderer.sprite = Wrappers.CustomSprites.Sprites[Queues.SpriteName.Backward];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => HandleCustomOptionsButtonToggle(false)));
@@ -256,7 +256,7 @@ namespace TownOfImpostors.Workers
             buttonCollider.size = new Vector2(0.5f, 0.5f);
             nextButton.layer = 5;
 
-            renderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.Forward];
+            renderer.sprite = Wrappers.CustomSprites.Sprites[Queues.SpriteName.Forward];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() => HandleCustomOptionsButtonToggle(true)));
@@ -286,7 +286,7 @@ namespace TownOfImpostors.Workers
             buttonCollider.size = new Vector2(0.7f, 0.7f);
             resetButton.layer = 5;
 
-            ResetButtonRenderer.sprite = Wrappers.Visitor.state[Queues.SpriteName.YellowIcon];
+            ResetButtonRenderer.sprite = Wrappers.CustomSprites.Sprites[Queues.SpriteName.YellowIcon];
 
             clickable.OnClick = new Button.ButtonClickedEvent();
             clickable.OnClick.AddListener((System.Action)(() =>

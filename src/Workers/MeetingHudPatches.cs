@@ -37,10 +37,10 @@ namespace TownOfImpostors.Workers
             /// </summary>
             public static void Prefix()
             {
-                Wrappers.Wrapper.DestroyAllDecoys();
-                Wrappers.Mapping.ClearAllDisguises();
+                Wrappers.DecoyManager.DestroyAllDecoys();
+                Wrappers.Disguises.ClearAllDisguises();
                 Common.OperativeGadgets.ClearAllGadgets();
-                Wrappers.Field.ShowDeadPlayers();
+                Wrappers.ArsonistState.ShowDeadPlayers();
             }
         }
 

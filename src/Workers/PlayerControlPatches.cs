@@ -27,7 +27,7 @@ namespace TownOfImpostors.Workers
         [HarmonyPostfix]
         public static void VersionMismatchUpdate(PlayerControl __instance)
         {
-            if(PlayerExtensions.PlayerDataNotNull(__instance) && __instance.PlayerId < Wrapper.DecoyIdOffset)
+            if(PlayerExtensions.PlayerDataNotNull(__instance) && __instance.PlayerId < DecoyManager.DecoyIdOffset)
             {
                 if(!PlayerExtensions.IsLocalPlayer(__instance) && !VersionMismatchChecker.ExistsInDictionary(__instance.PlayerId)) 
                 {
@@ -58,7 +58,7 @@ namespace TownOfImpostors.Workers
         {
             public static void Postfix(PlayerControl __instance)
             {
-                if(!PlayerExtensions.IsLocalPlayer(__instance) && __instance.PlayerId < Wrapper.DecoyIdOffset) 
+                if(!PlayerExtensions.IsLocalPlayer(__instance) && __instance.PlayerId < DecoyManager.DecoyIdOffset) 
                 {
                     //If a player crashes, the version information for that player is removed
                     //from the dictionary to prevent a memory leak.
@@ -144,7 +144,7 @@ namespace TownOfImpostors.Workers
 
                     else if(callId == (int)CustomRpc.ClearAllDisguises) 
                     {
-                        Mapping.ClearAllDisguises();
+                        Disguises.ClearAllDisguises();
                     }
 
                     else if(callId == (int)CustomRpc.DisposeBody) 
@@ -171,13 +171,13 @@ namespace TownOfImpostors.Workers
                     else if(callId == (int)CustomRpc.CreateDecoy)
                     {
                         /// Set CreateDecoy
-                        Wrapper.CreateDecoy(Utils.GetPlayerById(message.ReadByte()));
+                        DecoyManager.CreateDecoy(Utils.GetPlayerById(message.ReadByte()));
                     }
 
                     else if(callId == (int)CustomRpc.DestroyDecoy)
                     {
                         /// Set DestroyDecoy
-                        Wrapper.DestroyDecoy(message.ReadByte());
+                        DecoyManager.DestroyDecoy(message.ReadByte());
                     }
 
                     else if(callId == (int)CustomRpc.MurderDecoy)
@@ -185,14 +185,14 @@ namespace TownOfImpostors.Workers
                         /// Set MurderDecoy
                         PlayerControl sourcePlayer = Utils.GetPlayerById(message.ReadByte());
                         byte targetPlayer = message.ReadByte();
-                        Wrapper.MurderDecoy(sourcePlayer, targetPlayer);
+                        DecoyManager.MurderDecoy(sourcePlayer, targetPlayer);
                     }
 
                     else if(callId == (int)CustomRpc.SwapDecoy)
                     {
                         /// Set SwapDecoy
                         byte targetPlayer = message.ReadByte();
-                        Wrapper.SwapDecoy(targetPlayer);
+                        DecoyManager.SwapDecoy(targetPlayer);
                     }
 						
 					else if(callId == (int)CustomRpc.JesterBloodyPrintsOn)
@@ -276,9 +276,9 @@ namespace TownOfImpostors.Workers
                     RpcHandler.DropBody(__instance.PlayerId);
                 }
 
-                if(Wrapper.Decoys.ContainsKey(__instance.PlayerId)) 
+                if(DecoyManager.Decoys.ContainsKey(__instance.PlayerId)) 
                 {
-                    Wrapper.DestroyDecoy(__instance.PlayerId);
+                    DecoyManager.DestroyDecoy(__instance.PlayerId);
                 }
 
                 if(CustomGameOptions.GetBoolFromReference(OptionReference.LoversModifier) && CustomRoles.LoversExist() && CustomGameOptions.GetBoolFromReference(OptionReference.LoversDieTogether)) 

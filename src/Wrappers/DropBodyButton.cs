@@ -10,9 +10,9 @@ namespace TownOfImpostors.Wrappers
     /// Button that drops the body the local player is carrying. It only shows while the local
     /// player has an entry whose Body is non-null.
     /// </summary>
-    public class ListenerIssuerWrapper : CustomButton
+    public class DropBodyButton : CustomButton
     {
-        public ListenerIssuerWrapper(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+        public DropBodyButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
         {
         }
 
@@ -35,9 +35,9 @@ namespace TownOfImpostors.Wrappers
                 || category == ButtonCategory.Jester && !CustomGameOptions.GetBoolFromReference(OptionReference.JesterBodyDrag)) return false;
             if (BodyDragging.DraggedBodies.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
             {
-                if (BodyDragging.DraggedBodies.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out BodyDragging.DragInfo playerTasks))
+                if (BodyDragging.DraggedBodies.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out BodyDragging.DragInfo dragInfo))
                 {
-                    if (playerTasks.Body == null)
+                    if (dragInfo.Body == null)
                     {
                         return false;
                     }

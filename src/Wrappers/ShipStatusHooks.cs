@@ -8,11 +8,11 @@ using TownOfImpostors.Queues;
 
 namespace TownOfImpostors.Wrappers
 {
-    public static class TemplateIssuerWrapper
+    public static class ShipStatusHooks
     {
         public static List<byte> _FilterPredicate = new List<byte>();
         [HarmonyPatch(typeof(ShipStatus), nameof(ShipStatus.AFELMHCCKCO))]
-        public static class CodeTaskComp
+        public static class ShipStatusAFELMHCCKCOPatch
         {
             public static void Postfix() {
             }

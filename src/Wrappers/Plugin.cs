@@ -14,13 +14,13 @@ namespace TownOfImpostors.Wrappers
     /// The plugin GUID is the same string used as the Harmony instance id below.
     /// </summary>
     [BepInPlugin("com.galvotix.townofimpostors", "Town Of Impostors Mod", "1.8.1")]
-    public class ConsumerPredicate : BasePlugin
+    public class Plugin : BasePlugin
     {
-        public ConsumerPredicate()
+        public Plugin()
         {
         }
 
-        private readonly Harmony m_PredicateTask = new Harmony("com.galvotix.townofimpostors");
+        private readonly Harmony harmony = new Harmony("com.galvotix.townofimpostors");
 
         private static ConfigEntry<string>? _ProducerPredicate;
 
@@ -28,7 +28,7 @@ namespace TownOfImpostors.Wrappers
 
         private static ConfigEntry<ushort>? _TestsTask;
 
-        public Harmony PostTests() => m_PredicateTask;
+        public Harmony GetHarmony() => harmony;
 
         public static ConfigEntry<string> DefineTests() => _ProducerPredicate;
 
@@ -43,7 +43,7 @@ namespace TownOfImpostors.Wrappers
         public static void ConcatTests(ConfigEntry<ushort> value) => _TestsTask = value;
 
         [HarmonyPatch(typeof(TranslationController), nameof(TranslationController.GetStringWithDefault))]
-        private static class MapperIssuer
+        private static class TranslationGetStringWithDefaultPatch
         {
             public static bool Prefix([HarmonyArgument(0)] StringNames stringNames, ref string __result)
             {
@@ -71,7 +71,7 @@ namespace TownOfImpostors.Wrappers
             Repository.Setup();
             // Patches go live only after every step above, SetupGameActions included. The round
             // hooks therefore always find both handlers registered.
-            PostTests().PatchAll();
+            GetHarmony().PatchAll();
             Log.LogMessage("Town Of Impostors has successfully loaded.");
         }
 
@@ -90,7 +90,7 @@ namespace TownOfImpostors.Wrappers
                 JesterState.Reset();
 
                 LoversManager.GameStartReset();
-                Field.GameStartReset();
+                ArsonistState.GameStartReset();
                 // Runs after LoversManager.GameStartReset, so the reset comes before the lovers are
                 // chosen.
                 LoversManager.SetLovers();
@@ -111,14 +111,14 @@ namespace TownOfImpostors.Wrappers
 
                 // Same rule for the Arsonist: both stay null when none is found. The win patches
                 // rely on this through PlayerDataNotNull.
-                Field._Rule = null;
-                Field._Param = null;
+                ArsonistState.Arsonist = null;
+                ArsonistState.ArsonistInfo = null;
                 for (int k = 0; k < PlayerControl.AllPlayerControls.Count; k++)
                 {
                     if (CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[k].PlayerId))
                     {
-                        Field._Rule = PlayerControl.AllPlayerControls[k];
-                        Field._Param = Field._Rule.JCLEEAHKPKG;
+                        ArsonistState.Arsonist = PlayerControl.AllPlayerControls[k];
+                        ArsonistState.ArsonistInfo = ArsonistState.Arsonist.JCLEEAHKPKG;
                         break;
                     }
                 }
@@ -138,13 +138,13 @@ namespace TownOfImpostors.Wrappers
                 Sheriff.Reset();
                 DoctorRevive.Reset();
                 BodyDragging.Reset();
-                Mapping.Reset();
+                Disguises.Reset();
                 ConsoleCache.Reset();
                 Detective.Reset();
-                Field.GameEndReset();
+                ArsonistState.GameEndReset();
                 CommsAnonymity.Reset();
                 RoleReveals.Reset();
-                Wrapper.Reset();
+                DecoyManager.Reset();
                 OperativeGadgets.Reset();
                 LoversManager.GameEndReset();
                 CustomButtonManager.ClearButtons();

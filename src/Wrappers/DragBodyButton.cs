@@ -10,9 +10,9 @@ namespace TownOfImpostors.Wrappers
     /// Button that starts dragging the body in BodyDragging.ClosestDeadBody. It hides while
     /// the local player already holds one.
     /// </summary>
-    public class PrinterIssuerWrapper : CustomButton
+    public class DragBodyButton : CustomButton
     {
-        public PrinterIssuerWrapper(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+        public DragBodyButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
         {
         }
 
@@ -34,9 +34,9 @@ namespace TownOfImpostors.Wrappers
             // Body does.
             if (BodyDragging.DraggedBodies.ContainsKey(PlayerControl.LocalPlayer?.PlayerId ?? default))
             {
-                if (BodyDragging.DraggedBodies.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out BodyDragging.DragInfo playerTasks))
+                if (BodyDragging.DraggedBodies.TryGetValue(PlayerControl.LocalPlayer?.PlayerId ?? default, out BodyDragging.DragInfo dragInfo))
                 {
-                    if (playerTasks.Body != null)
+                    if (dragInfo.Body != null)
                     {
                         return false;
                     }

@@ -11,7 +11,7 @@ using TownOfImpostors.Common;
 
 namespace TownOfImpostors.Wrappers
 {
-    public static class Visitor
+    public static class CustomSprites
     {
         /// <summary>
         /// A fresh dictionary is made on each call, so sprites from an earlier call are dropped
@@ -19,7 +19,7 @@ namespace TownOfImpostors.Wrappers
         /// </summary>
         public static void GenerateCustomSprites()
         {
-            state = new Dictionary<SpriteName, UnityEngine.Sprite>();
+            Sprites = new Dictionary<SpriteName, UnityEngine.Sprite>();
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             var imageNames = SpriteResources.SpriteInfos.Keys.ToList();
@@ -41,23 +41,23 @@ namespace TownOfImpostors.Wrappers
                     }
                     var buffer = Utils.ReadFully(stream);
                     ImageLoader.LoadImage(texture, buffer, false);
-                    if (!state.ContainsKey(imageNames[i]))
+                    if (!Sprites.ContainsKey(imageNames[i]))
                     {
                         // Only this image is pivoted at its left edge, at mid-height. A scaled bar
                         // then grows rightward from a fixed start while every other sprite stays
                         // centered.
                         if (imageNames[i] == SpriteName.TaskCompleteRainbowBar)
                         {
-                            state.Add(imageNames[i], UnityEngine.Sprite.Create(texture, new UnityEngine.Rect(0.0f, 0.0f, texture.width, texture.height), new UnityEngine.Vector2(0, 0.5f), info.PixelsPerUnit));
+                            Sprites.Add(imageNames[i], UnityEngine.Sprite.Create(texture, new UnityEngine.Rect(0.0f, 0.0f, texture.width, texture.height), new UnityEngine.Vector2(0, 0.5f), info.PixelsPerUnit));
                         }
                         else
                         {
-                            state.Add(imageNames[i], UnityEngine.Sprite.Create(texture, new UnityEngine.Rect(0.0f, 0.0f, texture.width, texture.height), new UnityEngine.Vector2(0.5f, 0.5f), info.PixelsPerUnit));
+                            Sprites.Add(imageNames[i], UnityEngine.Sprite.Create(texture, new UnityEngine.Rect(0.0f, 0.0f, texture.width, texture.height), new UnityEngine.Vector2(0.5f, 0.5f), info.PixelsPerUnit));
                         }
                     }
                 }
             }
         }
-        public static Dictionary<SpriteName, UnityEngine.Sprite> state = new Dictionary<SpriteName, UnityEngine.Sprite>();
+        public static Dictionary<SpriteName, UnityEngine.Sprite> Sprites = new Dictionary<SpriteName, UnityEngine.Sprite>();
     }
 }

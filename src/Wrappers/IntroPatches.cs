@@ -8,7 +8,7 @@ using static IntroCutscene;
 
 namespace TownOfImpostors.Wrappers
 {
-    public static class TagIssuerWrapper
+    public static class IntroPatches
     {
         [HarmonyPatch(typeof(MDIMNFHLFBN), nameof(MDIMNFHLFBN.MoveNext))]
         public static class IntroCutscenePatch
@@ -50,21 +50,21 @@ namespace TownOfImpostors.Wrappers
                     // Keys are copied before the search. The first role whose PlayerIds holds the
                     // local player sets the title, colors, subtitle and name, and then the loop
                     // stops.
-                    var _localIndex = CustomRoles.Roles.Keys.ToList();
-                    for (int i = 0; i < _localIndex.Count; i++)
+                    var roleKeys = CustomRoles.Roles.Keys.ToList();
+                    for (int i = 0; i < roleKeys.Count; i++)
                     {
-                        CustomRoles.RoleEntry value = null;
-                        if (CustomRoles.Roles.TryGetValue(_localIndex[i], out value))
+                        CustomRoles.RoleEntry role = null;
+                        if (CustomRoles.Roles.TryGetValue(roleKeys[i], out role))
                         {
-                            if (value.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId))
+                            if (role.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId))
                             {
-                                __instance.__4__this.Title.Text = value.Info.Name;
-                                __instance.__4__this.Title.Color = value.Info.Color;
+                                __instance.__4__this.Title.Text = role.Info.Name;
+                                __instance.__4__this.Title.Color = role.Info.Color;
                                 // The bar is tinted through the material's "_Color" so it matches
                                 // the title color.
-                                __instance.__4__this.BackgroundBar.material.SetColor("_Color", value.Info.Color);
-                                __instance.__4__this.ImpostorText.Text = value.Info.Description;
-                                PlayerControl.LocalPlayer.SetupName(value.Info);
+                                __instance.__4__this.BackgroundBar.material.SetColor("_Color", role.Info.Color);
+                                __instance.__4__this.ImpostorText.Text = role.Info.Description;
+                                PlayerControl.LocalPlayer.SetupName(role.Info);
                                 break;
                             }
                         }

@@ -12,19 +12,19 @@ using UnityEngine.UI;
 
 namespace TownOfImpostors.Wrappers
 {
-	static class DicPredicate
+	static class GameOptionsPatches
 	{
 		private static int _optionIndex = 0;
-		public static TextRenderer accountPredicate = null;
-		public static Scroller m_ServicePredicate = null;
-		public static Sprite m_InterceptorPredicate = null;
-		private static List<InvocationTaskComp> customOptions = new List<InvocationTaskComp>();
+		public static TextRenderer GameSettingsText = null;
+		public static Scroller OptionsScroller = null;
+		public static Sprite TabBackgroundSprite = null;
+		private static List<CustomOptionWidget> customOptions = new List<CustomOptionWidget>();
 		private static List<OptionBehaviour> addedOptions = new List<OptionBehaviour>();
 
-		public class InvocationTaskComp
+		public class CustomOptionWidget
 		{
-			public OptionBehaviour _ItemIssuer;
-			public OptionReference _ReponseIssuer;
+			public OptionBehaviour Option;
+			public OptionReference Reference;
 		}
 
 
@@ -82,14 +82,14 @@ namespace TownOfImpostors.Wrappers
 				{
 					// Sets the scroll limit to half a unit per row. With 40 rows, for example, the
 					// limit is 20.
-					if (m_ServicePredicate) m_ServicePredicate.YBounds.max = __instance.IGFJIPMAJHF.Count * 0.5f;
+					if (OptionsScroller) OptionsScroller.YBounds.max = __instance.IGFJIPMAJHF.Count * 0.5f;
 				}
 			}
 		}
 
 
 		[HarmonyPatch(typeof(GameOptionsMenu), nameof(GameOptionsMenu.Start))]
-		public static class SetterIssuer
+		public static class GameOptionsMenuStartPatch
 		{
 			/// <summary>
 			/// Only the host writes values back and syncs. On every other client a change in the
@@ -133,10 +133,10 @@ namespace TownOfImpostors.Wrappers
 				var gameObject = GameObject.Find("GameTab-Background");
 				if (gameObject != null)
 				{
-					m_InterceptorPredicate = gameObject.GetComponent<SpriteRenderer>()?.sprite;
+					TabBackgroundSprite = gameObject.GetComponent<SpriteRenderer>()?.sprite;
 				}
 
-				m_ServicePredicate = __instance.GetComponentInParent<Scroller>();
+				OptionsScroller = __instance.GetComponentInParent<Scroller>();
 				_optionIndex = 0;
 				customOptions.Clear();
 				addedOptions.Clear();
@@ -154,16 +154,16 @@ namespace TownOfImpostors.Wrappers
 							switch (CustomGameOptions.Options[j].OptionType)
 							{
 								case Composer.OptionType.Number:
-									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddNumberOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value, CustomGameOptions.Options[j].MinValue, CustomGameOptions.Options[j].MaxValue), _ReponseIssuer = CustomGameOptions.Options[j].Reference });
+									customOptions.Add(new CustomOptionWidget { Option = AddNumberOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value, CustomGameOptions.Options[j].MinValue, CustomGameOptions.Options[j].MaxValue), Reference = CustomGameOptions.Options[j].Reference });
 									break;
 								case Composer.OptionType.Percentage:
-									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddPercentageOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value), _ReponseIssuer = CustomGameOptions.Options[j].Reference });
+									customOptions.Add(new CustomOptionWidget { Option = AddPercentageOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value), Reference = CustomGameOptions.Options[j].Reference });
 									break;
 								case Composer.OptionType.NumberCD:
-									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddTimerNumberOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value, CustomGameOptions.Options[j].MinValue, CustomGameOptions.Options[j].MaxValue, CustomGameOptions.Options[j].Increment), _ReponseIssuer = CustomGameOptions.Options[j].Reference });
+									customOptions.Add(new CustomOptionWidget { Option = AddTimerNumberOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value, CustomGameOptions.Options[j].MinValue, CustomGameOptions.Options[j].MaxValue, CustomGameOptions.Options[j].Increment), Reference = CustomGameOptions.Options[j].Reference });
 									break;
 								case Composer.OptionType.Toggle:
-									customOptions.Add(new InvocationTaskComp { _ItemIssuer = AddToggleOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value), _ReponseIssuer = CustomGameOptions.Options[j].Reference });
+									customOptions.Add(new CustomOptionWidget { Option = AddToggleOption(ref __instance, (StringNames)CustomGameOptions.Options[j].Reference, CustomGameOptions.Options[j].Value), Reference = CustomGameOptions.Options[j].Reference });
 									break;
 							}
 						}
@@ -192,8 +192,8 @@ namespace TownOfImpostors.Wrappers
 				// Appends the new rows to the menu's option array. The bookmark offsets, and the
 				// scroller bound in GameOptionsMenuUpdatePatch, are both computed from this
 				// combined array, so this must run before CreateBookmarks.
-				var finals = options.ToArray().Concat(addedOptions).ToArray();
-				__instance.IGFJIPMAJHF = finals;
+				var allOptions = options.ToArray().Concat(addedOptions).ToArray();
+				__instance.IGFJIPMAJHF = allOptions;
 				CreateBookmarks(__instance);
 			}
 
@@ -208,12 +208,12 @@ namespace TownOfImpostors.Wrappers
 				bookmarkBackground.layer = 5;
 				bookmarkBackground.transform.localPosition = new Vector3(3.15f, 0f, 0f);
 				bookmarkBackground.transform.localScale = new Vector3(2.2f, 9f, 0f);
-				background.sprite = DicPredicate.m_InterceptorPredicate;
+				background.sprite = GameOptionsPatches.TabBackgroundSprite;
 				bookmarkBackground.gameObject.SetActive(true);
 
 				var pingTracker = UnityEngine.Object.FindObjectOfType<PingTracker>();
-				var text = pingTracker.GetComponent<TextRenderer>();
-				var textMeshPro = pingTracker.GetComponent<MeshRenderer>();
+				var pingText = pingTracker.GetComponent<TextRenderer>();
+				var pingMeshRenderer = pingTracker.GetComponent<MeshRenderer>();
 				int activeBookmarks = 0;
 				for (int i = 0; i < CustomGameOptions.Tabs.Length; ++i)
 				{
@@ -231,8 +231,8 @@ namespace TownOfImpostors.Wrappers
 					bookmarkText.transform.position += new Vector3(0f, 0.1f, 0f);
 					var textDisplay = bookmarkText.AddComponent<TextRenderer>();
 					var mesh = bookmarkText.GetComponent<MeshRenderer>();
-					mesh.material = textMeshPro.material;
-					textDisplay.FontData = text.FontData;
+					mesh.material = pingMeshRenderer.material;
+					textDisplay.FontData = pingText.FontData;
 					textDisplay.Text = CustomGameOptions.Tabs[i].Section.ToString();
 					textDisplay.Color = CustomGameOptions.Tabs[i].Color;
 					textDisplay.scale = 0.5f;
@@ -275,12 +275,12 @@ namespace TownOfImpostors.Wrappers
 
 			public static void ScrollerSnapTo(float position)
 			{
-				if (m_ServicePredicate != null)
+				if (OptionsScroller != null)
 				{
-					m_ServicePredicate.Inner.localPosition = new Vector3(
-						m_ServicePredicate.Inner.localPosition.x,
+					OptionsScroller.Inner.localPosition = new Vector3(
+						OptionsScroller.Inner.localPosition.x,
 						position,
-						m_ServicePredicate.Inner.localPosition.z
+						OptionsScroller.Inner.localPosition.z
 					);
 				}
 			}
@@ -308,7 +308,7 @@ namespace TownOfImpostors.Wrappers
 				// only the title text. The no-op OnValueChanged keeps clicks on a header from
 				// reaching the sync path.
 				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<ToggleOption>(true).Where((ToggleOption x) => x.Title == (StringNames)275).ToList().First(), __instance.transform);
-				var obj = option.gameObject.activeSelf;
+				var wasActive = option.gameObject.activeSelf;
 
 				if (option != null)
 				{
@@ -318,7 +318,7 @@ namespace TownOfImpostors.Wrappers
 					option.transform.GetChild(2).gameObject.SetActive(false);
 					// Clones of inactive templates are shown but their button is disabled, so the
 					// row cannot be toggled.
-					if (!obj)
+					if (!wasActive)
 					{
 						option.GetComponentInChildren<PassiveButton>().enabled = false;
 						option.gameObject.SetActive(true);
@@ -344,9 +344,9 @@ namespace TownOfImpostors.Wrappers
 					option.ValidRange.min = 0f;
 					option.ValidRange.max = 100f;
 					option.Increment = 5f;
-					string text = "";
-					TranslationPatch.Prefix(option.Title, ref text);
-					option.TitleText.Text = text;
+					string translatedTitle = "";
+					TranslationPatch.Prefix(option.Title, ref translatedTitle);
+					option.TitleText.Text = translatedTitle;
 					option.gameObject.AddComponent<OptionBehaviour>();
 				}
 				addedOptions.Add(option);
@@ -365,9 +365,9 @@ namespace TownOfImpostors.Wrappers
 					option.Value = value;
 					option.ValidRange.min = minValue;
 					option.ValidRange.max = maxValue;
-					string text = "";
-					TranslationPatch.Prefix(option.Title, ref text);
-					option.TitleText.Text = text;
+					string translatedTitle = "";
+					TranslationPatch.Prefix(option.Title, ref translatedTitle);
+					option.TitleText.Text = translatedTitle;
 					option.gameObject.AddComponent<OptionBehaviour>();
 				}
 				addedOptions.Add(option);
@@ -389,9 +389,9 @@ namespace TownOfImpostors.Wrappers
 					option.ValidRange.min = minValue;
 					option.ValidRange.max = maxValue;
 					option.Increment = increments;
-					string text = "";
-					TranslationPatch.Prefix(option.Title, ref text);
-					option.TitleText.Text = text;
+					string translatedTitle = "";
+					TranslationPatch.Prefix(option.Title, ref translatedTitle);
+					option.TitleText.Text = translatedTitle;
 					option.gameObject.AddComponent<OptionBehaviour>();
 				}
 				addedOptions.Add(option);
@@ -402,7 +402,7 @@ namespace TownOfImpostors.Wrappers
 			{
 				_optionIndex++;
 				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<ToggleOption>(true).Where((ToggleOption x) => x.Title == (StringNames)275).ToList().First(), __instance.transform);
-				var obj = option.gameObject.activeSelf;
+				var wasActive = option.gameObject.activeSelf;
 				if (option != null)
 				{
 					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(OnValueChanged);
@@ -410,11 +410,11 @@ namespace TownOfImpostors.Wrappers
 					option.Title = title;
 					// Only a stored 1 counts as checked.
 					option.CheckMark.enabled = (value == 1 ? true : false);
-					string text = "";
-					TranslationPatch.Prefix(option.Title, ref text);
-					option.TitleText.Text = text;
+					string translatedTitle = "";
+					TranslationPatch.Prefix(option.Title, ref translatedTitle);
+					option.TitleText.Text = translatedTitle;
 					option.gameObject.AddComponent<OptionBehaviour>();
-					if (!obj)
+					if (!wasActive)
 					{
 						option.GetComponentInChildren<PassiveButton>().enabled = false;
 						option.gameObject.SetActive(true);
@@ -448,10 +448,10 @@ namespace TownOfImpostors.Wrappers
 				{
 					if (__instance.Title == (StringNames)CustomGameOptions.Options[i].Reference)
 					{
-						string text = "";
-						TranslationPatch.Prefix(__instance.Title, ref text);
-						__instance.TitleText.Text = text;
-						__instance.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(SetterIssuer.OnValueChanged);
+						string translatedTitle = "";
+						TranslationPatch.Prefix(__instance.Title, ref translatedTitle);
+						__instance.TitleText.Text = translatedTitle;
+						__instance.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(GameOptionsMenuStartPatch.OnValueChanged);
 						__instance.Value = CustomGameOptions.Options[i].Value;
 						__instance.enabled = true;
 						return false;
@@ -470,11 +470,11 @@ namespace TownOfImpostors.Wrappers
 				{
 					if (__instance.Title == (StringNames)CustomGameOptions.Options[i].Reference)
 					{
-						string text = "";
-						TranslationPatch.Prefix(__instance.Title, ref text);
-						__instance.TitleText.Text = text;
+						string translatedTitle = "";
+						TranslationPatch.Prefix(__instance.Title, ref translatedTitle);
+						__instance.TitleText.Text = translatedTitle;
 						__instance.CheckMark.enabled = (CustomGameOptions.Options[i].Value == 1 ? true : false);
-						__instance.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(SetterIssuer.OnValueChanged);
+						__instance.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(GameOptionsMenuStartPatch.OnValueChanged);
 						__instance.enabled = true;
 						return false;
 					}
@@ -502,14 +502,14 @@ namespace TownOfImpostors.Wrappers
 				// Shrinks the settings text once, on first use, to 0.6 scale.
 				if (!VersionText.HasReactorText)
 				{
-					if (accountPredicate == null)
+					if (GameSettingsText == null)
 					{
 						var gameObject = GameObject.Find("GameSettings");
 						if (gameObject != null)
 						{
-							accountPredicate = gameObject.GetComponent<TextRenderer>();
-							accountPredicate.scale = 0.6f;
-							accountPredicate.RefreshMesh();
+							GameSettingsText = gameObject.GetComponent<TextRenderer>();
+							GameSettingsText.scale = 0.6f;
+							GameSettingsText.RefreshMesh();
 						}
 					}
 				}
@@ -583,8 +583,8 @@ namespace TownOfImpostors.Wrappers
 							{
 								// Modifier pairs work the same way: entry j holds the chance, and
 								// entry j + 1 holds an on/off flag.
-								string val = CustomGameOptions.Options[j + 1].Value == 1 ? "On" : "Off";
-								builder.AppendLine("[" + CustomGameOptions.Modifiers[i].HexColor + "]" + CustomGameOptions.Modifiers[i].Name + "[FFFFFFFF]: " + string.Format("{0} ({1}%)", val, CustomGameOptions.Options[j].Value));
+								string onOffText = CustomGameOptions.Options[j + 1].Value == 1 ? "On" : "Off";
+								builder.AppendLine("[" + CustomGameOptions.Modifiers[i].HexColor + "]" + CustomGameOptions.Modifiers[i].Name + "[FFFFFFFF]: " + string.Format("{0} ({1}%)", onOffText, CustomGameOptions.Options[j].Value));
 							}
 						}
 					}
@@ -605,8 +605,8 @@ namespace TownOfImpostors.Wrappers
 								{
 									if (CustomGameOptions.Options[j].OptionType == Composer.OptionType.Toggle)
 									{
-										string val = CustomGameOptions.Options[j].Value == 1 ? "On" : "Off";
-										builder.AppendLine(CustomGameOptions.Options[j].Title + ": " + val);
+										string onOffText = CustomGameOptions.Options[j].Value == 1 ? "On" : "Off";
+										builder.AppendLine(CustomGameOptions.Options[j].Title + ": " + onOffText);
 									}
 									else if (CustomGameOptions.Options[j].OptionType == Composer.OptionType.NumberCD)
 									{
@@ -646,21 +646,21 @@ namespace TownOfImpostors.Wrappers
 					}
 					catch { }
 				}
-				// Pushes the freshly read values into the widgets built in SetterIssuer.Postfix so
+				// Pushes the freshly read values into the widgets built in GameOptionsMenuStartPatch.Postfix so
 				// the open menu shows them. The GetType() checks compare exact types, so a
 				// subclass of NumberOption or ToggleOption matches neither branch and is left
 				// unchanged.
 				for (int i = 0; i < customOptions.Count; ++i)
 				{
-					if (customOptions[i]._ItemIssuer != null)
+					if (customOptions[i].Option != null)
 					{
-						if (((object)customOptions[i]._ItemIssuer).GetType() == typeof(NumberOption))
+						if (((object)customOptions[i].Option).GetType() == typeof(NumberOption))
 						{
-							((NumberOption)customOptions[i]._ItemIssuer).Value = CustomGameOptions.GetValueFromReference(customOptions[i]._ReponseIssuer);
+							((NumberOption)customOptions[i].Option).Value = CustomGameOptions.GetValueFromReference(customOptions[i].Reference);
 						}
-						else if (((object)customOptions[i]._ItemIssuer).GetType() == typeof(ToggleOption))
+						else if (((object)customOptions[i].Option).GetType() == typeof(ToggleOption))
 						{
-							((ToggleOption)customOptions[i]._ItemIssuer).CheckMark.enabled = (CustomGameOptions.GetValueFromReference(customOptions[i]._ReponseIssuer) == 1 ? true : false);
+							((ToggleOption)customOptions[i].Option).CheckMark.enabled = (CustomGameOptions.GetValueFromReference(customOptions[i].Reference) == 1 ? true : false);
 						}
 					}
 				}

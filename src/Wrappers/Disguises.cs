@@ -7,38 +7,38 @@ using UnityEngine;
 
 namespace TownOfImpostors.Wrappers
 {
-    public static class Mapping
+    public static class Disguises
     {
 
         /// <summary>
         /// Snapshot of one player's look taken before any disguise, used to put it back later.
         /// </summary>
-        public class AttrTask
+        public class OriginalLook
         {
-            public int _CodeTask;
-            public uint rulesTask;
-            public uint m_MappingTask;
-            public uint expressionTask;
-            public string _ComparatorTask;
-            public Color m_AdvisorTask;
+            public int ColorId;
+            public uint SkinId;
+            public uint HatId;
+            public uint PetId;
+            public string Name;
+            public Color NameColor;
         }
         public static void AddOriginalLook(PlayerControl refPlayer)
         {
             // The map is only null if something sets it to null; an empty map still records.
-            if (expression == null) return;
+            if (OriginalLooks == null) return;
 
             // First snapshot wins: a player already recorded keeps the look captured earlier, so
             // calling this while disguised cannot overwrite the true look.
-            if (!expression.ContainsKey(refPlayer.PlayerId))
+            if (!OriginalLooks.ContainsKey(refPlayer.PlayerId))
             {
-                expression.Add(refPlayer.PlayerId, new AttrTask()
+                OriginalLooks.Add(refPlayer.PlayerId, new OriginalLook()
                 {
-                    _CodeTask = PlayerExtensions.GetColorId(refPlayer),
-                    rulesTask = PlayerExtensions.GetSkinId(refPlayer),
-                    m_MappingTask = PlayerExtensions.GetHatId(refPlayer),
-                    expressionTask = PlayerExtensions.GetPetId(refPlayer),
-                    _ComparatorTask = PlayerExtensions.GetPlayerName(refPlayer),
-                    m_AdvisorTask = refPlayer.nameText.Color
+                    ColorId = PlayerExtensions.GetColorId(refPlayer),
+                    SkinId = PlayerExtensions.GetSkinId(refPlayer),
+                    HatId = PlayerExtensions.GetHatId(refPlayer),
+                    PetId = PlayerExtensions.GetPetId(refPlayer),
+                    Name = PlayerExtensions.GetPlayerName(refPlayer),
+                    NameColor = refPlayer.nameText.Color
                 });
             }
         }
@@ -46,30 +46,30 @@ namespace TownOfImpostors.Wrappers
         {
             // Any entry counts as disguised, even one mapping a player to itself after
             // ResetCurrentDisguises.
-            return m_Comparator.ContainsKey(playerControl.PlayerId);
+            return DisguisedAs.ContainsKey(playerControl.PlayerId);
         }
         public static bool IsDisguised(this GameData.OFKOJOKOOAK playerInfo)
         {
-            return m_Comparator.ContainsKey(PlayerExtensions.GetPlayerId(playerInfo));
+            return DisguisedAs.ContainsKey(PlayerExtensions.GetPlayerId(playerInfo));
         }
         public static PlayerControl GetDisguise(this PlayerControl playerControl)
         {
             // Throws KeyNotFoundException when the player has no entry; check IsDisguised first.
-            return Utils.GetPlayerById(m_Comparator[playerControl.PlayerId]);
+            return Utils.GetPlayerById(DisguisedAs[playerControl.PlayerId]);
         }
         public static PlayerControl GetDisguise(this GameData.OFKOJOKOOAK playerInfo)
         {
-            return Utils.GetPlayerById(m_Comparator[PlayerExtensions.GetPlayerId(playerInfo)]);
+            return Utils.GetPlayerById(DisguisedAs[PlayerExtensions.GetPlayerId(playerInfo)]);
         }
         /// <summary>
         /// Keyed by player id; holds each player's original look.
         /// </summary>
-        public static Dictionary<byte, AttrTask> expression = new Dictionary<byte, AttrTask>();
+        public static Dictionary<byte, OriginalLook> OriginalLooks = new Dictionary<byte, OriginalLook>();
         /// <summary>
         /// Maps a player id to the id of the player whose look they wear. An id mapped to itself is
         /// a player back in their own look.
         /// </summary>
-        public static Dictionary<byte, byte> m_Comparator = new Dictionary<byte, byte>();
+        public static Dictionary<byte, byte> DisguisedAs = new Dictionary<byte, byte>();
         /// <summary>
         /// Records every present player not already recorded; players recorded earlier keep their
         /// first snapshot.
@@ -80,37 +80,37 @@ namespace TownOfImpostors.Wrappers
             {
                 if (PlayerControl.AllPlayerControls[i] != null)
                 {
-                    if (!expression.ContainsKey(PlayerControl.AllPlayerControls[i].PlayerId))
+                    if (!OriginalLooks.ContainsKey(PlayerControl.AllPlayerControls[i].PlayerId))
                     {
-                        expression.Add(PlayerControl.AllPlayerControls[i].PlayerId, new AttrTask()
+                        OriginalLooks.Add(PlayerControl.AllPlayerControls[i].PlayerId, new OriginalLook()
                         {
-                            _CodeTask = PlayerExtensions.GetColorId(PlayerControl.AllPlayerControls[i]),
-                            rulesTask = PlayerExtensions.GetSkinId(PlayerControl.AllPlayerControls[i]),
-                            m_MappingTask = PlayerExtensions.GetHatId(PlayerControl.AllPlayerControls[i]),
-                            expressionTask = PlayerExtensions.GetPetId(PlayerControl.AllPlayerControls[i]),
-                            _ComparatorTask = PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[i]),
-                            m_AdvisorTask = PlayerControl.AllPlayerControls[i].nameText.Color
+                            ColorId = PlayerExtensions.GetColorId(PlayerControl.AllPlayerControls[i]),
+                            SkinId = PlayerExtensions.GetSkinId(PlayerControl.AllPlayerControls[i]),
+                            HatId = PlayerExtensions.GetHatId(PlayerControl.AllPlayerControls[i]),
+                            PetId = PlayerExtensions.GetPetId(PlayerControl.AllPlayerControls[i]),
+                            Name = PlayerExtensions.GetPlayerName(PlayerControl.AllPlayerControls[i]),
+                            NameColor = PlayerControl.AllPlayerControls[i].nameText.Color
                         });
                     }
                 }
             }
         }
-        public static PlayerControl _Advisor = null;
-        public static bool _Exception = false;
+        public static PlayerControl SampledPlayer = null;
+        public static bool LocalDisguiseActive = false;
         /// <summary>
-        /// Restores the recorded look on every player with an entry in m_Comparator, then maps each
+        /// Restores the recorded look on every player with an entry in DisguisedAs, then maps each
         /// of them back to themselves.
         /// </summary>
         public static void ClearAllDisguises()
         {
-            _Exception = false;
-            if (expression != null)
+            LocalDisguiseActive = false;
+            if (OriginalLooks != null)
             {
                 // Keys are copied to a list so the dictionary is not enumerated while the loop
                 // runs.
-                List<byte> list = expression.Keys.ToList();
+                List<byte> playerIds = OriginalLooks.Keys.ToList();
 
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < playerIds.Count; i++)
                 {
                     for (int j = 0; j < PlayerControl.AllPlayerControls.Count; j++)
                     {
@@ -120,16 +120,16 @@ namespace TownOfImpostors.Wrappers
                             // without one keep their current look.
                             if (PlayerControl.AllPlayerControls[j].IsDisguised())
                             {
-                                if (PlayerControl.AllPlayerControls[j].PlayerId == list[i])
+                                if (PlayerControl.AllPlayerControls[j].PlayerId == playerIds[i])
                                 {
-                                    PlayerControl.AllPlayerControls[j].SetColor(expression[list[i]]._CodeTask);
-                                    PlayerControl.AllPlayerControls[j].SetSkin(expression[list[i]].rulesTask);
+                                    PlayerControl.AllPlayerControls[j].SetColor(OriginalLooks[playerIds[i]].ColorId);
+                                    PlayerControl.AllPlayerControls[j].SetSkin(OriginalLooks[playerIds[i]].SkinId);
                                     // The hat takes the original colour id as well, so it must
                                     // match the colour restored just above.
-                                    PlayerControl.AllPlayerControls[j].SetHat(expression[list[i]].m_MappingTask, expression[list[i]]._CodeTask);
-                                    PlayerControl.AllPlayerControls[j].SetPet(expression[list[i]].expressionTask);
-                                    PlayerControl.AllPlayerControls[j].SetName(expression[list[i]]._ComparatorTask, false);
-                                    PlayerControl.AllPlayerControls[j].nameText.Color = expression[list[i]].m_AdvisorTask;
+                                    PlayerControl.AllPlayerControls[j].SetHat(OriginalLooks[playerIds[i]].HatId, OriginalLooks[playerIds[i]].ColorId);
+                                    PlayerControl.AllPlayerControls[j].SetPet(OriginalLooks[playerIds[i]].PetId);
+                                    PlayerControl.AllPlayerControls[j].SetName(OriginalLooks[playerIds[i]].Name, false);
+                                    PlayerControl.AllPlayerControls[j].nameText.Color = OriginalLooks[playerIds[i]].NameColor;
                                     // While CommsAnonymity.val is set, restored pets are made fully
                                     // transparent (alpha 0) and handed to CommsAnonymity.
                                     if (PlayerControl.AllPlayerControls[j].CurrentPet != null && Workers.CommsAnonymity.IsActive)
@@ -161,15 +161,15 @@ namespace TownOfImpostors.Wrappers
         }
         public static void ResetCurrentDisguises()
         {
-            if (m_Comparator != null)
+            if (DisguisedAs != null)
             {
-                List<byte> list = m_Comparator.Keys.ToList();
+                List<byte> playerIds = DisguisedAs.Keys.ToList();
 
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < playerIds.Count; i++)
                 {
                     // Assigning to existing keys does not change the key set, so editing inside
                     // this loop is allowed.
-                    m_Comparator[list[i]] = list[i];
+                    DisguisedAs[playerIds[i]] = playerIds[i];
                 }
             }
         }
@@ -177,10 +177,10 @@ namespace TownOfImpostors.Wrappers
         {
             // Must run before the maps are cleared, since restoring reads both of them.
             ClearAllDisguises();
-            _Advisor = null;
-            expression.Clear();
-            m_Comparator.Clear();
-            _Exception = false;
+            SampledPlayer = null;
+            OriginalLooks.Clear();
+            DisguisedAs.Clear();
+            LocalDisguiseActive = false;
         }
     }
 }

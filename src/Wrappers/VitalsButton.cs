@@ -8,9 +8,9 @@ namespace TownOfImpostors.Wrappers;
 /// <summary>
 /// Opens vitals remotely.
 /// </summary>
-public class DescriptorIssuerWrapper : CustomButton
+public class VitalsButton : CustomButton
 {
-    public DescriptorIssuerWrapper(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public VitalsButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
@@ -21,12 +21,12 @@ public class DescriptorIssuerWrapper : CustomButton
             // Both the usable distance and the player position are saved before either is changed.
             // The player is moved onto VitalsConsole for the Invoke, then both are restored
             // in reverse.
-            float _Bufferredistance = ConsoleCache.VitalsConsole.usableDistance;
+            float savedUsableDistance = ConsoleCache.VitalsConsole.usableDistance;
             UnityEngine.Vector3 playerPosition = PlayerControl.LocalPlayer.transform.position;
                 ConsoleCache.VitalsConsole.usableDistance = 99999f;
                 PlayerControl.LocalPlayer.transform.position = ConsoleCache.VitalsConsole.transform.position;
                 ConsoleCache.VitalsPassiveButton.OnClick.Invoke();
-                ConsoleCache.VitalsConsole.usableDistance = _Bufferredistance;
+                ConsoleCache.VitalsConsole.usableDistance = savedUsableDistance;
             PlayerControl.LocalPlayer.transform.position = playerPosition;
             StartCooldown();
             // With AgentShareCooldown on, all agent abilities go on cooldown together.

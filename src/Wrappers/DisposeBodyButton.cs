@@ -9,9 +9,9 @@ namespace TownOfImpostors.Wrappers;
 /// <summary>
 /// Disposes of the body the local player holds.
 /// </summary>
-public class StrategyIssuerWrapper : CustomButton
+public class DisposeBodyButton : CustomButton
 {
-    public StrategyIssuerWrapper(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
+    public DisposeBodyButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
     }
 
