@@ -437,7 +437,7 @@ namespace TownOfImpostors.Common
                                 {
                                     playerPoints[keys[k]].NameLabel.Text = PlayerExtensions.GetPlayerName(player);
                                 }
-                                // When CommsAnonymity.val is set, a tracked player is also drawn in the
+                                // When CommsAnonymity.IsActive is set, a tracked player is also drawn in the
                                 // client colour and their name is hidden, the same as a scanner
                                 // reveal.
                                 if (CommsAnonymity.IsActive)

@@ -140,7 +140,7 @@ namespace TownOfImpostors.Common
 
         public static void SetupName(this PlayerControl playerControl, Role roleTitle) 
         {
-            // Falls back to CustomRoles.tag when the title is neither Template nor a key of
+            // Falls back to CustomRoles.CrewmateInfo when the title is neither Impostor nor a key of
             // Roles.
             CustomRoles.RoleInfo roleInfo = CustomRoles.CrewmateInfo;
             if (roleTitle == Role.Impostor)

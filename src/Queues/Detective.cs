@@ -163,7 +163,7 @@ namespace TownOfImpostors.Queues
 
             if (!bloodprint)
             {
-                // The anonymous option or CommsAnonymity.val makes every print the same grey.
+                // The anonymous option or CommsAnonymity.IsActive makes every print the same grey.
                 if (CustomGameOptions.GetBoolFromReference(OptionReference.AnonymousFootprints) || Workers.CommsAnonymity.IsActive)
                 {
                     spriteRenderer.color = Detective.AnonymousFootprintColor;

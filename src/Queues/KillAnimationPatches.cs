@@ -47,7 +47,7 @@ public static class KillAnimationPatches
         {
             if (Disguises.OriginalLooks != null && killerInfo != null && victimInfo != null)
             {
-                // Only players with a saved entry in expression are restored.
+                // Only players with a saved entry in OriginalLooks are restored.
                 if (Disguises.OriginalLooks.ContainsKey(killerInfo.GetPlayerId()))
                 {
                     var savedLook = Disguises.OriginalLooks[killerInfo.GetPlayerId()];

@@ -28,8 +28,8 @@ namespace TownOfImpostors.Workers
         public static List<SpriteRenderer> UnusedRenderers = new List<SpriteRenderer>();
         public static Dictionary<byte, SpriteRenderer> BodyRenderers = new Dictionary<byte, SpriteRenderer>();
         /// <summary>
-        /// Runs every frame. val follows whether the local player holds a FixComms task, and
-        /// dispatcher makes the start and end transitions fire only once each.
+        /// Runs every frame. IsActive follows whether the local player holds a FixComms task, and
+        /// EveryoneAnonymous makes the start and end transitions fire only once each.
         /// </summary>
         public static void CheckCommsSabotageActive()
         {

@@ -55,7 +55,7 @@ namespace TownOfImpostors.Workers
 
         public override bool CanUse()
         {
-            // Unusable until a DNA sample has been taken, and also while CommsAnonymity.val is true.
+            // Unusable until a DNA sample has been taken, and also while CommsAnonymity.IsActive is true.
             if (PlayerControl.LocalPlayer == null || CommsAnonymity.IsActive || Disguises.SampledPlayer == null)
             {
                 return false;

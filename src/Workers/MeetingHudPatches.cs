@@ -278,7 +278,7 @@ namespace TownOfImpostors.Workers
                             }
                         }
 
-                        // When CommsAnonymity.val is set, the queued colours are not applied. Only the
+                        // When CommsAnonymity.IsActive is set, the queued colours are not applied. Only the
                         // local player's own name is coloured and every other name is reset to its
                         // name without role.
                         if (Workers.CommsAnonymity.IsActive)

@@ -130,7 +130,7 @@ namespace TownOfImpostors.Wrappers
                                     PlayerControl.AllPlayerControls[j].SetPet(OriginalLooks[playerIds[i]].PetId);
                                     PlayerControl.AllPlayerControls[j].SetName(OriginalLooks[playerIds[i]].Name, false);
                                     PlayerControl.AllPlayerControls[j].nameText.Color = OriginalLooks[playerIds[i]].NameColor;
-                                    // While CommsAnonymity.val is set, restored pets are made fully
+                                    // While CommsAnonymity.IsActive is set, restored pets are made fully
                                     // transparent (alpha 0) and handed to CommsAnonymity.
                                     if (PlayerControl.AllPlayerControls[j].CurrentPet != null && Workers.CommsAnonymity.IsActive)
                                     {
