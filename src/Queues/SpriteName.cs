@@ -1,8 +1,7 @@
 namespace TownOfImpostors.Queues
 {
     /// <summary>
-    /// Key of each embedded sprite. Common/OperativeGadgets.cs reads the map markers by number (32, 46, 47
-    /// and 48), so the members keep their declared order.
+    /// Key of each embedded sprite. A member's name is the file name of its sprite under Resources.
     /// </summary>
     public enum SpriteName
     {
