@@ -1,7 +1,8 @@
 namespace TownOfImpostors.Common
 {
     /// <summary>
-    /// Button group. None is zero and stays out of the group layout.
+    /// Layout group of a custom button, named after the role whose buttons it holds. None is zero
+    /// and stays out of the group layout.
     /// </summary>
     public enum ButtonGroup
     {

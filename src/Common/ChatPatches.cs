@@ -594,7 +594,7 @@ namespace TownOfImpostors.Common {
 					}
 
 					// This runs for every string while an exiled player is set, removing the
-					// exiled role's description line from any string that contains it.
+					// line with the exiled role's name from any string that contains it.
 					__result = __result.Replace("\n" + roleDescSuffix, "");
 				}
 			}

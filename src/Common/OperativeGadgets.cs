@@ -429,7 +429,7 @@ namespace TownOfImpostors.Common
                             playerPoints[keys[k]].Point.transform.localPosition = pos;
                             // Tracker reveals take priority over scanner reveals. A tracked player
                             // is shown in their own colours with their name, and a scanned player
-                            // in the client colour with no name.
+                            // in the anonymous colour with no name.
                             if (RevealedByTracker(player))
                             {
                                 playerPoints[keys[k]].Point.enabled = true;
@@ -438,7 +438,7 @@ namespace TownOfImpostors.Common
                                     playerPoints[keys[k]].NameLabel.Text = PlayerExtensions.GetPlayerName(player);
                                 }
                                 // When CommsAnonymity.IsActive is set, a tracked player is also drawn in the
-                                // client colour and their name is hidden, the same as a scanner
+                                // anonymous colour and their name is hidden, the same as a scanner
                                 // reveal.
                                 if (CommsAnonymity.IsActive)
                                 {
