@@ -17,7 +17,7 @@ namespace TownOfImpostors.Composer
 
         /// <summary>
         /// The plain crew and impostor entries are not in Roles. They are never counted,
-        /// rolled or assigned, and only serve as GetRole's fallback results.
+        /// rolled or assigned, and hold what is shown for players with no custom role.
         /// </summary>
         public static RoleInfo CrewmateInfo = new()
         {
@@ -463,7 +463,7 @@ namespace TownOfImpostors.Composer
                     if (!allPlayers[i].IsDisconnected() && !allPlayers[i].IsDead() && !allPlayers[i].IsImpostor() && allPlayers[i].GetPlayerId().HasNoSpecialRole())
                     {
                         // The integer overload of Range excludes its upper bound, so the index
-                        // always stays within roles.Count.
+                        // always stays within the pool.
                         var roleIndex = UnityEngine.Random.Range(0, roles.Count);
                         var role = roles[roleIndex];
                         // Each drawn role is removed from the pool, so the pool's size caps how

@@ -22,8 +22,8 @@ public class DestroyDecoyButton : CustomButton
         base.Setup();
         onShow = () => StartCooldown();
         onCooldownEnd = () => RpcHandler.RpcDestroyDecoy(PlayerControl.LocalPlayer.PlayerId);
-        // The position is shifted with +=, relative to where it already is, so a second Setup call
-        // would move the timer text again.
+        // The timer text is shifted with +=, relative to where base.Setup left it on this button's
+        // fresh copy of the kill button.
         killButtonManager.TimerText.transform.localPosition += new UnityEngine.Vector3(-0.15f, 0.1f, 0f);
         killButtonManager.TimerText.transform.localScale = new UnityEngine.Vector3(0.6f, 0.6f);
 

@@ -22,8 +22,8 @@ public class ScannerButton : CustomButton
     public override void Setup()
     {
         base.Setup();
-        // Clone of the timer text used as the charge counter. It is offset relative to its current
-        // position, so Setup must run only once.
+        // Clone of the timer text used as the charge counter, shifted from where the timer text
+        // sits.
         chargesText = UnityEngine.Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
         chargesText.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
         chargesText.transform.position += new Vector3(-0.4f, 0.15f, 0f);
