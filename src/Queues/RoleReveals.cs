@@ -20,8 +20,7 @@ namespace TownOfImpostors.Queues
         public static HashSet<byte> DeadRevealedPlayers            = new HashSet<byte>();
 
         /// <summary>
-        /// Ties one arrow to the player it points at. Target is the target and
-        /// Arrow is the arrow component.
+        /// Ties one arrow to the player it points at.
         /// </summary>
         public class TargetArrow
         {

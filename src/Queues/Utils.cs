@@ -111,8 +111,8 @@ namespace TownOfImpostors.Queues {
         }
 
         /// <summary>
-        /// refplayer must not be null, because its PlayerId is read for every candidate. Returns
-        /// null when no player qualifies.
+        /// The reference player must not be null, because its PlayerId is read for every
+        /// candidate. Returns null when no player qualifies.
         /// </summary>
         public static PlayerControl GetClosestPlayer(PlayerControl refplayer, bool raycastObjects) {
             double closestDistance = double.MaxValue;
