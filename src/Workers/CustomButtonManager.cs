@@ -180,10 +180,10 @@ namespace TownOfImpostors.Workers
 
             Buttons.Add(button);
 
-            // Group TYPE_ONE, the default and the zero value here, is kept out of the group lists
+            // Group None, the default and the zero value here, is kept out of the group lists
             // and so never gets a layout slot or a hotkey. Any other group must be a key of
             // ButtonGroups, or the indexer throws.
-            if (button.container != 0)
+            if (button.container != ButtonGroup.None)
             {
                 ButtonGroups[button.container].Add(button);
             }
@@ -221,10 +221,9 @@ namespace TownOfImpostors.Workers
 
                 for (int i = 0; i < groups.Count; i++)
                 {
-                    // This list is replaced by TryGetValue; only the list stored in the dictionary
-                    // is cleared, so the group keeps the same list instance.
-                    var buttonList = new List<CustomButton>();
-                    if (ButtonGroups.TryGetValue(groups[i], out buttonList))
+                    // Only the list stored in the dictionary is cleared, so the group keeps the
+                    // same list instance.
+                    if (ButtonGroups.TryGetValue(groups[i], out var buttonList))
                     {
                         buttonList.Clear();
                     }
@@ -263,7 +262,7 @@ namespace TownOfImpostors.Workers
                         // gives (1, 1). It is set before visCount is advanced, so a button takes
                         // the slot of the count of distinct enabled orders already seen, and
                         // buttons sharing a group order land on the same slot.
-                        groupButtons[j].positionOffset = new Vector2(1f * (visCount % 4), visCount / 4 * 1f);
+                        groupButtons[j].positionOffset = new Vector2(visCount % 4, visCount / 4);
                         
                         // Only the first enabled button with a given group order advances the
                         // count, so buttons sharing an order (such as a pair that swap in and out)
@@ -313,8 +312,8 @@ namespace TownOfImpostors.Workers
 
         private static void UpdateButtons()
         {
-            // The player sprite and material are fetched lazily once the button exists and test is
-            // still null, and retried every frame until they are set.
+            // The player sprite and material are fetched lazily once the button exists and its
+            // playerSprite is still null, and retried every frame until they are set.
             if (SampleDnaButton != null) 
             {
                 if (SampleDnaButton.playerSprite == null)
@@ -383,7 +382,7 @@ namespace TownOfImpostors.Workers
 
             DisposeBodyButton = (DisposeBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisposeBodyCooldown, SpriteName.DISPOSE_BODY_SPRITE, 
                                                 new Vector2(1f, 0f), ButtonType.BUTTON_TYPE_DISPOSE_BODY, ButtonGroup.Two, groupOrder: 1);
-            // Group order 0 in TYPE_FOUR, ahead of the two order-1 buttons created above; slot
+            // Group order 0 in the Doctor's group, ahead of the two order-1 buttons created above; slot
             // order still follows creation order within the group.
             ReviveButton = (ReviveButton)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.DoctorReviveCooldown, SpriteName.REANIMATE_SPRITE, 
                                                 Vector2.zero, ButtonType.BUTTON_TYPE_REVIVE, ButtonGroup.Four, groupOrder: 0);
@@ -435,7 +434,7 @@ namespace TownOfImpostors.Workers
             ScannerButton = (ScannerButton)CreateCustomButton(ButtonCategory.Operative, __instance, OptionReference.OperativeScannerCooldown, SpriteName.MONIT_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SCANNER, ButtonGroup.Seven, groupOrder: 1);
 
-            // The group TYPE_IMPOSTOR is a key of ButtonGroups, so these buttons are laid
+            // The Jester's group is a key of ButtonGroups, so these buttons are laid
             // out like any other group.
             JesterDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.MARK_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Impostor);

@@ -135,7 +135,7 @@ namespace TownOfImpostors.Workers
                         }
                     }
                     // The other side of the Informant pass: impostors can be shown which player is
-                    // the Informant, once that Informant has an RevealedPlayers entry.
+                    // the Informant, once that Informant has a RevealedPlayers entry.
                     if (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.ImpostorNotified))
                     {
                         if (Common.PlayerExtensions.PlayerDataNotNull(PlayerControl.LocalPlayer) && Common.PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer))
@@ -170,8 +170,7 @@ namespace TownOfImpostors.Workers
                 List<Queues.Role> keys = Composer.CustomRoles.Roles.Keys.ToList();
                 for (int v = 0; v < keys.Count; v++)
                 {
-                    Composer.CustomRoles.RoleEntry descriptor = null;
-                    if (Composer.CustomRoles.Roles.TryGetValue(keys[v], out descriptor))
+                    if (Composer.CustomRoles.Roles.TryGetValue(keys[v], out Composer.CustomRoles.RoleEntry descriptor))
                     {
                         if (descriptor.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.ShowSheriff) && keys[v] == Queues.Role.Sheriff))
                         {

@@ -19,7 +19,7 @@ namespace TownOfImpostors.Workers
     {
         public static PlayerControl FriendlyFireTarget;
 
-        //This class checks for when each player loads in. Remote players are added
+        //This patch checks for when each player loads in. Remote players are added
         //to the version dictionary and the local player sends its version number
         //to the others once.
         public static bool VersionSent = false;

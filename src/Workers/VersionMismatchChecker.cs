@@ -49,8 +49,7 @@ namespace TownOfImpostors.Workers {
             // The keys are copied first, so the loop works on a fixed list of IDs.
             List<byte> playerIds = PlayerVersions.Keys.ToList();
             for (int i = 0; i < playerIds.Count; i++) {
-                string version = "";
-                if (PlayerVersions.TryGetValue(playerIds[i], out version)) {
+                if (PlayerVersions.TryGetValue(playerIds[i], out string version)) {
                     if (version != "1.8.1") {
                         return true;
                     }
