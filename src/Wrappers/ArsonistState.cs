@@ -25,7 +25,7 @@ namespace TownOfImpostors.Wrappers
         public static PlayerControl ClosestTarget = null;
         /// <summary>
         /// Doused players by id. Membership is what CheckDousedPlayers, GetClosestPlayer and
-        /// DousingTargetUpdate playerSprite.
+        /// DousingTargetUpdate check.
         /// </summary>
         public static Dictionary<byte, DousedIcon> DousedPlayers = new Dictionary<byte, DousedIcon>();
         /// <summary>

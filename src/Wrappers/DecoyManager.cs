@@ -518,7 +518,7 @@ public static class DecoyManager
         decoy.transform.position = playerPosition;
         if (DecoyManager.Decoys[refPlayerId].Pet != null)
         {
-            // Read after the decoy has moved. A child's decoyPetLocalPosition is unchanged by moving its
+            // Read after the decoy has moved. A child's localPosition is unchanged by moving its
             // parent, so writing it back below keeps the pet in its spot relative to the decoy.
             decoyPetLocalPosition = DecoyManager.Decoys[refPlayerId].Pet.transform.localPosition;
         }

@@ -188,11 +188,10 @@ namespace TownOfImpostors.Wrappers
 					}
 				}
 
-				var options = __instance.IGFJIPMAJHF;
 				// Appends the new rows to the menu's option array. The bookmark offsets, and the
 				// scroller bound in GameOptionsMenuUpdatePatch, are both computed from this
 				// combined array, so this must run before CreateBookmarks.
-				var allOptions = options.ToArray().Concat(addedOptions).ToArray();
+				var allOptions = __instance.IGFJIPMAJHF.ToArray().Concat(addedOptions).ToArray();
 				__instance.IGFJIPMAJHF = allOptions;
 				CreateBookmarks(__instance);
 			}

@@ -33,7 +33,7 @@ namespace TownOfImpostors.Wrappers
             public static void Postfix(MDIMNFHLFBN __instance)
             {
                 // Players with no special role get the default name setup: ImpostorInfo for
-                // impostors, tag for everyone else.
+                // impostors, CrewmateInfo for everyone else.
                 if (CustomRoles.HasNoSpecialRole(PlayerControl.LocalPlayer.PlayerId))
                 {
                     if (PlayerControl.LocalPlayer.IsImpostor())
