@@ -7,12 +7,12 @@ namespace TownOfImpostors.Common
     public enum ButtonGroup
     {
         None,
-        Two,
-        Three,
-        Four,
-        Five,
-        Six,
-        Seven,
-        Impostor
+        Impostor,
+        Agent,
+        Doctor,
+        Arsonist,
+        Trickster,
+        Operative,
+        Jester
     }
 }

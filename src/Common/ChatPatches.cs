@@ -149,7 +149,7 @@ namespace TownOfImpostors.Common {
 			/// </summary>
 			public static bool Prefix(
 				[HarmonyArgument(0)] PlayerControl pc,
-				[HarmonyArgument(1)] ref string resultsString) {
+				[HarmonyArgument(1)] ref string chatText) {
 				tempPlayerName = PlayerExtensions.GetPlayerName(pc);
 				PlayerExtensions.SetPlayerName(pc, PlayerExtensions.GetPlayerNameWithoutRole(pc));
 
@@ -160,19 +160,19 @@ namespace TownOfImpostors.Common {
 				    !(PlayerExtensions.IsImpostor(pc) || CustomRoles.IsLover(pc.PlayerId))) return true;
 
 				// Impostor chat and message with prefix
-				if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && CustomGameOptions.GetBoolFromReference(OptionReference.ImpostorComms) && resultsString.StartsWith("!IMP")) {
+				if (PlayerExtensions.IsImpostor(PlayerControl.LocalPlayer) && CustomGameOptions.GetBoolFromReference(OptionReference.ImpostorComms) && chatText.StartsWith("!IMP")) {
 					// This strips the four-character tag that SendChatHackPatch added, before the
 					// channel label is put in front.
-					resultsString = resultsString.Remove(0, 4);
-					resultsString = "<color=red>Impostor Comms: </color>" + resultsString;
+					chatText = chatText.Remove(0, 4);
+					chatText = "<color=red>Impostor Comms: </color>" + chatText;
 					return true;
 				}
 
 				// Lover chat with prefix
-				if (CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId) && resultsString.StartsWith("!LOV")) {
-					resultsString = resultsString.Remove(0, 4);
-					resultsString = "<color=#FF5EDCFF>Lovers Chat: </color>"
-						+ resultsString;
+				if (CustomRoles.IsLover(PlayerControl.LocalPlayer.PlayerId) && chatText.StartsWith("!LOV")) {
+					chatText = chatText.Remove(0, 4);
+					chatText = "<color=#FF5EDCFF>Lovers Chat: </color>"
+						+ chatText;
 					return true;
 				}
 				// Reaching this point means the sender is a live impostor or lover and the message
@@ -565,12 +565,12 @@ namespace TownOfImpostors.Common {
 						case StringNames.ExileTextSN:
 							var roleKeys = CustomRoles.Roles.Keys.ToList();
 							for (int i = 0; i < roleKeys.Count; i++) {
-								CustomRoles.RoleEntry conf = null;
-								if (CustomRoles.Roles.TryGetValue(roleKeys[i], out conf)) {
-									if (conf.PlayerIds.Contains(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())) {
+								CustomRoles.RoleEntry roleEntry = null;
+								if (CustomRoles.Roles.TryGetValue(roleKeys[i], out roleEntry)) {
+									if (roleEntry.PlayerIds.Contains(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())) {
 										// Each role that holds the exiled player overwrites the
 										// text, so the last match in the key list wins.
-										__result = ExileController.Instance.KLHCDCKJHKC.GetPlayerNameWithoutRole() + conf.Info.ExileText;
+										__result = ExileController.Instance.KLHCDCKJHKC.GetPlayerNameWithoutRole() + roleEntry.Info.ExileText;
 									}
 								}
 							}
@@ -584,18 +584,18 @@ namespace TownOfImpostors.Common {
 					}
 
 					Role exiledRole = CustomRoles.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId());
-					string roleDescSuffix = "";
+					string roleName = "";
 					if (exiledRole == Role.Crewmate) {
-						roleDescSuffix = CustomRoles.CrewmateInfo.Name;
+						roleName = CustomRoles.CrewmateInfo.Name;
 					} else if (exiledRole == Role.Impostor) {
-						roleDescSuffix = CustomRoles.ImpostorInfo.Name;
+						roleName = CustomRoles.ImpostorInfo.Name;
 					} else {
-						roleDescSuffix = CustomRoles.Roles[CustomRoles.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())].Info.Name;
+						roleName = CustomRoles.Roles[CustomRoles.GetRole(ExileController.Instance.KLHCDCKJHKC.GetPlayerId())].Info.Name;
 					}
 
 					// This runs for every string while an exiled player is set, removing the
 					// line with the exiled role's name from any string that contains it.
-					__result = __result.Replace("\n" + roleDescSuffix, "");
+					__result = __result.Replace("\n" + roleName, "");
 				}
 			}
 		}

@@ -31,9 +31,9 @@ namespace TownOfImpostors.Common
         }
         public bool hideTimer = false;
         public bool meetingActive = false;
-        public ButtonGroup container;
+        public ButtonGroup buttonGroup;
         public Sprite sprite = null;
-        public int index;
+        public int groupOrder;
         public TextRenderer infoText = null;
         public System.Action onClick;
         public System.Action onShow;

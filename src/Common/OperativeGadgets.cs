@@ -27,14 +27,14 @@ namespace TownOfImpostors.Common
                 herePointTemplate = MapBehaviour.Instance.HerePoint;
                 mapRoot = herePointTemplate.transform.parent;
 
-                var roomNameMask = GameObject.Find("RoomNames");
-                TextRenderer roomNameTextMask = null;
-                if (roomNameMask != null)
+                var roomNames = GameObject.Find("RoomNames");
+                TextRenderer roomNameLabel = null;
+                if (roomNames != null)
                 {
-                    roomNameTextMask = roomNameMask.transform.GetChild(0).GetComponent<TextRenderer>();
+                    roomNameLabel = roomNames.transform.GetChild(0).GetComponent<TextRenderer>();
                 }
 
-                if (herePointTemplate != null && roomNameTextMask != null)
+                if (herePointTemplate != null && roomNameLabel != null)
                 {
                     var count = PlayerControl.AllPlayerControls.Count;
                     for (int i = 0; i < count; i++)
@@ -47,27 +47,27 @@ namespace TownOfImpostors.Common
                         var point = Object.Instantiate(herePointTemplate, mapRoot);
                         // Raising the sorting order draws the copy above the template HerePoint.
                         point.sortingOrder++;
-                        TextRenderer playerNameMask = null;
-                        if (roomNameTextMask != null)
+                        TextRenderer nameLabel = null;
+                        if (roomNameLabel != null)
                         {
-                            playerNameMask = Object.Instantiate(roomNameTextMask, point.transform);
-                            playerNameMask.GetComponent<TextTranslator>().enabled = false;
+                            nameLabel = Object.Instantiate(roomNameLabel, point.transform);
+                            nameLabel.GetComponent<TextTranslator>().enabled = false;
                             // The translator is removed so the copied room label keeps the player
                             // name instead of being re-localised.
-                            Object.Destroy(playerNameMask.GetComponent<TextTranslator>());
-                            playerNameMask.Text = PlayerControl.AllPlayerControls[i].nameText.Text;
-                            playerNameMask.Color = roomNameTextMask.Color;
-                            playerNameMask.gameObject.layer = 5; //UI layer
-                            playerNameMask.transform.position = point.transform.position + new Vector3(0, 0.3f, 0);
-                            playerNameMask.transform.localScale *= 0.5f;
-                            playerNameMask.enabled = true;
+                            Object.Destroy(nameLabel.GetComponent<TextTranslator>());
+                            nameLabel.Text = PlayerControl.AllPlayerControls[i].nameText.Text;
+                            nameLabel.Color = roomNameLabel.Color;
+                            nameLabel.gameObject.layer = 5; //UI layer
+                            nameLabel.transform.position = point.transform.position + new Vector3(0, 0.3f, 0);
+                            nameLabel.transform.localScale *= 0.5f;
+                            nameLabel.enabled = true;
                         }
 
                         playerPoints.Add(PlayerControl.AllPlayerControls[i].PlayerId, new PlayerPoint
                         {
                             Player = PlayerControl.AllPlayerControls[i],
                             Point = point,
-                            NameLabel = playerNameMask
+                            NameLabel = nameLabel
                         });
                     }
                 }
@@ -246,7 +246,7 @@ namespace TownOfImpostors.Common
             // scale.
             mapRadius.transform.localScale *= CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerRadius) / (ShipStatus.Instance.MapScale / 2.5f);
 
-            scanners.Add(new Scanner { WorldObject = gameObject, WorldRenderer = render, MapIcon = mapIcon, MapRadius = mapRadius, TimeLeft = CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerDuration), _DicTask = new List<byte>() });
+            scanners.Add(new Scanner { WorldObject = gameObject, WorldRenderer = render, MapIcon = mapIcon, MapRadius = mapRadius, TimeLeft = CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerDuration), PlayerIds = new List<byte>() });
         }
 
         /// <summary>
@@ -650,7 +650,7 @@ namespace TownOfImpostors.Common
             public SpriteRenderer MapIcon;
             public SpriteRenderer MapRadius;
             public float TimeLeft;
-            public List<byte> _DicTask;
+            public List<byte> PlayerIds;
         }
 
         public class TrackingArrow

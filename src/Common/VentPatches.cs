@@ -63,7 +63,7 @@ namespace TownOfImpostors.Common
             {
                 // Holds the vent this exit came from, for matching vents by Id below.
                 VentIdMatcher ventMatcher = new VentIdMatcher();
-                ventMatcher._Vent = __instance;
+                ventMatcher.ExitVent = __instance;
 
                 Workers.PluginLog.Log.LogMessage(pc.PlayerId + " exited vent");
                 if (PlayerExtensions.IsLocalPlayer(pc))
@@ -115,10 +115,10 @@ namespace TownOfImpostors.Common
                             // First throws if no vent with a matching Id exists. The exiting vent
                             // is found by its own Id, so at least one match is expected.
                             Vent vent = Enumerable.First(Enumerable.Where(UnityEngine.Object.FindObjectsOfType<Vent>(), new Func<Vent, bool>(ventMatcher.IsSameVent)));
-                            var playerbody = Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body;
+                            var draggedBody = Queues.BodyDragging.DraggedBodies[pc.PlayerId].Body;
                             Composer.RpcHandler.DropBody(pc.PlayerId);
-                            playerbody.transform.position = vent.transform.position;
-                            playerbody.gameObject.SetActive(true);
+                            draggedBody.transform.position = vent.transform.position;
+                            draggedBody.gameObject.SetActive(true);
                             // The body is placed at the exit vent first and then picked up again
                             // by the same player, so it reappears with the carrier.
                             Composer.RpcHandler.DragBody(pc.PlayerId, bodyPlayerId);
@@ -128,10 +128,10 @@ namespace TownOfImpostors.Common
             }
             private sealed class VentIdMatcher
             {
-                public Vent _Vent;
+                public Vent ExitVent;
                 internal bool IsSameVent(Vent x)
                 {
-                    return x.Id == _Vent.Id;
+                    return x.Id == ExitVent.Id;
                 }
             }
         }

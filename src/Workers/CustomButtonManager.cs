@@ -90,13 +90,13 @@ namespace TownOfImpostors.Workers
         /// </summary>
         public static Dictionary<ButtonGroup, List<CustomButton>> ButtonGroups = new Dictionary<ButtonGroup, List<CustomButton>>
                                                                             {
-                                                                                [ButtonGroup.Two] = new List<CustomButton>(),
-                                                                                [ButtonGroup.Three] = new List<CustomButton>(),
-                                                                                [ButtonGroup.Four] = new List<CustomButton>(),
-                                                                                [ButtonGroup.Five] = new List<CustomButton>(),
-                                                                                [ButtonGroup.Six] = new List<CustomButton>(),
-                                                                                [ButtonGroup.Seven] = new List<CustomButton>(),
-                                                                                [ButtonGroup.Impostor] = new List<CustomButton>()
+                                                                                [ButtonGroup.Impostor] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Agent] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Doctor] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Arsonist] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Trickster] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Operative] = new List<CustomButton>(),
+                                                                                [ButtonGroup.Jester] = new List<CustomButton>()
                                                                             };
 
         /// <summary>
@@ -175,17 +175,17 @@ namespace TownOfImpostors.Workers
 
             // When buttonType matches no case, button is still null here and this line
             // throws.
-            button.container = buttonGroup;
-            button.index = groupOrder;
+            button.buttonGroup = buttonGroup;
+            button.groupOrder = groupOrder;
 
             Buttons.Add(button);
 
             // Group None, the default and the zero value here, is kept out of the group lists
             // and so never gets a layout slot or a hotkey. Any other group must be a key of
             // ButtonGroups, or the indexer throws.
-            if (button.container != ButtonGroup.None)
+            if (button.buttonGroup != ButtonGroup.None)
             {
-                ButtonGroups[button.container].Add(button);
+                ButtonGroups[button.buttonGroup].Add(button);
             }
 
             return button;
@@ -268,10 +268,10 @@ namespace TownOfImpostors.Workers
                         // count, so buttons sharing an order (such as a pair that swap in and out)
                         // share one slot and one key. Disabled buttons never advance it, which
                         // keeps the visible buttons packed without gaps.
-                        if (!countedOrders.Contains(groupButtons[j].index) && groupButtons[j].ButtonEnabled())
+                        if (!countedOrders.Contains(groupButtons[j].groupOrder) && groupButtons[j].ButtonEnabled())
                         {
                             visCount++;
-                            countedOrders.Add(groupButtons[j].index);
+                            countedOrders.Add(groupButtons[j].groupOrder);
                         }
 
                         // The key follows the count after this button was considered, so a
@@ -369,82 +369,82 @@ namespace TownOfImpostors.Workers
             // For Impostors //
 
             ImpostorDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.IS_INVISTION_SPRITE, 
-                                                    new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Two, groupOrder: 0);
+                                                    new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Impostor, groupOrder: 0);
             // Shares group order 0 with the button above, so the two share one slot and one key,
             // and only the enabled one answers that key.
             ImpostorDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.XRAY_SPRITE, 
-                                                    new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Two, groupOrder: 0);
+                                                    new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Impostor, groupOrder: 0);
 
             DoctorDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.ZeroCooldown, SpriteName.IS_VAMPIRING_SPRITE, 
-                                                    new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Four, groupOrder: 1);
+                                                    new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Doctor, groupOrder: 1);
             DoctorDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.ZeroCooldown, SpriteName.BITE_SPRITE, 
-                                                    new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Four, groupOrder: 1);
+                                                    new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Doctor, groupOrder: 1);
 
             DisposeBodyButton = (DisposeBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisposeBodyCooldown, SpriteName.DISPOSE_BODY_SPRITE, 
-                                                new Vector2(1f, 0f), ButtonType.BUTTON_TYPE_DISPOSE_BODY, ButtonGroup.Two, groupOrder: 1);
+                                                new Vector2(1f, 0f), ButtonType.BUTTON_TYPE_DISPOSE_BODY, ButtonGroup.Impostor, groupOrder: 1);
             // Group order 0 in the Doctor's group, ahead of the two order-1 buttons created above; slot
             // order still follows creation order within the group.
             ReviveButton = (ReviveButton)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.DoctorReviveCooldown, SpriteName.REANIMATE_SPRITE, 
-                                                Vector2.zero, ButtonType.BUTTON_TYPE_REVIVE, ButtonGroup.Four, groupOrder: 0);
+                                                Vector2.zero, ButtonType.BUTTON_TYPE_REVIVE, ButtonGroup.Doctor, groupOrder: 0);
 
             DisguiseButton = (DisguiseButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisguiseCooldown, SpriteName.DISGUISE_SPRITE, 
-                                                new Vector2(2f, 0f), ButtonType.BUTTON_TYPE_DISGUISE, ButtonGroup.Two, groupOrder: 2);
+                                                new Vector2(2f, 0f), ButtonType.BUTTON_TYPE_DISGUISE, ButtonGroup.Impostor, groupOrder: 2);
             UndisguiseButton = (UndisguiseButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisguiseDuration, SpriteName.UNDISGUISE_SPRITE, 
-                                                new Vector2(2f, 0f), ButtonType.BUTTON_TYPE_UNDISGUISE, ButtonGroup.Two, groupOrder: 2);
+                                                new Vector2(2f, 0f), ButtonType.BUTTON_TYPE_UNDISGUISE, ButtonGroup.Impostor, groupOrder: 2);
             
             SampleDnaButton = (DnaSampleButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.SWITCH_SPRITE, 
-                                                new Vector2(3f, 0f), ButtonType.BUTTON_TYPE_DNA_SAMPLE, ButtonGroup.Two, groupOrder: 3);
+                                                new Vector2(3f, 0f), ButtonType.BUTTON_TYPE_DNA_SAMPLE, ButtonGroup.Impostor, groupOrder: 3);
 
             AdminMapButton = (AdminMapButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_ADMIN_MAP, ButtonGroup.Three, groupOrder: 0);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_ADMIN_MAP, ButtonGroup.Agent, groupOrder: 0);
 
             CamerasButton = (RemoteCamerasButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECHSET_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_CAMERAS, ButtonGroup.Three, groupOrder: 1);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_CAMERAS, ButtonGroup.Agent, groupOrder: 1);
             
             DoorLogButton = (DoorLogsButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_DEACTIVATING_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DOOR_LOG, ButtonGroup.Three, groupOrder: 2);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DOOR_LOG, ButtonGroup.Agent, groupOrder: 2);
             
             VitalsButton = (VitalsButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_ACTIVE_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_VITALS, ButtonGroup.Three, groupOrder: 3);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_VITALS, ButtonGroup.Agent, groupOrder: 3);
 
             // No groupOrder is given, so this takes the default 0.
             DouseButton = (DouseButton)CreateCustomButton(ButtonCategory.Arsonist, __instance, OptionReference.ZeroCooldown, SpriteName.TELEPORT_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DOUSE, ButtonGroup.Five);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DOUSE, ButtonGroup.Arsonist);
             IgniteButton = (IgniteButton)CreateCustomButton(ButtonCategory.Arsonist, __instance, OptionReference.ZeroCooldown, SpriteName.SMUGGLE_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_IGNITE, ButtonGroup.Five, groupOrder: 1);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_IGNITE, ButtonGroup.Arsonist, groupOrder: 1);
 
             DecoyButton = (DecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DecoyCooldown, SpriteName.DECOY_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DECOY, ButtonGroup.Two, groupOrder: 4);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DECOY, ButtonGroup.Impostor, groupOrder: 4);
             DestroyDecoyButton = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DecoyDuration, SpriteName.HIDE_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DESTROY_DECOY, ButtonGroup.Two, groupOrder: 4);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DESTROY_DECOY, ButtonGroup.Impostor, groupOrder: 4);
             
             TricksterDecoyButton = (DecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, OptionReference.TricksterDecoyCooldown, SpriteName.KIDNAP_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DECOY, ButtonGroup.Six);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DECOY, ButtonGroup.Trickster);
             TricksterDestroyDecoyButton = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, OptionReference.TricksterDecoyDuration, SpriteName.SAVE_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DESTROY_DECOY, ButtonGroup.Six);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DESTROY_DECOY, ButtonGroup.Trickster);
             
             DecoySwapButton = (SwapDecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DecoySwapCooldown, SpriteName.JAILOR_JAIL_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SWAP_DECOY, ButtonGroup.Two, groupOrder: 5);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SWAP_DECOY, ButtonGroup.Impostor, groupOrder: 5);
             TricksterSwapButton = (SwapDecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, OptionReference.TricksterSwapCooldown, SpriteName.EXECUTE_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SWAP_DECOY, ButtonGroup.Six, groupOrder: 1);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SWAP_DECOY, ButtonGroup.Trickster, groupOrder: 1);
 
             // Default group order 0; the next button uses 1 and so gets its own slot.
             TrackerButton = (TrackerButton)CreateCustomButton(ButtonCategory.Operative, __instance, OptionReference.OperativeTrackerCooldown, SpriteName.ATA_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_TRACKER, ButtonGroup.Seven);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_TRACKER, ButtonGroup.Operative);
             ScannerButton = (ScannerButton)CreateCustomButton(ButtonCategory.Operative, __instance, OptionReference.OperativeScannerCooldown, SpriteName.MONIT_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SCANNER, ButtonGroup.Seven, groupOrder: 1);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SCANNER, ButtonGroup.Operative, groupOrder: 1);
 
             // The Jester's group is a key of ButtonGroups, so these buttons are laid
             // out like any other group.
             JesterDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.MARK_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Impostor);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Jester);
             JesterDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.MARK_ACTIVE_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Impostor);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Jester);
 
             BloodyPrintsOnButton = (BloodyPrintsOnButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.RATCHET_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_BLOODY_PRINTS_ON, ButtonGroup.Impostor, groupOrder: 1);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_BLOODY_PRINTS_ON, ButtonGroup.Jester, groupOrder: 1);
             BloodyPrintsOffButton = (BloodyPrintsOffButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.GOON_SPRITE, 
-                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_BLOODY_PRINTS_OFF, ButtonGroup.Impostor, groupOrder: 1);
+                                                new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_BLOODY_PRINTS_OFF, ButtonGroup.Jester, groupOrder: 1);
         }
     }
 }
