@@ -423,13 +423,13 @@ namespace TownOfImpostors.Composer
                 allPlayers.Add(GameData.Instance.AllPlayers[i]);
             }
 
-            var randomNumbers = new System.Random();
+            var random = new System.Random();
 
             // The players are sorted by a random integer key, which shuffles them. Assignment
             // order then follows the shuffle instead of the game's player order.
-            allPlayers = allPlayers.Select(x => new ValueOrderPair<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.Order).Select(pair => pair.Value).ToList();
+            allPlayers = allPlayers.Select(x => new ValueOrderPair<GameData.OFKOJOKOOAK, int>(x, random.Next())).OrderBy(pair => pair.Order).Select(pair => pair.Value).ToList();
 
-            var roles = new List<Role>();
+            var rolePool = new List<Role>();
 
             // Generate Roles
             var roleKeys = Roles.Keys.ToList();
@@ -446,7 +446,7 @@ namespace TownOfImpostors.Composer
 
                         if (chance <= entry.ChanceOption.GetValueFromReference())
                         {
-                            roles.Add(roleKeys[r]);
+                            rolePool.Add(roleKeys[r]);
                         }
                     }
                 }
@@ -455,7 +455,7 @@ namespace TownOfImpostors.Composer
             // Assign Roles
             for (int i = 0; i < allPlayers.Count; i++)
             {
-                if (roles != null && roles.Count > 0)
+                if (rolePool != null && rolePool.Count > 0)
                 {
                     // Only connected, living, non-impostor players with no custom role yet can
                     // take a role. Each player therefore holds at most one entry across all role
@@ -464,12 +464,12 @@ namespace TownOfImpostors.Composer
                     {
                         // The integer overload of Range excludes its upper bound, so the index
                         // always stays within the pool.
-                        var roleIndex = UnityEngine.Random.Range(0, roles.Count);
-                        var role = roles[roleIndex];
+                        var roleIndex = UnityEngine.Random.Range(0, rolePool.Count);
+                        var role = rolePool[roleIndex];
                         // Each drawn role is removed from the pool, so the pool's size caps how
                         // many players get a role. Leftover roles stay unassigned when there are
                         // fewer eligible players than roles.
-                        roles.RemoveAt(roleIndex);
+                        rolePool.RemoveAt(roleIndex);
                         Roles[role].PlayerIds.Add(allPlayers[i].GetPlayerId());
                     }
                 }
@@ -485,7 +485,7 @@ namespace TownOfImpostors.Composer
 
                     // The lovers draw reshuffles the players so that a pair is not biased toward
                     // those who drew roles earlier in the first pass.
-                    allPlayers = allPlayers.Select(x => new ValueOrderPair<GameData.OFKOJOKOOAK, int>(x, randomNumbers.Next())).OrderBy(pair => pair.Order).Select(pair => pair.Value).ToList();
+                    allPlayers = allPlayers.Select(x => new ValueOrderPair<GameData.OFKOJOKOOAK, int>(x, random.Next())).OrderBy(pair => pair.Order).Select(pair => pair.Value).ToList();
 
                     var impCount = 0;
                     for (int i = 0; i < allPlayers.Count; i++)

@@ -25,12 +25,12 @@ namespace TownOfImpostors.Composer
         {
             if (CustomGameOptions.GetBoolFromReference(OptionReference.LoversModifier) && Lover1 != null && !PlayerExtensions.IsDead(Lover1) && Lover2 != null && !PlayerExtensions.IsDead(Lover2))
             {
-                int count = 0;
+                int aliveCount = 0;
                 for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++)
                 {
                     if (!PlayerExtensions.IsDead(PlayerControl.AllPlayerControls[i]))
                     {
-                        count++;
+                        aliveCount++;
                         if (CustomGameOptions.GetBoolFromReference(OptionReference.GameContinuesWithArsonist) && CustomRoles.IsArsonist(PlayerControl.AllPlayerControls[i].PlayerId))
                         {
                             // A living arsonist under that option ends the check early and leaves
@@ -41,7 +41,7 @@ namespace TownOfImpostors.Composer
                 }
                 // The count includes both lovers, so a value of 3 means at most one other player
                 // is alive.
-                if (count <= 3)
+                if (aliveCount <= 3)
                 {
                     PluginLog.Log.LogMessage("Lovers Win Detected");
                     LoversWin = true;
