@@ -224,21 +224,21 @@ namespace TownOfImpostors.Queues
                     {
                         for (int j = 0; j < roleEntry.PlayerIds.Count; ++j)
                         {
-                            PlayerControl playerByRef = roleEntry.PlayerIds[j].GetPlayerById();
+                            PlayerControl player = roleEntry.PlayerIds[j].GetPlayerById();
 
-                            if (playerByRef != null)
+                            if (player != null)
                             {
-                                playerByRef.SetupName(roleEntry.Info);
-                                if (Disguises.OriginalLooks.ContainsKey(playerByRef.PlayerId))
+                                player.SetupName(roleEntry.Info);
+                                if (Disguises.OriginalLooks.ContainsKey(player.PlayerId))
                                 {
-                                    Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
-                                    Disguises.OriginalLooks[playerByRef.PlayerId].NameColor = roleEntry.Info.Color;
+                                    Disguises.OriginalLooks[player.PlayerId].Name = player.GetPlayerName();
+                                    Disguises.OriginalLooks[player.PlayerId].NameColor = roleEntry.Info.Color;
                                 }
                                 else
                                 {
-                                    Disguises.AddOriginalLook(playerByRef);
-                                    Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
-                                    Disguises.OriginalLooks[playerByRef.PlayerId].NameColor = roleEntry.Info.Color;
+                                    Disguises.AddOriginalLook(player);
+                                    Disguises.OriginalLooks[player.PlayerId].Name = player.GetPlayerName();
+                                    Disguises.OriginalLooks[player.PlayerId].NameColor = roleEntry.Info.Color;
                                 }
                             }
                         }
@@ -257,21 +257,21 @@ namespace TownOfImpostors.Queues
             {
                 for (int j = 0; j < CustomRoles.Roles[Role.Arsonist].PlayerIds.Count; ++j)
                 {
-                    PlayerControl playerByRef = CustomRoles.Roles[Role.Arsonist].PlayerIds[j].GetPlayerById();
+                    PlayerControl player = CustomRoles.Roles[Role.Arsonist].PlayerIds[j].GetPlayerById();
 
-                    if (playerByRef != null)
+                    if (player != null)
                     {
-                        playerByRef.SetupName(CustomRoles.Roles[Role.Arsonist].Info);
-                        if (Disguises.OriginalLooks.ContainsKey(playerByRef.PlayerId))
+                        player.SetupName(CustomRoles.Roles[Role.Arsonist].Info);
+                        if (Disguises.OriginalLooks.ContainsKey(player.PlayerId))
                         {
-                            Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
-                            Disguises.OriginalLooks[playerByRef.PlayerId].NameColor    = CustomRoles.Roles[Role.Arsonist].Info.Color;
+                            Disguises.OriginalLooks[player.PlayerId].Name = player.GetPlayerName();
+                            Disguises.OriginalLooks[player.PlayerId].NameColor    = CustomRoles.Roles[Role.Arsonist].Info.Color;
                         }
                         else
                         {
-                            Disguises.AddOriginalLook(playerByRef);
-                            Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
-                            Disguises.OriginalLooks[playerByRef.PlayerId].NameColor    = CustomRoles.Roles[Role.Arsonist].Info.Color;
+                            Disguises.AddOriginalLook(player);
+                            Disguises.OriginalLooks[player.PlayerId].Name = player.GetPlayerName();
+                            Disguises.OriginalLooks[player.PlayerId].NameColor    = CustomRoles.Roles[Role.Arsonist].Info.Color;
                         }
                     }
                 }
@@ -284,21 +284,21 @@ namespace TownOfImpostors.Queues
             {
                 for (int j = 0; j < CustomRoles.Roles[Role.Jester].PlayerIds.Count; ++j)
                 {
-                    PlayerControl playerByRef = CustomRoles.Roles[Role.Jester].PlayerIds[j].GetPlayerById();
+                    PlayerControl player = CustomRoles.Roles[Role.Jester].PlayerIds[j].GetPlayerById();
 
-                    if (playerByRef != null)
+                    if (player != null)
                     {
-                        playerByRef.SetupName(CustomRoles.Roles[Role.Jester].Info);
-                        if (Disguises.OriginalLooks.ContainsKey(playerByRef.PlayerId))
+                        player.SetupName(CustomRoles.Roles[Role.Jester].Info);
+                        if (Disguises.OriginalLooks.ContainsKey(player.PlayerId))
                         {
-                            Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
-                            Disguises.OriginalLooks[playerByRef.PlayerId].NameColor    = CustomRoles.Roles[Role.Jester].Info.Color;
+                            Disguises.OriginalLooks[player.PlayerId].Name = player.GetPlayerName();
+                            Disguises.OriginalLooks[player.PlayerId].NameColor    = CustomRoles.Roles[Role.Jester].Info.Color;
                         }
                         else
                         {
-                            Disguises.AddOriginalLook(playerByRef);
-                            Disguises.OriginalLooks[playerByRef.PlayerId].Name = playerByRef.GetPlayerName();
-                            Disguises.OriginalLooks[playerByRef.PlayerId].NameColor    = CustomRoles.Roles[Role.Jester].Info.Color;
+                            Disguises.AddOriginalLook(player);
+                            Disguises.OriginalLooks[player.PlayerId].Name = player.GetPlayerName();
+                            Disguises.OriginalLooks[player.PlayerId].NameColor    = CustomRoles.Roles[Role.Jester].Info.Color;
                         }
                     }
                 }

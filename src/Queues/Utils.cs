@@ -114,7 +114,7 @@ namespace TownOfImpostors.Queues {
         /// The reference player must not be null, because its PlayerId is read for every
         /// candidate. Returns null when no player qualifies.
         /// </summary>
-        public static PlayerControl GetClosestPlayer(PlayerControl refplayer, bool raycastObjects) {
+        public static PlayerControl GetClosestPlayer(PlayerControl refPlayer, bool raycastObjects) {
             double closestDistance = double.MaxValue;
             PlayerControl closest = null;
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
@@ -122,13 +122,13 @@ namespace TownOfImpostors.Queues {
                 if (!PlayerExtensions.PlayerDataNotNull(player) || PlayerExtensions.IsDead(player) || player.inVent) {
                     continue;
                 }
-                if (raycastObjects && AnyObjectsBetween(refplayer, player)) {
+                if (raycastObjects && AnyObjectsBetween(refPlayer, player)) {
                     continue;
                 }
                 // The reference player is skipped here, after the between-check, so that check
                 // also runs against itself.
-                if (player.PlayerId != refplayer.PlayerId) {
-                    double distance = GetTrueDistBetweenPlayers(player, refplayer);
+                if (player.PlayerId != refPlayer.PlayerId) {
+                    double distance = GetTrueDistBetweenPlayers(player, refPlayer);
                     if (distance < closestDistance) {
                         closestDistance = distance;
                         closest = player;
@@ -138,7 +138,7 @@ namespace TownOfImpostors.Queues {
             return closest;
         }
 
-        public static PlayerControl GetClosestDeadPlayer(PlayerControl refplayer, bool raycastObjects) {
+        public static PlayerControl GetClosestDeadPlayer(PlayerControl refPlayer, bool raycastObjects) {
             double closestDistance = double.MaxValue;
             PlayerControl closest = null;
             for (int i = 0; i < PlayerControl.AllPlayerControls.Count; i++) {
@@ -146,11 +146,11 @@ namespace TownOfImpostors.Queues {
                 if (!PlayerExtensions.PlayerDataNotNull(player) || !PlayerExtensions.IsDead(player)) {
                     continue;
                 }
-                if (raycastObjects && AnyObjectsBetween(refplayer, player)) {
+                if (raycastObjects && AnyObjectsBetween(refPlayer, player)) {
                     continue;
                 }
-                if (player.PlayerId != refplayer.PlayerId) {
-                    double distance = GetTrueDistBetweenPlayers(player, refplayer);
+                if (player.PlayerId != refPlayer.PlayerId) {
+                    double distance = GetTrueDistBetweenPlayers(player, refPlayer);
                     if (distance < closestDistance) {
                         closestDistance = distance;
                         closest = player;
