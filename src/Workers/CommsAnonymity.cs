@@ -179,15 +179,15 @@ namespace TownOfImpostors.Workers
                 var bodyIds = BodyRenderers.Keys.ToList();
                 for (int i = 0; i < bodyIds.Count; i++)
                 {
-                    BodyRenderers.TryGetValue(bodyIds[i], out SpriteRenderer sr);
-                    if (sr != null)
+                    BodyRenderers.TryGetValue(bodyIds[i], out SpriteRenderer bodyRenderer);
+                    if (bodyRenderer != null)
                     {
-                        if (sr.material != null)
+                        if (bodyRenderer.material != null)
                         {
                             // Body colours are looked up through the dead player's id, which is
                             // the key stored when the body was registered.
-                            sr.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], AnonymousColor, 1 - FadeTimeLeft));
-                            sr.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], AnonymousColor, 1 - FadeTimeLeft));
+                            bodyRenderer.material.SetColor("_BackColor", Color.Lerp(PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], AnonymousColor, 1 - FadeTimeLeft));
+                            bodyRenderer.material.SetColor("_BodyColor", Color.Lerp(PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], AnonymousColor, 1 - FadeTimeLeft));
                         }
                     }
                 }
@@ -267,13 +267,13 @@ namespace TownOfImpostors.Workers
                 var bodyIds = BodyRenderers.Keys.ToList();
                 for (int i = 0; i < bodyIds.Count; i++)
                 {
-                    BodyRenderers.TryGetValue(bodyIds[i], out SpriteRenderer sr);
-                    if (sr != null)
+                    BodyRenderers.TryGetValue(bodyIds[i], out SpriteRenderer bodyRenderer);
+                    if (bodyRenderer != null)
                     {
-                        if (sr.material != null)
+                        if (bodyRenderer.material != null)
                         {
-                            sr.material.SetColor("_BackColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], 1 - FadeTimeLeft));
-                            sr.material.SetColor("_BodyColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], 1 - FadeTimeLeft));
+                            bodyRenderer.material.SetColor("_BackColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetShadowColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], 1 - FadeTimeLeft));
+                            bodyRenderer.material.SetColor("_BodyColor", Color.Lerp(AnonymousColor, PaletteAndSettings.GetBodyColors()[PlayerExtensions.GetColorId(Utils.GetPlayerById(bodyIds[i]))], 1 - FadeTimeLeft));
                         }
                     }
                 }
@@ -345,16 +345,16 @@ namespace TownOfImpostors.Workers
         }
         public static void SetAnonymous(PlayerControl refPlayer)
         {
-            SpriteRenderer[] componentsInChildren = refPlayer.transform.GetComponentsInChildren<SpriteRenderer>();
-            if (componentsInChildren != null)
+            SpriteRenderer[] childRenderers = refPlayer.transform.GetComponentsInChildren<SpriteRenderer>();
+            if (childRenderers != null)
             {
-                for (int i = 0; i < componentsInChildren.Length; i++)
+                for (int i = 0; i < childRenderers.Length; i++)
                 {
                     // Only children named "Skin" are faded. Other child renderers keep their
                     // alpha.
-                    if (componentsInChildren[i].gameObject.name == "Skin")
+                    if (childRenderers[i].gameObject.name == "Skin")
                     {
-                        CosmeticRenderers.Add(componentsInChildren[i]);
+                        CosmeticRenderers.Add(childRenderers[i]);
                     }
                 }
             }
@@ -383,13 +383,13 @@ namespace TownOfImpostors.Workers
             RestoreDone = false;
             FadeTimeLeft = FadeDuration;
         }
-        public static void AddRenderer(SpriteRenderer sr)
+        public static void AddRenderer(SpriteRenderer renderer)
         {
-            CosmeticRenderers.Add(sr);
+            CosmeticRenderers.Add(renderer);
         }
-        public static void AddHatRenderer(SpriteRenderer sr)
+        public static void AddHatRenderer(SpriteRenderer renderer)
         {
-            HatRenderers.Add(sr);
+            HatRenderers.Add(renderer);
         }
         /// <summary>
         /// Puts every field back to its starting value. FadeTimeLeft 0 means neither routine runs its

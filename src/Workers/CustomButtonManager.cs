@@ -358,7 +358,7 @@ namespace TownOfImpostors.Workers
             }
         }
 
-        public static void CreateCustomButtons(HudManager __instance)
+        public static void CreateCustomButtons(HudManager hudManager)
         {
             // Old buttons are removed first, so repeated calls never leave duplicates in the
             // global or group lists.
@@ -368,82 +368,82 @@ namespace TownOfImpostors.Workers
 
             // For Impostors //
 
-            ImpostorDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.IS_INVISTION_SPRITE, 
+            ImpostorDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Impostor, hudManager, OptionReference.ZeroCooldown, SpriteName.IS_INVISTION_SPRITE, 
                                                     new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Impostor, groupOrder: 0);
             // Shares group order 0 with the button above, so the two share one slot and one key,
             // and only the enabled one answers that key.
-            ImpostorDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.XRAY_SPRITE, 
+            ImpostorDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Impostor, hudManager, OptionReference.ZeroCooldown, SpriteName.XRAY_SPRITE, 
                                                     new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Impostor, groupOrder: 0);
 
-            DoctorDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.ZeroCooldown, SpriteName.IS_VAMPIRING_SPRITE, 
+            DoctorDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Doctor, hudManager, OptionReference.ZeroCooldown, SpriteName.IS_VAMPIRING_SPRITE, 
                                                     new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Doctor, groupOrder: 1);
-            DoctorDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.ZeroCooldown, SpriteName.BITE_SPRITE, 
+            DoctorDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Doctor, hudManager, OptionReference.ZeroCooldown, SpriteName.BITE_SPRITE, 
                                                     new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Doctor, groupOrder: 1);
 
-            DisposeBodyButton = (DisposeBodyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisposeBodyCooldown, SpriteName.DISPOSE_BODY_SPRITE, 
+            DisposeBodyButton = (DisposeBodyButton)CreateCustomButton(ButtonCategory.Impostor, hudManager, OptionReference.DisposeBodyCooldown, SpriteName.DISPOSE_BODY_SPRITE, 
                                                 new Vector2(1f, 0f), ButtonType.BUTTON_TYPE_DISPOSE_BODY, ButtonGroup.Impostor, groupOrder: 1);
             // Group order 0 in the Doctor's group, ahead of the two order-1 buttons created above; slot
             // order still follows creation order within the group.
-            ReviveButton = (ReviveButton)CreateCustomButton(ButtonCategory.Doctor, __instance, OptionReference.DoctorReviveCooldown, SpriteName.REANIMATE_SPRITE, 
+            ReviveButton = (ReviveButton)CreateCustomButton(ButtonCategory.Doctor, hudManager, OptionReference.DoctorReviveCooldown, SpriteName.REANIMATE_SPRITE, 
                                                 Vector2.zero, ButtonType.BUTTON_TYPE_REVIVE, ButtonGroup.Doctor, groupOrder: 0);
 
-            DisguiseButton = (DisguiseButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisguiseCooldown, SpriteName.DISGUISE_SPRITE, 
+            DisguiseButton = (DisguiseButton)CreateCustomButton(ButtonCategory.Impostor, hudManager, OptionReference.DisguiseCooldown, SpriteName.DISGUISE_SPRITE, 
                                                 new Vector2(2f, 0f), ButtonType.BUTTON_TYPE_DISGUISE, ButtonGroup.Impostor, groupOrder: 2);
-            UndisguiseButton = (UndisguiseButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DisguiseDuration, SpriteName.UNDISGUISE_SPRITE, 
+            UndisguiseButton = (UndisguiseButton)CreateCustomButton(ButtonCategory.Impostor, hudManager, OptionReference.DisguiseDuration, SpriteName.UNDISGUISE_SPRITE, 
                                                 new Vector2(2f, 0f), ButtonType.BUTTON_TYPE_UNDISGUISE, ButtonGroup.Impostor, groupOrder: 2);
             
-            SampleDnaButton = (DnaSampleButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.ZeroCooldown, SpriteName.SWITCH_SPRITE, 
+            SampleDnaButton = (DnaSampleButton)CreateCustomButton(ButtonCategory.Impostor, hudManager, OptionReference.ZeroCooldown, SpriteName.SWITCH_SPRITE, 
                                                 new Vector2(3f, 0f), ButtonType.BUTTON_TYPE_DNA_SAMPLE, ButtonGroup.Impostor, groupOrder: 3);
 
-            AdminMapButton = (AdminMapButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_SPRITE, 
+            AdminMapButton = (AdminMapButton)CreateCustomButton(ButtonCategory.Agent, hudManager, OptionReference.AgentTechCooldown, SpriteName.TECH_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_ADMIN_MAP, ButtonGroup.Agent, groupOrder: 0);
 
-            CamerasButton = (RemoteCamerasButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECHSET_SPRITE, 
+            CamerasButton = (RemoteCamerasButton)CreateCustomButton(ButtonCategory.Agent, hudManager, OptionReference.AgentTechCooldown, SpriteName.TECHSET_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_CAMERAS, ButtonGroup.Agent, groupOrder: 1);
             
-            DoorLogButton = (DoorLogsButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_DEACTIVATING_SPRITE, 
+            DoorLogButton = (DoorLogsButton)CreateCustomButton(ButtonCategory.Agent, hudManager, OptionReference.AgentTechCooldown, SpriteName.TECH_DEACTIVATING_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DOOR_LOG, ButtonGroup.Agent, groupOrder: 2);
             
-            VitalsButton = (VitalsButton)CreateCustomButton(ButtonCategory.Agent, __instance, OptionReference.AgentTechCooldown, SpriteName.TECH_ACTIVE_SPRITE, 
+            VitalsButton = (VitalsButton)CreateCustomButton(ButtonCategory.Agent, hudManager, OptionReference.AgentTechCooldown, SpriteName.TECH_ACTIVE_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_VITALS, ButtonGroup.Agent, groupOrder: 3);
 
             // No groupOrder is given, so this takes the default 0.
-            DouseButton = (DouseButton)CreateCustomButton(ButtonCategory.Arsonist, __instance, OptionReference.ZeroCooldown, SpriteName.TELEPORT_SPRITE, 
+            DouseButton = (DouseButton)CreateCustomButton(ButtonCategory.Arsonist, hudManager, OptionReference.ZeroCooldown, SpriteName.TELEPORT_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DOUSE, ButtonGroup.Arsonist);
-            IgniteButton = (IgniteButton)CreateCustomButton(ButtonCategory.Arsonist, __instance, OptionReference.ZeroCooldown, SpriteName.SMUGGLE_SPRITE, 
+            IgniteButton = (IgniteButton)CreateCustomButton(ButtonCategory.Arsonist, hudManager, OptionReference.ZeroCooldown, SpriteName.SMUGGLE_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_IGNITE, ButtonGroup.Arsonist, groupOrder: 1);
 
-            DecoyButton = (DecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DecoyCooldown, SpriteName.DECOY_SPRITE, 
+            DecoyButton = (DecoyButton)CreateCustomButton(ButtonCategory.Impostor, hudManager, OptionReference.DecoyCooldown, SpriteName.DECOY_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DECOY, ButtonGroup.Impostor, groupOrder: 4);
-            DestroyDecoyButton = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DecoyDuration, SpriteName.HIDE_SPRITE, 
+            DestroyDecoyButton = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Impostor, hudManager, OptionReference.DecoyDuration, SpriteName.HIDE_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DESTROY_DECOY, ButtonGroup.Impostor, groupOrder: 4);
             
-            TricksterDecoyButton = (DecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, OptionReference.TricksterDecoyCooldown, SpriteName.KIDNAP_SPRITE, 
+            TricksterDecoyButton = (DecoyButton)CreateCustomButton(ButtonCategory.Trickster, hudManager, OptionReference.TricksterDecoyCooldown, SpriteName.KIDNAP_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DECOY, ButtonGroup.Trickster);
-            TricksterDestroyDecoyButton = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, OptionReference.TricksterDecoyDuration, SpriteName.SAVE_SPRITE, 
+            TricksterDestroyDecoyButton = (DestroyDecoyButton)CreateCustomButton(ButtonCategory.Trickster, hudManager, OptionReference.TricksterDecoyDuration, SpriteName.SAVE_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DESTROY_DECOY, ButtonGroup.Trickster);
             
-            DecoySwapButton = (SwapDecoyButton)CreateCustomButton(ButtonCategory.Impostor, __instance, OptionReference.DecoySwapCooldown, SpriteName.JAILOR_JAIL_SPRITE, 
+            DecoySwapButton = (SwapDecoyButton)CreateCustomButton(ButtonCategory.Impostor, hudManager, OptionReference.DecoySwapCooldown, SpriteName.JAILOR_JAIL_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SWAP_DECOY, ButtonGroup.Impostor, groupOrder: 5);
-            TricksterSwapButton = (SwapDecoyButton)CreateCustomButton(ButtonCategory.Trickster, __instance, OptionReference.TricksterSwapCooldown, SpriteName.EXECUTE_SPRITE, 
+            TricksterSwapButton = (SwapDecoyButton)CreateCustomButton(ButtonCategory.Trickster, hudManager, OptionReference.TricksterSwapCooldown, SpriteName.EXECUTE_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SWAP_DECOY, ButtonGroup.Trickster, groupOrder: 1);
 
             // Default group order 0; the next button uses 1 and so gets its own slot.
-            TrackerButton = (TrackerButton)CreateCustomButton(ButtonCategory.Operative, __instance, OptionReference.OperativeTrackerCooldown, SpriteName.ATA_SPRITE, 
+            TrackerButton = (TrackerButton)CreateCustomButton(ButtonCategory.Operative, hudManager, OptionReference.OperativeTrackerCooldown, SpriteName.ATA_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_TRACKER, ButtonGroup.Operative);
-            ScannerButton = (ScannerButton)CreateCustomButton(ButtonCategory.Operative, __instance, OptionReference.OperativeScannerCooldown, SpriteName.MONIT_SPRITE, 
+            ScannerButton = (ScannerButton)CreateCustomButton(ButtonCategory.Operative, hudManager, OptionReference.OperativeScannerCooldown, SpriteName.MONIT_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_SCANNER, ButtonGroup.Operative, groupOrder: 1);
 
             // The Jester's group is a key of ButtonGroups, so these buttons are laid
             // out like any other group.
-            JesterDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.MARK_SPRITE, 
+            JesterDragButton = (DragBodyButton)CreateCustomButton(ButtonCategory.Jester, hudManager, OptionReference.ZeroCooldown, SpriteName.MARK_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DRAG_BODY, ButtonGroup.Jester);
-            JesterDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.MARK_ACTIVE_SPRITE, 
+            JesterDropButton = (DropBodyButton)CreateCustomButton(ButtonCategory.Jester, hudManager, OptionReference.ZeroCooldown, SpriteName.MARK_ACTIVE_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_DROP_BODY, ButtonGroup.Jester);
 
-            BloodyPrintsOnButton = (BloodyPrintsOnButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.RATCHET_SPRITE, 
+            BloodyPrintsOnButton = (BloodyPrintsOnButton)CreateCustomButton(ButtonCategory.Jester, hudManager, OptionReference.ZeroCooldown, SpriteName.RATCHET_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_BLOODY_PRINTS_ON, ButtonGroup.Jester, groupOrder: 1);
-            BloodyPrintsOffButton = (BloodyPrintsOffButton)CreateCustomButton(ButtonCategory.Jester, __instance, OptionReference.ZeroCooldown, SpriteName.GOON_SPRITE, 
+            BloodyPrintsOffButton = (BloodyPrintsOffButton)CreateCustomButton(ButtonCategory.Jester, hudManager, OptionReference.ZeroCooldown, SpriteName.GOON_SPRITE, 
                                                 new Vector2(0f, 0f), ButtonType.BUTTON_TYPE_BLOODY_PRINTS_OFF, ButtonGroup.Jester, groupOrder: 1);
         }
     }

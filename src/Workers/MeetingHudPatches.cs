@@ -170,14 +170,14 @@ namespace TownOfImpostors.Workers
                 List<Queues.Role> keys = Composer.CustomRoles.Roles.Keys.ToList();
                 for (int v = 0; v < keys.Count; v++)
                 {
-                    if (Composer.CustomRoles.Roles.TryGetValue(keys[v], out Composer.CustomRoles.RoleEntry descriptor))
+                    if (Composer.CustomRoles.Roles.TryGetValue(keys[v], out Composer.CustomRoles.RoleEntry roleEntry))
                     {
-                        if (descriptor.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.ShowSheriff) && keys[v] == Queues.Role.Sheriff))
+                        if (roleEntry.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId) || (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.ShowSheriff) && keys[v] == Queues.Role.Sheriff))
                         {
                             List<PlayerControl> players = new List<PlayerControl>();
-                            for (int w = 0; w < descriptor.PlayerIds.Count; w++)
+                            for (int w = 0; w < roleEntry.PlayerIds.Count; w++)
                             {
-                                players.Add(Queues.Utils.GetPlayerById(descriptor.PlayerIds[w]));
+                                players.Add(Queues.Utils.GetPlayerById(roleEntry.PlayerIds[w]));
                             }
 
                             for (int x = 0; x < players.Count; x++)
@@ -190,7 +190,7 @@ namespace TownOfImpostors.Workers
                                         // even when same-role players stay hidden.
                                         if ((Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.SameRolesKnowEachOther) || (Workers.CustomGameOptions.GetBoolFromReference(Common.OptionReference.ShowSheriff) && Composer.CustomRoles.IsSheriff(players[x].PlayerId))) || Common.PlayerExtensions.IsLocalPlayer(players[x]))
                                         {
-                                            voteAreaRoles.Add(new VoteAreaRole { VoteArea = __instance.DHCOPOOJCLN[y], Role = descriptor.Info });
+                                            voteAreaRoles.Add(new VoteAreaRole { VoteArea = __instance.DHCOPOOJCLN[y], Role = roleEntry.Info });
                                         }
                                     }
                                 }

@@ -389,15 +389,15 @@ namespace TownOfImpostors.Workers
                 List<Role> roles = CustomRoles.Roles.Keys.ToList();
                 for(int i = 0; i < roles.Count; i++)
                 {
-                    CustomRoles.RoleEntry roleInfo = null;
-                    if(CustomRoles.Roles.TryGetValue(roles[i], out roleInfo)) {
-                        if(roleInfo.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId))
+                    CustomRoles.RoleEntry roleEntry = null;
+                    if(CustomRoles.Roles.TryGetValue(roles[i], out roleEntry)) {
+                        if(roleEntry.PlayerIds.Contains(PlayerControl.LocalPlayer.PlayerId))
                         {
                             GameObject textObject = new GameObject("RoleDescription");
                             ImportantTextTask textTask = textObject.AddComponent<ImportantTextTask>();
                             textTask.GJAPPOMNAIO(999u);
                             textTask.transform.SetParent(player.transform, false);
-                            textTask.Text = roleInfo.Info.TaskText + "\n";
+                            textTask.Text = roleEntry.Info.TaskText + "\n";
                             player.myTasks.Insert(0, textTask);
                             break;
                         }
