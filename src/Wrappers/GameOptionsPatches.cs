@@ -64,10 +64,10 @@ namespace TownOfImpostors.Wrappers
 			public static void Postfix(CustomPlayerMenu __instance)
 			{
 				// Disables the background button so clicks there are not handled.
-				var transform = __instance.transform.FindChild("Background");
-				if (transform != null)
+				var background = __instance.transform.FindChild("Background");
+				if (background != null)
 				{
-					transform.GetComponent<PassiveButton>().enabled = false;
+					background.GetComponent<PassiveButton>().enabled = false;
 				}
 			}
 		}
@@ -130,10 +130,10 @@ namespace TownOfImpostors.Wrappers
 			/// </summary>
 			public static void Postfix(ref GameOptionsMenu __instance)
 			{
-				var gameObject = GameObject.Find("GameTab-Background");
-				if (gameObject != null)
+				var tabBackground = GameObject.Find("GameTab-Background");
+				if (tabBackground != null)
 				{
-					TabBackgroundSprite = gameObject.GetComponent<SpriteRenderer>()?.sprite;
+					TabBackgroundSprite = tabBackground.GetComponent<SpriteRenderer>()?.sprite;
 				}
 
 				OptionsScroller = __instance.GetComponentInParent<Scroller>();
@@ -196,10 +196,10 @@ namespace TownOfImpostors.Wrappers
 				CreateBookmarks(__instance);
 			}
 
-			public static void CreateBookmarks(GameOptionsMenu __instance)
+			public static void CreateBookmarks(GameOptionsMenu menu)
 			{
 				var bookmarkBackground = new GameObject("GameOptionsBookmarkBackground");
-				bookmarkBackground.transform.SetParent(__instance.transform, false);
+				bookmarkBackground.transform.SetParent(menu.transform, false);
 				var background = bookmarkBackground.AddComponent<SpriteRenderer>();
 				// Parented to the menu first, then moved to the menu's parent so it stays in place
 				// while the options scroll. The same is done for each bookmark.
@@ -221,7 +221,7 @@ namespace TownOfImpostors.Wrappers
 					if (CustomGameOptions.Tabs[i].IsOverviewTab && CustomGameOptions.Tabs[i].Section != OptionSection.Settings) continue;
 
 					var bookmark = new GameObject(CustomGameOptions.Tabs[i].Section.ToString() + "_bookmark");
-					bookmark.transform.SetParent(__instance.transform, false);
+					bookmark.transform.SetParent(menu.transform, false);
 					var button = bookmark.AddComponent<ButtonBehavior>();
 					var collider = bookmark.AddComponent<BoxCollider2D>();
 					var bookmarkText = new GameObject(CustomGameOptions.Tabs[i].Section.ToString() + "_bookmark_text");
@@ -255,9 +255,9 @@ namespace TownOfImpostors.Wrappers
 					}
 					else
 					{
-						for (int j = 0; j < __instance.IGFJIPMAJHF.Count; j++)
+						for (int j = 0; j < menu.IGFJIPMAJHF.Count; j++)
 						{
-							if ((__instance.IGFJIPMAJHF)[j].Title == (StringNames)CustomGameOptions.Tabs[i].Section)
+							if ((menu.IGFJIPMAJHF)[j].Title == (StringNames)CustomGameOptions.Tabs[i].Section)
 							{
 								// Each row is 0.5 units tall. A header at index 20 gives a scroll
 								// position of 10. Without a break, the last matching row wins.
@@ -284,12 +284,12 @@ namespace TownOfImpostors.Wrappers
 				}
 			}
 
-			public static void AddEmpty(ref GameOptionsMenu __instance)
+			public static void AddEmpty(ref GameOptionsMenu menu)
 			{
 				_optionIndex++;
 				// Clones the kill-cooldown row and blanks it, to serve as a spacer. First() throws
 				// if no such row exists.
-				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillCooldown).ToList().First(), __instance.transform);
+				var option = UnityEngine.Object.Instantiate(menu.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillCooldown).ToList().First(), menu.transform);
 				// Rows sit 0.5 units apart below -7.85. The third added row, with _optionIndex =
 				// 3, lands at -9.35. The index is shared by every Add* method, so call order
 				// decides position.
@@ -300,18 +300,18 @@ namespace TownOfImpostors.Wrappers
 				addedOptions.Add(option);
 			}
 
-			public static void AddHeader(ref GameOptionsMenu __instance, string headerTitle, string hexColor, StringNames title)
+			public static void AddHeader(ref GameOptionsMenu menu, string headerTitle, string hexColor, StringNames title)
 			{
 				_optionIndex++;
 				// Uses an existing ToggleOption as a template and hides its value parts, leaving
 				// only the title text. The no-op OnValueChanged keeps clicks on a header from
 				// reaching the sync path.
-				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<ToggleOption>(true).Where((ToggleOption x) => x.Title == (StringNames)275).ToList().First(), __instance.transform);
+				var option = UnityEngine.Object.Instantiate(menu.GetComponentsInChildren<ToggleOption>(true).Where((ToggleOption x) => x.Title == (StringNames)275).ToList().First(), menu.transform);
 				var wasActive = option.gameObject.activeSelf;
 
 				if (option != null)
 				{
-					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>((response) => { });
+					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>((changedOption) => { });
 					option.transform.localPosition = new Vector3(option.transform.localPosition.x, -7.85f - 0.5f * _optionIndex, option.transform.localPosition.z);
 					option.transform.GetChild(1).gameObject.SetActive(false);
 					option.transform.GetChild(2).gameObject.SetActive(false);
@@ -328,10 +328,10 @@ namespace TownOfImpostors.Wrappers
 				addedOptions.Add(option);
 			}
 
-			public static OptionBehaviour AddPercentageOption(ref GameOptionsMenu __instance, StringNames title, int value)
+			public static OptionBehaviour AddPercentageOption(ref GameOptionsMenu menu, StringNames title, int value)
 			{
 				_optionIndex++;
-				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillCooldown).ToList().First(), __instance.transform);
+				var option = UnityEngine.Object.Instantiate(menu.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillCooldown).ToList().First(), menu.transform);
 				if (option != null)
 				{
 					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(OnValueChanged);
@@ -352,10 +352,10 @@ namespace TownOfImpostors.Wrappers
 				return option;
 			}
 
-			public static OptionBehaviour AddNumberOption(ref GameOptionsMenu __instance, StringNames title, int value, float minValue, float maxValue)
+			public static OptionBehaviour AddNumberOption(ref GameOptionsMenu menu, StringNames title, int value, float minValue, float maxValue)
 			{
 				_optionIndex++;
-				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillCooldown).ToList().First(), __instance.transform);
+				var option = UnityEngine.Object.Instantiate(menu.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillCooldown).ToList().First(), menu.transform);
 				if (option != null)
 				{
 					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(OnValueChanged);
@@ -373,12 +373,12 @@ namespace TownOfImpostors.Wrappers
 				return option;
 			}
 
-			public static OptionBehaviour AddTimerNumberOption(ref GameOptionsMenu __instance, StringNames title, int value, float minValue, float maxValue, float increments)
+			public static OptionBehaviour AddTimerNumberOption(ref GameOptionsMenu menu, StringNames title, int value, float minValue, float maxValue, float increments)
 			{
 				_optionIndex++;
 				// Cloned from the kill-distance row rather than kill-cooldown, with range and step
 				// taken from the option entry.
-				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillDistance).ToList().First(), __instance.transform);
+				var option = UnityEngine.Object.Instantiate(menu.GetComponentsInChildren<NumberOption>(true).Where((NumberOption x) => x.Title == StringNames.GameKillDistance).ToList().First(), menu.transform);
 				if (option)
 				{
 					option.OnValueChanged = (Il2CppSystem.Action<OptionBehaviour>)new Action<OptionBehaviour>(OnValueChanged);
@@ -397,10 +397,10 @@ namespace TownOfImpostors.Wrappers
 				return option;
 			}
 
-			public static OptionBehaviour AddToggleOption(ref GameOptionsMenu __instance, StringNames title, int value)
+			public static OptionBehaviour AddToggleOption(ref GameOptionsMenu menu, StringNames title, int value)
 			{
 				_optionIndex++;
-				var option = UnityEngine.Object.Instantiate(__instance.GetComponentsInChildren<ToggleOption>(true).Where((ToggleOption x) => x.Title == (StringNames)275).ToList().First(), __instance.transform);
+				var option = UnityEngine.Object.Instantiate(menu.GetComponentsInChildren<ToggleOption>(true).Where((ToggleOption x) => x.Title == (StringNames)275).ToList().First(), menu.transform);
 				var wasActive = option.gameObject.activeSelf;
 				if (option != null)
 				{
@@ -503,10 +503,10 @@ namespace TownOfImpostors.Wrappers
 				{
 					if (GameSettingsText == null)
 					{
-						var gameObject = GameObject.Find("GameSettings");
-						if (gameObject != null)
+						var gameSettings = GameObject.Find("GameSettings");
+						if (gameSettings != null)
 						{
-							GameSettingsText = gameObject.GetComponent<TextRenderer>();
+							GameSettingsText = gameSettings.GetComponent<TextRenderer>();
 							GameSettingsText.scale = 0.6f;
 							GameSettingsText.RefreshMesh();
 						}

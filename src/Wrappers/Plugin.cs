@@ -45,14 +45,14 @@ namespace TownOfImpostors.Wrappers
         [HarmonyPatch(typeof(TranslationController), nameof(TranslationController.GetStringWithDefault))]
         private static class TranslationGetStringWithDefaultPatch
         {
-            public static bool Prefix([HarmonyArgument(0)] StringNames stringNames, ref string __result)
+            public static bool Prefix([HarmonyArgument(0)] StringNames stringName, ref string __result)
             {
                 // Only string id 6000 is intercepted. It is cast to OptionReference and the enum member
                 // name comes back in place of a translation. Returning false skips the original
                 // lookup, and every other id falls through to it.
-                if ((int)stringNames == (int)OptionReference.CUSTOM)
+                if ((int)stringName == (int)OptionReference.CUSTOM)
                 {
-                    __result = ((OptionReference)stringNames).ToString();
+                    __result = ((OptionReference)stringName).ToString();
                     return false;
                 }
                 return true;

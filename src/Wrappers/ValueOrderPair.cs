@@ -17,9 +17,9 @@ namespace TownOfImpostors.Wrappers
             Order = order;
         }
 
-        public override bool Equals(object value)
+        public override bool Equals(object obj)
         {
-            ValueOrderPair<TValue, TOrder> other = value as ValueOrderPair<TValue, TOrder>;
+            ValueOrderPair<TValue, TOrder> other = obj as ValueOrderPair<TValue, TOrder>;
             return other != null && EqualityComparer<TValue>.Default.Equals(Value, other.Value) && EqualityComparer<TOrder>.Default.Equals(Order, other.Order);
         }
 
