@@ -11,9 +11,9 @@ namespace TownOfImpostors.Composer;
 /// </summary>
 public class ScannerButton : CustomButton
 {
-    public TextRenderer chargesText = null;
+    public TextRenderer chargeText = null;
     public int charges = 0;
-    public bool capReached = false;
+    public bool maxChargesReached = false;
 
     public ScannerButton(ButtonCategory category, HudManager hudManager, OptionReference cooldownReference, SpriteName spriteName, UnityEngine.Vector2 positionOffset) : base(category, hudManager, cooldownReference, spriteName, positionOffset)
     {
@@ -24,11 +24,11 @@ public class ScannerButton : CustomButton
         base.Setup();
         // Clone of the timer text used as the charge counter, shifted from where the timer text
         // sits.
-        chargesText = UnityEngine.Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
-        chargesText.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
-        chargesText.transform.position += new Vector3(-0.4f, 0.15f, 0f);
-        chargesText.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
-        chargesText.Text = "";
+        chargeText = UnityEngine.Object.Instantiate(killButtonManager.TimerText, this.killButtonManager.transform);
+        chargeText.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+        chargeText.transform.position += new Vector3(-0.4f, 0.15f, 0f);
+        chargeText.Color = new Color(0.13333334f, 0.45882353f, 0.54509807f, 1f);
+        chargeText.Text = "";
     }
 
     public override void OnClickAction()
@@ -53,18 +53,18 @@ public class ScannerButton : CustomButton
 
         // Set when the cap was just reached. It restarts the cooldown once without adding a
         // charge, so a spent charge waits a full cooldown.
-        if (capReached)
+        if (maxChargesReached)
         {
             StartCooldown();
-            capReached = false;
+            maxChargesReached = false;
             return;
         }
 
-        // With a cap of 3 at 2: this makes 3, sets capReached and leaves the cooldown stopped.
+        // With a cap of 3 at 2: this makes 3, sets maxChargesReached and leaves the cooldown stopped.
         charges++;
         if (charges == CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerCharges))
         {
-            capReached = true;
+            maxChargesReached = true;
         }
         else
         {
@@ -75,7 +75,7 @@ public class ScannerButton : CustomButton
     public override bool ButtonEnabled()
     {
         // Counter text refresh and charge gain ride on this visibility check.
-        chargesText.Text = charges.ToString();
+        chargeText.Text = charges.ToString();
         if (charges < CustomGameOptions.GetValueFromReference(OptionReference.OperativeScannerCharges) && timer <= 0)
         {
             GainCharge();
